@@ -1,0 +1,32 @@
+using System;
+using DRAVEVIO.Robotics.Controllers;
+
+using RobotStudio.Services.RobApi;
+
+namespace Adapters
+{
+    /// <summary>
+    /// Maps controller signal types one to one onto the SDK's signal types.
+    /// </summary>
+    public static class IOSignalTypeConverter
+    {
+        public static IOSignalTypes Convert(RobIOSignalType type)
+        {
+            if (type == RobIOSignalType.DigitalInput)
+                return IOSignalTypes.DigitalInput;
+            if (type == RobIOSignalType.DigitalOutput)
+                return IOSignalTypes.DigitalOutput;
+            if (type == RobIOSignalType.GroupInput)
+                return IOSignalTypes.GroupInput;
+            if (type == RobIOSignalType.GroupOutput)
+                return IOSignalTypes.GroupOutput;
+            if (type == RobIOSignalType.AnalogInput)
+                return IOSignalTypes.AnalogInput;
+            if (type == RobIOSignalType.AnalogOutput)
+                return IOSignalTypes.AnalogOutput;
+            // Any type not listed, including types added later, throws instead of falling back to
+            // a default.
+            throw new ArgumentException(string.Empty, "type");
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.IO;
+using RobotStudio.Services.RobApi;
+
+namespace Adapters
+{
+  /// <summary>Public struct to be used as object in StorageDeviceInfoFactory/StorageDeviceInfo.</summary>
+  public struct StorageDeviceInfo
+  {
+    public string Name { get; set; }
+
+    public DriveType Type { get; set; }
+
+    public bool ReadOnly { get; set; }
+
+    public bool Enabled { get; set; }
+  }
+
+  /// <summary>An internal class for the storage device function.</summary>
+  public class StorageDeviceInfoFactory
+  {
+
+    // Member fields
+    private List<StorageDeviceInfo> _devices;
+    private int[] _ttTable;
+
+    // Constructors etc.
+    public StorageDeviceInfoFactory()
+    {
+      this._devices = new List<StorageDeviceInfo>();
+      // Index is the raw RobStorageDeviceType value and the element is the raw DriveType value;
+      // for example device type 2 gives DriveType 6.
+      _ttTable = new int[5];
+      _ttTable[4] = 3;
+      _ttTable[3] = 4;
+      _ttTable[1] = 2;
+      _ttTable[2] = 6;
+      _ttTable[0] = 0;
+    }
+
+    // Methods
+    public void AddToStorageDeviceInfoToFactory(RobStorageDevice objRobStorageDevice)
+    {
+      StorageDeviceInfo obj = new StorageDeviceInfo();
+      obj.Name = objRobStorageDevice.DeviceName;
+      obj.ReadOnly = objRobStorageDevice.ReadOnly;
+      obj.Enabled = objRobStorageDevice.Enabled;
+      obj.Type = this.GetDriveType(objRobStorageDevice.DeviceType);
+      this._devices.Add(obj);
+    }
+
+    /// <summary>Returns the internal _devices member of the StorageDeviceInfoFactory object.</summary>
+    /// <returns>A list of storage device information.</returns>
+    public List<StorageDeviceInfo> ToList()
+    {
+      return this._devices;
+    }
+
+    public DriveType GetDriveType(RobStorageDeviceType robDriveType)
+    {
+      int t = (int)robDriveType;
+      // Values past the table give Unknown; a negative value is not caught here and would make the
+      // indexer throw.
+      if (t >= _ttTable.Length)
+        return DriveType.Unknown;
+      return (DriveType)_ttTable[t];
+    }
+  }
+}

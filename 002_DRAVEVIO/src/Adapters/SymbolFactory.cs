@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using DRAVEVIO.Robotics;
+using DRAVEVIO.Robotics.Controllers.RapidDomain;
+using ControllerAPI.Internal;
+using RobotStudio.Services.RobApi;
+
+namespace Adapters
+{
+  /// <summary>An internal class for the symbol factory.</summary>
+  public class SymbolFactory
+  {
+    // Member fields
+    private List<RapidSymbolData> _pList;    
+
+    // Constructors etc.
+    public SymbolFactory()
+    {
+      // Holds converted symbols in the order they were added.
+      this._pList = new List<RapidSymbolData>();
+    }
+
+    // Methods
+    public List<RapidSymbolData> ToList()
+    {
+      return this._pList;
+    }
+
+    public void AddRapidSymbolDataFactory(RobSymbol rsSymbol)
+    {
+      this._pList.Add(SymbolFactory.Create(rsSymbol));
+    }
+
+    public static RapidSymbolData Create(RobSymbol pRobSymbol)
+    {
+      // The symbol URL is rebuilt from the string form of the symbol's own URL before conversion.
+      return SymbolFactory.Create(pRobSymbol, (Url)BlockUrl.Create((string)pRobSymbol.Url));
+    }
+
+    public static RapidSymbolData Create(RobSymbol rsSymbol, Url symbolUrl)
+    {
+      // Name, Type and Url are set for every symbol; properties, TypeUrl and Dim depend on the
+      // kind of symbol below.
+      RapidSymbolData rapidSymbolData = new RapidSymbolData();
+      rapidSymbolData.Name = rsSymbol.Name;
+      rapidSymbolData.Type = rsSymbol.Type;
+      rapidSymbolData.Url = (Url)symbolUrl;
+      // Each case casts to the matching RobSymbol subtype, so a symbol whose Type does not match
+      // its runtime class throws InvalidCastException.
+      switch (rsSymbol.Type)
+      {
+        case RobSymbolType.RapidSymbolTypeAtomic:
+          RobSymbolAtomic robSymbolAtomic = (RobSymbolAtomic)rsSymbol;
+          rapidSymbolData.SymbolProperties = (object)new AtomicProperties(rapidSymbolData.Type, robSymbolAtomic.TypeUrl, robSymbolAtomic.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolAtomic.TypeUrl);
+          break;
+        case RobSymbolType.RapidSymbolTypeRecord:
+          RobSymbolRecord robSymbolRecord = (RobSymbolRecord)rsSymbol;
+          // Record symbols carry no type URL, so TypeUrl is built from an empty string.
+          rapidSymbolData.SymbolProperties = (object)new RecordProperties(rapidSymbolData.Type, robSymbolRecord.Local);
+          rapidSymbolData.TypeUrl = BlockUrl.Create(string.Empty);
+          break;
+        case RobSymbolType.RapidSymbolTypeAlias:
+          RobSymbolAlias robSymbolAlias = (RobSymbolAlias)rsSymbol;
+          rapidSymbolData.SymbolProperties = (object)new AliasProperties(rapidSymbolData.Type, robSymbolAlias.Local, robSymbolAlias.TypeUrl, robSymbolAlias.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolAlias.TypeUrl);
+          break;
+        case RobSymbolType.RapidSymbolTypeRecordComponent:
+          RobSymbolRecordComponent rsSym1 = (RobSymbolRecordComponent)rsSymbol;
+          rapidSymbolData.SymbolProperties = (object)new RecordComponentProperties(rapidSymbolData.Type, (string)rsSym1.TypeUrl, rsSym1.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create((string)rsSym1.TypeUrl);
+          break;
+        case RobSymbolType.RapidSymbolTypeConstant:
+          RobSymbolConstant robSymbolConstant = (RobSymbolConstant)rsSymbol;
+          rapidSymbolData.SymbolProperties = (object)new ConstantProperties(rapidSymbolData.Type, (bool)robSymbolConstant.Local, (string)robSymbolConstant.TypeUrl, robSymbolConstant.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create((string)robSymbolConstant.TypeUrl);
+          // Only constants, variables and persistents set Dim; every other kind leaves it at its
+          // default.
+          rapidSymbolData.Dim = robSymbolConstant.Dimensions;
+          break;
+        case RobSymbolType.RapidSymbolTypeVariable:
+          RobSymbolVariable robSymbolVariable = (RobSymbolVariable)rsSymbol;
+          rapidSymbolData.SymbolProperties = (object)new VariableProperties(rapidSymbolData.Type, (bool)robSymbolVariable.Local, (string)robSymbolVariable.TypeUrl, robSymbolVariable.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create((string)robSymbolVariable.TypeUrl);
+          rapidSymbolData.Dim = robSymbolVariable.Dimensions;
+          break;
+        case RobSymbolType.RapidSymbolTypePersistent:
+          RobSymbolPersistent robSymbolPersistent = (RobSymbolPersistent)rsSymbol;
+          // Persistents are the only kind that also pass the TaskPers flag.
+          rapidSymbolData.SymbolProperties = (object)new PersistentProperties(rapidSymbolData.Type, (bool)robSymbolPersistent.Local, (bool)robSymbolPersistent.TaskPers, (string)robSymbolPersistent.TypeUrl, robSymbolPersistent.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create((string)robSymbolPersistent.TypeUrl);
+          rapidSymbolData.Dim = robSymbolPersistent.Dimensions;
+          break;
+        case RobSymbolType.RapidSymbolTypeParameter:
+          RobSymbolParameter robSymbolParameter = (RobSymbolParameter)rsSymbol;
+          rapidSymbolData.SymbolProperties = (object)new ParameterProperties(rapidSymbolData.Type, robSymbolParameter.TypeUrl, robSymbolParameter.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolParameter.TypeUrl);
+          // A symbol type with no case falls through with SymbolProperties and TypeUrl left unset.
+          break;
+      }
+      return rapidSymbolData;
+    }
+  }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+
+namespace ControllerAPI.Internal
+{
+	/// <summary>
+	/// Downloads a controller directory to the local file system. The destination is a local path
+	/// and is not expanded.
+	/// </summary>
+	class DownloadDirectoryCmd : FileSystemCmd
+	{
+		private string _destination;
+		private bool _overwrite;
+		private string _source;
+
+		public DownloadDirectoryCmd(string source, string destination, bool overwrite)
+		{
+			_source = source;
+			_destination = destination;
+			_overwrite = overwrite;
+		}
+
+		public string Destination
+		{
+			get
+			{
+				return _destination;
+			}
+		}
+		public override void Execute(FileSystemInternal filesystem)
+		{
+			_source = filesystem.ExpandPath(_source);
+
+			this.DemandValidDestination();
+
+			Adapters.FileBrowser browser = filesystem.Browser;
+
+			this.DemandValidSource(browser);
+
+			browser.DownloadDirectory(_source, _destination);
+		}
+
+		private void DemandValidDestination()
+		{
+			if (Directory.Exists(_destination))
+			{
+				if (_overwrite)
+				{
+					// Directory.Delete without recursion throws if the destination is not empty,
+					// so overwrite only replaces an empty directory.
+					Directory.Delete(_destination);
+				}
+				else
+				{
+					throw new InvalidOperationException();
+				}
+			}
+		}
+
+		private void DemandValidSource(Adapters.FileBrowser browser)
+		{
+			if (!(browser.DirectoryExists(_source)))
+			{
+				throw new DirectoryNotFoundException(_source);
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace ControllerAPI.Internal
+{
+    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+    internal abstract class RapidArray
+	{
+		private RapidArray()
+		{
+		}
+
+		public int[,,] Parse(string rapid)
+		{
+			return null;
+		}
+	}
+}

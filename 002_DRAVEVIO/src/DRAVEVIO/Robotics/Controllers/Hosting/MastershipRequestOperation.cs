@@ -1,0 +1,47 @@
+using System;
+
+namespace DRAVEVIO.Robotics.Controllers.Hosting
+{
+  /// <summary>
+  /// Describes a mastership request operation.
+  /// </summary>
+  public class MastershipRequestOperation : NotifyOperation
+  {
+    /// <summary>
+    /// Stored as given and never validated.
+    /// </summary>
+    private MastershipResources _resources;
+    /// <summary>
+    /// Initializes a new instance of the MastershipRequestOperation class.
+    /// </summary>
+    /// <param name="resources">The mastership resources to request.</param>
+    /// <param name="id">The system id associated with the operation.</param>
+    /// <param name="destination">The host to notify</param>
+    /// <exception cref="ArgumentException">If at least one parameter is invalid.</exception>
+    /// <remarks>On creation, the INotify interface is invoked. If the operation 
+    /// isn't blocked, the <see cref="Complete"/> method must be called before 
+    /// the <see cref="System.IDisposable.Dispose"/> method is called. If the 
+    /// <see cref="Complete"/> isn't called, the host is notified that the operation 
+    /// was cancelled. In any case when the operation is cancelled, an exception 
+    /// is thrown.
+    /// </remarks>
+    public MastershipRequestOperation(MastershipResources resources, Guid id, INotify destination)
+      : base(id, destination)
+    {
+      // The base constructor has already notified the host, so the resources are not yet set while
+      // OperationStarted runs.
+      _resources = resources;
+    }
+
+    /// <summary>
+    /// Gets the mastership resources to request.
+    /// </summary>
+    public MastershipResources Resources
+    {
+      get
+      {
+        return _resources;
+      }
+    }
+  }
+}

@@ -1,0 +1,32 @@
+using System;
+
+namespace DRAVEVIO.Robotics.Controllers.Hosting
+{
+  /// <summary>
+  /// Provides a base class for a UasOperation.
+  /// </summary>
+  public abstract class UasOperation : NotifyOperation
+  {
+    private UserInfo _user;
+
+    /// <summary>
+    /// The user is stored after the host has already been notified by the base constructor.
+    /// </summary>
+    protected UasOperation(UserInfo user, Guid id, INotify destination)
+      : base(id, destination)
+    {
+      this._user = user;
+    }
+
+    /// <summary>
+    /// Gets information about the logged on user whose id is <code>SystemId</code> .
+    /// </summary>
+    public UserInfo User
+    {
+      get
+      {
+        return this._user;
+      }
+    }
+  }
+}

@@ -1,0 +1,14 @@
+namespace DRAVEVIO.Robotics.Controllers.Internal
+{
+    /// <summary>
+    /// Class for representing a FileSystem Command.
+    /// </summary>
+    abstract class FileSystemCmd
+    {
+        /// <summary>
+        /// Runs this command against the given file system; each subclass expands its own paths
+        /// before use.
+        /// </summary>
+        public abstract void Execute(FileSystem filesystem);
+    }
+}

@@ -1,0 +1,319 @@
+using DRAVEVIO.Robotics;
+using DRAVEVIO.Robotics.Controllers;
+using DRAVEVIO.Robotics.Controllers.Messaging;
+using DRAVEVIO.Robotics.Controllers.Adapters;
+using DRAVEVIO.Robotics.Controllers.Internal;
+using System;
+using System.Collections.Generic;
+
+namespace DRAVEVIO.Robotics.Controllers.Messaging
+{
+/// <summary>
+/// Entry point for controller message queues: creates, finds and deletes queues and reads their
+/// slot table.
+/// </summary>
+public class Ipc: SDKBase
+{
+	
+	[Obsolete("IPC_MAXMSGSIZE is deprecated, please use GetMaximumMessageSize() instead", false)]	public const int IPC_MAXMSGSIZE=444;
+	private ControllerAPI.Internal.ControllerInternal _controller;
+	
+	/// <summary>
+	/// Keeps the controller for the queue adapter and wraps it with the URL in an adapter used only
+	/// to read slot information.
+	/// </summary>
+	internal Ipc(Url ControllerUrl, ControllerAPI.Internal.ControllerInternal controller)
+	{
+			_controller = controller;
+			_adaptCtrl  = new Adapters.ControllerAdapter(controller, ControllerUrl);
+	}
+	
+	[Obsolete("MaxMessageSize is deprecated, please use GetMaximumMessageSize() instead")]	public static int MaxMessageSize {
+		get {
+			return IPC_MAXMSGSIZE;
+		}
+	}
+	
+	[Obsolete("MaxPackageSize is deprecated, please use GetMaximumPackageSize() instead.")]	public static int MaxPackageSize {
+		get {
+			return 5000;
+		}
+	}
+	
+	private const int InvalidNo = -1;
+	private Adapters.ControllerAdapter _adaptCtrl;
+	private object _lock = new Object();
+	
+	/// <summary>
+	/// Snapshot of all slots at the time of the call, rebuilt on every read; never null, empty when
+	/// the controller reports no slots.
+	/// </summary>
+	public IpcQueue[] Queues {
+		get {
+			IpcQueue[] ret = Array.Empty<IpcQueue>();
+			IPCSlot[] slots = GetIpcSlots();
+			if(slots != null) {
+				if(slots.Length > 0) {
+					ret = new IpcQueue[slots.Length];
+					for(int i = 0; i < slots.Length; i++) {
+						IPCSlot t = slots[i];
+						ret[i] = new IpcQueue(_controller, t.Name, t.Id, t.QueueSize, t.MaxMsgSize, t.Accessible);
+					}
+				}
+			}
+			return ret;
+		}
+	}
+	
+	[Obsolete("GetMaxPackageSize is deprecated, please use GetMaximumPackageSize() instead", false)]	public int GetMaxPackageSize
+	{
+		get
+		{
+			int x = -1;
+			try
+			{
+				x = GetIpcAdapter().GetMaxPackageSize();
+			}
+			catch (Exception e)
+			{
+				CapiDebug.TraceException(e, "[Ipc.GetMaxPackageSize]");
+			}
+			return x;
+		}
+	}
+	
+	/// <summary>
+	/// Returns -1 when the adapter call throws; the exception is traced, not rethrown, so callers
+	/// must check for -1.
+	/// </summary>
+	public int GetMaximumMessageSize()
+	{
+			int x = -1;
+			try
+			{
+				x = GetIpcAdapter().GetMaxMessageSize();
+			}
+			catch (Exception e)
+			{
+				CapiDebug.TraceException(e, "[Ipc.GetMaximumMessageSize]");
+			}
+			return x;
+	}
+
+	/// <summary>
+	/// Same -1 on failure rule as GetMaximumMessageSize.
+	/// </summary>
+	public int GetMaximumPackageSize()
+	{
+			int x = -1;
+			try
+			{
+				x = GetIpcAdapter().GetMaxPackageSize();
+			}
+			catch (Exception e)
+			{
+				CapiDebug.TraceException(e, "[Ipc.GetMaximumPackageSize]");
+			}
+			return x;
+	}
+			
+	/// <summary>
+	/// Returns null when the controller gives back an id of zero or less.
+	/// </summary>
+	public IpcQueue CreateQueue(string name, int capacity, int msgSize)
+	{
+			IpcQueue result=null;		
+			ControllerAPI.Internal.IIpcAdapter ipcAdapter = GetIpcAdapter();
+			// A name that is already in use is rejected here, before any queue is created.
+			if (string.IsNullOrEmpty(name) || Exists(name))
+			{
+				throw new ArgumentException("Invalid queue name " + name, "name");
+			}
+			if (!(capacity > 0))
+			{
+				throw new ArgumentException(string.Format("Invalid capacity {0}", capacity), "capacity");
+			}
+			// A failed size query yields -1, which makes every msgSize fail this check.
+			if (!(msgSize > 0 && msgSize <= GetMaximumMessageSize()))
+			{
+				throw new ArgumentException(string.Format("Invalid message size {0}", msgSize), "msgSize");
+			}
+			// Capacity and message size are narrowed to short, so values above 32767 wrap before
+			// they reach the controller.
+			int Id = ipcAdapter.CreateQueue(name, (short)capacity, (short)msgSize);		
+			if (Id > 0)
+			{
+				result = new IpcQueue(_controller, name, Id, capacity, msgSize, true);
+			}
+			return result;
+	}
+	
+	/// <summary>
+	/// Only negative ids are rejected here; the id is narrowed to short.
+	/// </summary>
+	public void DeleteQueue(int id)
+	{
+			if (id<0)
+			{
+				throw new ArgumentException("id");	
+			}		
+			GetIpcAdapter().DeleteQueue((short)id);
+	}
+	
+	/// <summary>
+	/// Existence is inferred from whether the id lookup throws; any exception, whatever its cause,
+	/// counts as not found.
+	/// </summary>
+	public bool Exists(string name)
+	{
+			if (string.IsNullOrEmpty(name))
+			{
+				throw new ArgumentException("name");
+			}
+			ControllerAPI.Internal.IIpcAdapter ipcAdapter = GetIpcAdapter();
+			bool flag = true;
+			ControllerAPI.Internal.IIpcAdapter ipcAdapter2 = ipcAdapter;
+			try
+			{
+				ipcAdapter2.GetQueueId(name);
+			}
+			catch
+			{
+				flag = false;
+			}
+			return flag;
+	}
+	
+	/// <summary>
+	/// Returns -1 instead of throwing when the lookup fails.
+	/// </summary>
+	public int GetQueueId(string name)
+	{		
+			if (string.IsNullOrEmpty(name))
+			{
+				throw new ArgumentException("name");
+			}
+			int x;
+			try
+			{
+				x = GetIpcAdapter().GetQueueId(name);
+			}
+			catch (Exception ex)
+			{
+				CapiDebug.TraceException(ex, "[Ipc.GetQueueId(string name)]");
+				x = -1;
+			}
+			return x;
+		}
+
+	/// <summary>
+	/// Returns an empty string when the lookup fails, which GetQueue(int) treats as an unknown id.
+	/// </summary>
+	public string GetQueueName(int id)
+	{
+			if (id < 0)
+			{
+				throw new ArgumentException("id");
+			}
+			string text;
+			try
+			{
+				text = GetIpcAdapter().GetQueueName((short)id);
+			}
+			catch (Exception ex)
+			{
+				CapiDebug.TraceException(ex, "[Ipc.GetQueueName(int Id)]");
+				text = string.Empty;
+			}
+			return text;
+	}
+	
+	/// <summary>
+	/// Throws for an unknown name; returns null if the name resolves but is then absent from the
+	/// slot list, for example when it is removed between the two calls.
+	/// </summary>
+	public IpcQueue GetQueue(string name)
+	{
+			IpcQueue ipcQueue = null;
+			if (string.IsNullOrEmpty(name))
+			{
+				throw new ArgumentException("name");
+			}
+			if (GetQueueId(name) == -1)
+			{
+				throw new ArgumentException("name");
+			}
+			IPCSlot[] array = GetIpcSlots();
+			if (array != null && array.Length != 0)
+			{
+				IPCSlot[] array2 = array;
+				foreach (IPCSlot iPCSlot in array2)
+				{
+					if (iPCSlot.Name == name)
+					{
+						ipcQueue = new IpcQueue(_controller, iPCSlot.Name, iPCSlot.Id, iPCSlot.QueueSize, iPCSlot.MaxMsgSize, iPCSlot.Accessible);
+						break;
+					}
+				}
+			}
+			return ipcQueue;
+	}
+	
+	/// <summary>
+	/// Same pattern as GetQueue(string), matched on id instead of name.
+	/// </summary>
+	public IpcQueue GetQueue(int id)
+	{
+			IpcQueue result = null;
+			if (id < 0)
+			{
+				throw new ArgumentException("id");
+			}
+			if (string.IsNullOrEmpty(GetQueueName(id)))
+			{
+				throw new ArgumentException("id");
+			}
+			IPCSlot[] array = GetIpcSlots();
+			if (array != null && array.Length != 0)
+			{
+				IPCSlot[] array2 = array;
+				foreach (IPCSlot iPCSlot in array2)
+				{
+					if (iPCSlot.Id == id)
+					{
+						result = new IpcQueue(_controller, iPCSlot.Name, iPCSlot.Id, iPCSlot.QueueSize, iPCSlot.MaxMsgSize, iPCSlot.Accessible);
+						break;
+					}
+				}
+			}
+			return result;
+	}
+	
+	internal ControllerAPI.Internal.IIpcAdapter GetIpcAdapter()
+	{
+		return _controller.ControllerAdapter;
+	}
+
+	private IPCSlot[] CreateSlots(List<Adapters.IpcSlotInfo> list)
+	{
+		IPCSlot[] ret = new IPCSlot[list.Count];
+		for(int i = 0; i < list.Count; i++) {
+			ret[i] = new IPCSlot(list[i].slotName, list[i].slotId, list[i].queueSize, list[i].maxMessageSize, list[i].remoteAccessible); 
+		}
+		return ret;
+	}
+
+	/// <summary>
+	/// Serializes slot reads from several threads on this instance.
+	/// </summary>
+	private IPCSlot[] GetIpcSlots()
+	{
+		lock (_lock)
+		{						
+			List<Adapters.IpcSlotInfo> list = _adaptCtrl.GetSlotInformation();
+			return CreateSlots(list);
+		}
+	}
+}
+
+}

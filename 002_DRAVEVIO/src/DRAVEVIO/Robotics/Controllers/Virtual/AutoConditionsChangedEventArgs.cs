@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using DRAVEVIO.Robotics.Controllers.Adapters;
+
+namespace DRAVEVIO.Robotics.Controllers.Virtual
+{
+    /// <summary>
+    /// Carries the auto conditions list to event handlers; the list is passed by reference, not
+    /// copied.
+    /// </summary>
+    internal class AutoConditionsChangedEventArgs : EventArgs
+    {
+        internal AutoConditionsChangedEventArgs(List<ControllerAutoCondition> conditions)
+        {
+            _conditions = conditions;
+        }
+
+        internal List<ControllerAutoCondition> List
+        {
+            get { return _conditions; }
+        }
+
+        #region Members
+
+        private List<ControllerAutoCondition> _conditions;
+
+        #endregion
+    }
+}

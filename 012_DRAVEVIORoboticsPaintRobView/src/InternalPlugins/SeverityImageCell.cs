@@ -1,0 +1,86 @@
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Drawing;
+using DRAVEVIO.Robotics.Log;
+
+namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
+{
+    internal class SeverityImageColumn : DataGridViewImageColumn
+    {
+        public SeverityImageColumn()
+            : base()
+        {
+            this.DefaultHeaderCellType = typeof(SeverityImageColumnHeader);
+			this.CellTemplate = new SeverityImageCell();
+			this.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+			this.ValueType = typeof(int);
+        }
+    }
+
+
+	/// <summary>
+	/// The cell value is an int severity, and it is drawn as one of the icons in a shared image
+	/// list.
+	/// </summary>
+	public class SeverityImageCell : DataGridViewImageCell
+	{
+		const int IMAGEWIDTH = 58;
+		static ImageList imageList;
+
+		/// <summary>
+		/// This list is built once and shared by all cells. The order of Add fixes the indices used
+		/// in GetFormattedValue: 0 information, 1 warning, 2 error, 3 debug. Every image is scaled
+		/// to 16x16.
+		/// </summary>
+		static SeverityImageCell()
+		{
+			imageList = new ImageList();
+			imageList.ColorDepth = ColorDepth.Depth32Bit;
+			imageList.ImageSize = new Size(16, 16);
+        
+			imageList.Images.Add(RobView.Properties.Resources.information48);
+			imageList.Images.Add(RobView.Properties.Resources.warning);
+			imageList.Images.Add(RobView.Properties.Resources.error48);
+            imageList.Images.Add(RobView.Properties.Resources.debug);
+		}
+
+
+		public SeverityImageCell()
+			: base()
+		{
+			this.ValueType = typeof(int);
+		}
+
+
+		protected override object GetFormattedValue(object value, int rowIndex, ref DataGridViewCellStyle cellStyle, TypeConverter valueTypeConverter, TypeConverter formattedValueTypeConverter, DataGridViewDataErrorContexts context)
+		{
+			try
+			{
+				// Any severity other than Information, Warning or Error shows the debug icon at
+				// index 3.
+				switch ((int)value)
+				{
+					case (int)MessageSeverity.Information :
+						return imageList.Images[0];
+					case (int)MessageSeverity.Warning :
+						return imageList.Images[1];
+					case (int)MessageSeverity.Error :
+						return imageList.Images[2];
+					default :
+						return imageList.Images[3];
+				}
+			}
+			catch (Exception ex)
+			{
+                Logger.Internal.LogException(ex);
+
+				if (imageList != null)
+					return imageList.Images[0];
+				else
+					return null;
+			}
+		}
+	}
+}

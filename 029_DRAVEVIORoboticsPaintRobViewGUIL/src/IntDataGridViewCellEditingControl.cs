@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Forms;
+
+namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
+{
+    public class IntDataGridViewCellEditingControl : DataGridViewTextBoxEditingControl
+    {
+        /// <summary>
+        /// Swallows every non-digit key press, so signs and decimal points cannot be typed.
+        /// </summary>
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+
+            if (Char.IsDigit(e.KeyChar))
+                return;
+
+            e.Handled = true;
+        }
+    }
+}

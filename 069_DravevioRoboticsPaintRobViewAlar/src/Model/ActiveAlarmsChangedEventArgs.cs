@@ -1,0 +1,24 @@
+namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model
+{
+    using System;
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Carries the alarm set passed by whoever raises ActiveAlarmsChanged. The enumerable is kept
+    /// as given, not copied.
+    /// </summary>
+    public class ActiveAlarmsChangedEventArgs : EventArgs
+    {
+        private IEnumerable<IAlarm> _alarms;
+
+        public ActiveAlarmsChangedEventArgs(IEnumerable<IAlarm> enumerable)
+        {
+            _alarms = enumerable;
+        }
+
+        public IEnumerable<IAlarm> Alarms
+        {
+            get { return _alarms; }
+        }
+    }
+}

@@ -1,0 +1,157 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms; // UserControl etc
+using System.Windows.Forms.Integration;
+using System.ComponentModel; // IContainer
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Designer.TypeEditors;
+using System.Windows.Controls;
+using System.Drawing.Design;
+
+namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Bell
+{
+    [ToolboxBitmap(typeof(Bell), "bell16.png")]
+    [ControlInfo("Bell", "Process", "DRAVEVIO AS, Robotics")]
+    public class Bell : PAPControlBase
+    {
+        private void Motor_ForeColorChanged(object sender, EventArgs e)
+        {
+            // Copies the control's WinForms ForeColor onto the WPF label as a brush.
+            bellSymbol1.label.Foreground = this.CreateBrushFromColor(this.ForeColor);
+        }
+        /// <summary>
+        /// Occur when <see cref="PAPControlBase.Font"/> is updated 
+        /// and updates the bell symbol's font.
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Motor_FontChanged(object sender, EventArgs e)
+        {
+            bellSymbol1.SetFont(this.Font);
+        }
+
+        #region Class members
+        private IDataSource _dataSource;
+        private string _statusSignalName;
+
+        #endregion
+
+        #region Public properties
+
+
+        /// <summary>
+        /// Read only in OnInitControl, so changing it afterwards does not rebind the symbol.
+        /// </summary>
+        [Category("Data")]
+        [DesignerVisible(true)]
+        public IDataSource DataSource
+        {
+            get
+            {
+                return _dataSource;
+            }
+            set
+            {
+                _dataSource = value;
+            }
+        }
+
+        /// <summary>
+        /// Holds the name of the signal whose value the bell symbol displays, chosen in the
+        /// designer through the signal editor.
+        /// </summary>
+        [Category("Data")]
+        [DesignerVisible(true)]
+        [Editor(typeof(SignalEditor), typeof(UITypeEditor))]
+        public string StatusSignal
+        {
+            get
+            {
+                return _statusSignalName;
+            }
+            set
+            {
+                _statusSignalName = value;
+            }
+        }
+        #endregion
+        #region Constructors
+
+        public Bell()
+        {
+            // This call is required by the Windows.Forms Designer.
+            InitializeComponent();
+            // Registers the symbol as the Engineering display so the base class can show it for
+            // that display option.
+            _displayOptions.Add(Display.Engineering, bellSymbol1);
+        }
+        
+        #endregion
+
+        protected override void OnInitControl()
+        {
+			// Hands the designer-set data source and signal name to the symbol; both must be set
+			// before the control is initialised.
+			bellSymbol1.SetupSignal(_dataSource, _statusSignalName);
+
+        }
+
+        #region Dispose
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (components != null)
+                {
+                    components.Dispose();
+                }
+            }
+            base.Dispose(disposing);
+
+            // The element host is disposed after base disposal, whether or not disposing is true.
+            this.elementHost1.Dispose();
+        }
+        #endregion
+
+        #region Component Designer generated code
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.elementHost1 = new ElementHost();
+            this.bellSymbol1 = new BellSymbol();
+            this.SuspendLayout();
+
+            this.elementHost1.Child = this.bellSymbol1;
+            this.elementHost1.Dock = DockStyle.Fill;
+            this.elementHost1.Location = new Point(0, 0);
+            this.elementHost1.Name = "elementHost1";
+            this.elementHost1.Size = new Size(45, 25);
+            this.elementHost1.TabIndex = 0;
+            this.elementHost1.Text = "elementHost1";
+
+            this.AutoScaleDimensions = new SizeF(46F, 91F);
+            this.AutoScaleMode = AutoScaleMode.Dpi;
+            this.Controls.Add(this.elementHost1);
+            this.Size = this.elementHost1.Size;
+            this.Name = "Bell";
+
+            
+            this.ResumeLayout(false);
+        }
+        #endregion
+
+        private System.ComponentModel.IContainer components;
+        private System.Windows.Forms.Integration.ElementHost elementHost1;
+        private BellSymbol bellSymbol1;
+    }
+}

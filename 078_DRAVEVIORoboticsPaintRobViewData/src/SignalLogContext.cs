@@ -1,0 +1,62 @@
+using System.Data.Entity;
+
+namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
+{
+    /// <summary>
+    /// Database context.
+    /// </summary>
+    public class SignalLogContext : DbContext
+    {
+        /// <summary>
+        /// Constructor for the database context.
+        /// </summary>
+        /// <param name="connectionString">Defines the connection to the database to use.</param>
+        public SignalLogContext(string connectionString) : base(connectionString)
+        {
+        }
+
+        /// <summary>
+        /// Constructor using the connection named "SignalLog".
+        /// </summary>
+        private SignalLogContext()
+            : base("SignalLog")
+        {
+           
+        }
+
+        public virtual DbSet<AnalogValue> AnalogValue { get; set; }
+        public virtual DbSet<DigitalValue> DigitalValue { get; set; }
+        public virtual DbSet<Log> Log { get; set; }
+        public virtual DbSet<Signal> Signal { get; set; }
+        public virtual DbSet<SignalMetaData> SignalMetaData { get; set; }
+        public virtual DbSet<TriggerEvent> TriggerEvent { get; set; }
+        protected override void OnModelCreating(DbModelBuilder modelBuilder)
+        {
+            // Many-to-many through the LogSignal join table, so one Signal can be shared by many
+            // logs.
+            modelBuilder.Entity<Log>()
+                .HasMany(e => e.Signal)
+                .WithMany(e => e.Log)
+                .Map(m => m.ToTable("LogSignal").MapLeftKey("LogId").MapRightKey("Signalid"));
+
+            // Cascade delete is off, so a Signal that still has analog values cannot be deleted
+            // until those values are removed first.
+            modelBuilder.Entity<Signal>()
+                .HasMany(e => e.AnalogValue)
+                .WithRequired(e => e.Signal)
+                .WillCascadeOnDelete(false);
+
+            // Same rule as for analog values: digital values must be deleted before their Signal.
+            modelBuilder.Entity<Signal>()
+                .HasMany(e => e.DigitalValue)
+                .WithRequired(e => e.Signal)
+                .WillCascadeOnDelete(false);
+
+            // One-to-zero-or-one: a Signal may lack metadata, but SignalMetaData cannot exist
+            // without its Signal, so SignalMetaData shares its key with Signal.
+            modelBuilder.Entity<Signal>()
+                .HasOptional(e => e.SignalMetaData)
+                .WithRequired(e => e.Signal);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.2.0-61023")]
+    public sealed partial class NodeNAme : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(NodeNAme));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201809052115276_NodeNAme"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

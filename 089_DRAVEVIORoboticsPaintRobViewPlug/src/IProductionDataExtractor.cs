@@ -1,0 +1,18 @@
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.DataModel;
+using System;
+using System.Collections.Generic;
+
+namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
+{
+    /// <summary>
+    /// Source of production records plus writers that export them to CSV or Excel files.
+    /// </summary>
+    internal interface IProductionDataExtractor
+    {
+        List<object> GetProductionData();
+
+        void BuildCSV(String filePath, List<object> productionData);
+
+        void BuildExcel(String filepath, List<Object> productionData);
+    }
+}

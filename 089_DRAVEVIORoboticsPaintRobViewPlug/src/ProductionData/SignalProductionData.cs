@@ -1,0 +1,14 @@
+namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl.ProductionData
+{
+    /// <summary>
+    /// Holds no state and does nothing beyond default construction.
+    /// </summary>
+    public class SignalProductionData
+    {
+        public SignalProductionData()
+        {
+
+        }
+
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Config
+{
+    /// <summary>
+    /// Contains methods in the Config part of RobView.
+    /// </summary>
+    public interface IConfig
+    {
+        /// <summary>
+        /// Gets if replicator debug messages should be shown on startup.
+        /// </summary>
+        bool ShowReplicatorDebugMessages { get; }
+
+        /// <summary>
+        /// Gets the signal analyzer interval from the CommonConfig.
+        /// </summary>
+        TimeSpan SignalAnalyzerInterval { get; }
+
+        /// <summary>
+        /// Gets if version control is running.
+        /// </summary>
+        bool VersionControlRunning { get; }
+
+        /// <summary>
+        /// Gets if version control comments are on.
+        /// </summary>
+        bool VersionControlCommentsOn { get; }
+
+        /// <summary>
+        /// Gets if integration mode is on.
+        /// </summary>
+        bool IntegrationMode { get; }
+
+    }
+}

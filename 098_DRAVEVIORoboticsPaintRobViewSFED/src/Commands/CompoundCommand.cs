@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
+{
+    /// <summary>
+    /// Represents a collection of commands as one undo-operation
+    /// </summary>
+    public class CompoundCommand : Command
+    {
+        private List<Command> _commands;
+
+        public CompoundCommand(List<Command> commands)
+        {
+            this._commands = commands;
+        }
+
+        internal override bool Execute(DrawableController drawableController)
+        {
+            bool result = true;
+            // Runs the commands in reverse list order, and Undo runs them in list order, so each
+            // undo happens in the opposite order of its execute. The result is false if any
+            // command fails, but every command still runs.
+            foreach(Command command in _commands.Reverse<Command>())
+            {
+                result &= command.Execute(drawableController);
+            }
+            return result;
+        }
+
+        internal override bool Undo(DrawableController drawableController)
+        {
+            foreach (Command command in _commands)
+            {
+                // Results of the individual undos are ignored, so this always reports success.
+                command.Undo(drawableController);
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SFE_Scene;
+using DRAVEVIO.Robotics.Paint.Rapid;
+using Dravevio.Robotics.Parsers.Rapid;
+using Dravevio.Robotics.Parsers.Rapid.Table;
+
+namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
+{
+    public class SetDispenseInstrOptionalArgCommand : Command
+    {
+        #region Member Variables
+
+        DispenseInstruction _dispenseInstruction;
+        RapidProgram _rapidProgram;
+        string _argType;
+        TextRange _oldRange;
+        TextRange _newRange;
+        string _oldValue;
+        string _newValue;
+
+        #endregion
+
+
+        #region Constructor
+
+        /// <param name="dispenseInstruction">The dispense instruction to be updated.</param>
+        /// <param name="rapidProgram">The rapid program.</param>
+        /// <param name="argType">The new argument type.</param>
+        /// <param name="newValue">The new value.</param>
+        public SetDispenseInstrOptionalArgCommand(DispenseInstruction dispenseInstruction, RapidProgram rapidProgram, string argType, string newValue)
+        {
+            _dispenseInstruction = dispenseInstruction;
+            _rapidProgram = rapidProgram;
+            _argType = argType;
+            _newValue = newValue;
+        }
+        #endregion
+
+
+        #region Properties
+
+        internal override RapidProgram RapidProgram
+        {
+            get { return _rapidProgram; }
+        }
+        #endregion
+
+
+        #region Methods
+        /// <summary>
+        /// Executes the command.
+        /// </summary>
+        internal override bool Execute(DrawableController controller)
+        {
+            // The instruction must still belong to this program; a stale one is rejected.
+            if (_rapidProgram.GetDispenseInstructions().ToList().IndexOf(_dispenseInstruction) == -1) { return false; }
+
+            InstructionArgument argument = _dispenseInstruction.GetInstructionArgument(_argType);
+
+            // Four cases: change an existing value, remove an existing argument (empty value), add
+            // a missing one, or nothing when neither exists.
+            if (argument != null && !_newValue.Equals(string.Empty))
+            {
+                _oldValue = _dispenseInstruction.GetArgumentText(_argType);
+                _oldRange = argument.Value.Range;
+                _newRange = _rapidProgram.Replace(_oldRange, _newValue);
+                return true;
+            }
+            else if (argument != null && _newValue.Equals(string.Empty))
+            {
+                // Removal replaces the whole argument including its name and backslash.
+                _oldValue = argument.ToString();
+                _oldRange = argument.Range;
+
+                //Check if the argument is the last and only one.
+                if (_dispenseInstruction.Instruction.Arguments.Count() == 1 && (_oldRange.Start.Column > _dispenseInstruction.Instruction.Statement.Range.End.Column))
+                {
+                    _oldValue = " " + _oldValue;
+                    _oldRange.Start.Column--;
+
+                }
+
+                _newRange = _rapidProgram.Replace(_oldRange, _newValue);
+                return true;
+            }
+            else if (argument == null && !_newValue.Equals(string.Empty))
+            {
+                _oldValue = string.Empty;
+                // A new optional argument is written as \Name:=value.
+                _newValue = "\\" + _argType + ":=" + _newValue;
+
+                // Index of the first existing argument that should come after this one in the
+                // declared order; -1 if none does.
+                int currentPosition = GetArgumentIndex(_dispenseInstruction.Instruction, _argType);
+
+                TextPosition textPos;
+                if (_dispenseInstruction.Instruction.Arguments.Any())
+                {
+                    // Inserting at the start of argument 0 places the new argument before it.
+                    if (currentPosition == 0)
+                    {
+                        textPos = new TextPosition(_dispenseInstruction.Instruction.Arguments[0].Range.Start);
+                    }
+                    else if (currentPosition > 0)
+                    {
+                        textPos = new TextPosition(_dispenseInstruction.Instruction.Arguments[currentPosition - 1].Range.End);
+                    }
+                    else
+                    {
+                        // No later argument exists, so the new one goes after the last argument.
+                        textPos = new TextPosition(_dispenseInstruction.Instruction.Arguments.Last<DRAVEVIO.Robotics.Paint.Rapid.InstructionArgument>().Range.End);
+                    }
+
+                }
+                else
+                {
+                    // With no arguments at all a space separates the instruction name from the new
+                    // argument.
+                    _newValue = " " + _newValue;
+                    textPos = new TextPosition(_dispenseInstruction.Instruction.Statement.Range.End.Line, _dispenseInstruction.Instruction.Statement.Range.End.Column);
+                }
+
+                // An empty range turns Replace into a pure insertion, and Undo later replaces the
+                // inserted range with an empty string.
+                _oldRange = new TextRange(textPos, textPos);
+                _newRange = _rapidProgram.Replace(_oldRange, _newValue);        
+                return true;
+            }
+
+            return false;
+        }
+
+
+        /// <summary>
+        /// Looks up the routine's declared argument order and searches only the names declared
+        /// after argType.
+        /// </summary>
+        private int GetArgumentIndex(Instruction instruction, string argType)
+        {
+            Symbol t = AntlrRapidParser.GetSymbol(instruction.Name, _rapidProgram.AntlrParserSettings);
+            if (t is RoutineSymbol)
+            {
+                RoutineSymbol s = t as RoutineSymbol;
+                List<string> v = s.GetArgumentNames();
+                // If argType is not declared, IndexOf gives -1 and the search starts from the
+                // first declared name.
+                for(int i = v.IndexOf(argType) + 1; i < v.Count; i++) 
+                {
+                    string name = v[i];
+                    for (int j = 0; j < instruction.Arguments.Count; j++)
+                    {
+                        if (instruction.Arguments[j].ArgumentType.Name.Equals(name))
+                        {
+                            return j;
+                        }
+                    }
+                }
+            }
+            return -1;
+        }
+
+
+        /// <summary>
+        /// Undoes the command.
+        /// </summary>
+        internal override bool Undo(DrawableController controller)
+        {
+            _rapidProgram.Replace(_newRange, _oldValue);
+            return true;
+        }
+
+        /// <summary>
+        /// Redoes the command.
+        /// </summary>
+        internal override bool Redo(DrawableController controller)
+        {
+            _rapidProgram.Replace(_oldRange, _newValue);
+            return true;
+        }
+        #endregion
+    }
+}

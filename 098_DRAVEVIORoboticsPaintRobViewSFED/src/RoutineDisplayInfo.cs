@@ -1,0 +1,36 @@
+namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
+{
+    /// <summary>
+    /// View state for a routine in the program tree; routines start expanded and visible.
+    /// </summary>
+    public class RoutineDisplayInfo
+    {
+        private string _name;
+        private bool _isHidden;
+        private bool _isExpanded = true;
+
+        public RoutineDisplayInfo(string name)
+        {
+            _name = name;
+        }
+
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; }
+        }
+
+        public bool IsExpanded
+        {
+            get { return _isExpanded; }
+            set { _isExpanded = value; }
+        }
+
+        public bool IsHidden
+        {
+            get { return _isHidden; }
+            set { _isHidden = value; }
+        }
+
+    }
+}

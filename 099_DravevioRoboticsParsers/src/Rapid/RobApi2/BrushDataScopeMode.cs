@@ -1,0 +1,14 @@
+namespace Dravevio.Robotics.Parsers.Rapid.RobApi2
+{
+	/// <summary>
+	/// Values are explicit, so renumbering members changes what any stored integer means.
+	/// </summary>
+	public enum BrushDataScopeMode
+	{
+		None = 0,
+
+		BrushData3= 1,
+
+		BrushData4 = 2
+	}
+}

@@ -1,0 +1,12 @@
+namespace RobICI.NET
+{
+    /// <summary>
+    /// Carries no data.
+    /// </summary>
+    public class DiscoveryEventArgs
+    {
+        public DiscoveryEventArgs()
+        {
+        }
+    }
+}

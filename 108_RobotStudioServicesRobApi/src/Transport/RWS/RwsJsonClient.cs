@@ -1,0 +1,22 @@
+using System.Net;
+using System.Net.Http;
+using System.Runtime.Serialization.Json;
+using System.Threading;
+using RobotStudio.Services.RobApi.Internal;
+
+namespace RobotStudio.Services.RobApi.Transport.RWS
+{
+    internal class RwsJsonClient : RwsClient
+    {
+        public RwsJsonClient(string url, NetworkCredential creds, SynchronizationContext syncCtx, RobCommandLogger cmdLogger)
+            : base(url, creds, syncCtx, cmdLogger)
+        {
+
+        }
+
+        protected override RwsResponseBase CreateResponse()
+        {
+            return new RwsJsonResponse();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RobVCTAFWrapper
+{
+    /// <summary>
+    /// Parameterless callback used for event notifications.
+    /// </summary>
+    public delegate void SimpleCallback();
+}
