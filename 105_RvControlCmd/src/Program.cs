@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.ServiceModel;
 using System.Threading;
-using NDesk.Options;
+using Mono.Options;
 using RvControlCmd.RemoteAPI;
 
 namespace RvControlCmd {
