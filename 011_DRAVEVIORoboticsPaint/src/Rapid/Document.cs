@@ -13,6 +13,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
   using DRAVEVIO.Robotics.Paint.Logging;
   using DRAVEVIO.Robotics.Paint.Rapid.Internal;
   using DRAVEVIO.Robotics.Paint.Rapid.Storage;
+  using StringBuilder = System.Text.StringBuilder;
 
   /// <summary>
   /// A Rapid document.
@@ -781,7 +782,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
       }
 
       int time = Environment.TickCount;
-      Robotics.Paint.Logging.Log.Msg(Robotics.Paint.Logging.Log.Severity.Standard, GetType().ToString() +
+      Robotics.Paint.Logging.Log.Msg(Robotics.Paint.Logging.Log.Severity.Info, GetType().ToString() +
         "::ParserResyncDocument(): Start parsing");
 
       Parser parser = new Parser();
@@ -811,7 +812,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
       }
       parser.OnParsedLine -= new Handler<Parser, int>(parser_OnParsedLine);
 
-      Robotics.Paint.Logging.Log.Msg(Robotics.Paint.Logging.Log.Severity.Standard, GetType().ToString() +
+      Robotics.Paint.Logging.Log.Msg(Robotics.Paint.Logging.Log.Severity.Info, GetType().ToString() +
         "::ParserResyncDocument(): End parsing - parsing took " + (Environment.TickCount - time) + " ms");
     }
 

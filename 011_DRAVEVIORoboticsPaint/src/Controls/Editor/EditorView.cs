@@ -7,6 +7,7 @@ using DRAVEVIO.Robotics.Paint.Logging;
 using DRAVEVIO.Robotics.Paint.Controls.Editor;
 using DRAVEVIO.Robotics.Paint.Collections;
 using DRAVEVIO.Robotics.Paint.Rapid;
+using Clipboard = System.Windows.Forms.Clipboard;
 
 namespace DRAVEVIO.Robotics.Paint.Controls.Editor
 {
