@@ -142,7 +142,7 @@ public class Rapid
 		path = Path.GetDirectoryName( path );
 		try
 		{
-			return(FromFile( path + "\\Resources\\Rapid.xml" ));
+			return(FromFile( Path.Combine( path, "Resources", "Rapid.xml" ) ));
 		}
 		catch ( Exception ex )
 		{

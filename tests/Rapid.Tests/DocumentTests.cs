@@ -1,0 +1,48 @@
+using System.IO;
+using DRAVEVIO.Robotics.Paint.Rapid;
+using Xunit;
+
+namespace Rapid.Tests
+{
+    public class DocumentTests
+    {
+        internal const string Module =
+            "MODULE m10\r\n" +
+            "   PERS tooldata tGun := [TRUE,[[0,0,200],[1,0,0,0]],[5,[0,0,100],[1,0,0,0],0,0,0]];\r\n" +
+            "   CONST robtarget p1 := [[100,200,300],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]];\r\n" +
+            "   PROC m10()\r\n" +
+            "      MoveL p1, v800, z10, tGun;\r\n" +
+            "      SetBrush 3 \\X:=150;\r\n" +
+            "      PaintL p1, v500, fine, tGun \\WObj:=wobj0;\r\n" +
+            "   ENDPROC\r\n" +
+            "ENDMODULE";
+
+        [Fact]
+        public void LoadParsesModuleAndSaveWritesItBack()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "rapid-doc")).FullName;
+            string file = Path.Combine(dir, "m10.mod");
+            File.WriteAllText(file, Module);
+
+            Document doc = new Document();
+            Assert.True(doc.Load(file));
+
+            Module module = Assert.Single(doc.Modules);
+            Assert.Equal("m10", module.Name);
+            Assert.Equal(new[] { "tGun", "p1" }, new[] { module.Variables[0].Name, module.Variables[1].Name });
+            Routine routine = module.GetRoutine("m10");
+            Assert.Equal(new[] { "MoveL", "SetBrush", "PaintL" }, routine.Instructions.ConvertAll(i => i.Name));
+            Instruction paint = routine.Instructions[2];
+            Assert.Equal("p1", paint.GetArgumentName("ToPoint").Value.Value);
+            Assert.Equal("wobj0", paint.GetArgumentName("WObj").Value.Value);
+            Assert.Equal("[100,200,300]", module.Variables[1].Value["trans"].Value);
+
+            paint.GetArgumentName("Speed").Value.Value = "v1000";
+            Assert.True(doc.Modified);
+            string saved = Path.Combine(dir, "m10-saved.mod");
+            Assert.True(doc.Save(saved));
+            Assert.False(doc.Modified);
+            Assert.Equal(Module.Replace("v500", "v1000"), File.ReadAllText(saved));
+        }
+    }
+}
