@@ -441,10 +441,6 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
                                     snew.Start.Column = _document.GetLine(snew.Start.Line).Length;
                                 }
                             }
-                            // snew shares End with the selection; setting it to Start here keeps
-                            // the range as built above only through the Selection assignment that
-                            // follows.
-                            snew.End.SetFrom(snew.Start);
                             Selection = snew;
                         }
                         DeleteSelection();
@@ -692,10 +688,8 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
             if (this.Selection.Start != this.Selection.End)
             {
                 this._document.Delete(Selection);
-                if (Selection.End > Selection.Start)
-                    Selection.End.SetFrom(Selection.Start);
-                else
-                    Selection.Start.SetFrom(Selection.End);
+                TextPosition caret = TextRange.StartOf(Selection);
+                Selection = new TextRange(caret, caret);
                 this.Fire_SelectionChanged();
             }
         }
