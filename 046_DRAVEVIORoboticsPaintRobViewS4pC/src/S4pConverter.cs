@@ -81,6 +81,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.S4pConverter
 
             Document converterDocument = new Document();
             converterDocument.Rapid.FromFile(irc5RapidConfigFile());
+            converterDocument.Load(newFilePath);
+            messages.AddRange(CheckInstructions(oldDocument, converterDocument));
 
             // The final message uses the document's line count as its line number.
             messages.Add(ConverterMessage.CreateInfo(oldDocument.Lines, "Conversion finished new file is " + newFilePath));
@@ -183,6 +185,76 @@ namespace DRAVEVIO.Robotics.Paint.RobView.S4pConverter
             return m_brushConverter.Convert(s4pDocument, brushFolder);
         }
 
+        /// <summary>
+        /// Comments out the instructions IRC5 does not have and hands the others to their
+        /// converter. The document is edited from its last instruction up with parsing off, so the
+        /// ranges of the instructions still to come stay valid; it is parsed again at the end.
+        /// </summary>
+        private List<IConverterMessage> ConvertInstructions(Document s4pDocument)
+        {
+            List<Instruction> instructions = new List<Instruction>();
+            foreach (Module module in s4pDocument.Modules)
+            {
+                foreach (Routine routine in module.Routines)
+                {
+                    instructions.AddRange(routine.Instructions);
+                }
+            }
+
+            List<IConverterMessage> messages = new List<IConverterMessage>();
+            s4pDocument.Parsing = false;
+            for (int index = instructions.Count - 1; index >= 0; index--)
+            {
+                Instruction instruction = instructions[index];
+                TextRange range = instruction.Range;
+                string name = instruction.Name;
+                if (m_oldInstructions.Contains(name.ToLower()))
+                {
+                    for (int line = range.End.Line; line > range.Start.Line; line--)
+                    {
+                        s4pDocument.Insert(new TextPosition(line, 0), "!", out TextRange _);
+                    }
+                    s4pDocument.Insert(range.Start, "!", out TextRange _);
+                    messages.Add(ConverterMessage.CreateWarning(range.Start.Line + 1, name + " does not exist in IRC5 and is commented out"));
+                    continue;
+                }
+                IInstructionConverter converter = GetConverter(name);
+                IConverterMessage message = (converter != null) ? converter.Convert(s4pDocument, instruction) : null;
+                if (message != null)
+                {
+                    messages.Add(message);
+                }
+            }
+            s4pDocument.Parsing = true;
+            messages.Reverse();
+            return messages;
+        }
+
+        /// <summary>
+        /// The converted file read with the IRC5 definitions must hold every instruction that the
+        /// S4 definitions find in it; each one it does not is reported.
+        /// </summary>
+        private List<IConverterMessage> CheckInstructions(Document convertedDocument, Document irc5Document)
+        {
+            List<IConverterMessage> messages = new List<IConverterMessage>();
+            foreach (Module module in convertedDocument.Modules)
+            {
+                foreach (Routine routine in module.Routines)
+                {
+                    Module irc5Module = irc5Document.GetModule(module.Name);
+                    Routine irc5Routine = (irc5Module != null) ? irc5Module.GetRoutine(routine.Name) : null;
+                    foreach (Instruction instruction in routine.Instructions)
+                    {
+                        if (irc5Routine == null || !irc5Routine.Instructions.Exists(i => i.Range.Start == instruction.Range.Start))
+                        {
+                            messages.Add(ConverterMessage.CreateWarning(instruction.Range.Start.Line + 1, instruction.Name + " is no valid IRC5 instruction"));
+                        }
+                    }
+                }
+            }
+            return messages;
+        }
+
         private IInstructionConverter GetConverter(string instructionName)
         {
             foreach (IInstructionConverter converter in m_converters)
@@ -235,13 +307,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.S4pConverter
         private string S4pRapidConfigFile()
         {
             string folder = Path.GetDirectoryName(this.GetType().Assembly.ManifestModule.FullyQualifiedName);
-            return Path.Combine(folder, @"Resources\Rapid\Rapid s4p.xml");
+            return Path.Combine(folder, "Resources", "Rapid", "Rapid s4p.xml");
         }
 
         private string irc5RapidConfigFile()
         {
             string folder = Path.GetDirectoryName(this.GetType().Assembly.ManifestModule.FullyQualifiedName);
-            return Path.Combine(folder, @"Resources\Rapid\Rapid irc5.xml");
+            return Path.Combine(folder, "Resources", "Rapid", "Rapid irc5.xml");
         }
 
         #endregion Private members

@@ -12,6 +12,36 @@ namespace DRAVEVIO.Robotics.Paint.RobView.S4pConverter.Converters
     /// </summary>
     class BrushConverter
 	{
+        /// <summary>
+        /// Every brushdata and brushdata5 declaration of the document goes to its own .bt file in
+        /// the brush folder. A declaration that cannot be written gives an error message and the
+        /// others still go.
+        /// </summary>
+        public List<IConverterMessage> Convert(Document document, string brushFolder)
+        {
+            List<IConverterMessage> messages = new List<IConverterMessage>();
+            foreach (Module module in document.Modules)
+            {
+                foreach (Variable variable in module.Variables)
+                {
+                    if (!variable.DataType.Equals("brushdata", StringComparison.OrdinalIgnoreCase) &&
+                        !variable.DataType.Equals("brushdata5", StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
+                    try
+                    {
+                        messages.Add(ConvertBrushDataToCSV(document.GetText(variable.Range), brushFolder, module.Name));
+                    }
+                    catch (Exception ex)
+                    {
+                        messages.Add(ConverterMessage.CreateError(variable.Range.Start.Line + 1, "Brush data " + variable.Name + " not converted: " + ex.Message));
+                    }
+                }
+            }
+            return messages;
+        }
+
         #region Extracting BrushData
 
         private ConverterMessage ConvertBrushDataToCSV(string brushDataText, string brushFolder, string moduleName)
