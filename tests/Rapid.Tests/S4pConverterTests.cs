@@ -63,5 +63,48 @@ namespace Rapid.Tests
                 messages.Where(m => m.Severity == ConverterSeverity.Warning).Select(m => m.LineNumber + " " + m.Message.Split(' ', ':')[0]));
             Assert.All(messages, m => Assert.Equal("P10.prg", m.FileName));
         }
+    
+        [Fact]
+        public void ProgramsSharingABrushTableNameKeepBothTables()
+        {
+            string dir = NewFolder("s4p-shared");
+            File.WriteAllText(Path.Combine(dir, "P10.prg"), Program);
+            File.WriteAllText(Path.Combine(dir, "P20.prg"), Program.Replace("MODULE P10", "MODULE P20").Replace("[4,5,6]", "[7,8,9]"));
+
+            ConverterFactory.GetConverter().ConvertFolder(dir);
+
+            string tables = Path.Combine(dir, "s4pConverted", "BrushTables");
+            Assert.Equal("4,5,6", File.ReadAllLines(Path.Combine(tables, "tab1.bt"))[1]);
+            Assert.Equal("7,8,9", File.ReadAllLines(Path.Combine(tables, "tab1_m20.bt"))[1]);
+        }
+
+        [Fact]
+        public void CancelStopsConvertFolderBeforeTheNextFile()
+        {
+            string dir = NewFolder("s4p-cancel");
+            File.WriteAllText(Path.Combine(dir, "P10.prg"), Program);
+            File.WriteAllText(Path.Combine(dir, "P20.prg"), Program.Replace("MODULE P10", "MODULE P20"));
+            IS4pConverter converter = ConverterFactory.GetConverter();
+            List<string> started = new List<string>();
+            converter.ConverterProgress += (sender, e) => { started.Add(e.FileName); converter.Cancel(); };
+
+            converter.ConvertFolder(dir);
+
+            // The file being converted when Cancel came is finished; the next one is not started.
+            string converted = Assert.Single(started);
+            Assert.Single(Directory.GetFiles(Path.Combine(dir, "s4pConverted"), "*.mod"));
+            Assert.True(File.Exists(Path.Combine(dir, "s4pConverted", "m" + converted.Substring(1, 2) + ".mod")));
+        }
+
+        [Fact]
+        public void FileWithoutModuleGivesAnError()
+        {
+            string file = Path.Combine(NewFolder("s4p-nomodule"), "P30.prg");
+            File.WriteAllText(file, "%%%\r\n  VERSION:1\r\n%%%\r\n");
+
+            List<IConverterMessage> messages = ConverterFactory.GetConverter().Convert(file);
+
+            Assert.Contains(messages, m => m.Severity == ConverterSeverity.Error && m.Message == "No module found");
+        }
     }
 }
