@@ -44,5 +44,17 @@ namespace Rapid.Tests
             Assert.False(doc.Modified);
             Assert.Equal(Module.Replace("v500", "v1000"), File.ReadAllText(saved));
         }
+    
+        [Fact]
+        public void StatementsThatDoNotParseAreSkippedAndParsingGoesOn()
+        {
+            Document doc = new Document();
+            doc.Text = Module
+                .Replace("      SetBrush 3 \\X:=150;\r\n", "      Unknown 3, 4;\r\n      PaintL p1, v500;\r\n");
+
+            Routine routine = Assert.Single(doc.Modules).GetRoutine("m10");
+            Assert.Equal(new[] { "MoveL", "PaintL" }, routine.Instructions.ConvertAll(i => i.Name));
+            Assert.Equal(7, routine.Instructions[1].Range.Start.Line);
+        }
     }
 }
