@@ -131,9 +131,11 @@ namespace Dravevio.Robotics.Parsers.Rapid
 
             RapidErrorListner myErrorListner = new RapidErrorListner();
             RapidLexer lexer = new RapidLexer(new AntlrInputStream(text));
+            lexer.RemoveErrorListeners();
             lexer.AddErrorListener(myErrorListner);
             CommonTokenStream tokens = new CommonTokenStream(lexer);
             RapidParser parser = new RapidParser(tokens);
+            parser.RemoveErrorListeners();
             parser.AddErrorListener(myErrorListner);
 
             // Parses only an expression rule, not a whole file, and runs no semantic walks.
@@ -146,7 +148,11 @@ namespace Dravevio.Robotics.Parsers.Rapid
             return myErrorListner.GetErrors();
         }
 
-        public static Module GetDom(string text, string fileName = "N/a", AntlrRapidParserSettings settings = null)
+        /// <summary>
+        /// Returns null when the module does not parse; the syntax, semantic and R903 messages go
+        /// into <paramref name="errors"/> when the caller passes a list.
+        /// </summary>
+        public static Module GetDom(string text, string fileName = "N/a", AntlrRapidParserSettings settings = null, List<ErrorMessage> errors = null)
         {
             var stopWatch = new Stopwatch();
             stopWatch.Start();
@@ -155,9 +161,11 @@ namespace Dravevio.Robotics.Parsers.Rapid
 
             RapidErrorListner myErrorListner = new RapidErrorListner();
             RapidLexer lexer = new RapidLexer(new AntlrInputStream(text));
+            lexer.RemoveErrorListeners();
             lexer.AddErrorListener(myErrorListner);
             CommonTokenStream tokens = new CommonTokenStream(lexer);
             RapidParser parser = new RapidParser(tokens);
+            parser.RemoveErrorListeners();
             parser.AddErrorListener(myErrorListner);
 
             var tree = parser.rapidFile();
@@ -166,10 +174,10 @@ namespace Dravevio.Robotics.Parsers.Rapid
 
             Console.WriteLine(stopWatch.ElapsedMilliseconds);
 
-            // Syntax errors stop here; semantic walks on a broken tree are never attempted and the
-            // caller gets null with no errors.
+            // Syntax errors stop here; semantic walks on a broken tree are never attempted.
             if (myErrorListner.GetErrors().Count() > 0)
             {
+                errors?.AddRange(myErrorListner.GetErrors());
                 return null;
             }
 
@@ -224,18 +232,19 @@ namespace Dravevio.Robotics.Parsers.Rapid
 
                 Console.WriteLine(stopWatch.ElapsedMilliseconds);
 
+                errors?.AddRange(listner.GetErrors());
                 return domListner.Module;
 
             }
             catch (RapidParserException pe)
             {
-                var list = new List<ErrorMessage>();
+                var list = errors ?? new List<ErrorMessage>();
                 list.Add(ErrorMessageFactory.Create("R903", pe.Message, pe.Start.Line, 0, Severity.Error));
                 return null;
             }
             catch (Exception e)
             {
-                var list = new List<ErrorMessage>();
+                var list = errors ?? new List<ErrorMessage>();
                 list.Add(ErrorMessageFactory.Create("R903", e.Message, 1, 0, Severity.Error));
 
                 return null;
@@ -251,9 +260,11 @@ namespace Dravevio.Robotics.Parsers.Rapid
 
             RapidErrorListner myErrorListner = new RapidErrorListner();
             RapidLexer lexer = new RapidLexer(new AntlrInputStream(text));
+            lexer.RemoveErrorListeners();
             lexer.AddErrorListener(myErrorListner);
             CommonTokenStream tokens = new CommonTokenStream(lexer);
             RapidParser parser = new RapidParser(tokens);
+            parser.RemoveErrorListeners();
             parser.AddErrorListener(myErrorListner);
 
             var tree = parser.rapidFile();
@@ -332,9 +343,11 @@ namespace Dravevio.Robotics.Parsers.Rapid
 
             RapidErrorListner myErrorListner = new RapidErrorListner();
             RapidLexer lexer = new RapidLexer(new AntlrInputStream(text));
+            lexer.RemoveErrorListeners();
             lexer.AddErrorListener(myErrorListner);
             CommonTokenStream tokens = new CommonTokenStream(lexer);
             RapidParser parser = new RapidParser(tokens);
+            parser.RemoveErrorListeners();
             parser.AddErrorListener(myErrorListner);
 
             parser.rapidFile();
@@ -346,10 +359,12 @@ namespace Dravevio.Robotics.Parsers.Rapid
             return myErrorListner.GetErrors();
         }
 
+        /// <summary>
+        /// Loads controller types and instructions from a file into a new scope under the global
+        /// scope, which becomes the parent of a new, empty controller scope.
+        /// </summary>
         public static void LoadInstructions(string fileName)
         {
-            // Loaded into a new scope under the global scope; it is not assigned to any field
-            // here.
             var loader = new ControllerTypesAndInstructionScope(_symbolTable.GetGlobalScope());
             // The file is opened twice because each loader reads its stream to the end; types load
             // first so instruction arguments can resolve them.
@@ -361,10 +376,21 @@ namespace Dravevio.Robotics.Parsers.Rapid
             {
                 loader.DefaultProcs(fs);
             }
+            _robApi2Scope = new RobApi2Scope(loader);
         }
 
+        /// <summary>
+        /// Loads controller variables from a file; their types resolve through the current
+        /// controller scope, and the variables become the parent of a new controller scope.
+        /// </summary>
         public static void LoadSymbols(string fileName)
         {
+            var symbols = new ControllerSymbolScope(_robApi2Scope);
+            using (FileStream fs = File.Open(fileName, FileMode.Open))
+            {
+                symbols.DefaultSymbols(fs);
+            }
+            _robApi2Scope = new RobApi2Scope(symbols);
         }
 
         public static void ConfigureErrorMessages(RapidErrorMessageConfig config)

@@ -46,17 +46,16 @@ namespace Dravevio.Robotics.Parsers.Rapid
                     // rather than at the offending token.
                     if(context.Stop!=null)
                     {
-                        // StopIndex is an offset into the whole input stream, not a column, yet it
-                        // is passed as the position in the line.
+                        // The column of the last character of the rule's stop token.
                         _error.Add(ErrorMessageFactory.Create("R901",
                             $"mismatched input '{offendingSymbol.Text}' expecting ';'",
-                            context.Stop.Line, context.Stop.StopIndex));
+                            context.Stop.Line, context.Stop.Column + context.Stop.StopIndex - context.Stop.StartIndex));
                     }
                     else
                     {
                         _error.Add(ErrorMessageFactory.Create("R901",
                             $"mismatched input '{offendingSymbol.Text}' expecting ';'",
-                            context.Start.Line, context.Start.StopIndex));
+                            context.Start.Line, context.Start.Column + context.Start.StopIndex - context.Start.StartIndex));
                     }
                     
                 }

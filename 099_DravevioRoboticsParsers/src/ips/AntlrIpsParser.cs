@@ -21,9 +21,11 @@ namespace Dravevio.Robotics.Parsers.ips
             IpsErrorListner listner = new IpsErrorListner();
 
             var lexer = new IpsLexer(new AntlrInputStream(text));
+            lexer.RemoveErrorListeners();
             lexer.AddErrorListener(listner);
             var tokenStream = new CommonTokenStream(lexer);
             var parser = new IpsParser(tokenStream);
+            parser.RemoveErrorListeners();
             parser.AddErrorListener(listner);
 
             IpsParser.ConfigFileContext configFileContext = parser.configFile();
@@ -61,9 +63,11 @@ namespace Dravevio.Robotics.Parsers.ips
                 string text = File.ReadAllText(file);
                 IpsErrorListner listner = new IpsErrorListner();
                 var lexer = new IpsLexer(new AntlrInputStream(text));
+                lexer.RemoveErrorListeners();
                 lexer.AddErrorListener(listner);
                 var tokenStream = new CommonTokenStream(lexer);
                 var parser = new IpsParser(tokenStream);
+                parser.RemoveErrorListeners();
                 parser.AddErrorListener(listner);
 
                 IpsParser.ConfigFileContext configFileContext = parser.configFile();

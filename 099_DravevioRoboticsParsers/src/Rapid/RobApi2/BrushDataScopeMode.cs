@@ -7,8 +7,10 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2
 	{
 		None = 0,
 
-		BrushData3= 1,
+		Strict3= 1,
 
-		BrushData4 = 2
+		Strict4 = 2,
+
+		LaxParseValue = 3
 	}
 }

@@ -6,9 +6,9 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2 {
         BrushDataScopeMode _mode;
         public BrushDataScope(IScope parent, BrushDataScopeMode mode) : base(parent) {
             _mode = mode;
-            // In BrushData1And2 mode the scope stays empty, so brushdata resolves through the
+            // In LaxParseValue mode the scope stays empty, so brushdata resolves through the
             // parent scopes.
-            if (mode != BrushDataScopeMode.BrushData1And2)
+            if (mode != BrushDataScopeMode.LaxParseValue)
                 AddBrushdata3or4(mode);
         }
 
@@ -18,7 +18,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2 {
 
         /// <summary>
         /// Builds brushdata in code rather than from XML: fluid, atom and shape, all num with
-        /// comnum 1 to 3, plus hv with comnum 4 only in BrushData4 mode.
+        /// comnum 1 to 3, plus hv with comnum 4 only in Strict4 mode.
         /// </summary>
         private void AddBrushdata3or4(BrushDataScopeMode mode) {
 
@@ -49,7 +49,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2 {
             fluidRecord.comnum = 3;
             brushdataRecord.Components.Add(fluidRecord);
             // Tests the field, not the parameter; the constructor sets both to the same value.
-            if (_mode == BrushDataScopeMode.BrushData4) {
+            if (_mode == BrushDataScopeMode.Strict4) {
                 fluidRecord = new RecordComponentSymbol();
                 fluidRecord.Name = "hv";
                 fluidRecord.SymbolUrl = "RAPID/brushdata/hv";

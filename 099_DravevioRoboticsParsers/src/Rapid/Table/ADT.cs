@@ -74,6 +74,8 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
         AccessMode AccessMode { get; }
 
         bool Optional { get; }
+
+        IRapidType RapidType { get; }
     }
 
     /// <summary>

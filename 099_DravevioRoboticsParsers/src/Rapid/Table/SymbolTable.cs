@@ -1,4 +1,3 @@
-using Dravevio.Robotics.Parsers.Rapid.Nodes;
 
 using System;
 using System.Collections.Generic;

@@ -245,7 +245,7 @@ namespace Dravevio.Robotics.Parsers.ips.Table
         /// Returns the live error list, not a copy. Errors added by a later walk with the same
         /// builder also show up through an enumerable obtained earlier.
         /// </summary>
-        public System.Collections.Generic.IEnumerable<Table.ErrorMessage> GetErrors()
+        public System.Collections.Generic.IEnumerable<ErrorMessage> GetErrors()
         {
             return _errors;
         }
