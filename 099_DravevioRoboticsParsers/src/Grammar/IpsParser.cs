@@ -5955,6 +5955,10 @@ public partial class IpsParser : Parser {
 
 	public partial class ElogSectionContext : ParserRuleContext {
 		public ITerminalNode ELOG_SECTION() { return GetToken(IpsParser.ELOG_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public ElogContext[] elog() {
 			return GetRuleContexts<ElogContext>();
 		}
@@ -5986,48 +5990,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 186, RULE_elogSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
 			State = 746; Match(ELOG_SECTION);
-			State = 755;
+			State = 753;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,85,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 748;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 748;
+					State = 747; Match(NL);
+					}
+					}
+					State = 750;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 752; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 766;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_FILE) {
+				{
+				{
+				State = 755; elog();
+				State = 762;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 757;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 747; Match(NL);
+						State = 756; Match(NL);
 						}
 						}
-						State = 750;
+						State = 759;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 752; elog();
 					}
-					} 
-				}
-				State = 757;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,85,Context);
-			}
-			State = 761;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 758; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 761; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 763;
+				}
+				State = 768;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6046,6 +6077,10 @@ public partial class IpsParser : Parser {
 
 	public partial class IircoeffSectionContext : ParserRuleContext {
 		public ITerminalNode IIRCOEFF_SECTION() { return GetToken(IpsParser.IIRCOEFF_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public IircoeffContext[] iircoeff() {
 			return GetRuleContexts<IircoeffContext>();
 		}
@@ -6077,48 +6112,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 188, RULE_iircoeffSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 764; Match(IIRCOEFF_SECTION);
-			State = 773;
+			State = 769; Match(IIRCOEFF_SECTION);
+			State = 776;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,88,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 771;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 766;
+					State = 770; Match(NL);
+					}
+					}
+					State = 773;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 775; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 789;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & ((1L << NAME) | (1L << B0) | (1L << B1) | (1L << B2) | (1L << A1) | (1L << A2))) != 0)) {
+				{
+				{
+				State = 778; iircoeff();
+				State = 785;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 780;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 765; Match(NL);
+						State = 779; Match(NL);
 						}
 						}
-						State = 768;
+						State = 782;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 770; iircoeff();
 					}
-					} 
-				}
-				State = 775;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,88,Context);
-			}
-			State = 779;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 776; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 784; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 781;
+				}
+				State = 791;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6137,6 +6199,10 @@ public partial class IpsParser : Parser {
 
 	public partial class IirFilterSectionContext : ParserRuleContext {
 		public ITerminalNode IIRFILTER_SECTION() { return GetToken(IpsParser.IIRFILTER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public IirFilterContext[] iirFilter() {
 			return GetRuleContexts<IirFilterContext>();
 		}
@@ -6168,48 +6234,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 190, RULE_iirFilterSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 782; Match(IIRFILTER_SECTION);
-			State = 791;
+			State = 792; Match(IIRFILTER_SECTION);
+			State = 799;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,91,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 794;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 784;
+					State = 793; Match(NL);
+					}
+					}
+					State = 796;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 798; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 812;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_COEFF) {
+				{
+				{
+				State = 801; iirFilter();
+				State = 808;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 803;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 783; Match(NL);
+						State = 802; Match(NL);
 						}
 						}
-						State = 786;
+						State = 805;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 788; iirFilter();
 					}
-					} 
-				}
-				State = 793;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,91,Context);
-			}
-			State = 797;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 794; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 807; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 799;
+				}
+				State = 814;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6228,6 +6321,10 @@ public partial class IpsParser : Parser {
 
 	public partial class LinearcurveSectionContext : ParserRuleContext {
 		public ITerminalNode LINEARCURVE_SECTION() { return GetToken(IpsParser.LINEARCURVE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public LinearcurveContext[] linearcurve() {
 			return GetRuleContexts<LinearcurveContext>();
 		}
@@ -6259,48 +6356,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 192, RULE_linearcurveSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 800; Match(LINEARCURVE_SECTION);
-			State = 809;
+			State = 815; Match(LINEARCURVE_SECTION);
+			State = 822;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,94,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 817;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 802;
+					State = 816; Match(NL);
+					}
+					}
+					State = 819;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 821; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 835;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & ((1L << NAME) | (1L << OFFSET) | (1L << FACTOR))) != 0)) {
+				{
+				{
+				State = 824; linearcurve();
+				State = 831;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 826;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 801; Match(NL);
+						State = 825; Match(NL);
 						}
 						}
-						State = 804;
+						State = 828;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 806; linearcurve();
 					}
-					} 
-				}
-				State = 811;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,94,Context);
-			}
-			State = 815;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 812; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 830; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 817;
+				}
+				State = 837;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6319,6 +6443,10 @@ public partial class IpsParser : Parser {
 
 	public partial class IndexTableSectionContext : ParserRuleContext {
 		public ITerminalNode INDEXTABLE_SECTION() { return GetToken(IpsParser.INDEXTABLE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public IndextableContext[] indextable() {
 			return GetRuleContexts<IndextableContext>();
 		}
@@ -6350,48 +6478,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 194, RULE_indexTableSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 818; Match(INDEXTABLE_SECTION);
-			State = 827;
+			State = 838; Match(INDEXTABLE_SECTION);
+			State = 845;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,97,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 840;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 820;
+					State = 839; Match(NL);
+					}
+					}
+					State = 842;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 844; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 858;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 41)) & ~0x3f) == 0 && ((1L << (_la - 41)) & ((1L << (NAME - 41)) | (1L << (USE_FILE - 41)) | (1L << (DEFAULT - 41)))) != 0)) {
+				{
+				{
+				State = 847; indextable();
+				State = 854;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 849;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 819; Match(NL);
+						State = 848; Match(NL);
 						}
 						}
-						State = 822;
+						State = 851;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 824; indextable();
 					}
-					} 
-				}
-				State = 829;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,97,Context);
-			}
-			State = 833;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 830; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 853; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 835;
+				}
+				State = 860;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6410,6 +6565,10 @@ public partial class IpsParser : Parser {
 
 	public partial class MeanFilterSectionContext : ParserRuleContext {
 		public ITerminalNode MEANFILTER_SECTION() { return GetToken(IpsParser.MEANFILTER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public MeanFilterContext[] meanFilter() {
 			return GetRuleContexts<MeanFilterContext>();
 		}
@@ -6441,48 +6600,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 196, RULE_meanFilterSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 836; Match(MEANFILTER_SECTION);
-			State = 845;
+			State = 861; Match(MEANFILTER_SECTION);
+			State = 868;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,100,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 863;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 838;
+					State = 862; Match(NL);
+					}
+					}
+					State = 865;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 867; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 881;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==SIZE) {
+				{
+				{
+				State = 870; meanFilter();
+				State = 877;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 872;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 837; Match(NL);
+						State = 871; Match(NL);
 						}
 						}
-						State = 840;
+						State = 874;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 842; meanFilter();
 					}
-					} 
-				}
-				State = 847;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,100,Context);
-			}
-			State = 851;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 848; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 876; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 853;
+				}
+				State = 883;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6501,6 +6687,10 @@ public partial class IpsParser : Parser {
 
 	public partial class StrobedeviceSectionContext : ParserRuleContext {
 		public ITerminalNode STROBEDEVICE_SECTION() { return GetToken(IpsParser.STROBEDEVICE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public StrobedeviceContext[] strobedevice() {
 			return GetRuleContexts<StrobedeviceContext>();
 		}
@@ -6532,48 +6722,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 198, RULE_strobedeviceSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 854; Match(STROBEDEVICE_SECTION);
-			State = 863;
+			State = 884; Match(STROBEDEVICE_SECTION);
+			State = 891;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,103,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 886;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 856;
+					State = 885; Match(NL);
+					}
+					}
+					State = 888;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 890; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 904;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME) {
+				{
+				{
+				State = 893; strobedevice();
+				State = 900;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 895;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 855; Match(NL);
+						State = 894; Match(NL);
 						}
 						}
-						State = 858;
+						State = 897;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 860; strobedevice();
 					}
-					} 
-				}
-				State = 865;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,103,Context);
-			}
-			State = 869;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 866; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 899; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 871;
+				}
+				State = 906;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6592,6 +6809,10 @@ public partial class IpsParser : Parser {
 
 	public partial class SensorSectionContext : ParserRuleContext {
 		public ITerminalNode SENSOR_SECTION() { return GetToken(IpsParser.SENSOR_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public SensorContext[] sensor() {
 			return GetRuleContexts<SensorContext>();
 		}
@@ -6623,48 +6844,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 200, RULE_sensorSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 872; Match(SENSOR_SECTION);
-			State = 881;
+			State = 907; Match(SENSOR_SECTION);
+			State = 914;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,106,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 909;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 874;
+					State = 908; Match(NL);
+					}
+					}
+					State = 911;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 913; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 927;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & ((1L << NAME) | (1L << USE_INPUT) | (1L << UNIT) | (1L << USE_CURVE))) != 0)) {
+				{
+				{
+				State = 916; sensor();
+				State = 923;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 918;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 873; Match(NL);
+						State = 917; Match(NL);
 						}
 						}
-						State = 876;
+						State = 920;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 878; sensor();
 					}
-					} 
-				}
-				State = 883;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,106,Context);
-			}
-			State = 887;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 884; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 922; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 889;
+				}
+				State = 929;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6683,6 +6931,10 @@ public partial class IpsParser : Parser {
 
 	public partial class VenturiSensorSectionContext : ParserRuleContext {
 		public ITerminalNode VENTURISENSOR_SECTION() { return GetToken(IpsParser.VENTURISENSOR_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public VenturisensorContext[] venturisensor() {
 			return GetRuleContexts<VenturisensorContext>();
 		}
@@ -6714,48 +6966,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 202, RULE_venturiSensorSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 890; Match(VENTURISENSOR_SECTION);
-			State = 899;
+			State = 930; Match(VENTURISENSOR_SECTION);
+			State = 937;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,109,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 932;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 892;
+					State = 931; Match(NL);
+					}
+					}
+					State = 934;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 936; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 950;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & ((1L << NAME) | (1L << USE_PRSENS) | (1L << USE_DPSENS) | (1L << ORIF_DIAM) | (1L << TUBE_DIAM) | (1L << SCALE_FAC) | (1L << OUT_SIDE))) != 0)) {
+				{
+				{
+				State = 939; venturisensor();
+				State = 946;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 941;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 891; Match(NL);
+						State = 940; Match(NL);
 						}
 						}
-						State = 894;
+						State = 943;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 896; venturisensor();
 					}
-					} 
-				}
-				State = 901;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,109,Context);
-			}
-			State = 905;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 902; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 945; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 907;
+				}
+				State = 952;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6774,6 +7053,10 @@ public partial class IpsParser : Parser {
 
 	public partial class ActuatorSectionContext : ParserRuleContext {
 		public ITerminalNode ACTUATOR_SECTION() { return GetToken(IpsParser.ACTUATOR_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public ActuatorContext[] actuator() {
 			return GetRuleContexts<ActuatorContext>();
 		}
@@ -6805,48 +7088,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 204, RULE_actuatorSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 908; Match(ACTUATOR_SECTION);
-			State = 917;
+			State = 953; Match(ACTUATOR_SECTION);
+			State = 960;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,112,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 955;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 910;
+					State = 954; Match(NL);
+					}
+					}
+					State = 957;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 959; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 973;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & ((1L << NAME) | (1L << USE_INPUT) | (1L << UNIT) | (1L << USE_CURVE) | (1L << USE_OUTPUT))) != 0)) {
+				{
+				{
+				State = 962; actuator();
+				State = 969;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 964;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 909; Match(NL);
+						State = 963; Match(NL);
 						}
 						}
-						State = 912;
+						State = 966;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 914; actuator();
 					}
-					} 
-				}
-				State = 919;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,112,Context);
-			}
-			State = 923;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 920; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 968; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 925;
+				}
+				State = 975;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6865,6 +7175,10 @@ public partial class IpsParser : Parser {
 
 	public partial class RegulatorSectionContext : ParserRuleContext {
 		public ITerminalNode REGULATOR_SECTION() { return GetToken(IpsParser.REGULATOR_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public RegulatorContext[] regulator() {
 			return GetRuleContexts<RegulatorContext>();
 		}
@@ -6896,48 +7210,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 206, RULE_regulatorSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 926; Match(REGULATOR_SECTION);
-			State = 935;
+			State = 976; Match(REGULATOR_SECTION);
+			State = 983;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,115,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 978;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 928;
+					State = 977; Match(NL);
+					}
+					}
+					State = 980;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 982; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 996;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & ((1L << NAME) | (1L << USE_INPUT) | (1L << USE_TOGGLE) | (1L << USE_OUTPUT))) != 0)) {
+				{
+				{
+				State = 985; regulator();
+				State = 992;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 987;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 927; Match(NL);
+						State = 986; Match(NL);
 						}
 						}
-						State = 930;
+						State = 989;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 932; regulator();
 					}
-					} 
-				}
-				State = 937;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,115,Context);
-			}
-			State = 941;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 938; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 991; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 943;
+				}
+				State = 998;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -6956,6 +7297,10 @@ public partial class IpsParser : Parser {
 
 	public partial class BellregulatorSectionContext : ParserRuleContext {
 		public ITerminalNode BELLREGULATOR_SECTION() { return GetToken(IpsParser.BELLREGULATOR_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public BellregulatorContext[] bellregulator() {
 			return GetRuleContexts<BellregulatorContext>();
 		}
@@ -6987,48 +7332,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 208, RULE_bellregulatorSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 944; Match(BELLREGULATOR_SECTION);
-			State = 953;
+			State = 999; Match(BELLREGULATOR_SECTION);
+			State = 1006;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,118,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1001;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 946;
+					State = 1000; Match(NL);
+					}
+					}
+					State = 1003;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1005; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1019;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 41)) & ~0x3f) == 0 && ((1L << (_la - 41)) & ((1L << (NAME - 41)) | (1L << (USE_INPUT - 41)) | (1L << (USE_TOGGLE - 41)) | (1L << (USE_OUTPUT - 41)) | (1L << (USE_BRAKE - 41)) | (1L << (SAF_DISABLE - 41)))) != 0)) {
+				{
+				{
+				State = 1008; bellregulator();
+				State = 1015;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1010;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 945; Match(NL);
+						State = 1009; Match(NL);
 						}
 						}
-						State = 948;
+						State = 1012;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 950; bellregulator();
 					}
-					} 
-				}
-				State = 955;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,118,Context);
-			}
-			State = 959;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 956; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1014; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 961;
+				}
+				State = 1021;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7047,6 +7419,10 @@ public partial class IpsParser : Parser {
 
 	public partial class HvdControllerSectionContext : ParserRuleContext {
 		public ITerminalNode HVDCONTROLLER_SECTION() { return GetToken(IpsParser.HVDCONTROLLER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public HvdControllerContext[] hvdController() {
 			return GetRuleContexts<HvdControllerContext>();
 		}
@@ -7078,48 +7454,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 210, RULE_hvdControllerSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 962; Match(HVDCONTROLLER_SECTION);
-			State = 971;
+			State = 1022; Match(HVDCONTROLLER_SECTION);
+			State = 1029;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,121,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1024;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 964;
+					State = 1023; Match(NL);
+					}
+					}
+					State = 1026;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1028; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1042;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==TYPE) {
+				{
+				{
+				State = 1031; hvdController();
+				State = 1038;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1033;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 963; Match(NL);
+						State = 1032; Match(NL);
 						}
 						}
-						State = 966;
+						State = 1035;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 968; hvdController();
 					}
-					} 
-				}
-				State = 973;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,121,Context);
-			}
-			State = 977;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 974; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1037; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 979;
+				}
+				State = 1044;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7138,6 +7541,10 @@ public partial class IpsParser : Parser {
 
 	public partial class FilterassignSectionContext : ParserRuleContext {
 		public ITerminalNode FILTERASSIGN_SECTION() { return GetToken(IpsParser.FILTERASSIGN_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public FilterassignContext[] filterassign() {
 			return GetRuleContexts<FilterassignContext>();
 		}
@@ -7169,48 +7576,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 212, RULE_filterassignSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 980; Match(FILTERASSIGN_SECTION);
-			State = 989;
+			State = 1045; Match(FILTERASSIGN_SECTION);
+			State = 1052;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,124,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1047;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 982;
+					State = 1046; Match(NL);
+					}
+					}
+					State = 1049;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1051; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1065;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==PATH || _la==USE_FILTER) {
+				{
+				{
+				State = 1054; filterassign();
+				State = 1061;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1056;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 981; Match(NL);
+						State = 1055; Match(NL);
 						}
 						}
-						State = 984;
+						State = 1058;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 986; filterassign();
 					}
-					} 
-				}
-				State = 991;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,124,Context);
-			}
-			State = 995;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 992; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1060; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 997;
+				}
+				State = 1067;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7229,6 +7663,10 @@ public partial class IpsParser : Parser {
 
 	public partial class SelectorSectionContext : ParserRuleContext {
 		public ITerminalNode SELECTOR_SECTION() { return GetToken(IpsParser.SELECTOR_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public SelectorContext[] selector() {
 			return GetRuleContexts<SelectorContext>();
 		}
@@ -7260,48 +7698,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 214, RULE_selectorSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 998; Match(SELECTOR_SECTION);
-			State = 1007;
+			State = 1068; Match(SELECTOR_SECTION);
+			State = 1075;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,127,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1070;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1000;
+					State = 1069; Match(NL);
+					}
+					}
+					State = 1072;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1074; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1088;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_OUTPUT) {
+				{
+				{
+				State = 1077; selector();
+				State = 1084;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1079;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 999; Match(NL);
+						State = 1078; Match(NL);
 						}
 						}
-						State = 1002;
+						State = 1081;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1004; selector();
 					}
-					} 
-				}
-				State = 1009;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,127,Context);
-			}
-			State = 1013;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1010; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1083; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1015;
+				}
+				State = 1090;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7320,6 +7785,10 @@ public partial class IpsParser : Parser {
 
 	public partial class MixerSectionContext : ParserRuleContext {
 		public ITerminalNode MIXER_SECTION() { return GetToken(IpsParser.MIXER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public MixerContext[] mixer() {
 			return GetRuleContexts<MixerContext>();
 		}
@@ -7351,48 +7820,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 216, RULE_mixerSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1016; Match(MIXER_SECTION);
-			State = 1025;
+			State = 1091; Match(MIXER_SECTION);
+			State = 1098;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,130,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1093;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1018;
+					State = 1092; Match(NL);
+					}
+					}
+					State = 1095;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1097; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1111;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 41)) & ~0x3f) == 0 && ((1L << (_la - 41)) & ((1L << (NAME - 41)) | (1L << (USE_COMPA - 41)) | (1L << (USE_COMPB - 41)))) != 0)) {
+				{
+				{
+				State = 1100; mixer();
+				State = 1107;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1102;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1017; Match(NL);
+						State = 1101; Match(NL);
 						}
 						}
-						State = 1020;
+						State = 1104;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1022; mixer();
 					}
-					} 
-				}
-				State = 1027;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,130,Context);
-			}
-			State = 1031;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1028; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1106; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1033;
+				}
+				State = 1113;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7411,6 +7907,10 @@ public partial class IpsParser : Parser {
 
 	public partial class PotlifealarmSectionContext : ParserRuleContext {
 		public ITerminalNode POTLIFEALARM_SECTION() { return GetToken(IpsParser.POTLIFEALARM_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public PotlifealarmContext[] potlifealarm() {
 			return GetRuleContexts<PotlifealarmContext>();
 		}
@@ -7442,48 +7942,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 218, RULE_potlifealarmSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1034; Match(POTLIFEALARM_SECTION);
-			State = 1043;
+			State = 1114; Match(POTLIFEALARM_SECTION);
+			State = 1121;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,133,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1116;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1036;
+					State = 1115; Match(NL);
+					}
+					}
+					State = 1118;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1120; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1134;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==SUPERVISE) {
+				{
+				{
+				State = 1123; potlifealarm();
+				State = 1130;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1125;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1035; Match(NL);
+						State = 1124; Match(NL);
 						}
 						}
-						State = 1038;
+						State = 1127;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1040; potlifealarm();
 					}
-					} 
-				}
-				State = 1045;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,133,Context);
-			}
-			State = 1049;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1046; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1129; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1051;
+				}
+				State = 1136;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7502,6 +8029,10 @@ public partial class IpsParser : Parser {
 
 	public partial class DeviationalarmSectionContext : ParserRuleContext {
 		public ITerminalNode DEVIATIONALARM_SECTION() { return GetToken(IpsParser.DEVIATIONALARM_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public DeviationalarmContext[] deviationalarm() {
 			return GetRuleContexts<DeviationalarmContext>();
 		}
@@ -7533,48 +8064,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 220, RULE_deviationalarmSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1052; Match(DEVIATIONALARM_SECTION);
-			State = 1061;
+			State = 1137; Match(DEVIATIONALARM_SECTION);
+			State = 1144;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,136,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1139;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1054;
+					State = 1138; Match(NL);
+					}
+					}
+					State = 1141;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1143; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1157;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 41)) & ~0x3f) == 0 && ((1L << (_la - 41)) & ((1L << (NAME - 41)) | (1L << (USE_INPUT - 41)) | (1L << (SUPERVISE - 41)) | (1L << (TOLERANCE - 41)))) != 0)) {
+				{
+				{
+				State = 1146; deviationalarm();
+				State = 1153;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1148;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1053; Match(NL);
+						State = 1147; Match(NL);
 						}
 						}
-						State = 1056;
+						State = 1150;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1058; deviationalarm();
 					}
-					} 
-				}
-				State = 1063;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,136,Context);
-			}
-			State = 1067;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1064; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1152; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1069;
+				}
+				State = 1159;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7593,6 +8151,10 @@ public partial class IpsParser : Parser {
 
 	public partial class LimitalarmSectionContext : ParserRuleContext {
 		public ITerminalNode LIMITALARM_SECTION() { return GetToken(IpsParser.LIMITALARM_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public LimitalarmContext[] limitalarm() {
 			return GetRuleContexts<LimitalarmContext>();
 		}
@@ -7624,48 +8186,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 222, RULE_limitalarmSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1070; Match(LIMITALARM_SECTION);
-			State = 1079;
+			State = 1160; Match(LIMITALARM_SECTION);
+			State = 1167;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,139,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1162;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1072;
+					State = 1161; Match(NL);
+					}
+					}
+					State = 1164;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1166; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1180;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 41)) & ~0x3f) == 0 && ((1L << (_la - 41)) & ((1L << (NAME - 41)) | (1L << (SUPERVISE - 41)) | (1L << (NOTIFY - 41)))) != 0)) {
+				{
+				{
+				State = 1169; limitalarm();
+				State = 1176;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1171;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1071; Match(NL);
+						State = 1170; Match(NL);
 						}
 						}
-						State = 1074;
+						State = 1173;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1076; limitalarm();
 					}
-					} 
-				}
-				State = 1081;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,139,Context);
-			}
-			State = 1085;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1082; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1175; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1087;
+				}
+				State = 1182;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7684,6 +8273,10 @@ public partial class IpsParser : Parser {
 
 	public partial class PeakdetectalarmSectionContext : ParserRuleContext {
 		public ITerminalNode PEAKDETECTALARM_SECTION() { return GetToken(IpsParser.PEAKDETECTALARM_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public PeakdetectalarmContext[] peakdetectalarm() {
 			return GetRuleContexts<PeakdetectalarmContext>();
 		}
@@ -7715,48 +8308,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 224, RULE_peakdetectalarmSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1088; Match(PEAKDETECTALARM_SECTION);
-			State = 1097;
+			State = 1183; Match(PEAKDETECTALARM_SECTION);
+			State = 1190;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,142,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1185;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1090;
+					State = 1184; Match(NL);
+					}
+					}
+					State = 1187;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1189; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1203;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==SUPERVISE) {
+				{
+				{
+				State = 1192; peakdetectalarm();
+				State = 1199;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1194;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1089; Match(NL);
+						State = 1193; Match(NL);
 						}
 						}
-						State = 1092;
+						State = 1196;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1094; peakdetectalarm();
 					}
-					} 
-				}
-				State = 1099;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,142,Context);
-			}
-			State = 1103;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1100; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1198; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1105;
+				}
+				State = 1205;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7775,6 +8395,10 @@ public partial class IpsParser : Parser {
 
 	public partial class ApplicatorSectionContext : ParserRuleContext {
 		public ITerminalNode APPLICATOR_SECTION() { return GetToken(IpsParser.APPLICATOR_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public ApplicatorContext[] applicator() {
 			return GetRuleContexts<ApplicatorContext>();
 		}
@@ -7806,48 +8430,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 226, RULE_applicatorSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1106; Match(APPLICATOR_SECTION);
-			State = 1115;
+			State = 1206; Match(APPLICATOR_SECTION);
+			State = 1213;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,145,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1208;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1108;
+					State = 1207; Match(NL);
+					}
+					}
+					State = 1210;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1212; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1226;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 41)) & ~0x3f) == 0 && ((1L << (_la - 41)) & ((1L << (NAME - 41)) | (1L << (USE_NEEDLE - 41)) | (1L << (USE_FLUID - 41)) | (1L << (USE_ATOM - 41)) | (1L << (USE_SHAPE - 41)) | (1L << (USE_HIGHVOLT - 41)))) != 0)) {
+				{
+				{
+				State = 1215; applicator();
+				State = 1222;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1217;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1107; Match(NL);
+						State = 1216; Match(NL);
 						}
 						}
-						State = 1110;
+						State = 1219;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1112; applicator();
 					}
-					} 
-				}
-				State = 1117;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,145,Context);
-			}
-			State = 1121;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1118; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1221; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1123;
+				}
+				State = 1228;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7866,6 +8517,10 @@ public partial class IpsParser : Parser {
 
 	public partial class InterlockerSectionContext : ParserRuleContext {
 		public ITerminalNode INTERLOCKER_SECTION() { return GetToken(IpsParser.INTERLOCKER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public InterlockerContext[] interlocker() {
 			return GetRuleContexts<InterlockerContext>();
 		}
@@ -7897,48 +8552,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 228, RULE_interlockerSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1124; Match(INTERLOCKER_SECTION);
-			State = 1133;
+			State = 1229; Match(INTERLOCKER_SECTION);
+			State = 1236;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,148,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1231;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1126;
+					State = 1230; Match(NL);
+					}
+					}
+					State = 1233;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1235; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1249;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME) {
+				{
+				{
+				State = 1238; interlocker();
+				State = 1245;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1240;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1125; Match(NL);
+						State = 1239; Match(NL);
 						}
 						}
-						State = 1128;
+						State = 1242;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1130; interlocker();
 					}
-					} 
-				}
-				State = 1135;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,148,Context);
-			}
-			State = 1139;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1136; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1244; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1141;
+				}
+				State = 1251;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -7957,6 +8639,10 @@ public partial class IpsParser : Parser {
 
 	public partial class PartloggerSectionContext : ParserRuleContext {
 		public ITerminalNode PARTLOGGER_SECTION() { return GetToken(IpsParser.PARTLOGGER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public PartloggerContext[] partlogger() {
 			return GetRuleContexts<PartloggerContext>();
 		}
@@ -7988,48 +8674,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 230, RULE_partloggerSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1142; Match(PARTLOGGER_SECTION);
-			State = 1151;
+			State = 1252; Match(PARTLOGGER_SECTION);
+			State = 1259;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,151,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1254;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1144;
+					State = 1253; Match(NL);
+					}
+					}
+					State = 1256;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1258; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1272;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_INPUT) {
+				{
+				{
+				State = 1261; partlogger();
+				State = 1268;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1263;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1143; Match(NL);
+						State = 1262; Match(NL);
 						}
 						}
-						State = 1146;
+						State = 1265;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1148; partlogger();
 					}
-					} 
-				}
-				State = 1153;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,151,Context);
-			}
-			State = 1157;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1154; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1267; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1159;
+				}
+				State = 1274;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8048,6 +8761,10 @@ public partial class IpsParser : Parser {
 
 	public partial class BrushdeviceSectionContext : ParserRuleContext {
 		public ITerminalNode BRUSHDEVICE_SECTION() { return GetToken(IpsParser.BRUSHDEVICE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public BrushdeviceContext[] brushdevice() {
 			return GetRuleContexts<BrushdeviceContext>();
 		}
@@ -8079,48 +8796,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 232, RULE_brushdeviceSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1160; Match(BRUSHDEVICE_SECTION);
-			State = 1169;
+			State = 1275; Match(BRUSHDEVICE_SECTION);
+			State = 1282;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,154,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1277;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1162;
+					State = 1276; Match(NL);
+					}
+					}
+					State = 1279;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1281; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1295;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_FILE) {
+				{
+				{
+				State = 1284; brushdevice();
+				State = 1291;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1286;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1161; Match(NL);
+						State = 1285; Match(NL);
 						}
 						}
-						State = 1164;
+						State = 1288;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1166; brushdevice();
 					}
-					} 
-				}
-				State = 1171;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,154,Context);
-			}
-			State = 1175;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1172; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1290; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1177;
+				}
+				State = 1297;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8139,6 +8883,10 @@ public partial class IpsParser : Parser {
 
 	public partial class BatchengineSectionContext : ParserRuleContext {
 		public ITerminalNode BATCHENGINE_SECTION() { return GetToken(IpsParser.BATCHENGINE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public BatchengineContext[] batchengine() {
 			return GetRuleContexts<BatchengineContext>();
 		}
@@ -8170,48 +8918,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 234, RULE_batchengineSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1178; Match(BATCHENGINE_SECTION);
-			State = 1187;
+			State = 1298; Match(BATCHENGINE_SECTION);
+			State = 1305;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,157,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1300;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1180;
+					State = 1299; Match(NL);
+					}
+					}
+					State = 1302;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1304; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1318;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_FILE) {
+				{
+				{
+				State = 1307; batchengine();
+				State = 1314;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1309;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1179; Match(NL);
+						State = 1308; Match(NL);
 						}
 						}
-						State = 1182;
+						State = 1311;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1184; batchengine();
 					}
-					} 
-				}
-				State = 1189;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,157,Context);
-			}
-			State = 1193;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1190; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1313; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1195;
+				}
+				State = 1320;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8230,6 +9005,10 @@ public partial class IpsParser : Parser {
 
 	public partial class McengineSectionContext : ParserRuleContext {
 		public ITerminalNode MCENGINE_SECTION() { return GetToken(IpsParser.MCENGINE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public McengineContext[] mcengine() {
 			return GetRuleContexts<McengineContext>();
 		}
@@ -8261,48 +9040,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 236, RULE_mcengineSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1196; Match(MCENGINE_SECTION);
-			State = 1205;
+			State = 1321; Match(MCENGINE_SECTION);
+			State = 1328;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,160,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1323;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1198;
+					State = 1322; Match(NL);
+					}
+					}
+					State = 1325;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1327; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1341;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_FILE) {
+				{
+				{
+				State = 1330; mcengine();
+				State = 1337;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1332;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1197; Match(NL);
+						State = 1331; Match(NL);
 						}
 						}
-						State = 1200;
+						State = 1334;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1202; mcengine();
 					}
-					} 
-				}
-				State = 1207;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,160,Context);
-			}
-			State = 1211;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1208; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1336; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1213;
+				}
+				State = 1343;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8321,6 +9127,10 @@ public partial class IpsParser : Parser {
 
 	public partial class VariabledeviceSectionContext : ParserRuleContext {
 		public ITerminalNode VARIABLEDEVICE_SECTION() { return GetToken(IpsParser.VARIABLEDEVICE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public VariabledeviceContext[] variabledevice() {
 			return GetRuleContexts<VariabledeviceContext>();
 		}
@@ -8352,48 +9162,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 238, RULE_variabledeviceSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1214; Match(VARIABLEDEVICE_SECTION);
-			State = 1223;
+			State = 1344; Match(VARIABLEDEVICE_SECTION);
+			State = 1351;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,163,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1346;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1216;
+					State = 1345; Match(NL);
+					}
+					}
+					State = 1348;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1350; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1364;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==UNIT) {
+				{
+				{
+				State = 1353; variabledevice();
+				State = 1360;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1355;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1215; Match(NL);
+						State = 1354; Match(NL);
 						}
 						}
-						State = 1218;
+						State = 1357;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1220; variabledevice();
 					}
-					} 
-				}
-				State = 1225;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,163,Context);
-			}
-			State = 1229;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1226; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1359; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1231;
+				}
+				State = 1366;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8412,6 +9249,10 @@ public partial class IpsParser : Parser {
 
 	public partial class LogicdeviceSectionContext : ParserRuleContext {
 		public ITerminalNode LOGICDEVICE_SECTION() { return GetToken(IpsParser.LOGICDEVICE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public LogicdeviceContext[] logicdevice() {
 			return GetRuleContexts<LogicdeviceContext>();
 		}
@@ -8443,48 +9284,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 240, RULE_logicdeviceSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1232; Match(LOGICDEVICE_SECTION);
-			State = 1241;
+			State = 1367; Match(LOGICDEVICE_SECTION);
+			State = 1374;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,166,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1369;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1234;
+					State = 1368; Match(NL);
+					}
+					}
+					State = 1371;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1373; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1387;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_INPUT) {
+				{
+				{
+				State = 1376; logicdevice();
+				State = 1383;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1378;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1233; Match(NL);
+						State = 1377; Match(NL);
 						}
 						}
-						State = 1236;
+						State = 1380;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1238; logicdevice();
 					}
-					} 
-				}
-				State = 1243;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,166,Context);
-			}
-			State = 1247;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1244; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1382; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1249;
+				}
+				State = 1389;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8503,6 +9371,10 @@ public partial class IpsParser : Parser {
 
 	public partial class FilterdeviceSectionContext : ParserRuleContext {
 		public ITerminalNode FILTERDEVICE_SECTION() { return GetToken(IpsParser.FILTERDEVICE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public FilterdeviceContext[] filterdevice() {
 			return GetRuleContexts<FilterdeviceContext>();
 		}
@@ -8534,48 +9406,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 242, RULE_filterdeviceSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1250; Match(FILTERDEVICE_SECTION);
-			State = 1259;
+			State = 1390; Match(FILTERDEVICE_SECTION);
+			State = 1397;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,169,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1392;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1252;
+					State = 1391; Match(NL);
+					}
+					}
+					State = 1394;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1396; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1410;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_OUTPUT) {
+				{
+				{
+				State = 1399; filterdevice();
+				State = 1406;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1401;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1251; Match(NL);
+						State = 1400; Match(NL);
 						}
 						}
-						State = 1254;
+						State = 1403;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1256; filterdevice();
 					}
-					} 
-				}
-				State = 1261;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,169,Context);
-			}
-			State = 1265;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1262; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1405; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1267;
+				}
+				State = 1412;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8594,6 +9493,10 @@ public partial class IpsParser : Parser {
 
 	public partial class IpolaxisSectionContext : ParserRuleContext {
 		public ITerminalNode IPOLAXIS_SECTION() { return GetToken(IpsParser.IPOLAXIS_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public IpolaxisContext[] ipolaxis() {
 			return GetRuleContexts<IpolaxisContext>();
 		}
@@ -8625,48 +9528,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 244, RULE_ipolaxisSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1268; Match(IPOLAXIS_SECTION);
-			State = 1277;
+			State = 1413; Match(IPOLAXIS_SECTION);
+			State = 1420;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,172,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1415;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1270;
+					State = 1414; Match(NL);
+					}
+					}
+					State = 1417;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1419; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1433;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_OUTPUT) {
+				{
+				{
+				State = 1422; ipolaxis();
+				State = 1429;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1424;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1269; Match(NL);
+						State = 1423; Match(NL);
 						}
 						}
-						State = 1272;
+						State = 1426;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1274; ipolaxis();
 					}
-					} 
-				}
-				State = 1279;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,172,Context);
-			}
-			State = 1283;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1280; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1428; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1285;
+				}
+				State = 1435;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8685,6 +9615,10 @@ public partial class IpsParser : Parser {
 
 	public partial class SelectorfilterSectionContext : ParserRuleContext {
 		public ITerminalNode SELECTORFILTER_SECTION() { return GetToken(IpsParser.SELECTORFILTER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public SelectorfilterContext[] selectorfilter() {
 			return GetRuleContexts<SelectorfilterContext>();
 		}
@@ -8716,48 +9650,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 246, RULE_selectorfilterSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1286; Match(SELECTORFILTER_SECTION);
-			State = 1295;
+			State = 1436; Match(SELECTORFILTER_SECTION);
+			State = 1443;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,175,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1438;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1288;
+					State = 1437; Match(NL);
+					}
+					}
+					State = 1440;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1442; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1456;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME) {
+				{
+				{
+				State = 1445; selectorfilter();
+				State = 1452;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1447;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1287; Match(NL);
+						State = 1446; Match(NL);
 						}
 						}
-						State = 1290;
+						State = 1449;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1292; selectorfilter();
 					}
-					} 
-				}
-				State = 1297;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,175,Context);
-			}
-			State = 1301;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1298; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1451; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1303;
+				}
+				State = 1458;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8776,6 +9737,10 @@ public partial class IpsParser : Parser {
 
 	public partial class ParameterSectionContext : ParserRuleContext {
 		public ITerminalNode PARAMETER_SECTION() { return GetToken(IpsParser.PARAMETER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public ParameterContext[] parameter() {
 			return GetRuleContexts<ParameterContext>();
 		}
@@ -8807,48 +9772,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 248, RULE_parameterSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1304; Match(PARAMETER_SECTION);
-			State = 1313;
+			State = 1459; Match(PARAMETER_SECTION);
+			State = 1466;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,178,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1461;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1306;
+					State = 1460; Match(NL);
+					}
+					}
+					State = 1463;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1465; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1479;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==PATH || _la==VALUE) {
+				{
+				{
+				State = 1468; parameter();
+				State = 1475;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1470;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1305; Match(NL);
+						State = 1469; Match(NL);
 						}
 						}
-						State = 1308;
+						State = 1472;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1310; parameter();
 					}
-					} 
-				}
-				State = 1315;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,178,Context);
-			}
-			State = 1319;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1316; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1474; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1321;
+				}
+				State = 1481;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8867,6 +9859,10 @@ public partial class IpsParser : Parser {
 
 	public partial class ConnectionSectionContext : ParserRuleContext {
 		public ITerminalNode CONNECTION_SECTION() { return GetToken(IpsParser.CONNECTION_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public ConnectionContext[] connection() {
 			return GetRuleContexts<ConnectionContext>();
 		}
@@ -8898,48 +9894,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 250, RULE_connectionSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1322; Match(CONNECTION_SECTION);
-			State = 1331;
+			State = 1482; Match(CONNECTION_SECTION);
+			State = 1489;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,181,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1484;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1324;
+					State = 1483; Match(NL);
+					}
+					}
+					State = 1486;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1488; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1502;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 55)) & ~0x3f) == 0 && ((1L << (_la - 55)) & ((1L << (USE_CURVE - 55)) | (1L << (FROM - 55)) | (1L << (TO - 55)) | (1L << (USE_TABLE - 55)) | (1L << (INVERT - 55)))) != 0)) {
+				{
+				{
+				State = 1491; connection();
+				State = 1498;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1493;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1323; Match(NL);
+						State = 1492; Match(NL);
 						}
 						}
-						State = 1326;
+						State = 1495;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1328; connection();
 					}
-					} 
-				}
-				State = 1333;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,181,Context);
-			}
-			State = 1337;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1334; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1497; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1339;
+				}
+				State = 1504;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -8958,6 +9981,10 @@ public partial class IpsParser : Parser {
 
 	public partial class ConveyortrackerSectionContext : ParserRuleContext {
 		public ITerminalNode CONVEYORTRACKER_SECTION() { return GetToken(IpsParser.CONVEYORTRACKER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public ConveyortrackerContext[] conveyortracker() {
 			return GetRuleContexts<ConveyortrackerContext>();
 		}
@@ -8989,48 +10016,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 252, RULE_conveyortrackerSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1340; Match(CONVEYORTRACKER_SECTION);
-			State = 1349;
+			State = 1505; Match(CONVEYORTRACKER_SECTION);
+			State = 1512;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,184,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1507;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1342;
+					State = 1506; Match(NL);
+					}
+					}
+					State = 1509;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1511; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1525;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 41)) & ~0x3f) == 0 && ((1L << (_la - 41)) & ((1L << (NAME - 41)) | (1L << (USE_INPUT - 41)) | (1L << (USE_SYNCSIG - 41)))) != 0)) {
+				{
+				{
+				State = 1514; conveyortracker();
+				State = 1521;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1516;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1341; Match(NL);
+						State = 1515; Match(NL);
 						}
 						}
-						State = 1344;
+						State = 1518;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1346; conveyortracker();
 					}
-					} 
-				}
-				State = 1351;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,184,Context);
-			}
-			State = 1355;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1352; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1520; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1357;
+				}
+				State = 1527;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -9049,6 +10103,10 @@ public partial class IpsParser : Parser {
 
 	public partial class PwmdeviceSectionContext : ParserRuleContext {
 		public ITerminalNode PWMDEVICE_SECTION() { return GetToken(IpsParser.PWMDEVICE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public PwmdeviceContext[] pwmdevice() {
 			return GetRuleContexts<PwmdeviceContext>();
 		}
@@ -9080,48 +10138,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 254, RULE_pwmdeviceSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1358; Match(PWMDEVICE_SECTION);
-			State = 1367;
+			State = 1528; Match(PWMDEVICE_SECTION);
+			State = 1535;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,187,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1530;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1360;
+					State = 1529; Match(NL);
+					}
+					}
+					State = 1532;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1534; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1548;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_OUTPUT) {
+				{
+				{
+				State = 1537; pwmdevice();
+				State = 1544;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1539;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1359; Match(NL);
+						State = 1538; Match(NL);
 						}
 						}
-						State = 1362;
+						State = 1541;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1364; pwmdevice();
 					}
-					} 
-				}
-				State = 1369;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,187,Context);
-			}
-			State = 1373;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1370; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1543; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1375;
+				}
+				State = 1550;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -9140,6 +10225,10 @@ public partial class IpsParser : Parser {
 
 	public partial class PulseMixerSectionContext : ParserRuleContext {
 		public ITerminalNode PULSEMIXER_SECTION() { return GetToken(IpsParser.PULSEMIXER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public PulseMixerContext[] pulseMixer() {
 			return GetRuleContexts<PulseMixerContext>();
 		}
@@ -9171,48 +10260,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 256, RULE_pulseMixerSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1376; Match(PULSEMIXER_SECTION);
-			State = 1385;
+			State = 1551; Match(PULSEMIXER_SECTION);
+			State = 1558;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,190,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1553;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1378;
+					State = 1552; Match(NL);
+					}
+					}
+					State = 1555;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1557; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1571;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 41)) & ~0x3f) == 0 && ((1L << (_la - 41)) & ((1L << (NAME - 41)) | (1L << (USE_COMPA - 41)) | (1L << (USE_COMPB - 41)) | (1L << (USE_COMPB_ACTUAL - 41)) | (1L << (USE_COMPA_ACTUAL - 41)))) != 0)) {
+				{
+				{
+				State = 1560; pulseMixer();
+				State = 1567;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1562;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1377; Match(NL);
+						State = 1561; Match(NL);
 						}
 						}
-						State = 1380;
+						State = 1564;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1382; pulseMixer();
 					}
-					} 
-				}
-				State = 1387;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,190,Context);
-			}
-			State = 1391;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1388; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1566; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1393;
+				}
+				State = 1573;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -9231,6 +10347,10 @@ public partial class IpsParser : Parser {
 
 	public partial class CoarseencoderSectionContext : ParserRuleContext {
 		public ITerminalNode COARSEENCODER_SECTION() { return GetToken(IpsParser.COARSEENCODER_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public CoarseencoderContext[] coarseencoder() {
 			return GetRuleContexts<CoarseencoderContext>();
 		}
@@ -9262,48 +10382,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 258, RULE_coarseencoderSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1394; Match(COARSEENCODER_SECTION);
-			State = 1403;
+			State = 1574; Match(COARSEENCODER_SECTION);
+			State = 1581;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,193,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1576;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1396;
+					State = 1575; Match(NL);
+					}
+					}
+					State = 1578;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1580; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1594;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==USE_INPUT) {
+				{
+				{
+				State = 1583; coarseencoder();
+				State = 1590;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1585;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1395; Match(NL);
+						State = 1584; Match(NL);
 						}
 						}
-						State = 1398;
+						State = 1587;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1400; coarseencoder();
 					}
-					} 
-				}
-				State = 1405;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,193,Context);
-			}
-			State = 1409;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1406; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1589; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1411;
+				}
+				State = 1596;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -9322,6 +10469,10 @@ public partial class IpsParser : Parser {
 
 	public partial class ImsdeviceSectionContext : ParserRuleContext {
 		public ITerminalNode IMSDEVICE_SECTION() { return GetToken(IpsParser.IMSDEVICE_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public ImsdeviceContext[] imsdevice() {
 			return GetRuleContexts<ImsdeviceContext>();
 		}
@@ -9353,48 +10504,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 260, RULE_imsdeviceSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1412; Match(IMSDEVICE_SECTION);
-			State = 1421;
+			State = 1597; Match(IMSDEVICE_SECTION);
+			State = 1604;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,196,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1599;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1414;
+					State = 1598; Match(NL);
+					}
+					}
+					State = 1601;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1603; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1617;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (_la==NAME || _la==PATH) {
+				{
+				{
+				State = 1606; imsdevice();
+				State = 1613;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1608;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1413; Match(NL);
+						State = 1607; Match(NL);
 						}
 						}
-						State = 1416;
+						State = 1610;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1418; imsdevice();
 					}
-					} 
-				}
-				State = 1423;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,196,Context);
-			}
-			State = 1427;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1424; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1612; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1429;
+				}
+				State = 1619;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -9413,6 +10591,10 @@ public partial class IpsParser : Parser {
 
 	public partial class LcmSectionContext : ParserRuleContext {
 		public ITerminalNode LCM_SECTION() { return GetToken(IpsParser.LCM_SECTION, 0); }
+		public ITerminalNode[] Eof() { return GetTokens(IpsParser.Eof); }
+		public ITerminalNode Eof(int i) {
+			return GetToken(IpsParser.Eof, i);
+		}
 		public LcmContext[] lcm() {
 			return GetRuleContexts<LcmContext>();
 		}
@@ -9444,48 +10626,75 @@ public partial class IpsParser : Parser {
 		EnterRule(_localctx, 262, RULE_lcmSection);
 		int _la;
 		try {
-			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1430; Match(LCM_SECTION);
-			State = 1439;
+			State = 1620; Match(LCM_SECTION);
+			State = 1627;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,199,Context);
-			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
-				if ( _alt==1 ) {
+			switch (TokenStream.LA(1)) {
+			case NL:
+				{
+				State = 1622;
+				ErrorHandler.Sync(this);
+				_la = TokenStream.LA(1);
+				do {
 					{
 					{
-					State = 1432;
+					State = 1621; Match(NL);
+					}
+					}
+					State = 1624;
+					ErrorHandler.Sync(this);
+					_la = TokenStream.LA(1);
+				} while ( _la==NL );
+				}
+				break;
+			case Eof:
+				{
+				State = 1626; Match(Eof);
+				}
+				break;
+			default:
+				throw new NoViableAltException(this);
+			}
+			State = 1640;
+			ErrorHandler.Sync(this);
+			_la = TokenStream.LA(1);
+			while (((((_la - 71)) & ~0x3f) == 0 && ((1L << (_la - 71)) & ((1L << (SUPERVISE - 71)) | (1L << (LCMMODE - 71)) | (1L << (LCMVARIANT - 71)) | (1L << (LIMIT - 71)))) != 0)) {
+				{
+				{
+				State = 1629; lcm();
+				State = 1636;
+				ErrorHandler.Sync(this);
+				switch (TokenStream.LA(1)) {
+				case NL:
+					{
+					State = 1631;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1431; Match(NL);
+						State = 1630; Match(NL);
 						}
 						}
-						State = 1434;
+						State = 1633;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1436; lcm();
 					}
-					} 
-				}
-				State = 1441;
-				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,199,Context);
-			}
-			State = 1445;
-			ErrorHandler.Sync(this);
-			_la = TokenStream.LA(1);
-			while (_la==NL) {
-				{
-				{
-				State = 1442; Match(NL);
+					break;
+				case Eof:
+					{
+					State = 1635; Match(Eof);
+					}
+					break;
+				default:
+					throw new NoViableAltException(this);
 				}
 				}
-				State = 1447;
+				}
+				State = 1642;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
@@ -9529,19 +10738,19 @@ public partial class IpsParser : Parser {
 		ConfigOptionContext _localctx = new ConfigOptionContext(Context, State);
 		EnterRule(_localctx, 264, RULE_configOption);
 		try {
-			State = 1450;
+			State = 1645;
 			ErrorHandler.Sync(this);
 			switch (TokenStream.LA(1)) {
 			case SIZE:
 				EnterOuterAlt(_localctx, 1);
 				{
-				State = 1448; size();
+				State = 1643; size();
 				}
 				break;
 			case TOLERANCE:
 				EnterOuterAlt(_localctx, 2);
 				{
-				State = 1449; tolerance();
+				State = 1644; tolerance();
 				}
 				break;
 			default:
@@ -9830,273 +11039,273 @@ public partial class IpsParser : Parser {
 			int _alt;
 			EnterOuterAlt(_localctx, 1);
 			{
-			State = 1455;
+			State = 1650;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			while (_la==NL) {
 				{
 				{
-				State = 1452; Match(NL);
+				State = 1647; Match(NL);
 				}
 				}
-				State = 1457;
+				State = 1652;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
-			State = 1458; Match(IPSCFG);
-			State = 1467;
+			State = 1653; Match(IPSCFG);
+			State = 1662;
 			ErrorHandler.Sync(this);
-			_alt = Interpreter.AdaptivePredict(TokenStream,204,Context);
+			_alt = Interpreter.AdaptivePredict(TokenStream,282,Context);
 			while ( _alt!=2 && _alt!=global::Antlr4.Runtime.Atn.ATN.INVALID_ALT_NUMBER ) {
 				if ( _alt==1 ) {
 					{
 					{
-					State = 1460;
+					State = 1655;
 					ErrorHandler.Sync(this);
 					_la = TokenStream.LA(1);
 					do {
 						{
 						{
-						State = 1459; Match(NL);
+						State = 1654; Match(NL);
 						}
 						}
-						State = 1462;
+						State = 1657;
 						ErrorHandler.Sync(this);
 						_la = TokenStream.LA(1);
 					} while ( _la==NL );
-					State = 1464; configOption();
+					State = 1659; configOption();
 					}
 					} 
 				}
-				State = 1469;
+				State = 1664;
 				ErrorHandler.Sync(this);
-				_alt = Interpreter.AdaptivePredict(TokenStream,204,Context);
+				_alt = Interpreter.AdaptivePredict(TokenStream,282,Context);
 			}
-			State = 1473;
+			State = 1668;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			while (_la==NL) {
 				{
 				{
-				State = 1470; Match(NL);
+				State = 1665; Match(NL);
 				}
 				}
-				State = 1475;
+				State = 1670;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
-			State = 1517;
+			State = 1712;
 			ErrorHandler.Sync(this);
 			_la = TokenStream.LA(1);
 			while ((((_la) & ~0x3f) == 0 && ((1L << _la) & ((1L << ELOG_SECTION) | (1L << IIRCOEFF_SECTION) | (1L << IIRFILTER_SECTION) | (1L << LINEARCURVE_SECTION) | (1L << INDEXTABLE_SECTION) | (1L << MEANFILTER_SECTION) | (1L << STROBEDEVICE_SECTION) | (1L << SENSOR_SECTION) | (1L << VENTURISENSOR_SECTION) | (1L << ACTUATOR_SECTION) | (1L << REGULATOR_SECTION) | (1L << BELLREGULATOR_SECTION) | (1L << HVDCONTROLLER_SECTION) | (1L << FILTERASSIGN_SECTION) | (1L << SELECTOR_SECTION) | (1L << MIXER_SECTION) | (1L << POTLIFEALARM_SECTION) | (1L << DEVIATIONALARM_SECTION) | (1L << LIMITALARM_SECTION) | (1L << PEAKDETECTALARM_SECTION) | (1L << APPLICATOR_SECTION) | (1L << INTERLOCKER_SECTION) | (1L << PARTLOGGER_SECTION) | (1L << BRUSHDEVICE_SECTION) | (1L << BATCHENGINE_SECTION) | (1L << MCENGINE_SECTION) | (1L << VARIABLEDEVICE_SECTION) | (1L << LOGICDEVICE_SECTION) | (1L << FILTERDEVICE_SECTION) | (1L << IPOLAXIS_SECTION) | (1L << SELECTORFILTER_SECTION) | (1L << PARAMETER_SECTION) | (1L << CONNECTION_SECTION) | (1L << CONVEYORTRACKER_SECTION) | (1L << PWMDEVICE_SECTION) | (1L << PULSEMIXER_SECTION) | (1L << COARSEENCODER_SECTION) | (1L << IMSDEVICE_SECTION) | (1L << LCM_SECTION))) != 0)) {
 				{
-				State = 1515;
+				State = 1710;
 				ErrorHandler.Sync(this);
 				switch (TokenStream.LA(1)) {
 				case ELOG_SECTION:
 					{
-					State = 1476; elogSection();
+					State = 1671; elogSection();
 					}
 					break;
 				case IIRCOEFF_SECTION:
 					{
-					State = 1477; iircoeffSection();
+					State = 1672; iircoeffSection();
 					}
 					break;
 				case IIRFILTER_SECTION:
 					{
-					State = 1478; iirFilterSection();
+					State = 1673; iirFilterSection();
 					}
 					break;
 				case LINEARCURVE_SECTION:
 					{
-					State = 1479; linearcurveSection();
+					State = 1674; linearcurveSection();
 					}
 					break;
 				case INDEXTABLE_SECTION:
 					{
-					State = 1480; indexTableSection();
+					State = 1675; indexTableSection();
 					}
 					break;
 				case MEANFILTER_SECTION:
 					{
-					State = 1481; meanFilterSection();
+					State = 1676; meanFilterSection();
 					}
 					break;
 				case STROBEDEVICE_SECTION:
 					{
-					State = 1482; strobedeviceSection();
+					State = 1677; strobedeviceSection();
 					}
 					break;
 				case SENSOR_SECTION:
 					{
-					State = 1483; sensorSection();
+					State = 1678; sensorSection();
 					}
 					break;
 				case VENTURISENSOR_SECTION:
 					{
-					State = 1484; venturiSensorSection();
+					State = 1679; venturiSensorSection();
 					}
 					break;
 				case ACTUATOR_SECTION:
 					{
-					State = 1485; actuatorSection();
+					State = 1680; actuatorSection();
 					}
 					break;
 				case REGULATOR_SECTION:
 					{
-					State = 1486; regulatorSection();
+					State = 1681; regulatorSection();
 					}
 					break;
 				case BELLREGULATOR_SECTION:
 					{
-					State = 1487; bellregulatorSection();
+					State = 1682; bellregulatorSection();
 					}
 					break;
 				case HVDCONTROLLER_SECTION:
 					{
-					State = 1488; hvdControllerSection();
+					State = 1683; hvdControllerSection();
 					}
 					break;
 				case FILTERASSIGN_SECTION:
 					{
-					State = 1489; filterassignSection();
+					State = 1684; filterassignSection();
 					}
 					break;
 				case SELECTOR_SECTION:
 					{
-					State = 1490; selectorSection();
+					State = 1685; selectorSection();
 					}
 					break;
 				case MIXER_SECTION:
 					{
-					State = 1491; mixerSection();
+					State = 1686; mixerSection();
 					}
 					break;
 				case POTLIFEALARM_SECTION:
 					{
-					State = 1492; potlifealarmSection();
+					State = 1687; potlifealarmSection();
 					}
 					break;
 				case DEVIATIONALARM_SECTION:
 					{
-					State = 1493; deviationalarmSection();
+					State = 1688; deviationalarmSection();
 					}
 					break;
 				case LIMITALARM_SECTION:
 					{
-					State = 1494; limitalarmSection();
+					State = 1689; limitalarmSection();
 					}
 					break;
 				case PEAKDETECTALARM_SECTION:
 					{
-					State = 1495; peakdetectalarmSection();
+					State = 1690; peakdetectalarmSection();
 					}
 					break;
 				case APPLICATOR_SECTION:
 					{
-					State = 1496; applicatorSection();
+					State = 1691; applicatorSection();
 					}
 					break;
 				case INTERLOCKER_SECTION:
 					{
-					State = 1497; interlockerSection();
+					State = 1692; interlockerSection();
 					}
 					break;
 				case PARTLOGGER_SECTION:
 					{
-					State = 1498; partloggerSection();
+					State = 1693; partloggerSection();
 					}
 					break;
 				case BRUSHDEVICE_SECTION:
 					{
-					State = 1499; brushdeviceSection();
+					State = 1694; brushdeviceSection();
 					}
 					break;
 				case BATCHENGINE_SECTION:
 					{
-					State = 1500; batchengineSection();
+					State = 1695; batchengineSection();
 					}
 					break;
 				case MCENGINE_SECTION:
 					{
-					State = 1501; mcengineSection();
+					State = 1696; mcengineSection();
 					}
 					break;
 				case VARIABLEDEVICE_SECTION:
 					{
-					State = 1502; variabledeviceSection();
+					State = 1697; variabledeviceSection();
 					}
 					break;
 				case LOGICDEVICE_SECTION:
 					{
-					State = 1503; logicdeviceSection();
+					State = 1698; logicdeviceSection();
 					}
 					break;
 				case FILTERDEVICE_SECTION:
 					{
-					State = 1504; filterdeviceSection();
+					State = 1699; filterdeviceSection();
 					}
 					break;
 				case IPOLAXIS_SECTION:
 					{
-					State = 1505; ipolaxisSection();
+					State = 1700; ipolaxisSection();
 					}
 					break;
 				case SELECTORFILTER_SECTION:
 					{
-					State = 1506; selectorfilterSection();
+					State = 1701; selectorfilterSection();
 					}
 					break;
 				case PARAMETER_SECTION:
 					{
-					State = 1507; parameterSection();
+					State = 1702; parameterSection();
 					}
 					break;
 				case CONNECTION_SECTION:
 					{
-					State = 1508; connectionSection();
+					State = 1703; connectionSection();
 					}
 					break;
 				case CONVEYORTRACKER_SECTION:
 					{
-					State = 1509; conveyortrackerSection();
+					State = 1704; conveyortrackerSection();
 					}
 					break;
 				case PWMDEVICE_SECTION:
 					{
-					State = 1510; pwmdeviceSection();
+					State = 1705; pwmdeviceSection();
 					}
 					break;
 				case PULSEMIXER_SECTION:
 					{
-					State = 1511; pulseMixerSection();
+					State = 1706; pulseMixerSection();
 					}
 					break;
 				case COARSEENCODER_SECTION:
 					{
-					State = 1512; coarseencoderSection();
+					State = 1707; coarseencoderSection();
 					}
 					break;
 				case IMSDEVICE_SECTION:
 					{
-					State = 1513; imsdeviceSection();
+					State = 1708; imsdeviceSection();
 					}
 					break;
 				case LCM_SECTION:
 					{
-					State = 1514; lcmSection();
+					State = 1709; lcmSection();
 					}
 					break;
 				default:
 					throw new NoViableAltException(this);
 				}
 				}
-				State = 1519;
+				State = 1714;
 				ErrorHandler.Sync(this);
 				_la = TokenStream.LA(1);
 			}
-			State = 1520; Match(Eof);
+			State = 1715; Match(Eof);
 			}
 		}
 		catch (RecognitionException re) {
@@ -10112,7 +11321,7 @@ public partial class IpsParser : Parser {
 
 	private static char[] _serializedATN = {
 		'\x3', '\x608B', '\xA72A', '\x8133', '\xB9ED', '\x417C', '\x3BE7', '\x7786', 
-		'\x5964', '\x3', 'g', '\x5F5', '\x4', '\x2', '\t', '\x2', '\x4', '\x3', 
+		'\x5964', '\x3', 'g', '\x6B8', '\x4', '\x2', '\t', '\x2', '\x4', '\x3', 
 		'\t', '\x3', '\x4', '\x4', '\t', '\x4', '\x4', '\x5', '\t', '\x5', '\x4', 
 		'\x6', '\t', '\x6', '\x4', '\a', '\t', '\a', '\x4', '\b', '\t', '\b', 
 		'\x4', '\t', '\t', '\t', '\x4', '\n', '\t', '\n', '\x4', '\v', '\t', '\v', 
@@ -10255,1245 +11464,1472 @@ public partial class IpsParser : Parser {
 		']', '\f', ']', '\xE', ']', '\x2E5', '\v', ']', '\x3', '^', '\x3', '^', 
 		'\x6', '^', '\x2E9', '\n', '^', '\r', '^', '\xE', '^', '\x2EA', '\x3', 
 		'_', '\x3', '_', '\x6', '_', '\x2EF', '\n', '_', '\r', '_', '\xE', '_', 
-		'\x2F0', '\x3', '_', '\a', '_', '\x2F4', '\n', '_', '\f', '_', '\xE', 
-		'_', '\x2F7', '\v', '_', '\x3', '_', '\a', '_', '\x2FA', '\n', '_', '\f', 
-		'_', '\xE', '_', '\x2FD', '\v', '_', '\x3', '`', '\x3', '`', '\x6', '`', 
-		'\x301', '\n', '`', '\r', '`', '\xE', '`', '\x302', '\x3', '`', '\a', 
-		'`', '\x306', '\n', '`', '\f', '`', '\xE', '`', '\x309', '\v', '`', '\x3', 
-		'`', '\a', '`', '\x30C', '\n', '`', '\f', '`', '\xE', '`', '\x30F', '\v', 
-		'`', '\x3', '\x61', '\x3', '\x61', '\x6', '\x61', '\x313', '\n', '\x61', 
-		'\r', '\x61', '\xE', '\x61', '\x314', '\x3', '\x61', '\a', '\x61', '\x318', 
-		'\n', '\x61', '\f', '\x61', '\xE', '\x61', '\x31B', '\v', '\x61', '\x3', 
-		'\x61', '\a', '\x61', '\x31E', '\n', '\x61', '\f', '\x61', '\xE', '\x61', 
-		'\x321', '\v', '\x61', '\x3', '\x62', '\x3', '\x62', '\x6', '\x62', '\x325', 
-		'\n', '\x62', '\r', '\x62', '\xE', '\x62', '\x326', '\x3', '\x62', '\a', 
-		'\x62', '\x32A', '\n', '\x62', '\f', '\x62', '\xE', '\x62', '\x32D', '\v', 
-		'\x62', '\x3', '\x62', '\a', '\x62', '\x330', '\n', '\x62', '\f', '\x62', 
-		'\xE', '\x62', '\x333', '\v', '\x62', '\x3', '\x63', '\x3', '\x63', '\x6', 
-		'\x63', '\x337', '\n', '\x63', '\r', '\x63', '\xE', '\x63', '\x338', '\x3', 
-		'\x63', '\a', '\x63', '\x33C', '\n', '\x63', '\f', '\x63', '\xE', '\x63', 
-		'\x33F', '\v', '\x63', '\x3', '\x63', '\a', '\x63', '\x342', '\n', '\x63', 
-		'\f', '\x63', '\xE', '\x63', '\x345', '\v', '\x63', '\x3', '\x64', '\x3', 
-		'\x64', '\x6', '\x64', '\x349', '\n', '\x64', '\r', '\x64', '\xE', '\x64', 
-		'\x34A', '\x3', '\x64', '\a', '\x64', '\x34E', '\n', '\x64', '\f', '\x64', 
-		'\xE', '\x64', '\x351', '\v', '\x64', '\x3', '\x64', '\a', '\x64', '\x354', 
-		'\n', '\x64', '\f', '\x64', '\xE', '\x64', '\x357', '\v', '\x64', '\x3', 
-		'\x65', '\x3', '\x65', '\x6', '\x65', '\x35B', '\n', '\x65', '\r', '\x65', 
-		'\xE', '\x65', '\x35C', '\x3', '\x65', '\a', '\x65', '\x360', '\n', '\x65', 
-		'\f', '\x65', '\xE', '\x65', '\x363', '\v', '\x65', '\x3', '\x65', '\a', 
-		'\x65', '\x366', '\n', '\x65', '\f', '\x65', '\xE', '\x65', '\x369', '\v', 
-		'\x65', '\x3', '\x66', '\x3', '\x66', '\x6', '\x66', '\x36D', '\n', '\x66', 
-		'\r', '\x66', '\xE', '\x66', '\x36E', '\x3', '\x66', '\a', '\x66', '\x372', 
-		'\n', '\x66', '\f', '\x66', '\xE', '\x66', '\x375', '\v', '\x66', '\x3', 
-		'\x66', '\a', '\x66', '\x378', '\n', '\x66', '\f', '\x66', '\xE', '\x66', 
-		'\x37B', '\v', '\x66', '\x3', 'g', '\x3', 'g', '\x6', 'g', '\x37F', '\n', 
-		'g', '\r', 'g', '\xE', 'g', '\x380', '\x3', 'g', '\a', 'g', '\x384', '\n', 
-		'g', '\f', 'g', '\xE', 'g', '\x387', '\v', 'g', '\x3', 'g', '\a', 'g', 
-		'\x38A', '\n', 'g', '\f', 'g', '\xE', 'g', '\x38D', '\v', 'g', '\x3', 
-		'h', '\x3', 'h', '\x6', 'h', '\x391', '\n', 'h', '\r', 'h', '\xE', 'h', 
-		'\x392', '\x3', 'h', '\a', 'h', '\x396', '\n', 'h', '\f', 'h', '\xE', 
-		'h', '\x399', '\v', 'h', '\x3', 'h', '\a', 'h', '\x39C', '\n', 'h', '\f', 
-		'h', '\xE', 'h', '\x39F', '\v', 'h', '\x3', 'i', '\x3', 'i', '\x6', 'i', 
-		'\x3A3', '\n', 'i', '\r', 'i', '\xE', 'i', '\x3A4', '\x3', 'i', '\a', 
-		'i', '\x3A8', '\n', 'i', '\f', 'i', '\xE', 'i', '\x3AB', '\v', 'i', '\x3', 
-		'i', '\a', 'i', '\x3AE', '\n', 'i', '\f', 'i', '\xE', 'i', '\x3B1', '\v', 
-		'i', '\x3', 'j', '\x3', 'j', '\x6', 'j', '\x3B5', '\n', 'j', '\r', 'j', 
-		'\xE', 'j', '\x3B6', '\x3', 'j', '\a', 'j', '\x3BA', '\n', 'j', '\f', 
-		'j', '\xE', 'j', '\x3BD', '\v', 'j', '\x3', 'j', '\a', 'j', '\x3C0', '\n', 
-		'j', '\f', 'j', '\xE', 'j', '\x3C3', '\v', 'j', '\x3', 'k', '\x3', 'k', 
-		'\x6', 'k', '\x3C7', '\n', 'k', '\r', 'k', '\xE', 'k', '\x3C8', '\x3', 
-		'k', '\a', 'k', '\x3CC', '\n', 'k', '\f', 'k', '\xE', 'k', '\x3CF', '\v', 
-		'k', '\x3', 'k', '\a', 'k', '\x3D2', '\n', 'k', '\f', 'k', '\xE', 'k', 
-		'\x3D5', '\v', 'k', '\x3', 'l', '\x3', 'l', '\x6', 'l', '\x3D9', '\n', 
-		'l', '\r', 'l', '\xE', 'l', '\x3DA', '\x3', 'l', '\a', 'l', '\x3DE', '\n', 
-		'l', '\f', 'l', '\xE', 'l', '\x3E1', '\v', 'l', '\x3', 'l', '\a', 'l', 
-		'\x3E4', '\n', 'l', '\f', 'l', '\xE', 'l', '\x3E7', '\v', 'l', '\x3', 
-		'm', '\x3', 'm', '\x6', 'm', '\x3EB', '\n', 'm', '\r', 'm', '\xE', 'm', 
-		'\x3EC', '\x3', 'm', '\a', 'm', '\x3F0', '\n', 'm', '\f', 'm', '\xE', 
-		'm', '\x3F3', '\v', 'm', '\x3', 'm', '\a', 'm', '\x3F6', '\n', 'm', '\f', 
-		'm', '\xE', 'm', '\x3F9', '\v', 'm', '\x3', 'n', '\x3', 'n', '\x6', 'n', 
-		'\x3FD', '\n', 'n', '\r', 'n', '\xE', 'n', '\x3FE', '\x3', 'n', '\a', 
-		'n', '\x402', '\n', 'n', '\f', 'n', '\xE', 'n', '\x405', '\v', 'n', '\x3', 
-		'n', '\a', 'n', '\x408', '\n', 'n', '\f', 'n', '\xE', 'n', '\x40B', '\v', 
-		'n', '\x3', 'o', '\x3', 'o', '\x6', 'o', '\x40F', '\n', 'o', '\r', 'o', 
-		'\xE', 'o', '\x410', '\x3', 'o', '\a', 'o', '\x414', '\n', 'o', '\f', 
-		'o', '\xE', 'o', '\x417', '\v', 'o', '\x3', 'o', '\a', 'o', '\x41A', '\n', 
-		'o', '\f', 'o', '\xE', 'o', '\x41D', '\v', 'o', '\x3', 'p', '\x3', 'p', 
-		'\x6', 'p', '\x421', '\n', 'p', '\r', 'p', '\xE', 'p', '\x422', '\x3', 
-		'p', '\a', 'p', '\x426', '\n', 'p', '\f', 'p', '\xE', 'p', '\x429', '\v', 
-		'p', '\x3', 'p', '\a', 'p', '\x42C', '\n', 'p', '\f', 'p', '\xE', 'p', 
-		'\x42F', '\v', 'p', '\x3', 'q', '\x3', 'q', '\x6', 'q', '\x433', '\n', 
-		'q', '\r', 'q', '\xE', 'q', '\x434', '\x3', 'q', '\a', 'q', '\x438', '\n', 
-		'q', '\f', 'q', '\xE', 'q', '\x43B', '\v', 'q', '\x3', 'q', '\a', 'q', 
-		'\x43E', '\n', 'q', '\f', 'q', '\xE', 'q', '\x441', '\v', 'q', '\x3', 
-		'r', '\x3', 'r', '\x6', 'r', '\x445', '\n', 'r', '\r', 'r', '\xE', 'r', 
-		'\x446', '\x3', 'r', '\a', 'r', '\x44A', '\n', 'r', '\f', 'r', '\xE', 
-		'r', '\x44D', '\v', 'r', '\x3', 'r', '\a', 'r', '\x450', '\n', 'r', '\f', 
-		'r', '\xE', 'r', '\x453', '\v', 'r', '\x3', 's', '\x3', 's', '\x6', 's', 
-		'\x457', '\n', 's', '\r', 's', '\xE', 's', '\x458', '\x3', 's', '\a', 
-		's', '\x45C', '\n', 's', '\f', 's', '\xE', 's', '\x45F', '\v', 's', '\x3', 
-		's', '\a', 's', '\x462', '\n', 's', '\f', 's', '\xE', 's', '\x465', '\v', 
-		's', '\x3', 't', '\x3', 't', '\x6', 't', '\x469', '\n', 't', '\r', 't', 
-		'\xE', 't', '\x46A', '\x3', 't', '\a', 't', '\x46E', '\n', 't', '\f', 
-		't', '\xE', 't', '\x471', '\v', 't', '\x3', 't', '\a', 't', '\x474', '\n', 
-		't', '\f', 't', '\xE', 't', '\x477', '\v', 't', '\x3', 'u', '\x3', 'u', 
-		'\x6', 'u', '\x47B', '\n', 'u', '\r', 'u', '\xE', 'u', '\x47C', '\x3', 
-		'u', '\a', 'u', '\x480', '\n', 'u', '\f', 'u', '\xE', 'u', '\x483', '\v', 
-		'u', '\x3', 'u', '\a', 'u', '\x486', '\n', 'u', '\f', 'u', '\xE', 'u', 
-		'\x489', '\v', 'u', '\x3', 'v', '\x3', 'v', '\x6', 'v', '\x48D', '\n', 
-		'v', '\r', 'v', '\xE', 'v', '\x48E', '\x3', 'v', '\a', 'v', '\x492', '\n', 
-		'v', '\f', 'v', '\xE', 'v', '\x495', '\v', 'v', '\x3', 'v', '\a', 'v', 
-		'\x498', '\n', 'v', '\f', 'v', '\xE', 'v', '\x49B', '\v', 'v', '\x3', 
-		'w', '\x3', 'w', '\x6', 'w', '\x49F', '\n', 'w', '\r', 'w', '\xE', 'w', 
-		'\x4A0', '\x3', 'w', '\a', 'w', '\x4A4', '\n', 'w', '\f', 'w', '\xE', 
-		'w', '\x4A7', '\v', 'w', '\x3', 'w', '\a', 'w', '\x4AA', '\n', 'w', '\f', 
-		'w', '\xE', 'w', '\x4AD', '\v', 'w', '\x3', 'x', '\x3', 'x', '\x6', 'x', 
-		'\x4B1', '\n', 'x', '\r', 'x', '\xE', 'x', '\x4B2', '\x3', 'x', '\a', 
-		'x', '\x4B6', '\n', 'x', '\f', 'x', '\xE', 'x', '\x4B9', '\v', 'x', '\x3', 
-		'x', '\a', 'x', '\x4BC', '\n', 'x', '\f', 'x', '\xE', 'x', '\x4BF', '\v', 
-		'x', '\x3', 'y', '\x3', 'y', '\x6', 'y', '\x4C3', '\n', 'y', '\r', 'y', 
-		'\xE', 'y', '\x4C4', '\x3', 'y', '\a', 'y', '\x4C8', '\n', 'y', '\f', 
-		'y', '\xE', 'y', '\x4CB', '\v', 'y', '\x3', 'y', '\a', 'y', '\x4CE', '\n', 
-		'y', '\f', 'y', '\xE', 'y', '\x4D1', '\v', 'y', '\x3', 'z', '\x3', 'z', 
-		'\x6', 'z', '\x4D5', '\n', 'z', '\r', 'z', '\xE', 'z', '\x4D6', '\x3', 
-		'z', '\a', 'z', '\x4DA', '\n', 'z', '\f', 'z', '\xE', 'z', '\x4DD', '\v', 
-		'z', '\x3', 'z', '\a', 'z', '\x4E0', '\n', 'z', '\f', 'z', '\xE', 'z', 
-		'\x4E3', '\v', 'z', '\x3', '{', '\x3', '{', '\x6', '{', '\x4E7', '\n', 
-		'{', '\r', '{', '\xE', '{', '\x4E8', '\x3', '{', '\a', '{', '\x4EC', '\n', 
-		'{', '\f', '{', '\xE', '{', '\x4EF', '\v', '{', '\x3', '{', '\a', '{', 
-		'\x4F2', '\n', '{', '\f', '{', '\xE', '{', '\x4F5', '\v', '{', '\x3', 
-		'|', '\x3', '|', '\x6', '|', '\x4F9', '\n', '|', '\r', '|', '\xE', '|', 
-		'\x4FA', '\x3', '|', '\a', '|', '\x4FE', '\n', '|', '\f', '|', '\xE', 
-		'|', '\x501', '\v', '|', '\x3', '|', '\a', '|', '\x504', '\n', '|', '\f', 
-		'|', '\xE', '|', '\x507', '\v', '|', '\x3', '}', '\x3', '}', '\x6', '}', 
-		'\x50B', '\n', '}', '\r', '}', '\xE', '}', '\x50C', '\x3', '}', '\a', 
-		'}', '\x510', '\n', '}', '\f', '}', '\xE', '}', '\x513', '\v', '}', '\x3', 
-		'}', '\a', '}', '\x516', '\n', '}', '\f', '}', '\xE', '}', '\x519', '\v', 
-		'}', '\x3', '~', '\x3', '~', '\x6', '~', '\x51D', '\n', '~', '\r', '~', 
-		'\xE', '~', '\x51E', '\x3', '~', '\a', '~', '\x522', '\n', '~', '\f', 
-		'~', '\xE', '~', '\x525', '\v', '~', '\x3', '~', '\a', '~', '\x528', '\n', 
-		'~', '\f', '~', '\xE', '~', '\x52B', '\v', '~', '\x3', '\x7F', '\x3', 
-		'\x7F', '\x6', '\x7F', '\x52F', '\n', '\x7F', '\r', '\x7F', '\xE', '\x7F', 
-		'\x530', '\x3', '\x7F', '\a', '\x7F', '\x534', '\n', '\x7F', '\f', '\x7F', 
-		'\xE', '\x7F', '\x537', '\v', '\x7F', '\x3', '\x7F', '\a', '\x7F', '\x53A', 
-		'\n', '\x7F', '\f', '\x7F', '\xE', '\x7F', '\x53D', '\v', '\x7F', '\x3', 
-		'\x80', '\x3', '\x80', '\x6', '\x80', '\x541', '\n', '\x80', '\r', '\x80', 
-		'\xE', '\x80', '\x542', '\x3', '\x80', '\a', '\x80', '\x546', '\n', '\x80', 
-		'\f', '\x80', '\xE', '\x80', '\x549', '\v', '\x80', '\x3', '\x80', '\a', 
-		'\x80', '\x54C', '\n', '\x80', '\f', '\x80', '\xE', '\x80', '\x54F', '\v', 
-		'\x80', '\x3', '\x81', '\x3', '\x81', '\x6', '\x81', '\x553', '\n', '\x81', 
-		'\r', '\x81', '\xE', '\x81', '\x554', '\x3', '\x81', '\a', '\x81', '\x558', 
-		'\n', '\x81', '\f', '\x81', '\xE', '\x81', '\x55B', '\v', '\x81', '\x3', 
-		'\x81', '\a', '\x81', '\x55E', '\n', '\x81', '\f', '\x81', '\xE', '\x81', 
-		'\x561', '\v', '\x81', '\x3', '\x82', '\x3', '\x82', '\x6', '\x82', '\x565', 
-		'\n', '\x82', '\r', '\x82', '\xE', '\x82', '\x566', '\x3', '\x82', '\a', 
-		'\x82', '\x56A', '\n', '\x82', '\f', '\x82', '\xE', '\x82', '\x56D', '\v', 
-		'\x82', '\x3', '\x82', '\a', '\x82', '\x570', '\n', '\x82', '\f', '\x82', 
-		'\xE', '\x82', '\x573', '\v', '\x82', '\x3', '\x83', '\x3', '\x83', '\x6', 
-		'\x83', '\x577', '\n', '\x83', '\r', '\x83', '\xE', '\x83', '\x578', '\x3', 
-		'\x83', '\a', '\x83', '\x57C', '\n', '\x83', '\f', '\x83', '\xE', '\x83', 
-		'\x57F', '\v', '\x83', '\x3', '\x83', '\a', '\x83', '\x582', '\n', '\x83', 
-		'\f', '\x83', '\xE', '\x83', '\x585', '\v', '\x83', '\x3', '\x84', '\x3', 
-		'\x84', '\x6', '\x84', '\x589', '\n', '\x84', '\r', '\x84', '\xE', '\x84', 
-		'\x58A', '\x3', '\x84', '\a', '\x84', '\x58E', '\n', '\x84', '\f', '\x84', 
-		'\xE', '\x84', '\x591', '\v', '\x84', '\x3', '\x84', '\a', '\x84', '\x594', 
-		'\n', '\x84', '\f', '\x84', '\xE', '\x84', '\x597', '\v', '\x84', '\x3', 
-		'\x85', '\x3', '\x85', '\x6', '\x85', '\x59B', '\n', '\x85', '\r', '\x85', 
-		'\xE', '\x85', '\x59C', '\x3', '\x85', '\a', '\x85', '\x5A0', '\n', '\x85', 
-		'\f', '\x85', '\xE', '\x85', '\x5A3', '\v', '\x85', '\x3', '\x85', '\a', 
-		'\x85', '\x5A6', '\n', '\x85', '\f', '\x85', '\xE', '\x85', '\x5A9', '\v', 
-		'\x85', '\x3', '\x86', '\x3', '\x86', '\x5', '\x86', '\x5AD', '\n', '\x86', 
-		'\x3', '\x87', '\a', '\x87', '\x5B0', '\n', '\x87', '\f', '\x87', '\xE', 
-		'\x87', '\x5B3', '\v', '\x87', '\x3', '\x87', '\x3', '\x87', '\x6', '\x87', 
-		'\x5B7', '\n', '\x87', '\r', '\x87', '\xE', '\x87', '\x5B8', '\x3', '\x87', 
-		'\a', '\x87', '\x5BC', '\n', '\x87', '\f', '\x87', '\xE', '\x87', '\x5BF', 
-		'\v', '\x87', '\x3', '\x87', '\a', '\x87', '\x5C2', '\n', '\x87', '\f', 
-		'\x87', '\xE', '\x87', '\x5C5', '\v', '\x87', '\x3', '\x87', '\x3', '\x87', 
-		'\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', 
-		'\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', 
-		'\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', 
-		'\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', 
-		'\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', 
-		'\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', 
-		'\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', 
-		'\x3', '\x87', '\x3', '\x87', '\a', '\x87', '\x5EE', '\n', '\x87', '\f', 
-		'\x87', '\xE', '\x87', '\x5F1', '\v', '\x87', '\x3', '\x87', '\x3', '\x87', 
-		'\x3', '\x87', '\x2', '\x2', '\x88', '\x2', '\x4', '\x6', '\b', '\n', 
-		'\f', '\xE', '\x10', '\x12', '\x14', '\x16', '\x18', '\x1A', '\x1C', '\x1E', 
-		' ', '\"', '$', '&', '(', '*', ',', '.', '\x30', '\x32', '\x34', '\x36', 
-		'\x38', ':', '<', '>', '@', '\x42', '\x44', '\x46', 'H', 'J', 'L', 'N', 
-		'P', 'R', 'T', 'V', 'X', 'Z', '\\', '^', '`', '\x62', '\x64', '\x66', 
-		'h', 'j', 'l', 'n', 'p', 'r', 't', 'v', 'x', 'z', '|', '~', '\x80', '\x82', 
-		'\x84', '\x86', '\x88', '\x8A', '\x8C', '\x8E', '\x90', '\x92', '\x94', 
-		'\x96', '\x98', '\x9A', '\x9C', '\x9E', '\xA0', '\xA2', '\xA4', '\xA6', 
-		'\xA8', '\xAA', '\xAC', '\xAE', '\xB0', '\xB2', '\xB4', '\xB6', '\xB8', 
-		'\xBA', '\xBC', '\xBE', '\xC0', '\xC2', '\xC4', '\xC6', '\xC8', '\xCA', 
-		'\xCC', '\xCE', '\xD0', '\xD2', '\xD4', '\xD6', '\xD8', '\xDA', '\xDC', 
-		'\xDE', '\xE0', '\xE2', '\xE4', '\xE6', '\xE8', '\xEA', '\xEC', '\xEE', 
-		'\xF0', '\xF2', '\xF4', '\xF6', '\xF8', '\xFA', '\xFC', '\xFE', '\x100', 
-		'\x102', '\x104', '\x106', '\x108', '\x10A', '\x10C', '\x2', '\x4', '\x4', 
-		'\x2', '\\', ']', '`', '\x62', '\x3', '\x2', '\\', ']', '\x2', '\x68A', 
-		'\x2', '\x10E', '\x3', '\x2', '\x2', '\x2', '\x4', '\x112', '\x3', '\x2', 
-		'\x2', '\x2', '\x6', '\x11A', '\x3', '\x2', '\x2', '\x2', '\b', '\x124', 
-		'\x3', '\x2', '\x2', '\x2', '\n', '\x12F', '\x3', '\x2', '\x2', '\x2', 
-		'\f', '\x13B', '\x3', '\x2', '\x2', '\x2', '\xE', '\x13F', '\x3', '\x2', 
-		'\x2', '\x2', '\x10', '\x142', '\x3', '\x2', '\x2', '\x2', '\x12', '\x145', 
-		'\x3', '\x2', '\x2', '\x2', '\x14', '\x148', '\x3', '\x2', '\x2', '\x2', 
-		'\x16', '\x14B', '\x3', '\x2', '\x2', '\x2', '\x18', '\x14E', '\x3', '\x2', 
-		'\x2', '\x2', '\x1A', '\x151', '\x3', '\x2', '\x2', '\x2', '\x1C', '\x154', 
-		'\x3', '\x2', '\x2', '\x2', '\x1E', '\x157', '\x3', '\x2', '\x2', '\x2', 
-		' ', '\x15A', '\x3', '\x2', '\x2', '\x2', '\"', '\x15D', '\x3', '\x2', 
-		'\x2', '\x2', '$', '\x160', '\x3', '\x2', '\x2', '\x2', '&', '\x163', 
-		'\x3', '\x2', '\x2', '\x2', '(', '\x166', '\x3', '\x2', '\x2', '\x2', 
-		'*', '\x169', '\x3', '\x2', '\x2', '\x2', ',', '\x16C', '\x3', '\x2', 
-		'\x2', '\x2', '.', '\x16F', '\x3', '\x2', '\x2', '\x2', '\x30', '\x172', 
-		'\x3', '\x2', '\x2', '\x2', '\x32', '\x175', '\x3', '\x2', '\x2', '\x2', 
-		'\x34', '\x178', '\x3', '\x2', '\x2', '\x2', '\x36', '\x17B', '\x3', '\x2', 
-		'\x2', '\x2', '\x38', '\x17E', '\x3', '\x2', '\x2', '\x2', ':', '\x181', 
-		'\x3', '\x2', '\x2', '\x2', '<', '\x184', '\x3', '\x2', '\x2', '\x2', 
-		'>', '\x187', '\x3', '\x2', '\x2', '\x2', '@', '\x18A', '\x3', '\x2', 
-		'\x2', '\x2', '\x42', '\x18D', '\x3', '\x2', '\x2', '\x2', '\x44', '\x190', 
-		'\x3', '\x2', '\x2', '\x2', '\x46', '\x193', '\x3', '\x2', '\x2', '\x2', 
-		'H', '\x196', '\x3', '\x2', '\x2', '\x2', 'J', '\x199', '\x3', '\x2', 
-		'\x2', '\x2', 'L', '\x19C', '\x3', '\x2', '\x2', '\x2', 'N', '\x19F', 
-		'\x3', '\x2', '\x2', '\x2', 'P', '\x1A2', '\x3', '\x2', '\x2', '\x2', 
-		'R', '\x1A5', '\x3', '\x2', '\x2', '\x2', 'T', '\x1A8', '\x3', '\x2', 
-		'\x2', '\x2', 'V', '\x1AB', '\x3', '\x2', '\x2', '\x2', 'X', '\x1AE', 
-		'\x3', '\x2', '\x2', '\x2', 'Z', '\x1B1', '\x3', '\x2', '\x2', '\x2', 
-		'\\', '\x1B4', '\x3', '\x2', '\x2', '\x2', '^', '\x1B7', '\x3', '\x2', 
-		'\x2', '\x2', '`', '\x1BA', '\x3', '\x2', '\x2', '\x2', '\x62', '\x1BD', 
-		'\x3', '\x2', '\x2', '\x2', '\x64', '\x1C2', '\x3', '\x2', '\x2', '\x2', 
-		'\x66', '\x1C5', '\x3', '\x2', '\x2', '\x2', 'h', '\x1C8', '\x3', '\x2', 
-		'\x2', '\x2', 'j', '\x1CB', '\x3', '\x2', '\x2', '\x2', 'l', '\x1CE', 
-		'\x3', '\x2', '\x2', '\x2', 'n', '\x1D7', '\x3', '\x2', '\x2', '\x2', 
-		'p', '\x1DD', '\x3', '\x2', '\x2', '\x2', 'r', '\x1E3', '\x3', '\x2', 
-		'\x2', '\x2', 't', '\x1EA', '\x3', '\x2', '\x2', '\x2', 'v', '\x1F1', 
-		'\x3', '\x2', '\x2', '\x2', 'x', '\x1F5', '\x3', '\x2', '\x2', '\x2', 
-		'z', '\x200', '\x3', '\x2', '\x2', '\x2', '|', '\x20B', '\x3', '\x2', 
-		'\x2', '\x2', '~', '\x214', '\x3', '\x2', '\x2', '\x2', '\x80', '\x21C', 
-		'\x3', '\x2', '\x2', '\x2', '\x82', '\x226', '\x3', '\x2', '\x2', '\x2', 
-		'\x84', '\x22C', '\x3', '\x2', '\x2', '\x2', '\x86', '\x232', '\x3', '\x2', 
-		'\x2', '\x2', '\x88', '\x238', '\x3', '\x2', '\x2', '\x2', '\x8A', '\x23F', 
-		'\x3', '\x2', '\x2', '\x2', '\x8C', '\x245', '\x3', '\x2', '\x2', '\x2', 
-		'\x8E', '\x24D', '\x3', '\x2', '\x2', '\x2', '\x90', '\x254', '\x3', '\x2', 
-		'\x2', '\x2', '\x92', '\x25A', '\x3', '\x2', '\x2', '\x2', '\x94', '\x264', 
-		'\x3', '\x2', '\x2', '\x2', '\x96', '\x269', '\x3', '\x2', '\x2', '\x2', 
-		'\x98', '\x26F', '\x3', '\x2', '\x2', '\x2', '\x9A', '\x275', '\x3', '\x2', 
-		'\x2', '\x2', '\x9C', '\x27B', '\x3', '\x2', '\x2', '\x2', '\x9E', '\x281', 
-		'\x3', '\x2', '\x2', '\x2', '\xA0', '\x287', '\x3', '\x2', '\x2', '\x2', 
-		'\xA2', '\x28D', '\x3', '\x2', '\x2', '\x2', '\xA4', '\x293', '\x3', '\x2', 
-		'\x2', '\x2', '\xA6', '\x299', '\x3', '\x2', '\x2', '\x2', '\xA8', '\x29D', 
-		'\x3', '\x2', '\x2', '\x2', '\xAA', '\x2A6', '\x3', '\x2', '\x2', '\x2', 
-		'\xAC', '\x2AF', '\x3', '\x2', '\x2', '\x2', '\xAE', '\x2B6', '\x3', '\x2', 
-		'\x2', '\x2', '\xB0', '\x2BC', '\x3', '\x2', '\x2', '\x2', '\xB2', '\x2C5', 
-		'\x3', '\x2', '\x2', '\x2', '\xB4', '\x2CB', '\x3', '\x2', '\x2', '\x2', 
-		'\xB6', '\x2D1', '\x3', '\x2', '\x2', '\x2', '\xB8', '\x2DA', '\x3', '\x2', 
-		'\x2', '\x2', '\xBA', '\x2E8', '\x3', '\x2', '\x2', '\x2', '\xBC', '\x2EC', 
-		'\x3', '\x2', '\x2', '\x2', '\xBE', '\x2FE', '\x3', '\x2', '\x2', '\x2', 
-		'\xC0', '\x310', '\x3', '\x2', '\x2', '\x2', '\xC2', '\x322', '\x3', '\x2', 
-		'\x2', '\x2', '\xC4', '\x334', '\x3', '\x2', '\x2', '\x2', '\xC6', '\x346', 
-		'\x3', '\x2', '\x2', '\x2', '\xC8', '\x358', '\x3', '\x2', '\x2', '\x2', 
-		'\xCA', '\x36A', '\x3', '\x2', '\x2', '\x2', '\xCC', '\x37C', '\x3', '\x2', 
-		'\x2', '\x2', '\xCE', '\x38E', '\x3', '\x2', '\x2', '\x2', '\xD0', '\x3A0', 
-		'\x3', '\x2', '\x2', '\x2', '\xD2', '\x3B2', '\x3', '\x2', '\x2', '\x2', 
-		'\xD4', '\x3C4', '\x3', '\x2', '\x2', '\x2', '\xD6', '\x3D6', '\x3', '\x2', 
-		'\x2', '\x2', '\xD8', '\x3E8', '\x3', '\x2', '\x2', '\x2', '\xDA', '\x3FA', 
-		'\x3', '\x2', '\x2', '\x2', '\xDC', '\x40C', '\x3', '\x2', '\x2', '\x2', 
-		'\xDE', '\x41E', '\x3', '\x2', '\x2', '\x2', '\xE0', '\x430', '\x3', '\x2', 
-		'\x2', '\x2', '\xE2', '\x442', '\x3', '\x2', '\x2', '\x2', '\xE4', '\x454', 
-		'\x3', '\x2', '\x2', '\x2', '\xE6', '\x466', '\x3', '\x2', '\x2', '\x2', 
-		'\xE8', '\x478', '\x3', '\x2', '\x2', '\x2', '\xEA', '\x48A', '\x3', '\x2', 
-		'\x2', '\x2', '\xEC', '\x49C', '\x3', '\x2', '\x2', '\x2', '\xEE', '\x4AE', 
-		'\x3', '\x2', '\x2', '\x2', '\xF0', '\x4C0', '\x3', '\x2', '\x2', '\x2', 
-		'\xF2', '\x4D2', '\x3', '\x2', '\x2', '\x2', '\xF4', '\x4E4', '\x3', '\x2', 
-		'\x2', '\x2', '\xF6', '\x4F6', '\x3', '\x2', '\x2', '\x2', '\xF8', '\x508', 
-		'\x3', '\x2', '\x2', '\x2', '\xFA', '\x51A', '\x3', '\x2', '\x2', '\x2', 
-		'\xFC', '\x52C', '\x3', '\x2', '\x2', '\x2', '\xFE', '\x53E', '\x3', '\x2', 
-		'\x2', '\x2', '\x100', '\x550', '\x3', '\x2', '\x2', '\x2', '\x102', '\x562', 
-		'\x3', '\x2', '\x2', '\x2', '\x104', '\x574', '\x3', '\x2', '\x2', '\x2', 
-		'\x106', '\x586', '\x3', '\x2', '\x2', '\x2', '\x108', '\x598', '\x3', 
-		'\x2', '\x2', '\x2', '\x10A', '\x5AC', '\x3', '\x2', '\x2', '\x2', '\x10C', 
-		'\x5B1', '\x3', '\x2', '\x2', '\x2', '\x10E', '\x10F', '\a', '\x63', '\x2', 
-		'\x2', '\x10F', '\x110', '\a', '\x62', '\x2', '\x2', '\x110', '\x111', 
-		'\a', '\x63', '\x2', '\x2', '\x111', '\x3', '\x3', '\x2', '\x2', '\x2', 
-		'\x112', '\x114', '\a', '\x63', '\x2', '\x2', '\x113', '\x115', '\t', 
-		'\x2', '\x2', '\x2', '\x114', '\x113', '\x3', '\x2', '\x2', '\x2', '\x115', 
-		'\x116', '\x3', '\x2', '\x2', '\x2', '\x116', '\x114', '\x3', '\x2', '\x2', 
-		'\x2', '\x116', '\x117', '\x3', '\x2', '\x2', '\x2', '\x117', '\x118', 
-		'\x3', '\x2', '\x2', '\x2', '\x118', '\x119', '\a', '\x63', '\x2', '\x2', 
-		'\x119', '\x5', '\x3', '\x2', '\x2', '\x2', '\x11A', '\x122', '\a', '\x62', 
-		'\x2', '\x2', '\x11B', '\x11C', '\a', '^', '\x2', '\x2', '\x11C', '\x11F', 
-		'\a', '\x61', '\x2', '\x2', '\x11D', '\x11E', '\a', '`', '\x2', '\x2', 
-		'\x11E', '\x120', '\a', '\x61', '\x2', '\x2', '\x11F', '\x11D', '\x3', 
-		'\x2', '\x2', '\x2', '\x11F', '\x120', '\x3', '\x2', '\x2', '\x2', '\x120', 
-		'\x121', '\x3', '\x2', '\x2', '\x2', '\x121', '\x123', '\a', '_', '\x2', 
-		'\x2', '\x122', '\x11B', '\x3', '\x2', '\x2', '\x2', '\x122', '\x123', 
-		'\x3', '\x2', '\x2', '\x2', '\x123', '\a', '\x3', '\x2', '\x2', '\x2', 
-		'\x124', '\x125', '\a', '\x63', '\x2', '\x2', '\x125', '\x12A', '\x5', 
-		'\x6', '\x4', '\x2', '\x126', '\x127', '\a', '\\', '\x2', '\x2', '\x127', 
-		'\x129', '\x5', '\x6', '\x4', '\x2', '\x128', '\x126', '\x3', '\x2', '\x2', 
-		'\x2', '\x129', '\x12C', '\x3', '\x2', '\x2', '\x2', '\x12A', '\x128', 
-		'\x3', '\x2', '\x2', '\x2', '\x12A', '\x12B', '\x3', '\x2', '\x2', '\x2', 
-		'\x12B', '\x12D', '\x3', '\x2', '\x2', '\x2', '\x12C', '\x12A', '\x3', 
-		'\x2', '\x2', '\x2', '\x12D', '\x12E', '\a', '\x63', '\x2', '\x2', '\x12E', 
-		'\t', '\x3', '\x2', '\x2', '\x2', '\x12F', '\x130', '\a', '\x63', '\x2', 
-		'\x2', '\x130', '\x135', '\x5', '\x6', '\x4', '\x2', '\x131', '\x132', 
-		'\t', '\x3', '\x2', '\x2', '\x132', '\x134', '\x5', '\x6', '\x4', '\x2', 
-		'\x133', '\x131', '\x3', '\x2', '\x2', '\x2', '\x134', '\x137', '\x3', 
-		'\x2', '\x2', '\x2', '\x135', '\x133', '\x3', '\x2', '\x2', '\x2', '\x135', 
-		'\x136', '\x3', '\x2', '\x2', '\x2', '\x136', '\x138', '\x3', '\x2', '\x2', 
-		'\x2', '\x137', '\x135', '\x3', '\x2', '\x2', '\x2', '\x138', '\x139', 
-		'\a', '\x63', '\x2', '\x2', '\x139', '\v', '\x3', '\x2', '\x2', '\x2', 
-		'\x13A', '\x13C', '\a', '`', '\x2', '\x2', '\x13B', '\x13A', '\x3', '\x2', 
-		'\x2', '\x2', '\x13B', '\x13C', '\x3', '\x2', '\x2', '\x2', '\x13C', '\x13D', 
-		'\x3', '\x2', '\x2', '\x2', '\x13D', '\x13E', '\a', '\x61', '\x2', '\x2', 
-		'\x13E', '\r', '\x3', '\x2', '\x2', '\x2', '\x13F', '\x140', '\a', '+', 
-		'\x2', '\x2', '\x140', '\x141', '\x5', '\x2', '\x2', '\x2', '\x141', '\xF', 
-		'\x3', '\x2', '\x2', '\x2', '\x142', '\x143', '\a', ',', '\x2', '\x2', 
-		'\x143', '\x144', '\x5', '\x4', '\x3', '\x2', '\x144', '\x11', '\x3', 
-		'\x2', '\x2', '\x2', '\x145', '\x146', '\a', '-', '\x2', '\x2', '\x146', 
-		'\x147', '\x5', '\n', '\x6', '\x2', '\x147', '\x13', '\x3', '\x2', '\x2', 
-		'\x2', '\x148', '\x149', '\a', '.', '\x2', '\x2', '\x149', '\x14A', '\x5', 
-		'\n', '\x6', '\x2', '\x14A', '\x15', '\x3', '\x2', '\x2', '\x2', '\x14B', 
-		'\x14C', '\a', '/', '\x2', '\x2', '\x14C', '\x14D', '\x5', '\f', '\a', 
-		'\x2', '\x14D', '\x17', '\x3', '\x2', '\x2', '\x2', '\x14E', '\x14F', 
-		'\a', '\x30', '\x2', '\x2', '\x14F', '\x150', '\x5', '\f', '\a', '\x2', 
-		'\x150', '\x19', '\x3', '\x2', '\x2', '\x2', '\x151', '\x152', '\a', '\x31', 
-		'\x2', '\x2', '\x152', '\x153', '\x5', '\f', '\a', '\x2', '\x153', '\x1B', 
-		'\x3', '\x2', '\x2', '\x2', '\x154', '\x155', '\a', '\x32', '\x2', '\x2', 
-		'\x155', '\x156', '\x5', '\f', '\a', '\x2', '\x156', '\x1D', '\x3', '\x2', 
-		'\x2', '\x2', '\x157', '\x158', '\a', '\x33', '\x2', '\x2', '\x158', '\x159', 
-		'\x5', '\f', '\a', '\x2', '\x159', '\x1F', '\x3', '\x2', '\x2', '\x2', 
-		'\x15A', '\x15B', '\a', '\x34', '\x2', '\x2', '\x15B', '\x15C', '\x5', 
-		'\b', '\x5', '\x2', '\x15C', '!', '\x3', '\x2', '\x2', '\x2', '\x15D', 
-		'\x15E', '\a', '\x35', '\x2', '\x2', '\x15E', '\x15F', '\x5', '\f', '\a', 
-		'\x2', '\x15F', '#', '\x3', '\x2', '\x2', '\x2', '\x160', '\x161', '\a', 
-		'\x36', '\x2', '\x2', '\x161', '\x162', '\x5', '\f', '\a', '\x2', '\x162', 
-		'%', '\x3', '\x2', '\x2', '\x2', '\x163', '\x164', '\a', '\x37', '\x2', 
-		'\x2', '\x164', '\x165', '\x5', '\f', '\a', '\x2', '\x165', '\'', '\x3', 
-		'\x2', '\x2', '\x2', '\x166', '\x167', '\a', '\x38', '\x2', '\x2', '\x167', 
-		'\x168', '\x5', '\x4', '\x3', '\x2', '\x168', ')', '\x3', '\x2', '\x2', 
-		'\x2', '\x169', '\x16A', '\a', '\x39', '\x2', '\x2', '\x16A', '\x16B', 
-		'\x5', '\b', '\x5', '\x2', '\x16B', '+', '\x3', '\x2', '\x2', '\x2', '\x16C', 
-		'\x16D', '\a', ':', '\x2', '\x2', '\x16D', '\x16E', '\x5', '\b', '\x5', 
-		'\x2', '\x16E', '-', '\x3', '\x2', '\x2', '\x2', '\x16F', '\x170', '\a', 
-		';', '\x2', '\x2', '\x170', '\x171', '\x5', '\b', '\x5', '\x2', '\x171', 
-		'/', '\x3', '\x2', '\x2', '\x2', '\x172', '\x173', '\a', '<', '\x2', '\x2', 
-		'\x173', '\x174', '\x5', '\f', '\a', '\x2', '\x174', '\x31', '\x3', '\x2', 
-		'\x2', '\x2', '\x175', '\x176', '\a', '=', '\x2', '\x2', '\x176', '\x177', 
-		'\x5', '\f', '\a', '\x2', '\x177', '\x33', '\x3', '\x2', '\x2', '\x2', 
-		'\x178', '\x179', '\a', '>', '\x2', '\x2', '\x179', '\x17A', '\x5', '\f', 
-		'\a', '\x2', '\x17A', '\x35', '\x3', '\x2', '\x2', '\x2', '\x17B', '\x17C', 
-		'\a', '?', '\x2', '\x2', '\x17C', '\x17D', '\x5', '\f', '\a', '\x2', '\x17D', 
-		'\x37', '\x3', '\x2', '\x2', '\x2', '\x17E', '\x17F', '\a', '@', '\x2', 
-		'\x2', '\x17F', '\x180', '\x5', '\n', '\x6', '\x2', '\x180', '\x39', '\x3', 
-		'\x2', '\x2', '\x2', '\x181', '\x182', '\a', '\x41', '\x2', '\x2', '\x182', 
-		'\x183', '\x5', '\n', '\x6', '\x2', '\x183', ';', '\x3', '\x2', '\x2', 
-		'\x2', '\x184', '\x185', '\a', '\x42', '\x2', '\x2', '\x185', '\x186', 
-		'\x5', '\x4', '\x3', '\x2', '\x186', '=', '\x3', '\x2', '\x2', '\x2', 
-		'\x187', '\x188', '\a', '\x43', '\x2', '\x2', '\x188', '\x189', '\x5', 
-		'\x4', '\x3', '\x2', '\x189', '?', '\x3', '\x2', '\x2', '\x2', '\x18A', 
-		'\x18B', '\a', '\x44', '\x2', '\x2', '\x18B', '\x18C', '\x5', '\b', '\x5', 
-		'\x2', '\x18C', '\x41', '\x3', '\x2', '\x2', '\x2', '\x18D', '\x18E', 
-		'\a', '\x45', '\x2', '\x2', '\x18E', '\x18F', '\x5', '\b', '\x5', '\x2', 
-		'\x18F', '\x43', '\x3', '\x2', '\x2', '\x2', '\x190', '\x191', '\a', '\x46', 
-		'\x2', '\x2', '\x191', '\x192', '\x5', '\b', '\x5', '\x2', '\x192', '\x45', 
-		'\x3', '\x2', '\x2', '\x2', '\x193', '\x194', '\a', 'G', '\x2', '\x2', 
-		'\x194', '\x195', '\x5', '\b', '\x5', '\x2', '\x195', 'G', '\x3', '\x2', 
-		'\x2', '\x2', '\x196', '\x197', '\a', 'H', '\x2', '\x2', '\x197', '\x198', 
-		'\x5', '\b', '\x5', '\x2', '\x198', 'I', '\x3', '\x2', '\x2', '\x2', '\x199', 
-		'\x19A', '\a', 'I', '\x2', '\x2', '\x19A', '\x19B', '\x5', '\n', '\x6', 
-		'\x2', '\x19B', 'K', '\x3', '\x2', '\x2', '\x2', '\x19C', '\x19D', '\a', 
-		'I', '\x2', '\x2', '\x19D', '\x19E', '\x5', '\b', '\x5', '\x2', '\x19E', 
-		'M', '\x3', '\x2', '\x2', '\x2', '\x19F', '\x1A0', '\a', 'J', '\x2', '\x2', 
-		'\x1A0', '\x1A1', '\x5', '\b', '\x5', '\x2', '\x1A1', 'O', '\x3', '\x2', 
-		'\x2', '\x2', '\x1A2', '\x1A3', '\a', 'K', '\x2', '\x2', '\x1A3', '\x1A4', 
-		'\x5', '\b', '\x5', '\x2', '\x1A4', 'Q', '\x3', '\x2', '\x2', '\x2', '\x1A5', 
-		'\x1A6', '\a', 'L', '\x2', '\x2', '\x1A6', '\x1A7', '\x5', '\b', '\x5', 
-		'\x2', '\x1A7', 'S', '\x3', '\x2', '\x2', '\x2', '\x1A8', '\x1A9', '\a', 
-		'M', '\x2', '\x2', '\x1A9', '\x1AA', '\x5', '\b', '\x5', '\x2', '\x1AA', 
-		'U', '\x3', '\x2', '\x2', '\x2', '\x1AB', '\x1AC', '\a', 'N', '\x2', '\x2', 
-		'\x1AC', '\x1AD', '\x5', '\b', '\x5', '\x2', '\x1AD', 'W', '\x3', '\x2', 
-		'\x2', '\x2', '\x1AE', '\x1AF', '\a', 'O', '\x2', '\x2', '\x1AF', '\x1B0', 
-		'\x5', '\b', '\x5', '\x2', '\x1B0', 'Y', '\x3', '\x2', '\x2', '\x2', '\x1B1', 
-		'\x1B2', '\a', 'P', '\x2', '\x2', '\x1B2', '\x1B3', '\x5', '\n', '\x6', 
-		'\x2', '\x1B3', '[', '\x3', '\x2', '\x2', '\x2', '\x1B4', '\x1B5', '\a', 
-		'Q', '\x2', '\x2', '\x1B5', '\x1B6', '\x5', '\n', '\x6', '\x2', '\x1B6', 
-		']', '\x3', '\x2', '\x2', '\x2', '\x1B7', '\x1B8', '\a', 'R', '\x2', '\x2', 
-		'\x1B8', '\x1B9', '\x5', '\f', '\a', '\x2', '\x1B9', '_', '\x3', '\x2', 
-		'\x2', '\x2', '\x1BA', '\x1BB', '\a', 'S', '\x2', '\x2', '\x1BB', '\x1BC', 
-		'\x5', '\b', '\x5', '\x2', '\x1BC', '\x61', '\x3', '\x2', '\x2', '\x2', 
-		'\x1BD', '\x1C0', '\a', 'T', '\x2', '\x2', '\x1BE', '\x1C1', '\x5', '\f', 
-		'\a', '\x2', '\x1BF', '\x1C1', '\x5', '\x4', '\x3', '\x2', '\x1C0', '\x1BE', 
-		'\x3', '\x2', '\x2', '\x2', '\x1C0', '\x1BF', '\x3', '\x2', '\x2', '\x2', 
-		'\x1C1', '\x63', '\x3', '\x2', '\x2', '\x2', '\x1C2', '\x1C3', '\a', 'U', 
-		'\x2', '\x2', '\x1C3', '\x1C4', '\x5', '\f', '\a', '\x2', '\x1C4', '\x65', 
-		'\x3', '\x2', '\x2', '\x2', '\x1C5', '\x1C6', '\a', 'V', '\x2', '\x2', 
-		'\x1C6', '\x1C7', '\x5', '\n', '\x6', '\x2', '\x1C7', 'g', '\x3', '\x2', 
-		'\x2', '\x2', '\x1C8', '\x1C9', '\a', 'W', '\x2', '\x2', '\x1C9', '\x1CA', 
-		'\x5', '\f', '\a', '\x2', '\x1CA', 'i', '\x3', '\x2', '\x2', '\x2', '\x1CB', 
-		'\x1CC', '\a', 'X', '\x2', '\x2', '\x1CC', '\x1CD', '\x5', '\f', '\a', 
-		'\x2', '\x1CD', 'k', '\x3', '\x2', '\x2', '\x2', '\x1CE', '\x1CF', '\a', 
-		'Y', '\x2', '\x2', '\x1CF', '\x1D0', '\x5', '\f', '\a', '\x2', '\x1D0', 
-		'm', '\x3', '\x2', '\x2', '\x2', '\x1D1', '\x1D8', '\x5', '\xE', '\b', 
-		'\x2', '\x1D2', '\x1D8', '\x5', '\x16', '\f', '\x2', '\x1D3', '\x1D8', 
-		'\x5', '\x18', '\r', '\x2', '\x1D4', '\x1D8', '\x5', '\x1A', '\xE', '\x2', 
-		'\x1D5', '\x1D8', '\x5', '\x1C', '\xF', '\x2', '\x1D6', '\x1D8', '\x5', 
-		'\x1E', '\x10', '\x2', '\x1D7', '\x1D1', '\x3', '\x2', '\x2', '\x2', '\x1D7', 
-		'\x1D2', '\x3', '\x2', '\x2', '\x2', '\x1D7', '\x1D3', '\x3', '\x2', '\x2', 
-		'\x2', '\x1D7', '\x1D4', '\x3', '\x2', '\x2', '\x2', '\x1D7', '\x1D5', 
-		'\x3', '\x2', '\x2', '\x2', '\x1D7', '\x1D6', '\x3', '\x2', '\x2', '\x2', 
-		'\x1D8', '\x1D9', '\x3', '\x2', '\x2', '\x2', '\x1D9', '\x1D7', '\x3', 
-		'\x2', '\x2', '\x2', '\x1D9', '\x1DA', '\x3', '\x2', '\x2', '\x2', '\x1DA', 
-		'o', '\x3', '\x2', '\x2', '\x2', '\x1DB', '\x1DE', '\x5', '\xE', '\b', 
-		'\x2', '\x1DC', '\x1DE', '\x5', ' ', '\x11', '\x2', '\x1DD', '\x1DB', 
-		'\x3', '\x2', '\x2', '\x2', '\x1DD', '\x1DC', '\x3', '\x2', '\x2', '\x2', 
-		'\x1DE', '\x1DF', '\x3', '\x2', '\x2', '\x2', '\x1DF', '\x1DD', '\x3', 
-		'\x2', '\x2', '\x2', '\x1DF', '\x1E0', '\x3', '\x2', '\x2', '\x2', '\x1E0', 
-		'q', '\x3', '\x2', '\x2', '\x2', '\x1E1', '\x1E4', '\x5', '\xE', '\b', 
-		'\x2', '\x1E2', '\x1E4', '\x5', '\"', '\x12', '\x2', '\x1E3', '\x1E1', 
-		'\x3', '\x2', '\x2', '\x2', '\x1E3', '\x1E2', '\x3', '\x2', '\x2', '\x2', 
-		'\x1E4', '\x1E5', '\x3', '\x2', '\x2', '\x2', '\x1E5', '\x1E3', '\x3', 
-		'\x2', '\x2', '\x2', '\x1E5', '\x1E6', '\x3', '\x2', '\x2', '\x2', '\x1E6', 
-		's', '\x3', '\x2', '\x2', '\x2', '\x1E7', '\x1EB', '\x5', '\xE', '\b', 
-		'\x2', '\x1E8', '\x1EB', '\x5', '&', '\x14', '\x2', '\x1E9', '\x1EB', 
-		'\x5', '$', '\x13', '\x2', '\x1EA', '\x1E7', '\x3', '\x2', '\x2', '\x2', 
-		'\x1EA', '\x1E8', '\x3', '\x2', '\x2', '\x2', '\x1EA', '\x1E9', '\x3', 
-		'\x2', '\x2', '\x2', '\x1EB', '\x1EC', '\x3', '\x2', '\x2', '\x2', '\x1EC', 
-		'\x1EA', '\x3', '\x2', '\x2', '\x2', '\x1EC', '\x1ED', '\x3', '\x2', '\x2', 
-		'\x2', '\x1ED', 'u', '\x3', '\x2', '\x2', '\x2', '\x1EE', '\x1F2', '\x5', 
-		'\xE', '\b', '\x2', '\x1EF', '\x1F2', '\x5', '\x10', '\t', '\x2', '\x1F0', 
-		'\x1F2', '\x5', '\x64', '\x33', '\x2', '\x1F1', '\x1EE', '\x3', '\x2', 
-		'\x2', '\x2', '\x1F1', '\x1EF', '\x3', '\x2', '\x2', '\x2', '\x1F1', '\x1F0', 
-		'\x3', '\x2', '\x2', '\x2', '\x1F2', '\x1F3', '\x3', '\x2', '\x2', '\x2', 
-		'\x1F3', '\x1F1', '\x3', '\x2', '\x2', '\x2', '\x1F3', '\x1F4', '\x3', 
-		'\x2', '\x2', '\x2', '\x1F4', 'w', '\x3', '\x2', '\x2', '\x2', '\x1F5', 
-		'\x1F9', '\x5', '\xE', '\b', '\x2', '\x1F6', '\x1F8', '\x5', '\x38', '\x1D', 
-		'\x2', '\x1F7', '\x1F6', '\x3', '\x2', '\x2', '\x2', '\x1F8', '\x1FB', 
-		'\x3', '\x2', '\x2', '\x2', '\x1F9', '\x1F7', '\x3', '\x2', '\x2', '\x2', 
-		'\x1F9', '\x1FA', '\x3', '\x2', '\x2', '\x2', '\x1FA', 'y', '\x3', '\x2', 
-		'\x2', '\x2', '\x1FB', '\x1F9', '\x3', '\x2', '\x2', '\x2', '\x1FC', '\x201', 
-		'\x5', '\xE', '\b', '\x2', '\x1FD', '\x201', '\x5', '(', '\x15', '\x2', 
-		'\x1FE', '\x201', '\x5', '\x12', '\n', '\x2', '\x1FF', '\x201', '\x5', 
-		'*', '\x16', '\x2', '\x200', '\x1FC', '\x3', '\x2', '\x2', '\x2', '\x200', 
-		'\x1FD', '\x3', '\x2', '\x2', '\x2', '\x200', '\x1FE', '\x3', '\x2', '\x2', 
-		'\x2', '\x200', '\x1FF', '\x3', '\x2', '\x2', '\x2', '\x201', '\x202', 
-		'\x3', '\x2', '\x2', '\x2', '\x202', '\x200', '\x3', '\x2', '\x2', '\x2', 
-		'\x202', '\x203', '\x3', '\x2', '\x2', '\x2', '\x203', '{', '\x3', '\x2', 
-		'\x2', '\x2', '\x204', '\x20C', '\x5', '\xE', '\b', '\x2', '\x205', '\x20C', 
-		'\x5', '\x30', '\x19', '\x2', '\x206', '\x20C', '\x5', '\x32', '\x1A', 
-		'\x2', '\x207', '\x20C', '\x5', '\x34', '\x1B', '\x2', '\x208', '\x20C', 
-		'\x5', '\x36', '\x1C', '\x2', '\x209', '\x20C', '\x5', ',', '\x17', '\x2', 
-		'\x20A', '\x20C', '\x5', '.', '\x18', '\x2', '\x20B', '\x204', '\x3', 
-		'\x2', '\x2', '\x2', '\x20B', '\x205', '\x3', '\x2', '\x2', '\x2', '\x20B', 
-		'\x206', '\x3', '\x2', '\x2', '\x2', '\x20B', '\x207', '\x3', '\x2', '\x2', 
-		'\x2', '\x20B', '\x208', '\x3', '\x2', '\x2', '\x2', '\x20B', '\x209', 
-		'\x3', '\x2', '\x2', '\x2', '\x20B', '\x20A', '\x3', '\x2', '\x2', '\x2', 
-		'\x20C', '\x20D', '\x3', '\x2', '\x2', '\x2', '\x20D', '\x20B', '\x3', 
-		'\x2', '\x2', '\x2', '\x20D', '\x20E', '\x3', '\x2', '\x2', '\x2', '\x20E', 
-		'}', '\x3', '\x2', '\x2', '\x2', '\x20F', '\x215', '\x5', '\xE', '\b', 
-		'\x2', '\x210', '\x215', '\x5', '(', '\x15', '\x2', '\x211', '\x215', 
-		'\x5', '\x12', '\n', '\x2', '\x212', '\x215', '\x5', '*', '\x16', '\x2', 
-		'\x213', '\x215', '\x5', '\x38', '\x1D', '\x2', '\x214', '\x20F', '\x3', 
-		'\x2', '\x2', '\x2', '\x214', '\x210', '\x3', '\x2', '\x2', '\x2', '\x214', 
-		'\x211', '\x3', '\x2', '\x2', '\x2', '\x214', '\x212', '\x3', '\x2', '\x2', 
-		'\x2', '\x214', '\x213', '\x3', '\x2', '\x2', '\x2', '\x215', '\x216', 
-		'\x3', '\x2', '\x2', '\x2', '\x216', '\x214', '\x3', '\x2', '\x2', '\x2', 
-		'\x216', '\x217', '\x3', '\x2', '\x2', '\x2', '\x217', '\x7F', '\x3', 
-		'\x2', '\x2', '\x2', '\x218', '\x21D', '\x5', '\xE', '\b', '\x2', '\x219', 
-		'\x21D', '\x5', '\x12', '\n', '\x2', '\x21A', '\x21D', '\x5', '\x38', 
-		'\x1D', '\x2', '\x21B', '\x21D', '\x5', '\x14', '\v', '\x2', '\x21C', 
-		'\x218', '\x3', '\x2', '\x2', '\x2', '\x21C', '\x219', '\x3', '\x2', '\x2', 
-		'\x2', '\x21C', '\x21A', '\x3', '\x2', '\x2', '\x2', '\x21C', '\x21B', 
-		'\x3', '\x2', '\x2', '\x2', '\x21D', '\x21E', '\x3', '\x2', '\x2', '\x2', 
-		'\x21E', '\x21C', '\x3', '\x2', '\x2', '\x2', '\x21E', '\x21F', '\x3', 
-		'\x2', '\x2', '\x2', '\x21F', '\x81', '\x3', '\x2', '\x2', '\x2', '\x220', 
-		'\x227', '\x5', '\xE', '\b', '\x2', '\x221', '\x227', '\x5', '\x12', '\n', 
-		'\x2', '\x222', '\x227', '\x5', '\x38', '\x1D', '\x2', '\x223', '\x227', 
-		'\x5', ':', '\x1E', '\x2', '\x224', '\x227', '\x5', '\x14', '\v', '\x2', 
-		'\x225', '\x227', '\a', '[', '\x2', '\x2', '\x226', '\x220', '\x3', '\x2', 
-		'\x2', '\x2', '\x226', '\x221', '\x3', '\x2', '\x2', '\x2', '\x226', '\x222', 
-		'\x3', '\x2', '\x2', '\x2', '\x226', '\x223', '\x3', '\x2', '\x2', '\x2', 
-		'\x226', '\x224', '\x3', '\x2', '\x2', '\x2', '\x226', '\x225', '\x3', 
-		'\x2', '\x2', '\x2', '\x227', '\x228', '\x3', '\x2', '\x2', '\x2', '\x228', 
-		'\x226', '\x3', '\x2', '\x2', '\x2', '\x228', '\x229', '\x3', '\x2', '\x2', 
-		'\x2', '\x229', '\x83', '\x3', '\x2', '\x2', '\x2', '\x22A', '\x22D', 
-		'\x5', '\xE', '\b', '\x2', '\x22B', '\x22D', '\x5', '<', '\x1F', '\x2', 
-		'\x22C', '\x22A', '\x3', '\x2', '\x2', '\x2', '\x22C', '\x22B', '\x3', 
-		'\x2', '\x2', '\x2', '\x22D', '\x22E', '\x3', '\x2', '\x2', '\x2', '\x22E', 
-		'\x22C', '\x3', '\x2', '\x2', '\x2', '\x22E', '\x22F', '\x3', '\x2', '\x2', 
-		'\x2', '\x22F', '\x85', '\x3', '\x2', '\x2', '\x2', '\x230', '\x233', 
-		'\x5', '>', ' ', '\x2', '\x231', '\x233', '\x5', '@', '!', '\x2', '\x232', 
-		'\x230', '\x3', '\x2', '\x2', '\x2', '\x232', '\x231', '\x3', '\x2', '\x2', 
-		'\x2', '\x233', '\x234', '\x3', '\x2', '\x2', '\x2', '\x234', '\x232', 
-		'\x3', '\x2', '\x2', '\x2', '\x234', '\x235', '\x3', '\x2', '\x2', '\x2', 
-		'\x235', '\x87', '\x3', '\x2', '\x2', '\x2', '\x236', '\x239', '\x5', 
-		'\xE', '\b', '\x2', '\x237', '\x239', '\x5', '\x38', '\x1D', '\x2', '\x238', 
-		'\x236', '\x3', '\x2', '\x2', '\x2', '\x238', '\x237', '\x3', '\x2', '\x2', 
-		'\x2', '\x239', '\x23A', '\x3', '\x2', '\x2', '\x2', '\x23A', '\x238', 
-		'\x3', '\x2', '\x2', '\x2', '\x23A', '\x23B', '\x3', '\x2', '\x2', '\x2', 
-		'\x23B', '\x89', '\x3', '\x2', '\x2', '\x2', '\x23C', '\x240', '\x5', 
-		'\xE', '\b', '\x2', '\x23D', '\x240', '\x5', '\x42', '\"', '\x2', '\x23E', 
-		'\x240', '\x5', '\x44', '#', '\x2', '\x23F', '\x23C', '\x3', '\x2', '\x2', 
-		'\x2', '\x23F', '\x23D', '\x3', '\x2', '\x2', '\x2', '\x23F', '\x23E', 
-		'\x3', '\x2', '\x2', '\x2', '\x240', '\x241', '\x3', '\x2', '\x2', '\x2', 
-		'\x241', '\x23F', '\x3', '\x2', '\x2', '\x2', '\x241', '\x242', '\x3', 
-		'\x2', '\x2', '\x2', '\x242', '\x8B', '\x3', '\x2', '\x2', '\x2', '\x243', 
-		'\x246', '\x5', '\xE', '\b', '\x2', '\x244', '\x246', '\x5', 'L', '\'', 
-		'\x2', '\x245', '\x243', '\x3', '\x2', '\x2', '\x2', '\x245', '\x244', 
-		'\x3', '\x2', '\x2', '\x2', '\x246', '\x247', '\x3', '\x2', '\x2', '\x2', 
-		'\x247', '\x245', '\x3', '\x2', '\x2', '\x2', '\x247', '\x248', '\x3', 
-		'\x2', '\x2', '\x2', '\x248', '\x8D', '\x3', '\x2', '\x2', '\x2', '\x249', 
-		'\x24E', '\x5', '\xE', '\b', '\x2', '\x24A', '\x24E', '\x5', 'J', '&', 
-		'\x2', '\x24B', '\x24E', '\x5', '\x12', '\n', '\x2', '\x24C', '\x24E', 
-		'\x5', '^', '\x30', '\x2', '\x24D', '\x249', '\x3', '\x2', '\x2', '\x2', 
-		'\x24D', '\x24A', '\x3', '\x2', '\x2', '\x2', '\x24D', '\x24B', '\x3', 
-		'\x2', '\x2', '\x2', '\x24D', '\x24C', '\x3', '\x2', '\x2', '\x2', '\x24E', 
-		'\x24F', '\x3', '\x2', '\x2', '\x2', '\x24F', '\x24D', '\x3', '\x2', '\x2', 
-		'\x2', '\x24F', '\x250', '\x3', '\x2', '\x2', '\x2', '\x250', '\x8F', 
-		'\x3', '\x2', '\x2', '\x2', '\x251', '\x255', '\x5', '\xE', '\b', '\x2', 
-		'\x252', '\x255', '\x5', 'J', '&', '\x2', '\x253', '\x255', '\x5', 'N', 
-		'(', '\x2', '\x254', '\x251', '\x3', '\x2', '\x2', '\x2', '\x254', '\x252', 
-		'\x3', '\x2', '\x2', '\x2', '\x254', '\x253', '\x3', '\x2', '\x2', '\x2', 
-		'\x255', '\x256', '\x3', '\x2', '\x2', '\x2', '\x256', '\x254', '\x3', 
-		'\x2', '\x2', '\x2', '\x256', '\x257', '\x3', '\x2', '\x2', '\x2', '\x257', 
-		'\x91', '\x3', '\x2', '\x2', '\x2', '\x258', '\x25B', '\x5', '\xE', '\b', 
-		'\x2', '\x259', '\x25B', '\x5', 'J', '&', '\x2', '\x25A', '\x258', '\x3', 
-		'\x2', '\x2', '\x2', '\x25A', '\x259', '\x3', '\x2', '\x2', '\x2', '\x25B', 
-		'\x25C', '\x3', '\x2', '\x2', '\x2', '\x25C', '\x25A', '\x3', '\x2', '\x2', 
-		'\x2', '\x25C', '\x25D', '\x3', '\x2', '\x2', '\x2', '\x25D', '\x93', 
-		'\x3', '\x2', '\x2', '\x2', '\x25E', '\x265', '\x5', '\xE', '\b', '\x2', 
-		'\x25F', '\x265', '\x5', 'P', ')', '\x2', '\x260', '\x265', '\x5', 'R', 
-		'*', '\x2', '\x261', '\x265', '\x5', 'T', '+', '\x2', '\x262', '\x265', 
-		'\x5', 'V', ',', '\x2', '\x263', '\x265', '\x5', 'X', '-', '\x2', '\x264', 
-		'\x25E', '\x3', '\x2', '\x2', '\x2', '\x264', '\x25F', '\x3', '\x2', '\x2', 
-		'\x2', '\x264', '\x260', '\x3', '\x2', '\x2', '\x2', '\x264', '\x261', 
-		'\x3', '\x2', '\x2', '\x2', '\x264', '\x262', '\x3', '\x2', '\x2', '\x2', 
-		'\x264', '\x263', '\x3', '\x2', '\x2', '\x2', '\x265', '\x266', '\x3', 
-		'\x2', '\x2', '\x2', '\x266', '\x264', '\x3', '\x2', '\x2', '\x2', '\x266', 
-		'\x267', '\x3', '\x2', '\x2', '\x2', '\x267', '\x95', '\x3', '\x2', '\x2', 
-		'\x2', '\x268', '\x26A', '\x5', '\xE', '\b', '\x2', '\x269', '\x268', 
-		'\x3', '\x2', '\x2', '\x2', '\x26A', '\x26B', '\x3', '\x2', '\x2', '\x2', 
-		'\x26B', '\x269', '\x3', '\x2', '\x2', '\x2', '\x26B', '\x26C', '\x3', 
-		'\x2', '\x2', '\x2', '\x26C', '\x97', '\x3', '\x2', '\x2', '\x2', '\x26D', 
-		'\x270', '\x5', '\xE', '\b', '\x2', '\x26E', '\x270', '\x5', '\x12', '\n', 
-		'\x2', '\x26F', '\x26D', '\x3', '\x2', '\x2', '\x2', '\x26F', '\x26E', 
-		'\x3', '\x2', '\x2', '\x2', '\x270', '\x271', '\x3', '\x2', '\x2', '\x2', 
-		'\x271', '\x26F', '\x3', '\x2', '\x2', '\x2', '\x271', '\x272', '\x3', 
-		'\x2', '\x2', '\x2', '\x272', '\x99', '\x3', '\x2', '\x2', '\x2', '\x273', 
-		'\x276', '\x5', '\xE', '\b', '\x2', '\x274', '\x276', '\x5', '\x10', '\t', 
-		'\x2', '\x275', '\x273', '\x3', '\x2', '\x2', '\x2', '\x275', '\x274', 
-		'\x3', '\x2', '\x2', '\x2', '\x276', '\x277', '\x3', '\x2', '\x2', '\x2', 
-		'\x277', '\x275', '\x3', '\x2', '\x2', '\x2', '\x277', '\x278', '\x3', 
-		'\x2', '\x2', '\x2', '\x278', '\x9B', '\x3', '\x2', '\x2', '\x2', '\x279', 
-		'\x27C', '\x5', '\xE', '\b', '\x2', '\x27A', '\x27C', '\x5', '\x10', '\t', 
-		'\x2', '\x27B', '\x279', '\x3', '\x2', '\x2', '\x2', '\x27B', '\x27A', 
-		'\x3', '\x2', '\x2', '\x2', '\x27C', '\x27D', '\x3', '\x2', '\x2', '\x2', 
-		'\x27D', '\x27B', '\x3', '\x2', '\x2', '\x2', '\x27D', '\x27E', '\x3', 
-		'\x2', '\x2', '\x2', '\x27E', '\x9D', '\x3', '\x2', '\x2', '\x2', '\x27F', 
-		'\x282', '\x5', '\xE', '\b', '\x2', '\x280', '\x282', '\x5', '\x10', '\t', 
-		'\x2', '\x281', '\x27F', '\x3', '\x2', '\x2', '\x2', '\x281', '\x280', 
-		'\x3', '\x2', '\x2', '\x2', '\x282', '\x283', '\x3', '\x2', '\x2', '\x2', 
-		'\x283', '\x281', '\x3', '\x2', '\x2', '\x2', '\x283', '\x284', '\x3', 
-		'\x2', '\x2', '\x2', '\x284', '\x9F', '\x3', '\x2', '\x2', '\x2', '\x285', 
-		'\x288', '\x5', '\xE', '\b', '\x2', '\x286', '\x288', '\x5', '(', '\x15', 
-		'\x2', '\x287', '\x285', '\x3', '\x2', '\x2', '\x2', '\x287', '\x286', 
-		'\x3', '\x2', '\x2', '\x2', '\x288', '\x289', '\x3', '\x2', '\x2', '\x2', 
-		'\x289', '\x287', '\x3', '\x2', '\x2', '\x2', '\x289', '\x28A', '\x3', 
-		'\x2', '\x2', '\x2', '\x28A', '\xA1', '\x3', '\x2', '\x2', '\x2', '\x28B', 
-		'\x28E', '\x5', '\xE', '\b', '\x2', '\x28C', '\x28E', '\x5', '\x12', '\n', 
-		'\x2', '\x28D', '\x28B', '\x3', '\x2', '\x2', '\x2', '\x28D', '\x28C', 
-		'\x3', '\x2', '\x2', '\x2', '\x28E', '\x28F', '\x3', '\x2', '\x2', '\x2', 
-		'\x28F', '\x28D', '\x3', '\x2', '\x2', '\x2', '\x28F', '\x290', '\x3', 
-		'\x2', '\x2', '\x2', '\x290', '\xA3', '\x3', '\x2', '\x2', '\x2', '\x291', 
-		'\x294', '\x5', '\xE', '\b', '\x2', '\x292', '\x294', '\x5', '\x38', '\x1D', 
-		'\x2', '\x293', '\x291', '\x3', '\x2', '\x2', '\x2', '\x293', '\x292', 
-		'\x3', '\x2', '\x2', '\x2', '\x294', '\x295', '\x3', '\x2', '\x2', '\x2', 
-		'\x295', '\x293', '\x3', '\x2', '\x2', '\x2', '\x295', '\x296', '\x3', 
-		'\x2', '\x2', '\x2', '\x296', '\xA5', '\x3', '\x2', '\x2', '\x2', '\x297', 
-		'\x29A', '\x5', '\xE', '\b', '\x2', '\x298', '\x29A', '\x5', '\x38', '\x1D', 
-		'\x2', '\x299', '\x297', '\x3', '\x2', '\x2', '\x2', '\x299', '\x298', 
-		'\x3', '\x2', '\x2', '\x2', '\x29A', '\x29B', '\x3', '\x2', '\x2', '\x2', 
-		'\x29B', '\x299', '\x3', '\x2', '\x2', '\x2', '\x29B', '\x29C', '\x3', 
-		'\x2', '\x2', '\x2', '\x29C', '\xA7', '\x3', '\x2', '\x2', '\x2', '\x29D', 
-		'\x2A1', '\x5', '\xE', '\b', '\x2', '\x29E', '\x2A0', '\x5', '\x12', '\n', 
-		'\x2', '\x29F', '\x29E', '\x3', '\x2', '\x2', '\x2', '\x2A0', '\x2A3', 
-		'\x3', '\x2', '\x2', '\x2', '\x2A1', '\x29F', '\x3', '\x2', '\x2', '\x2', 
-		'\x2A1', '\x2A2', '\x3', '\x2', '\x2', '\x2', '\x2A2', '\xA9', '\x3', 
-		'\x2', '\x2', '\x2', '\x2A3', '\x2A1', '\x3', '\x2', '\x2', '\x2', '\x2A4', 
-		'\x2A7', '\x5', '>', ' ', '\x2', '\x2A5', '\x2A7', '\x5', '\x62', '\x32', 
-		'\x2', '\x2A6', '\x2A4', '\x3', '\x2', '\x2', '\x2', '\x2A6', '\x2A5', 
-		'\x3', '\x2', '\x2', '\x2', '\x2A7', '\x2A8', '\x3', '\x2', '\x2', '\x2', 
-		'\x2A8', '\x2A6', '\x3', '\x2', '\x2', '\x2', '\x2A8', '\x2A9', '\x3', 
-		'\x2', '\x2', '\x2', '\x2A9', '\xAB', '\x3', '\x2', '\x2', '\x2', '\x2AA', 
-		'\x2B0', '\x5', 'Z', '.', '\x2', '\x2AB', '\x2B0', '\x5', '\\', '/', '\x2', 
-		'\x2AC', '\x2B0', '\x5', '*', '\x16', '\x2', '\x2AD', '\x2B0', '\x5', 
-		'`', '\x31', '\x2', '\x2AE', '\x2B0', '\a', 'Z', '\x2', '\x2', '\x2AF', 
-		'\x2AA', '\x3', '\x2', '\x2', '\x2', '\x2AF', '\x2AB', '\x3', '\x2', '\x2', 
-		'\x2', '\x2AF', '\x2AC', '\x3', '\x2', '\x2', '\x2', '\x2AF', '\x2AD', 
-		'\x3', '\x2', '\x2', '\x2', '\x2AF', '\x2AE', '\x3', '\x2', '\x2', '\x2', 
-		'\x2B0', '\x2B1', '\x3', '\x2', '\x2', '\x2', '\x2B1', '\x2AF', '\x3', 
-		'\x2', '\x2', '\x2', '\x2B1', '\x2B2', '\x3', '\x2', '\x2', '\x2', '\x2B2', 
-		'\xAD', '\x3', '\x2', '\x2', '\x2', '\x2B3', '\x2B7', '\x5', '\xE', '\b', 
-		'\x2', '\x2B4', '\x2B7', '\x5', '\x12', '\n', '\x2', '\x2B5', '\x2B7', 
-		'\x5', '\x66', '\x34', '\x2', '\x2B6', '\x2B3', '\x3', '\x2', '\x2', '\x2', 
-		'\x2B6', '\x2B4', '\x3', '\x2', '\x2', '\x2', '\x2B6', '\x2B5', '\x3', 
-		'\x2', '\x2', '\x2', '\x2B7', '\x2B8', '\x3', '\x2', '\x2', '\x2', '\x2B8', 
-		'\x2B6', '\x3', '\x2', '\x2', '\x2', '\x2B8', '\x2B9', '\x3', '\x2', '\x2', 
-		'\x2', '\x2B9', '\xAF', '\x3', '\x2', '\x2', '\x2', '\x2BA', '\x2BD', 
-		'\x5', '\xE', '\b', '\x2', '\x2BB', '\x2BD', '\x5', '\x38', '\x1D', '\x2', 
-		'\x2BC', '\x2BA', '\x3', '\x2', '\x2', '\x2', '\x2BC', '\x2BB', '\x3', 
-		'\x2', '\x2', '\x2', '\x2BD', '\x2BE', '\x3', '\x2', '\x2', '\x2', '\x2BE', 
-		'\x2BC', '\x3', '\x2', '\x2', '\x2', '\x2BE', '\x2BF', '\x3', '\x2', '\x2', 
-		'\x2', '\x2BF', '\xB1', '\x3', '\x2', '\x2', '\x2', '\x2C0', '\x2C6', 
-		'\x5', '\xE', '\b', '\x2', '\x2C1', '\x2C6', '\x5', '\x42', '\"', '\x2', 
-		'\x2C2', '\x2C6', '\x5', '\x44', '#', '\x2', '\x2C3', '\x2C6', '\x5', 
-		'H', '%', '\x2', '\x2C4', '\x2C6', '\x5', '\x46', '$', '\x2', '\x2C5', 
-		'\x2C0', '\x3', '\x2', '\x2', '\x2', '\x2C5', '\x2C1', '\x3', '\x2', '\x2', 
-		'\x2', '\x2C5', '\x2C2', '\x3', '\x2', '\x2', '\x2', '\x2C5', '\x2C3', 
-		'\x3', '\x2', '\x2', '\x2', '\x2C5', '\x2C4', '\x3', '\x2', '\x2', '\x2', 
-		'\x2C6', '\x2C7', '\x3', '\x2', '\x2', '\x2', '\x2C7', '\x2C5', '\x3', 
-		'\x2', '\x2', '\x2', '\x2C7', '\x2C8', '\x3', '\x2', '\x2', '\x2', '\x2C8', 
-		'\xB3', '\x3', '\x2', '\x2', '\x2', '\x2C9', '\x2CC', '\x5', '\xE', '\b', 
-		'\x2', '\x2CA', '\x2CC', '\x5', '\x12', '\n', '\x2', '\x2CB', '\x2C9', 
-		'\x3', '\x2', '\x2', '\x2', '\x2CB', '\x2CA', '\x3', '\x2', '\x2', '\x2', 
-		'\x2CC', '\x2CD', '\x3', '\x2', '\x2', '\x2', '\x2CD', '\x2CB', '\x3', 
-		'\x2', '\x2', '\x2', '\x2CD', '\x2CE', '\x3', '\x2', '\x2', '\x2', '\x2CE', 
-		'\xB5', '\x3', '\x2', '\x2', '\x2', '\x2CF', '\x2D2', '\x5', '\xE', '\b', 
-		'\x2', '\x2D0', '\x2D2', '\x5', '>', ' ', '\x2', '\x2D1', '\x2CF', '\x3', 
-		'\x2', '\x2', '\x2', '\x2D1', '\x2D0', '\x3', '\x2', '\x2', '\x2', '\x2D2', 
-		'\x2D3', '\x3', '\x2', '\x2', '\x2', '\x2D3', '\x2D1', '\x3', '\x2', '\x2', 
-		'\x2', '\x2D3', '\x2D4', '\x3', '\x2', '\x2', '\x2', '\x2D4', '\xB7', 
-		'\x3', '\x2', '\x2', '\x2', '\x2D5', '\x2D9', '\x5', 'h', '\x35', '\x2', 
-		'\x2D6', '\x2D9', '\x5', 'j', '\x36', '\x2', '\x2D7', '\x2D9', '\x5', 
-		'l', '\x37', '\x2', '\x2D8', '\x2D5', '\x3', '\x2', '\x2', '\x2', '\x2D8', 
-		'\x2D6', '\x3', '\x2', '\x2', '\x2', '\x2D8', '\x2D7', '\x3', '\x2', '\x2', 
-		'\x2', '\x2D9', '\x2DC', '\x3', '\x2', '\x2', '\x2', '\x2DA', '\x2D8', 
-		'\x3', '\x2', '\x2', '\x2', '\x2DA', '\x2DB', '\x3', '\x2', '\x2', '\x2', 
-		'\x2DB', '\x2DD', '\x3', '\x2', '\x2', '\x2', '\x2DC', '\x2DA', '\x3', 
-		'\x2', '\x2', '\x2', '\x2DD', '\x2E3', '\x5', 'J', '&', '\x2', '\x2DE', 
-		'\x2E2', '\x5', 'h', '\x35', '\x2', '\x2DF', '\x2E2', '\x5', 'j', '\x36', 
-		'\x2', '\x2E0', '\x2E2', '\x5', 'l', '\x37', '\x2', '\x2E1', '\x2DE', 
-		'\x3', '\x2', '\x2', '\x2', '\x2E1', '\x2DF', '\x3', '\x2', '\x2', '\x2', 
-		'\x2E1', '\x2E0', '\x3', '\x2', '\x2', '\x2', '\x2E2', '\x2E5', '\x3', 
-		'\x2', '\x2', '\x2', '\x2E3', '\x2E1', '\x3', '\x2', '\x2', '\x2', '\x2E3', 
-		'\x2E4', '\x3', '\x2', '\x2', '\x2', '\x2E4', '\xB9', '\x3', '\x2', '\x2', 
-		'\x2', '\x2E5', '\x2E3', '\x3', '\x2', '\x2', '\x2', '\x2E6', '\x2E9', 
-		'\x5', '\xE', '\b', '\x2', '\x2E7', '\x2E9', '\x5', '\x10', '\t', '\x2', 
-		'\x2E8', '\x2E6', '\x3', '\x2', '\x2', '\x2', '\x2E8', '\x2E7', '\x3', 
-		'\x2', '\x2', '\x2', '\x2E9', '\x2EA', '\x3', '\x2', '\x2', '\x2', '\x2EA', 
-		'\x2E8', '\x3', '\x2', '\x2', '\x2', '\x2EA', '\x2EB', '\x3', '\x2', '\x2', 
-		'\x2', '\x2EB', '\xBB', '\x3', '\x2', '\x2', '\x2', '\x2EC', '\x2F5', 
-		'\a', '\x4', '\x2', '\x2', '\x2ED', '\x2EF', '\a', '\x64', '\x2', '\x2', 
-		'\x2EE', '\x2ED', '\x3', '\x2', '\x2', '\x2', '\x2EF', '\x2F0', '\x3', 
-		'\x2', '\x2', '\x2', '\x2F0', '\x2EE', '\x3', '\x2', '\x2', '\x2', '\x2F0', 
-		'\x2F1', '\x3', '\x2', '\x2', '\x2', '\x2F1', '\x2F2', '\x3', '\x2', '\x2', 
-		'\x2', '\x2F2', '\x2F4', '\x5', '\xBA', '^', '\x2', '\x2F3', '\x2EE', 
-		'\x3', '\x2', '\x2', '\x2', '\x2F4', '\x2F7', '\x3', '\x2', '\x2', '\x2', 
-		'\x2F5', '\x2F3', '\x3', '\x2', '\x2', '\x2', '\x2F5', '\x2F6', '\x3', 
-		'\x2', '\x2', '\x2', '\x2F6', '\x2FB', '\x3', '\x2', '\x2', '\x2', '\x2F7', 
-		'\x2F5', '\x3', '\x2', '\x2', '\x2', '\x2F8', '\x2FA', '\a', '\x64', '\x2', 
-		'\x2', '\x2F9', '\x2F8', '\x3', '\x2', '\x2', '\x2', '\x2FA', '\x2FD', 
-		'\x3', '\x2', '\x2', '\x2', '\x2FB', '\x2F9', '\x3', '\x2', '\x2', '\x2', 
-		'\x2FB', '\x2FC', '\x3', '\x2', '\x2', '\x2', '\x2FC', '\xBD', '\x3', 
-		'\x2', '\x2', '\x2', '\x2FD', '\x2FB', '\x3', '\x2', '\x2', '\x2', '\x2FE', 
-		'\x307', '\a', '\x5', '\x2', '\x2', '\x2FF', '\x301', '\a', '\x64', '\x2', 
-		'\x2', '\x300', '\x2FF', '\x3', '\x2', '\x2', '\x2', '\x301', '\x302', 
-		'\x3', '\x2', '\x2', '\x2', '\x302', '\x300', '\x3', '\x2', '\x2', '\x2', 
-		'\x302', '\x303', '\x3', '\x2', '\x2', '\x2', '\x303', '\x304', '\x3', 
-		'\x2', '\x2', '\x2', '\x304', '\x306', '\x5', 'n', '\x38', '\x2', '\x305', 
-		'\x300', '\x3', '\x2', '\x2', '\x2', '\x306', '\x309', '\x3', '\x2', '\x2', 
-		'\x2', '\x307', '\x305', '\x3', '\x2', '\x2', '\x2', '\x307', '\x308', 
-		'\x3', '\x2', '\x2', '\x2', '\x308', '\x30D', '\x3', '\x2', '\x2', '\x2', 
-		'\x309', '\x307', '\x3', '\x2', '\x2', '\x2', '\x30A', '\x30C', '\a', 
-		'\x64', '\x2', '\x2', '\x30B', '\x30A', '\x3', '\x2', '\x2', '\x2', '\x30C', 
-		'\x30F', '\x3', '\x2', '\x2', '\x2', '\x30D', '\x30B', '\x3', '\x2', '\x2', 
-		'\x2', '\x30D', '\x30E', '\x3', '\x2', '\x2', '\x2', '\x30E', '\xBF', 
-		'\x3', '\x2', '\x2', '\x2', '\x30F', '\x30D', '\x3', '\x2', '\x2', '\x2', 
-		'\x310', '\x319', '\a', '\x6', '\x2', '\x2', '\x311', '\x313', '\a', '\x64', 
-		'\x2', '\x2', '\x312', '\x311', '\x3', '\x2', '\x2', '\x2', '\x313', '\x314', 
-		'\x3', '\x2', '\x2', '\x2', '\x314', '\x312', '\x3', '\x2', '\x2', '\x2', 
-		'\x314', '\x315', '\x3', '\x2', '\x2', '\x2', '\x315', '\x316', '\x3', 
-		'\x2', '\x2', '\x2', '\x316', '\x318', '\x5', 'p', '\x39', '\x2', '\x317', 
-		'\x312', '\x3', '\x2', '\x2', '\x2', '\x318', '\x31B', '\x3', '\x2', '\x2', 
-		'\x2', '\x319', '\x317', '\x3', '\x2', '\x2', '\x2', '\x319', '\x31A', 
-		'\x3', '\x2', '\x2', '\x2', '\x31A', '\x31F', '\x3', '\x2', '\x2', '\x2', 
-		'\x31B', '\x319', '\x3', '\x2', '\x2', '\x2', '\x31C', '\x31E', '\a', 
-		'\x64', '\x2', '\x2', '\x31D', '\x31C', '\x3', '\x2', '\x2', '\x2', '\x31E', 
-		'\x321', '\x3', '\x2', '\x2', '\x2', '\x31F', '\x31D', '\x3', '\x2', '\x2', 
-		'\x2', '\x31F', '\x320', '\x3', '\x2', '\x2', '\x2', '\x320', '\xC1', 
-		'\x3', '\x2', '\x2', '\x2', '\x321', '\x31F', '\x3', '\x2', '\x2', '\x2', 
-		'\x322', '\x32B', '\a', '\a', '\x2', '\x2', '\x323', '\x325', '\a', '\x64', 
-		'\x2', '\x2', '\x324', '\x323', '\x3', '\x2', '\x2', '\x2', '\x325', '\x326', 
-		'\x3', '\x2', '\x2', '\x2', '\x326', '\x324', '\x3', '\x2', '\x2', '\x2', 
-		'\x326', '\x327', '\x3', '\x2', '\x2', '\x2', '\x327', '\x328', '\x3', 
-		'\x2', '\x2', '\x2', '\x328', '\x32A', '\x5', 't', ';', '\x2', '\x329', 
-		'\x324', '\x3', '\x2', '\x2', '\x2', '\x32A', '\x32D', '\x3', '\x2', '\x2', 
-		'\x2', '\x32B', '\x329', '\x3', '\x2', '\x2', '\x2', '\x32B', '\x32C', 
-		'\x3', '\x2', '\x2', '\x2', '\x32C', '\x331', '\x3', '\x2', '\x2', '\x2', 
-		'\x32D', '\x32B', '\x3', '\x2', '\x2', '\x2', '\x32E', '\x330', '\a', 
-		'\x64', '\x2', '\x2', '\x32F', '\x32E', '\x3', '\x2', '\x2', '\x2', '\x330', 
-		'\x333', '\x3', '\x2', '\x2', '\x2', '\x331', '\x32F', '\x3', '\x2', '\x2', 
-		'\x2', '\x331', '\x332', '\x3', '\x2', '\x2', '\x2', '\x332', '\xC3', 
-		'\x3', '\x2', '\x2', '\x2', '\x333', '\x331', '\x3', '\x2', '\x2', '\x2', 
-		'\x334', '\x33D', '\a', '\b', '\x2', '\x2', '\x335', '\x337', '\a', '\x64', 
-		'\x2', '\x2', '\x336', '\x335', '\x3', '\x2', '\x2', '\x2', '\x337', '\x338', 
-		'\x3', '\x2', '\x2', '\x2', '\x338', '\x336', '\x3', '\x2', '\x2', '\x2', 
-		'\x338', '\x339', '\x3', '\x2', '\x2', '\x2', '\x339', '\x33A', '\x3', 
-		'\x2', '\x2', '\x2', '\x33A', '\x33C', '\x5', 'v', '<', '\x2', '\x33B', 
-		'\x336', '\x3', '\x2', '\x2', '\x2', '\x33C', '\x33F', '\x3', '\x2', '\x2', 
-		'\x2', '\x33D', '\x33B', '\x3', '\x2', '\x2', '\x2', '\x33D', '\x33E', 
-		'\x3', '\x2', '\x2', '\x2', '\x33E', '\x343', '\x3', '\x2', '\x2', '\x2', 
-		'\x33F', '\x33D', '\x3', '\x2', '\x2', '\x2', '\x340', '\x342', '\a', 
-		'\x64', '\x2', '\x2', '\x341', '\x340', '\x3', '\x2', '\x2', '\x2', '\x342', 
-		'\x345', '\x3', '\x2', '\x2', '\x2', '\x343', '\x341', '\x3', '\x2', '\x2', 
-		'\x2', '\x343', '\x344', '\x3', '\x2', '\x2', '\x2', '\x344', '\xC5', 
-		'\x3', '\x2', '\x2', '\x2', '\x345', '\x343', '\x3', '\x2', '\x2', '\x2', 
-		'\x346', '\x34F', '\a', '\t', '\x2', '\x2', '\x347', '\x349', '\a', '\x64', 
-		'\x2', '\x2', '\x348', '\x347', '\x3', '\x2', '\x2', '\x2', '\x349', '\x34A', 
-		'\x3', '\x2', '\x2', '\x2', '\x34A', '\x348', '\x3', '\x2', '\x2', '\x2', 
-		'\x34A', '\x34B', '\x3', '\x2', '\x2', '\x2', '\x34B', '\x34C', '\x3', 
-		'\x2', '\x2', '\x2', '\x34C', '\x34E', '\x5', 'r', ':', '\x2', '\x34D', 
-		'\x348', '\x3', '\x2', '\x2', '\x2', '\x34E', '\x351', '\x3', '\x2', '\x2', 
-		'\x2', '\x34F', '\x34D', '\x3', '\x2', '\x2', '\x2', '\x34F', '\x350', 
-		'\x3', '\x2', '\x2', '\x2', '\x350', '\x355', '\x3', '\x2', '\x2', '\x2', 
-		'\x351', '\x34F', '\x3', '\x2', '\x2', '\x2', '\x352', '\x354', '\a', 
-		'\x64', '\x2', '\x2', '\x353', '\x352', '\x3', '\x2', '\x2', '\x2', '\x354', 
-		'\x357', '\x3', '\x2', '\x2', '\x2', '\x355', '\x353', '\x3', '\x2', '\x2', 
-		'\x2', '\x355', '\x356', '\x3', '\x2', '\x2', '\x2', '\x356', '\xC7', 
-		'\x3', '\x2', '\x2', '\x2', '\x357', '\x355', '\x3', '\x2', '\x2', '\x2', 
-		'\x358', '\x361', '\a', '\n', '\x2', '\x2', '\x359', '\x35B', '\a', '\x64', 
-		'\x2', '\x2', '\x35A', '\x359', '\x3', '\x2', '\x2', '\x2', '\x35B', '\x35C', 
+		'\x2F0', '\x3', '_', '\x5', '_', '\x2F4', '\n', '_', '\x3', '_', '\x3', 
+		'_', '\x6', '_', '\x2F8', '\n', '_', '\r', '_', '\xE', '_', '\x2F9', '\x3', 
+		'_', '\x5', '_', '\x2FD', '\n', '_', '\a', '_', '\x2FF', '\n', '_', '\f', 
+		'_', '\xE', '_', '\x302', '\v', '_', '\x3', '`', '\x3', '`', '\x6', '`', 
+		'\x306', '\n', '`', '\r', '`', '\xE', '`', '\x307', '\x3', '`', '\x5', 
+		'`', '\x30B', '\n', '`', '\x3', '`', '\x3', '`', '\x6', '`', '\x30F', 
+		'\n', '`', '\r', '`', '\xE', '`', '\x310', '\x3', '`', '\x5', '`', '\x314', 
+		'\n', '`', '\a', '`', '\x316', '\n', '`', '\f', '`', '\xE', '`', '\x319', 
+		'\v', '`', '\x3', '\x61', '\x3', '\x61', '\x6', '\x61', '\x31D', '\n', 
+		'\x61', '\r', '\x61', '\xE', '\x61', '\x31E', '\x3', '\x61', '\x5', '\x61', 
+		'\x322', '\n', '\x61', '\x3', '\x61', '\x3', '\x61', '\x6', '\x61', '\x326', 
+		'\n', '\x61', '\r', '\x61', '\xE', '\x61', '\x327', '\x3', '\x61', '\x5', 
+		'\x61', '\x32B', '\n', '\x61', '\a', '\x61', '\x32D', '\n', '\x61', '\f', 
+		'\x61', '\xE', '\x61', '\x330', '\v', '\x61', '\x3', '\x62', '\x3', '\x62', 
+		'\x6', '\x62', '\x334', '\n', '\x62', '\r', '\x62', '\xE', '\x62', '\x335', 
+		'\x3', '\x62', '\x5', '\x62', '\x339', '\n', '\x62', '\x3', '\x62', '\x3', 
+		'\x62', '\x6', '\x62', '\x33D', '\n', '\x62', '\r', '\x62', '\xE', '\x62', 
+		'\x33E', '\x3', '\x62', '\x5', '\x62', '\x342', '\n', '\x62', '\a', '\x62', 
+		'\x344', '\n', '\x62', '\f', '\x62', '\xE', '\x62', '\x347', '\v', '\x62', 
+		'\x3', '\x63', '\x3', '\x63', '\x6', '\x63', '\x34B', '\n', '\x63', '\r', 
+		'\x63', '\xE', '\x63', '\x34C', '\x3', '\x63', '\x5', '\x63', '\x350', 
+		'\n', '\x63', '\x3', '\x63', '\x3', '\x63', '\x6', '\x63', '\x354', '\n', 
+		'\x63', '\r', '\x63', '\xE', '\x63', '\x355', '\x3', '\x63', '\x5', '\x63', 
+		'\x359', '\n', '\x63', '\a', '\x63', '\x35B', '\n', '\x63', '\f', '\x63', 
+		'\xE', '\x63', '\x35E', '\v', '\x63', '\x3', '\x64', '\x3', '\x64', '\x6', 
+		'\x64', '\x362', '\n', '\x64', '\r', '\x64', '\xE', '\x64', '\x363', '\x3', 
+		'\x64', '\x5', '\x64', '\x367', '\n', '\x64', '\x3', '\x64', '\x3', '\x64', 
+		'\x6', '\x64', '\x36B', '\n', '\x64', '\r', '\x64', '\xE', '\x64', '\x36C', 
+		'\x3', '\x64', '\x5', '\x64', '\x370', '\n', '\x64', '\a', '\x64', '\x372', 
+		'\n', '\x64', '\f', '\x64', '\xE', '\x64', '\x375', '\v', '\x64', '\x3', 
+		'\x65', '\x3', '\x65', '\x6', '\x65', '\x379', '\n', '\x65', '\r', '\x65', 
+		'\xE', '\x65', '\x37A', '\x3', '\x65', '\x5', '\x65', '\x37E', '\n', '\x65', 
+		'\x3', '\x65', '\x3', '\x65', '\x6', '\x65', '\x382', '\n', '\x65', '\r', 
+		'\x65', '\xE', '\x65', '\x383', '\x3', '\x65', '\x5', '\x65', '\x387', 
+		'\n', '\x65', '\a', '\x65', '\x389', '\n', '\x65', '\f', '\x65', '\xE', 
+		'\x65', '\x38C', '\v', '\x65', '\x3', '\x66', '\x3', '\x66', '\x6', '\x66', 
+		'\x390', '\n', '\x66', '\r', '\x66', '\xE', '\x66', '\x391', '\x3', '\x66', 
+		'\x5', '\x66', '\x395', '\n', '\x66', '\x3', '\x66', '\x3', '\x66', '\x6', 
+		'\x66', '\x399', '\n', '\x66', '\r', '\x66', '\xE', '\x66', '\x39A', '\x3', 
+		'\x66', '\x5', '\x66', '\x39E', '\n', '\x66', '\a', '\x66', '\x3A0', '\n', 
+		'\x66', '\f', '\x66', '\xE', '\x66', '\x3A3', '\v', '\x66', '\x3', 'g', 
+		'\x3', 'g', '\x6', 'g', '\x3A7', '\n', 'g', '\r', 'g', '\xE', 'g', '\x3A8', 
+		'\x3', 'g', '\x5', 'g', '\x3AC', '\n', 'g', '\x3', 'g', '\x3', 'g', '\x6', 
+		'g', '\x3B0', '\n', 'g', '\r', 'g', '\xE', 'g', '\x3B1', '\x3', 'g', '\x5', 
+		'g', '\x3B5', '\n', 'g', '\a', 'g', '\x3B7', '\n', 'g', '\f', 'g', '\xE', 
+		'g', '\x3BA', '\v', 'g', '\x3', 'h', '\x3', 'h', '\x6', 'h', '\x3BE', 
+		'\n', 'h', '\r', 'h', '\xE', 'h', '\x3BF', '\x3', 'h', '\x5', 'h', '\x3C3', 
+		'\n', 'h', '\x3', 'h', '\x3', 'h', '\x6', 'h', '\x3C7', '\n', 'h', '\r', 
+		'h', '\xE', 'h', '\x3C8', '\x3', 'h', '\x5', 'h', '\x3CC', '\n', 'h', 
+		'\a', 'h', '\x3CE', '\n', 'h', '\f', 'h', '\xE', 'h', '\x3D1', '\v', 'h', 
+		'\x3', 'i', '\x3', 'i', '\x6', 'i', '\x3D5', '\n', 'i', '\r', 'i', '\xE', 
+		'i', '\x3D6', '\x3', 'i', '\x5', 'i', '\x3DA', '\n', 'i', '\x3', 'i', 
+		'\x3', 'i', '\x6', 'i', '\x3DE', '\n', 'i', '\r', 'i', '\xE', 'i', '\x3DF', 
+		'\x3', 'i', '\x5', 'i', '\x3E3', '\n', 'i', '\a', 'i', '\x3E5', '\n', 
+		'i', '\f', 'i', '\xE', 'i', '\x3E8', '\v', 'i', '\x3', 'j', '\x3', 'j', 
+		'\x6', 'j', '\x3EC', '\n', 'j', '\r', 'j', '\xE', 'j', '\x3ED', '\x3', 
+		'j', '\x5', 'j', '\x3F1', '\n', 'j', '\x3', 'j', '\x3', 'j', '\x6', 'j', 
+		'\x3F5', '\n', 'j', '\r', 'j', '\xE', 'j', '\x3F6', '\x3', 'j', '\x5', 
+		'j', '\x3FA', '\n', 'j', '\a', 'j', '\x3FC', '\n', 'j', '\f', 'j', '\xE', 
+		'j', '\x3FF', '\v', 'j', '\x3', 'k', '\x3', 'k', '\x6', 'k', '\x403', 
+		'\n', 'k', '\r', 'k', '\xE', 'k', '\x404', '\x3', 'k', '\x5', 'k', '\x408', 
+		'\n', 'k', '\x3', 'k', '\x3', 'k', '\x6', 'k', '\x40C', '\n', 'k', '\r', 
+		'k', '\xE', 'k', '\x40D', '\x3', 'k', '\x5', 'k', '\x411', '\n', 'k', 
+		'\a', 'k', '\x413', '\n', 'k', '\f', 'k', '\xE', 'k', '\x416', '\v', 'k', 
+		'\x3', 'l', '\x3', 'l', '\x6', 'l', '\x41A', '\n', 'l', '\r', 'l', '\xE', 
+		'l', '\x41B', '\x3', 'l', '\x5', 'l', '\x41F', '\n', 'l', '\x3', 'l', 
+		'\x3', 'l', '\x6', 'l', '\x423', '\n', 'l', '\r', 'l', '\xE', 'l', '\x424', 
+		'\x3', 'l', '\x5', 'l', '\x428', '\n', 'l', '\a', 'l', '\x42A', '\n', 
+		'l', '\f', 'l', '\xE', 'l', '\x42D', '\v', 'l', '\x3', 'm', '\x3', 'm', 
+		'\x6', 'm', '\x431', '\n', 'm', '\r', 'm', '\xE', 'm', '\x432', '\x3', 
+		'm', '\x5', 'm', '\x436', '\n', 'm', '\x3', 'm', '\x3', 'm', '\x6', 'm', 
+		'\x43A', '\n', 'm', '\r', 'm', '\xE', 'm', '\x43B', '\x3', 'm', '\x5', 
+		'm', '\x43F', '\n', 'm', '\a', 'm', '\x441', '\n', 'm', '\f', 'm', '\xE', 
+		'm', '\x444', '\v', 'm', '\x3', 'n', '\x3', 'n', '\x6', 'n', '\x448', 
+		'\n', 'n', '\r', 'n', '\xE', 'n', '\x449', '\x3', 'n', '\x5', 'n', '\x44D', 
+		'\n', 'n', '\x3', 'n', '\x3', 'n', '\x6', 'n', '\x451', '\n', 'n', '\r', 
+		'n', '\xE', 'n', '\x452', '\x3', 'n', '\x5', 'n', '\x456', '\n', 'n', 
+		'\a', 'n', '\x458', '\n', 'n', '\f', 'n', '\xE', 'n', '\x45B', '\v', 'n', 
+		'\x3', 'o', '\x3', 'o', '\x6', 'o', '\x45F', '\n', 'o', '\r', 'o', '\xE', 
+		'o', '\x460', '\x3', 'o', '\x5', 'o', '\x464', '\n', 'o', '\x3', 'o', 
+		'\x3', 'o', '\x6', 'o', '\x468', '\n', 'o', '\r', 'o', '\xE', 'o', '\x469', 
+		'\x3', 'o', '\x5', 'o', '\x46D', '\n', 'o', '\a', 'o', '\x46F', '\n', 
+		'o', '\f', 'o', '\xE', 'o', '\x472', '\v', 'o', '\x3', 'p', '\x3', 'p', 
+		'\x6', 'p', '\x476', '\n', 'p', '\r', 'p', '\xE', 'p', '\x477', '\x3', 
+		'p', '\x5', 'p', '\x47B', '\n', 'p', '\x3', 'p', '\x3', 'p', '\x6', 'p', 
+		'\x47F', '\n', 'p', '\r', 'p', '\xE', 'p', '\x480', '\x3', 'p', '\x5', 
+		'p', '\x484', '\n', 'p', '\a', 'p', '\x486', '\n', 'p', '\f', 'p', '\xE', 
+		'p', '\x489', '\v', 'p', '\x3', 'q', '\x3', 'q', '\x6', 'q', '\x48D', 
+		'\n', 'q', '\r', 'q', '\xE', 'q', '\x48E', '\x3', 'q', '\x5', 'q', '\x492', 
+		'\n', 'q', '\x3', 'q', '\x3', 'q', '\x6', 'q', '\x496', '\n', 'q', '\r', 
+		'q', '\xE', 'q', '\x497', '\x3', 'q', '\x5', 'q', '\x49B', '\n', 'q', 
+		'\a', 'q', '\x49D', '\n', 'q', '\f', 'q', '\xE', 'q', '\x4A0', '\v', 'q', 
+		'\x3', 'r', '\x3', 'r', '\x6', 'r', '\x4A4', '\n', 'r', '\r', 'r', '\xE', 
+		'r', '\x4A5', '\x3', 'r', '\x5', 'r', '\x4A9', '\n', 'r', '\x3', 'r', 
+		'\x3', 'r', '\x6', 'r', '\x4AD', '\n', 'r', '\r', 'r', '\xE', 'r', '\x4AE', 
+		'\x3', 'r', '\x5', 'r', '\x4B2', '\n', 'r', '\a', 'r', '\x4B4', '\n', 
+		'r', '\f', 'r', '\xE', 'r', '\x4B7', '\v', 'r', '\x3', 's', '\x3', 's', 
+		'\x6', 's', '\x4BB', '\n', 's', '\r', 's', '\xE', 's', '\x4BC', '\x3', 
+		's', '\x5', 's', '\x4C0', '\n', 's', '\x3', 's', '\x3', 's', '\x6', 's', 
+		'\x4C4', '\n', 's', '\r', 's', '\xE', 's', '\x4C5', '\x3', 's', '\x5', 
+		's', '\x4C9', '\n', 's', '\a', 's', '\x4CB', '\n', 's', '\f', 's', '\xE', 
+		's', '\x4CE', '\v', 's', '\x3', 't', '\x3', 't', '\x6', 't', '\x4D2', 
+		'\n', 't', '\r', 't', '\xE', 't', '\x4D3', '\x3', 't', '\x5', 't', '\x4D7', 
+		'\n', 't', '\x3', 't', '\x3', 't', '\x6', 't', '\x4DB', '\n', 't', '\r', 
+		't', '\xE', 't', '\x4DC', '\x3', 't', '\x5', 't', '\x4E0', '\n', 't', 
+		'\a', 't', '\x4E2', '\n', 't', '\f', 't', '\xE', 't', '\x4E5', '\v', 't', 
+		'\x3', 'u', '\x3', 'u', '\x6', 'u', '\x4E9', '\n', 'u', '\r', 'u', '\xE', 
+		'u', '\x4EA', '\x3', 'u', '\x5', 'u', '\x4EE', '\n', 'u', '\x3', 'u', 
+		'\x3', 'u', '\x6', 'u', '\x4F2', '\n', 'u', '\r', 'u', '\xE', 'u', '\x4F3', 
+		'\x3', 'u', '\x5', 'u', '\x4F7', '\n', 'u', '\a', 'u', '\x4F9', '\n', 
+		'u', '\f', 'u', '\xE', 'u', '\x4FC', '\v', 'u', '\x3', 'v', '\x3', 'v', 
+		'\x6', 'v', '\x500', '\n', 'v', '\r', 'v', '\xE', 'v', '\x501', '\x3', 
+		'v', '\x5', 'v', '\x505', '\n', 'v', '\x3', 'v', '\x3', 'v', '\x6', 'v', 
+		'\x509', '\n', 'v', '\r', 'v', '\xE', 'v', '\x50A', '\x3', 'v', '\x5', 
+		'v', '\x50E', '\n', 'v', '\a', 'v', '\x510', '\n', 'v', '\f', 'v', '\xE', 
+		'v', '\x513', '\v', 'v', '\x3', 'w', '\x3', 'w', '\x6', 'w', '\x517', 
+		'\n', 'w', '\r', 'w', '\xE', 'w', '\x518', '\x3', 'w', '\x5', 'w', '\x51C', 
+		'\n', 'w', '\x3', 'w', '\x3', 'w', '\x6', 'w', '\x520', '\n', 'w', '\r', 
+		'w', '\xE', 'w', '\x521', '\x3', 'w', '\x5', 'w', '\x525', '\n', 'w', 
+		'\a', 'w', '\x527', '\n', 'w', '\f', 'w', '\xE', 'w', '\x52A', '\v', 'w', 
+		'\x3', 'x', '\x3', 'x', '\x6', 'x', '\x52E', '\n', 'x', '\r', 'x', '\xE', 
+		'x', '\x52F', '\x3', 'x', '\x5', 'x', '\x533', '\n', 'x', '\x3', 'x', 
+		'\x3', 'x', '\x6', 'x', '\x537', '\n', 'x', '\r', 'x', '\xE', 'x', '\x538', 
+		'\x3', 'x', '\x5', 'x', '\x53C', '\n', 'x', '\a', 'x', '\x53E', '\n', 
+		'x', '\f', 'x', '\xE', 'x', '\x541', '\v', 'x', '\x3', 'y', '\x3', 'y', 
+		'\x6', 'y', '\x545', '\n', 'y', '\r', 'y', '\xE', 'y', '\x546', '\x3', 
+		'y', '\x5', 'y', '\x54A', '\n', 'y', '\x3', 'y', '\x3', 'y', '\x6', 'y', 
+		'\x54E', '\n', 'y', '\r', 'y', '\xE', 'y', '\x54F', '\x3', 'y', '\x5', 
+		'y', '\x553', '\n', 'y', '\a', 'y', '\x555', '\n', 'y', '\f', 'y', '\xE', 
+		'y', '\x558', '\v', 'y', '\x3', 'z', '\x3', 'z', '\x6', 'z', '\x55C', 
+		'\n', 'z', '\r', 'z', '\xE', 'z', '\x55D', '\x3', 'z', '\x5', 'z', '\x561', 
+		'\n', 'z', '\x3', 'z', '\x3', 'z', '\x6', 'z', '\x565', '\n', 'z', '\r', 
+		'z', '\xE', 'z', '\x566', '\x3', 'z', '\x5', 'z', '\x56A', '\n', 'z', 
+		'\a', 'z', '\x56C', '\n', 'z', '\f', 'z', '\xE', 'z', '\x56F', '\v', 'z', 
+		'\x3', '{', '\x3', '{', '\x6', '{', '\x573', '\n', '{', '\r', '{', '\xE', 
+		'{', '\x574', '\x3', '{', '\x5', '{', '\x578', '\n', '{', '\x3', '{', 
+		'\x3', '{', '\x6', '{', '\x57C', '\n', '{', '\r', '{', '\xE', '{', '\x57D', 
+		'\x3', '{', '\x5', '{', '\x581', '\n', '{', '\a', '{', '\x583', '\n', 
+		'{', '\f', '{', '\xE', '{', '\x586', '\v', '{', '\x3', '|', '\x3', '|', 
+		'\x6', '|', '\x58A', '\n', '|', '\r', '|', '\xE', '|', '\x58B', '\x3', 
+		'|', '\x5', '|', '\x58F', '\n', '|', '\x3', '|', '\x3', '|', '\x6', '|', 
+		'\x593', '\n', '|', '\r', '|', '\xE', '|', '\x594', '\x3', '|', '\x5', 
+		'|', '\x598', '\n', '|', '\a', '|', '\x59A', '\n', '|', '\f', '|', '\xE', 
+		'|', '\x59D', '\v', '|', '\x3', '}', '\x3', '}', '\x6', '}', '\x5A1', 
+		'\n', '}', '\r', '}', '\xE', '}', '\x5A2', '\x3', '}', '\x5', '}', '\x5A6', 
+		'\n', '}', '\x3', '}', '\x3', '}', '\x6', '}', '\x5AA', '\n', '}', '\r', 
+		'}', '\xE', '}', '\x5AB', '\x3', '}', '\x5', '}', '\x5AF', '\n', '}', 
+		'\a', '}', '\x5B1', '\n', '}', '\f', '}', '\xE', '}', '\x5B4', '\v', '}', 
+		'\x3', '~', '\x3', '~', '\x6', '~', '\x5B8', '\n', '~', '\r', '~', '\xE', 
+		'~', '\x5B9', '\x3', '~', '\x5', '~', '\x5BD', '\n', '~', '\x3', '~', 
+		'\x3', '~', '\x6', '~', '\x5C1', '\n', '~', '\r', '~', '\xE', '~', '\x5C2', 
+		'\x3', '~', '\x5', '~', '\x5C6', '\n', '~', '\a', '~', '\x5C8', '\n', 
+		'~', '\f', '~', '\xE', '~', '\x5CB', '\v', '~', '\x3', '\x7F', '\x3', 
+		'\x7F', '\x6', '\x7F', '\x5CF', '\n', '\x7F', '\r', '\x7F', '\xE', '\x7F', 
+		'\x5D0', '\x3', '\x7F', '\x5', '\x7F', '\x5D4', '\n', '\x7F', '\x3', '\x7F', 
+		'\x3', '\x7F', '\x6', '\x7F', '\x5D8', '\n', '\x7F', '\r', '\x7F', '\xE', 
+		'\x7F', '\x5D9', '\x3', '\x7F', '\x5', '\x7F', '\x5DD', '\n', '\x7F', 
+		'\a', '\x7F', '\x5DF', '\n', '\x7F', '\f', '\x7F', '\xE', '\x7F', '\x5E2', 
+		'\v', '\x7F', '\x3', '\x80', '\x3', '\x80', '\x6', '\x80', '\x5E6', '\n', 
+		'\x80', '\r', '\x80', '\xE', '\x80', '\x5E7', '\x3', '\x80', '\x5', '\x80', 
+		'\x5EB', '\n', '\x80', '\x3', '\x80', '\x3', '\x80', '\x6', '\x80', '\x5EF', 
+		'\n', '\x80', '\r', '\x80', '\xE', '\x80', '\x5F0', '\x3', '\x80', '\x5', 
+		'\x80', '\x5F4', '\n', '\x80', '\a', '\x80', '\x5F6', '\n', '\x80', '\f', 
+		'\x80', '\xE', '\x80', '\x5F9', '\v', '\x80', '\x3', '\x81', '\x3', '\x81', 
+		'\x6', '\x81', '\x5FD', '\n', '\x81', '\r', '\x81', '\xE', '\x81', '\x5FE', 
+		'\x3', '\x81', '\x5', '\x81', '\x602', '\n', '\x81', '\x3', '\x81', '\x3', 
+		'\x81', '\x6', '\x81', '\x606', '\n', '\x81', '\r', '\x81', '\xE', '\x81', 
+		'\x607', '\x3', '\x81', '\x5', '\x81', '\x60B', '\n', '\x81', '\a', '\x81', 
+		'\x60D', '\n', '\x81', '\f', '\x81', '\xE', '\x81', '\x610', '\v', '\x81', 
+		'\x3', '\x82', '\x3', '\x82', '\x6', '\x82', '\x614', '\n', '\x82', '\r', 
+		'\x82', '\xE', '\x82', '\x615', '\x3', '\x82', '\x5', '\x82', '\x619', 
+		'\n', '\x82', '\x3', '\x82', '\x3', '\x82', '\x6', '\x82', '\x61D', '\n', 
+		'\x82', '\r', '\x82', '\xE', '\x82', '\x61E', '\x3', '\x82', '\x5', '\x82', 
+		'\x622', '\n', '\x82', '\a', '\x82', '\x624', '\n', '\x82', '\f', '\x82', 
+		'\xE', '\x82', '\x627', '\v', '\x82', '\x3', '\x83', '\x3', '\x83', '\x6', 
+		'\x83', '\x62B', '\n', '\x83', '\r', '\x83', '\xE', '\x83', '\x62C', '\x3', 
+		'\x83', '\x5', '\x83', '\x630', '\n', '\x83', '\x3', '\x83', '\x3', '\x83', 
+		'\x6', '\x83', '\x634', '\n', '\x83', '\r', '\x83', '\xE', '\x83', '\x635', 
+		'\x3', '\x83', '\x5', '\x83', '\x639', '\n', '\x83', '\a', '\x83', '\x63B', 
+		'\n', '\x83', '\f', '\x83', '\xE', '\x83', '\x63E', '\v', '\x83', '\x3', 
+		'\x84', '\x3', '\x84', '\x6', '\x84', '\x642', '\n', '\x84', '\r', '\x84', 
+		'\xE', '\x84', '\x643', '\x3', '\x84', '\x5', '\x84', '\x647', '\n', '\x84', 
+		'\x3', '\x84', '\x3', '\x84', '\x6', '\x84', '\x64B', '\n', '\x84', '\r', 
+		'\x84', '\xE', '\x84', '\x64C', '\x3', '\x84', '\x5', '\x84', '\x650', 
+		'\n', '\x84', '\a', '\x84', '\x652', '\n', '\x84', '\f', '\x84', '\xE', 
+		'\x84', '\x655', '\v', '\x84', '\x3', '\x85', '\x3', '\x85', '\x6', '\x85', 
+		'\x659', '\n', '\x85', '\r', '\x85', '\xE', '\x85', '\x65A', '\x3', '\x85', 
+		'\x5', '\x85', '\x65E', '\n', '\x85', '\x3', '\x85', '\x3', '\x85', '\x6', 
+		'\x85', '\x662', '\n', '\x85', '\r', '\x85', '\xE', '\x85', '\x663', '\x3', 
+		'\x85', '\x5', '\x85', '\x667', '\n', '\x85', '\a', '\x85', '\x669', '\n', 
+		'\x85', '\f', '\x85', '\xE', '\x85', '\x66C', '\v', '\x85', '\x3', '\x86', 
+		'\x3', '\x86', '\x5', '\x86', '\x670', '\n', '\x86', '\x3', '\x87', '\a', 
+		'\x87', '\x673', '\n', '\x87', '\f', '\x87', '\xE', '\x87', '\x676', '\v', 
+		'\x87', '\x3', '\x87', '\x3', '\x87', '\x6', '\x87', '\x67A', '\n', '\x87', 
+		'\r', '\x87', '\xE', '\x87', '\x67B', '\x3', '\x87', '\a', '\x87', '\x67F', 
+		'\n', '\x87', '\f', '\x87', '\xE', '\x87', '\x682', '\v', '\x87', '\x3', 
+		'\x87', '\a', '\x87', '\x685', '\n', '\x87', '\f', '\x87', '\xE', '\x87', 
+		'\x688', '\v', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', 
+		'\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', 
+		'\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', 
+		'\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', 
+		'\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', 
+		'\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', 
+		'\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', 
+		'\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', 
+		'\x87', '\a', '\x87', '\x6B1', '\n', '\x87', '\f', '\x87', '\xE', '\x87', 
+		'\x6B4', '\v', '\x87', '\x3', '\x87', '\x3', '\x87', '\x3', '\x87', '\x2', 
+		'\x2', '\x88', '\x2', '\x4', '\x6', '\b', '\n', '\f', '\xE', '\x10', '\x12', 
+		'\x14', '\x16', '\x18', '\x1A', '\x1C', '\x1E', ' ', '\"', '$', '&', '(', 
+		'*', ',', '.', '\x30', '\x32', '\x34', '\x36', '\x38', ':', '<', '>', 
+		'@', '\x42', '\x44', '\x46', 'H', 'J', 'L', 'N', 'P', 'R', 'T', 'V', 'X', 
+		'Z', '\\', '^', '`', '\x62', '\x64', '\x66', 'h', 'j', 'l', 'n', 'p', 
+		'r', 't', 'v', 'x', 'z', '|', '~', '\x80', '\x82', '\x84', '\x86', '\x88', 
+		'\x8A', '\x8C', '\x8E', '\x90', '\x92', '\x94', '\x96', '\x98', '\x9A', 
+		'\x9C', '\x9E', '\xA0', '\xA2', '\xA4', '\xA6', '\xA8', '\xAA', '\xAC', 
+		'\xAE', '\xB0', '\xB2', '\xB4', '\xB6', '\xB8', '\xBA', '\xBC', '\xBE', 
+		'\xC0', '\xC2', '\xC4', '\xC6', '\xC8', '\xCA', '\xCC', '\xCE', '\xD0', 
+		'\xD2', '\xD4', '\xD6', '\xD8', '\xDA', '\xDC', '\xDE', '\xE0', '\xE2', 
+		'\xE4', '\xE6', '\xE8', '\xEA', '\xEC', '\xEE', '\xF0', '\xF2', '\xF4', 
+		'\xF6', '\xF8', '\xFA', '\xFC', '\xFE', '\x100', '\x102', '\x104', '\x106', 
+		'\x108', '\x10A', '\x10C', '\x2', '\x4', '\x4', '\x2', '\\', ']', '`', 
+		'\x62', '\x3', '\x2', '\\', ']', '\x2', '\x79B', '\x2', '\x10E', '\x3', 
+		'\x2', '\x2', '\x2', '\x4', '\x112', '\x3', '\x2', '\x2', '\x2', '\x6', 
+		'\x11A', '\x3', '\x2', '\x2', '\x2', '\b', '\x124', '\x3', '\x2', '\x2', 
+		'\x2', '\n', '\x12F', '\x3', '\x2', '\x2', '\x2', '\f', '\x13B', '\x3', 
+		'\x2', '\x2', '\x2', '\xE', '\x13F', '\x3', '\x2', '\x2', '\x2', '\x10', 
+		'\x142', '\x3', '\x2', '\x2', '\x2', '\x12', '\x145', '\x3', '\x2', '\x2', 
+		'\x2', '\x14', '\x148', '\x3', '\x2', '\x2', '\x2', '\x16', '\x14B', '\x3', 
+		'\x2', '\x2', '\x2', '\x18', '\x14E', '\x3', '\x2', '\x2', '\x2', '\x1A', 
+		'\x151', '\x3', '\x2', '\x2', '\x2', '\x1C', '\x154', '\x3', '\x2', '\x2', 
+		'\x2', '\x1E', '\x157', '\x3', '\x2', '\x2', '\x2', ' ', '\x15A', '\x3', 
+		'\x2', '\x2', '\x2', '\"', '\x15D', '\x3', '\x2', '\x2', '\x2', '$', '\x160', 
+		'\x3', '\x2', '\x2', '\x2', '&', '\x163', '\x3', '\x2', '\x2', '\x2', 
+		'(', '\x166', '\x3', '\x2', '\x2', '\x2', '*', '\x169', '\x3', '\x2', 
+		'\x2', '\x2', ',', '\x16C', '\x3', '\x2', '\x2', '\x2', '.', '\x16F', 
+		'\x3', '\x2', '\x2', '\x2', '\x30', '\x172', '\x3', '\x2', '\x2', '\x2', 
+		'\x32', '\x175', '\x3', '\x2', '\x2', '\x2', '\x34', '\x178', '\x3', '\x2', 
+		'\x2', '\x2', '\x36', '\x17B', '\x3', '\x2', '\x2', '\x2', '\x38', '\x17E', 
+		'\x3', '\x2', '\x2', '\x2', ':', '\x181', '\x3', '\x2', '\x2', '\x2', 
+		'<', '\x184', '\x3', '\x2', '\x2', '\x2', '>', '\x187', '\x3', '\x2', 
+		'\x2', '\x2', '@', '\x18A', '\x3', '\x2', '\x2', '\x2', '\x42', '\x18D', 
+		'\x3', '\x2', '\x2', '\x2', '\x44', '\x190', '\x3', '\x2', '\x2', '\x2', 
+		'\x46', '\x193', '\x3', '\x2', '\x2', '\x2', 'H', '\x196', '\x3', '\x2', 
+		'\x2', '\x2', 'J', '\x199', '\x3', '\x2', '\x2', '\x2', 'L', '\x19C', 
+		'\x3', '\x2', '\x2', '\x2', 'N', '\x19F', '\x3', '\x2', '\x2', '\x2', 
+		'P', '\x1A2', '\x3', '\x2', '\x2', '\x2', 'R', '\x1A5', '\x3', '\x2', 
+		'\x2', '\x2', 'T', '\x1A8', '\x3', '\x2', '\x2', '\x2', 'V', '\x1AB', 
+		'\x3', '\x2', '\x2', '\x2', 'X', '\x1AE', '\x3', '\x2', '\x2', '\x2', 
+		'Z', '\x1B1', '\x3', '\x2', '\x2', '\x2', '\\', '\x1B4', '\x3', '\x2', 
+		'\x2', '\x2', '^', '\x1B7', '\x3', '\x2', '\x2', '\x2', '`', '\x1BA', 
+		'\x3', '\x2', '\x2', '\x2', '\x62', '\x1BD', '\x3', '\x2', '\x2', '\x2', 
+		'\x64', '\x1C2', '\x3', '\x2', '\x2', '\x2', '\x66', '\x1C5', '\x3', '\x2', 
+		'\x2', '\x2', 'h', '\x1C8', '\x3', '\x2', '\x2', '\x2', 'j', '\x1CB', 
+		'\x3', '\x2', '\x2', '\x2', 'l', '\x1CE', '\x3', '\x2', '\x2', '\x2', 
+		'n', '\x1D7', '\x3', '\x2', '\x2', '\x2', 'p', '\x1DD', '\x3', '\x2', 
+		'\x2', '\x2', 'r', '\x1E3', '\x3', '\x2', '\x2', '\x2', 't', '\x1EA', 
+		'\x3', '\x2', '\x2', '\x2', 'v', '\x1F1', '\x3', '\x2', '\x2', '\x2', 
+		'x', '\x1F5', '\x3', '\x2', '\x2', '\x2', 'z', '\x200', '\x3', '\x2', 
+		'\x2', '\x2', '|', '\x20B', '\x3', '\x2', '\x2', '\x2', '~', '\x214', 
+		'\x3', '\x2', '\x2', '\x2', '\x80', '\x21C', '\x3', '\x2', '\x2', '\x2', 
+		'\x82', '\x226', '\x3', '\x2', '\x2', '\x2', '\x84', '\x22C', '\x3', '\x2', 
+		'\x2', '\x2', '\x86', '\x232', '\x3', '\x2', '\x2', '\x2', '\x88', '\x238', 
+		'\x3', '\x2', '\x2', '\x2', '\x8A', '\x23F', '\x3', '\x2', '\x2', '\x2', 
+		'\x8C', '\x245', '\x3', '\x2', '\x2', '\x2', '\x8E', '\x24D', '\x3', '\x2', 
+		'\x2', '\x2', '\x90', '\x254', '\x3', '\x2', '\x2', '\x2', '\x92', '\x25A', 
+		'\x3', '\x2', '\x2', '\x2', '\x94', '\x264', '\x3', '\x2', '\x2', '\x2', 
+		'\x96', '\x269', '\x3', '\x2', '\x2', '\x2', '\x98', '\x26F', '\x3', '\x2', 
+		'\x2', '\x2', '\x9A', '\x275', '\x3', '\x2', '\x2', '\x2', '\x9C', '\x27B', 
+		'\x3', '\x2', '\x2', '\x2', '\x9E', '\x281', '\x3', '\x2', '\x2', '\x2', 
+		'\xA0', '\x287', '\x3', '\x2', '\x2', '\x2', '\xA2', '\x28D', '\x3', '\x2', 
+		'\x2', '\x2', '\xA4', '\x293', '\x3', '\x2', '\x2', '\x2', '\xA6', '\x299', 
+		'\x3', '\x2', '\x2', '\x2', '\xA8', '\x29D', '\x3', '\x2', '\x2', '\x2', 
+		'\xAA', '\x2A6', '\x3', '\x2', '\x2', '\x2', '\xAC', '\x2AF', '\x3', '\x2', 
+		'\x2', '\x2', '\xAE', '\x2B6', '\x3', '\x2', '\x2', '\x2', '\xB0', '\x2BC', 
+		'\x3', '\x2', '\x2', '\x2', '\xB2', '\x2C5', '\x3', '\x2', '\x2', '\x2', 
+		'\xB4', '\x2CB', '\x3', '\x2', '\x2', '\x2', '\xB6', '\x2D1', '\x3', '\x2', 
+		'\x2', '\x2', '\xB8', '\x2DA', '\x3', '\x2', '\x2', '\x2', '\xBA', '\x2E8', 
+		'\x3', '\x2', '\x2', '\x2', '\xBC', '\x2EC', '\x3', '\x2', '\x2', '\x2', 
+		'\xBE', '\x303', '\x3', '\x2', '\x2', '\x2', '\xC0', '\x31A', '\x3', '\x2', 
+		'\x2', '\x2', '\xC2', '\x331', '\x3', '\x2', '\x2', '\x2', '\xC4', '\x348', 
+		'\x3', '\x2', '\x2', '\x2', '\xC6', '\x35F', '\x3', '\x2', '\x2', '\x2', 
+		'\xC8', '\x376', '\x3', '\x2', '\x2', '\x2', '\xCA', '\x38D', '\x3', '\x2', 
+		'\x2', '\x2', '\xCC', '\x3A4', '\x3', '\x2', '\x2', '\x2', '\xCE', '\x3BB', 
+		'\x3', '\x2', '\x2', '\x2', '\xD0', '\x3D2', '\x3', '\x2', '\x2', '\x2', 
+		'\xD2', '\x3E9', '\x3', '\x2', '\x2', '\x2', '\xD4', '\x400', '\x3', '\x2', 
+		'\x2', '\x2', '\xD6', '\x417', '\x3', '\x2', '\x2', '\x2', '\xD8', '\x42E', 
+		'\x3', '\x2', '\x2', '\x2', '\xDA', '\x445', '\x3', '\x2', '\x2', '\x2', 
+		'\xDC', '\x45C', '\x3', '\x2', '\x2', '\x2', '\xDE', '\x473', '\x3', '\x2', 
+		'\x2', '\x2', '\xE0', '\x48A', '\x3', '\x2', '\x2', '\x2', '\xE2', '\x4A1', 
+		'\x3', '\x2', '\x2', '\x2', '\xE4', '\x4B8', '\x3', '\x2', '\x2', '\x2', 
+		'\xE6', '\x4CF', '\x3', '\x2', '\x2', '\x2', '\xE8', '\x4E6', '\x3', '\x2', 
+		'\x2', '\x2', '\xEA', '\x4FD', '\x3', '\x2', '\x2', '\x2', '\xEC', '\x514', 
+		'\x3', '\x2', '\x2', '\x2', '\xEE', '\x52B', '\x3', '\x2', '\x2', '\x2', 
+		'\xF0', '\x542', '\x3', '\x2', '\x2', '\x2', '\xF2', '\x559', '\x3', '\x2', 
+		'\x2', '\x2', '\xF4', '\x570', '\x3', '\x2', '\x2', '\x2', '\xF6', '\x587', 
+		'\x3', '\x2', '\x2', '\x2', '\xF8', '\x59E', '\x3', '\x2', '\x2', '\x2', 
+		'\xFA', '\x5B5', '\x3', '\x2', '\x2', '\x2', '\xFC', '\x5CC', '\x3', '\x2', 
+		'\x2', '\x2', '\xFE', '\x5E3', '\x3', '\x2', '\x2', '\x2', '\x100', '\x5FA', 
+		'\x3', '\x2', '\x2', '\x2', '\x102', '\x611', '\x3', '\x2', '\x2', '\x2', 
+		'\x104', '\x628', '\x3', '\x2', '\x2', '\x2', '\x106', '\x63F', '\x3', 
+		'\x2', '\x2', '\x2', '\x108', '\x656', '\x3', '\x2', '\x2', '\x2', '\x10A', 
+		'\x66F', '\x3', '\x2', '\x2', '\x2', '\x10C', '\x674', '\x3', '\x2', '\x2', 
+		'\x2', '\x10E', '\x10F', '\a', '\x63', '\x2', '\x2', '\x10F', '\x110', 
+		'\a', '\x62', '\x2', '\x2', '\x110', '\x111', '\a', '\x63', '\x2', '\x2', 
+		'\x111', '\x3', '\x3', '\x2', '\x2', '\x2', '\x112', '\x114', '\a', '\x63', 
+		'\x2', '\x2', '\x113', '\x115', '\t', '\x2', '\x2', '\x2', '\x114', '\x113', 
+		'\x3', '\x2', '\x2', '\x2', '\x115', '\x116', '\x3', '\x2', '\x2', '\x2', 
+		'\x116', '\x114', '\x3', '\x2', '\x2', '\x2', '\x116', '\x117', '\x3', 
+		'\x2', '\x2', '\x2', '\x117', '\x118', '\x3', '\x2', '\x2', '\x2', '\x118', 
+		'\x119', '\a', '\x63', '\x2', '\x2', '\x119', '\x5', '\x3', '\x2', '\x2', 
+		'\x2', '\x11A', '\x122', '\a', '\x62', '\x2', '\x2', '\x11B', '\x11C', 
+		'\a', '^', '\x2', '\x2', '\x11C', '\x11F', '\a', '\x61', '\x2', '\x2', 
+		'\x11D', '\x11E', '\a', '`', '\x2', '\x2', '\x11E', '\x120', '\a', '\x61', 
+		'\x2', '\x2', '\x11F', '\x11D', '\x3', '\x2', '\x2', '\x2', '\x11F', '\x120', 
+		'\x3', '\x2', '\x2', '\x2', '\x120', '\x121', '\x3', '\x2', '\x2', '\x2', 
+		'\x121', '\x123', '\a', '_', '\x2', '\x2', '\x122', '\x11B', '\x3', '\x2', 
+		'\x2', '\x2', '\x122', '\x123', '\x3', '\x2', '\x2', '\x2', '\x123', '\a', 
+		'\x3', '\x2', '\x2', '\x2', '\x124', '\x125', '\a', '\x63', '\x2', '\x2', 
+		'\x125', '\x12A', '\x5', '\x6', '\x4', '\x2', '\x126', '\x127', '\a', 
+		'\\', '\x2', '\x2', '\x127', '\x129', '\x5', '\x6', '\x4', '\x2', '\x128', 
+		'\x126', '\x3', '\x2', '\x2', '\x2', '\x129', '\x12C', '\x3', '\x2', '\x2', 
+		'\x2', '\x12A', '\x128', '\x3', '\x2', '\x2', '\x2', '\x12A', '\x12B', 
+		'\x3', '\x2', '\x2', '\x2', '\x12B', '\x12D', '\x3', '\x2', '\x2', '\x2', 
+		'\x12C', '\x12A', '\x3', '\x2', '\x2', '\x2', '\x12D', '\x12E', '\a', 
+		'\x63', '\x2', '\x2', '\x12E', '\t', '\x3', '\x2', '\x2', '\x2', '\x12F', 
+		'\x130', '\a', '\x63', '\x2', '\x2', '\x130', '\x135', '\x5', '\x6', '\x4', 
+		'\x2', '\x131', '\x132', '\t', '\x3', '\x2', '\x2', '\x132', '\x134', 
+		'\x5', '\x6', '\x4', '\x2', '\x133', '\x131', '\x3', '\x2', '\x2', '\x2', 
+		'\x134', '\x137', '\x3', '\x2', '\x2', '\x2', '\x135', '\x133', '\x3', 
+		'\x2', '\x2', '\x2', '\x135', '\x136', '\x3', '\x2', '\x2', '\x2', '\x136', 
+		'\x138', '\x3', '\x2', '\x2', '\x2', '\x137', '\x135', '\x3', '\x2', '\x2', 
+		'\x2', '\x138', '\x139', '\a', '\x63', '\x2', '\x2', '\x139', '\v', '\x3', 
+		'\x2', '\x2', '\x2', '\x13A', '\x13C', '\a', '`', '\x2', '\x2', '\x13B', 
+		'\x13A', '\x3', '\x2', '\x2', '\x2', '\x13B', '\x13C', '\x3', '\x2', '\x2', 
+		'\x2', '\x13C', '\x13D', '\x3', '\x2', '\x2', '\x2', '\x13D', '\x13E', 
+		'\a', '\x61', '\x2', '\x2', '\x13E', '\r', '\x3', '\x2', '\x2', '\x2', 
+		'\x13F', '\x140', '\a', '+', '\x2', '\x2', '\x140', '\x141', '\x5', '\x2', 
+		'\x2', '\x2', '\x141', '\xF', '\x3', '\x2', '\x2', '\x2', '\x142', '\x143', 
+		'\a', ',', '\x2', '\x2', '\x143', '\x144', '\x5', '\x4', '\x3', '\x2', 
+		'\x144', '\x11', '\x3', '\x2', '\x2', '\x2', '\x145', '\x146', '\a', '-', 
+		'\x2', '\x2', '\x146', '\x147', '\x5', '\n', '\x6', '\x2', '\x147', '\x13', 
+		'\x3', '\x2', '\x2', '\x2', '\x148', '\x149', '\a', '.', '\x2', '\x2', 
+		'\x149', '\x14A', '\x5', '\n', '\x6', '\x2', '\x14A', '\x15', '\x3', '\x2', 
+		'\x2', '\x2', '\x14B', '\x14C', '\a', '/', '\x2', '\x2', '\x14C', '\x14D', 
+		'\x5', '\f', '\a', '\x2', '\x14D', '\x17', '\x3', '\x2', '\x2', '\x2', 
+		'\x14E', '\x14F', '\a', '\x30', '\x2', '\x2', '\x14F', '\x150', '\x5', 
+		'\f', '\a', '\x2', '\x150', '\x19', '\x3', '\x2', '\x2', '\x2', '\x151', 
+		'\x152', '\a', '\x31', '\x2', '\x2', '\x152', '\x153', '\x5', '\f', '\a', 
+		'\x2', '\x153', '\x1B', '\x3', '\x2', '\x2', '\x2', '\x154', '\x155', 
+		'\a', '\x32', '\x2', '\x2', '\x155', '\x156', '\x5', '\f', '\a', '\x2', 
+		'\x156', '\x1D', '\x3', '\x2', '\x2', '\x2', '\x157', '\x158', '\a', '\x33', 
+		'\x2', '\x2', '\x158', '\x159', '\x5', '\f', '\a', '\x2', '\x159', '\x1F', 
+		'\x3', '\x2', '\x2', '\x2', '\x15A', '\x15B', '\a', '\x34', '\x2', '\x2', 
+		'\x15B', '\x15C', '\x5', '\b', '\x5', '\x2', '\x15C', '!', '\x3', '\x2', 
+		'\x2', '\x2', '\x15D', '\x15E', '\a', '\x35', '\x2', '\x2', '\x15E', '\x15F', 
+		'\x5', '\f', '\a', '\x2', '\x15F', '#', '\x3', '\x2', '\x2', '\x2', '\x160', 
+		'\x161', '\a', '\x36', '\x2', '\x2', '\x161', '\x162', '\x5', '\f', '\a', 
+		'\x2', '\x162', '%', '\x3', '\x2', '\x2', '\x2', '\x163', '\x164', '\a', 
+		'\x37', '\x2', '\x2', '\x164', '\x165', '\x5', '\f', '\a', '\x2', '\x165', 
+		'\'', '\x3', '\x2', '\x2', '\x2', '\x166', '\x167', '\a', '\x38', '\x2', 
+		'\x2', '\x167', '\x168', '\x5', '\x4', '\x3', '\x2', '\x168', ')', '\x3', 
+		'\x2', '\x2', '\x2', '\x169', '\x16A', '\a', '\x39', '\x2', '\x2', '\x16A', 
+		'\x16B', '\x5', '\b', '\x5', '\x2', '\x16B', '+', '\x3', '\x2', '\x2', 
+		'\x2', '\x16C', '\x16D', '\a', ':', '\x2', '\x2', '\x16D', '\x16E', '\x5', 
+		'\b', '\x5', '\x2', '\x16E', '-', '\x3', '\x2', '\x2', '\x2', '\x16F', 
+		'\x170', '\a', ';', '\x2', '\x2', '\x170', '\x171', '\x5', '\b', '\x5', 
+		'\x2', '\x171', '/', '\x3', '\x2', '\x2', '\x2', '\x172', '\x173', '\a', 
+		'<', '\x2', '\x2', '\x173', '\x174', '\x5', '\f', '\a', '\x2', '\x174', 
+		'\x31', '\x3', '\x2', '\x2', '\x2', '\x175', '\x176', '\a', '=', '\x2', 
+		'\x2', '\x176', '\x177', '\x5', '\f', '\a', '\x2', '\x177', '\x33', '\x3', 
+		'\x2', '\x2', '\x2', '\x178', '\x179', '\a', '>', '\x2', '\x2', '\x179', 
+		'\x17A', '\x5', '\f', '\a', '\x2', '\x17A', '\x35', '\x3', '\x2', '\x2', 
+		'\x2', '\x17B', '\x17C', '\a', '?', '\x2', '\x2', '\x17C', '\x17D', '\x5', 
+		'\f', '\a', '\x2', '\x17D', '\x37', '\x3', '\x2', '\x2', '\x2', '\x17E', 
+		'\x17F', '\a', '@', '\x2', '\x2', '\x17F', '\x180', '\x5', '\n', '\x6', 
+		'\x2', '\x180', '\x39', '\x3', '\x2', '\x2', '\x2', '\x181', '\x182', 
+		'\a', '\x41', '\x2', '\x2', '\x182', '\x183', '\x5', '\n', '\x6', '\x2', 
+		'\x183', ';', '\x3', '\x2', '\x2', '\x2', '\x184', '\x185', '\a', '\x42', 
+		'\x2', '\x2', '\x185', '\x186', '\x5', '\x4', '\x3', '\x2', '\x186', '=', 
+		'\x3', '\x2', '\x2', '\x2', '\x187', '\x188', '\a', '\x43', '\x2', '\x2', 
+		'\x188', '\x189', '\x5', '\x4', '\x3', '\x2', '\x189', '?', '\x3', '\x2', 
+		'\x2', '\x2', '\x18A', '\x18B', '\a', '\x44', '\x2', '\x2', '\x18B', '\x18C', 
+		'\x5', '\b', '\x5', '\x2', '\x18C', '\x41', '\x3', '\x2', '\x2', '\x2', 
+		'\x18D', '\x18E', '\a', '\x45', '\x2', '\x2', '\x18E', '\x18F', '\x5', 
+		'\b', '\x5', '\x2', '\x18F', '\x43', '\x3', '\x2', '\x2', '\x2', '\x190', 
+		'\x191', '\a', '\x46', '\x2', '\x2', '\x191', '\x192', '\x5', '\b', '\x5', 
+		'\x2', '\x192', '\x45', '\x3', '\x2', '\x2', '\x2', '\x193', '\x194', 
+		'\a', 'G', '\x2', '\x2', '\x194', '\x195', '\x5', '\b', '\x5', '\x2', 
+		'\x195', 'G', '\x3', '\x2', '\x2', '\x2', '\x196', '\x197', '\a', 'H', 
+		'\x2', '\x2', '\x197', '\x198', '\x5', '\b', '\x5', '\x2', '\x198', 'I', 
+		'\x3', '\x2', '\x2', '\x2', '\x199', '\x19A', '\a', 'I', '\x2', '\x2', 
+		'\x19A', '\x19B', '\x5', '\n', '\x6', '\x2', '\x19B', 'K', '\x3', '\x2', 
+		'\x2', '\x2', '\x19C', '\x19D', '\a', 'I', '\x2', '\x2', '\x19D', '\x19E', 
+		'\x5', '\b', '\x5', '\x2', '\x19E', 'M', '\x3', '\x2', '\x2', '\x2', '\x19F', 
+		'\x1A0', '\a', 'J', '\x2', '\x2', '\x1A0', '\x1A1', '\x5', '\b', '\x5', 
+		'\x2', '\x1A1', 'O', '\x3', '\x2', '\x2', '\x2', '\x1A2', '\x1A3', '\a', 
+		'K', '\x2', '\x2', '\x1A3', '\x1A4', '\x5', '\b', '\x5', '\x2', '\x1A4', 
+		'Q', '\x3', '\x2', '\x2', '\x2', '\x1A5', '\x1A6', '\a', 'L', '\x2', '\x2', 
+		'\x1A6', '\x1A7', '\x5', '\b', '\x5', '\x2', '\x1A7', 'S', '\x3', '\x2', 
+		'\x2', '\x2', '\x1A8', '\x1A9', '\a', 'M', '\x2', '\x2', '\x1A9', '\x1AA', 
+		'\x5', '\b', '\x5', '\x2', '\x1AA', 'U', '\x3', '\x2', '\x2', '\x2', '\x1AB', 
+		'\x1AC', '\a', 'N', '\x2', '\x2', '\x1AC', '\x1AD', '\x5', '\b', '\x5', 
+		'\x2', '\x1AD', 'W', '\x3', '\x2', '\x2', '\x2', '\x1AE', '\x1AF', '\a', 
+		'O', '\x2', '\x2', '\x1AF', '\x1B0', '\x5', '\b', '\x5', '\x2', '\x1B0', 
+		'Y', '\x3', '\x2', '\x2', '\x2', '\x1B1', '\x1B2', '\a', 'P', '\x2', '\x2', 
+		'\x1B2', '\x1B3', '\x5', '\n', '\x6', '\x2', '\x1B3', '[', '\x3', '\x2', 
+		'\x2', '\x2', '\x1B4', '\x1B5', '\a', 'Q', '\x2', '\x2', '\x1B5', '\x1B6', 
+		'\x5', '\n', '\x6', '\x2', '\x1B6', ']', '\x3', '\x2', '\x2', '\x2', '\x1B7', 
+		'\x1B8', '\a', 'R', '\x2', '\x2', '\x1B8', '\x1B9', '\x5', '\f', '\a', 
+		'\x2', '\x1B9', '_', '\x3', '\x2', '\x2', '\x2', '\x1BA', '\x1BB', '\a', 
+		'S', '\x2', '\x2', '\x1BB', '\x1BC', '\x5', '\b', '\x5', '\x2', '\x1BC', 
+		'\x61', '\x3', '\x2', '\x2', '\x2', '\x1BD', '\x1C0', '\a', 'T', '\x2', 
+		'\x2', '\x1BE', '\x1C1', '\x5', '\f', '\a', '\x2', '\x1BF', '\x1C1', '\x5', 
+		'\x4', '\x3', '\x2', '\x1C0', '\x1BE', '\x3', '\x2', '\x2', '\x2', '\x1C0', 
+		'\x1BF', '\x3', '\x2', '\x2', '\x2', '\x1C1', '\x63', '\x3', '\x2', '\x2', 
+		'\x2', '\x1C2', '\x1C3', '\a', 'U', '\x2', '\x2', '\x1C3', '\x1C4', '\x5', 
+		'\f', '\a', '\x2', '\x1C4', '\x65', '\x3', '\x2', '\x2', '\x2', '\x1C5', 
+		'\x1C6', '\a', 'V', '\x2', '\x2', '\x1C6', '\x1C7', '\x5', '\n', '\x6', 
+		'\x2', '\x1C7', 'g', '\x3', '\x2', '\x2', '\x2', '\x1C8', '\x1C9', '\a', 
+		'W', '\x2', '\x2', '\x1C9', '\x1CA', '\x5', '\f', '\a', '\x2', '\x1CA', 
+		'i', '\x3', '\x2', '\x2', '\x2', '\x1CB', '\x1CC', '\a', 'X', '\x2', '\x2', 
+		'\x1CC', '\x1CD', '\x5', '\f', '\a', '\x2', '\x1CD', 'k', '\x3', '\x2', 
+		'\x2', '\x2', '\x1CE', '\x1CF', '\a', 'Y', '\x2', '\x2', '\x1CF', '\x1D0', 
+		'\x5', '\f', '\a', '\x2', '\x1D0', 'm', '\x3', '\x2', '\x2', '\x2', '\x1D1', 
+		'\x1D8', '\x5', '\xE', '\b', '\x2', '\x1D2', '\x1D8', '\x5', '\x16', '\f', 
+		'\x2', '\x1D3', '\x1D8', '\x5', '\x18', '\r', '\x2', '\x1D4', '\x1D8', 
+		'\x5', '\x1A', '\xE', '\x2', '\x1D5', '\x1D8', '\x5', '\x1C', '\xF', '\x2', 
+		'\x1D6', '\x1D8', '\x5', '\x1E', '\x10', '\x2', '\x1D7', '\x1D1', '\x3', 
+		'\x2', '\x2', '\x2', '\x1D7', '\x1D2', '\x3', '\x2', '\x2', '\x2', '\x1D7', 
+		'\x1D3', '\x3', '\x2', '\x2', '\x2', '\x1D7', '\x1D4', '\x3', '\x2', '\x2', 
+		'\x2', '\x1D7', '\x1D5', '\x3', '\x2', '\x2', '\x2', '\x1D7', '\x1D6', 
+		'\x3', '\x2', '\x2', '\x2', '\x1D8', '\x1D9', '\x3', '\x2', '\x2', '\x2', 
+		'\x1D9', '\x1D7', '\x3', '\x2', '\x2', '\x2', '\x1D9', '\x1DA', '\x3', 
+		'\x2', '\x2', '\x2', '\x1DA', 'o', '\x3', '\x2', '\x2', '\x2', '\x1DB', 
+		'\x1DE', '\x5', '\xE', '\b', '\x2', '\x1DC', '\x1DE', '\x5', ' ', '\x11', 
+		'\x2', '\x1DD', '\x1DB', '\x3', '\x2', '\x2', '\x2', '\x1DD', '\x1DC', 
+		'\x3', '\x2', '\x2', '\x2', '\x1DE', '\x1DF', '\x3', '\x2', '\x2', '\x2', 
+		'\x1DF', '\x1DD', '\x3', '\x2', '\x2', '\x2', '\x1DF', '\x1E0', '\x3', 
+		'\x2', '\x2', '\x2', '\x1E0', 'q', '\x3', '\x2', '\x2', '\x2', '\x1E1', 
+		'\x1E4', '\x5', '\xE', '\b', '\x2', '\x1E2', '\x1E4', '\x5', '\"', '\x12', 
+		'\x2', '\x1E3', '\x1E1', '\x3', '\x2', '\x2', '\x2', '\x1E3', '\x1E2', 
+		'\x3', '\x2', '\x2', '\x2', '\x1E4', '\x1E5', '\x3', '\x2', '\x2', '\x2', 
+		'\x1E5', '\x1E3', '\x3', '\x2', '\x2', '\x2', '\x1E5', '\x1E6', '\x3', 
+		'\x2', '\x2', '\x2', '\x1E6', 's', '\x3', '\x2', '\x2', '\x2', '\x1E7', 
+		'\x1EB', '\x5', '\xE', '\b', '\x2', '\x1E8', '\x1EB', '\x5', '&', '\x14', 
+		'\x2', '\x1E9', '\x1EB', '\x5', '$', '\x13', '\x2', '\x1EA', '\x1E7', 
+		'\x3', '\x2', '\x2', '\x2', '\x1EA', '\x1E8', '\x3', '\x2', '\x2', '\x2', 
+		'\x1EA', '\x1E9', '\x3', '\x2', '\x2', '\x2', '\x1EB', '\x1EC', '\x3', 
+		'\x2', '\x2', '\x2', '\x1EC', '\x1EA', '\x3', '\x2', '\x2', '\x2', '\x1EC', 
+		'\x1ED', '\x3', '\x2', '\x2', '\x2', '\x1ED', 'u', '\x3', '\x2', '\x2', 
+		'\x2', '\x1EE', '\x1F2', '\x5', '\xE', '\b', '\x2', '\x1EF', '\x1F2', 
+		'\x5', '\x10', '\t', '\x2', '\x1F0', '\x1F2', '\x5', '\x64', '\x33', '\x2', 
+		'\x1F1', '\x1EE', '\x3', '\x2', '\x2', '\x2', '\x1F1', '\x1EF', '\x3', 
+		'\x2', '\x2', '\x2', '\x1F1', '\x1F0', '\x3', '\x2', '\x2', '\x2', '\x1F2', 
+		'\x1F3', '\x3', '\x2', '\x2', '\x2', '\x1F3', '\x1F1', '\x3', '\x2', '\x2', 
+		'\x2', '\x1F3', '\x1F4', '\x3', '\x2', '\x2', '\x2', '\x1F4', 'w', '\x3', 
+		'\x2', '\x2', '\x2', '\x1F5', '\x1F9', '\x5', '\xE', '\b', '\x2', '\x1F6', 
+		'\x1F8', '\x5', '\x38', '\x1D', '\x2', '\x1F7', '\x1F6', '\x3', '\x2', 
+		'\x2', '\x2', '\x1F8', '\x1FB', '\x3', '\x2', '\x2', '\x2', '\x1F9', '\x1F7', 
+		'\x3', '\x2', '\x2', '\x2', '\x1F9', '\x1FA', '\x3', '\x2', '\x2', '\x2', 
+		'\x1FA', 'y', '\x3', '\x2', '\x2', '\x2', '\x1FB', '\x1F9', '\x3', '\x2', 
+		'\x2', '\x2', '\x1FC', '\x201', '\x5', '\xE', '\b', '\x2', '\x1FD', '\x201', 
+		'\x5', '(', '\x15', '\x2', '\x1FE', '\x201', '\x5', '\x12', '\n', '\x2', 
+		'\x1FF', '\x201', '\x5', '*', '\x16', '\x2', '\x200', '\x1FC', '\x3', 
+		'\x2', '\x2', '\x2', '\x200', '\x1FD', '\x3', '\x2', '\x2', '\x2', '\x200', 
+		'\x1FE', '\x3', '\x2', '\x2', '\x2', '\x200', '\x1FF', '\x3', '\x2', '\x2', 
+		'\x2', '\x201', '\x202', '\x3', '\x2', '\x2', '\x2', '\x202', '\x200', 
+		'\x3', '\x2', '\x2', '\x2', '\x202', '\x203', '\x3', '\x2', '\x2', '\x2', 
+		'\x203', '{', '\x3', '\x2', '\x2', '\x2', '\x204', '\x20C', '\x5', '\xE', 
+		'\b', '\x2', '\x205', '\x20C', '\x5', '\x30', '\x19', '\x2', '\x206', 
+		'\x20C', '\x5', '\x32', '\x1A', '\x2', '\x207', '\x20C', '\x5', '\x34', 
+		'\x1B', '\x2', '\x208', '\x20C', '\x5', '\x36', '\x1C', '\x2', '\x209', 
+		'\x20C', '\x5', ',', '\x17', '\x2', '\x20A', '\x20C', '\x5', '.', '\x18', 
+		'\x2', '\x20B', '\x204', '\x3', '\x2', '\x2', '\x2', '\x20B', '\x205', 
+		'\x3', '\x2', '\x2', '\x2', '\x20B', '\x206', '\x3', '\x2', '\x2', '\x2', 
+		'\x20B', '\x207', '\x3', '\x2', '\x2', '\x2', '\x20B', '\x208', '\x3', 
+		'\x2', '\x2', '\x2', '\x20B', '\x209', '\x3', '\x2', '\x2', '\x2', '\x20B', 
+		'\x20A', '\x3', '\x2', '\x2', '\x2', '\x20C', '\x20D', '\x3', '\x2', '\x2', 
+		'\x2', '\x20D', '\x20B', '\x3', '\x2', '\x2', '\x2', '\x20D', '\x20E', 
+		'\x3', '\x2', '\x2', '\x2', '\x20E', '}', '\x3', '\x2', '\x2', '\x2', 
+		'\x20F', '\x215', '\x5', '\xE', '\b', '\x2', '\x210', '\x215', '\x5', 
+		'(', '\x15', '\x2', '\x211', '\x215', '\x5', '\x12', '\n', '\x2', '\x212', 
+		'\x215', '\x5', '*', '\x16', '\x2', '\x213', '\x215', '\x5', '\x38', '\x1D', 
+		'\x2', '\x214', '\x20F', '\x3', '\x2', '\x2', '\x2', '\x214', '\x210', 
+		'\x3', '\x2', '\x2', '\x2', '\x214', '\x211', '\x3', '\x2', '\x2', '\x2', 
+		'\x214', '\x212', '\x3', '\x2', '\x2', '\x2', '\x214', '\x213', '\x3', 
+		'\x2', '\x2', '\x2', '\x215', '\x216', '\x3', '\x2', '\x2', '\x2', '\x216', 
+		'\x214', '\x3', '\x2', '\x2', '\x2', '\x216', '\x217', '\x3', '\x2', '\x2', 
+		'\x2', '\x217', '\x7F', '\x3', '\x2', '\x2', '\x2', '\x218', '\x21D', 
+		'\x5', '\xE', '\b', '\x2', '\x219', '\x21D', '\x5', '\x12', '\n', '\x2', 
+		'\x21A', '\x21D', '\x5', '\x38', '\x1D', '\x2', '\x21B', '\x21D', '\x5', 
+		'\x14', '\v', '\x2', '\x21C', '\x218', '\x3', '\x2', '\x2', '\x2', '\x21C', 
+		'\x219', '\x3', '\x2', '\x2', '\x2', '\x21C', '\x21A', '\x3', '\x2', '\x2', 
+		'\x2', '\x21C', '\x21B', '\x3', '\x2', '\x2', '\x2', '\x21D', '\x21E', 
+		'\x3', '\x2', '\x2', '\x2', '\x21E', '\x21C', '\x3', '\x2', '\x2', '\x2', 
+		'\x21E', '\x21F', '\x3', '\x2', '\x2', '\x2', '\x21F', '\x81', '\x3', 
+		'\x2', '\x2', '\x2', '\x220', '\x227', '\x5', '\xE', '\b', '\x2', '\x221', 
+		'\x227', '\x5', '\x12', '\n', '\x2', '\x222', '\x227', '\x5', '\x38', 
+		'\x1D', '\x2', '\x223', '\x227', '\x5', ':', '\x1E', '\x2', '\x224', '\x227', 
+		'\x5', '\x14', '\v', '\x2', '\x225', '\x227', '\a', '[', '\x2', '\x2', 
+		'\x226', '\x220', '\x3', '\x2', '\x2', '\x2', '\x226', '\x221', '\x3', 
+		'\x2', '\x2', '\x2', '\x226', '\x222', '\x3', '\x2', '\x2', '\x2', '\x226', 
+		'\x223', '\x3', '\x2', '\x2', '\x2', '\x226', '\x224', '\x3', '\x2', '\x2', 
+		'\x2', '\x226', '\x225', '\x3', '\x2', '\x2', '\x2', '\x227', '\x228', 
+		'\x3', '\x2', '\x2', '\x2', '\x228', '\x226', '\x3', '\x2', '\x2', '\x2', 
+		'\x228', '\x229', '\x3', '\x2', '\x2', '\x2', '\x229', '\x83', '\x3', 
+		'\x2', '\x2', '\x2', '\x22A', '\x22D', '\x5', '\xE', '\b', '\x2', '\x22B', 
+		'\x22D', '\x5', '<', '\x1F', '\x2', '\x22C', '\x22A', '\x3', '\x2', '\x2', 
+		'\x2', '\x22C', '\x22B', '\x3', '\x2', '\x2', '\x2', '\x22D', '\x22E', 
+		'\x3', '\x2', '\x2', '\x2', '\x22E', '\x22C', '\x3', '\x2', '\x2', '\x2', 
+		'\x22E', '\x22F', '\x3', '\x2', '\x2', '\x2', '\x22F', '\x85', '\x3', 
+		'\x2', '\x2', '\x2', '\x230', '\x233', '\x5', '>', ' ', '\x2', '\x231', 
+		'\x233', '\x5', '@', '!', '\x2', '\x232', '\x230', '\x3', '\x2', '\x2', 
+		'\x2', '\x232', '\x231', '\x3', '\x2', '\x2', '\x2', '\x233', '\x234', 
+		'\x3', '\x2', '\x2', '\x2', '\x234', '\x232', '\x3', '\x2', '\x2', '\x2', 
+		'\x234', '\x235', '\x3', '\x2', '\x2', '\x2', '\x235', '\x87', '\x3', 
+		'\x2', '\x2', '\x2', '\x236', '\x239', '\x5', '\xE', '\b', '\x2', '\x237', 
+		'\x239', '\x5', '\x38', '\x1D', '\x2', '\x238', '\x236', '\x3', '\x2', 
+		'\x2', '\x2', '\x238', '\x237', '\x3', '\x2', '\x2', '\x2', '\x239', '\x23A', 
+		'\x3', '\x2', '\x2', '\x2', '\x23A', '\x238', '\x3', '\x2', '\x2', '\x2', 
+		'\x23A', '\x23B', '\x3', '\x2', '\x2', '\x2', '\x23B', '\x89', '\x3', 
+		'\x2', '\x2', '\x2', '\x23C', '\x240', '\x5', '\xE', '\b', '\x2', '\x23D', 
+		'\x240', '\x5', '\x42', '\"', '\x2', '\x23E', '\x240', '\x5', '\x44', 
+		'#', '\x2', '\x23F', '\x23C', '\x3', '\x2', '\x2', '\x2', '\x23F', '\x23D', 
+		'\x3', '\x2', '\x2', '\x2', '\x23F', '\x23E', '\x3', '\x2', '\x2', '\x2', 
+		'\x240', '\x241', '\x3', '\x2', '\x2', '\x2', '\x241', '\x23F', '\x3', 
+		'\x2', '\x2', '\x2', '\x241', '\x242', '\x3', '\x2', '\x2', '\x2', '\x242', 
+		'\x8B', '\x3', '\x2', '\x2', '\x2', '\x243', '\x246', '\x5', '\xE', '\b', 
+		'\x2', '\x244', '\x246', '\x5', 'L', '\'', '\x2', '\x245', '\x243', '\x3', 
+		'\x2', '\x2', '\x2', '\x245', '\x244', '\x3', '\x2', '\x2', '\x2', '\x246', 
+		'\x247', '\x3', '\x2', '\x2', '\x2', '\x247', '\x245', '\x3', '\x2', '\x2', 
+		'\x2', '\x247', '\x248', '\x3', '\x2', '\x2', '\x2', '\x248', '\x8D', 
+		'\x3', '\x2', '\x2', '\x2', '\x249', '\x24E', '\x5', '\xE', '\b', '\x2', 
+		'\x24A', '\x24E', '\x5', 'J', '&', '\x2', '\x24B', '\x24E', '\x5', '\x12', 
+		'\n', '\x2', '\x24C', '\x24E', '\x5', '^', '\x30', '\x2', '\x24D', '\x249', 
+		'\x3', '\x2', '\x2', '\x2', '\x24D', '\x24A', '\x3', '\x2', '\x2', '\x2', 
+		'\x24D', '\x24B', '\x3', '\x2', '\x2', '\x2', '\x24D', '\x24C', '\x3', 
+		'\x2', '\x2', '\x2', '\x24E', '\x24F', '\x3', '\x2', '\x2', '\x2', '\x24F', 
+		'\x24D', '\x3', '\x2', '\x2', '\x2', '\x24F', '\x250', '\x3', '\x2', '\x2', 
+		'\x2', '\x250', '\x8F', '\x3', '\x2', '\x2', '\x2', '\x251', '\x255', 
+		'\x5', '\xE', '\b', '\x2', '\x252', '\x255', '\x5', 'J', '&', '\x2', '\x253', 
+		'\x255', '\x5', 'N', '(', '\x2', '\x254', '\x251', '\x3', '\x2', '\x2', 
+		'\x2', '\x254', '\x252', '\x3', '\x2', '\x2', '\x2', '\x254', '\x253', 
+		'\x3', '\x2', '\x2', '\x2', '\x255', '\x256', '\x3', '\x2', '\x2', '\x2', 
+		'\x256', '\x254', '\x3', '\x2', '\x2', '\x2', '\x256', '\x257', '\x3', 
+		'\x2', '\x2', '\x2', '\x257', '\x91', '\x3', '\x2', '\x2', '\x2', '\x258', 
+		'\x25B', '\x5', '\xE', '\b', '\x2', '\x259', '\x25B', '\x5', 'J', '&', 
+		'\x2', '\x25A', '\x258', '\x3', '\x2', '\x2', '\x2', '\x25A', '\x259', 
+		'\x3', '\x2', '\x2', '\x2', '\x25B', '\x25C', '\x3', '\x2', '\x2', '\x2', 
+		'\x25C', '\x25A', '\x3', '\x2', '\x2', '\x2', '\x25C', '\x25D', '\x3', 
+		'\x2', '\x2', '\x2', '\x25D', '\x93', '\x3', '\x2', '\x2', '\x2', '\x25E', 
+		'\x265', '\x5', '\xE', '\b', '\x2', '\x25F', '\x265', '\x5', 'P', ')', 
+		'\x2', '\x260', '\x265', '\x5', 'R', '*', '\x2', '\x261', '\x265', '\x5', 
+		'T', '+', '\x2', '\x262', '\x265', '\x5', 'V', ',', '\x2', '\x263', '\x265', 
+		'\x5', 'X', '-', '\x2', '\x264', '\x25E', '\x3', '\x2', '\x2', '\x2', 
+		'\x264', '\x25F', '\x3', '\x2', '\x2', '\x2', '\x264', '\x260', '\x3', 
+		'\x2', '\x2', '\x2', '\x264', '\x261', '\x3', '\x2', '\x2', '\x2', '\x264', 
+		'\x262', '\x3', '\x2', '\x2', '\x2', '\x264', '\x263', '\x3', '\x2', '\x2', 
+		'\x2', '\x265', '\x266', '\x3', '\x2', '\x2', '\x2', '\x266', '\x264', 
+		'\x3', '\x2', '\x2', '\x2', '\x266', '\x267', '\x3', '\x2', '\x2', '\x2', 
+		'\x267', '\x95', '\x3', '\x2', '\x2', '\x2', '\x268', '\x26A', '\x5', 
+		'\xE', '\b', '\x2', '\x269', '\x268', '\x3', '\x2', '\x2', '\x2', '\x26A', 
+		'\x26B', '\x3', '\x2', '\x2', '\x2', '\x26B', '\x269', '\x3', '\x2', '\x2', 
+		'\x2', '\x26B', '\x26C', '\x3', '\x2', '\x2', '\x2', '\x26C', '\x97', 
+		'\x3', '\x2', '\x2', '\x2', '\x26D', '\x270', '\x5', '\xE', '\b', '\x2', 
+		'\x26E', '\x270', '\x5', '\x12', '\n', '\x2', '\x26F', '\x26D', '\x3', 
+		'\x2', '\x2', '\x2', '\x26F', '\x26E', '\x3', '\x2', '\x2', '\x2', '\x270', 
+		'\x271', '\x3', '\x2', '\x2', '\x2', '\x271', '\x26F', '\x3', '\x2', '\x2', 
+		'\x2', '\x271', '\x272', '\x3', '\x2', '\x2', '\x2', '\x272', '\x99', 
+		'\x3', '\x2', '\x2', '\x2', '\x273', '\x276', '\x5', '\xE', '\b', '\x2', 
+		'\x274', '\x276', '\x5', '\x10', '\t', '\x2', '\x275', '\x273', '\x3', 
+		'\x2', '\x2', '\x2', '\x275', '\x274', '\x3', '\x2', '\x2', '\x2', '\x276', 
+		'\x277', '\x3', '\x2', '\x2', '\x2', '\x277', '\x275', '\x3', '\x2', '\x2', 
+		'\x2', '\x277', '\x278', '\x3', '\x2', '\x2', '\x2', '\x278', '\x9B', 
+		'\x3', '\x2', '\x2', '\x2', '\x279', '\x27C', '\x5', '\xE', '\b', '\x2', 
+		'\x27A', '\x27C', '\x5', '\x10', '\t', '\x2', '\x27B', '\x279', '\x3', 
+		'\x2', '\x2', '\x2', '\x27B', '\x27A', '\x3', '\x2', '\x2', '\x2', '\x27C', 
+		'\x27D', '\x3', '\x2', '\x2', '\x2', '\x27D', '\x27B', '\x3', '\x2', '\x2', 
+		'\x2', '\x27D', '\x27E', '\x3', '\x2', '\x2', '\x2', '\x27E', '\x9D', 
+		'\x3', '\x2', '\x2', '\x2', '\x27F', '\x282', '\x5', '\xE', '\b', '\x2', 
+		'\x280', '\x282', '\x5', '\x10', '\t', '\x2', '\x281', '\x27F', '\x3', 
+		'\x2', '\x2', '\x2', '\x281', '\x280', '\x3', '\x2', '\x2', '\x2', '\x282', 
+		'\x283', '\x3', '\x2', '\x2', '\x2', '\x283', '\x281', '\x3', '\x2', '\x2', 
+		'\x2', '\x283', '\x284', '\x3', '\x2', '\x2', '\x2', '\x284', '\x9F', 
+		'\x3', '\x2', '\x2', '\x2', '\x285', '\x288', '\x5', '\xE', '\b', '\x2', 
+		'\x286', '\x288', '\x5', '(', '\x15', '\x2', '\x287', '\x285', '\x3', 
+		'\x2', '\x2', '\x2', '\x287', '\x286', '\x3', '\x2', '\x2', '\x2', '\x288', 
+		'\x289', '\x3', '\x2', '\x2', '\x2', '\x289', '\x287', '\x3', '\x2', '\x2', 
+		'\x2', '\x289', '\x28A', '\x3', '\x2', '\x2', '\x2', '\x28A', '\xA1', 
+		'\x3', '\x2', '\x2', '\x2', '\x28B', '\x28E', '\x5', '\xE', '\b', '\x2', 
+		'\x28C', '\x28E', '\x5', '\x12', '\n', '\x2', '\x28D', '\x28B', '\x3', 
+		'\x2', '\x2', '\x2', '\x28D', '\x28C', '\x3', '\x2', '\x2', '\x2', '\x28E', 
+		'\x28F', '\x3', '\x2', '\x2', '\x2', '\x28F', '\x28D', '\x3', '\x2', '\x2', 
+		'\x2', '\x28F', '\x290', '\x3', '\x2', '\x2', '\x2', '\x290', '\xA3', 
+		'\x3', '\x2', '\x2', '\x2', '\x291', '\x294', '\x5', '\xE', '\b', '\x2', 
+		'\x292', '\x294', '\x5', '\x38', '\x1D', '\x2', '\x293', '\x291', '\x3', 
+		'\x2', '\x2', '\x2', '\x293', '\x292', '\x3', '\x2', '\x2', '\x2', '\x294', 
+		'\x295', '\x3', '\x2', '\x2', '\x2', '\x295', '\x293', '\x3', '\x2', '\x2', 
+		'\x2', '\x295', '\x296', '\x3', '\x2', '\x2', '\x2', '\x296', '\xA5', 
+		'\x3', '\x2', '\x2', '\x2', '\x297', '\x29A', '\x5', '\xE', '\b', '\x2', 
+		'\x298', '\x29A', '\x5', '\x38', '\x1D', '\x2', '\x299', '\x297', '\x3', 
+		'\x2', '\x2', '\x2', '\x299', '\x298', '\x3', '\x2', '\x2', '\x2', '\x29A', 
+		'\x29B', '\x3', '\x2', '\x2', '\x2', '\x29B', '\x299', '\x3', '\x2', '\x2', 
+		'\x2', '\x29B', '\x29C', '\x3', '\x2', '\x2', '\x2', '\x29C', '\xA7', 
+		'\x3', '\x2', '\x2', '\x2', '\x29D', '\x2A1', '\x5', '\xE', '\b', '\x2', 
+		'\x29E', '\x2A0', '\x5', '\x12', '\n', '\x2', '\x29F', '\x29E', '\x3', 
+		'\x2', '\x2', '\x2', '\x2A0', '\x2A3', '\x3', '\x2', '\x2', '\x2', '\x2A1', 
+		'\x29F', '\x3', '\x2', '\x2', '\x2', '\x2A1', '\x2A2', '\x3', '\x2', '\x2', 
+		'\x2', '\x2A2', '\xA9', '\x3', '\x2', '\x2', '\x2', '\x2A3', '\x2A1', 
+		'\x3', '\x2', '\x2', '\x2', '\x2A4', '\x2A7', '\x5', '>', ' ', '\x2', 
+		'\x2A5', '\x2A7', '\x5', '\x62', '\x32', '\x2', '\x2A6', '\x2A4', '\x3', 
+		'\x2', '\x2', '\x2', '\x2A6', '\x2A5', '\x3', '\x2', '\x2', '\x2', '\x2A7', 
+		'\x2A8', '\x3', '\x2', '\x2', '\x2', '\x2A8', '\x2A6', '\x3', '\x2', '\x2', 
+		'\x2', '\x2A8', '\x2A9', '\x3', '\x2', '\x2', '\x2', '\x2A9', '\xAB', 
+		'\x3', '\x2', '\x2', '\x2', '\x2AA', '\x2B0', '\x5', 'Z', '.', '\x2', 
+		'\x2AB', '\x2B0', '\x5', '\\', '/', '\x2', '\x2AC', '\x2B0', '\x5', '*', 
+		'\x16', '\x2', '\x2AD', '\x2B0', '\x5', '`', '\x31', '\x2', '\x2AE', '\x2B0', 
+		'\a', 'Z', '\x2', '\x2', '\x2AF', '\x2AA', '\x3', '\x2', '\x2', '\x2', 
+		'\x2AF', '\x2AB', '\x3', '\x2', '\x2', '\x2', '\x2AF', '\x2AC', '\x3', 
+		'\x2', '\x2', '\x2', '\x2AF', '\x2AD', '\x3', '\x2', '\x2', '\x2', '\x2AF', 
+		'\x2AE', '\x3', '\x2', '\x2', '\x2', '\x2B0', '\x2B1', '\x3', '\x2', '\x2', 
+		'\x2', '\x2B1', '\x2AF', '\x3', '\x2', '\x2', '\x2', '\x2B1', '\x2B2', 
+		'\x3', '\x2', '\x2', '\x2', '\x2B2', '\xAD', '\x3', '\x2', '\x2', '\x2', 
+		'\x2B3', '\x2B7', '\x5', '\xE', '\b', '\x2', '\x2B4', '\x2B7', '\x5', 
+		'\x12', '\n', '\x2', '\x2B5', '\x2B7', '\x5', '\x66', '\x34', '\x2', '\x2B6', 
+		'\x2B3', '\x3', '\x2', '\x2', '\x2', '\x2B6', '\x2B4', '\x3', '\x2', '\x2', 
+		'\x2', '\x2B6', '\x2B5', '\x3', '\x2', '\x2', '\x2', '\x2B7', '\x2B8', 
+		'\x3', '\x2', '\x2', '\x2', '\x2B8', '\x2B6', '\x3', '\x2', '\x2', '\x2', 
+		'\x2B8', '\x2B9', '\x3', '\x2', '\x2', '\x2', '\x2B9', '\xAF', '\x3', 
+		'\x2', '\x2', '\x2', '\x2BA', '\x2BD', '\x5', '\xE', '\b', '\x2', '\x2BB', 
+		'\x2BD', '\x5', '\x38', '\x1D', '\x2', '\x2BC', '\x2BA', '\x3', '\x2', 
+		'\x2', '\x2', '\x2BC', '\x2BB', '\x3', '\x2', '\x2', '\x2', '\x2BD', '\x2BE', 
+		'\x3', '\x2', '\x2', '\x2', '\x2BE', '\x2BC', '\x3', '\x2', '\x2', '\x2', 
+		'\x2BE', '\x2BF', '\x3', '\x2', '\x2', '\x2', '\x2BF', '\xB1', '\x3', 
+		'\x2', '\x2', '\x2', '\x2C0', '\x2C6', '\x5', '\xE', '\b', '\x2', '\x2C1', 
+		'\x2C6', '\x5', '\x42', '\"', '\x2', '\x2C2', '\x2C6', '\x5', '\x44', 
+		'#', '\x2', '\x2C3', '\x2C6', '\x5', 'H', '%', '\x2', '\x2C4', '\x2C6', 
+		'\x5', '\x46', '$', '\x2', '\x2C5', '\x2C0', '\x3', '\x2', '\x2', '\x2', 
+		'\x2C5', '\x2C1', '\x3', '\x2', '\x2', '\x2', '\x2C5', '\x2C2', '\x3', 
+		'\x2', '\x2', '\x2', '\x2C5', '\x2C3', '\x3', '\x2', '\x2', '\x2', '\x2C5', 
+		'\x2C4', '\x3', '\x2', '\x2', '\x2', '\x2C6', '\x2C7', '\x3', '\x2', '\x2', 
+		'\x2', '\x2C7', '\x2C5', '\x3', '\x2', '\x2', '\x2', '\x2C7', '\x2C8', 
+		'\x3', '\x2', '\x2', '\x2', '\x2C8', '\xB3', '\x3', '\x2', '\x2', '\x2', 
+		'\x2C9', '\x2CC', '\x5', '\xE', '\b', '\x2', '\x2CA', '\x2CC', '\x5', 
+		'\x12', '\n', '\x2', '\x2CB', '\x2C9', '\x3', '\x2', '\x2', '\x2', '\x2CB', 
+		'\x2CA', '\x3', '\x2', '\x2', '\x2', '\x2CC', '\x2CD', '\x3', '\x2', '\x2', 
+		'\x2', '\x2CD', '\x2CB', '\x3', '\x2', '\x2', '\x2', '\x2CD', '\x2CE', 
+		'\x3', '\x2', '\x2', '\x2', '\x2CE', '\xB5', '\x3', '\x2', '\x2', '\x2', 
+		'\x2CF', '\x2D2', '\x5', '\xE', '\b', '\x2', '\x2D0', '\x2D2', '\x5', 
+		'>', ' ', '\x2', '\x2D1', '\x2CF', '\x3', '\x2', '\x2', '\x2', '\x2D1', 
+		'\x2D0', '\x3', '\x2', '\x2', '\x2', '\x2D2', '\x2D3', '\x3', '\x2', '\x2', 
+		'\x2', '\x2D3', '\x2D1', '\x3', '\x2', '\x2', '\x2', '\x2D3', '\x2D4', 
+		'\x3', '\x2', '\x2', '\x2', '\x2D4', '\xB7', '\x3', '\x2', '\x2', '\x2', 
+		'\x2D5', '\x2D9', '\x5', 'h', '\x35', '\x2', '\x2D6', '\x2D9', '\x5', 
+		'j', '\x36', '\x2', '\x2D7', '\x2D9', '\x5', 'l', '\x37', '\x2', '\x2D8', 
+		'\x2D5', '\x3', '\x2', '\x2', '\x2', '\x2D8', '\x2D6', '\x3', '\x2', '\x2', 
+		'\x2', '\x2D8', '\x2D7', '\x3', '\x2', '\x2', '\x2', '\x2D9', '\x2DC', 
+		'\x3', '\x2', '\x2', '\x2', '\x2DA', '\x2D8', '\x3', '\x2', '\x2', '\x2', 
+		'\x2DA', '\x2DB', '\x3', '\x2', '\x2', '\x2', '\x2DB', '\x2DD', '\x3', 
+		'\x2', '\x2', '\x2', '\x2DC', '\x2DA', '\x3', '\x2', '\x2', '\x2', '\x2DD', 
+		'\x2E3', '\x5', 'J', '&', '\x2', '\x2DE', '\x2E2', '\x5', 'h', '\x35', 
+		'\x2', '\x2DF', '\x2E2', '\x5', 'j', '\x36', '\x2', '\x2E0', '\x2E2', 
+		'\x5', 'l', '\x37', '\x2', '\x2E1', '\x2DE', '\x3', '\x2', '\x2', '\x2', 
+		'\x2E1', '\x2DF', '\x3', '\x2', '\x2', '\x2', '\x2E1', '\x2E0', '\x3', 
+		'\x2', '\x2', '\x2', '\x2E2', '\x2E5', '\x3', '\x2', '\x2', '\x2', '\x2E3', 
+		'\x2E1', '\x3', '\x2', '\x2', '\x2', '\x2E3', '\x2E4', '\x3', '\x2', '\x2', 
+		'\x2', '\x2E4', '\xB9', '\x3', '\x2', '\x2', '\x2', '\x2E5', '\x2E3', 
+		'\x3', '\x2', '\x2', '\x2', '\x2E6', '\x2E9', '\x5', '\xE', '\b', '\x2', 
+		'\x2E7', '\x2E9', '\x5', '\x10', '\t', '\x2', '\x2E8', '\x2E6', '\x3', 
+		'\x2', '\x2', '\x2', '\x2E8', '\x2E7', '\x3', '\x2', '\x2', '\x2', '\x2E9', 
+		'\x2EA', '\x3', '\x2', '\x2', '\x2', '\x2EA', '\x2E8', '\x3', '\x2', '\x2', 
+		'\x2', '\x2EA', '\x2EB', '\x3', '\x2', '\x2', '\x2', '\x2EB', '\xBB', 
+		'\x3', '\x2', '\x2', '\x2', '\x2EC', '\x2F3', '\a', '\x4', '\x2', '\x2', 
+		'\x2ED', '\x2EF', '\a', '\x64', '\x2', '\x2', '\x2EE', '\x2ED', '\x3', 
+		'\x2', '\x2', '\x2', '\x2EF', '\x2F0', '\x3', '\x2', '\x2', '\x2', '\x2F0', 
+		'\x2EE', '\x3', '\x2', '\x2', '\x2', '\x2F0', '\x2F1', '\x3', '\x2', '\x2', 
+		'\x2', '\x2F1', '\x2F4', '\x3', '\x2', '\x2', '\x2', '\x2F2', '\x2F4', 
+		'\a', '\x2', '\x2', '\x3', '\x2F3', '\x2EE', '\x3', '\x2', '\x2', '\x2', 
+		'\x2F3', '\x2F2', '\x3', '\x2', '\x2', '\x2', '\x2F4', '\x300', '\x3', 
+		'\x2', '\x2', '\x2', '\x2F5', '\x2FC', '\x5', '\xBA', '^', '\x2', '\x2F6', 
+		'\x2F8', '\a', '\x64', '\x2', '\x2', '\x2F7', '\x2F6', '\x3', '\x2', '\x2', 
+		'\x2', '\x2F8', '\x2F9', '\x3', '\x2', '\x2', '\x2', '\x2F9', '\x2F7', 
+		'\x3', '\x2', '\x2', '\x2', '\x2F9', '\x2FA', '\x3', '\x2', '\x2', '\x2', 
+		'\x2FA', '\x2FD', '\x3', '\x2', '\x2', '\x2', '\x2FB', '\x2FD', '\a', 
+		'\x2', '\x2', '\x3', '\x2FC', '\x2F7', '\x3', '\x2', '\x2', '\x2', '\x2FC', 
+		'\x2FB', '\x3', '\x2', '\x2', '\x2', '\x2FD', '\x2FF', '\x3', '\x2', '\x2', 
+		'\x2', '\x2FE', '\x2F5', '\x3', '\x2', '\x2', '\x2', '\x2FF', '\x302', 
+		'\x3', '\x2', '\x2', '\x2', '\x300', '\x2FE', '\x3', '\x2', '\x2', '\x2', 
+		'\x300', '\x301', '\x3', '\x2', '\x2', '\x2', '\x301', '\xBD', '\x3', 
+		'\x2', '\x2', '\x2', '\x302', '\x300', '\x3', '\x2', '\x2', '\x2', '\x303', 
+		'\x30A', '\a', '\x5', '\x2', '\x2', '\x304', '\x306', '\a', '\x64', '\x2', 
+		'\x2', '\x305', '\x304', '\x3', '\x2', '\x2', '\x2', '\x306', '\x307', 
+		'\x3', '\x2', '\x2', '\x2', '\x307', '\x305', '\x3', '\x2', '\x2', '\x2', 
+		'\x307', '\x308', '\x3', '\x2', '\x2', '\x2', '\x308', '\x30B', '\x3', 
+		'\x2', '\x2', '\x2', '\x309', '\x30B', '\a', '\x2', '\x2', '\x3', '\x30A', 
+		'\x305', '\x3', '\x2', '\x2', '\x2', '\x30A', '\x309', '\x3', '\x2', '\x2', 
+		'\x2', '\x30B', '\x317', '\x3', '\x2', '\x2', '\x2', '\x30C', '\x313', 
+		'\x5', 'n', '\x38', '\x2', '\x30D', '\x30F', '\a', '\x64', '\x2', '\x2', 
+		'\x30E', '\x30D', '\x3', '\x2', '\x2', '\x2', '\x30F', '\x310', '\x3', 
+		'\x2', '\x2', '\x2', '\x310', '\x30E', '\x3', '\x2', '\x2', '\x2', '\x310', 
+		'\x311', '\x3', '\x2', '\x2', '\x2', '\x311', '\x314', '\x3', '\x2', '\x2', 
+		'\x2', '\x312', '\x314', '\a', '\x2', '\x2', '\x3', '\x313', '\x30E', 
+		'\x3', '\x2', '\x2', '\x2', '\x313', '\x312', '\x3', '\x2', '\x2', '\x2', 
+		'\x314', '\x316', '\x3', '\x2', '\x2', '\x2', '\x315', '\x30C', '\x3', 
+		'\x2', '\x2', '\x2', '\x316', '\x319', '\x3', '\x2', '\x2', '\x2', '\x317', 
+		'\x315', '\x3', '\x2', '\x2', '\x2', '\x317', '\x318', '\x3', '\x2', '\x2', 
+		'\x2', '\x318', '\xBF', '\x3', '\x2', '\x2', '\x2', '\x319', '\x317', 
+		'\x3', '\x2', '\x2', '\x2', '\x31A', '\x321', '\a', '\x6', '\x2', '\x2', 
+		'\x31B', '\x31D', '\a', '\x64', '\x2', '\x2', '\x31C', '\x31B', '\x3', 
+		'\x2', '\x2', '\x2', '\x31D', '\x31E', '\x3', '\x2', '\x2', '\x2', '\x31E', 
+		'\x31C', '\x3', '\x2', '\x2', '\x2', '\x31E', '\x31F', '\x3', '\x2', '\x2', 
+		'\x2', '\x31F', '\x322', '\x3', '\x2', '\x2', '\x2', '\x320', '\x322', 
+		'\a', '\x2', '\x2', '\x3', '\x321', '\x31C', '\x3', '\x2', '\x2', '\x2', 
+		'\x321', '\x320', '\x3', '\x2', '\x2', '\x2', '\x322', '\x32E', '\x3', 
+		'\x2', '\x2', '\x2', '\x323', '\x32A', '\x5', 'p', '\x39', '\x2', '\x324', 
+		'\x326', '\a', '\x64', '\x2', '\x2', '\x325', '\x324', '\x3', '\x2', '\x2', 
+		'\x2', '\x326', '\x327', '\x3', '\x2', '\x2', '\x2', '\x327', '\x325', 
+		'\x3', '\x2', '\x2', '\x2', '\x327', '\x328', '\x3', '\x2', '\x2', '\x2', 
+		'\x328', '\x32B', '\x3', '\x2', '\x2', '\x2', '\x329', '\x32B', '\a', 
+		'\x2', '\x2', '\x3', '\x32A', '\x325', '\x3', '\x2', '\x2', '\x2', '\x32A', 
+		'\x329', '\x3', '\x2', '\x2', '\x2', '\x32B', '\x32D', '\x3', '\x2', '\x2', 
+		'\x2', '\x32C', '\x323', '\x3', '\x2', '\x2', '\x2', '\x32D', '\x330', 
+		'\x3', '\x2', '\x2', '\x2', '\x32E', '\x32C', '\x3', '\x2', '\x2', '\x2', 
+		'\x32E', '\x32F', '\x3', '\x2', '\x2', '\x2', '\x32F', '\xC1', '\x3', 
+		'\x2', '\x2', '\x2', '\x330', '\x32E', '\x3', '\x2', '\x2', '\x2', '\x331', 
+		'\x338', '\a', '\a', '\x2', '\x2', '\x332', '\x334', '\a', '\x64', '\x2', 
+		'\x2', '\x333', '\x332', '\x3', '\x2', '\x2', '\x2', '\x334', '\x335', 
+		'\x3', '\x2', '\x2', '\x2', '\x335', '\x333', '\x3', '\x2', '\x2', '\x2', 
+		'\x335', '\x336', '\x3', '\x2', '\x2', '\x2', '\x336', '\x339', '\x3', 
+		'\x2', '\x2', '\x2', '\x337', '\x339', '\a', '\x2', '\x2', '\x3', '\x338', 
+		'\x333', '\x3', '\x2', '\x2', '\x2', '\x338', '\x337', '\x3', '\x2', '\x2', 
+		'\x2', '\x339', '\x345', '\x3', '\x2', '\x2', '\x2', '\x33A', '\x341', 
+		'\x5', 't', ';', '\x2', '\x33B', '\x33D', '\a', '\x64', '\x2', '\x2', 
+		'\x33C', '\x33B', '\x3', '\x2', '\x2', '\x2', '\x33D', '\x33E', '\x3', 
+		'\x2', '\x2', '\x2', '\x33E', '\x33C', '\x3', '\x2', '\x2', '\x2', '\x33E', 
+		'\x33F', '\x3', '\x2', '\x2', '\x2', '\x33F', '\x342', '\x3', '\x2', '\x2', 
+		'\x2', '\x340', '\x342', '\a', '\x2', '\x2', '\x3', '\x341', '\x33C', 
+		'\x3', '\x2', '\x2', '\x2', '\x341', '\x340', '\x3', '\x2', '\x2', '\x2', 
+		'\x342', '\x344', '\x3', '\x2', '\x2', '\x2', '\x343', '\x33A', '\x3', 
+		'\x2', '\x2', '\x2', '\x344', '\x347', '\x3', '\x2', '\x2', '\x2', '\x345', 
+		'\x343', '\x3', '\x2', '\x2', '\x2', '\x345', '\x346', '\x3', '\x2', '\x2', 
+		'\x2', '\x346', '\xC3', '\x3', '\x2', '\x2', '\x2', '\x347', '\x345', 
+		'\x3', '\x2', '\x2', '\x2', '\x348', '\x34F', '\a', '\b', '\x2', '\x2', 
+		'\x349', '\x34B', '\a', '\x64', '\x2', '\x2', '\x34A', '\x349', '\x3', 
+		'\x2', '\x2', '\x2', '\x34B', '\x34C', '\x3', '\x2', '\x2', '\x2', '\x34C', 
+		'\x34A', '\x3', '\x2', '\x2', '\x2', '\x34C', '\x34D', '\x3', '\x2', '\x2', 
+		'\x2', '\x34D', '\x350', '\x3', '\x2', '\x2', '\x2', '\x34E', '\x350', 
+		'\a', '\x2', '\x2', '\x3', '\x34F', '\x34A', '\x3', '\x2', '\x2', '\x2', 
+		'\x34F', '\x34E', '\x3', '\x2', '\x2', '\x2', '\x350', '\x35C', '\x3', 
+		'\x2', '\x2', '\x2', '\x351', '\x358', '\x5', 'v', '<', '\x2', '\x352', 
+		'\x354', '\a', '\x64', '\x2', '\x2', '\x353', '\x352', '\x3', '\x2', '\x2', 
+		'\x2', '\x354', '\x355', '\x3', '\x2', '\x2', '\x2', '\x355', '\x353', 
+		'\x3', '\x2', '\x2', '\x2', '\x355', '\x356', '\x3', '\x2', '\x2', '\x2', 
+		'\x356', '\x359', '\x3', '\x2', '\x2', '\x2', '\x357', '\x359', '\a', 
+		'\x2', '\x2', '\x3', '\x358', '\x353', '\x3', '\x2', '\x2', '\x2', '\x358', 
+		'\x357', '\x3', '\x2', '\x2', '\x2', '\x359', '\x35B', '\x3', '\x2', '\x2', 
+		'\x2', '\x35A', '\x351', '\x3', '\x2', '\x2', '\x2', '\x35B', '\x35E', 
 		'\x3', '\x2', '\x2', '\x2', '\x35C', '\x35A', '\x3', '\x2', '\x2', '\x2', 
-		'\x35C', '\x35D', '\x3', '\x2', '\x2', '\x2', '\x35D', '\x35E', '\x3', 
-		'\x2', '\x2', '\x2', '\x35E', '\x360', '\x5', 'x', '=', '\x2', '\x35F', 
-		'\x35A', '\x3', '\x2', '\x2', '\x2', '\x360', '\x363', '\x3', '\x2', '\x2', 
-		'\x2', '\x361', '\x35F', '\x3', '\x2', '\x2', '\x2', '\x361', '\x362', 
-		'\x3', '\x2', '\x2', '\x2', '\x362', '\x367', '\x3', '\x2', '\x2', '\x2', 
-		'\x363', '\x361', '\x3', '\x2', '\x2', '\x2', '\x364', '\x366', '\a', 
-		'\x64', '\x2', '\x2', '\x365', '\x364', '\x3', '\x2', '\x2', '\x2', '\x366', 
-		'\x369', '\x3', '\x2', '\x2', '\x2', '\x367', '\x365', '\x3', '\x2', '\x2', 
-		'\x2', '\x367', '\x368', '\x3', '\x2', '\x2', '\x2', '\x368', '\xC9', 
-		'\x3', '\x2', '\x2', '\x2', '\x369', '\x367', '\x3', '\x2', '\x2', '\x2', 
-		'\x36A', '\x373', '\a', '\v', '\x2', '\x2', '\x36B', '\x36D', '\a', '\x64', 
-		'\x2', '\x2', '\x36C', '\x36B', '\x3', '\x2', '\x2', '\x2', '\x36D', '\x36E', 
-		'\x3', '\x2', '\x2', '\x2', '\x36E', '\x36C', '\x3', '\x2', '\x2', '\x2', 
-		'\x36E', '\x36F', '\x3', '\x2', '\x2', '\x2', '\x36F', '\x370', '\x3', 
-		'\x2', '\x2', '\x2', '\x370', '\x372', '\x5', 'z', '>', '\x2', '\x371', 
-		'\x36C', '\x3', '\x2', '\x2', '\x2', '\x372', '\x375', '\x3', '\x2', '\x2', 
-		'\x2', '\x373', '\x371', '\x3', '\x2', '\x2', '\x2', '\x373', '\x374', 
-		'\x3', '\x2', '\x2', '\x2', '\x374', '\x379', '\x3', '\x2', '\x2', '\x2', 
-		'\x375', '\x373', '\x3', '\x2', '\x2', '\x2', '\x376', '\x378', '\a', 
-		'\x64', '\x2', '\x2', '\x377', '\x376', '\x3', '\x2', '\x2', '\x2', '\x378', 
-		'\x37B', '\x3', '\x2', '\x2', '\x2', '\x379', '\x377', '\x3', '\x2', '\x2', 
-		'\x2', '\x379', '\x37A', '\x3', '\x2', '\x2', '\x2', '\x37A', '\xCB', 
-		'\x3', '\x2', '\x2', '\x2', '\x37B', '\x379', '\x3', '\x2', '\x2', '\x2', 
-		'\x37C', '\x385', '\a', '\f', '\x2', '\x2', '\x37D', '\x37F', '\a', '\x64', 
-		'\x2', '\x2', '\x37E', '\x37D', '\x3', '\x2', '\x2', '\x2', '\x37F', '\x380', 
-		'\x3', '\x2', '\x2', '\x2', '\x380', '\x37E', '\x3', '\x2', '\x2', '\x2', 
-		'\x380', '\x381', '\x3', '\x2', '\x2', '\x2', '\x381', '\x382', '\x3', 
-		'\x2', '\x2', '\x2', '\x382', '\x384', '\x5', '|', '?', '\x2', '\x383', 
-		'\x37E', '\x3', '\x2', '\x2', '\x2', '\x384', '\x387', '\x3', '\x2', '\x2', 
-		'\x2', '\x385', '\x383', '\x3', '\x2', '\x2', '\x2', '\x385', '\x386', 
-		'\x3', '\x2', '\x2', '\x2', '\x386', '\x38B', '\x3', '\x2', '\x2', '\x2', 
-		'\x387', '\x385', '\x3', '\x2', '\x2', '\x2', '\x388', '\x38A', '\a', 
-		'\x64', '\x2', '\x2', '\x389', '\x388', '\x3', '\x2', '\x2', '\x2', '\x38A', 
-		'\x38D', '\x3', '\x2', '\x2', '\x2', '\x38B', '\x389', '\x3', '\x2', '\x2', 
-		'\x2', '\x38B', '\x38C', '\x3', '\x2', '\x2', '\x2', '\x38C', '\xCD', 
-		'\x3', '\x2', '\x2', '\x2', '\x38D', '\x38B', '\x3', '\x2', '\x2', '\x2', 
-		'\x38E', '\x397', '\a', '\r', '\x2', '\x2', '\x38F', '\x391', '\a', '\x64', 
-		'\x2', '\x2', '\x390', '\x38F', '\x3', '\x2', '\x2', '\x2', '\x391', '\x392', 
-		'\x3', '\x2', '\x2', '\x2', '\x392', '\x390', '\x3', '\x2', '\x2', '\x2', 
-		'\x392', '\x393', '\x3', '\x2', '\x2', '\x2', '\x393', '\x394', '\x3', 
-		'\x2', '\x2', '\x2', '\x394', '\x396', '\x5', '~', '@', '\x2', '\x395', 
-		'\x390', '\x3', '\x2', '\x2', '\x2', '\x396', '\x399', '\x3', '\x2', '\x2', 
-		'\x2', '\x397', '\x395', '\x3', '\x2', '\x2', '\x2', '\x397', '\x398', 
-		'\x3', '\x2', '\x2', '\x2', '\x398', '\x39D', '\x3', '\x2', '\x2', '\x2', 
-		'\x399', '\x397', '\x3', '\x2', '\x2', '\x2', '\x39A', '\x39C', '\a', 
-		'\x64', '\x2', '\x2', '\x39B', '\x39A', '\x3', '\x2', '\x2', '\x2', '\x39C', 
-		'\x39F', '\x3', '\x2', '\x2', '\x2', '\x39D', '\x39B', '\x3', '\x2', '\x2', 
-		'\x2', '\x39D', '\x39E', '\x3', '\x2', '\x2', '\x2', '\x39E', '\xCF', 
-		'\x3', '\x2', '\x2', '\x2', '\x39F', '\x39D', '\x3', '\x2', '\x2', '\x2', 
-		'\x3A0', '\x3A9', '\a', '\xE', '\x2', '\x2', '\x3A1', '\x3A3', '\a', '\x64', 
-		'\x2', '\x2', '\x3A2', '\x3A1', '\x3', '\x2', '\x2', '\x2', '\x3A3', '\x3A4', 
-		'\x3', '\x2', '\x2', '\x2', '\x3A4', '\x3A2', '\x3', '\x2', '\x2', '\x2', 
-		'\x3A4', '\x3A5', '\x3', '\x2', '\x2', '\x2', '\x3A5', '\x3A6', '\x3', 
-		'\x2', '\x2', '\x2', '\x3A6', '\x3A8', '\x5', '\x80', '\x41', '\x2', '\x3A7', 
-		'\x3A2', '\x3', '\x2', '\x2', '\x2', '\x3A8', '\x3AB', '\x3', '\x2', '\x2', 
-		'\x2', '\x3A9', '\x3A7', '\x3', '\x2', '\x2', '\x2', '\x3A9', '\x3AA', 
-		'\x3', '\x2', '\x2', '\x2', '\x3AA', '\x3AF', '\x3', '\x2', '\x2', '\x2', 
-		'\x3AB', '\x3A9', '\x3', '\x2', '\x2', '\x2', '\x3AC', '\x3AE', '\a', 
-		'\x64', '\x2', '\x2', '\x3AD', '\x3AC', '\x3', '\x2', '\x2', '\x2', '\x3AE', 
-		'\x3B1', '\x3', '\x2', '\x2', '\x2', '\x3AF', '\x3AD', '\x3', '\x2', '\x2', 
-		'\x2', '\x3AF', '\x3B0', '\x3', '\x2', '\x2', '\x2', '\x3B0', '\xD1', 
-		'\x3', '\x2', '\x2', '\x2', '\x3B1', '\x3AF', '\x3', '\x2', '\x2', '\x2', 
-		'\x3B2', '\x3BB', '\a', '\xF', '\x2', '\x2', '\x3B3', '\x3B5', '\a', '\x64', 
-		'\x2', '\x2', '\x3B4', '\x3B3', '\x3', '\x2', '\x2', '\x2', '\x3B5', '\x3B6', 
-		'\x3', '\x2', '\x2', '\x2', '\x3B6', '\x3B4', '\x3', '\x2', '\x2', '\x2', 
-		'\x3B6', '\x3B7', '\x3', '\x2', '\x2', '\x2', '\x3B7', '\x3B8', '\x3', 
-		'\x2', '\x2', '\x2', '\x3B8', '\x3BA', '\x5', '\x82', '\x42', '\x2', '\x3B9', 
-		'\x3B4', '\x3', '\x2', '\x2', '\x2', '\x3BA', '\x3BD', '\x3', '\x2', '\x2', 
-		'\x2', '\x3BB', '\x3B9', '\x3', '\x2', '\x2', '\x2', '\x3BB', '\x3BC', 
-		'\x3', '\x2', '\x2', '\x2', '\x3BC', '\x3C1', '\x3', '\x2', '\x2', '\x2', 
-		'\x3BD', '\x3BB', '\x3', '\x2', '\x2', '\x2', '\x3BE', '\x3C0', '\a', 
-		'\x64', '\x2', '\x2', '\x3BF', '\x3BE', '\x3', '\x2', '\x2', '\x2', '\x3C0', 
-		'\x3C3', '\x3', '\x2', '\x2', '\x2', '\x3C1', '\x3BF', '\x3', '\x2', '\x2', 
-		'\x2', '\x3C1', '\x3C2', '\x3', '\x2', '\x2', '\x2', '\x3C2', '\xD3', 
-		'\x3', '\x2', '\x2', '\x2', '\x3C3', '\x3C1', '\x3', '\x2', '\x2', '\x2', 
-		'\x3C4', '\x3CD', '\a', '\x10', '\x2', '\x2', '\x3C5', '\x3C7', '\a', 
-		'\x64', '\x2', '\x2', '\x3C6', '\x3C5', '\x3', '\x2', '\x2', '\x2', '\x3C7', 
-		'\x3C8', '\x3', '\x2', '\x2', '\x2', '\x3C8', '\x3C6', '\x3', '\x2', '\x2', 
-		'\x2', '\x3C8', '\x3C9', '\x3', '\x2', '\x2', '\x2', '\x3C9', '\x3CA', 
-		'\x3', '\x2', '\x2', '\x2', '\x3CA', '\x3CC', '\x5', '\x84', '\x43', '\x2', 
-		'\x3CB', '\x3C6', '\x3', '\x2', '\x2', '\x2', '\x3CC', '\x3CF', '\x3', 
-		'\x2', '\x2', '\x2', '\x3CD', '\x3CB', '\x3', '\x2', '\x2', '\x2', '\x3CD', 
-		'\x3CE', '\x3', '\x2', '\x2', '\x2', '\x3CE', '\x3D3', '\x3', '\x2', '\x2', 
-		'\x2', '\x3CF', '\x3CD', '\x3', '\x2', '\x2', '\x2', '\x3D0', '\x3D2', 
-		'\a', '\x64', '\x2', '\x2', '\x3D1', '\x3D0', '\x3', '\x2', '\x2', '\x2', 
-		'\x3D2', '\x3D5', '\x3', '\x2', '\x2', '\x2', '\x3D3', '\x3D1', '\x3', 
-		'\x2', '\x2', '\x2', '\x3D3', '\x3D4', '\x3', '\x2', '\x2', '\x2', '\x3D4', 
-		'\xD5', '\x3', '\x2', '\x2', '\x2', '\x3D5', '\x3D3', '\x3', '\x2', '\x2', 
-		'\x2', '\x3D6', '\x3DF', '\a', '\x11', '\x2', '\x2', '\x3D7', '\x3D9', 
-		'\a', '\x64', '\x2', '\x2', '\x3D8', '\x3D7', '\x3', '\x2', '\x2', '\x2', 
-		'\x3D9', '\x3DA', '\x3', '\x2', '\x2', '\x2', '\x3DA', '\x3D8', '\x3', 
-		'\x2', '\x2', '\x2', '\x3DA', '\x3DB', '\x3', '\x2', '\x2', '\x2', '\x3DB', 
-		'\x3DC', '\x3', '\x2', '\x2', '\x2', '\x3DC', '\x3DE', '\x5', '\x86', 
-		'\x44', '\x2', '\x3DD', '\x3D8', '\x3', '\x2', '\x2', '\x2', '\x3DE', 
-		'\x3E1', '\x3', '\x2', '\x2', '\x2', '\x3DF', '\x3DD', '\x3', '\x2', '\x2', 
-		'\x2', '\x3DF', '\x3E0', '\x3', '\x2', '\x2', '\x2', '\x3E0', '\x3E5', 
-		'\x3', '\x2', '\x2', '\x2', '\x3E1', '\x3DF', '\x3', '\x2', '\x2', '\x2', 
-		'\x3E2', '\x3E4', '\a', '\x64', '\x2', '\x2', '\x3E3', '\x3E2', '\x3', 
-		'\x2', '\x2', '\x2', '\x3E4', '\x3E7', '\x3', '\x2', '\x2', '\x2', '\x3E5', 
-		'\x3E3', '\x3', '\x2', '\x2', '\x2', '\x3E5', '\x3E6', '\x3', '\x2', '\x2', 
-		'\x2', '\x3E6', '\xD7', '\x3', '\x2', '\x2', '\x2', '\x3E7', '\x3E5', 
-		'\x3', '\x2', '\x2', '\x2', '\x3E8', '\x3F1', '\a', '\x12', '\x2', '\x2', 
-		'\x3E9', '\x3EB', '\a', '\x64', '\x2', '\x2', '\x3EA', '\x3E9', '\x3', 
-		'\x2', '\x2', '\x2', '\x3EB', '\x3EC', '\x3', '\x2', '\x2', '\x2', '\x3EC', 
-		'\x3EA', '\x3', '\x2', '\x2', '\x2', '\x3EC', '\x3ED', '\x3', '\x2', '\x2', 
-		'\x2', '\x3ED', '\x3EE', '\x3', '\x2', '\x2', '\x2', '\x3EE', '\x3F0', 
-		'\x5', '\x88', '\x45', '\x2', '\x3EF', '\x3EA', '\x3', '\x2', '\x2', '\x2', 
-		'\x3F0', '\x3F3', '\x3', '\x2', '\x2', '\x2', '\x3F1', '\x3EF', '\x3', 
-		'\x2', '\x2', '\x2', '\x3F1', '\x3F2', '\x3', '\x2', '\x2', '\x2', '\x3F2', 
-		'\x3F7', '\x3', '\x2', '\x2', '\x2', '\x3F3', '\x3F1', '\x3', '\x2', '\x2', 
-		'\x2', '\x3F4', '\x3F6', '\a', '\x64', '\x2', '\x2', '\x3F5', '\x3F4', 
-		'\x3', '\x2', '\x2', '\x2', '\x3F6', '\x3F9', '\x3', '\x2', '\x2', '\x2', 
-		'\x3F7', '\x3F5', '\x3', '\x2', '\x2', '\x2', '\x3F7', '\x3F8', '\x3', 
-		'\x2', '\x2', '\x2', '\x3F8', '\xD9', '\x3', '\x2', '\x2', '\x2', '\x3F9', 
-		'\x3F7', '\x3', '\x2', '\x2', '\x2', '\x3FA', '\x403', '\a', '\x13', '\x2', 
-		'\x2', '\x3FB', '\x3FD', '\a', '\x64', '\x2', '\x2', '\x3FC', '\x3FB', 
-		'\x3', '\x2', '\x2', '\x2', '\x3FD', '\x3FE', '\x3', '\x2', '\x2', '\x2', 
-		'\x3FE', '\x3FC', '\x3', '\x2', '\x2', '\x2', '\x3FE', '\x3FF', '\x3', 
-		'\x2', '\x2', '\x2', '\x3FF', '\x400', '\x3', '\x2', '\x2', '\x2', '\x400', 
-		'\x402', '\x5', '\x8A', '\x46', '\x2', '\x401', '\x3FC', '\x3', '\x2', 
-		'\x2', '\x2', '\x402', '\x405', '\x3', '\x2', '\x2', '\x2', '\x403', '\x401', 
-		'\x3', '\x2', '\x2', '\x2', '\x403', '\x404', '\x3', '\x2', '\x2', '\x2', 
-		'\x404', '\x409', '\x3', '\x2', '\x2', '\x2', '\x405', '\x403', '\x3', 
-		'\x2', '\x2', '\x2', '\x406', '\x408', '\a', '\x64', '\x2', '\x2', '\x407', 
-		'\x406', '\x3', '\x2', '\x2', '\x2', '\x408', '\x40B', '\x3', '\x2', '\x2', 
-		'\x2', '\x409', '\x407', '\x3', '\x2', '\x2', '\x2', '\x409', '\x40A', 
-		'\x3', '\x2', '\x2', '\x2', '\x40A', '\xDB', '\x3', '\x2', '\x2', '\x2', 
-		'\x40B', '\x409', '\x3', '\x2', '\x2', '\x2', '\x40C', '\x415', '\a', 
-		'\x14', '\x2', '\x2', '\x40D', '\x40F', '\a', '\x64', '\x2', '\x2', '\x40E', 
-		'\x40D', '\x3', '\x2', '\x2', '\x2', '\x40F', '\x410', '\x3', '\x2', '\x2', 
-		'\x2', '\x410', '\x40E', '\x3', '\x2', '\x2', '\x2', '\x410', '\x411', 
-		'\x3', '\x2', '\x2', '\x2', '\x411', '\x412', '\x3', '\x2', '\x2', '\x2', 
-		'\x412', '\x414', '\x5', '\x8C', 'G', '\x2', '\x413', '\x40E', '\x3', 
-		'\x2', '\x2', '\x2', '\x414', '\x417', '\x3', '\x2', '\x2', '\x2', '\x415', 
-		'\x413', '\x3', '\x2', '\x2', '\x2', '\x415', '\x416', '\x3', '\x2', '\x2', 
-		'\x2', '\x416', '\x41B', '\x3', '\x2', '\x2', '\x2', '\x417', '\x415', 
-		'\x3', '\x2', '\x2', '\x2', '\x418', '\x41A', '\a', '\x64', '\x2', '\x2', 
-		'\x419', '\x418', '\x3', '\x2', '\x2', '\x2', '\x41A', '\x41D', '\x3', 
-		'\x2', '\x2', '\x2', '\x41B', '\x419', '\x3', '\x2', '\x2', '\x2', '\x41B', 
-		'\x41C', '\x3', '\x2', '\x2', '\x2', '\x41C', '\xDD', '\x3', '\x2', '\x2', 
-		'\x2', '\x41D', '\x41B', '\x3', '\x2', '\x2', '\x2', '\x41E', '\x427', 
-		'\a', '\x15', '\x2', '\x2', '\x41F', '\x421', '\a', '\x64', '\x2', '\x2', 
-		'\x420', '\x41F', '\x3', '\x2', '\x2', '\x2', '\x421', '\x422', '\x3', 
-		'\x2', '\x2', '\x2', '\x422', '\x420', '\x3', '\x2', '\x2', '\x2', '\x422', 
-		'\x423', '\x3', '\x2', '\x2', '\x2', '\x423', '\x424', '\x3', '\x2', '\x2', 
-		'\x2', '\x424', '\x426', '\x5', '\x8E', 'H', '\x2', '\x425', '\x420', 
-		'\x3', '\x2', '\x2', '\x2', '\x426', '\x429', '\x3', '\x2', '\x2', '\x2', 
-		'\x427', '\x425', '\x3', '\x2', '\x2', '\x2', '\x427', '\x428', '\x3', 
-		'\x2', '\x2', '\x2', '\x428', '\x42D', '\x3', '\x2', '\x2', '\x2', '\x429', 
-		'\x427', '\x3', '\x2', '\x2', '\x2', '\x42A', '\x42C', '\a', '\x64', '\x2', 
-		'\x2', '\x42B', '\x42A', '\x3', '\x2', '\x2', '\x2', '\x42C', '\x42F', 
-		'\x3', '\x2', '\x2', '\x2', '\x42D', '\x42B', '\x3', '\x2', '\x2', '\x2', 
-		'\x42D', '\x42E', '\x3', '\x2', '\x2', '\x2', '\x42E', '\xDF', '\x3', 
-		'\x2', '\x2', '\x2', '\x42F', '\x42D', '\x3', '\x2', '\x2', '\x2', '\x430', 
-		'\x439', '\a', '\x16', '\x2', '\x2', '\x431', '\x433', '\a', '\x64', '\x2', 
-		'\x2', '\x432', '\x431', '\x3', '\x2', '\x2', '\x2', '\x433', '\x434', 
-		'\x3', '\x2', '\x2', '\x2', '\x434', '\x432', '\x3', '\x2', '\x2', '\x2', 
-		'\x434', '\x435', '\x3', '\x2', '\x2', '\x2', '\x435', '\x436', '\x3', 
-		'\x2', '\x2', '\x2', '\x436', '\x438', '\x5', '\x90', 'I', '\x2', '\x437', 
-		'\x432', '\x3', '\x2', '\x2', '\x2', '\x438', '\x43B', '\x3', '\x2', '\x2', 
-		'\x2', '\x439', '\x437', '\x3', '\x2', '\x2', '\x2', '\x439', '\x43A', 
-		'\x3', '\x2', '\x2', '\x2', '\x43A', '\x43F', '\x3', '\x2', '\x2', '\x2', 
-		'\x43B', '\x439', '\x3', '\x2', '\x2', '\x2', '\x43C', '\x43E', '\a', 
-		'\x64', '\x2', '\x2', '\x43D', '\x43C', '\x3', '\x2', '\x2', '\x2', '\x43E', 
-		'\x441', '\x3', '\x2', '\x2', '\x2', '\x43F', '\x43D', '\x3', '\x2', '\x2', 
-		'\x2', '\x43F', '\x440', '\x3', '\x2', '\x2', '\x2', '\x440', '\xE1', 
-		'\x3', '\x2', '\x2', '\x2', '\x441', '\x43F', '\x3', '\x2', '\x2', '\x2', 
-		'\x442', '\x44B', '\a', '\x17', '\x2', '\x2', '\x443', '\x445', '\a', 
-		'\x64', '\x2', '\x2', '\x444', '\x443', '\x3', '\x2', '\x2', '\x2', '\x445', 
-		'\x446', '\x3', '\x2', '\x2', '\x2', '\x446', '\x444', '\x3', '\x2', '\x2', 
-		'\x2', '\x446', '\x447', '\x3', '\x2', '\x2', '\x2', '\x447', '\x448', 
-		'\x3', '\x2', '\x2', '\x2', '\x448', '\x44A', '\x5', '\x92', 'J', '\x2', 
-		'\x449', '\x444', '\x3', '\x2', '\x2', '\x2', '\x44A', '\x44D', '\x3', 
-		'\x2', '\x2', '\x2', '\x44B', '\x449', '\x3', '\x2', '\x2', '\x2', '\x44B', 
-		'\x44C', '\x3', '\x2', '\x2', '\x2', '\x44C', '\x451', '\x3', '\x2', '\x2', 
-		'\x2', '\x44D', '\x44B', '\x3', '\x2', '\x2', '\x2', '\x44E', '\x450', 
-		'\a', '\x64', '\x2', '\x2', '\x44F', '\x44E', '\x3', '\x2', '\x2', '\x2', 
-		'\x450', '\x453', '\x3', '\x2', '\x2', '\x2', '\x451', '\x44F', '\x3', 
-		'\x2', '\x2', '\x2', '\x451', '\x452', '\x3', '\x2', '\x2', '\x2', '\x452', 
-		'\xE3', '\x3', '\x2', '\x2', '\x2', '\x453', '\x451', '\x3', '\x2', '\x2', 
-		'\x2', '\x454', '\x45D', '\a', '\x18', '\x2', '\x2', '\x455', '\x457', 
-		'\a', '\x64', '\x2', '\x2', '\x456', '\x455', '\x3', '\x2', '\x2', '\x2', 
-		'\x457', '\x458', '\x3', '\x2', '\x2', '\x2', '\x458', '\x456', '\x3', 
-		'\x2', '\x2', '\x2', '\x458', '\x459', '\x3', '\x2', '\x2', '\x2', '\x459', 
-		'\x45A', '\x3', '\x2', '\x2', '\x2', '\x45A', '\x45C', '\x5', '\x94', 
-		'K', '\x2', '\x45B', '\x456', '\x3', '\x2', '\x2', '\x2', '\x45C', '\x45F', 
-		'\x3', '\x2', '\x2', '\x2', '\x45D', '\x45B', '\x3', '\x2', '\x2', '\x2', 
-		'\x45D', '\x45E', '\x3', '\x2', '\x2', '\x2', '\x45E', '\x463', '\x3', 
-		'\x2', '\x2', '\x2', '\x45F', '\x45D', '\x3', '\x2', '\x2', '\x2', '\x460', 
-		'\x462', '\a', '\x64', '\x2', '\x2', '\x461', '\x460', '\x3', '\x2', '\x2', 
-		'\x2', '\x462', '\x465', '\x3', '\x2', '\x2', '\x2', '\x463', '\x461', 
-		'\x3', '\x2', '\x2', '\x2', '\x463', '\x464', '\x3', '\x2', '\x2', '\x2', 
-		'\x464', '\xE5', '\x3', '\x2', '\x2', '\x2', '\x465', '\x463', '\x3', 
-		'\x2', '\x2', '\x2', '\x466', '\x46F', '\a', '\x19', '\x2', '\x2', '\x467', 
-		'\x469', '\a', '\x64', '\x2', '\x2', '\x468', '\x467', '\x3', '\x2', '\x2', 
-		'\x2', '\x469', '\x46A', '\x3', '\x2', '\x2', '\x2', '\x46A', '\x468', 
-		'\x3', '\x2', '\x2', '\x2', '\x46A', '\x46B', '\x3', '\x2', '\x2', '\x2', 
-		'\x46B', '\x46C', '\x3', '\x2', '\x2', '\x2', '\x46C', '\x46E', '\x5', 
-		'\x96', 'L', '\x2', '\x46D', '\x468', '\x3', '\x2', '\x2', '\x2', '\x46E', 
-		'\x471', '\x3', '\x2', '\x2', '\x2', '\x46F', '\x46D', '\x3', '\x2', '\x2', 
-		'\x2', '\x46F', '\x470', '\x3', '\x2', '\x2', '\x2', '\x470', '\x475', 
-		'\x3', '\x2', '\x2', '\x2', '\x471', '\x46F', '\x3', '\x2', '\x2', '\x2', 
-		'\x472', '\x474', '\a', '\x64', '\x2', '\x2', '\x473', '\x472', '\x3', 
-		'\x2', '\x2', '\x2', '\x474', '\x477', '\x3', '\x2', '\x2', '\x2', '\x475', 
-		'\x473', '\x3', '\x2', '\x2', '\x2', '\x475', '\x476', '\x3', '\x2', '\x2', 
-		'\x2', '\x476', '\xE7', '\x3', '\x2', '\x2', '\x2', '\x477', '\x475', 
-		'\x3', '\x2', '\x2', '\x2', '\x478', '\x481', '\a', '\x1A', '\x2', '\x2', 
-		'\x479', '\x47B', '\a', '\x64', '\x2', '\x2', '\x47A', '\x479', '\x3', 
-		'\x2', '\x2', '\x2', '\x47B', '\x47C', '\x3', '\x2', '\x2', '\x2', '\x47C', 
-		'\x47A', '\x3', '\x2', '\x2', '\x2', '\x47C', '\x47D', '\x3', '\x2', '\x2', 
-		'\x2', '\x47D', '\x47E', '\x3', '\x2', '\x2', '\x2', '\x47E', '\x480', 
-		'\x5', '\x98', 'M', '\x2', '\x47F', '\x47A', '\x3', '\x2', '\x2', '\x2', 
-		'\x480', '\x483', '\x3', '\x2', '\x2', '\x2', '\x481', '\x47F', '\x3', 
-		'\x2', '\x2', '\x2', '\x481', '\x482', '\x3', '\x2', '\x2', '\x2', '\x482', 
-		'\x487', '\x3', '\x2', '\x2', '\x2', '\x483', '\x481', '\x3', '\x2', '\x2', 
-		'\x2', '\x484', '\x486', '\a', '\x64', '\x2', '\x2', '\x485', '\x484', 
-		'\x3', '\x2', '\x2', '\x2', '\x486', '\x489', '\x3', '\x2', '\x2', '\x2', 
-		'\x487', '\x485', '\x3', '\x2', '\x2', '\x2', '\x487', '\x488', '\x3', 
-		'\x2', '\x2', '\x2', '\x488', '\xE9', '\x3', '\x2', '\x2', '\x2', '\x489', 
-		'\x487', '\x3', '\x2', '\x2', '\x2', '\x48A', '\x493', '\a', '\x1B', '\x2', 
-		'\x2', '\x48B', '\x48D', '\a', '\x64', '\x2', '\x2', '\x48C', '\x48B', 
-		'\x3', '\x2', '\x2', '\x2', '\x48D', '\x48E', '\x3', '\x2', '\x2', '\x2', 
-		'\x48E', '\x48C', '\x3', '\x2', '\x2', '\x2', '\x48E', '\x48F', '\x3', 
-		'\x2', '\x2', '\x2', '\x48F', '\x490', '\x3', '\x2', '\x2', '\x2', '\x490', 
-		'\x492', '\x5', '\x9A', 'N', '\x2', '\x491', '\x48C', '\x3', '\x2', '\x2', 
-		'\x2', '\x492', '\x495', '\x3', '\x2', '\x2', '\x2', '\x493', '\x491', 
-		'\x3', '\x2', '\x2', '\x2', '\x493', '\x494', '\x3', '\x2', '\x2', '\x2', 
-		'\x494', '\x499', '\x3', '\x2', '\x2', '\x2', '\x495', '\x493', '\x3', 
-		'\x2', '\x2', '\x2', '\x496', '\x498', '\a', '\x64', '\x2', '\x2', '\x497', 
-		'\x496', '\x3', '\x2', '\x2', '\x2', '\x498', '\x49B', '\x3', '\x2', '\x2', 
-		'\x2', '\x499', '\x497', '\x3', '\x2', '\x2', '\x2', '\x499', '\x49A', 
-		'\x3', '\x2', '\x2', '\x2', '\x49A', '\xEB', '\x3', '\x2', '\x2', '\x2', 
-		'\x49B', '\x499', '\x3', '\x2', '\x2', '\x2', '\x49C', '\x4A5', '\a', 
-		'\x1C', '\x2', '\x2', '\x49D', '\x49F', '\a', '\x64', '\x2', '\x2', '\x49E', 
-		'\x49D', '\x3', '\x2', '\x2', '\x2', '\x49F', '\x4A0', '\x3', '\x2', '\x2', 
-		'\x2', '\x4A0', '\x49E', '\x3', '\x2', '\x2', '\x2', '\x4A0', '\x4A1', 
-		'\x3', '\x2', '\x2', '\x2', '\x4A1', '\x4A2', '\x3', '\x2', '\x2', '\x2', 
-		'\x4A2', '\x4A4', '\x5', '\x9C', 'O', '\x2', '\x4A3', '\x49E', '\x3', 
-		'\x2', '\x2', '\x2', '\x4A4', '\x4A7', '\x3', '\x2', '\x2', '\x2', '\x4A5', 
-		'\x4A3', '\x3', '\x2', '\x2', '\x2', '\x4A5', '\x4A6', '\x3', '\x2', '\x2', 
-		'\x2', '\x4A6', '\x4AB', '\x3', '\x2', '\x2', '\x2', '\x4A7', '\x4A5', 
-		'\x3', '\x2', '\x2', '\x2', '\x4A8', '\x4AA', '\a', '\x64', '\x2', '\x2', 
-		'\x4A9', '\x4A8', '\x3', '\x2', '\x2', '\x2', '\x4AA', '\x4AD', '\x3', 
-		'\x2', '\x2', '\x2', '\x4AB', '\x4A9', '\x3', '\x2', '\x2', '\x2', '\x4AB', 
-		'\x4AC', '\x3', '\x2', '\x2', '\x2', '\x4AC', '\xED', '\x3', '\x2', '\x2', 
-		'\x2', '\x4AD', '\x4AB', '\x3', '\x2', '\x2', '\x2', '\x4AE', '\x4B7', 
-		'\a', '\x1D', '\x2', '\x2', '\x4AF', '\x4B1', '\a', '\x64', '\x2', '\x2', 
-		'\x4B0', '\x4AF', '\x3', '\x2', '\x2', '\x2', '\x4B1', '\x4B2', '\x3', 
-		'\x2', '\x2', '\x2', '\x4B2', '\x4B0', '\x3', '\x2', '\x2', '\x2', '\x4B2', 
-		'\x4B3', '\x3', '\x2', '\x2', '\x2', '\x4B3', '\x4B4', '\x3', '\x2', '\x2', 
-		'\x2', '\x4B4', '\x4B6', '\x5', '\x9E', 'P', '\x2', '\x4B5', '\x4B0', 
-		'\x3', '\x2', '\x2', '\x2', '\x4B6', '\x4B9', '\x3', '\x2', '\x2', '\x2', 
-		'\x4B7', '\x4B5', '\x3', '\x2', '\x2', '\x2', '\x4B7', '\x4B8', '\x3', 
-		'\x2', '\x2', '\x2', '\x4B8', '\x4BD', '\x3', '\x2', '\x2', '\x2', '\x4B9', 
-		'\x4B7', '\x3', '\x2', '\x2', '\x2', '\x4BA', '\x4BC', '\a', '\x64', '\x2', 
-		'\x2', '\x4BB', '\x4BA', '\x3', '\x2', '\x2', '\x2', '\x4BC', '\x4BF', 
-		'\x3', '\x2', '\x2', '\x2', '\x4BD', '\x4BB', '\x3', '\x2', '\x2', '\x2', 
-		'\x4BD', '\x4BE', '\x3', '\x2', '\x2', '\x2', '\x4BE', '\xEF', '\x3', 
-		'\x2', '\x2', '\x2', '\x4BF', '\x4BD', '\x3', '\x2', '\x2', '\x2', '\x4C0', 
-		'\x4C9', '\a', '\x1E', '\x2', '\x2', '\x4C1', '\x4C3', '\a', '\x64', '\x2', 
-		'\x2', '\x4C2', '\x4C1', '\x3', '\x2', '\x2', '\x2', '\x4C3', '\x4C4', 
-		'\x3', '\x2', '\x2', '\x2', '\x4C4', '\x4C2', '\x3', '\x2', '\x2', '\x2', 
-		'\x4C4', '\x4C5', '\x3', '\x2', '\x2', '\x2', '\x4C5', '\x4C6', '\x3', 
-		'\x2', '\x2', '\x2', '\x4C6', '\x4C8', '\x5', '\xA0', 'Q', '\x2', '\x4C7', 
-		'\x4C2', '\x3', '\x2', '\x2', '\x2', '\x4C8', '\x4CB', '\x3', '\x2', '\x2', 
-		'\x2', '\x4C9', '\x4C7', '\x3', '\x2', '\x2', '\x2', '\x4C9', '\x4CA', 
-		'\x3', '\x2', '\x2', '\x2', '\x4CA', '\x4CF', '\x3', '\x2', '\x2', '\x2', 
-		'\x4CB', '\x4C9', '\x3', '\x2', '\x2', '\x2', '\x4CC', '\x4CE', '\a', 
-		'\x64', '\x2', '\x2', '\x4CD', '\x4CC', '\x3', '\x2', '\x2', '\x2', '\x4CE', 
-		'\x4D1', '\x3', '\x2', '\x2', '\x2', '\x4CF', '\x4CD', '\x3', '\x2', '\x2', 
-		'\x2', '\x4CF', '\x4D0', '\x3', '\x2', '\x2', '\x2', '\x4D0', '\xF1', 
-		'\x3', '\x2', '\x2', '\x2', '\x4D1', '\x4CF', '\x3', '\x2', '\x2', '\x2', 
-		'\x4D2', '\x4DB', '\a', '\x1F', '\x2', '\x2', '\x4D3', '\x4D5', '\a', 
-		'\x64', '\x2', '\x2', '\x4D4', '\x4D3', '\x3', '\x2', '\x2', '\x2', '\x4D5', 
-		'\x4D6', '\x3', '\x2', '\x2', '\x2', '\x4D6', '\x4D4', '\x3', '\x2', '\x2', 
-		'\x2', '\x4D6', '\x4D7', '\x3', '\x2', '\x2', '\x2', '\x4D7', '\x4D8', 
-		'\x3', '\x2', '\x2', '\x2', '\x4D8', '\x4DA', '\x5', '\xA2', 'R', '\x2', 
-		'\x4D9', '\x4D4', '\x3', '\x2', '\x2', '\x2', '\x4DA', '\x4DD', '\x3', 
-		'\x2', '\x2', '\x2', '\x4DB', '\x4D9', '\x3', '\x2', '\x2', '\x2', '\x4DB', 
-		'\x4DC', '\x3', '\x2', '\x2', '\x2', '\x4DC', '\x4E1', '\x3', '\x2', '\x2', 
-		'\x2', '\x4DD', '\x4DB', '\x3', '\x2', '\x2', '\x2', '\x4DE', '\x4E0', 
-		'\a', '\x64', '\x2', '\x2', '\x4DF', '\x4DE', '\x3', '\x2', '\x2', '\x2', 
-		'\x4E0', '\x4E3', '\x3', '\x2', '\x2', '\x2', '\x4E1', '\x4DF', '\x3', 
-		'\x2', '\x2', '\x2', '\x4E1', '\x4E2', '\x3', '\x2', '\x2', '\x2', '\x4E2', 
-		'\xF3', '\x3', '\x2', '\x2', '\x2', '\x4E3', '\x4E1', '\x3', '\x2', '\x2', 
-		'\x2', '\x4E4', '\x4ED', '\a', ' ', '\x2', '\x2', '\x4E5', '\x4E7', '\a', 
-		'\x64', '\x2', '\x2', '\x4E6', '\x4E5', '\x3', '\x2', '\x2', '\x2', '\x4E7', 
-		'\x4E8', '\x3', '\x2', '\x2', '\x2', '\x4E8', '\x4E6', '\x3', '\x2', '\x2', 
-		'\x2', '\x4E8', '\x4E9', '\x3', '\x2', '\x2', '\x2', '\x4E9', '\x4EA', 
-		'\x3', '\x2', '\x2', '\x2', '\x4EA', '\x4EC', '\x5', '\xA4', 'S', '\x2', 
-		'\x4EB', '\x4E6', '\x3', '\x2', '\x2', '\x2', '\x4EC', '\x4EF', '\x3', 
-		'\x2', '\x2', '\x2', '\x4ED', '\x4EB', '\x3', '\x2', '\x2', '\x2', '\x4ED', 
-		'\x4EE', '\x3', '\x2', '\x2', '\x2', '\x4EE', '\x4F3', '\x3', '\x2', '\x2', 
-		'\x2', '\x4EF', '\x4ED', '\x3', '\x2', '\x2', '\x2', '\x4F0', '\x4F2', 
-		'\a', '\x64', '\x2', '\x2', '\x4F1', '\x4F0', '\x3', '\x2', '\x2', '\x2', 
-		'\x4F2', '\x4F5', '\x3', '\x2', '\x2', '\x2', '\x4F3', '\x4F1', '\x3', 
-		'\x2', '\x2', '\x2', '\x4F3', '\x4F4', '\x3', '\x2', '\x2', '\x2', '\x4F4', 
-		'\xF5', '\x3', '\x2', '\x2', '\x2', '\x4F5', '\x4F3', '\x3', '\x2', '\x2', 
-		'\x2', '\x4F6', '\x4FF', '\a', '!', '\x2', '\x2', '\x4F7', '\x4F9', '\a', 
-		'\x64', '\x2', '\x2', '\x4F8', '\x4F7', '\x3', '\x2', '\x2', '\x2', '\x4F9', 
-		'\x4FA', '\x3', '\x2', '\x2', '\x2', '\x4FA', '\x4F8', '\x3', '\x2', '\x2', 
-		'\x2', '\x4FA', '\x4FB', '\x3', '\x2', '\x2', '\x2', '\x4FB', '\x4FC', 
-		'\x3', '\x2', '\x2', '\x2', '\x4FC', '\x4FE', '\x5', '\xA6', 'T', '\x2', 
-		'\x4FD', '\x4F8', '\x3', '\x2', '\x2', '\x2', '\x4FE', '\x501', '\x3', 
-		'\x2', '\x2', '\x2', '\x4FF', '\x4FD', '\x3', '\x2', '\x2', '\x2', '\x4FF', 
-		'\x500', '\x3', '\x2', '\x2', '\x2', '\x500', '\x505', '\x3', '\x2', '\x2', 
-		'\x2', '\x501', '\x4FF', '\x3', '\x2', '\x2', '\x2', '\x502', '\x504', 
-		'\a', '\x64', '\x2', '\x2', '\x503', '\x502', '\x3', '\x2', '\x2', '\x2', 
-		'\x504', '\x507', '\x3', '\x2', '\x2', '\x2', '\x505', '\x503', '\x3', 
-		'\x2', '\x2', '\x2', '\x505', '\x506', '\x3', '\x2', '\x2', '\x2', '\x506', 
-		'\xF7', '\x3', '\x2', '\x2', '\x2', '\x507', '\x505', '\x3', '\x2', '\x2', 
-		'\x2', '\x508', '\x511', '\a', '\"', '\x2', '\x2', '\x509', '\x50B', '\a', 
-		'\x64', '\x2', '\x2', '\x50A', '\x509', '\x3', '\x2', '\x2', '\x2', '\x50B', 
-		'\x50C', '\x3', '\x2', '\x2', '\x2', '\x50C', '\x50A', '\x3', '\x2', '\x2', 
-		'\x2', '\x50C', '\x50D', '\x3', '\x2', '\x2', '\x2', '\x50D', '\x50E', 
-		'\x3', '\x2', '\x2', '\x2', '\x50E', '\x510', '\x5', '\xA8', 'U', '\x2', 
-		'\x50F', '\x50A', '\x3', '\x2', '\x2', '\x2', '\x510', '\x513', '\x3', 
-		'\x2', '\x2', '\x2', '\x511', '\x50F', '\x3', '\x2', '\x2', '\x2', '\x511', 
-		'\x512', '\x3', '\x2', '\x2', '\x2', '\x512', '\x517', '\x3', '\x2', '\x2', 
-		'\x2', '\x513', '\x511', '\x3', '\x2', '\x2', '\x2', '\x514', '\x516', 
-		'\a', '\x64', '\x2', '\x2', '\x515', '\x514', '\x3', '\x2', '\x2', '\x2', 
-		'\x516', '\x519', '\x3', '\x2', '\x2', '\x2', '\x517', '\x515', '\x3', 
+		'\x35C', '\x35D', '\x3', '\x2', '\x2', '\x2', '\x35D', '\xC5', '\x3', 
+		'\x2', '\x2', '\x2', '\x35E', '\x35C', '\x3', '\x2', '\x2', '\x2', '\x35F', 
+		'\x366', '\a', '\t', '\x2', '\x2', '\x360', '\x362', '\a', '\x64', '\x2', 
+		'\x2', '\x361', '\x360', '\x3', '\x2', '\x2', '\x2', '\x362', '\x363', 
+		'\x3', '\x2', '\x2', '\x2', '\x363', '\x361', '\x3', '\x2', '\x2', '\x2', 
+		'\x363', '\x364', '\x3', '\x2', '\x2', '\x2', '\x364', '\x367', '\x3', 
+		'\x2', '\x2', '\x2', '\x365', '\x367', '\a', '\x2', '\x2', '\x3', '\x366', 
+		'\x361', '\x3', '\x2', '\x2', '\x2', '\x366', '\x365', '\x3', '\x2', '\x2', 
+		'\x2', '\x367', '\x373', '\x3', '\x2', '\x2', '\x2', '\x368', '\x36F', 
+		'\x5', 'r', ':', '\x2', '\x369', '\x36B', '\a', '\x64', '\x2', '\x2', 
+		'\x36A', '\x369', '\x3', '\x2', '\x2', '\x2', '\x36B', '\x36C', '\x3', 
+		'\x2', '\x2', '\x2', '\x36C', '\x36A', '\x3', '\x2', '\x2', '\x2', '\x36C', 
+		'\x36D', '\x3', '\x2', '\x2', '\x2', '\x36D', '\x370', '\x3', '\x2', '\x2', 
+		'\x2', '\x36E', '\x370', '\a', '\x2', '\x2', '\x3', '\x36F', '\x36A', 
+		'\x3', '\x2', '\x2', '\x2', '\x36F', '\x36E', '\x3', '\x2', '\x2', '\x2', 
+		'\x370', '\x372', '\x3', '\x2', '\x2', '\x2', '\x371', '\x368', '\x3', 
+		'\x2', '\x2', '\x2', '\x372', '\x375', '\x3', '\x2', '\x2', '\x2', '\x373', 
+		'\x371', '\x3', '\x2', '\x2', '\x2', '\x373', '\x374', '\x3', '\x2', '\x2', 
+		'\x2', '\x374', '\xC7', '\x3', '\x2', '\x2', '\x2', '\x375', '\x373', 
+		'\x3', '\x2', '\x2', '\x2', '\x376', '\x37D', '\a', '\n', '\x2', '\x2', 
+		'\x377', '\x379', '\a', '\x64', '\x2', '\x2', '\x378', '\x377', '\x3', 
+		'\x2', '\x2', '\x2', '\x379', '\x37A', '\x3', '\x2', '\x2', '\x2', '\x37A', 
+		'\x378', '\x3', '\x2', '\x2', '\x2', '\x37A', '\x37B', '\x3', '\x2', '\x2', 
+		'\x2', '\x37B', '\x37E', '\x3', '\x2', '\x2', '\x2', '\x37C', '\x37E', 
+		'\a', '\x2', '\x2', '\x3', '\x37D', '\x378', '\x3', '\x2', '\x2', '\x2', 
+		'\x37D', '\x37C', '\x3', '\x2', '\x2', '\x2', '\x37E', '\x38A', '\x3', 
+		'\x2', '\x2', '\x2', '\x37F', '\x386', '\x5', 'x', '=', '\x2', '\x380', 
+		'\x382', '\a', '\x64', '\x2', '\x2', '\x381', '\x380', '\x3', '\x2', '\x2', 
+		'\x2', '\x382', '\x383', '\x3', '\x2', '\x2', '\x2', '\x383', '\x381', 
+		'\x3', '\x2', '\x2', '\x2', '\x383', '\x384', '\x3', '\x2', '\x2', '\x2', 
+		'\x384', '\x387', '\x3', '\x2', '\x2', '\x2', '\x385', '\x387', '\a', 
+		'\x2', '\x2', '\x3', '\x386', '\x381', '\x3', '\x2', '\x2', '\x2', '\x386', 
+		'\x385', '\x3', '\x2', '\x2', '\x2', '\x387', '\x389', '\x3', '\x2', '\x2', 
+		'\x2', '\x388', '\x37F', '\x3', '\x2', '\x2', '\x2', '\x389', '\x38C', 
+		'\x3', '\x2', '\x2', '\x2', '\x38A', '\x388', '\x3', '\x2', '\x2', '\x2', 
+		'\x38A', '\x38B', '\x3', '\x2', '\x2', '\x2', '\x38B', '\xC9', '\x3', 
+		'\x2', '\x2', '\x2', '\x38C', '\x38A', '\x3', '\x2', '\x2', '\x2', '\x38D', 
+		'\x394', '\a', '\v', '\x2', '\x2', '\x38E', '\x390', '\a', '\x64', '\x2', 
+		'\x2', '\x38F', '\x38E', '\x3', '\x2', '\x2', '\x2', '\x390', '\x391', 
+		'\x3', '\x2', '\x2', '\x2', '\x391', '\x38F', '\x3', '\x2', '\x2', '\x2', 
+		'\x391', '\x392', '\x3', '\x2', '\x2', '\x2', '\x392', '\x395', '\x3', 
+		'\x2', '\x2', '\x2', '\x393', '\x395', '\a', '\x2', '\x2', '\x3', '\x394', 
+		'\x38F', '\x3', '\x2', '\x2', '\x2', '\x394', '\x393', '\x3', '\x2', '\x2', 
+		'\x2', '\x395', '\x3A1', '\x3', '\x2', '\x2', '\x2', '\x396', '\x39D', 
+		'\x5', 'z', '>', '\x2', '\x397', '\x399', '\a', '\x64', '\x2', '\x2', 
+		'\x398', '\x397', '\x3', '\x2', '\x2', '\x2', '\x399', '\x39A', '\x3', 
+		'\x2', '\x2', '\x2', '\x39A', '\x398', '\x3', '\x2', '\x2', '\x2', '\x39A', 
+		'\x39B', '\x3', '\x2', '\x2', '\x2', '\x39B', '\x39E', '\x3', '\x2', '\x2', 
+		'\x2', '\x39C', '\x39E', '\a', '\x2', '\x2', '\x3', '\x39D', '\x398', 
+		'\x3', '\x2', '\x2', '\x2', '\x39D', '\x39C', '\x3', '\x2', '\x2', '\x2', 
+		'\x39E', '\x3A0', '\x3', '\x2', '\x2', '\x2', '\x39F', '\x396', '\x3', 
+		'\x2', '\x2', '\x2', '\x3A0', '\x3A3', '\x3', '\x2', '\x2', '\x2', '\x3A1', 
+		'\x39F', '\x3', '\x2', '\x2', '\x2', '\x3A1', '\x3A2', '\x3', '\x2', '\x2', 
+		'\x2', '\x3A2', '\xCB', '\x3', '\x2', '\x2', '\x2', '\x3A3', '\x3A1', 
+		'\x3', '\x2', '\x2', '\x2', '\x3A4', '\x3AB', '\a', '\f', '\x2', '\x2', 
+		'\x3A5', '\x3A7', '\a', '\x64', '\x2', '\x2', '\x3A6', '\x3A5', '\x3', 
+		'\x2', '\x2', '\x2', '\x3A7', '\x3A8', '\x3', '\x2', '\x2', '\x2', '\x3A8', 
+		'\x3A6', '\x3', '\x2', '\x2', '\x2', '\x3A8', '\x3A9', '\x3', '\x2', '\x2', 
+		'\x2', '\x3A9', '\x3AC', '\x3', '\x2', '\x2', '\x2', '\x3AA', '\x3AC', 
+		'\a', '\x2', '\x2', '\x3', '\x3AB', '\x3A6', '\x3', '\x2', '\x2', '\x2', 
+		'\x3AB', '\x3AA', '\x3', '\x2', '\x2', '\x2', '\x3AC', '\x3B8', '\x3', 
+		'\x2', '\x2', '\x2', '\x3AD', '\x3B4', '\x5', '|', '?', '\x2', '\x3AE', 
+		'\x3B0', '\a', '\x64', '\x2', '\x2', '\x3AF', '\x3AE', '\x3', '\x2', '\x2', 
+		'\x2', '\x3B0', '\x3B1', '\x3', '\x2', '\x2', '\x2', '\x3B1', '\x3AF', 
+		'\x3', '\x2', '\x2', '\x2', '\x3B1', '\x3B2', '\x3', '\x2', '\x2', '\x2', 
+		'\x3B2', '\x3B5', '\x3', '\x2', '\x2', '\x2', '\x3B3', '\x3B5', '\a', 
+		'\x2', '\x2', '\x3', '\x3B4', '\x3AF', '\x3', '\x2', '\x2', '\x2', '\x3B4', 
+		'\x3B3', '\x3', '\x2', '\x2', '\x2', '\x3B5', '\x3B7', '\x3', '\x2', '\x2', 
+		'\x2', '\x3B6', '\x3AD', '\x3', '\x2', '\x2', '\x2', '\x3B7', '\x3BA', 
+		'\x3', '\x2', '\x2', '\x2', '\x3B8', '\x3B6', '\x3', '\x2', '\x2', '\x2', 
+		'\x3B8', '\x3B9', '\x3', '\x2', '\x2', '\x2', '\x3B9', '\xCD', '\x3', 
+		'\x2', '\x2', '\x2', '\x3BA', '\x3B8', '\x3', '\x2', '\x2', '\x2', '\x3BB', 
+		'\x3C2', '\a', '\r', '\x2', '\x2', '\x3BC', '\x3BE', '\a', '\x64', '\x2', 
+		'\x2', '\x3BD', '\x3BC', '\x3', '\x2', '\x2', '\x2', '\x3BE', '\x3BF', 
+		'\x3', '\x2', '\x2', '\x2', '\x3BF', '\x3BD', '\x3', '\x2', '\x2', '\x2', 
+		'\x3BF', '\x3C0', '\x3', '\x2', '\x2', '\x2', '\x3C0', '\x3C3', '\x3', 
+		'\x2', '\x2', '\x2', '\x3C1', '\x3C3', '\a', '\x2', '\x2', '\x3', '\x3C2', 
+		'\x3BD', '\x3', '\x2', '\x2', '\x2', '\x3C2', '\x3C1', '\x3', '\x2', '\x2', 
+		'\x2', '\x3C3', '\x3CF', '\x3', '\x2', '\x2', '\x2', '\x3C4', '\x3CB', 
+		'\x5', '~', '@', '\x2', '\x3C5', '\x3C7', '\a', '\x64', '\x2', '\x2', 
+		'\x3C6', '\x3C5', '\x3', '\x2', '\x2', '\x2', '\x3C7', '\x3C8', '\x3', 
+		'\x2', '\x2', '\x2', '\x3C8', '\x3C6', '\x3', '\x2', '\x2', '\x2', '\x3C8', 
+		'\x3C9', '\x3', '\x2', '\x2', '\x2', '\x3C9', '\x3CC', '\x3', '\x2', '\x2', 
+		'\x2', '\x3CA', '\x3CC', '\a', '\x2', '\x2', '\x3', '\x3CB', '\x3C6', 
+		'\x3', '\x2', '\x2', '\x2', '\x3CB', '\x3CA', '\x3', '\x2', '\x2', '\x2', 
+		'\x3CC', '\x3CE', '\x3', '\x2', '\x2', '\x2', '\x3CD', '\x3C4', '\x3', 
+		'\x2', '\x2', '\x2', '\x3CE', '\x3D1', '\x3', '\x2', '\x2', '\x2', '\x3CF', 
+		'\x3CD', '\x3', '\x2', '\x2', '\x2', '\x3CF', '\x3D0', '\x3', '\x2', '\x2', 
+		'\x2', '\x3D0', '\xCF', '\x3', '\x2', '\x2', '\x2', '\x3D1', '\x3CF', 
+		'\x3', '\x2', '\x2', '\x2', '\x3D2', '\x3D9', '\a', '\xE', '\x2', '\x2', 
+		'\x3D3', '\x3D5', '\a', '\x64', '\x2', '\x2', '\x3D4', '\x3D3', '\x3', 
+		'\x2', '\x2', '\x2', '\x3D5', '\x3D6', '\x3', '\x2', '\x2', '\x2', '\x3D6', 
+		'\x3D4', '\x3', '\x2', '\x2', '\x2', '\x3D6', '\x3D7', '\x3', '\x2', '\x2', 
+		'\x2', '\x3D7', '\x3DA', '\x3', '\x2', '\x2', '\x2', '\x3D8', '\x3DA', 
+		'\a', '\x2', '\x2', '\x3', '\x3D9', '\x3D4', '\x3', '\x2', '\x2', '\x2', 
+		'\x3D9', '\x3D8', '\x3', '\x2', '\x2', '\x2', '\x3DA', '\x3E6', '\x3', 
+		'\x2', '\x2', '\x2', '\x3DB', '\x3E2', '\x5', '\x80', '\x41', '\x2', '\x3DC', 
+		'\x3DE', '\a', '\x64', '\x2', '\x2', '\x3DD', '\x3DC', '\x3', '\x2', '\x2', 
+		'\x2', '\x3DE', '\x3DF', '\x3', '\x2', '\x2', '\x2', '\x3DF', '\x3DD', 
+		'\x3', '\x2', '\x2', '\x2', '\x3DF', '\x3E0', '\x3', '\x2', '\x2', '\x2', 
+		'\x3E0', '\x3E3', '\x3', '\x2', '\x2', '\x2', '\x3E1', '\x3E3', '\a', 
+		'\x2', '\x2', '\x3', '\x3E2', '\x3DD', '\x3', '\x2', '\x2', '\x2', '\x3E2', 
+		'\x3E1', '\x3', '\x2', '\x2', '\x2', '\x3E3', '\x3E5', '\x3', '\x2', '\x2', 
+		'\x2', '\x3E4', '\x3DB', '\x3', '\x2', '\x2', '\x2', '\x3E5', '\x3E8', 
+		'\x3', '\x2', '\x2', '\x2', '\x3E6', '\x3E4', '\x3', '\x2', '\x2', '\x2', 
+		'\x3E6', '\x3E7', '\x3', '\x2', '\x2', '\x2', '\x3E7', '\xD1', '\x3', 
+		'\x2', '\x2', '\x2', '\x3E8', '\x3E6', '\x3', '\x2', '\x2', '\x2', '\x3E9', 
+		'\x3F0', '\a', '\xF', '\x2', '\x2', '\x3EA', '\x3EC', '\a', '\x64', '\x2', 
+		'\x2', '\x3EB', '\x3EA', '\x3', '\x2', '\x2', '\x2', '\x3EC', '\x3ED', 
+		'\x3', '\x2', '\x2', '\x2', '\x3ED', '\x3EB', '\x3', '\x2', '\x2', '\x2', 
+		'\x3ED', '\x3EE', '\x3', '\x2', '\x2', '\x2', '\x3EE', '\x3F1', '\x3', 
+		'\x2', '\x2', '\x2', '\x3EF', '\x3F1', '\a', '\x2', '\x2', '\x3', '\x3F0', 
+		'\x3EB', '\x3', '\x2', '\x2', '\x2', '\x3F0', '\x3EF', '\x3', '\x2', '\x2', 
+		'\x2', '\x3F1', '\x3FD', '\x3', '\x2', '\x2', '\x2', '\x3F2', '\x3F9', 
+		'\x5', '\x82', '\x42', '\x2', '\x3F3', '\x3F5', '\a', '\x64', '\x2', '\x2', 
+		'\x3F4', '\x3F3', '\x3', '\x2', '\x2', '\x2', '\x3F5', '\x3F6', '\x3', 
+		'\x2', '\x2', '\x2', '\x3F6', '\x3F4', '\x3', '\x2', '\x2', '\x2', '\x3F6', 
+		'\x3F7', '\x3', '\x2', '\x2', '\x2', '\x3F7', '\x3FA', '\x3', '\x2', '\x2', 
+		'\x2', '\x3F8', '\x3FA', '\a', '\x2', '\x2', '\x3', '\x3F9', '\x3F4', 
+		'\x3', '\x2', '\x2', '\x2', '\x3F9', '\x3F8', '\x3', '\x2', '\x2', '\x2', 
+		'\x3FA', '\x3FC', '\x3', '\x2', '\x2', '\x2', '\x3FB', '\x3F2', '\x3', 
+		'\x2', '\x2', '\x2', '\x3FC', '\x3FF', '\x3', '\x2', '\x2', '\x2', '\x3FD', 
+		'\x3FB', '\x3', '\x2', '\x2', '\x2', '\x3FD', '\x3FE', '\x3', '\x2', '\x2', 
+		'\x2', '\x3FE', '\xD3', '\x3', '\x2', '\x2', '\x2', '\x3FF', '\x3FD', 
+		'\x3', '\x2', '\x2', '\x2', '\x400', '\x407', '\a', '\x10', '\x2', '\x2', 
+		'\x401', '\x403', '\a', '\x64', '\x2', '\x2', '\x402', '\x401', '\x3', 
+		'\x2', '\x2', '\x2', '\x403', '\x404', '\x3', '\x2', '\x2', '\x2', '\x404', 
+		'\x402', '\x3', '\x2', '\x2', '\x2', '\x404', '\x405', '\x3', '\x2', '\x2', 
+		'\x2', '\x405', '\x408', '\x3', '\x2', '\x2', '\x2', '\x406', '\x408', 
+		'\a', '\x2', '\x2', '\x3', '\x407', '\x402', '\x3', '\x2', '\x2', '\x2', 
+		'\x407', '\x406', '\x3', '\x2', '\x2', '\x2', '\x408', '\x414', '\x3', 
+		'\x2', '\x2', '\x2', '\x409', '\x410', '\x5', '\x84', '\x43', '\x2', '\x40A', 
+		'\x40C', '\a', '\x64', '\x2', '\x2', '\x40B', '\x40A', '\x3', '\x2', '\x2', 
+		'\x2', '\x40C', '\x40D', '\x3', '\x2', '\x2', '\x2', '\x40D', '\x40B', 
+		'\x3', '\x2', '\x2', '\x2', '\x40D', '\x40E', '\x3', '\x2', '\x2', '\x2', 
+		'\x40E', '\x411', '\x3', '\x2', '\x2', '\x2', '\x40F', '\x411', '\a', 
+		'\x2', '\x2', '\x3', '\x410', '\x40B', '\x3', '\x2', '\x2', '\x2', '\x410', 
+		'\x40F', '\x3', '\x2', '\x2', '\x2', '\x411', '\x413', '\x3', '\x2', '\x2', 
+		'\x2', '\x412', '\x409', '\x3', '\x2', '\x2', '\x2', '\x413', '\x416', 
+		'\x3', '\x2', '\x2', '\x2', '\x414', '\x412', '\x3', '\x2', '\x2', '\x2', 
+		'\x414', '\x415', '\x3', '\x2', '\x2', '\x2', '\x415', '\xD5', '\x3', 
+		'\x2', '\x2', '\x2', '\x416', '\x414', '\x3', '\x2', '\x2', '\x2', '\x417', 
+		'\x41E', '\a', '\x11', '\x2', '\x2', '\x418', '\x41A', '\a', '\x64', '\x2', 
+		'\x2', '\x419', '\x418', '\x3', '\x2', '\x2', '\x2', '\x41A', '\x41B', 
+		'\x3', '\x2', '\x2', '\x2', '\x41B', '\x419', '\x3', '\x2', '\x2', '\x2', 
+		'\x41B', '\x41C', '\x3', '\x2', '\x2', '\x2', '\x41C', '\x41F', '\x3', 
+		'\x2', '\x2', '\x2', '\x41D', '\x41F', '\a', '\x2', '\x2', '\x3', '\x41E', 
+		'\x419', '\x3', '\x2', '\x2', '\x2', '\x41E', '\x41D', '\x3', '\x2', '\x2', 
+		'\x2', '\x41F', '\x42B', '\x3', '\x2', '\x2', '\x2', '\x420', '\x427', 
+		'\x5', '\x86', '\x44', '\x2', '\x421', '\x423', '\a', '\x64', '\x2', '\x2', 
+		'\x422', '\x421', '\x3', '\x2', '\x2', '\x2', '\x423', '\x424', '\x3', 
+		'\x2', '\x2', '\x2', '\x424', '\x422', '\x3', '\x2', '\x2', '\x2', '\x424', 
+		'\x425', '\x3', '\x2', '\x2', '\x2', '\x425', '\x428', '\x3', '\x2', '\x2', 
+		'\x2', '\x426', '\x428', '\a', '\x2', '\x2', '\x3', '\x427', '\x422', 
+		'\x3', '\x2', '\x2', '\x2', '\x427', '\x426', '\x3', '\x2', '\x2', '\x2', 
+		'\x428', '\x42A', '\x3', '\x2', '\x2', '\x2', '\x429', '\x420', '\x3', 
+		'\x2', '\x2', '\x2', '\x42A', '\x42D', '\x3', '\x2', '\x2', '\x2', '\x42B', 
+		'\x429', '\x3', '\x2', '\x2', '\x2', '\x42B', '\x42C', '\x3', '\x2', '\x2', 
+		'\x2', '\x42C', '\xD7', '\x3', '\x2', '\x2', '\x2', '\x42D', '\x42B', 
+		'\x3', '\x2', '\x2', '\x2', '\x42E', '\x435', '\a', '\x12', '\x2', '\x2', 
+		'\x42F', '\x431', '\a', '\x64', '\x2', '\x2', '\x430', '\x42F', '\x3', 
+		'\x2', '\x2', '\x2', '\x431', '\x432', '\x3', '\x2', '\x2', '\x2', '\x432', 
+		'\x430', '\x3', '\x2', '\x2', '\x2', '\x432', '\x433', '\x3', '\x2', '\x2', 
+		'\x2', '\x433', '\x436', '\x3', '\x2', '\x2', '\x2', '\x434', '\x436', 
+		'\a', '\x2', '\x2', '\x3', '\x435', '\x430', '\x3', '\x2', '\x2', '\x2', 
+		'\x435', '\x434', '\x3', '\x2', '\x2', '\x2', '\x436', '\x442', '\x3', 
+		'\x2', '\x2', '\x2', '\x437', '\x43E', '\x5', '\x88', '\x45', '\x2', '\x438', 
+		'\x43A', '\a', '\x64', '\x2', '\x2', '\x439', '\x438', '\x3', '\x2', '\x2', 
+		'\x2', '\x43A', '\x43B', '\x3', '\x2', '\x2', '\x2', '\x43B', '\x439', 
+		'\x3', '\x2', '\x2', '\x2', '\x43B', '\x43C', '\x3', '\x2', '\x2', '\x2', 
+		'\x43C', '\x43F', '\x3', '\x2', '\x2', '\x2', '\x43D', '\x43F', '\a', 
+		'\x2', '\x2', '\x3', '\x43E', '\x439', '\x3', '\x2', '\x2', '\x2', '\x43E', 
+		'\x43D', '\x3', '\x2', '\x2', '\x2', '\x43F', '\x441', '\x3', '\x2', '\x2', 
+		'\x2', '\x440', '\x437', '\x3', '\x2', '\x2', '\x2', '\x441', '\x444', 
+		'\x3', '\x2', '\x2', '\x2', '\x442', '\x440', '\x3', '\x2', '\x2', '\x2', 
+		'\x442', '\x443', '\x3', '\x2', '\x2', '\x2', '\x443', '\xD9', '\x3', 
+		'\x2', '\x2', '\x2', '\x444', '\x442', '\x3', '\x2', '\x2', '\x2', '\x445', 
+		'\x44C', '\a', '\x13', '\x2', '\x2', '\x446', '\x448', '\a', '\x64', '\x2', 
+		'\x2', '\x447', '\x446', '\x3', '\x2', '\x2', '\x2', '\x448', '\x449', 
+		'\x3', '\x2', '\x2', '\x2', '\x449', '\x447', '\x3', '\x2', '\x2', '\x2', 
+		'\x449', '\x44A', '\x3', '\x2', '\x2', '\x2', '\x44A', '\x44D', '\x3', 
+		'\x2', '\x2', '\x2', '\x44B', '\x44D', '\a', '\x2', '\x2', '\x3', '\x44C', 
+		'\x447', '\x3', '\x2', '\x2', '\x2', '\x44C', '\x44B', '\x3', '\x2', '\x2', 
+		'\x2', '\x44D', '\x459', '\x3', '\x2', '\x2', '\x2', '\x44E', '\x455', 
+		'\x5', '\x8A', '\x46', '\x2', '\x44F', '\x451', '\a', '\x64', '\x2', '\x2', 
+		'\x450', '\x44F', '\x3', '\x2', '\x2', '\x2', '\x451', '\x452', '\x3', 
+		'\x2', '\x2', '\x2', '\x452', '\x450', '\x3', '\x2', '\x2', '\x2', '\x452', 
+		'\x453', '\x3', '\x2', '\x2', '\x2', '\x453', '\x456', '\x3', '\x2', '\x2', 
+		'\x2', '\x454', '\x456', '\a', '\x2', '\x2', '\x3', '\x455', '\x450', 
+		'\x3', '\x2', '\x2', '\x2', '\x455', '\x454', '\x3', '\x2', '\x2', '\x2', 
+		'\x456', '\x458', '\x3', '\x2', '\x2', '\x2', '\x457', '\x44E', '\x3', 
+		'\x2', '\x2', '\x2', '\x458', '\x45B', '\x3', '\x2', '\x2', '\x2', '\x459', 
+		'\x457', '\x3', '\x2', '\x2', '\x2', '\x459', '\x45A', '\x3', '\x2', '\x2', 
+		'\x2', '\x45A', '\xDB', '\x3', '\x2', '\x2', '\x2', '\x45B', '\x459', 
+		'\x3', '\x2', '\x2', '\x2', '\x45C', '\x463', '\a', '\x14', '\x2', '\x2', 
+		'\x45D', '\x45F', '\a', '\x64', '\x2', '\x2', '\x45E', '\x45D', '\x3', 
+		'\x2', '\x2', '\x2', '\x45F', '\x460', '\x3', '\x2', '\x2', '\x2', '\x460', 
+		'\x45E', '\x3', '\x2', '\x2', '\x2', '\x460', '\x461', '\x3', '\x2', '\x2', 
+		'\x2', '\x461', '\x464', '\x3', '\x2', '\x2', '\x2', '\x462', '\x464', 
+		'\a', '\x2', '\x2', '\x3', '\x463', '\x45E', '\x3', '\x2', '\x2', '\x2', 
+		'\x463', '\x462', '\x3', '\x2', '\x2', '\x2', '\x464', '\x470', '\x3', 
+		'\x2', '\x2', '\x2', '\x465', '\x46C', '\x5', '\x8C', 'G', '\x2', '\x466', 
+		'\x468', '\a', '\x64', '\x2', '\x2', '\x467', '\x466', '\x3', '\x2', '\x2', 
+		'\x2', '\x468', '\x469', '\x3', '\x2', '\x2', '\x2', '\x469', '\x467', 
+		'\x3', '\x2', '\x2', '\x2', '\x469', '\x46A', '\x3', '\x2', '\x2', '\x2', 
+		'\x46A', '\x46D', '\x3', '\x2', '\x2', '\x2', '\x46B', '\x46D', '\a', 
+		'\x2', '\x2', '\x3', '\x46C', '\x467', '\x3', '\x2', '\x2', '\x2', '\x46C', 
+		'\x46B', '\x3', '\x2', '\x2', '\x2', '\x46D', '\x46F', '\x3', '\x2', '\x2', 
+		'\x2', '\x46E', '\x465', '\x3', '\x2', '\x2', '\x2', '\x46F', '\x472', 
+		'\x3', '\x2', '\x2', '\x2', '\x470', '\x46E', '\x3', '\x2', '\x2', '\x2', 
+		'\x470', '\x471', '\x3', '\x2', '\x2', '\x2', '\x471', '\xDD', '\x3', 
+		'\x2', '\x2', '\x2', '\x472', '\x470', '\x3', '\x2', '\x2', '\x2', '\x473', 
+		'\x47A', '\a', '\x15', '\x2', '\x2', '\x474', '\x476', '\a', '\x64', '\x2', 
+		'\x2', '\x475', '\x474', '\x3', '\x2', '\x2', '\x2', '\x476', '\x477', 
+		'\x3', '\x2', '\x2', '\x2', '\x477', '\x475', '\x3', '\x2', '\x2', '\x2', 
+		'\x477', '\x478', '\x3', '\x2', '\x2', '\x2', '\x478', '\x47B', '\x3', 
+		'\x2', '\x2', '\x2', '\x479', '\x47B', '\a', '\x2', '\x2', '\x3', '\x47A', 
+		'\x475', '\x3', '\x2', '\x2', '\x2', '\x47A', '\x479', '\x3', '\x2', '\x2', 
+		'\x2', '\x47B', '\x487', '\x3', '\x2', '\x2', '\x2', '\x47C', '\x483', 
+		'\x5', '\x8E', 'H', '\x2', '\x47D', '\x47F', '\a', '\x64', '\x2', '\x2', 
+		'\x47E', '\x47D', '\x3', '\x2', '\x2', '\x2', '\x47F', '\x480', '\x3', 
+		'\x2', '\x2', '\x2', '\x480', '\x47E', '\x3', '\x2', '\x2', '\x2', '\x480', 
+		'\x481', '\x3', '\x2', '\x2', '\x2', '\x481', '\x484', '\x3', '\x2', '\x2', 
+		'\x2', '\x482', '\x484', '\a', '\x2', '\x2', '\x3', '\x483', '\x47E', 
+		'\x3', '\x2', '\x2', '\x2', '\x483', '\x482', '\x3', '\x2', '\x2', '\x2', 
+		'\x484', '\x486', '\x3', '\x2', '\x2', '\x2', '\x485', '\x47C', '\x3', 
+		'\x2', '\x2', '\x2', '\x486', '\x489', '\x3', '\x2', '\x2', '\x2', '\x487', 
+		'\x485', '\x3', '\x2', '\x2', '\x2', '\x487', '\x488', '\x3', '\x2', '\x2', 
+		'\x2', '\x488', '\xDF', '\x3', '\x2', '\x2', '\x2', '\x489', '\x487', 
+		'\x3', '\x2', '\x2', '\x2', '\x48A', '\x491', '\a', '\x16', '\x2', '\x2', 
+		'\x48B', '\x48D', '\a', '\x64', '\x2', '\x2', '\x48C', '\x48B', '\x3', 
+		'\x2', '\x2', '\x2', '\x48D', '\x48E', '\x3', '\x2', '\x2', '\x2', '\x48E', 
+		'\x48C', '\x3', '\x2', '\x2', '\x2', '\x48E', '\x48F', '\x3', '\x2', '\x2', 
+		'\x2', '\x48F', '\x492', '\x3', '\x2', '\x2', '\x2', '\x490', '\x492', 
+		'\a', '\x2', '\x2', '\x3', '\x491', '\x48C', '\x3', '\x2', '\x2', '\x2', 
+		'\x491', '\x490', '\x3', '\x2', '\x2', '\x2', '\x492', '\x49E', '\x3', 
+		'\x2', '\x2', '\x2', '\x493', '\x49A', '\x5', '\x90', 'I', '\x2', '\x494', 
+		'\x496', '\a', '\x64', '\x2', '\x2', '\x495', '\x494', '\x3', '\x2', '\x2', 
+		'\x2', '\x496', '\x497', '\x3', '\x2', '\x2', '\x2', '\x497', '\x495', 
+		'\x3', '\x2', '\x2', '\x2', '\x497', '\x498', '\x3', '\x2', '\x2', '\x2', 
+		'\x498', '\x49B', '\x3', '\x2', '\x2', '\x2', '\x499', '\x49B', '\a', 
+		'\x2', '\x2', '\x3', '\x49A', '\x495', '\x3', '\x2', '\x2', '\x2', '\x49A', 
+		'\x499', '\x3', '\x2', '\x2', '\x2', '\x49B', '\x49D', '\x3', '\x2', '\x2', 
+		'\x2', '\x49C', '\x493', '\x3', '\x2', '\x2', '\x2', '\x49D', '\x4A0', 
+		'\x3', '\x2', '\x2', '\x2', '\x49E', '\x49C', '\x3', '\x2', '\x2', '\x2', 
+		'\x49E', '\x49F', '\x3', '\x2', '\x2', '\x2', '\x49F', '\xE1', '\x3', 
+		'\x2', '\x2', '\x2', '\x4A0', '\x49E', '\x3', '\x2', '\x2', '\x2', '\x4A1', 
+		'\x4A8', '\a', '\x17', '\x2', '\x2', '\x4A2', '\x4A4', '\a', '\x64', '\x2', 
+		'\x2', '\x4A3', '\x4A2', '\x3', '\x2', '\x2', '\x2', '\x4A4', '\x4A5', 
+		'\x3', '\x2', '\x2', '\x2', '\x4A5', '\x4A3', '\x3', '\x2', '\x2', '\x2', 
+		'\x4A5', '\x4A6', '\x3', '\x2', '\x2', '\x2', '\x4A6', '\x4A9', '\x3', 
+		'\x2', '\x2', '\x2', '\x4A7', '\x4A9', '\a', '\x2', '\x2', '\x3', '\x4A8', 
+		'\x4A3', '\x3', '\x2', '\x2', '\x2', '\x4A8', '\x4A7', '\x3', '\x2', '\x2', 
+		'\x2', '\x4A9', '\x4B5', '\x3', '\x2', '\x2', '\x2', '\x4AA', '\x4B1', 
+		'\x5', '\x92', 'J', '\x2', '\x4AB', '\x4AD', '\a', '\x64', '\x2', '\x2', 
+		'\x4AC', '\x4AB', '\x3', '\x2', '\x2', '\x2', '\x4AD', '\x4AE', '\x3', 
+		'\x2', '\x2', '\x2', '\x4AE', '\x4AC', '\x3', '\x2', '\x2', '\x2', '\x4AE', 
+		'\x4AF', '\x3', '\x2', '\x2', '\x2', '\x4AF', '\x4B2', '\x3', '\x2', '\x2', 
+		'\x2', '\x4B0', '\x4B2', '\a', '\x2', '\x2', '\x3', '\x4B1', '\x4AC', 
+		'\x3', '\x2', '\x2', '\x2', '\x4B1', '\x4B0', '\x3', '\x2', '\x2', '\x2', 
+		'\x4B2', '\x4B4', '\x3', '\x2', '\x2', '\x2', '\x4B3', '\x4AA', '\x3', 
+		'\x2', '\x2', '\x2', '\x4B4', '\x4B7', '\x3', '\x2', '\x2', '\x2', '\x4B5', 
+		'\x4B3', '\x3', '\x2', '\x2', '\x2', '\x4B5', '\x4B6', '\x3', '\x2', '\x2', 
+		'\x2', '\x4B6', '\xE3', '\x3', '\x2', '\x2', '\x2', '\x4B7', '\x4B5', 
+		'\x3', '\x2', '\x2', '\x2', '\x4B8', '\x4BF', '\a', '\x18', '\x2', '\x2', 
+		'\x4B9', '\x4BB', '\a', '\x64', '\x2', '\x2', '\x4BA', '\x4B9', '\x3', 
+		'\x2', '\x2', '\x2', '\x4BB', '\x4BC', '\x3', '\x2', '\x2', '\x2', '\x4BC', 
+		'\x4BA', '\x3', '\x2', '\x2', '\x2', '\x4BC', '\x4BD', '\x3', '\x2', '\x2', 
+		'\x2', '\x4BD', '\x4C0', '\x3', '\x2', '\x2', '\x2', '\x4BE', '\x4C0', 
+		'\a', '\x2', '\x2', '\x3', '\x4BF', '\x4BA', '\x3', '\x2', '\x2', '\x2', 
+		'\x4BF', '\x4BE', '\x3', '\x2', '\x2', '\x2', '\x4C0', '\x4CC', '\x3', 
+		'\x2', '\x2', '\x2', '\x4C1', '\x4C8', '\x5', '\x94', 'K', '\x2', '\x4C2', 
+		'\x4C4', '\a', '\x64', '\x2', '\x2', '\x4C3', '\x4C2', '\x3', '\x2', '\x2', 
+		'\x2', '\x4C4', '\x4C5', '\x3', '\x2', '\x2', '\x2', '\x4C5', '\x4C3', 
+		'\x3', '\x2', '\x2', '\x2', '\x4C5', '\x4C6', '\x3', '\x2', '\x2', '\x2', 
+		'\x4C6', '\x4C9', '\x3', '\x2', '\x2', '\x2', '\x4C7', '\x4C9', '\a', 
+		'\x2', '\x2', '\x3', '\x4C8', '\x4C3', '\x3', '\x2', '\x2', '\x2', '\x4C8', 
+		'\x4C7', '\x3', '\x2', '\x2', '\x2', '\x4C9', '\x4CB', '\x3', '\x2', '\x2', 
+		'\x2', '\x4CA', '\x4C1', '\x3', '\x2', '\x2', '\x2', '\x4CB', '\x4CE', 
+		'\x3', '\x2', '\x2', '\x2', '\x4CC', '\x4CA', '\x3', '\x2', '\x2', '\x2', 
+		'\x4CC', '\x4CD', '\x3', '\x2', '\x2', '\x2', '\x4CD', '\xE5', '\x3', 
+		'\x2', '\x2', '\x2', '\x4CE', '\x4CC', '\x3', '\x2', '\x2', '\x2', '\x4CF', 
+		'\x4D6', '\a', '\x19', '\x2', '\x2', '\x4D0', '\x4D2', '\a', '\x64', '\x2', 
+		'\x2', '\x4D1', '\x4D0', '\x3', '\x2', '\x2', '\x2', '\x4D2', '\x4D3', 
+		'\x3', '\x2', '\x2', '\x2', '\x4D3', '\x4D1', '\x3', '\x2', '\x2', '\x2', 
+		'\x4D3', '\x4D4', '\x3', '\x2', '\x2', '\x2', '\x4D4', '\x4D7', '\x3', 
+		'\x2', '\x2', '\x2', '\x4D5', '\x4D7', '\a', '\x2', '\x2', '\x3', '\x4D6', 
+		'\x4D1', '\x3', '\x2', '\x2', '\x2', '\x4D6', '\x4D5', '\x3', '\x2', '\x2', 
+		'\x2', '\x4D7', '\x4E3', '\x3', '\x2', '\x2', '\x2', '\x4D8', '\x4DF', 
+		'\x5', '\x96', 'L', '\x2', '\x4D9', '\x4DB', '\a', '\x64', '\x2', '\x2', 
+		'\x4DA', '\x4D9', '\x3', '\x2', '\x2', '\x2', '\x4DB', '\x4DC', '\x3', 
+		'\x2', '\x2', '\x2', '\x4DC', '\x4DA', '\x3', '\x2', '\x2', '\x2', '\x4DC', 
+		'\x4DD', '\x3', '\x2', '\x2', '\x2', '\x4DD', '\x4E0', '\x3', '\x2', '\x2', 
+		'\x2', '\x4DE', '\x4E0', '\a', '\x2', '\x2', '\x3', '\x4DF', '\x4DA', 
+		'\x3', '\x2', '\x2', '\x2', '\x4DF', '\x4DE', '\x3', '\x2', '\x2', '\x2', 
+		'\x4E0', '\x4E2', '\x3', '\x2', '\x2', '\x2', '\x4E1', '\x4D8', '\x3', 
+		'\x2', '\x2', '\x2', '\x4E2', '\x4E5', '\x3', '\x2', '\x2', '\x2', '\x4E3', 
+		'\x4E1', '\x3', '\x2', '\x2', '\x2', '\x4E3', '\x4E4', '\x3', '\x2', '\x2', 
+		'\x2', '\x4E4', '\xE7', '\x3', '\x2', '\x2', '\x2', '\x4E5', '\x4E3', 
+		'\x3', '\x2', '\x2', '\x2', '\x4E6', '\x4ED', '\a', '\x1A', '\x2', '\x2', 
+		'\x4E7', '\x4E9', '\a', '\x64', '\x2', '\x2', '\x4E8', '\x4E7', '\x3', 
+		'\x2', '\x2', '\x2', '\x4E9', '\x4EA', '\x3', '\x2', '\x2', '\x2', '\x4EA', 
+		'\x4E8', '\x3', '\x2', '\x2', '\x2', '\x4EA', '\x4EB', '\x3', '\x2', '\x2', 
+		'\x2', '\x4EB', '\x4EE', '\x3', '\x2', '\x2', '\x2', '\x4EC', '\x4EE', 
+		'\a', '\x2', '\x2', '\x3', '\x4ED', '\x4E8', '\x3', '\x2', '\x2', '\x2', 
+		'\x4ED', '\x4EC', '\x3', '\x2', '\x2', '\x2', '\x4EE', '\x4FA', '\x3', 
+		'\x2', '\x2', '\x2', '\x4EF', '\x4F6', '\x5', '\x98', 'M', '\x2', '\x4F0', 
+		'\x4F2', '\a', '\x64', '\x2', '\x2', '\x4F1', '\x4F0', '\x3', '\x2', '\x2', 
+		'\x2', '\x4F2', '\x4F3', '\x3', '\x2', '\x2', '\x2', '\x4F3', '\x4F1', 
+		'\x3', '\x2', '\x2', '\x2', '\x4F3', '\x4F4', '\x3', '\x2', '\x2', '\x2', 
+		'\x4F4', '\x4F7', '\x3', '\x2', '\x2', '\x2', '\x4F5', '\x4F7', '\a', 
+		'\x2', '\x2', '\x3', '\x4F6', '\x4F1', '\x3', '\x2', '\x2', '\x2', '\x4F6', 
+		'\x4F5', '\x3', '\x2', '\x2', '\x2', '\x4F7', '\x4F9', '\x3', '\x2', '\x2', 
+		'\x2', '\x4F8', '\x4EF', '\x3', '\x2', '\x2', '\x2', '\x4F9', '\x4FC', 
+		'\x3', '\x2', '\x2', '\x2', '\x4FA', '\x4F8', '\x3', '\x2', '\x2', '\x2', 
+		'\x4FA', '\x4FB', '\x3', '\x2', '\x2', '\x2', '\x4FB', '\xE9', '\x3', 
+		'\x2', '\x2', '\x2', '\x4FC', '\x4FA', '\x3', '\x2', '\x2', '\x2', '\x4FD', 
+		'\x504', '\a', '\x1B', '\x2', '\x2', '\x4FE', '\x500', '\a', '\x64', '\x2', 
+		'\x2', '\x4FF', '\x4FE', '\x3', '\x2', '\x2', '\x2', '\x500', '\x501', 
+		'\x3', '\x2', '\x2', '\x2', '\x501', '\x4FF', '\x3', '\x2', '\x2', '\x2', 
+		'\x501', '\x502', '\x3', '\x2', '\x2', '\x2', '\x502', '\x505', '\x3', 
+		'\x2', '\x2', '\x2', '\x503', '\x505', '\a', '\x2', '\x2', '\x3', '\x504', 
+		'\x4FF', '\x3', '\x2', '\x2', '\x2', '\x504', '\x503', '\x3', '\x2', '\x2', 
+		'\x2', '\x505', '\x511', '\x3', '\x2', '\x2', '\x2', '\x506', '\x50D', 
+		'\x5', '\x9A', 'N', '\x2', '\x507', '\x509', '\a', '\x64', '\x2', '\x2', 
+		'\x508', '\x507', '\x3', '\x2', '\x2', '\x2', '\x509', '\x50A', '\x3', 
+		'\x2', '\x2', '\x2', '\x50A', '\x508', '\x3', '\x2', '\x2', '\x2', '\x50A', 
+		'\x50B', '\x3', '\x2', '\x2', '\x2', '\x50B', '\x50E', '\x3', '\x2', '\x2', 
+		'\x2', '\x50C', '\x50E', '\a', '\x2', '\x2', '\x3', '\x50D', '\x508', 
+		'\x3', '\x2', '\x2', '\x2', '\x50D', '\x50C', '\x3', '\x2', '\x2', '\x2', 
+		'\x50E', '\x510', '\x3', '\x2', '\x2', '\x2', '\x50F', '\x506', '\x3', 
+		'\x2', '\x2', '\x2', '\x510', '\x513', '\x3', '\x2', '\x2', '\x2', '\x511', 
+		'\x50F', '\x3', '\x2', '\x2', '\x2', '\x511', '\x512', '\x3', '\x2', '\x2', 
+		'\x2', '\x512', '\xEB', '\x3', '\x2', '\x2', '\x2', '\x513', '\x511', 
+		'\x3', '\x2', '\x2', '\x2', '\x514', '\x51B', '\a', '\x1C', '\x2', '\x2', 
+		'\x515', '\x517', '\a', '\x64', '\x2', '\x2', '\x516', '\x515', '\x3', 
 		'\x2', '\x2', '\x2', '\x517', '\x518', '\x3', '\x2', '\x2', '\x2', '\x518', 
-		'\xF9', '\x3', '\x2', '\x2', '\x2', '\x519', '\x517', '\x3', '\x2', '\x2', 
-		'\x2', '\x51A', '\x523', '\a', '#', '\x2', '\x2', '\x51B', '\x51D', '\a', 
-		'\x64', '\x2', '\x2', '\x51C', '\x51B', '\x3', '\x2', '\x2', '\x2', '\x51D', 
-		'\x51E', '\x3', '\x2', '\x2', '\x2', '\x51E', '\x51C', '\x3', '\x2', '\x2', 
-		'\x2', '\x51E', '\x51F', '\x3', '\x2', '\x2', '\x2', '\x51F', '\x520', 
-		'\x3', '\x2', '\x2', '\x2', '\x520', '\x522', '\x5', '\xAA', 'V', '\x2', 
-		'\x521', '\x51C', '\x3', '\x2', '\x2', '\x2', '\x522', '\x525', '\x3', 
-		'\x2', '\x2', '\x2', '\x523', '\x521', '\x3', '\x2', '\x2', '\x2', '\x523', 
-		'\x524', '\x3', '\x2', '\x2', '\x2', '\x524', '\x529', '\x3', '\x2', '\x2', 
-		'\x2', '\x525', '\x523', '\x3', '\x2', '\x2', '\x2', '\x526', '\x528', 
-		'\a', '\x64', '\x2', '\x2', '\x527', '\x526', '\x3', '\x2', '\x2', '\x2', 
-		'\x528', '\x52B', '\x3', '\x2', '\x2', '\x2', '\x529', '\x527', '\x3', 
-		'\x2', '\x2', '\x2', '\x529', '\x52A', '\x3', '\x2', '\x2', '\x2', '\x52A', 
-		'\xFB', '\x3', '\x2', '\x2', '\x2', '\x52B', '\x529', '\x3', '\x2', '\x2', 
-		'\x2', '\x52C', '\x535', '\a', '$', '\x2', '\x2', '\x52D', '\x52F', '\a', 
-		'\x64', '\x2', '\x2', '\x52E', '\x52D', '\x3', '\x2', '\x2', '\x2', '\x52F', 
-		'\x530', '\x3', '\x2', '\x2', '\x2', '\x530', '\x52E', '\x3', '\x2', '\x2', 
-		'\x2', '\x530', '\x531', '\x3', '\x2', '\x2', '\x2', '\x531', '\x532', 
-		'\x3', '\x2', '\x2', '\x2', '\x532', '\x534', '\x5', '\xAC', 'W', '\x2', 
-		'\x533', '\x52E', '\x3', '\x2', '\x2', '\x2', '\x534', '\x537', '\x3', 
-		'\x2', '\x2', '\x2', '\x535', '\x533', '\x3', '\x2', '\x2', '\x2', '\x535', 
-		'\x536', '\x3', '\x2', '\x2', '\x2', '\x536', '\x53B', '\x3', '\x2', '\x2', 
-		'\x2', '\x537', '\x535', '\x3', '\x2', '\x2', '\x2', '\x538', '\x53A', 
-		'\a', '\x64', '\x2', '\x2', '\x539', '\x538', '\x3', '\x2', '\x2', '\x2', 
-		'\x53A', '\x53D', '\x3', '\x2', '\x2', '\x2', '\x53B', '\x539', '\x3', 
-		'\x2', '\x2', '\x2', '\x53B', '\x53C', '\x3', '\x2', '\x2', '\x2', '\x53C', 
-		'\xFD', '\x3', '\x2', '\x2', '\x2', '\x53D', '\x53B', '\x3', '\x2', '\x2', 
-		'\x2', '\x53E', '\x547', '\a', '%', '\x2', '\x2', '\x53F', '\x541', '\a', 
-		'\x64', '\x2', '\x2', '\x540', '\x53F', '\x3', '\x2', '\x2', '\x2', '\x541', 
-		'\x542', '\x3', '\x2', '\x2', '\x2', '\x542', '\x540', '\x3', '\x2', '\x2', 
-		'\x2', '\x542', '\x543', '\x3', '\x2', '\x2', '\x2', '\x543', '\x544', 
-		'\x3', '\x2', '\x2', '\x2', '\x544', '\x546', '\x5', '\xAE', 'X', '\x2', 
-		'\x545', '\x540', '\x3', '\x2', '\x2', '\x2', '\x546', '\x549', '\x3', 
-		'\x2', '\x2', '\x2', '\x547', '\x545', '\x3', '\x2', '\x2', '\x2', '\x547', 
-		'\x548', '\x3', '\x2', '\x2', '\x2', '\x548', '\x54D', '\x3', '\x2', '\x2', 
-		'\x2', '\x549', '\x547', '\x3', '\x2', '\x2', '\x2', '\x54A', '\x54C', 
-		'\a', '\x64', '\x2', '\x2', '\x54B', '\x54A', '\x3', '\x2', '\x2', '\x2', 
-		'\x54C', '\x54F', '\x3', '\x2', '\x2', '\x2', '\x54D', '\x54B', '\x3', 
-		'\x2', '\x2', '\x2', '\x54D', '\x54E', '\x3', '\x2', '\x2', '\x2', '\x54E', 
-		'\xFF', '\x3', '\x2', '\x2', '\x2', '\x54F', '\x54D', '\x3', '\x2', '\x2', 
-		'\x2', '\x550', '\x559', '\a', '&', '\x2', '\x2', '\x551', '\x553', '\a', 
-		'\x64', '\x2', '\x2', '\x552', '\x551', '\x3', '\x2', '\x2', '\x2', '\x553', 
-		'\x554', '\x3', '\x2', '\x2', '\x2', '\x554', '\x552', '\x3', '\x2', '\x2', 
-		'\x2', '\x554', '\x555', '\x3', '\x2', '\x2', '\x2', '\x555', '\x556', 
-		'\x3', '\x2', '\x2', '\x2', '\x556', '\x558', '\x5', '\xB0', 'Y', '\x2', 
-		'\x557', '\x552', '\x3', '\x2', '\x2', '\x2', '\x558', '\x55B', '\x3', 
-		'\x2', '\x2', '\x2', '\x559', '\x557', '\x3', '\x2', '\x2', '\x2', '\x559', 
-		'\x55A', '\x3', '\x2', '\x2', '\x2', '\x55A', '\x55F', '\x3', '\x2', '\x2', 
-		'\x2', '\x55B', '\x559', '\x3', '\x2', '\x2', '\x2', '\x55C', '\x55E', 
-		'\a', '\x64', '\x2', '\x2', '\x55D', '\x55C', '\x3', '\x2', '\x2', '\x2', 
-		'\x55E', '\x561', '\x3', '\x2', '\x2', '\x2', '\x55F', '\x55D', '\x3', 
-		'\x2', '\x2', '\x2', '\x55F', '\x560', '\x3', '\x2', '\x2', '\x2', '\x560', 
-		'\x101', '\x3', '\x2', '\x2', '\x2', '\x561', '\x55F', '\x3', '\x2', '\x2', 
-		'\x2', '\x562', '\x56B', '\a', '\'', '\x2', '\x2', '\x563', '\x565', '\a', 
-		'\x64', '\x2', '\x2', '\x564', '\x563', '\x3', '\x2', '\x2', '\x2', '\x565', 
-		'\x566', '\x3', '\x2', '\x2', '\x2', '\x566', '\x564', '\x3', '\x2', '\x2', 
-		'\x2', '\x566', '\x567', '\x3', '\x2', '\x2', '\x2', '\x567', '\x568', 
-		'\x3', '\x2', '\x2', '\x2', '\x568', '\x56A', '\x5', '\xB2', 'Z', '\x2', 
-		'\x569', '\x564', '\x3', '\x2', '\x2', '\x2', '\x56A', '\x56D', '\x3', 
-		'\x2', '\x2', '\x2', '\x56B', '\x569', '\x3', '\x2', '\x2', '\x2', '\x56B', 
-		'\x56C', '\x3', '\x2', '\x2', '\x2', '\x56C', '\x571', '\x3', '\x2', '\x2', 
-		'\x2', '\x56D', '\x56B', '\x3', '\x2', '\x2', '\x2', '\x56E', '\x570', 
-		'\a', '\x64', '\x2', '\x2', '\x56F', '\x56E', '\x3', '\x2', '\x2', '\x2', 
-		'\x570', '\x573', '\x3', '\x2', '\x2', '\x2', '\x571', '\x56F', '\x3', 
-		'\x2', '\x2', '\x2', '\x571', '\x572', '\x3', '\x2', '\x2', '\x2', '\x572', 
-		'\x103', '\x3', '\x2', '\x2', '\x2', '\x573', '\x571', '\x3', '\x2', '\x2', 
-		'\x2', '\x574', '\x57D', '\a', '(', '\x2', '\x2', '\x575', '\x577', '\a', 
-		'\x64', '\x2', '\x2', '\x576', '\x575', '\x3', '\x2', '\x2', '\x2', '\x577', 
-		'\x578', '\x3', '\x2', '\x2', '\x2', '\x578', '\x576', '\x3', '\x2', '\x2', 
-		'\x2', '\x578', '\x579', '\x3', '\x2', '\x2', '\x2', '\x579', '\x57A', 
-		'\x3', '\x2', '\x2', '\x2', '\x57A', '\x57C', '\x5', '\xB4', '[', '\x2', 
-		'\x57B', '\x576', '\x3', '\x2', '\x2', '\x2', '\x57C', '\x57F', '\x3', 
-		'\x2', '\x2', '\x2', '\x57D', '\x57B', '\x3', '\x2', '\x2', '\x2', '\x57D', 
-		'\x57E', '\x3', '\x2', '\x2', '\x2', '\x57E', '\x583', '\x3', '\x2', '\x2', 
-		'\x2', '\x57F', '\x57D', '\x3', '\x2', '\x2', '\x2', '\x580', '\x582', 
-		'\a', '\x64', '\x2', '\x2', '\x581', '\x580', '\x3', '\x2', '\x2', '\x2', 
-		'\x582', '\x585', '\x3', '\x2', '\x2', '\x2', '\x583', '\x581', '\x3', 
-		'\x2', '\x2', '\x2', '\x583', '\x584', '\x3', '\x2', '\x2', '\x2', '\x584', 
-		'\x105', '\x3', '\x2', '\x2', '\x2', '\x585', '\x583', '\x3', '\x2', '\x2', 
-		'\x2', '\x586', '\x58F', '\a', ')', '\x2', '\x2', '\x587', '\x589', '\a', 
-		'\x64', '\x2', '\x2', '\x588', '\x587', '\x3', '\x2', '\x2', '\x2', '\x589', 
-		'\x58A', '\x3', '\x2', '\x2', '\x2', '\x58A', '\x588', '\x3', '\x2', '\x2', 
-		'\x2', '\x58A', '\x58B', '\x3', '\x2', '\x2', '\x2', '\x58B', '\x58C', 
-		'\x3', '\x2', '\x2', '\x2', '\x58C', '\x58E', '\x5', '\xB6', '\\', '\x2', 
-		'\x58D', '\x588', '\x3', '\x2', '\x2', '\x2', '\x58E', '\x591', '\x3', 
-		'\x2', '\x2', '\x2', '\x58F', '\x58D', '\x3', '\x2', '\x2', '\x2', '\x58F', 
-		'\x590', '\x3', '\x2', '\x2', '\x2', '\x590', '\x595', '\x3', '\x2', '\x2', 
-		'\x2', '\x591', '\x58F', '\x3', '\x2', '\x2', '\x2', '\x592', '\x594', 
-		'\a', '\x64', '\x2', '\x2', '\x593', '\x592', '\x3', '\x2', '\x2', '\x2', 
-		'\x594', '\x597', '\x3', '\x2', '\x2', '\x2', '\x595', '\x593', '\x3', 
-		'\x2', '\x2', '\x2', '\x595', '\x596', '\x3', '\x2', '\x2', '\x2', '\x596', 
-		'\x107', '\x3', '\x2', '\x2', '\x2', '\x597', '\x595', '\x3', '\x2', '\x2', 
-		'\x2', '\x598', '\x5A1', '\a', '*', '\x2', '\x2', '\x599', '\x59B', '\a', 
-		'\x64', '\x2', '\x2', '\x59A', '\x599', '\x3', '\x2', '\x2', '\x2', '\x59B', 
-		'\x59C', '\x3', '\x2', '\x2', '\x2', '\x59C', '\x59A', '\x3', '\x2', '\x2', 
-		'\x2', '\x59C', '\x59D', '\x3', '\x2', '\x2', '\x2', '\x59D', '\x59E', 
-		'\x3', '\x2', '\x2', '\x2', '\x59E', '\x5A0', '\x5', '\xB8', ']', '\x2', 
-		'\x59F', '\x59A', '\x3', '\x2', '\x2', '\x2', '\x5A0', '\x5A3', '\x3', 
-		'\x2', '\x2', '\x2', '\x5A1', '\x59F', '\x3', '\x2', '\x2', '\x2', '\x5A1', 
-		'\x5A2', '\x3', '\x2', '\x2', '\x2', '\x5A2', '\x5A7', '\x3', '\x2', '\x2', 
-		'\x2', '\x5A3', '\x5A1', '\x3', '\x2', '\x2', '\x2', '\x5A4', '\x5A6', 
-		'\a', '\x64', '\x2', '\x2', '\x5A5', '\x5A4', '\x3', '\x2', '\x2', '\x2', 
-		'\x5A6', '\x5A9', '\x3', '\x2', '\x2', '\x2', '\x5A7', '\x5A5', '\x3', 
-		'\x2', '\x2', '\x2', '\x5A7', '\x5A8', '\x3', '\x2', '\x2', '\x2', '\x5A8', 
-		'\x109', '\x3', '\x2', '\x2', '\x2', '\x5A9', '\x5A7', '\x3', '\x2', '\x2', 
-		'\x2', '\x5AA', '\x5AD', '\x5', '\"', '\x12', '\x2', '\x5AB', '\x5AD', 
-		'\x5', '^', '\x30', '\x2', '\x5AC', '\x5AA', '\x3', '\x2', '\x2', '\x2', 
-		'\x5AC', '\x5AB', '\x3', '\x2', '\x2', '\x2', '\x5AD', '\x10B', '\x3', 
-		'\x2', '\x2', '\x2', '\x5AE', '\x5B0', '\a', '\x64', '\x2', '\x2', '\x5AF', 
-		'\x5AE', '\x3', '\x2', '\x2', '\x2', '\x5B0', '\x5B3', '\x3', '\x2', '\x2', 
-		'\x2', '\x5B1', '\x5AF', '\x3', '\x2', '\x2', '\x2', '\x5B1', '\x5B2', 
-		'\x3', '\x2', '\x2', '\x2', '\x5B2', '\x5B4', '\x3', '\x2', '\x2', '\x2', 
-		'\x5B3', '\x5B1', '\x3', '\x2', '\x2', '\x2', '\x5B4', '\x5BD', '\a', 
-		'\x3', '\x2', '\x2', '\x5B5', '\x5B7', '\a', '\x64', '\x2', '\x2', '\x5B6', 
-		'\x5B5', '\x3', '\x2', '\x2', '\x2', '\x5B7', '\x5B8', '\x3', '\x2', '\x2', 
-		'\x2', '\x5B8', '\x5B6', '\x3', '\x2', '\x2', '\x2', '\x5B8', '\x5B9', 
-		'\x3', '\x2', '\x2', '\x2', '\x5B9', '\x5BA', '\x3', '\x2', '\x2', '\x2', 
-		'\x5BA', '\x5BC', '\x5', '\x10A', '\x86', '\x2', '\x5BB', '\x5B6', '\x3', 
-		'\x2', '\x2', '\x2', '\x5BC', '\x5BF', '\x3', '\x2', '\x2', '\x2', '\x5BD', 
-		'\x5BB', '\x3', '\x2', '\x2', '\x2', '\x5BD', '\x5BE', '\x3', '\x2', '\x2', 
-		'\x2', '\x5BE', '\x5C3', '\x3', '\x2', '\x2', '\x2', '\x5BF', '\x5BD', 
-		'\x3', '\x2', '\x2', '\x2', '\x5C0', '\x5C2', '\a', '\x64', '\x2', '\x2', 
-		'\x5C1', '\x5C0', '\x3', '\x2', '\x2', '\x2', '\x5C2', '\x5C5', '\x3', 
-		'\x2', '\x2', '\x2', '\x5C3', '\x5C1', '\x3', '\x2', '\x2', '\x2', '\x5C3', 
-		'\x5C4', '\x3', '\x2', '\x2', '\x2', '\x5C4', '\x5EF', '\x3', '\x2', '\x2', 
-		'\x2', '\x5C5', '\x5C3', '\x3', '\x2', '\x2', '\x2', '\x5C6', '\x5EE', 
-		'\x5', '\xBC', '_', '\x2', '\x5C7', '\x5EE', '\x5', '\xBE', '`', '\x2', 
-		'\x5C8', '\x5EE', '\x5', '\xC0', '\x61', '\x2', '\x5C9', '\x5EE', '\x5', 
-		'\xC2', '\x62', '\x2', '\x5CA', '\x5EE', '\x5', '\xC4', '\x63', '\x2', 
-		'\x5CB', '\x5EE', '\x5', '\xC6', '\x64', '\x2', '\x5CC', '\x5EE', '\x5', 
-		'\xC8', '\x65', '\x2', '\x5CD', '\x5EE', '\x5', '\xCA', '\x66', '\x2', 
-		'\x5CE', '\x5EE', '\x5', '\xCC', 'g', '\x2', '\x5CF', '\x5EE', '\x5', 
-		'\xCE', 'h', '\x2', '\x5D0', '\x5EE', '\x5', '\xD0', 'i', '\x2', '\x5D1', 
-		'\x5EE', '\x5', '\xD2', 'j', '\x2', '\x5D2', '\x5EE', '\x5', '\xD4', 'k', 
-		'\x2', '\x5D3', '\x5EE', '\x5', '\xD6', 'l', '\x2', '\x5D4', '\x5EE', 
-		'\x5', '\xD8', 'm', '\x2', '\x5D5', '\x5EE', '\x5', '\xDA', 'n', '\x2', 
-		'\x5D6', '\x5EE', '\x5', '\xDC', 'o', '\x2', '\x5D7', '\x5EE', '\x5', 
-		'\xDE', 'p', '\x2', '\x5D8', '\x5EE', '\x5', '\xE0', 'q', '\x2', '\x5D9', 
-		'\x5EE', '\x5', '\xE2', 'r', '\x2', '\x5DA', '\x5EE', '\x5', '\xE4', 's', 
-		'\x2', '\x5DB', '\x5EE', '\x5', '\xE6', 't', '\x2', '\x5DC', '\x5EE', 
-		'\x5', '\xE8', 'u', '\x2', '\x5DD', '\x5EE', '\x5', '\xEA', 'v', '\x2', 
-		'\x5DE', '\x5EE', '\x5', '\xEC', 'w', '\x2', '\x5DF', '\x5EE', '\x5', 
-		'\xEE', 'x', '\x2', '\x5E0', '\x5EE', '\x5', '\xF0', 'y', '\x2', '\x5E1', 
-		'\x5EE', '\x5', '\xF2', 'z', '\x2', '\x5E2', '\x5EE', '\x5', '\xF4', '{', 
-		'\x2', '\x5E3', '\x5EE', '\x5', '\xF6', '|', '\x2', '\x5E4', '\x5EE', 
-		'\x5', '\xF8', '}', '\x2', '\x5E5', '\x5EE', '\x5', '\xFA', '~', '\x2', 
-		'\x5E6', '\x5EE', '\x5', '\xFC', '\x7F', '\x2', '\x5E7', '\x5EE', '\x5', 
-		'\xFE', '\x80', '\x2', '\x5E8', '\x5EE', '\x5', '\x100', '\x81', '\x2', 
-		'\x5E9', '\x5EE', '\x5', '\x102', '\x82', '\x2', '\x5EA', '\x5EE', '\x5', 
-		'\x104', '\x83', '\x2', '\x5EB', '\x5EE', '\x5', '\x106', '\x84', '\x2', 
-		'\x5EC', '\x5EE', '\x5', '\x108', '\x85', '\x2', '\x5ED', '\x5C6', '\x3', 
-		'\x2', '\x2', '\x2', '\x5ED', '\x5C7', '\x3', '\x2', '\x2', '\x2', '\x5ED', 
-		'\x5C8', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5C9', '\x3', '\x2', '\x2', 
-		'\x2', '\x5ED', '\x5CA', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5CB', 
-		'\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5CC', '\x3', '\x2', '\x2', '\x2', 
-		'\x5ED', '\x5CD', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5CE', '\x3', 
-		'\x2', '\x2', '\x2', '\x5ED', '\x5CF', '\x3', '\x2', '\x2', '\x2', '\x5ED', 
-		'\x5D0', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5D1', '\x3', '\x2', '\x2', 
-		'\x2', '\x5ED', '\x5D2', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5D3', 
-		'\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5D4', '\x3', '\x2', '\x2', '\x2', 
-		'\x5ED', '\x5D5', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5D6', '\x3', 
-		'\x2', '\x2', '\x2', '\x5ED', '\x5D7', '\x3', '\x2', '\x2', '\x2', '\x5ED', 
-		'\x5D8', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5D9', '\x3', '\x2', '\x2', 
-		'\x2', '\x5ED', '\x5DA', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5DB', 
-		'\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5DC', '\x3', '\x2', '\x2', '\x2', 
-		'\x5ED', '\x5DD', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5DE', '\x3', 
-		'\x2', '\x2', '\x2', '\x5ED', '\x5DF', '\x3', '\x2', '\x2', '\x2', '\x5ED', 
-		'\x5E0', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5E1', '\x3', '\x2', '\x2', 
-		'\x2', '\x5ED', '\x5E2', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5E3', 
-		'\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5E4', '\x3', '\x2', '\x2', '\x2', 
-		'\x5ED', '\x5E5', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5E6', '\x3', 
-		'\x2', '\x2', '\x2', '\x5ED', '\x5E7', '\x3', '\x2', '\x2', '\x2', '\x5ED', 
-		'\x5E8', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5E9', '\x3', '\x2', '\x2', 
-		'\x2', '\x5ED', '\x5EA', '\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5EB', 
-		'\x3', '\x2', '\x2', '\x2', '\x5ED', '\x5EC', '\x3', '\x2', '\x2', '\x2', 
-		'\x5EE', '\x5F1', '\x3', '\x2', '\x2', '\x2', '\x5EF', '\x5ED', '\x3', 
-		'\x2', '\x2', '\x2', '\x5EF', '\x5F0', '\x3', '\x2', '\x2', '\x2', '\x5F0', 
-		'\x5F2', '\x3', '\x2', '\x2', '\x2', '\x5F1', '\x5EF', '\x3', '\x2', '\x2', 
-		'\x2', '\x5F2', '\x5F3', '\a', '\x2', '\x2', '\x3', '\x5F3', '\x10D', 
-		'\x3', '\x2', '\x2', '\x2', '\xD2', '\x116', '\x11F', '\x122', '\x12A', 
-		'\x135', '\x13B', '\x1C0', '\x1D7', '\x1D9', '\x1DD', '\x1DF', '\x1E3', 
-		'\x1E5', '\x1EA', '\x1EC', '\x1F1', '\x1F3', '\x1F9', '\x200', '\x202', 
-		'\x20B', '\x20D', '\x214', '\x216', '\x21C', '\x21E', '\x226', '\x228', 
-		'\x22C', '\x22E', '\x232', '\x234', '\x238', '\x23A', '\x23F', '\x241', 
-		'\x245', '\x247', '\x24D', '\x24F', '\x254', '\x256', '\x25A', '\x25C', 
-		'\x264', '\x266', '\x26B', '\x26F', '\x271', '\x275', '\x277', '\x27B', 
-		'\x27D', '\x281', '\x283', '\x287', '\x289', '\x28D', '\x28F', '\x293', 
-		'\x295', '\x299', '\x29B', '\x2A1', '\x2A6', '\x2A8', '\x2AF', '\x2B1', 
-		'\x2B6', '\x2B8', '\x2BC', '\x2BE', '\x2C5', '\x2C7', '\x2CB', '\x2CD', 
-		'\x2D1', '\x2D3', '\x2D8', '\x2DA', '\x2E1', '\x2E3', '\x2E8', '\x2EA', 
-		'\x2F0', '\x2F5', '\x2FB', '\x302', '\x307', '\x30D', '\x314', '\x319', 
-		'\x31F', '\x326', '\x32B', '\x331', '\x338', '\x33D', '\x343', '\x34A', 
-		'\x34F', '\x355', '\x35C', '\x361', '\x367', '\x36E', '\x373', '\x379', 
-		'\x380', '\x385', '\x38B', '\x392', '\x397', '\x39D', '\x3A4', '\x3A9', 
-		'\x3AF', '\x3B6', '\x3BB', '\x3C1', '\x3C8', '\x3CD', '\x3D3', '\x3DA', 
-		'\x3DF', '\x3E5', '\x3EC', '\x3F1', '\x3F7', '\x3FE', '\x403', '\x409', 
-		'\x410', '\x415', '\x41B', '\x422', '\x427', '\x42D', '\x434', '\x439', 
-		'\x43F', '\x446', '\x44B', '\x451', '\x458', '\x45D', '\x463', '\x46A', 
-		'\x46F', '\x475', '\x47C', '\x481', '\x487', '\x48E', '\x493', '\x499', 
-		'\x4A0', '\x4A5', '\x4AB', '\x4B2', '\x4B7', '\x4BD', '\x4C4', '\x4C9', 
-		'\x4CF', '\x4D6', '\x4DB', '\x4E1', '\x4E8', '\x4ED', '\x4F3', '\x4FA', 
-		'\x4FF', '\x505', '\x50C', '\x511', '\x517', '\x51E', '\x523', '\x529', 
-		'\x530', '\x535', '\x53B', '\x542', '\x547', '\x54D', '\x554', '\x559', 
-		'\x55F', '\x566', '\x56B', '\x571', '\x578', '\x57D', '\x583', '\x58A', 
-		'\x58F', '\x595', '\x59C', '\x5A1', '\x5A7', '\x5AC', '\x5B1', '\x5B8', 
-		'\x5BD', '\x5C3', '\x5ED', '\x5EF',
+		'\x516', '\x3', '\x2', '\x2', '\x2', '\x518', '\x519', '\x3', '\x2', '\x2', 
+		'\x2', '\x519', '\x51C', '\x3', '\x2', '\x2', '\x2', '\x51A', '\x51C', 
+		'\a', '\x2', '\x2', '\x3', '\x51B', '\x516', '\x3', '\x2', '\x2', '\x2', 
+		'\x51B', '\x51A', '\x3', '\x2', '\x2', '\x2', '\x51C', '\x528', '\x3', 
+		'\x2', '\x2', '\x2', '\x51D', '\x524', '\x5', '\x9C', 'O', '\x2', '\x51E', 
+		'\x520', '\a', '\x64', '\x2', '\x2', '\x51F', '\x51E', '\x3', '\x2', '\x2', 
+		'\x2', '\x520', '\x521', '\x3', '\x2', '\x2', '\x2', '\x521', '\x51F', 
+		'\x3', '\x2', '\x2', '\x2', '\x521', '\x522', '\x3', '\x2', '\x2', '\x2', 
+		'\x522', '\x525', '\x3', '\x2', '\x2', '\x2', '\x523', '\x525', '\a', 
+		'\x2', '\x2', '\x3', '\x524', '\x51F', '\x3', '\x2', '\x2', '\x2', '\x524', 
+		'\x523', '\x3', '\x2', '\x2', '\x2', '\x525', '\x527', '\x3', '\x2', '\x2', 
+		'\x2', '\x526', '\x51D', '\x3', '\x2', '\x2', '\x2', '\x527', '\x52A', 
+		'\x3', '\x2', '\x2', '\x2', '\x528', '\x526', '\x3', '\x2', '\x2', '\x2', 
+		'\x528', '\x529', '\x3', '\x2', '\x2', '\x2', '\x529', '\xED', '\x3', 
+		'\x2', '\x2', '\x2', '\x52A', '\x528', '\x3', '\x2', '\x2', '\x2', '\x52B', 
+		'\x532', '\a', '\x1D', '\x2', '\x2', '\x52C', '\x52E', '\a', '\x64', '\x2', 
+		'\x2', '\x52D', '\x52C', '\x3', '\x2', '\x2', '\x2', '\x52E', '\x52F', 
+		'\x3', '\x2', '\x2', '\x2', '\x52F', '\x52D', '\x3', '\x2', '\x2', '\x2', 
+		'\x52F', '\x530', '\x3', '\x2', '\x2', '\x2', '\x530', '\x533', '\x3', 
+		'\x2', '\x2', '\x2', '\x531', '\x533', '\a', '\x2', '\x2', '\x3', '\x532', 
+		'\x52D', '\x3', '\x2', '\x2', '\x2', '\x532', '\x531', '\x3', '\x2', '\x2', 
+		'\x2', '\x533', '\x53F', '\x3', '\x2', '\x2', '\x2', '\x534', '\x53B', 
+		'\x5', '\x9E', 'P', '\x2', '\x535', '\x537', '\a', '\x64', '\x2', '\x2', 
+		'\x536', '\x535', '\x3', '\x2', '\x2', '\x2', '\x537', '\x538', '\x3', 
+		'\x2', '\x2', '\x2', '\x538', '\x536', '\x3', '\x2', '\x2', '\x2', '\x538', 
+		'\x539', '\x3', '\x2', '\x2', '\x2', '\x539', '\x53C', '\x3', '\x2', '\x2', 
+		'\x2', '\x53A', '\x53C', '\a', '\x2', '\x2', '\x3', '\x53B', '\x536', 
+		'\x3', '\x2', '\x2', '\x2', '\x53B', '\x53A', '\x3', '\x2', '\x2', '\x2', 
+		'\x53C', '\x53E', '\x3', '\x2', '\x2', '\x2', '\x53D', '\x534', '\x3', 
+		'\x2', '\x2', '\x2', '\x53E', '\x541', '\x3', '\x2', '\x2', '\x2', '\x53F', 
+		'\x53D', '\x3', '\x2', '\x2', '\x2', '\x53F', '\x540', '\x3', '\x2', '\x2', 
+		'\x2', '\x540', '\xEF', '\x3', '\x2', '\x2', '\x2', '\x541', '\x53F', 
+		'\x3', '\x2', '\x2', '\x2', '\x542', '\x549', '\a', '\x1E', '\x2', '\x2', 
+		'\x543', '\x545', '\a', '\x64', '\x2', '\x2', '\x544', '\x543', '\x3', 
+		'\x2', '\x2', '\x2', '\x545', '\x546', '\x3', '\x2', '\x2', '\x2', '\x546', 
+		'\x544', '\x3', '\x2', '\x2', '\x2', '\x546', '\x547', '\x3', '\x2', '\x2', 
+		'\x2', '\x547', '\x54A', '\x3', '\x2', '\x2', '\x2', '\x548', '\x54A', 
+		'\a', '\x2', '\x2', '\x3', '\x549', '\x544', '\x3', '\x2', '\x2', '\x2', 
+		'\x549', '\x548', '\x3', '\x2', '\x2', '\x2', '\x54A', '\x556', '\x3', 
+		'\x2', '\x2', '\x2', '\x54B', '\x552', '\x5', '\xA0', 'Q', '\x2', '\x54C', 
+		'\x54E', '\a', '\x64', '\x2', '\x2', '\x54D', '\x54C', '\x3', '\x2', '\x2', 
+		'\x2', '\x54E', '\x54F', '\x3', '\x2', '\x2', '\x2', '\x54F', '\x54D', 
+		'\x3', '\x2', '\x2', '\x2', '\x54F', '\x550', '\x3', '\x2', '\x2', '\x2', 
+		'\x550', '\x553', '\x3', '\x2', '\x2', '\x2', '\x551', '\x553', '\a', 
+		'\x2', '\x2', '\x3', '\x552', '\x54D', '\x3', '\x2', '\x2', '\x2', '\x552', 
+		'\x551', '\x3', '\x2', '\x2', '\x2', '\x553', '\x555', '\x3', '\x2', '\x2', 
+		'\x2', '\x554', '\x54B', '\x3', '\x2', '\x2', '\x2', '\x555', '\x558', 
+		'\x3', '\x2', '\x2', '\x2', '\x556', '\x554', '\x3', '\x2', '\x2', '\x2', 
+		'\x556', '\x557', '\x3', '\x2', '\x2', '\x2', '\x557', '\xF1', '\x3', 
+		'\x2', '\x2', '\x2', '\x558', '\x556', '\x3', '\x2', '\x2', '\x2', '\x559', 
+		'\x560', '\a', '\x1F', '\x2', '\x2', '\x55A', '\x55C', '\a', '\x64', '\x2', 
+		'\x2', '\x55B', '\x55A', '\x3', '\x2', '\x2', '\x2', '\x55C', '\x55D', 
+		'\x3', '\x2', '\x2', '\x2', '\x55D', '\x55B', '\x3', '\x2', '\x2', '\x2', 
+		'\x55D', '\x55E', '\x3', '\x2', '\x2', '\x2', '\x55E', '\x561', '\x3', 
+		'\x2', '\x2', '\x2', '\x55F', '\x561', '\a', '\x2', '\x2', '\x3', '\x560', 
+		'\x55B', '\x3', '\x2', '\x2', '\x2', '\x560', '\x55F', '\x3', '\x2', '\x2', 
+		'\x2', '\x561', '\x56D', '\x3', '\x2', '\x2', '\x2', '\x562', '\x569', 
+		'\x5', '\xA2', 'R', '\x2', '\x563', '\x565', '\a', '\x64', '\x2', '\x2', 
+		'\x564', '\x563', '\x3', '\x2', '\x2', '\x2', '\x565', '\x566', '\x3', 
+		'\x2', '\x2', '\x2', '\x566', '\x564', '\x3', '\x2', '\x2', '\x2', '\x566', 
+		'\x567', '\x3', '\x2', '\x2', '\x2', '\x567', '\x56A', '\x3', '\x2', '\x2', 
+		'\x2', '\x568', '\x56A', '\a', '\x2', '\x2', '\x3', '\x569', '\x564', 
+		'\x3', '\x2', '\x2', '\x2', '\x569', '\x568', '\x3', '\x2', '\x2', '\x2', 
+		'\x56A', '\x56C', '\x3', '\x2', '\x2', '\x2', '\x56B', '\x562', '\x3', 
+		'\x2', '\x2', '\x2', '\x56C', '\x56F', '\x3', '\x2', '\x2', '\x2', '\x56D', 
+		'\x56B', '\x3', '\x2', '\x2', '\x2', '\x56D', '\x56E', '\x3', '\x2', '\x2', 
+		'\x2', '\x56E', '\xF3', '\x3', '\x2', '\x2', '\x2', '\x56F', '\x56D', 
+		'\x3', '\x2', '\x2', '\x2', '\x570', '\x577', '\a', ' ', '\x2', '\x2', 
+		'\x571', '\x573', '\a', '\x64', '\x2', '\x2', '\x572', '\x571', '\x3', 
+		'\x2', '\x2', '\x2', '\x573', '\x574', '\x3', '\x2', '\x2', '\x2', '\x574', 
+		'\x572', '\x3', '\x2', '\x2', '\x2', '\x574', '\x575', '\x3', '\x2', '\x2', 
+		'\x2', '\x575', '\x578', '\x3', '\x2', '\x2', '\x2', '\x576', '\x578', 
+		'\a', '\x2', '\x2', '\x3', '\x577', '\x572', '\x3', '\x2', '\x2', '\x2', 
+		'\x577', '\x576', '\x3', '\x2', '\x2', '\x2', '\x578', '\x584', '\x3', 
+		'\x2', '\x2', '\x2', '\x579', '\x580', '\x5', '\xA4', 'S', '\x2', '\x57A', 
+		'\x57C', '\a', '\x64', '\x2', '\x2', '\x57B', '\x57A', '\x3', '\x2', '\x2', 
+		'\x2', '\x57C', '\x57D', '\x3', '\x2', '\x2', '\x2', '\x57D', '\x57B', 
+		'\x3', '\x2', '\x2', '\x2', '\x57D', '\x57E', '\x3', '\x2', '\x2', '\x2', 
+		'\x57E', '\x581', '\x3', '\x2', '\x2', '\x2', '\x57F', '\x581', '\a', 
+		'\x2', '\x2', '\x3', '\x580', '\x57B', '\x3', '\x2', '\x2', '\x2', '\x580', 
+		'\x57F', '\x3', '\x2', '\x2', '\x2', '\x581', '\x583', '\x3', '\x2', '\x2', 
+		'\x2', '\x582', '\x579', '\x3', '\x2', '\x2', '\x2', '\x583', '\x586', 
+		'\x3', '\x2', '\x2', '\x2', '\x584', '\x582', '\x3', '\x2', '\x2', '\x2', 
+		'\x584', '\x585', '\x3', '\x2', '\x2', '\x2', '\x585', '\xF5', '\x3', 
+		'\x2', '\x2', '\x2', '\x586', '\x584', '\x3', '\x2', '\x2', '\x2', '\x587', 
+		'\x58E', '\a', '!', '\x2', '\x2', '\x588', '\x58A', '\a', '\x64', '\x2', 
+		'\x2', '\x589', '\x588', '\x3', '\x2', '\x2', '\x2', '\x58A', '\x58B', 
+		'\x3', '\x2', '\x2', '\x2', '\x58B', '\x589', '\x3', '\x2', '\x2', '\x2', 
+		'\x58B', '\x58C', '\x3', '\x2', '\x2', '\x2', '\x58C', '\x58F', '\x3', 
+		'\x2', '\x2', '\x2', '\x58D', '\x58F', '\a', '\x2', '\x2', '\x3', '\x58E', 
+		'\x589', '\x3', '\x2', '\x2', '\x2', '\x58E', '\x58D', '\x3', '\x2', '\x2', 
+		'\x2', '\x58F', '\x59B', '\x3', '\x2', '\x2', '\x2', '\x590', '\x597', 
+		'\x5', '\xA6', 'T', '\x2', '\x591', '\x593', '\a', '\x64', '\x2', '\x2', 
+		'\x592', '\x591', '\x3', '\x2', '\x2', '\x2', '\x593', '\x594', '\x3', 
+		'\x2', '\x2', '\x2', '\x594', '\x592', '\x3', '\x2', '\x2', '\x2', '\x594', 
+		'\x595', '\x3', '\x2', '\x2', '\x2', '\x595', '\x598', '\x3', '\x2', '\x2', 
+		'\x2', '\x596', '\x598', '\a', '\x2', '\x2', '\x3', '\x597', '\x592', 
+		'\x3', '\x2', '\x2', '\x2', '\x597', '\x596', '\x3', '\x2', '\x2', '\x2', 
+		'\x598', '\x59A', '\x3', '\x2', '\x2', '\x2', '\x599', '\x590', '\x3', 
+		'\x2', '\x2', '\x2', '\x59A', '\x59D', '\x3', '\x2', '\x2', '\x2', '\x59B', 
+		'\x599', '\x3', '\x2', '\x2', '\x2', '\x59B', '\x59C', '\x3', '\x2', '\x2', 
+		'\x2', '\x59C', '\xF7', '\x3', '\x2', '\x2', '\x2', '\x59D', '\x59B', 
+		'\x3', '\x2', '\x2', '\x2', '\x59E', '\x5A5', '\a', '\"', '\x2', '\x2', 
+		'\x59F', '\x5A1', '\a', '\x64', '\x2', '\x2', '\x5A0', '\x59F', '\x3', 
+		'\x2', '\x2', '\x2', '\x5A1', '\x5A2', '\x3', '\x2', '\x2', '\x2', '\x5A2', 
+		'\x5A0', '\x3', '\x2', '\x2', '\x2', '\x5A2', '\x5A3', '\x3', '\x2', '\x2', 
+		'\x2', '\x5A3', '\x5A6', '\x3', '\x2', '\x2', '\x2', '\x5A4', '\x5A6', 
+		'\a', '\x2', '\x2', '\x3', '\x5A5', '\x5A0', '\x3', '\x2', '\x2', '\x2', 
+		'\x5A5', '\x5A4', '\x3', '\x2', '\x2', '\x2', '\x5A6', '\x5B2', '\x3', 
+		'\x2', '\x2', '\x2', '\x5A7', '\x5AE', '\x5', '\xA8', 'U', '\x2', '\x5A8', 
+		'\x5AA', '\a', '\x64', '\x2', '\x2', '\x5A9', '\x5A8', '\x3', '\x2', '\x2', 
+		'\x2', '\x5AA', '\x5AB', '\x3', '\x2', '\x2', '\x2', '\x5AB', '\x5A9', 
+		'\x3', '\x2', '\x2', '\x2', '\x5AB', '\x5AC', '\x3', '\x2', '\x2', '\x2', 
+		'\x5AC', '\x5AF', '\x3', '\x2', '\x2', '\x2', '\x5AD', '\x5AF', '\a', 
+		'\x2', '\x2', '\x3', '\x5AE', '\x5A9', '\x3', '\x2', '\x2', '\x2', '\x5AE', 
+		'\x5AD', '\x3', '\x2', '\x2', '\x2', '\x5AF', '\x5B1', '\x3', '\x2', '\x2', 
+		'\x2', '\x5B0', '\x5A7', '\x3', '\x2', '\x2', '\x2', '\x5B1', '\x5B4', 
+		'\x3', '\x2', '\x2', '\x2', '\x5B2', '\x5B0', '\x3', '\x2', '\x2', '\x2', 
+		'\x5B2', '\x5B3', '\x3', '\x2', '\x2', '\x2', '\x5B3', '\xF9', '\x3', 
+		'\x2', '\x2', '\x2', '\x5B4', '\x5B2', '\x3', '\x2', '\x2', '\x2', '\x5B5', 
+		'\x5BC', '\a', '#', '\x2', '\x2', '\x5B6', '\x5B8', '\a', '\x64', '\x2', 
+		'\x2', '\x5B7', '\x5B6', '\x3', '\x2', '\x2', '\x2', '\x5B8', '\x5B9', 
+		'\x3', '\x2', '\x2', '\x2', '\x5B9', '\x5B7', '\x3', '\x2', '\x2', '\x2', 
+		'\x5B9', '\x5BA', '\x3', '\x2', '\x2', '\x2', '\x5BA', '\x5BD', '\x3', 
+		'\x2', '\x2', '\x2', '\x5BB', '\x5BD', '\a', '\x2', '\x2', '\x3', '\x5BC', 
+		'\x5B7', '\x3', '\x2', '\x2', '\x2', '\x5BC', '\x5BB', '\x3', '\x2', '\x2', 
+		'\x2', '\x5BD', '\x5C9', '\x3', '\x2', '\x2', '\x2', '\x5BE', '\x5C5', 
+		'\x5', '\xAA', 'V', '\x2', '\x5BF', '\x5C1', '\a', '\x64', '\x2', '\x2', 
+		'\x5C0', '\x5BF', '\x3', '\x2', '\x2', '\x2', '\x5C1', '\x5C2', '\x3', 
+		'\x2', '\x2', '\x2', '\x5C2', '\x5C0', '\x3', '\x2', '\x2', '\x2', '\x5C2', 
+		'\x5C3', '\x3', '\x2', '\x2', '\x2', '\x5C3', '\x5C6', '\x3', '\x2', '\x2', 
+		'\x2', '\x5C4', '\x5C6', '\a', '\x2', '\x2', '\x3', '\x5C5', '\x5C0', 
+		'\x3', '\x2', '\x2', '\x2', '\x5C5', '\x5C4', '\x3', '\x2', '\x2', '\x2', 
+		'\x5C6', '\x5C8', '\x3', '\x2', '\x2', '\x2', '\x5C7', '\x5BE', '\x3', 
+		'\x2', '\x2', '\x2', '\x5C8', '\x5CB', '\x3', '\x2', '\x2', '\x2', '\x5C9', 
+		'\x5C7', '\x3', '\x2', '\x2', '\x2', '\x5C9', '\x5CA', '\x3', '\x2', '\x2', 
+		'\x2', '\x5CA', '\xFB', '\x3', '\x2', '\x2', '\x2', '\x5CB', '\x5C9', 
+		'\x3', '\x2', '\x2', '\x2', '\x5CC', '\x5D3', '\a', '$', '\x2', '\x2', 
+		'\x5CD', '\x5CF', '\a', '\x64', '\x2', '\x2', '\x5CE', '\x5CD', '\x3', 
+		'\x2', '\x2', '\x2', '\x5CF', '\x5D0', '\x3', '\x2', '\x2', '\x2', '\x5D0', 
+		'\x5CE', '\x3', '\x2', '\x2', '\x2', '\x5D0', '\x5D1', '\x3', '\x2', '\x2', 
+		'\x2', '\x5D1', '\x5D4', '\x3', '\x2', '\x2', '\x2', '\x5D2', '\x5D4', 
+		'\a', '\x2', '\x2', '\x3', '\x5D3', '\x5CE', '\x3', '\x2', '\x2', '\x2', 
+		'\x5D3', '\x5D2', '\x3', '\x2', '\x2', '\x2', '\x5D4', '\x5E0', '\x3', 
+		'\x2', '\x2', '\x2', '\x5D5', '\x5DC', '\x5', '\xAC', 'W', '\x2', '\x5D6', 
+		'\x5D8', '\a', '\x64', '\x2', '\x2', '\x5D7', '\x5D6', '\x3', '\x2', '\x2', 
+		'\x2', '\x5D8', '\x5D9', '\x3', '\x2', '\x2', '\x2', '\x5D9', '\x5D7', 
+		'\x3', '\x2', '\x2', '\x2', '\x5D9', '\x5DA', '\x3', '\x2', '\x2', '\x2', 
+		'\x5DA', '\x5DD', '\x3', '\x2', '\x2', '\x2', '\x5DB', '\x5DD', '\a', 
+		'\x2', '\x2', '\x3', '\x5DC', '\x5D7', '\x3', '\x2', '\x2', '\x2', '\x5DC', 
+		'\x5DB', '\x3', '\x2', '\x2', '\x2', '\x5DD', '\x5DF', '\x3', '\x2', '\x2', 
+		'\x2', '\x5DE', '\x5D5', '\x3', '\x2', '\x2', '\x2', '\x5DF', '\x5E2', 
+		'\x3', '\x2', '\x2', '\x2', '\x5E0', '\x5DE', '\x3', '\x2', '\x2', '\x2', 
+		'\x5E0', '\x5E1', '\x3', '\x2', '\x2', '\x2', '\x5E1', '\xFD', '\x3', 
+		'\x2', '\x2', '\x2', '\x5E2', '\x5E0', '\x3', '\x2', '\x2', '\x2', '\x5E3', 
+		'\x5EA', '\a', '%', '\x2', '\x2', '\x5E4', '\x5E6', '\a', '\x64', '\x2', 
+		'\x2', '\x5E5', '\x5E4', '\x3', '\x2', '\x2', '\x2', '\x5E6', '\x5E7', 
+		'\x3', '\x2', '\x2', '\x2', '\x5E7', '\x5E5', '\x3', '\x2', '\x2', '\x2', 
+		'\x5E7', '\x5E8', '\x3', '\x2', '\x2', '\x2', '\x5E8', '\x5EB', '\x3', 
+		'\x2', '\x2', '\x2', '\x5E9', '\x5EB', '\a', '\x2', '\x2', '\x3', '\x5EA', 
+		'\x5E5', '\x3', '\x2', '\x2', '\x2', '\x5EA', '\x5E9', '\x3', '\x2', '\x2', 
+		'\x2', '\x5EB', '\x5F7', '\x3', '\x2', '\x2', '\x2', '\x5EC', '\x5F3', 
+		'\x5', '\xAE', 'X', '\x2', '\x5ED', '\x5EF', '\a', '\x64', '\x2', '\x2', 
+		'\x5EE', '\x5ED', '\x3', '\x2', '\x2', '\x2', '\x5EF', '\x5F0', '\x3', 
+		'\x2', '\x2', '\x2', '\x5F0', '\x5EE', '\x3', '\x2', '\x2', '\x2', '\x5F0', 
+		'\x5F1', '\x3', '\x2', '\x2', '\x2', '\x5F1', '\x5F4', '\x3', '\x2', '\x2', 
+		'\x2', '\x5F2', '\x5F4', '\a', '\x2', '\x2', '\x3', '\x5F3', '\x5EE', 
+		'\x3', '\x2', '\x2', '\x2', '\x5F3', '\x5F2', '\x3', '\x2', '\x2', '\x2', 
+		'\x5F4', '\x5F6', '\x3', '\x2', '\x2', '\x2', '\x5F5', '\x5EC', '\x3', 
+		'\x2', '\x2', '\x2', '\x5F6', '\x5F9', '\x3', '\x2', '\x2', '\x2', '\x5F7', 
+		'\x5F5', '\x3', '\x2', '\x2', '\x2', '\x5F7', '\x5F8', '\x3', '\x2', '\x2', 
+		'\x2', '\x5F8', '\xFF', '\x3', '\x2', '\x2', '\x2', '\x5F9', '\x5F7', 
+		'\x3', '\x2', '\x2', '\x2', '\x5FA', '\x601', '\a', '&', '\x2', '\x2', 
+		'\x5FB', '\x5FD', '\a', '\x64', '\x2', '\x2', '\x5FC', '\x5FB', '\x3', 
+		'\x2', '\x2', '\x2', '\x5FD', '\x5FE', '\x3', '\x2', '\x2', '\x2', '\x5FE', 
+		'\x5FC', '\x3', '\x2', '\x2', '\x2', '\x5FE', '\x5FF', '\x3', '\x2', '\x2', 
+		'\x2', '\x5FF', '\x602', '\x3', '\x2', '\x2', '\x2', '\x600', '\x602', 
+		'\a', '\x2', '\x2', '\x3', '\x601', '\x5FC', '\x3', '\x2', '\x2', '\x2', 
+		'\x601', '\x600', '\x3', '\x2', '\x2', '\x2', '\x602', '\x60E', '\x3', 
+		'\x2', '\x2', '\x2', '\x603', '\x60A', '\x5', '\xB0', 'Y', '\x2', '\x604', 
+		'\x606', '\a', '\x64', '\x2', '\x2', '\x605', '\x604', '\x3', '\x2', '\x2', 
+		'\x2', '\x606', '\x607', '\x3', '\x2', '\x2', '\x2', '\x607', '\x605', 
+		'\x3', '\x2', '\x2', '\x2', '\x607', '\x608', '\x3', '\x2', '\x2', '\x2', 
+		'\x608', '\x60B', '\x3', '\x2', '\x2', '\x2', '\x609', '\x60B', '\a', 
+		'\x2', '\x2', '\x3', '\x60A', '\x605', '\x3', '\x2', '\x2', '\x2', '\x60A', 
+		'\x609', '\x3', '\x2', '\x2', '\x2', '\x60B', '\x60D', '\x3', '\x2', '\x2', 
+		'\x2', '\x60C', '\x603', '\x3', '\x2', '\x2', '\x2', '\x60D', '\x610', 
+		'\x3', '\x2', '\x2', '\x2', '\x60E', '\x60C', '\x3', '\x2', '\x2', '\x2', 
+		'\x60E', '\x60F', '\x3', '\x2', '\x2', '\x2', '\x60F', '\x101', '\x3', 
+		'\x2', '\x2', '\x2', '\x610', '\x60E', '\x3', '\x2', '\x2', '\x2', '\x611', 
+		'\x618', '\a', '\'', '\x2', '\x2', '\x612', '\x614', '\a', '\x64', '\x2', 
+		'\x2', '\x613', '\x612', '\x3', '\x2', '\x2', '\x2', '\x614', '\x615', 
+		'\x3', '\x2', '\x2', '\x2', '\x615', '\x613', '\x3', '\x2', '\x2', '\x2', 
+		'\x615', '\x616', '\x3', '\x2', '\x2', '\x2', '\x616', '\x619', '\x3', 
+		'\x2', '\x2', '\x2', '\x617', '\x619', '\a', '\x2', '\x2', '\x3', '\x618', 
+		'\x613', '\x3', '\x2', '\x2', '\x2', '\x618', '\x617', '\x3', '\x2', '\x2', 
+		'\x2', '\x619', '\x625', '\x3', '\x2', '\x2', '\x2', '\x61A', '\x621', 
+		'\x5', '\xB2', 'Z', '\x2', '\x61B', '\x61D', '\a', '\x64', '\x2', '\x2', 
+		'\x61C', '\x61B', '\x3', '\x2', '\x2', '\x2', '\x61D', '\x61E', '\x3', 
+		'\x2', '\x2', '\x2', '\x61E', '\x61C', '\x3', '\x2', '\x2', '\x2', '\x61E', 
+		'\x61F', '\x3', '\x2', '\x2', '\x2', '\x61F', '\x622', '\x3', '\x2', '\x2', 
+		'\x2', '\x620', '\x622', '\a', '\x2', '\x2', '\x3', '\x621', '\x61C', 
+		'\x3', '\x2', '\x2', '\x2', '\x621', '\x620', '\x3', '\x2', '\x2', '\x2', 
+		'\x622', '\x624', '\x3', '\x2', '\x2', '\x2', '\x623', '\x61A', '\x3', 
+		'\x2', '\x2', '\x2', '\x624', '\x627', '\x3', '\x2', '\x2', '\x2', '\x625', 
+		'\x623', '\x3', '\x2', '\x2', '\x2', '\x625', '\x626', '\x3', '\x2', '\x2', 
+		'\x2', '\x626', '\x103', '\x3', '\x2', '\x2', '\x2', '\x627', '\x625', 
+		'\x3', '\x2', '\x2', '\x2', '\x628', '\x62F', '\a', '(', '\x2', '\x2', 
+		'\x629', '\x62B', '\a', '\x64', '\x2', '\x2', '\x62A', '\x629', '\x3', 
+		'\x2', '\x2', '\x2', '\x62B', '\x62C', '\x3', '\x2', '\x2', '\x2', '\x62C', 
+		'\x62A', '\x3', '\x2', '\x2', '\x2', '\x62C', '\x62D', '\x3', '\x2', '\x2', 
+		'\x2', '\x62D', '\x630', '\x3', '\x2', '\x2', '\x2', '\x62E', '\x630', 
+		'\a', '\x2', '\x2', '\x3', '\x62F', '\x62A', '\x3', '\x2', '\x2', '\x2', 
+		'\x62F', '\x62E', '\x3', '\x2', '\x2', '\x2', '\x630', '\x63C', '\x3', 
+		'\x2', '\x2', '\x2', '\x631', '\x638', '\x5', '\xB4', '[', '\x2', '\x632', 
+		'\x634', '\a', '\x64', '\x2', '\x2', '\x633', '\x632', '\x3', '\x2', '\x2', 
+		'\x2', '\x634', '\x635', '\x3', '\x2', '\x2', '\x2', '\x635', '\x633', 
+		'\x3', '\x2', '\x2', '\x2', '\x635', '\x636', '\x3', '\x2', '\x2', '\x2', 
+		'\x636', '\x639', '\x3', '\x2', '\x2', '\x2', '\x637', '\x639', '\a', 
+		'\x2', '\x2', '\x3', '\x638', '\x633', '\x3', '\x2', '\x2', '\x2', '\x638', 
+		'\x637', '\x3', '\x2', '\x2', '\x2', '\x639', '\x63B', '\x3', '\x2', '\x2', 
+		'\x2', '\x63A', '\x631', '\x3', '\x2', '\x2', '\x2', '\x63B', '\x63E', 
+		'\x3', '\x2', '\x2', '\x2', '\x63C', '\x63A', '\x3', '\x2', '\x2', '\x2', 
+		'\x63C', '\x63D', '\x3', '\x2', '\x2', '\x2', '\x63D', '\x105', '\x3', 
+		'\x2', '\x2', '\x2', '\x63E', '\x63C', '\x3', '\x2', '\x2', '\x2', '\x63F', 
+		'\x646', '\a', ')', '\x2', '\x2', '\x640', '\x642', '\a', '\x64', '\x2', 
+		'\x2', '\x641', '\x640', '\x3', '\x2', '\x2', '\x2', '\x642', '\x643', 
+		'\x3', '\x2', '\x2', '\x2', '\x643', '\x641', '\x3', '\x2', '\x2', '\x2', 
+		'\x643', '\x644', '\x3', '\x2', '\x2', '\x2', '\x644', '\x647', '\x3', 
+		'\x2', '\x2', '\x2', '\x645', '\x647', '\a', '\x2', '\x2', '\x3', '\x646', 
+		'\x641', '\x3', '\x2', '\x2', '\x2', '\x646', '\x645', '\x3', '\x2', '\x2', 
+		'\x2', '\x647', '\x653', '\x3', '\x2', '\x2', '\x2', '\x648', '\x64F', 
+		'\x5', '\xB6', '\\', '\x2', '\x649', '\x64B', '\a', '\x64', '\x2', '\x2', 
+		'\x64A', '\x649', '\x3', '\x2', '\x2', '\x2', '\x64B', '\x64C', '\x3', 
+		'\x2', '\x2', '\x2', '\x64C', '\x64A', '\x3', '\x2', '\x2', '\x2', '\x64C', 
+		'\x64D', '\x3', '\x2', '\x2', '\x2', '\x64D', '\x650', '\x3', '\x2', '\x2', 
+		'\x2', '\x64E', '\x650', '\a', '\x2', '\x2', '\x3', '\x64F', '\x64A', 
+		'\x3', '\x2', '\x2', '\x2', '\x64F', '\x64E', '\x3', '\x2', '\x2', '\x2', 
+		'\x650', '\x652', '\x3', '\x2', '\x2', '\x2', '\x651', '\x648', '\x3', 
+		'\x2', '\x2', '\x2', '\x652', '\x655', '\x3', '\x2', '\x2', '\x2', '\x653', 
+		'\x651', '\x3', '\x2', '\x2', '\x2', '\x653', '\x654', '\x3', '\x2', '\x2', 
+		'\x2', '\x654', '\x107', '\x3', '\x2', '\x2', '\x2', '\x655', '\x653', 
+		'\x3', '\x2', '\x2', '\x2', '\x656', '\x65D', '\a', '*', '\x2', '\x2', 
+		'\x657', '\x659', '\a', '\x64', '\x2', '\x2', '\x658', '\x657', '\x3', 
+		'\x2', '\x2', '\x2', '\x659', '\x65A', '\x3', '\x2', '\x2', '\x2', '\x65A', 
+		'\x658', '\x3', '\x2', '\x2', '\x2', '\x65A', '\x65B', '\x3', '\x2', '\x2', 
+		'\x2', '\x65B', '\x65E', '\x3', '\x2', '\x2', '\x2', '\x65C', '\x65E', 
+		'\a', '\x2', '\x2', '\x3', '\x65D', '\x658', '\x3', '\x2', '\x2', '\x2', 
+		'\x65D', '\x65C', '\x3', '\x2', '\x2', '\x2', '\x65E', '\x66A', '\x3', 
+		'\x2', '\x2', '\x2', '\x65F', '\x666', '\x5', '\xB8', ']', '\x2', '\x660', 
+		'\x662', '\a', '\x64', '\x2', '\x2', '\x661', '\x660', '\x3', '\x2', '\x2', 
+		'\x2', '\x662', '\x663', '\x3', '\x2', '\x2', '\x2', '\x663', '\x661', 
+		'\x3', '\x2', '\x2', '\x2', '\x663', '\x664', '\x3', '\x2', '\x2', '\x2', 
+		'\x664', '\x667', '\x3', '\x2', '\x2', '\x2', '\x665', '\x667', '\a', 
+		'\x2', '\x2', '\x3', '\x666', '\x661', '\x3', '\x2', '\x2', '\x2', '\x666', 
+		'\x665', '\x3', '\x2', '\x2', '\x2', '\x667', '\x669', '\x3', '\x2', '\x2', 
+		'\x2', '\x668', '\x65F', '\x3', '\x2', '\x2', '\x2', '\x669', '\x66C', 
+		'\x3', '\x2', '\x2', '\x2', '\x66A', '\x668', '\x3', '\x2', '\x2', '\x2', 
+		'\x66A', '\x66B', '\x3', '\x2', '\x2', '\x2', '\x66B', '\x109', '\x3', 
+		'\x2', '\x2', '\x2', '\x66C', '\x66A', '\x3', '\x2', '\x2', '\x2', '\x66D', 
+		'\x670', '\x5', '\"', '\x12', '\x2', '\x66E', '\x670', '\x5', '^', '\x30', 
+		'\x2', '\x66F', '\x66D', '\x3', '\x2', '\x2', '\x2', '\x66F', '\x66E', 
+		'\x3', '\x2', '\x2', '\x2', '\x670', '\x10B', '\x3', '\x2', '\x2', '\x2', 
+		'\x671', '\x673', '\a', '\x64', '\x2', '\x2', '\x672', '\x671', '\x3', 
+		'\x2', '\x2', '\x2', '\x673', '\x676', '\x3', '\x2', '\x2', '\x2', '\x674', 
+		'\x672', '\x3', '\x2', '\x2', '\x2', '\x674', '\x675', '\x3', '\x2', '\x2', 
+		'\x2', '\x675', '\x677', '\x3', '\x2', '\x2', '\x2', '\x676', '\x674', 
+		'\x3', '\x2', '\x2', '\x2', '\x677', '\x680', '\a', '\x3', '\x2', '\x2', 
+		'\x678', '\x67A', '\a', '\x64', '\x2', '\x2', '\x679', '\x678', '\x3', 
+		'\x2', '\x2', '\x2', '\x67A', '\x67B', '\x3', '\x2', '\x2', '\x2', '\x67B', 
+		'\x679', '\x3', '\x2', '\x2', '\x2', '\x67B', '\x67C', '\x3', '\x2', '\x2', 
+		'\x2', '\x67C', '\x67D', '\x3', '\x2', '\x2', '\x2', '\x67D', '\x67F', 
+		'\x5', '\x10A', '\x86', '\x2', '\x67E', '\x679', '\x3', '\x2', '\x2', 
+		'\x2', '\x67F', '\x682', '\x3', '\x2', '\x2', '\x2', '\x680', '\x67E', 
+		'\x3', '\x2', '\x2', '\x2', '\x680', '\x681', '\x3', '\x2', '\x2', '\x2', 
+		'\x681', '\x686', '\x3', '\x2', '\x2', '\x2', '\x682', '\x680', '\x3', 
+		'\x2', '\x2', '\x2', '\x683', '\x685', '\a', '\x64', '\x2', '\x2', '\x684', 
+		'\x683', '\x3', '\x2', '\x2', '\x2', '\x685', '\x688', '\x3', '\x2', '\x2', 
+		'\x2', '\x686', '\x684', '\x3', '\x2', '\x2', '\x2', '\x686', '\x687', 
+		'\x3', '\x2', '\x2', '\x2', '\x687', '\x6B2', '\x3', '\x2', '\x2', '\x2', 
+		'\x688', '\x686', '\x3', '\x2', '\x2', '\x2', '\x689', '\x6B1', '\x5', 
+		'\xBC', '_', '\x2', '\x68A', '\x6B1', '\x5', '\xBE', '`', '\x2', '\x68B', 
+		'\x6B1', '\x5', '\xC0', '\x61', '\x2', '\x68C', '\x6B1', '\x5', '\xC2', 
+		'\x62', '\x2', '\x68D', '\x6B1', '\x5', '\xC4', '\x63', '\x2', '\x68E', 
+		'\x6B1', '\x5', '\xC6', '\x64', '\x2', '\x68F', '\x6B1', '\x5', '\xC8', 
+		'\x65', '\x2', '\x690', '\x6B1', '\x5', '\xCA', '\x66', '\x2', '\x691', 
+		'\x6B1', '\x5', '\xCC', 'g', '\x2', '\x692', '\x6B1', '\x5', '\xCE', 'h', 
+		'\x2', '\x693', '\x6B1', '\x5', '\xD0', 'i', '\x2', '\x694', '\x6B1', 
+		'\x5', '\xD2', 'j', '\x2', '\x695', '\x6B1', '\x5', '\xD4', 'k', '\x2', 
+		'\x696', '\x6B1', '\x5', '\xD6', 'l', '\x2', '\x697', '\x6B1', '\x5', 
+		'\xD8', 'm', '\x2', '\x698', '\x6B1', '\x5', '\xDA', 'n', '\x2', '\x699', 
+		'\x6B1', '\x5', '\xDC', 'o', '\x2', '\x69A', '\x6B1', '\x5', '\xDE', 'p', 
+		'\x2', '\x69B', '\x6B1', '\x5', '\xE0', 'q', '\x2', '\x69C', '\x6B1', 
+		'\x5', '\xE2', 'r', '\x2', '\x69D', '\x6B1', '\x5', '\xE4', 's', '\x2', 
+		'\x69E', '\x6B1', '\x5', '\xE6', 't', '\x2', '\x69F', '\x6B1', '\x5', 
+		'\xE8', 'u', '\x2', '\x6A0', '\x6B1', '\x5', '\xEA', 'v', '\x2', '\x6A1', 
+		'\x6B1', '\x5', '\xEC', 'w', '\x2', '\x6A2', '\x6B1', '\x5', '\xEE', 'x', 
+		'\x2', '\x6A3', '\x6B1', '\x5', '\xF0', 'y', '\x2', '\x6A4', '\x6B1', 
+		'\x5', '\xF2', 'z', '\x2', '\x6A5', '\x6B1', '\x5', '\xF4', '{', '\x2', 
+		'\x6A6', '\x6B1', '\x5', '\xF6', '|', '\x2', '\x6A7', '\x6B1', '\x5', 
+		'\xF8', '}', '\x2', '\x6A8', '\x6B1', '\x5', '\xFA', '~', '\x2', '\x6A9', 
+		'\x6B1', '\x5', '\xFC', '\x7F', '\x2', '\x6AA', '\x6B1', '\x5', '\xFE', 
+		'\x80', '\x2', '\x6AB', '\x6B1', '\x5', '\x100', '\x81', '\x2', '\x6AC', 
+		'\x6B1', '\x5', '\x102', '\x82', '\x2', '\x6AD', '\x6B1', '\x5', '\x104', 
+		'\x83', '\x2', '\x6AE', '\x6B1', '\x5', '\x106', '\x84', '\x2', '\x6AF', 
+		'\x6B1', '\x5', '\x108', '\x85', '\x2', '\x6B0', '\x689', '\x3', '\x2', 
+		'\x2', '\x2', '\x6B0', '\x68A', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x68B', 
+		'\x3', '\x2', '\x2', '\x2', '\x6B0', '\x68C', '\x3', '\x2', '\x2', '\x2', 
+		'\x6B0', '\x68D', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x68E', '\x3', 
+		'\x2', '\x2', '\x2', '\x6B0', '\x68F', '\x3', '\x2', '\x2', '\x2', '\x6B0', 
+		'\x690', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x691', '\x3', '\x2', '\x2', 
+		'\x2', '\x6B0', '\x692', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x693', 
+		'\x3', '\x2', '\x2', '\x2', '\x6B0', '\x694', '\x3', '\x2', '\x2', '\x2', 
+		'\x6B0', '\x695', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x696', '\x3', 
+		'\x2', '\x2', '\x2', '\x6B0', '\x697', '\x3', '\x2', '\x2', '\x2', '\x6B0', 
+		'\x698', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x699', '\x3', '\x2', '\x2', 
+		'\x2', '\x6B0', '\x69A', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x69B', 
+		'\x3', '\x2', '\x2', '\x2', '\x6B0', '\x69C', '\x3', '\x2', '\x2', '\x2', 
+		'\x6B0', '\x69D', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x69E', '\x3', 
+		'\x2', '\x2', '\x2', '\x6B0', '\x69F', '\x3', '\x2', '\x2', '\x2', '\x6B0', 
+		'\x6A0', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x6A1', '\x3', '\x2', '\x2', 
+		'\x2', '\x6B0', '\x6A2', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x6A3', 
+		'\x3', '\x2', '\x2', '\x2', '\x6B0', '\x6A4', '\x3', '\x2', '\x2', '\x2', 
+		'\x6B0', '\x6A5', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x6A6', '\x3', 
+		'\x2', '\x2', '\x2', '\x6B0', '\x6A7', '\x3', '\x2', '\x2', '\x2', '\x6B0', 
+		'\x6A8', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x6A9', '\x3', '\x2', '\x2', 
+		'\x2', '\x6B0', '\x6AA', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x6AB', 
+		'\x3', '\x2', '\x2', '\x2', '\x6B0', '\x6AC', '\x3', '\x2', '\x2', '\x2', 
+		'\x6B0', '\x6AD', '\x3', '\x2', '\x2', '\x2', '\x6B0', '\x6AE', '\x3', 
+		'\x2', '\x2', '\x2', '\x6B0', '\x6AF', '\x3', '\x2', '\x2', '\x2', '\x6B1', 
+		'\x6B4', '\x3', '\x2', '\x2', '\x2', '\x6B2', '\x6B0', '\x3', '\x2', '\x2', 
+		'\x2', '\x6B2', '\x6B3', '\x3', '\x2', '\x2', '\x2', '\x6B3', '\x6B5', 
+		'\x3', '\x2', '\x2', '\x2', '\x6B4', '\x6B2', '\x3', '\x2', '\x2', '\x2', 
+		'\x6B5', '\x6B6', '\a', '\x2', '\x2', '\x3', '\x6B6', '\x10D', '\x3', 
+		'\x2', '\x2', '\x2', '\x120', '\x116', '\x11F', '\x122', '\x12A', '\x135', 
+		'\x13B', '\x1C0', '\x1D7', '\x1D9', '\x1DD', '\x1DF', '\x1E3', '\x1E5', 
+		'\x1EA', '\x1EC', '\x1F1', '\x1F3', '\x1F9', '\x200', '\x202', '\x20B', 
+		'\x20D', '\x214', '\x216', '\x21C', '\x21E', '\x226', '\x228', '\x22C', 
+		'\x22E', '\x232', '\x234', '\x238', '\x23A', '\x23F', '\x241', '\x245', 
+		'\x247', '\x24D', '\x24F', '\x254', '\x256', '\x25A', '\x25C', '\x264', 
+		'\x266', '\x26B', '\x26F', '\x271', '\x275', '\x277', '\x27B', '\x27D', 
+		'\x281', '\x283', '\x287', '\x289', '\x28D', '\x28F', '\x293', '\x295', 
+		'\x299', '\x29B', '\x2A1', '\x2A6', '\x2A8', '\x2AF', '\x2B1', '\x2B6', 
+		'\x2B8', '\x2BC', '\x2BE', '\x2C5', '\x2C7', '\x2CB', '\x2CD', '\x2D1', 
+		'\x2D3', '\x2D8', '\x2DA', '\x2E1', '\x2E3', '\x2E8', '\x2EA', '\x2F0', 
+		'\x2F3', '\x2F9', '\x2FC', '\x300', '\x307', '\x30A', '\x310', '\x313', 
+		'\x317', '\x31E', '\x321', '\x327', '\x32A', '\x32E', '\x335', '\x338', 
+		'\x33E', '\x341', '\x345', '\x34C', '\x34F', '\x355', '\x358', '\x35C', 
+		'\x363', '\x366', '\x36C', '\x36F', '\x373', '\x37A', '\x37D', '\x383', 
+		'\x386', '\x38A', '\x391', '\x394', '\x39A', '\x39D', '\x3A1', '\x3A8', 
+		'\x3AB', '\x3B1', '\x3B4', '\x3B8', '\x3BF', '\x3C2', '\x3C8', '\x3CB', 
+		'\x3CF', '\x3D6', '\x3D9', '\x3DF', '\x3E2', '\x3E6', '\x3ED', '\x3F0', 
+		'\x3F6', '\x3F9', '\x3FD', '\x404', '\x407', '\x40D', '\x410', '\x414', 
+		'\x41B', '\x41E', '\x424', '\x427', '\x42B', '\x432', '\x435', '\x43B', 
+		'\x43E', '\x442', '\x449', '\x44C', '\x452', '\x455', '\x459', '\x460', 
+		'\x463', '\x469', '\x46C', '\x470', '\x477', '\x47A', '\x480', '\x483', 
+		'\x487', '\x48E', '\x491', '\x497', '\x49A', '\x49E', '\x4A5', '\x4A8', 
+		'\x4AE', '\x4B1', '\x4B5', '\x4BC', '\x4BF', '\x4C5', '\x4C8', '\x4CC', 
+		'\x4D3', '\x4D6', '\x4DC', '\x4DF', '\x4E3', '\x4EA', '\x4ED', '\x4F3', 
+		'\x4F6', '\x4FA', '\x501', '\x504', '\x50A', '\x50D', '\x511', '\x518', 
+		'\x51B', '\x521', '\x524', '\x528', '\x52F', '\x532', '\x538', '\x53B', 
+		'\x53F', '\x546', '\x549', '\x54F', '\x552', '\x556', '\x55D', '\x560', 
+		'\x566', '\x569', '\x56D', '\x574', '\x577', '\x57D', '\x580', '\x584', 
+		'\x58B', '\x58E', '\x594', '\x597', '\x59B', '\x5A2', '\x5A5', '\x5AB', 
+		'\x5AE', '\x5B2', '\x5B9', '\x5BC', '\x5C2', '\x5C5', '\x5C9', '\x5D0', 
+		'\x5D3', '\x5D9', '\x5DC', '\x5E0', '\x5E7', '\x5EA', '\x5F0', '\x5F3', 
+		'\x5F7', '\x5FE', '\x601', '\x607', '\x60A', '\x60E', '\x615', '\x618', 
+		'\x61E', '\x621', '\x625', '\x62C', '\x62F', '\x635', '\x638', '\x63C', 
+		'\x643', '\x646', '\x64C', '\x64F', '\x653', '\x65A', '\x65D', '\x663', 
+		'\x666', '\x66A', '\x66F', '\x674', '\x67B', '\x680', '\x686', '\x6B0', 
+		'\x6B2',
 	};
 
 	public static readonly ATN _ATN =

@@ -1,6 +1,7 @@
 // IPS configuration parser. The rule set is fixed by IIpsParserListener (no labelled alternatives).
 // File: the header IPS:CFG_<major>.<minor>::, options, then sections '<KEYWORD>:' each followed by
-// devices, one a line, written as arguments such as -name "<devName>".
+// devices, one a line (ended by a newline or the end of the file), written as arguments such as
+// -name "<devName>".
 // Regenerate (ANTLR 4.7.2): see Generate.sh in this folder.
 parser grammar IpsParser;
 
@@ -101,45 +102,45 @@ imsdevice : (nameParam | path)+ ;
 lcm : (lcmMode | lcmvariant | limit)* supervise2 (lcmMode | lcmvariant | limit)* ;
 elog : (nameParam | useFileParam)+ ;
 
-elogSection : ELOG_SECTION (NL+ elog)* NL* ;
-iircoeffSection : IIRCOEFF_SECTION (NL+ iircoeff)* NL* ;
-iirFilterSection : IIRFILTER_SECTION (NL+ iirFilter)* NL* ;
-linearcurveSection : LINEARCURVE_SECTION (NL+ linearcurve)* NL* ;
-indexTableSection : INDEXTABLE_SECTION (NL+ indextable)* NL* ;
-meanFilterSection : MEANFILTER_SECTION (NL+ meanFilter)* NL* ;
-strobedeviceSection : STROBEDEVICE_SECTION (NL+ strobedevice)* NL* ;
-sensorSection : SENSOR_SECTION (NL+ sensor)* NL* ;
-venturiSensorSection : VENTURISENSOR_SECTION (NL+ venturisensor)* NL* ;
-actuatorSection : ACTUATOR_SECTION (NL+ actuator)* NL* ;
-regulatorSection : REGULATOR_SECTION (NL+ regulator)* NL* ;
-bellregulatorSection : BELLREGULATOR_SECTION (NL+ bellregulator)* NL* ;
-hvdControllerSection : HVDCONTROLLER_SECTION (NL+ hvdController)* NL* ;
-filterassignSection : FILTERASSIGN_SECTION (NL+ filterassign)* NL* ;
-selectorSection : SELECTOR_SECTION (NL+ selector)* NL* ;
-mixerSection : MIXER_SECTION (NL+ mixer)* NL* ;
-potlifealarmSection : POTLIFEALARM_SECTION (NL+ potlifealarm)* NL* ;
-deviationalarmSection : DEVIATIONALARM_SECTION (NL+ deviationalarm)* NL* ;
-limitalarmSection : LIMITALARM_SECTION (NL+ limitalarm)* NL* ;
-peakdetectalarmSection : PEAKDETECTALARM_SECTION (NL+ peakdetectalarm)* NL* ;
-applicatorSection : APPLICATOR_SECTION (NL+ applicator)* NL* ;
-interlockerSection : INTERLOCKER_SECTION (NL+ interlocker)* NL* ;
-partloggerSection : PARTLOGGER_SECTION (NL+ partlogger)* NL* ;
-brushdeviceSection : BRUSHDEVICE_SECTION (NL+ brushdevice)* NL* ;
-batchengineSection : BATCHENGINE_SECTION (NL+ batchengine)* NL* ;
-mcengineSection : MCENGINE_SECTION (NL+ mcengine)* NL* ;
-variabledeviceSection : VARIABLEDEVICE_SECTION (NL+ variabledevice)* NL* ;
-logicdeviceSection : LOGICDEVICE_SECTION (NL+ logicdevice)* NL* ;
-filterdeviceSection : FILTERDEVICE_SECTION (NL+ filterdevice)* NL* ;
-ipolaxisSection : IPOLAXIS_SECTION (NL+ ipolaxis)* NL* ;
-selectorfilterSection : SELECTORFILTER_SECTION (NL+ selectorfilter)* NL* ;
-parameterSection : PARAMETER_SECTION (NL+ parameter)* NL* ;
-connectionSection : CONNECTION_SECTION (NL+ connection)* NL* ;
-conveyortrackerSection : CONVEYORTRACKER_SECTION (NL+ conveyortracker)* NL* ;
-pwmdeviceSection : PWMDEVICE_SECTION (NL+ pwmdevice)* NL* ;
-pulseMixerSection : PULSEMIXER_SECTION (NL+ pulseMixer)* NL* ;
-coarseencoderSection : COARSEENCODER_SECTION (NL+ coarseencoder)* NL* ;
-imsdeviceSection : IMSDEVICE_SECTION (NL+ imsdevice)* NL* ;
-lcmSection : LCM_SECTION (NL+ lcm)* NL* ;
+elogSection : ELOG_SECTION (NL+ | EOF) (elog (NL+ | EOF))* ;
+iircoeffSection : IIRCOEFF_SECTION (NL+ | EOF) (iircoeff (NL+ | EOF))* ;
+iirFilterSection : IIRFILTER_SECTION (NL+ | EOF) (iirFilter (NL+ | EOF))* ;
+linearcurveSection : LINEARCURVE_SECTION (NL+ | EOF) (linearcurve (NL+ | EOF))* ;
+indexTableSection : INDEXTABLE_SECTION (NL+ | EOF) (indextable (NL+ | EOF))* ;
+meanFilterSection : MEANFILTER_SECTION (NL+ | EOF) (meanFilter (NL+ | EOF))* ;
+strobedeviceSection : STROBEDEVICE_SECTION (NL+ | EOF) (strobedevice (NL+ | EOF))* ;
+sensorSection : SENSOR_SECTION (NL+ | EOF) (sensor (NL+ | EOF))* ;
+venturiSensorSection : VENTURISENSOR_SECTION (NL+ | EOF) (venturisensor (NL+ | EOF))* ;
+actuatorSection : ACTUATOR_SECTION (NL+ | EOF) (actuator (NL+ | EOF))* ;
+regulatorSection : REGULATOR_SECTION (NL+ | EOF) (regulator (NL+ | EOF))* ;
+bellregulatorSection : BELLREGULATOR_SECTION (NL+ | EOF) (bellregulator (NL+ | EOF))* ;
+hvdControllerSection : HVDCONTROLLER_SECTION (NL+ | EOF) (hvdController (NL+ | EOF))* ;
+filterassignSection : FILTERASSIGN_SECTION (NL+ | EOF) (filterassign (NL+ | EOF))* ;
+selectorSection : SELECTOR_SECTION (NL+ | EOF) (selector (NL+ | EOF))* ;
+mixerSection : MIXER_SECTION (NL+ | EOF) (mixer (NL+ | EOF))* ;
+potlifealarmSection : POTLIFEALARM_SECTION (NL+ | EOF) (potlifealarm (NL+ | EOF))* ;
+deviationalarmSection : DEVIATIONALARM_SECTION (NL+ | EOF) (deviationalarm (NL+ | EOF))* ;
+limitalarmSection : LIMITALARM_SECTION (NL+ | EOF) (limitalarm (NL+ | EOF))* ;
+peakdetectalarmSection : PEAKDETECTALARM_SECTION (NL+ | EOF) (peakdetectalarm (NL+ | EOF))* ;
+applicatorSection : APPLICATOR_SECTION (NL+ | EOF) (applicator (NL+ | EOF))* ;
+interlockerSection : INTERLOCKER_SECTION (NL+ | EOF) (interlocker (NL+ | EOF))* ;
+partloggerSection : PARTLOGGER_SECTION (NL+ | EOF) (partlogger (NL+ | EOF))* ;
+brushdeviceSection : BRUSHDEVICE_SECTION (NL+ | EOF) (brushdevice (NL+ | EOF))* ;
+batchengineSection : BATCHENGINE_SECTION (NL+ | EOF) (batchengine (NL+ | EOF))* ;
+mcengineSection : MCENGINE_SECTION (NL+ | EOF) (mcengine (NL+ | EOF))* ;
+variabledeviceSection : VARIABLEDEVICE_SECTION (NL+ | EOF) (variabledevice (NL+ | EOF))* ;
+logicdeviceSection : LOGICDEVICE_SECTION (NL+ | EOF) (logicdevice (NL+ | EOF))* ;
+filterdeviceSection : FILTERDEVICE_SECTION (NL+ | EOF) (filterdevice (NL+ | EOF))* ;
+ipolaxisSection : IPOLAXIS_SECTION (NL+ | EOF) (ipolaxis (NL+ | EOF))* ;
+selectorfilterSection : SELECTORFILTER_SECTION (NL+ | EOF) (selectorfilter (NL+ | EOF))* ;
+parameterSection : PARAMETER_SECTION (NL+ | EOF) (parameter (NL+ | EOF))* ;
+connectionSection : CONNECTION_SECTION (NL+ | EOF) (connection (NL+ | EOF))* ;
+conveyortrackerSection : CONVEYORTRACKER_SECTION (NL+ | EOF) (conveyortracker (NL+ | EOF))* ;
+pwmdeviceSection : PWMDEVICE_SECTION (NL+ | EOF) (pwmdevice (NL+ | EOF))* ;
+pulseMixerSection : PULSEMIXER_SECTION (NL+ | EOF) (pulseMixer (NL+ | EOF))* ;
+coarseencoderSection : COARSEENCODER_SECTION (NL+ | EOF) (coarseencoder (NL+ | EOF))* ;
+imsdeviceSection : IMSDEVICE_SECTION (NL+ | EOF) (imsdevice (NL+ | EOF))* ;
+lcmSection : LCM_SECTION (NL+ | EOF) (lcm (NL+ | EOF))* ;
 
 configOption : size | tolerance ;
 configFile : NL* IPSCFG (NL+ configOption)* NL*
