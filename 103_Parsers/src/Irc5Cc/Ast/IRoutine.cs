@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Irony.Ast;
 using Irony.Parsing;
 using Irony.Interpreter;
-using Irony.Compiler;
 
 namespace Parsers.Irc5Cc.Ast
 {
