@@ -266,7 +266,7 @@ namespace CcControl
             // Each run of four spaces becomes a tab before the model parse.
             // CompileTextAndBuildModel checks the text without this replacement.
             rwText = rwText.Replace("    ", "\t");
-            if (CcRoutine.Mode == DomainType.Rw)
+            if (CcRoutine.Mode == RwMode.RW5)
             {
                 CcControl.Model.CcRoutine routineModel = _facade.ParseRoutineText(rwText, ccSequenceType.RW5);
 
@@ -283,7 +283,7 @@ namespace CcControl
         {
             _parserMessages.Clear();
             string rwText = _fastTextBox.Text;
-            if (CcRoutine.Mode == DomainType.Rw)
+            if (CcRoutine.Mode == RwMode.RW5)
             {
                 IEnumerable<ParserMessage> problems = _facade.ParseForErrors(rwText);
                 // The model parse runs only when the syntax check finds nothing, so the list holds
@@ -302,7 +302,7 @@ namespace CcControl
 
                     // The success line is stored at location 0,0,0 so it fits the same message
                     // list as real errors.
-                    _parserMessages.Add(new ParserMessage("No syntax error", new Location(0, 0, 0)));
+                    _parserMessages.Add(new ParserMessage("No syntax error", new Parsers.Location(0, 0, 0)));
                     return true;
                 }
 
@@ -544,7 +544,7 @@ namespace CcControl
         private void _fastTextBox_TextChanged(object sender, FastColoredTextBoxNS.TextChangedEventArgs e)
         {
             // Highlighting is applied only for Rw routines. Text in other modes stays unstyled.
-            if (CcRoutine != null && CcRoutine.Mode == DomainType.Rw)
+            if (CcRoutine != null && CcRoutine.Mode == RwMode.RW5)
             {
                 Rw5Coloring(e);
             }

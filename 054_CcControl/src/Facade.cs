@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
-using CcControl.Extensions;
 using CcControl.Model;
 using CcControl.ViewModel;
 using Parsers;
@@ -151,7 +150,7 @@ namespace CcControl
             // running the parser.
             if (string.IsNullOrWhiteSpace(text))
             {
-                problems.Add(new ParserMessage("Proc, endproc is missing", new Location(0, 0, 0)));
+                problems.Add(new ParserMessage("Proc, endproc is missing", new Parsers.Location(0, 0, 0)));
                 return problems;
             }
             var parser = new Parser();

@@ -1,4 +1,3 @@
-using CcControl.Extensions;
 
 namespace CcControl.Model
 {

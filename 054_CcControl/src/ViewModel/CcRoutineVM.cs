@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using CcControl.Model;
 using CcControl.ViewModel.Commands;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 
 namespace CcControl.ViewModel
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Media;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 
 namespace CcControl.ViewModel
 {

@@ -1,6 +1,7 @@
 using CcControl.Model;
 using System;
 using System.Windows.Media;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 
 namespace CcControl.ViewModel
 {

@@ -1,4 +1,5 @@
 using System.Windows.Media;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 
 namespace CcControl.ViewModel
 {

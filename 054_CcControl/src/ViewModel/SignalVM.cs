@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Media;
 using CcControl.Model;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 
 namespace CcControl.ViewModel
 {

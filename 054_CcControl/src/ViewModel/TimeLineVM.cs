@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 
 namespace CcControl.ViewModel
 {

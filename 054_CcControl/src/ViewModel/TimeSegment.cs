@@ -1,3 +1,5 @@
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
+
 namespace CcControl.ViewModel
 {
     /// <summary>
