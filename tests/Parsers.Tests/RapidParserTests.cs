@@ -52,7 +52,20 @@ ENDMODULE
         {
             Assert.Empty(AntlrRapidParser.CheckSyntax(Good));
 
-            var errors = AntlrRapidParser.CheckSyntax("MODULE m\n  VAR num a := 1 2 3;\nENDMODULE\n").ToList();
+            // The errors come back to the caller only: ANTLR's console listener is taken off.
+            var stderr = new StringWriter();
+            var old = System.Console.Error;
+            System.Console.SetError(stderr);
+            List<ErrorMessage> errors;
+            try
+            {
+                errors = AntlrRapidParser.CheckSyntax("MODULE m\n  VAR num a := 1 2 3;\nENDMODULE\n").ToList();
+            }
+            finally
+            {
+                System.Console.SetError(old);
+            }
+            Assert.Equal("", stderr.ToString());
             var e = Assert.Single(errors);
             Assert.Equal("R901", e.ErrorId);
             Assert.Equal(2, e.Line);
