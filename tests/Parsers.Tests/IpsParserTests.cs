@@ -36,6 +36,10 @@ REGULATOR:
                 "4 -name argument is missing",
                 "4 Could not find device: flow  used in arg -useInputParam in this file",
             }, errors);
+
+            // The sync signal is checked as given, not the input in its place.
+            Assert.Equal(new[] { "3 Devices on other LAN nodes must be on format 'Node??' where ?? is a number from 1 to 63, but found Node0" },
+                Messages("IPS:CFG_2.0::\nCONVEYORTRACKER:\n -name \"t1\" -use_input \"Mac5/di1\" -use_syncsig \"Node0/di2\"\n"));
         }
 
         [Theory]

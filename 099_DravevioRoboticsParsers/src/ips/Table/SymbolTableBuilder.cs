@@ -1225,7 +1225,7 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             var syncContextArray = context.use_syncsig();
             if (CheckArgumentArrayFor1Instance(syncContextArray, "-use_syncsig", context.Start))
-                CheckDevNamePath(inputContextArray[0].devNameSignal(), "-use_syncsig");
+                CheckDevNamePath(syncContextArray[0].devNameSignal(), "-use_syncsig");
         }
 
         public override void EnterPwmdevice([NotNull] IpsParser.PwmdeviceContext context)
