@@ -264,6 +264,22 @@ namespace DRAVEVIO.Robotics.RobApi2.Parser
 
                     return checkboxFormField;
                 }
+                else if (type.Equals("radio", StringComparison.OrdinalIgnoreCase))
+                {
+                    RadioFormField radioFormField = new RadioFormField(name);
+                    if (elt.Attribute("checked") != null)
+                    {
+                        radioFormField.Checked = true;
+                    }
+                    radioFormField.Value = value;
+
+                    if (elt.Attribute("class") != null)
+                    {
+                        radioFormField.ClassName = elt.Attribute("class").Value;
+                    }
+
+                    return radioFormField;
+                }
 
                 InputFormField inputFormField = new InputFormField(name);
                 inputFormField.Value = value;
@@ -273,7 +289,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Parser
                     inputFormField.ClassName = elt.Attribute("class").Value;
                 }
 
-                // Types not matched here, such as password or radio, keep whatever FieldType
+                // Types not matched here, such as password, keep whatever FieldType
                 // InputFormField starts with.
                 if (type.Equals("text", StringComparison.OrdinalIgnoreCase))
                 {
@@ -425,6 +441,14 @@ namespace DRAVEVIO.Robotics.RobApi2.Parser
                 else if (link.Relation != null && link.Relation.Equals("self"))
                 {
                     resource.Self = link;
+                }
+                else if (link.Relation != null && link.Relation.Equals("parent"))
+                {
+                    resource.Parent = link;
+                }
+                else if (link.Relation != null && link.Relation.Equals("data"))
+                {
+                    resource.Data = link;
                 }
                 else if (link.ClassName != null)
                 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser;
 
 namespace DRAVEVIO.Robotics.RobApi2.Paint
 {

@@ -4,8 +4,8 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms;
+using DRAVEVIO.Robotics.RobApi2.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser.Forms;
 using DRAVEVIO.Robotics.RobApi2.Paint.Mastership;
 
 namespace DRAVEVIO.Robotics.RobApi2.Paint

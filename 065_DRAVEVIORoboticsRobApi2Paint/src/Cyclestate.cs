@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms;
+using DRAVEVIO.Robotics.RobApi2.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser.Forms;
 
 namespace DRAVEVIO.Robotics.RobApi2.Paint
 {

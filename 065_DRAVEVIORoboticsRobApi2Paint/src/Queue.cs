@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using System.Linq;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser;
 
 namespace DRAVEVIO.Robotics.RobApi2.Paint
 {
@@ -63,7 +63,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                 // returning a partial queue. For example, length 3 with 2 entries throws.
                 if (length != result.Count()) { throw new RobApi2Exception("error in communication"); }
 
-                foreach (DRAVEVIO.Robotics.RobApi2.Paint.Parser.Resource res in result)
+                foreach (DRAVEVIO.Robotics.RobApi2.Parser.Resource res in result)
                 {
                     list.Add(new QueueEntry(res));
                 }

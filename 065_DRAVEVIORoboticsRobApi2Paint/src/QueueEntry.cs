@@ -12,12 +12,12 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
         /// Every property reads from this parsed resource on each access, so values are never
         /// cached here.
         /// </summary>
-        DRAVEVIO.Robotics.RobApi2.Paint.Parser.Resource _resource = null;
+        DRAVEVIO.Robotics.RobApi2.Parser.Resource _resource = null;
 
         /// <summary>
         /// Constructor. Do not instantiate this class. 
         /// </summary>
-        public QueueEntry(DRAVEVIO.Robotics.RobApi2.Paint.Parser.Resource resource)
+        public QueueEntry(DRAVEVIO.Robotics.RobApi2.Parser.Resource resource)
         {
             _resource = resource;
         }

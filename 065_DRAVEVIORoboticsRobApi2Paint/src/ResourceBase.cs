@@ -4,8 +4,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Linq;
 
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms;
+using DRAVEVIO.Robotics.RobApi2.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser.Forms;
 
 namespace DRAVEVIO.Robotics.RobApi2.Paint
 {

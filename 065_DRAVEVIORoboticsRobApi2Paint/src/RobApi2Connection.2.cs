@@ -5,7 +5,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
     using DRAVEVIO.Robotics.RobApi2.Paint.Controller;
     using DRAVEVIO.Robotics.RobApi2.Paint.FileServices;
     using DRAVEVIO.Robotics.RobApi2.Paint.InfoStream;
-    using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
+    using DRAVEVIO.Robotics.RobApi2.Parser;
     using DRAVEVIO.Robotics.RobApi2.Paint.Rapid;
     using System;
     using System.Net;

@@ -3,7 +3,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 
     #region 
 
-    using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
+    using DRAVEVIO.Robotics.RobApi2.Parser;
 
     #endregion
 

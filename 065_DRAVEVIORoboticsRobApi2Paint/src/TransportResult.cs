@@ -1,7 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser;
 
 namespace DRAVEVIO.Robotics.RobApi2.Paint
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms;
+using DRAVEVIO.Robotics.RobApi2.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser.Forms;
 
 namespace DRAVEVIO.Robotics.RobApi2.Paint
 {

@@ -2,7 +2,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.FileServices
 {
     #region 
 
-    using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
+    using DRAVEVIO.Robotics.RobApi2.Parser;
     using System;
     using System.IO;
     using System.Threading.Tasks;

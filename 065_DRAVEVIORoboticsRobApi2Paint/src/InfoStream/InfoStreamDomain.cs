@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser;
 
 namespace DRAVEVIO.Robotics.RobApi2.Paint.InfoStream
 {

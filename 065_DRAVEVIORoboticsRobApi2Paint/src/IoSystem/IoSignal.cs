@@ -1,5 +1,5 @@
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms;
+using DRAVEVIO.Robotics.RobApi2.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser.Forms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.IoSystem
         private string _value;
         private Resource _ioResource;
 
-        public override event EventHandler<IoSignalChangedEventArgs> Changed
+        public event EventHandler<IoSignalChangedEventArgs> Changed
         {
             add { AddHandlerToChangedEvent(value); }
             remove { RemoveHandlerToChangedEvent(value); }

@@ -1,4 +1,4 @@
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser;
 using System.Diagnostics.CodeAnalysis;
 
 

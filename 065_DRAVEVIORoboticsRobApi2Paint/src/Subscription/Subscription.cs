@@ -6,7 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser;
 
 namespace DRAVEVIO.Robotics.RobApi2.Paint.Subscription
 {

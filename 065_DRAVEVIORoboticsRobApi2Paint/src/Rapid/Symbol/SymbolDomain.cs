@@ -1,5 +1,5 @@
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser;
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms;
+using DRAVEVIO.Robotics.RobApi2.Parser;
+using DRAVEVIO.Robotics.RobApi2.Parser.Forms;
 
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Linq;
 
 using System.Xml.Linq;
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser
+namespace DRAVEVIO.Robotics.RobApi2.Parser
 {
     /// <summary>
     /// Parser based on XPath of XDocument
@@ -165,17 +165,6 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser
             // Direct span children only. Spans nested deeper are ignored.
             return from x in node.Elements(ns + "span")
                    select x;
-        }
-    }
-
-    class XPathParserException : Exception
-    {
-        public XPathParserException(String message) : base(message)
-        {
-        }
-
-        public XPathParserException(String message, Exception inner) : base(message, inner)
-        {
         }
     }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser
+namespace DRAVEVIO.Robotics.RobApi2.Parser
 {
     /// <summary>
     /// State class has a list of resources

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms
+namespace DRAVEVIO.Robotics.RobApi2.Parser.Forms
 {
     /// <summary>
     /// Base for a set of form fields, grouped by name so that several fields may share one name.

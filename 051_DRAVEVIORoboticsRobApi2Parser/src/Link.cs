@@ -1,4 +1,4 @@
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser
+namespace DRAVEVIO.Robotics.RobApi2.Parser
 {
     /// <summary>
     /// A hyperlink in a reply: its relation, its target and the class that tells links apart.

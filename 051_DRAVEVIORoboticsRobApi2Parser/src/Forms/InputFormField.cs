@@ -1,4 +1,4 @@
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms
+namespace DRAVEVIO.Robotics.RobApi2.Parser.Forms
 {
     /// <summary>
     /// A field holding a free string value. The one-argument constructor sets its type to TEXT.

@@ -1,4 +1,4 @@
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms
+namespace DRAVEVIO.Robotics.RobApi2.Parser.Forms
 {
     /// <summary>
     /// A radio button field. Its checked state is only stored here and is not checked against other

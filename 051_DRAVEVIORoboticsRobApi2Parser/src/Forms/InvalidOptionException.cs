@@ -1,6 +1,6 @@
 using System;
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms
+namespace DRAVEVIO.Robotics.RobApi2.Parser.Forms
 {
     /// <summary>
     /// Thrown when a select field is given a value that none of its options has.

@@ -1,6 +1,6 @@
 using System;
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms
+namespace DRAVEVIO.Robotics.RobApi2.Parser.Forms
 {
     /// <summary>
     /// Class that represents a fieldset form element.

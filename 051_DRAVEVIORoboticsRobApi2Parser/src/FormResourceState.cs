@@ -1,7 +1,7 @@
-using DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms;
+using DRAVEVIO.Robotics.RobApi2.Parser.Forms;
 
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser
+namespace DRAVEVIO.Robotics.RobApi2.Parser
 {
     /// <summary>
     /// State of a reply that carries forms; each form gives the action URL and the fields to post.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser
+namespace DRAVEVIO.Robotics.RobApi2.Parser
 {
     /// <summary>
     /// Base class for RapidRunner states

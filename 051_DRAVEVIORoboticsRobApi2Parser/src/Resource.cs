@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser
+namespace DRAVEVIO.Robotics.RobApi2.Parser
 {
     using System;
     using System.Collections.Generic;

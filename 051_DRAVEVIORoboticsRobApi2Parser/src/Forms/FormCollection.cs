@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms
+namespace DRAVEVIO.Robotics.RobApi2.Parser.Forms
 {
     public class FormCollection
     {

@@ -1,4 +1,4 @@
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms
+namespace DRAVEVIO.Robotics.RobApi2.Parser.Forms
 {
     /// <summary>
     /// One choice of a select field. An option is unselected unless stated otherwise.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace DRAVEVIO.Robotics.RobApi2.Paint.Parser.Forms
+namespace DRAVEVIO.Robotics.RobApi2.Parser.Forms
 {
     /// <summary>
     /// A drop-down field whose options keep the order they were added in.
