@@ -12,6 +12,7 @@ namespace DRAVEVIO.Robotics.RobApi2
 
         }
         public string Url { get; private set; }
+        public string Priority { get; internal set; } = "1";
         public string Group { get; private set; }
         internal HtmlEventHandler Handler { get; private set; }
 

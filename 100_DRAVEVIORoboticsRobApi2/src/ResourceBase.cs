@@ -151,6 +151,11 @@ namespace DRAVEVIO.Robotics.RobApi2
             return result;
         }
 
+        protected Task<AppState> GetAppStateAsync(string url)
+        {
+            return _transport.GetAppStateAsync(url);
+        }
+
         private async Task GetActions()
         {
             // The form resource is fetched once and cached; later calls reuse it.
@@ -217,10 +222,11 @@ namespace DRAVEVIO.Robotics.RobApi2
             // Stored before AddSubscription so RemoveEvent has the same instance to hand to the
             // transport.
             _httpEventSubscription = new HttpEventSubscription(url, SubscriptionCallBack);
+            _httpEventSubscription.Priority = GetSubscriptionPriority();
             await _transport.AddSubscription(_httpEventSubscription, token);
         }
 
-        protected async Task<String> GetSubscribeUrl(CancellationToken token = default(CancellationToken))
+        protected virtual async Task<String> GetSubscribeUrl(CancellationToken token = default(CancellationToken))
         {
             if (_formResource == null)
             {
@@ -234,6 +240,14 @@ namespace DRAVEVIO.Robotics.RobApi2
             var form = _formResource.GetForm("subscribe");
             var field = form.GetFormField("1") as InputFormField;
             return field.Value;
+        }
+
+        /// <summary>
+        /// Subscription priority sent with the resource; subclasses override it.
+        /// </summary>
+        protected virtual string GetSubscriptionPriority()
+        {
+            return "1";
         }
 
         protected abstract string GetUrl();

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DRAVEVIO.Robotics.RobApi2.IoSystem;
+using DRAVEVIO.Robotics.RobApi2.Mastership;
 using DRAVEVIO.Robotics.RobApi2.Paint;
 using DRAVEVIO.Robotics.RobApi2.Rapid;
 
@@ -16,6 +17,7 @@ namespace DRAVEVIO.Robotics.RobApi2
         private Lazy<IoSystemDomain> _ioSystemDomain;
         private Lazy<PaintDomain> _paintDomain;
         private Lazy<RapidDomain> _rapidDomain;
+        private Lazy<MastershipDomain> _mastershipDomain;
         private bool _disposed;
         private RobApi2ConnectionState _connectionState;
 
@@ -88,6 +90,19 @@ namespace DRAVEVIO.Robotics.RobApi2
                     throw;
                 }
             });
+
+            _mastershipDomain = new Lazy<MastershipDomain>(() =>
+            {
+                try
+                {
+                    return new MastershipDomain(_transport);
+                }
+                catch (Exception e)
+                {
+                    Logger.LogException(e);
+                    throw;
+                }
+            });
         }
 
         /// <summary>
@@ -128,6 +143,11 @@ namespace DRAVEVIO.Robotics.RobApi2
         /// RAPID subset of the API. Among other things, it gives you full access to the mastership API.
         /// </summary>
         public RapidDomain Rapid => _rapidDomain.Value;
+
+        /// <summary>
+        /// Mastership subset of the API (cfg, motion and rapid mastership).
+        /// </summary>
+        public MastershipDomain Mastership => _mastershipDomain.Value;
 
         /// <summary>
         /// Occurs when the connection status with the controller changes.

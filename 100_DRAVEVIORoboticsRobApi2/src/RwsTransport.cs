@@ -2,6 +2,7 @@ using DRAVEVIO.Robotics.RobApi2.Parser;
 using DRAVEVIO.Robotics.RobApi2.Subscription;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -240,7 +241,7 @@ namespace DRAVEVIO.Robotics.RobApi2
         /// <param name="path">The RW path, which can be absolute or relative.</param>
         /// <param name="parameters">The parameters.</param>
         /// <returns>The <see cref="Task{TransportResult}">awaitable</see> result.</returns>
-        internal async Task<TransportResult> PostAsync(string path, Dictionary<string, string> parameters)
+        internal async Task<TransportResult> PostAsync(string path, IEnumerable<KeyValuePair<string, string>> parameters)
         {
             string url = string.Empty;
 
@@ -335,6 +336,34 @@ namespace DRAVEVIO.Robotics.RobApi2
         }
 
         /// <summary>
+        /// Put the stream as the raw body of the resource, e.g. a file to the file service.
+        /// </summary>
+        /// <param name="path">The RW path, which can be absolute or relative.</param>
+        /// <param name="stream">The body.</param>
+        /// <returns>The <see cref="Task{TransportResult}">TransportResult</see></returns>
+        internal async Task<TransportResult> PutAsync(string path, Stream stream)
+        {
+            string url = path.StartsWith("http://", StringComparison.OrdinalIgnoreCase) ? path : string.Format("http://{0}/{1}", this._hostId, path);
+            try
+            {
+                Logger.LogDebugMessage("PutAsync", url);
+                var request = new HttpRequest(url);
+                request.SetEntity(stream);
+                var result = await HttpClient.DoPut(request);
+                SetConnectionState(RobApi2ConnectionState.StatlessConnected);
+                return new TransportResult(result);
+            }
+            catch (HttpRequestException requestException)
+            {
+                throw UpdateConnectionStateAndThrowException(requestException);
+            }
+            catch (TaskCanceledException taskCanceledException)
+            {
+                throw UpdateConnectionStateAndThrowException(taskCanceledException);
+            }
+        }
+
+        /// <summary>
         ///   The delete.
         /// </summary>
         /// <param name="subscriptionResourceUrl">
@@ -403,8 +432,8 @@ namespace DRAVEVIO.Robotics.RobApi2
         /// <param name="e">The event args.</param>
         private void _subscription_ConnectionChanged(object sender, ConnectionChangedEventArgs e)
         {
-            // ConnectionInProgress is never forwarded to listeners and never starts a reconnect.
-            if (e.ConnectionState == RobApi2ConnectionState.ConnectionInProgress)
+            // WebsocketConnecting is never forwarded to listeners and never starts a reconnect.
+            if (e.ConnectionState == RobApi2ConnectionState.WebsocketConnecting)
             {
                 return;
             }
@@ -472,7 +501,7 @@ namespace DRAVEVIO.Robotics.RobApi2
             // Relies on the declared order of RobApi2ConnectionState: once a web socket state is
             // reached, a successful plain HTTP call must not downgrade it to StatlessConnected.
             // Reordering the enum changes which states are protected.
-            if (_connectionState >= RobApi2ConnectionState.WebsocketConnected
+            if (_connectionState >= RobApi2ConnectionState.WebsocketOpen
              && robApi2ConnectionState == RobApi2ConnectionState.StatlessConnected)
             {
                 return;

@@ -9,5 +9,6 @@ namespace DRAVEVIO.Robotics.RobApi2
         Warning = 1 << 1, //2
         Error = 1 << 2, //4
         Debug = 1 << 3, //8
+        DebugLevel2 = 1 << 4, //16
     }
 }

@@ -8,7 +8,7 @@ namespace DRAVEVIO.Robotics.RobApi2
     /// <summary>
     /// Wraps one HTTP response and reads its body at most once, caching the text for later calls.
     /// </summary>
-    internal class TransportResult
+    internal class TransportResult : IDisposable
     {
         #region Private Fields
 
@@ -82,6 +82,11 @@ namespace DRAVEVIO.Robotics.RobApi2
         {
             // This throws if the response is null or has a failure status.
             return this.HttpResponseMessage.EnsureSuccessStatusCode();
+        }
+
+        public void Dispose()
+        {
+            HttpResponseMessage?.Dispose();
         }
 
         #endregion

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DRAVEVIO.Robotics.RobApi2.Parser;
-using DRAVEVIO.Robotics.RobApi2.Parser.Events;
 using DRAVEVIO.Robotics.RobApi2.Parser.Forms;
 
 namespace DRAVEVIO.Robotics.RobApi2.IoSystem

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
-using DRAVEVIO.Robotics.RobApi2.Paint.Exceptions;
 using DRAVEVIO.Robotics.RobApi2.Parser;
 using DRAVEVIO.Robotics.RobApi2.Parser.Forms;
 

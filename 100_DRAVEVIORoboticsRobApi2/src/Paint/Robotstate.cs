@@ -192,7 +192,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                     // Example: Stopped with Idle gives Stopped, and Stopped with an active cycle
                     // gives StoppedInJob.
                     if (_cyclestateState == CyclestateState.Idle) _robotstateState = RobotstateState.Stopped;
-                    else if (_cyclestateState == CyclestateState.Unkown) _robotstateState = RobotstateState.Unknown;
+                    else if (_cyclestateState == CyclestateState.Unknown) _robotstateState = RobotstateState.Unknown;
                     else _robotstateState = RobotstateState.StoppedInJob;
                     break;
                 case ExecutionState.Running:

@@ -166,7 +166,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Subscription
             Logger.LogDebugMessage(GetType().Name + " _websocket_OnMessage", e.Data);
             // This is a one-shot timer, so each message pushes the next tick back by the timeout.
             _keepAliveTimer.Change(_timeoutInMilliseconds, -1);
-            if (e != null && e.Type == WebSocketSharp.Opcode.Text)
+            if (e != null && e.IsText)
             {
                 try
                 {
@@ -267,7 +267,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Subscription
                 // an existing one.
                 subscribeContent.Add("resources", "1");
                 subscribeContent.Add("1", httpEventSubscription.Url);               
-                subscribeContent.Add("1-p", "1");
+                subscribeContent.Add("1-p", httpEventSubscription.Priority);
                 var result = await _transport.PostAsync($"http://{this._transport.HostId}/subscription", subscribeContent);
                 if (!result.IsSuccessStatusCode)
                 {
@@ -415,7 +415,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Subscription
                 Dictionary<string, string> subscriptionContent = new Dictionary<string, string>();
                 subscriptionContent.Add("resources", "1");
                 subscriptionContent.Add("1", httpEventSubscription.Url);
-                subscriptionContent.Add("1-p", "1");
+                subscriptionContent.Add("1-p", httpEventSubscription.Priority);
                 var result = await _transport.PutAsync(GetGroupUrl(), subscriptionContent);
                 if (!result.IsSuccessStatusCode)
                 {
