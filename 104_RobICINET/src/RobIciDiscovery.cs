@@ -83,7 +83,7 @@ namespace RobICI.NET
 
         private static void SetupMulticastOnAllInterfaces()
         {
-            foreach (var nic in NetworkInterface.GetAllNetworkInterfaces())
+            foreach (var nic in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
             {
                 if (nic.OperationalStatus != OperationalStatus.Up)
                     continue;
