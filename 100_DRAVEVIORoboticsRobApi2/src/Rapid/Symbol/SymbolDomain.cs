@@ -124,27 +124,27 @@ namespace DRAVEVIO.Robotics.RobApi2.Rapid.Symbol
         /// Get symbol based on name, type and blockurl
         /// </summary>
         /// <param name="name"></param>
-        /// <param name="symbolType"></param>
-        /// <param name="url"></param>
+        /// <param name="type"></param>
+        /// <param name="rapidTaskName"></param>
         /// <returns></returns>
-        public async Task<RobSymbol> GetSymbolAsync(string name, string symbolType, string url)
+        public async Task<RobSymbol> GetSymbolAsync(string name, string type, string rapidTaskName)
         {
             RobSymbol symbol = null;
             // The lock is released during the fetch, so two lookups for missing symbols can each
             // load the same block.
             lock (_rapidSymbols)
             {
-                symbol = _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(symbolType, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                symbol = _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(type, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
                 if (symbol != null)
                 {
                     return symbol;
                 }
             }
-            await GetSymbolsAsync(url);
+            await GetSymbolsAsync(rapidTaskName);
 
             lock (_rapidSymbols)
             {
-                return _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(symbolType, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                return _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(type, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
             }
         }
 
