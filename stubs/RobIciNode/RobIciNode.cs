@@ -58,6 +58,7 @@ namespace RobIciStandIn
         public void Start(int port = DefaultPort, IPEndPoint announceTo = null)
         {
             _listener = new TcpListener(IPAddress.Loopback, port);
+            _listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             _listener.Start();
             _running = true;
             _announcer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
@@ -278,7 +279,7 @@ namespace RobIciStandIn
                 {
                     foreach (var client in _clients)
                     {
-                        var values = new JArray(new JArray(now));
+                        var values = new JArray { new JArray(now) };
                         foreach (var handle in client.Sent.Keys.ToList())
                         {
                             var value = _signals[handle - 1].Value;
@@ -302,7 +303,7 @@ namespace RobIciStandIn
                 {
                     lastAnnounce = _clock.Elapsed;
                     sequence = sequence % 255 + 1;
-                    var json = Encoding.UTF8.GetBytes(Notification(new JArray(new JArray(now))).ToString(Formatting.None));
+                    var json = Encoding.UTF8.GetBytes(Notification(new JArray { new JArray(now) }).ToString(Formatting.None));
                     var datagram = new byte[] { (byte)sequence, 0xC0 }.Concat(json).ToArray();
                     try
                     {
