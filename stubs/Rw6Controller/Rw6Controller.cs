@@ -186,6 +186,15 @@ namespace Rw6StandIn
             {
                 return Ok(Doc("controller", A("rw", "rw")));
             }
+            if (first == "logout")
+            {
+                _sessions.Remove(session);
+                return new Reply(204, null);
+            }
+            if (path.Equals("ctrl/$IS_STARTUP_READY", StringComparison.OrdinalIgnoreCase))
+            {
+                return Ok(Doc("ctrl", Ul(Li("ctrl-identity-info", "$IS_STARTUP_READY", "ctrl/$IS_STARTUP_READY", Span("value", "YES")))));
+            }
             if (first != "rw" || parts.Length < 2)
             {
                 return Error(404, "no such resource");

@@ -1,0 +1,42 @@
+extern alias paint065;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading.Tasks;
+using Rw6StandIn;
+using Xunit;
+using Paint065 = paint065::DRAVEVIO.Robotics.RobApi2.Paint;
+
+namespace RobApi2.Tests
+{
+    /// <summary>The older RWS client generation (065) against the RW6 controller stand-in.</summary>
+    public class OlderRobApi2ConnectionTests
+    {
+        [Fact]
+        public async Task LogsInAndReadsWritesAndSubscribesIoSignals()
+        {
+            using (var controller = new Rw6Controller("operator", "secret"))
+            {
+                controller.AddSignal("doReady", "DO", "1");
+                controller.Start();
+                new Paint065.TransportFactory().Configure();
+                using (var connection = new Paint065.RobApi2Connection("127.0.0.1", "operator", "secret", controller.Port))
+                {
+                    var states = new BlockingCollection<Paint065.RobApi2ConnectionState>();
+                    connection.ConnectionChanged += (s, e) => states.Add(e.ConnectionState);
+                    var ready = (await connection.IoSystem.GetSignalsAsync()).Single();
+                    Assert.Equal(new[] { "doReady", "1" }, new[] { ready.Name, ready.Value });
+                    var values = new BlockingCollection<string>();
+                    ready.Changed += (s, e) => values.Add(e.Value);
+                    Paint065.RobApi2ConnectionState state;
+                    while (states.TryTake(out state, 10000) && state != Paint065.RobApi2ConnectionState.WebsocketOpen)
+                    {
+                    }
+                    Assert.True(await ready.SetValue("0"));
+                    string value;
+                    Assert.True(values.TryTake(out value, 10000));
+                    Assert.Equal("0", value);
+                }
+            }
+        }
+    }
+}
