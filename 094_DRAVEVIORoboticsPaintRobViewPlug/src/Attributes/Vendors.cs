@@ -3,22 +3,25 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Attributes
 {
     /// <summary>
-    /// Vendor code of DRAVEVIO facilities, NOFAC for unknown...
+    /// Vendor code of DRAVEVIO facilities, None for unknown...
     /// </summary>
     public enum Vendors
     {
         /// <summary>
-        /// NOFAC stands for an unknown facility, and as the first member it is also the default
+        /// None stands for an unknown facility, and as the first member it is also the default
         /// value.
         /// </summary>
-        NOFAC,
+        None,
         JPFAC,
         USFAC,
         DEFAC,
         SEROP,
         FRFAC,
         INCRC,
-        DECRC
+        DECRC,
+        DRAVEVIO,
+        IndependentSoftwareVendor,
+        OEM
     }
 
 }

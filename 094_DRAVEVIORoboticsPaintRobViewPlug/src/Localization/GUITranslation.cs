@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
-using Severity = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Severity;
+using Severity = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization
 {

@@ -12,6 +12,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger
     /// </summary>
     public static class Internal
     {
+        /// <summary>
+        /// The first use of the internal log starts the internal log file.
+        /// </summary>
+        static Internal()
+        {
+            Log4NetLog.Start();
+        }
 
         /// <summary>
         /// Logs a message with given <paramref name="severity"/> to the
@@ -24,7 +31,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger
         public static void LogMessage(Severity severity, string source, string message, params object[] args)
         {
             // The format arguments are passed through unchanged, so formatting follows Log.Msg.
-            Log.Msg(severity, source, message, args);
+            Log.Msg((Log.Severity)severity, source, message, args);
         }
 
         /// <summary>
@@ -43,7 +50,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger
         /// <param name="severity">The <see cref="Severity"/> of the exception</param>
         public static void LogException(System.Exception ex, Severity severity)
         {
-            Log.Exception(ex, severity);
+            Log.Exception(ex, (Log.Severity)severity);
         }
 
         /// <summary>

@@ -212,7 +212,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes
         CreateOnLoad = 0x2,
         NeverDestroy = 0x4,
         Invisible = 0x8,
-        ForceCreateGroup = 0x10
+        ForceCreateGroup = 0x10,
+        BuiltIn = 0x20,
+        ContextMenu = 0x40,
+        V6 = 0x80
     }
 }
 namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Custom
