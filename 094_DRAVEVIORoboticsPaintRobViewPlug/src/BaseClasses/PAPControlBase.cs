@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms.Integration;
 using System.Windows.Media;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Args.PLCCOM;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 using System;

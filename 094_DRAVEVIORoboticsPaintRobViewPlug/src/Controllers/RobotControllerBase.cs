@@ -2,7 +2,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers
 {
     using System;
 	using PlantStructure;
-	using Drawing;
 	using Replicator;
 	using IO.FileSystem;
 	using Logger;
@@ -43,9 +42,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers
 		/// <summary>Gets the eventlog of the controller or null.</summary>
 		public abstract Controllers.EventLog.IEventLog EventLog {get;}
 		/// <summary>Event that gets fired when Controller.State property changes.</summary>
-		public abstract event DRAVEVIO.Robotics.Paint.RobView.PluginAPI.StateChangedEventHandler StateChanged;
+		public abstract event StateChangedEventHandler StateChanged;
 		/// <summary>Event that gets fired when Controller.Connected property changes.</summary>
-		public abstract event DRAVEVIO.Robotics.Paint.RobView.PluginAPI.ConnectionChangedEventHandler ConnectionChanged;
+		public abstract event ConnectionChangedEventHandler ConnectionChanged;
 
 		/// <summary>Implementation of IRobotController.State</summary>
 		public abstract ControllerState State { get; }
@@ -55,6 +54,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers
 		public abstract void Dispose(bool disposing);
 		/// <summary>Implementation of IRobotController.DataServer</summary>
 		public abstract Servers.IDataServer DataServer { get; }
+		/// <summary>Implementation of IController.Restart</summary>
+		public abstract bool Restart();
 		/// <summary>Implementation of IRobotController.Connected</summary>
 		public abstract bool Connected { get; }
 		/// <summary>Implementation of IRobotController.Mastership</summary>

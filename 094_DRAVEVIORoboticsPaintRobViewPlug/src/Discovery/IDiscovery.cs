@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Contracts;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Discovery
 {

@@ -194,7 +194,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization
                         if (id == null)
                         {
                             Logger.Internal.LogMessage(
-                                Logger.Severity.Error,
+                                Severity.Error,
                                 Assembly.GetCallingAssembly().FullName,
                                 "GetString(string id='null')");
                             return "id='null'";
@@ -286,7 +286,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization
                         catch (Exception ex)
                         {
                             Logger.Internal.LogMessage(
-                                Logger.Severity.Error, manifestModuleName, "Error using translation file named: {0}",
+                                Severity.Error, manifestModuleName, "Error using translation file named: {0}",
                                 filePath);
 
                             Logger.Internal.LogException(ex);
@@ -360,7 +360,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization
             }
             catch (XmlException xe)
             {
-                Logger.Internal.LogMessage(Logger.Severity.Error,manifestModuleName,"XmlException in {0} - {1}",translationFileName,xe.Message);
+                Logger.Internal.LogMessage(Severity.Error,manifestModuleName,"XmlException in {0} - {1}",translationFileName,xe.Message);
                 document = null;
             }
             catch (Exception ex)

@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics.Paint.Log;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem;
 using System;
 using System.Collections.Generic;
@@ -194,7 +193,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins
         /// Two overloads: one looks the plugin up by name, the other takes the plugin itself. Both
         /// return whether activation happened.
         /// </summary>
-        bool ActivatePlugin(string pluginName, ActivationData activationData);
+        bool ActivatePlugin(string pluginName, ActivationData activationData = null);
         bool ActivatePlugin(IPlugin plugin, ActivationData activationData);
         IPlugin GetActivePlugin();
     }

@@ -7,18 +7,9 @@ using System.Windows.Forms;
 
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Productions;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Operators;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Request;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Robots;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Robots.Data;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Robots.Events;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Session;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Users;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.ServiceStatus;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins
 {
