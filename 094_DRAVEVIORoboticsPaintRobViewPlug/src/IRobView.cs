@@ -87,6 +87,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI
         string TargetPath { get; }
 
         /// <summary>
+        /// The folder of the data files RobView and its plug-ins keep.
+        /// </summary>
+        string DataPath { get; }
+
+        /// <summary>
         /// Gets the current culture info used by the application.
         /// The CultureInfo is expected to be initialized at application startup,
         /// depending on the country code from registry. If the country code is

@@ -33,5 +33,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Config
         /// </summary>
         bool IntegrationMode { get; }
 
+        /// <summary>The folder holding the plant structures.</summary>
+        string PlantStructuresRoot { get; }
+
+        /// <summary>The name of the plant structure in use.</summary>
+        string CurrentPlantStructure { get; set; }
+
+        /// <summary>Ask for the plant structure at startup.</summary>
+        bool SelectPlantStructureAtStartup { get; set; }
+
+        /// <summary>The user data setting named <paramref name="name"/>, or null.</summary>
+        string GetUserDataSetting(string name);
+
     }
 }

@@ -29,6 +29,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers
     public interface IController : IDisposable, IMachineElement
     {
         /// <summary>
+        /// The controller property with the given name, e.g. "RobotSerial".
+        /// </summary>
+        object GetProperty(string name);
+
+        /// <summary>
         /// Represents the Event that should run when the controller state has changed.
         /// </summary>
         event StateChangedEventHandler StateChanged;

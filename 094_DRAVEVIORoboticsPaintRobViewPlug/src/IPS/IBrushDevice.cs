@@ -22,6 +22,26 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS
         event BrushTableChangeDelegate OnBrushTableChanged;
 
         /// <summary>
+        /// Raised when the brush files have been loaded.
+        /// </summary>
+        event System.EventHandler OnBrushFilesLoaded;
+
+        /// <summary>
+        /// The brush tables are kept as files in a folder.
+        /// </summary>
+        bool FolderMode { get; }
+
+        /// <summary>
+        /// The brush tables in the replica are not used.
+        /// </summary>
+        bool IgnoreBrushInReplica { get; }
+
+        /// <summary>
+        /// The brush table with the given number, or null.
+        /// </summary>
+        IBrushTable GetBrushTable(int tableNumber);
+
+        /// <summary>
         /// The name of the brush device
         /// </summary>
         string Name { get; }

@@ -53,6 +53,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS
         event ElogMessageDelegate ElogMessage;
 
         /// <summary>
+        /// The life-cycle monitoring items of the IPS.
+        /// </summary>
+        IList<ILcmItem> LcmItems { get; }
+
+        /// <summary>
+        /// How long the process interface board has been powered.
+        /// </summary>
+        TimeSpan GetPibUpTime();
+
+        /// <summary>
+        /// When the process interface board was started.
+        /// </summary>
+        DateTime GetPibStartUpTime();
+
+        /// <summary>
         /// Event that is triggered when the IPS configuration has been analysed
         /// </summary>
         event IPSConfigAnalysedDelegate OnConfigAnalysed;

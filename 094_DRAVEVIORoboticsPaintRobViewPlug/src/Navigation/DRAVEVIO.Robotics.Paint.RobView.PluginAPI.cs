@@ -389,6 +389,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         IList<ICavity> Cavities { get; }
         event ChangedEventHandler<IMaterialChange> CavityChanged;
         int NoOfCavities { get; }
+        System.Threading.Tasks.Task<IList<ICavity>> GetCavitiesAsync();
     }
     public interface IMaterialSupply
     {
@@ -537,6 +538,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         /// </summary>
         string BrushMapType { get; }
         bool ProductionLogOn { get; set; }
+        string ProductionLogFormat { get; }
     }
     public interface IProcessStatus
     {
