@@ -261,7 +261,7 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
 				}
 				catch (UnauthorizedAccessException ex)
 				{
-					Log.Msg(Log.Severity.NOTIFY, "UserScreen", ex.Message + ". Failed to advise OPC connection, check DCOM setup on PC.");
+					Log.Msg(Log.Severity.Info, "UserScreen", ex.Message + ". Failed to advise OPC connection, check DCOM setup on PC.");
 					kick_read = false;
 				}
 				catch (Exception e)

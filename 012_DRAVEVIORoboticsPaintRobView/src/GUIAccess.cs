@@ -158,7 +158,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception e)
             {
-                Log.Msg(Log.Severity.ERROR, type.Name,
+                Log.Msg(Log.Severity.Error, type.Name,
                     "Failed to load Image named '{0}' - Using default. - {1}", embeddedImageName, e.Message);
                 newImage = LoadDefaultImage(type);
             }
@@ -200,7 +200,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception e)
             {
-                Log.Msg(Log.Severity.ERROR, type.Name,
+                Log.Msg(Log.Severity.Error, type.Name,
                     "Failed to load Image named '{0}' - Using default. - {1}", embeddedImageName, e.Message);
                 newImage = LoadDefaultBitmapImage(type);
             }
@@ -249,7 +249,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception e)
             {
-                Log.Msg(Log.Severity.ERROR, type.Name,
+                Log.Msg(Log.Severity.Error, type.Name,
                    "Unable to load default Image - {0}", e.Message);
             }
             return newImage;
@@ -268,7 +268,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception e)
             {
-                Log.Msg(Log.Severity.ERROR, type.Name,
+                Log.Msg(Log.Severity.Error, type.Name,
                     "Unable to load default Image - {0}", e.Message);
             }
 

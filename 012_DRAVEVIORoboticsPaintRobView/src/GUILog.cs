@@ -20,7 +20,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             foreach (MsgType msg in messages)
             {
                 // DEBUG messages are dropped unless ShowDebugMessages is set.
-                if ((Config.ShowDebugMessages == true) || (msg.severity != Log.Severity.DEBUG))
+                if ((Config.ShowDebugMessages == true) || (msg.severity != Log.Severity.Debug))
                 {
                     if ((MainForm.theRobView._logPage == null) || (MainForm.theRobView._logPage.lstLogView == null))
                     {

@@ -22,7 +22,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
     /// <summary>
     /// Summary description for LogPage.
     /// </summary>
-    [PluginInfo("Internal Log", "System Tools", "Resources.Bitmap.note24.png", "Resources.Bitmap.control_panel32.png", Vendors.Built_In, CreationData.BuiltIn)]
+    [PluginInfo("Internal Log", "System Tools", "Resources.Bitmap.note24.png", "Resources.Bitmap.control_panel32.png", Vendors.DRAVEVIO, CreationData.BuiltIn)]
     public partial class LogPage : PluginBase
     {
         /// <summary>

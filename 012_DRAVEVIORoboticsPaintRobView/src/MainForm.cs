@@ -1003,7 +1003,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                 // mixed. [FULL, FULL] gives FULL and not mixed. [FULL, READ] is mixed.
                 // [NOTAUTHORIZED, FULL] is mixed too, because the first change happens at index 1.
                 // With no functions the level stays NOTAUTHORIZED.
-                AccessLevel highestAccessLevel = AccessLevel.NOTAUTHORIZED;
+                AccessLevel highestAccessLevel = AccessLevel.NoAccess;
 
                 bool mixedAccess = false;
                 try
@@ -1029,9 +1029,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                             // shown.
                             if (mixedAccess)
                                 _uasStatusIcon.Activate(IconType.WARNING, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
-                            else if (highestAccessLevel == AccessLevel.READ)
+                            else if (highestAccessLevel == AccessLevel.READONLY)
                                 _uasStatusIcon.Activate(IconType.ERROR, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
-                            else if (highestAccessLevel == AccessLevel.FULL)
+                            else if (highestAccessLevel == AccessLevel.FullAccess)
                                 _uasStatusIcon.Activate(IconType.INF, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
                             else
                                 _uasStatusIcon.Activate(IconType.ERROR, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);

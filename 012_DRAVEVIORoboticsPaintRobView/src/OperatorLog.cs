@@ -201,7 +201,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
                             //if this should be shown, add it to the list of not acknowledged messages
                             //debug messages are never shown to the operator
-                            if (forceShow || (m.Severity != Severity.Debug && m.Severity != Severity.Trace))
+                            if (forceShow || (m.Severity != Severity.Debug && m.Severity != Severity.Debug))
                             {
                                 // SetInputFocusToList uses BeginInvoke, which needs a window
                                 // handle.

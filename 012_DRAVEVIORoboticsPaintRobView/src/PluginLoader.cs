@@ -50,7 +50,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                if (!Directory.Exists(path))
                {
                   // The Plugins folder cannot be found, so scan the assembly path for assemblies instead
-                  DRAVEVIO.Robotics.Paint.Logging.Log.Msg(DRAVEVIO.Robotics.Paint.Logging.Log.Severity.WARNING, "RobView", "Unable to locate the Plugins folder ({0})\nThe System does not follow the plugins location rules", path);
+                  DRAVEVIO.Robotics.Paint.Logging.Log.Msg(DRAVEVIO.Robotics.Paint.Logging.Log.Severity.Warning, "RobView", "Unable to locate the Plugins folder ({0})\nThe System does not follow the plugins location rules", path);
                   DirectoryInfo dirPlugin = new DirectoryInfo(GetRobViewPath());
                   // This fallback also returns the native assemblies beside the executable; only
                   // LoadFile's native check, with checkifNative true, keeps them from being
@@ -394,7 +394,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                 foreach (Exception ex in rtle.LoaderExceptions)
                     message += "\nLoaderException: " + file.Name + ", Source: " + ex.Source + " - " + ex.Message;
 
-                DRAVEVIO.Robotics.Paint.Logging.Log.Msg(DRAVEVIO.Robotics.Paint.Logging.Log.Severity.ERROR, "RobView5", "{0}", message);
+                DRAVEVIO.Robotics.Paint.Logging.Log.Msg(DRAVEVIO.Robotics.Paint.Logging.Log.Severity.Error, "RobView5", "{0}", message);
             }
             catch (BadImageFormatException)
             {}
@@ -402,7 +402,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
               {
                 // This also catches the duplicate-name exceptions from the Add methods. Such an
                 // exception stops registration of the remaining types in this assembly.
-                DRAVEVIO.Robotics.Paint.Logging.Log.Msg(DRAVEVIO.Robotics.Paint.Logging.Log.Severity.ERROR, "RobView5", "Exception when loading {0} - {1}", file.Name, ex.Message);
+                DRAVEVIO.Robotics.Paint.Logging.Log.Msg(DRAVEVIO.Robotics.Paint.Logging.Log.Severity.Error, "RobView5", "Exception when loading {0} - {1}", file.Name, ex.Message);
               }
         }
         #endregion
@@ -425,7 +425,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             {
                 if (rvp.Name.Equals(rvpp.Name, StringComparison.OrdinalIgnoreCase))
                 {
-                    DRAVEVIO.Robotics.Paint.Logging.Log.Msg(DRAVEVIO.Robotics.Paint.Logging.Log.Severity.ERROR,"PluginLoader", "Plugin name ({0}) is already used - Specify another name for this plugin",rvpp.Name);
+                    DRAVEVIO.Robotics.Paint.Logging.Log.Msg(DRAVEVIO.Robotics.Paint.Logging.Log.Severity.Error,"PluginLoader", "Plugin name ({0}) is already used - Specify another name for this plugin",rvpp.Name);
                 }
             }
 
@@ -434,7 +434,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             DRAVEVIO.Robotics.Paint.RobView.UAS.Product prod = MainForm.theRobView.UASBase.AddProduct(rvpp.Name, "");
             // AddProduct may return null, and then no UAS functions are attached to this plugin.
             if (prod != null)
-                prod.AddFunction("ShowPlugin", "The plugin will be available for the user", FunctionType.Button);
+                prod.AddFunction("ShowPlugin", "The plugin will be available for the user", FunctionType.Show);
 
             // Add any custom UAS functions
             object[] tUASAttr = t.GetCustomAttributes(typeof(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS.Attributes.UASFunction), true);

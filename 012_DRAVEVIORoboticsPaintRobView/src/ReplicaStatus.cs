@@ -13,7 +13,7 @@ using System.Windows.Forms;
 
 namespace DRAVEVIO.Robotics.Paint.RobView
 {
-    [PluginInfo(Name = "Replica Status", Category = "System Tools", MenuIconResource = "Resources.Bitmap.replica24.png", CreationData = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes.CreationData.ByRobView)]
+    [PluginInfo(Name = "Replica Status", Category = "System Tools", MenuIconResource = "Resources.Bitmap.replica24.png", CreationData = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes.CreationData.BuiltIn)]
 	public class ReplicaStatus : PluginBase
     {
 		/// <summary>

@@ -666,7 +666,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             {
                 MessageBoxPopup.Show("RobView 5 - Startup Error", "RobView has thrown an exception and must be closed.\n\n" + ex.Message, ex.ToString(), GUILibrary.MessageBox.Button.Ok, GUILibrary.MessageBox.Image.Error, "");
             }));
-            PluginAPI.Logger.Internal.LogMessage(Severity.Information, PROD_ROBVIEW, "Forcing RobView ShutDown");
+            PluginAPI.Logger.Internal.LogMessage(Severity.Info, PROD_ROBVIEW, "Forcing RobView ShutDown");
             Application.Exit();
         }
 

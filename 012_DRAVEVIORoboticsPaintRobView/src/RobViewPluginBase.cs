@@ -257,7 +257,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             {
                 // Asked on every read, so access-level changes take effect without reloading the
                 // plugin.
-                return PluginAPI.RobView.API.UAS.GetAccessLevel(this.Name, "ShowPlugin") == AccessLevel.Hide;
+                return PluginAPI.RobView.API.UAS.GetAccessLevel(this.Name, "ShowPlugin") == AccessLevel.NoAccess;
             }
         }
 
@@ -589,7 +589,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                 Initialized = true;
                 if (Invisible)
                 {
-                    Log.Msg(Log.Severity.Diagnostic, "RobView", "Invisible plugin named '{0}' has been initialized", Name);
+                    Log.Msg(Log.Severity.Debug, "RobView", "Invisible plugin named '{0}' has been initialized", Name);
                 }
             }
         }
@@ -633,7 +633,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
                 // Either the KeepAlive property or the KeepAlive creation flag keeps the instance.
                 // It is only hidden, stays Initialized, and the next Show reuses it.
-                if (KeepAlive || _creationData.HasFlag(CreationData.KeepAlive))
+                if (KeepAlive || _creationData.HasFlag(CreationData.NeverDestroy))
                 {
                     Hide();
                 }

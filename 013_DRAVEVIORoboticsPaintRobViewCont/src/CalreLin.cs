@@ -319,7 +319,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.CalreLin
 				{
 					// This logs but does not return, so the lamp is judged again from the last
 					// stored tag and keeps its previous state.
-					Internal.LogMessage(Severity.Notice, Name,
+					Internal.LogMessage(Severity.Info, Name,
 						"Unable to update value. m_SignalName = {0}, m_SignalIndex = {1}, newValue.Length = {2}" +
 						"\nMetaData = {3}", m_LampSignalName, m_LampSignalIndex, newValue.Length,
 						m_DataSource != null && m_DataSource.MetaData != null ?

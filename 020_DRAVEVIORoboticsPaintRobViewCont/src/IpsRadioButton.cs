@@ -57,7 +57,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
 			Server = server;
 
 			// Only a server whose access state is Normal can be selected.
-			bool isAvailable = (server.DataAccessStatus == ServerState.Normal);
+			bool isAvailable = (server.DataAccessStatus == ServerState.Connected);
 			Enabled = isAvailable;
 		}
 

@@ -446,7 +446,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
         }
         if (flag)
           this.FireTagListChanged();
-        if (pair.Server.DataAccessStatus != ServerState.NotConnected)
+        if (pair.Server.DataAccessStatus != ServerState.Disconnected)
           this.FireDataUpdate();
         pair.Group.UpdateRate = (uint) this.GroupDescriptor.GroupUpdateRate;
         pair.Group.OnGroupUpdate += new GroupUpdateCallback(this._group_OnGroupUpdate);

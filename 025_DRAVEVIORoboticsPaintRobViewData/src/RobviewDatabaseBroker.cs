@@ -59,7 +59,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database
                 Logger.Internal.LogMessage(Severity.Debug, "Connection broker", "Create SMO server object for SQL server: {0}", m_settings.SqlServerName);
 
                 Microsoft.SqlServer.Management.Smo.Database database = GetSmoDatabase();
-                Logger.Internal.LogMessage(Severity.Trace, "Connection broker", "Checking if database: {0} exist", m_settings.DatabaseName);
+                Logger.Internal.LogMessage(Severity.Debug, "Connection broker", "Checking if database: {0} exist", m_settings.DatabaseName);
 
                 if (database == null)
                 {
@@ -82,7 +82,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database
                     }
                     // Clears every connection pool in the process, not just this database's.
                     System.Data.SqlClient.SqlConnection.ClearAllPools();
-                    Logger.Internal.LogMessage(Severity.Trace, "Connection broker", "database: {0} created", m_settings.DatabaseName);
+                    Logger.Internal.LogMessage(Severity.Debug, "Connection broker", "database: {0} created", m_settings.DatabaseName);
                 }
             }
             catch (ConnectionFailureException cex)

@@ -334,7 +334,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ErrorLog
                     catch (SqlException sqle)
                     {
                         // Catching my self :-/
-                        Log.Msg(Log.Severity.ExceptionWarning, "ErrorLog broker", "Error while trying to deleting ErrorLog rows, will try again later");
+                        Log.Msg(Log.Severity.Warning, "ErrorLog broker", "Error while trying to deleting ErrorLog rows, will try again later");
                         Log.Exception(sqle);
                     }
                 }
@@ -436,7 +436,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ErrorLog
                     // Rows exactly at 'to' are kept, because the comparison is strict.
                     m_deleteToCommand.Parameters["@to"].Value = to;
 
-                    Log.Msg(Log.Severity.DatabaseCall, "EventLogMessageTable", m_deleteToCommand.CommandText + " to: {0}", to.ToShortDateString());
+                    Log.Msg(Log.Severity.Debug, "EventLogMessageTable", m_deleteToCommand.CommandText + " to: {0}", to.ToShortDateString());
                     result = m_deleteToCommand.ExecuteNonQuery();
                 }
             }

@@ -234,10 +234,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         {
             // Other change types neither mark the tree stale nor refresh it. While AutoRefreshTree
             // is off, the flag stays set until it is turned back on.
-            if (e.FileChangeType == FileChangedType.Deleted || e.FileChangeType == FileChangedType.Created || e.FileChangeType == FileChangedType.Modified)
+            if (e.FileChangeType == FileChangedType.Deleted || e.FileChangeType == FileChangedType.Added || e.FileChangeType == FileChangedType.Changed)
                 m_NeedRefresh = true;
 
-            if (m_AutoRefreshTree && (e.FileChangeType == FileChangedType.Deleted || e.FileChangeType == FileChangedType.Created || e.FileChangeType == FileChangedType.Modified))
+            if (m_AutoRefreshTree && (e.FileChangeType == FileChangedType.Deleted || e.FileChangeType == FileChangedType.Added || e.FileChangeType == FileChangedType.Changed))
             {
                 Internal.LogDebugMessage("Generic File Editor", "Detected a file change ({0} {1}) at {2}", e.FileServiceInfo.Name, e.FileChangeType, e.FileServiceInfo.ReplicaId);
                 // Replicas may raise this on any thread; UpdateTreeNodes marshals its own UI work.

@@ -100,7 +100,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin {
 		/// </summary>
 		private void UpdateUASAccess() {
 			// Check for update UAS
-			if (base.API.UAS.GetAccessLevel(this.Plugin, "Update") == AccessLevel.Write) {
+			if (base.API.UAS.GetAccessLevel(this.Plugin, "Update") == AccessLevel.FullAccess) {
 				m_haveUpdateRights = true;
 			} else {
 				m_haveUpdateRights = false;

@@ -1049,11 +1049,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CcEditor
         /// </summary>
         void UpdateScreenWithUAS()
         {
-            UAS_AddRoutine = API.UAS.GetAccessLevel(Plugin, "AddRoutine") == AccessLevel.OpenAccess;
-            UAS_FileModifications = API.UAS.GetAccessLevel(Plugin, "FileModifications") == AccessLevel.OpenAccess;
-            UAS_TextMode = API.UAS.GetAccessLevel(Plugin, "TextMode") == AccessLevel.OpenAccess;
-            UAS_FileNew = API.UAS.GetAccessLevel(Plugin, "FileNew") == AccessLevel.OpenAccess;
-            UAS_ChangeSettings = API.UAS.GetAccessLevel(Plugin, "ChangeSettings") == AccessLevel.OpenAccess;
+            UAS_AddRoutine = API.UAS.GetAccessLevel(Plugin, "AddRoutine") == AccessLevel.FullAccess;
+            UAS_FileModifications = API.UAS.GetAccessLevel(Plugin, "FileModifications") == AccessLevel.FullAccess;
+            UAS_TextMode = API.UAS.GetAccessLevel(Plugin, "TextMode") == AccessLevel.FullAccess;
+            UAS_FileNew = API.UAS.GetAccessLevel(Plugin, "FileNew") == AccessLevel.FullAccess;
+            UAS_ChangeSettings = API.UAS.GetAccessLevel(Plugin, "ChangeSettings") == AccessLevel.FullAccess;
             if (!Plugin.HiddenByUAS)
             {
                 SetButtonState();

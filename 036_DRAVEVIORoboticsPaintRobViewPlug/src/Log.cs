@@ -47,7 +47,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLog
                 // to the console.
                 if(current == null)
                 {
-                    Logger.Internal.LogMessage(Severity.Critical, "EventLog", "the internal errorlog in eventlog was not configured");
+                    Logger.Internal.LogMessage(Severity.Error, "EventLog", "the internal errorlog in eventlog was not configured");
                     Configure(LogWriterTypes.Console);   
                 }
                 return current;

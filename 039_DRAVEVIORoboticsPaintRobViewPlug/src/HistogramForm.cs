@@ -14,7 +14,7 @@ using ZedGraph;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram
 {
-    [PluginInfo("EventLog Histogram", "Technology Preview", "histogram.png", "brain32.png", PluginAPI.Attributes.Vendors.General,CreationData.ContextMenu)]    
+    [PluginInfo("EventLog Histogram", "Technology Preview", "histogram.png", "brain32.png", PluginAPI.Attributes.Vendors.None,CreationData.ContextMenu)]    
     public class HistogramForm : DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.PluginBase
     {
         private IHistogramDataCollection m_currentHistogramData;

@@ -90,7 +90,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsMonitor
                     // Each editor is enabled only when the user has default access to its UAS
                     // function. This runs on the UI thread because login changes may be raised on
                     // another thread.
-                    if (API.UAS.GetAccessLevel(Plugin, "Change IPS Signals") == AccessLevel.DEFAULT_ACCESS)
+                    if (API.UAS.GetAccessLevel(Plugin, "Change IPS Signals") == AccessLevel.FullAccess)
                     {
                         this.deviceSignalIps.Enabled = true;
                     }
@@ -98,7 +98,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsMonitor
                     {
                         this.deviceSignalIps.Enabled = false;
                     }
-                    if (API.UAS.GetAccessLevel(Plugin, "Change IPS Param") == AccessLevel.DEFAULT_ACCESS)
+                    if (API.UAS.GetAccessLevel(Plugin, "Change IPS Param") == AccessLevel.FullAccess)
                     {
                         this.deviceParamIps.Enabled = true;
                     }

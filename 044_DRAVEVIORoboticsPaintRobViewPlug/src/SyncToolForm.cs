@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
             , "Administration Tools"
             , "tempStorage24.png"
             , ""
-            , Vendors.Core
+            , Vendors.DRAVEVIO
             , (CreationData)6)
     , PluginStatusIcon("Temporary storage synctool" 
             , "Temporary storage synctool"
@@ -278,7 +278,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
         private bool IsOffline(RobViewTempStorageInfo info)
         {
             // Only Disabled counts as offline; every other state lets a single file be published.
-            if (GetReplica(info.ReplicaId).GetFileServiceState() == FileServiceState.Disabled)
+            if (GetReplica(info.ReplicaId).GetFileServiceState() == FileServiceState.Offline)
             {
                 // offline
                 return true;
@@ -373,7 +373,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
                     try
                     {
                         IReplica replica = e.Machine.GetReplica(file.ReplicaId);
-                        if (replica.GetFileServiceState() == FileServiceState.Enabled)
+                        if (replica.GetFileServiceState() == FileServiceState.Online)
                         {
                             enablePublish = true;
                             break;

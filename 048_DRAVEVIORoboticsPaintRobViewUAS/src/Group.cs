@@ -246,12 +246,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
         public AccessLevel GetAccessLevel(Function func)
         {
             // This group is lock, noboby have acces to anything
-            if (Locked == true) { return AccessLevel.Denied; }
+            if (Locked == true) { return AccessLevel.NoAccess; }
 
             // With no entry for the function, or a null function, access falls through to Denied.
             Access a = mAccessList.FindAccessByFunction(func);
             if (a != null) { return a.AccessLevel; }
-            return AccessLevel.Denied;
+            return AccessLevel.NoAccess;
 
         }
     }

@@ -446,19 +446,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
 			{
 				if(_uasEnabled == false)
 				{
-					return AccessLevel.Administrator;
+					return AccessLevel.FullAccess;
 				}
 
 				User user = this.GetCurrentUser();
 
 				if(user == null)
 				{
-					return AccessLevel.None;
+					return AccessLevel.NoAccess;
 				}
 
 				if (user == _hiddenUser)
 				{
-					return AccessLevel.Administrator;
+					return AccessLevel.FullAccess;
 				}
 
                 return user.GetAccessLevel(func);
@@ -466,7 +466,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
 			catch(Exception exc)
 			{
                 Logger.Internal.LogException(exc);
-                return AccessLevel.None;
+                return AccessLevel.NoAccess;
 			}
 		} // GetAccessLevel(Function func)
 		
@@ -479,7 +479,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
                 if(product == null)
 				{
 					Logger.Internal.LogWarningMessage("UAS", "There is no product named {0}, returns NONE accesslevel", productName);
-                    return AccessLevel.None;
+                    return AccessLevel.NoAccess;
 				}
 
                 Function func = product.FindFunctionByName(functionName);
@@ -487,7 +487,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
                 if(func == null)
 				{
 					Logger.Internal.LogWarningMessage("UAS", "There is no function named {0} in product {1}, returns NONE accesslevel", functionName, productName);
-                    return AccessLevel.None;
+                    return AccessLevel.NoAccess;
 				}
 
 				return this.GetAccessLevel(func);
@@ -495,7 +495,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
 			catch(Exception exc)
 			{
                 Logger.Internal.LogException(exc);
-                return AccessLevel.None;
+                return AccessLevel.NoAccess;
 			}
 		} // GetAccessLevel(string productName, string functionName)
 
@@ -509,7 +509,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
                 if(product == null)
 				{
 					Logger.Internal.LogWarningMessage("UAS", "There is no product named {0}, returns NONE accesslevel", productName);
-                    return AccessLevel.None;
+                    return AccessLevel.NoAccess;
 				}
                 
                 Function func = product.FindFunctionByName(FunctionName);
@@ -517,7 +517,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
                 if(func == null)
 				{
 					Logger.Internal.LogWarningMessage("UAS", "There is no function named {0} in product {1}, returns NONE accesslevel", FunctionName, productName);
-                    return AccessLevel.None;
+                    return AccessLevel.NoAccess;
 				}
 
 				return this.GetAccessLevel(func);
@@ -525,7 +525,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
 			catch(Exception exc)
 			{
                 Logger.Internal.LogException(exc);
-                return AccessLevel.None;
+                return AccessLevel.NoAccess;
 			}
 		} // GetAccessLevel
 

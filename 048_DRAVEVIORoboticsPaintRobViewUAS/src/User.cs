@@ -366,7 +366,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
 			// If the user is Administrator his access level is remote admin
 			//
 			if (this == UASBase.AdminUser)
-				return AccessLevel.RemoteAdmin;
+				return AccessLevel.FullAccess;
 
 			// Get the users individual access rights
 			AccessLevel userAccessLevel = AccessLevel.NoAccess;
@@ -374,7 +374,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
 			if (access != null)
 			{
 				userAccessLevel = access.AccessLevel;
-				if (userAccessLevel >= AccessLevel.RemoteAdmin)
+				if (userAccessLevel >= AccessLevel.FullAccess)
 					return userAccessLevel;
 			}
 
@@ -387,7 +387,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
 				{
 					groupsAccessLevel = groupTemp;
 					//should not get higher than the max achievable and save the trouble
-					if (groupsAccessLevel >= AccessLevel.RemoteAdmin)
+					if (groupsAccessLevel >= AccessLevel.FullAccess)
 						return groupsAccessLevel;
 				}
 			}

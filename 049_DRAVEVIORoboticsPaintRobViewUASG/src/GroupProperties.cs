@@ -535,7 +535,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
         lvi.SubItems.Add( access.Function.Name );
         // Program functions show GRANT instead of a level, and the popup keeps Change Access
         // disabled for them.
-        lvi.SubItems.Add( access.Function.FunctionType == FunctionType.PROGRAM_FUNCTION ? "GRANT" : access.AccessLevel.ToString() );
+        lvi.SubItems.Add( access.Function.FunctionType == FunctionType.GRANT ? "GRANT" : access.AccessLevel.ToString() );
         }
       }
 
@@ -565,7 +565,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
         if ( null != pr )
           {
           Function fn = pr.Functions.FindFunctionByName(lvAccess.SelectedItems[0].SubItems[1].Text);
-          if (null != fn && fn.FunctionType == FunctionType.PROGRAM_FUNCTION)
+          if (null != fn && fn.FunctionType == FunctionType.GRANT)
             menuChangeAccess.Enabled = false;
           else
             menuChangeAccess.Enabled = true;
@@ -698,7 +698,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
         if ( null != pr )
           {
           foreach ( Function fn in pr.Functions )
-            gr.SetAccess( fn, AccessLevel.READWRITE );
+            gr.SetAccess( fn, AccessLevel.FullAccess );
           UpdateGUI();
           return;
           }
@@ -710,7 +710,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
         if ( null != pr )
           {
           Function fn = pr.Functions.FindFunctionByName( tn.Text );
-          gr.SetAccess( fn, AccessLevel.READWRITE );
+          gr.SetAccess( fn, AccessLevel.FullAccess );
           UpdateGUI();
           }
         }
@@ -740,7 +740,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 
 		private void OnSetAccessNONE( object sender, EventArgs e )
 			{
-			SetSelectedAccess( AccessLevel.NONE );
+			SetSelectedAccess( AccessLevel.NoAccess );
 			}
 
 		private void OnSetAccessREADONLY( object sender, EventArgs e )
@@ -750,12 +750,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 
 		private void OnSetAccessREADWRITE( object sender, EventArgs e )
 			{
-      SetSelectedAccess( AccessLevel.READWRITE );
+      SetSelectedAccess( AccessLevel.FullAccess );
       }
 
 		private void OnSetAccessDISABLED( object sender, EventArgs e )
 			{
-      SetSelectedAccess( AccessLevel.READWRITE );
+      SetSelectedAccess( AccessLevel.FullAccess );
       }
 
 		private void trvFunctions_MouseDown( object sender, MouseEventArgs e )

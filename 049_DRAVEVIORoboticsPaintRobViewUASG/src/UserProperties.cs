@@ -895,7 +895,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 				if(prod!=null)
 				{
 					foreach(Function func in prod.Functions)
-						user.SetAccess(func, AccessLevel.READWRITE);
+						user.SetAccess(func, AccessLevel.FullAccess);
 					UpdateGUI();
 					return;
 				}
@@ -906,7 +906,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 				if(prod2!=null)
 				{
 					Function func = prod2.Functions.FindFunctionByName(treeNode.Text);
-					user.SetAccess(func, AccessLevel.READWRITE);
+					user.SetAccess(func, AccessLevel.FullAccess);
 					UpdateGUI();
 				}
 			}
@@ -966,7 +966,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 
 		private void OnSetAccessNONE(object sender, System.EventArgs e)
 		{
-			SetSelectedAccess(AccessLevel.NONE);
+			SetSelectedAccess(AccessLevel.NoAccess);
 		}
 
 		private void OnSetAccessREADONLY(object sender, System.EventArgs e)
@@ -976,12 +976,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 
 		private void OnSetAccessREADWRITE(object sender, System.EventArgs e)
 		{
-			SetSelectedAccess(AccessLevel.READWRITE);
+			SetSelectedAccess(AccessLevel.FullAccess);
 		}
 
 		private void OnSetAccessDISABLED(object sender, System.EventArgs e)
 		{
-			SetSelectedAccess(AccessLevel.READWRITE);
+			SetSelectedAccess(AccessLevel.FullAccess);
 		}
 		#endregion
 

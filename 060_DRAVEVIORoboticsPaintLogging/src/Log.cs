@@ -9,6 +9,7 @@ namespace DRAVEVIO.Robotics.Paint.Logging
 	{
 		public enum Severity
 		{
+            Clear = 0,
             Info = 1, 
             Warning = 2,
             Error = 4,

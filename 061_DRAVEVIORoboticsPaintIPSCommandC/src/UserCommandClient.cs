@@ -479,7 +479,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.CommandClient
 			{
 				String connectedMacID = reply.Substring(reply.LastIndexOf("\n") + 1).Replace(TXT_PROMPT, "");
 				_connectedMacID = Int32.Parse(connectedMacID);
-				Log.Msg(Log.Severity.Notice, Address.ToString(), "Connected to MAC ID = {0}", _connectedMacID);
+				Log.Msg(Log.Severity.Info, Address.ToString(), "Connected to MAC ID = {0}", _connectedMacID);
 			}
 			catch (Exception e)
 			{

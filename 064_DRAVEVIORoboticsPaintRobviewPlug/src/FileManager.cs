@@ -91,7 +91,7 @@ namespace DRAVEVIO.Robotics.Paint.Robview.Plugin.FileManager
     {
       // Only Write access allows changing the root; any lower level leaves both root buttons and
       // the context menu entry disabled.
-      return _setRootAccess == AccessLevel.Write;
+      return _setRootAccess == AccessLevel.FullAccess;
     }
 
     private void machineTree_EnabledChanged(object sender, EnabledChangeEventArgs e)

@@ -318,7 +318,7 @@ private const int IDLEDISCONNECT_TIMEOUT = 5000;
         catch (Exception ex)
         {
             // The exception is logged with the host and rethrown unchanged.
-            Log.Msg(Log.Severity.ErrorLevel, ftpClient.RemoteHost, "GetDir({0}) has thrown an exception", path);
+            Log.Msg(Log.Severity.Error, ftpClient.RemoteHost, "GetDir({0}) has thrown an exception", path);
             Log.Exception(ex);
             throw;
         }
@@ -591,7 +591,7 @@ private const int IDLEDISCONNECT_TIMEOUT = 5000;
                     try
                     {
                         ftpClient.Quit();
-                        Log.Msg(Log.Severity.DiagnosticLevel, ftpClient.RemoteHost, "FTP connection was closed by RobView because RV5 was shutdown.");
+                        Log.Msg(Log.Severity.Debug, ftpClient.RemoteHost, "FTP connection was closed by RobView because RV5 was shutdown.");
                     }
                     catch (Exception) { }
                 }

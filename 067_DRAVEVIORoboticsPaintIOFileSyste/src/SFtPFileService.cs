@@ -936,7 +936,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.FTP
             try
             {
               this._sftpClient.Quit();
-              Log.Msg(Log.Severity.Information, this._sftpClient.RemoteHost, "SFTP connection was closed by RobView because RV5 was shutdown.");
+              Log.Msg(Log.Severity.Info, this._sftpClient.RemoteHost, "SFTP connection was closed by RobView because RV5 was shutdown.");
             }
             // No need for throwing an exception here (nor do we have any place to catch any)
             catch (Exception ex)

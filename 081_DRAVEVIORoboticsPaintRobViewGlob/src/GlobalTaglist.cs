@@ -490,7 +490,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup
 
                 pair.Group = pair.Server.AddServerGroup(groupName);
 
-                if (pair.Server.DataAccessStatus != ServerState.Running)
+                if (pair.Server.DataAccessStatus != ServerState.Connected)
                 {
                     StartErrorReportTimer();
                 }
@@ -608,7 +608,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup
             {
                 if (pair != null && pair.Server != null)
                 {
-                    if (pair.Server.DataAccessStatus != ServerState.Running)
+                    if (pair.Server.DataAccessStatus != ServerState.Connected)
                     {
                         if (InServerExcludeList(((IMachineElement)pair.Server).Name)) { continue; }
                         var index = FindServerIndex(((IMachineElement)pair.Server).Name);
@@ -630,7 +630,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup
                 {
                     var serverName = _mappingTagObjects[index].ServerName + "_" + _mappingTagObjects[index].UpdateGroup;
                     var serverGroupPair = FindServerGroupPair(serverName);
-                    if (serverGroupPair != null && serverGroupPair.Server != null && serverGroupPair.Server.DataAccessStatus == ServerState.Running)
+                    if (serverGroupPair != null && serverGroupPair.Server != null && serverGroupPair.Server.DataAccessStatus == ServerState.Connected)
                     {
                         ReportError(Severity.Warning, GlobalMappingTable.MappingTagInfo, _mappingTagObjects[index].Index,
                             string.Format("Signal {0} is unavailable on Server Name {1}", _mappingTagObjects[index].Signal, _mappingTagObjects[index].ServerName));

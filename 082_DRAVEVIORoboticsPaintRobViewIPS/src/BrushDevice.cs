@@ -103,7 +103,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 IBrushTable table = this.FindBrushTable(e.FileServiceInfo.Name);
                 // Only Removed and Added change the list. Any other change type passes along the
                 // existing table, if there is one, without reloading it.
-                if (e.FileChangeType == FileChangedType.Removed)
+                if (e.FileChangeType == FileChangedType.Deleted)
                 {
                     this.RemoveBrushTable(table as BrushTable);
                 }

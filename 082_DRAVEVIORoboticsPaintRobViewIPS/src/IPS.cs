@@ -291,7 +291,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       Severity severity = msg.Severity;
 
       // Log ICI info to operator log
-      if (logToOperatorLog && severity == Severity.Critical)
+      if (logToOperatorLog && severity == Severity.Error)
       {
         if (msg.Message.StartsWith("invalid multicast sequence number", StringComparison.InvariantCultureIgnoreCase))
         {
@@ -613,7 +613,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       if (_parameterFiles == null)
       {
         WaitForReplica();
-        Log.Msg(Log.Severity.DEBUG, Name, "LoadParameterFiles()");
+        Log.Msg(Log.Severity.Debug, Name, "LoadParameterFiles()");
         _parameterFiles = new List<IParameterFile>();
 
         try
@@ -664,7 +664,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       if (_parameterFiles != null)
       {
         WaitForReplica();
-        Log.Msg(Log.Severity.DEBUG, Name, "LoadParameterFile named {0}", name);
+        Log.Msg(Log.Severity.Debug, Name, "LoadParameterFile named {0}", name);
         IParameterFile parameterFile = FindParameterFile(name);
 
         if (parameterFile != null)

@@ -74,7 +74,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
             catch (Exception e)
             {
                 Logger.Internal.LogException(e);
-                Log.Msg(Log.Severity.NORMAL, "IPS Scanner", "Failed to scan for IPS on node {0}", node.ToString());
+                Log.Msg(Log.Severity.Info, "IPS Scanner", "Failed to scan for IPS on node {0}", node.ToString());
             }
             return data;
         }

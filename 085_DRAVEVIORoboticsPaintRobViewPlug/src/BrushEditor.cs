@@ -121,7 +121,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
         protected override void OnPluginInit()
         {
             // The toolstrip is handed to the host as the plugin menu.
-            API.Plugin.Menu = m_tsBrushOperations;
+            Plugin.Menu = m_tsBrushOperations;
             API.UAS.OnUserLoginChanged += UAS_OnUserLoginChanged;
             this.UpdateUASAccess();
 
@@ -202,9 +202,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
         {
             // Without save access the whole grid and graph area is disabled, not just the Save
             // button.
-            m_SaveAccess = splitContainer1.Enabled = (API.UAS.GetAccessLevel(Plugin, "SaveBrushFile") == AccessLevel.ReadWrite);
-            m_NewAccess = (API.UAS.GetAccessLevel(Plugin, "NewBrushFile") == AccessLevel.ReadWrite);
-            m_DeleteAccess = (API.UAS.GetAccessLevel(Plugin, "DeleteBrushFile") == AccessLevel.ReadWrite);
+            m_SaveAccess = splitContainer1.Enabled = (API.UAS.GetAccessLevel(Plugin, "SaveBrushFile") == AccessLevel.FullAccess);
+            m_NewAccess = (API.UAS.GetAccessLevel(Plugin, "NewBrushFile") == AccessLevel.FullAccess);
+            m_DeleteAccess = (API.UAS.GetAccessLevel(Plugin, "DeleteBrushFile") == AccessLevel.FullAccess);
             SetButtonsEnable();
         }
 
@@ -828,7 +828,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                     this.ReloadChangedBrushTable();
                 }
                 else
-                if (changeType == FileChangedType.Removed)
+                if (changeType == FileChangedType.Deleted)
                 {
                     DeleteBrushTable(brushTable);
                 }
@@ -962,7 +962,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                 {
                     // Cleanup old offline version 
                     m_ActiveMachine.IPS.Replica.TempStorage.DeleteFile(_temporaryStorageFile);
-                    Logger.Internal.LogMessage(Severity.Informational, m_ActiveMachine.Name,
+                    Logger.Internal.LogMessage(Severity.Info, m_ActiveMachine.Name,
                     "BrushTable named: {0} has been saved to the machine and deleted from temporary storage", _temporaryStorageFile.Name);
                     _temporaryStorageFile = null;
                 }
@@ -1703,7 +1703,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                 {
                     if (table.Load(_temporaryStorageFile.GetReadStream()))
                     {
-                        Logger.Internal.LogMessage(Severity.Informational, m_ActiveMachine.Name, "Loaded temporary storage file named: {0}", _temporaryStorageFile.Path);
+                        Logger.Internal.LogMessage(Severity.Info, m_ActiveMachine.Name, "Loaded temporary storage file named: {0}", _temporaryStorageFile.Path);
                     }
                     else
                     {

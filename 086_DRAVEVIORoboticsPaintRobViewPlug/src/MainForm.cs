@@ -127,7 +127,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
         {
             // The new-window button is hidden in integration mode. The Ctrl+Alt+O shortcut checks
             // this visibility too.
-            tsbTextEditorOpenFileLocalNewWindow.Visible = !DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.API.GUI.IntegrationMode;
+            tsbTextEditorOpenFileLocalNewWindow.Visible = !DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.API.Config.IntegrationMode;
         }
 
         void ShowTextEditorPanel()
@@ -369,7 +369,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                 {
                     // Every toolbar action, including local open and save, is disabled unless the
                     // user has ReadWrite access to FileModifications.
-                    toolStrip1.Enabled = (API.UAS.GetAccessLevel(Plugin, "FileModifications") == AccessLevel.ReadWrite);
+                    toolStrip1.Enabled = (API.UAS.GetAccessLevel(Plugin, "FileModifications") == AccessLevel.FullAccess);
                 });
             }
         }
@@ -478,7 +478,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                 if (_temporaryStorageFile != null)
                 {
                     fileExplorerControl.GetSelectedReplica().TempStorage.DeleteFile(_temporaryStorageFile);
-                    Logger.Internal.LogMessage(Severity.Information, m_ActiveMachine.Name, "File named: {0} has been saved to the machine and deleted from temporary storage", _temporaryStorageFile.Name);
+                    Logger.Internal.LogMessage(Severity.Info, m_ActiveMachine.Name, "File named: {0} has been saved to the machine and deleted from temporary storage", _temporaryStorageFile.Name);
                     _temporaryStorageFile = null;
                 }
                this.BeginInvokeCheckDisposed(() =>
@@ -930,7 +930,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                     if (MessageBox.Show(string.Format(msg, m_currentFile, _temporaryStorageFile.Description), caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
                     {
                         LoadFile(_temporaryStorageFile, true);
-                        Logger.Internal.LogMessage(Severity.Information, m_ActiveMachine.Name, "Loaded temporary storage file named: {0}",_temporaryStorageFile.Path);
+                        Logger.Internal.LogMessage(Severity.Info, m_ActiveMachine.Name, "Loaded temporary storage file named: {0}",_temporaryStorageFile.Path);
                     }
                     else
                     {

@@ -50,7 +50,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm
         protected override void UpdatePluginUAS()
         {
             // Only the Change access level enables deleting; any lower level disables the button.
-            this.btnDeleteData.Enabled = API.UAS.GetAccessLevel(Plugin, "DeleteData") == AccessLevel.Change;
+            this.btnDeleteData.Enabled = API.UAS.GetAccessLevel(Plugin, "DeleteData") == AccessLevel.FullAccess;
         }
 
         public override void OnTranslation(string language)

@@ -18,7 +18,7 @@ using System.Windows.Forms;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm
 {
-    [PluginInfo("LCM Logger", null, null, null, Vendors.DRAVEVIO_Robotics_Paint, PluginCreationData.DefaultSingle)]
+    [PluginInfo("LCM Logger", null, null, null, Vendors.DRAVEVIO, CreationData.Default)]
     public class LcmLoggerPlugin : PluginBase
     {
         /// <summary>

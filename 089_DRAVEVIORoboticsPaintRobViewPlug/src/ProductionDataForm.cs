@@ -251,7 +251,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
         private bool ActivationAccess()
         {
             // Only Full access may switch logging, while refresh and export do not check it.
-            return _activationAccess == AccessLevel.Full;
+            return _activationAccess == AccessLevel.FullAccess;
         }
 
         private void DisableToolStripButtons()

@@ -622,17 +622,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
     /// </summary>
     private bool ProcessControlAccess()
     {
-      return this._processsAccess == AccessLevel.Full;
+      return this._processsAccess == AccessLevel.FullAccess;
     }
 
     private bool CavityAccess()
     {
-      return this._cavitiesAccess == AccessLevel.Full;
+      return this._cavitiesAccess == AccessLevel.FullAccess;
     }
 
     private bool JobQueueAccess()
     {
-      return this._jobQueueAccess == AccessLevel.Full;
+      return this._jobQueueAccess == AccessLevel.FullAccess;
     }
 
     /// <summary>

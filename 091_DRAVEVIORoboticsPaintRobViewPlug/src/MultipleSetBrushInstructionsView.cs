@@ -1131,7 +1131,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         {
             if (sender == _brushDevice)
             {
-                if (changeType == PluginAPI.Replicator.FileChangedType.Updated)
+                if (changeType == PluginAPI.Replicator.FileChangedType.Changed)
                 {
                     ReloadBrushTable(brushTable);
                 }

@@ -55,7 +55,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             // controller type, and then to the root. The empty string becomes "/" in FolderHelper.
             if (!this._replica.DirectoryExist(programsFolder))
             {
-                programsFolder = this._replica.ReplicaElement == ReplicatorElement.IRC5 ? "/programs" : "/!program";
+                programsFolder = this._replica.ReplicaElement == ReplicatorElement.Controller ? "/programs" : "/!program";
                 if (!this._replica.DirectoryExist(programsFolder))
                 {
                     programsFolder = string.Empty;
@@ -115,7 +115,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 try
                 {
                     var replicaElement = this._replica.ReplicaElement;
-                    string fileExtension = replicaElement == ReplicatorElement.IRC5 ? ".mod" : ".prg";
+                    string fileExtension = replicaElement == ReplicatorElement.Controller ? ".mod" : ".prg";
                     IList<IFile> files = this._replica.GetFiles(_folderHelper.ActiveFolder, "*.*", true);
                     this.BeginInvokeCheckDisposed(() =>
                     {

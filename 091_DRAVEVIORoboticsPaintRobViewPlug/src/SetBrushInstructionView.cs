@@ -1010,15 +1010,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         {
             if (sender == _brushDevice)
             {
-                if (changeType == FileChangedType.FileChanged)
+                if (changeType == FileChangedType.Changed)
                 {
                     ReloadBrushTable(brushTable);
                 }
-                else if (changeType == FileChangedType.FileRemoved)
+                else if (changeType == FileChangedType.Deleted)
                 {
                     DeleteBrushTable(brushTable);
                 }
-                else if (changeType == FileChangedType.FileAdded)
+                else if (changeType == FileChangedType.Added)
                 {
                     AddBrushTable(brushTable);
                 }

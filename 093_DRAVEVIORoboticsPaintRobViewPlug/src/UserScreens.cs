@@ -30,7 +30,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
 	/// <summary>
 	/// Summary description for UserScreens.
 	/// </summary>
-	[PluginInfo("User Screens", "Production", "resources.userScreens24.png", "resources.factory32.png", Vendors.Default)]
+	[PluginInfo("User Screens", "Production", "resources.userScreens24.png", "resources.factory32.png", Vendors.None)]
     [UASFunction("Category_1", "Defines access to category 1 screens", FunctionType.Category)]
     [UASFunction("Category_2", "Defines access to category 2 screens", FunctionType.Category)]
     [UASFunction("Category_3", "Defines access to category 3 screens", FunctionType.Category)]
@@ -315,7 +315,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
                             if (viewRootControl != null)
                             {
                                 AccessLevel accessLevel = this.GetViewAccess(viewRootControl);
-                                viewRootControl.Enabled = (accessLevel == AccessLevel.Modify);
+                                viewRootControl.Enabled = (accessLevel == AccessLevel.FullAccess);
 
                                 if (!EditMode && accessLevel == AccessLevel.NoAccess)
                                 {
@@ -364,7 +364,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
 			//	Users with edit rights always get modify access
 			if (this.tsbtnMode.Visible)
 			{
-				return AccessLevel.Modify;
+				return AccessLevel.FullAccess;
 			}
 			return GetViewAccess(view.ViewAccessCategory);
         }
@@ -1414,7 +1414,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
 							BasicHostLoader.ReadXMLDocument(root, view, m_lstPropertyAttributesFilter, null);
 
 							AccessLevel accessLevel = this.GetViewAccess(root);
-							root.Enabled = (accessLevel == AccessLevel.Modify);
+							root.Enabled = (accessLevel == AccessLevel.FullAccess);
 
 						}
 						view.Loaded = true;
@@ -1533,7 +1533,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
                         if (viewRootControl != null)
                         {
 							AccessLevel accessLevel = this.GetViewAccess(tp.View.ViewAccessCategory);
-							viewRootControl.Enabled = (accessLevel == AccessLevel.Modify);
+							viewRootControl.Enabled = (accessLevel == AccessLevel.FullAccess);
 							viewRootControl.SetViewVisibleState(this.Visible && m_Activated && (tc.TabPages.IndexOf(tp) == m_nSelectedScreenIndex));
 						}
 					}

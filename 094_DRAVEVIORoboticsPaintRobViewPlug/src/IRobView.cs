@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI
     /// <summary>
     /// The values are single bits, so they can be ORed into a mask of severities.
     /// </summary>
-    public enum Severity { Info = 1, Warning = 2, Error = 4, Debug = 8 }
+    public enum Severity { Info = 1, Warning = 2, Error = 4, Debug = 8, Operator = 16 }
 
     /// <summary>
     /// Main interface to RobView.

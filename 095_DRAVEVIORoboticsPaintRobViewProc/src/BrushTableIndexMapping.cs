@@ -198,7 +198,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             {
                 // Only updates trigger a rebuild; other change types leave the current mapping in
                 // place.
-                if (e.FileChangeType == FileChangedType.FileUpdated)
+                if (e.FileChangeType == FileChangedType.Changed)
                 {
                     CreateMappingList();
                 }

@@ -224,7 +224,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
       try
       {
         // Only content writes trigger a rebuild; other change types are ignored.
-        if (e.FileChangeType == FileChangedType.FileContentWrite)
+        if (e.FileChangeType == FileChangedType.Changed)
         {
           List<Material> list = CreateMaterialList();
           lock (_materials)

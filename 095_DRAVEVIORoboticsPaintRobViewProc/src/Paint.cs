@@ -456,7 +456,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
       // Runs on a pool thread because waiting for the controller can block for a long time.
       ThreadPool.QueueUserWorkItem((WaitCallback) (obj =>
       {
-        Logger.Internal.LogMessage(Severity.Information, machine.Name, "Creating Paint Process...");
+        Logger.Internal.LogMessage(Severity.Info, machine.Name, "Creating Paint Process...");
         machine.WaitForControllerReady();
         // Polls every 500 ms until the controller and its data server exist, or until Dispose
         // clears _isRunning.

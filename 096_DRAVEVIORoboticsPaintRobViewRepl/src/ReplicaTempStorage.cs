@@ -102,15 +102,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
     {
       if (e.CacheAction == CacheAction.Removed)
       {
-        return FileChangedType.Delete;
+        return FileChangedType.Deleted;
       }
       else if (e.CacheAction == CacheAction.Renamed)
       {
-        return FileChangedType.Rename;
+        return FileChangedType.Renamed;
       }
       else if (e.CacheAction == CacheAction.Modified)
       {
-        return FileChangedType.Change;
+        return FileChangedType.Changed;
       }
       else
       {

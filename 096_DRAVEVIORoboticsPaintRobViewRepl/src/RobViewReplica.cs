@@ -287,7 +287,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
 
             if (e.CacheAction == CacheAction.SomethingDeleted)
             {
-                return FileChangedType.Delete;
+                return FileChangedType.Deleted;
             }
 
             return FileChangedType.Unknown;

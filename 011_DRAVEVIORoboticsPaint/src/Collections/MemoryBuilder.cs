@@ -29,7 +29,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
             {
                 if (m_Index + bytes.Length > m_Memory.Length)
                 {
-                    Log.Msg(Log.Severity.Debug2, GetType().ToString() + "::Append(...): Expanding memory due to lack of space");
+                    Log.Msg(Log.Severity.Debug, GetType().ToString() + "::Append(...): Expanding memory due to lack of space");
                     byte[] memoryOld = m_Memory;
                     // Rounds the needed size up to the next whole multiple of the initial size,
                     // e.g. initial 100, 250 bytes needed: (250/100+1)*100 = 300.
@@ -50,7 +50,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
             {
                 if (m_Index + count > m_Memory.Length)
                 {
-                    Log.Msg(Log.Severity.Debug2, GetType().ToString() + "::Append'2(...): Expanding memory due to lack of space" +
+                    Log.Msg(Log.Severity.Debug, GetType().ToString() + "::Append'2(...): Expanding memory due to lack of space" +
                                                  "\r\nm_Index=" + m_Index.ToString() +
                                                  "\r\ncount=" + count.ToString() +
                                                  "\r\nm_Memory.Length=" + m_Memory.Length.ToString());
@@ -62,7 +62,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
                     // initial 100, count 30: 100 + (0+1)*100 = 200.
                     m_Memory = new byte[memoryOld.Length + (count / m_InitialSize + 1) * m_InitialSize];
 
-                    Log.Msg(Log.Severity.Debug2, GetType().ToString() + "::Append'2(...): New size" +
+                    Log.Msg(Log.Severity.Debug, GetType().ToString() + "::Append'2(...): New size" +
                                                  "\r\nm_InitialSize=" + m_InitialSize.ToString() +
                                                  "\r\ncount=" + count.ToString() +
                                                  "\r\nmemoryOld.Length=" + memoryOld.Length.ToString() +

@@ -781,7 +781,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
       }
 
       int time = Environment.TickCount;
-      Robotics.Paint.Logging.Log.Msg(Robotics.Paint.Logging.Log.Severity.Standard, GetType().ToString() +
+      Robotics.Paint.Logging.Log.Msg(Robotics.Paint.Logging.Log.Severity.Info, GetType().ToString() +
         "::ParserResyncDocument(): Start parsing");
 
       Parser parser = new Parser();
@@ -811,7 +811,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
       }
       parser.OnParsedLine -= new Handler<Parser, int>(parser_OnParsedLine);
 
-      Robotics.Paint.Logging.Log.Msg(Robotics.Paint.Logging.Log.Severity.Standard, GetType().ToString() +
+      Robotics.Paint.Logging.Log.Msg(Robotics.Paint.Logging.Log.Severity.Info, GetType().ToString() +
         "::ParserResyncDocument(): End parsing - parsing took " + (Environment.TickCount - time) + " ms");
     }
 

@@ -256,7 +256,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                                         m_ModuleAttributes |= ModuleAttribute.NoView;
                                         break;
                                     default:
-                                        Logging.Log.Msg(Logging.Log.Severity.Serious, this.GetType().ToString() + "::Parse(...): Unknown module attibute '" + strParameter + "'");
+                                        Logging.Log.Msg(Logging.Log.Severity.Error, this.GetType().ToString() + "::Parse(...): Unknown module attibute '" + strParameter + "'");
                                         break;
                                 }
                             }

@@ -151,9 +151,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
         {
             this.BeginInvokeCheckDisposed(() =>
             {
-                // Only an exact match with AccessLevel.Internal enables the controls. Every other
+                // Only an exact match with AccessLevel.FullAccess enables the controls. Every other
                 // level disables them.
-                bool allowed = API.UAS.GetAccessLevel(Plugin, "DatabaseAdmin") == AccessLevel.Internal;
+                bool allowed = API.UAS.GetAccessLevel(Plugin, "DatabaseAdmin") == AccessLevel.FullAccess;
                 
                 // Disable controls
                 foreach (Control ctrl in Controls)

@@ -17,7 +17,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
     [PluginInfo("Internal Log 2", "System Tools",
         "Resources.Bitmap.InternalLog48.png",
         "Resources.Bitmap.control_panel.png",
-        Vendors.None, CreationData.Embedded)]
+        Vendors.None, CreationData.BuiltIn)]
     public partial class InternalLogGridForm : PluginBase
     {
         #region Fields

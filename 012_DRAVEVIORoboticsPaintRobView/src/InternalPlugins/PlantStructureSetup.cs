@@ -134,8 +134,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
         {
             // Both the toolbar and the control follow the same permission, so they are enabled or
             // locked together.
-            this.toolStrip.Enabled = (this.API.UAS.GetAccessLevel(this.Plugin, "MachineModifications") == AccessLevel.Allow);
-            this._plantStructureGUI.OnUASChanged(this.API.UAS.GetAccessLevel(this.Plugin, "MachineModifications") == AccessLevel.Allow);
+            this.toolStrip.Enabled = (this.API.UAS.GetAccessLevel(this.Plugin, "MachineModifications") == AccessLevel.FullAccess);
+            this._plantStructureGUI.OnUASChanged(this.API.UAS.GetAccessLevel(this.Plugin, "MachineModifications") == AccessLevel.FullAccess);
         }
 
         public override void OnTranslation(string language)

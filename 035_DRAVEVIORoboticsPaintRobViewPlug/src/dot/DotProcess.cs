@@ -149,7 +149,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
                 }
                 catch (ThreadAbortException e)
                 {
-                    DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(Severity.Information,
+                    DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(Severity.Info,
                                                           "DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer",
                                                           _updateThread.Name + ": " + e.Message);
                 }

@@ -316,7 +316,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
                 catch (Exception e)
                 {
                     _cacheActionExceptionCount++;
-                    Logging.Log.Msg(Logging.Log.Severity.ERR, _cacheFileService.CacheId, "CacheAction {0} - {1} has threw an exception", action.Actions, action.FileSystemInfo.Name);
+                    Logging.Log.Msg(Logging.Log.Severity.Error, _cacheFileService.CacheId, "CacheAction {0} - {1} has threw an exception", action.Actions, action.FileSystemInfo.Name);
                     Logging.Log.Exception(e);
                 }
             }

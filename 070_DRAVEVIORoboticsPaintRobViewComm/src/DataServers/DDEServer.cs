@@ -113,7 +113,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
                // second group with the same name is still created and added.
                if (string.Compare(group.Name, groupName, true) == 0)
                {
-                  FireAlarm(Severity.Notification, "Duplicated group name : " + groupName);
+                  FireAlarm(Severity.Info, "Duplicated group name : " + groupName);
                   break;
                }
             }
@@ -186,8 +186,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
          {
             // Connected is the only signal; any connected state maps to OK.
             if (!m_ServerConnection.Connected)
-               return ServerState.Inactive;
-            return ServerState.OK;
+               return ServerState.Disconnected;
+            return ServerState.Connected;
          }
       }
 
@@ -224,7 +224,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
          }
 
          // An empty browse reports Duplicate, not an empty Added result.
-         SearchResult retVal = tagList.Count > 0 ? SearchResult.Added : SearchResult.Duplicate;
+         SearchResult retVal = tagList.Count > 0 ? SearchResult.Success : SearchResult.Duplicate;
          if (OnTagSearchComplete != null)
             OnTagSearchComplete(this, tagList.Select(x => new TagMetadata(x, TagType.String)), retVal);
       }

@@ -34,7 +34,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
             DDEClientLocation[] locations = DDEServer.EnumerateServers();
             foreach (DDEClientLocation location in locations)
             {
-               ServerTypes Type = ServerTypes.Data;
+               ServerTypes Type = ServerTypes.DataServer;
                // The service name serves as both alias and data program id, and the server path as
                // the second location part.
                m_lstServers.Add(new ServerLocationData(Type, "DDE", location.ServiceName, node.ToString(), location.ServiceName, location.ServerPath, ""));

@@ -82,7 +82,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
             }
             else
             {
-                msgSeverity = Severity.Information;
+                msgSeverity = Severity.Info;
             }
 
              // Connection state is only rechecked when an alarm arrives, so state change events
@@ -121,7 +121,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
                 {
                     if (String.Compare(group.Name, groupName, true) == 0)
                     {
-                        FireOnAlarmMessage(DateTime.Now, Name, Severity.None, "Duplicated group name : " + groupName);
+                        FireOnAlarmMessage(DateTime.Now, Name, Severity.Info, "Duplicated group name : " + groupName);
                         break;
                     }
                 }
@@ -319,8 +319,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
             {
                 if (m_tagsearch_complete != null)
                 {
-                    SearchResult result = browser.Faulted ? SearchResult.Failed : SearchResult.Successfull;
-                   if(result == SearchResult.Failed ) 
+                    SearchResult result = browser.Faulted ? SearchResult.Failure : SearchResult.Success;
+                   if(result == SearchResult.Failure ) 
                         Internal.LogWarningMessage("OPC Server", "ListingFailed->" + browser.FaultDescription);
                     // Every browsed item is reported as TagType.Object; the list passed is built
                     // from all items the browser holds.

@@ -78,16 +78,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
                 switch (_serverItem.Quality)
                 {
                     case ServerItem.Qualities.Good:
-                        return TagQuality.Ok;
+                        return TagQuality.Good;
 
                     case ServerItem.Qualities.Bad:
-                        return TagQuality.Error;
+                        return TagQuality.Bad;
 
                     case ServerItem.Qualities.Uncertain:
-                        return TagQuality.Warning;
+                        return TagQuality.Uncertain;
 
                     default:
-                        return TagQuality.Notapplicable;
+                        return TagQuality.Invalid;
                 }
             }
         }

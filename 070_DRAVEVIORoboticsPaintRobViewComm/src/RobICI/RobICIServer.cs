@@ -26,7 +26,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.RobICI
         private RobIciConnection _robIciConnection;
         private List<IDataServerGroup> _group = new List<IDataServerGroup>();
 		private List<RobIciServerTag> _tags = new List<RobIciServerTag>();
-		private ServerState _dataAccessStatus = ServerState.InActive;
+		private ServerState _dataAccessStatus = ServerState.Disconnected;
 		
 		public RobIciServer(string protocol, string name, string node, string dataProgId, string alarmProgId)
 		: base(protocol, name, node, dataProgId, alarmProgId)
@@ -52,11 +52,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.RobICI
             // Alarm status reports the same state, so both follow this connection event.
             if(e.Connected)
             {
-                _dataAccessStatus = ServerState.Active;
+                _dataAccessStatus = ServerState.Connected;
             }
             else
             {
-                _dataAccessStatus = ServerState.InActive;
+                _dataAccessStatus = ServerState.Disconnected;
             }
         }
 
@@ -99,21 +99,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.RobICI
 					List<TagMetadata> result = new List<TagMetadata>();
 					foreach (var item in GetSignals())
 					{
-						TagMetadata tagMetadata = new TagMetadata(item.Path, TagType.AUTO);
+						TagMetadata tagMetadata = new TagMetadata(item.Path, TagType.Unknown);
 						result.Add(tagMetadata);
 						// Each tag is reported as soon as it is built, before the search
 						// completes.
 						OnTagFound(this, tagMetadata);
 					}
 
-					OnTagSearchComplete(this, result, SearchResult.NoError);
+					OnTagSearchComplete(this, result, SearchResult.Success);
 
 				}
 				catch (Exception e)
 				{
 					PluginAPI.Logger.Internal.LogException(e);
 					// On failure the completion callback gets a null list, not an empty one.
-					OnTagSearchComplete(this, null, SearchResult.Error);
+					OnTagSearchComplete(this, null, SearchResult.Failure);
 				}
 			});
 		}

@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.RobICI
 			{
 				// The address serves as both name and node, so the server later parses it back as
 				// an IP address.
-				result.Add(new ServerLocationData(ServerTypes.DAServer, "RobIci", ipAddr.ToString(), ipAddr.ToString(), "N/a", "N/a", "N/a"));
+				result.Add(new ServerLocationData(ServerTypes.DataServer, "RobIci", ipAddr.ToString(), ipAddr.ToString(), "N/a", "N/a", "N/a"));
 			}
 			return result;
 		}

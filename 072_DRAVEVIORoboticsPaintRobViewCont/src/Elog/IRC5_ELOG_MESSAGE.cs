@@ -64,9 +64,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Elog
                     case DRAVEVIO.Robotics.Controllers.EventLogDomain.EventLogEntryType.Error:
                         return Severity.Error;
                     case DRAVEVIO.Robotics.Controllers.EventLogDomain.EventLogEntryType.Informational:
-                        return Severity.Information;
+                        return Severity.Info;
                     default:
-                        return Severity.Information;
+                        return Severity.Info;
                 }
             }
         }

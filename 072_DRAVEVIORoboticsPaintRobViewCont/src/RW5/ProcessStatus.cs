@@ -293,7 +293,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// </summary>
         private void m_ipsProcessStatusGroup_OnGroupUpdate(IDataServerGroup group)
         {
-            if (_ipsSignals[BRUSH_TABLE].Quality == TagQuality.Fail)
+            if (_ipsSignals[BRUSH_TABLE].Quality == TagQuality.Bad)
             {
                 count++;
                 if (count > 500)

@@ -157,19 +157,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
                     {
                         case SignalQuality.Good:
                             // TagQualityGood
-                            return TagQuality.good;
+                            return TagQuality.Good;
                         case SignalQuality.Bad:
                             // TagQualityBad
-                            return TagQuality.bad;
+                            return TagQuality.Bad;
                         default:
                             // TagQualityUncertain
-                            return TagQuality.uncertain;
+                            return TagQuality.Uncertain;
                     }
                 }
                 else
                 {
                     // signal is null
-                    return TagQuality.notConnected;
+                    return TagQuality.Disconnected;
                 }
             }
         }
@@ -192,7 +192,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
             {
                 case SignalType.DigitalInput:
                 case SignalType.DigitalOutput:
-                    return TagType.Bool;
+                    return TagType.Boolean;
                 case SignalType.AnalogInput:
                 case SignalType.AnalogOutput:
                     // Analog signals are reported as UInt even though writes go through a float.

@@ -91,15 +91,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
             {
                 case SignalType.AnalogInput:
                 case SignalType.AnalogOutput:
-                    return TagType.NumTag;
+                    return TagType.Double;
                 case SignalType.DigitalInput:
                 case SignalType.DigitalOutput:
-                    return TagType.BoolTag;
+                    return TagType.Boolean;
                 case SignalType.SafetyLevel:
                 case SignalType.TimeAnalogInput:
-                    return TagType.TextTag;                    
+                    return TagType.String;                    
             }
-            return TagType.None;
+            return TagType.Unknown;
                 
         }
     }

@@ -159,7 +159,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
       }
       if (OnTagSearchComplete == null)
         return;
-      OnTagSearchComplete((DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServer) this, (IEnumerable<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagMetadata>) tags, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.SearchResult.Complete);
+      OnTagSearchComplete((DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServer) this, (IEnumerable<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagMetadata>) tags, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.SearchResult.Success);
     }
 
     public override DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServerGroup AddServerGroup(string groupName)
@@ -235,7 +235,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     {
       get
       {
-        return this._IRC5Controller.Connected ? DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.ServerState.Active : DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.ServerState.Inactive;
+        return this._IRC5Controller.Connected ? DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.ServerState.Connected : DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.ServerState.Disconnected;
       }
     }
 

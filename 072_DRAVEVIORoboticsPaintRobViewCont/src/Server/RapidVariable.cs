@@ -57,7 +57,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
 
                 // Dnum counts as numeric too; arrays, strings and records report Unknown.
                 if (_rapidData.Value is Num || _rapidData.Value is Dnum)
-                    return TagType.Numeric;
+                    return TagType.Double;
 
                 return TagType.Unknown;
             }

@@ -112,7 +112,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto
             string toString = to.ToString("yyyyMMdd HH:mm:ss").Replace(".", ":");
             string sourceAndSeverityFilter = CreateSourceAndSeverityFilter(sources, severities, parameters);
             string command = string.Format(eventLogMessagesSql, fromString, toString, sourceAndSeverityFilter);
-            Logger.Internal.LogMessage(PluginAPI.Severity.Debug2, "ParetoDataBroker", "sqlCommand= " + command);
+            Logger.Internal.LogMessage(PluginAPI.Severity.Debug, "ParetoDataBroker", "sqlCommand= " + command);
             return command;
         }
         private string CreateSourceAndSeverityFilter(List<string> sources, List<Severity> severities, List<SqlParameter> parameters)

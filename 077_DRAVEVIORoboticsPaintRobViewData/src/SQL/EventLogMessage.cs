@@ -157,7 +157,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL
             }
             catch(Exception ex)
             {
-                Logger.Internal.LogMessage(PluginAPI.Severity.Minor,
+                Logger.Internal.LogMessage(PluginAPI.Severity.Info,
                     "EventLog", "ParseElogXMLBody() has thrown an exception: {0}",
                     new object[] { ex.Message });
             }

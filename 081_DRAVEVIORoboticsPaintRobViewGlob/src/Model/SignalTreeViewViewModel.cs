@@ -509,7 +509,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.Model
         /// </summary>
         void currentServer_OnSearchComplete(IDataServer server, IEnumerable<TagMetadata> tags, SearchResult result)
         {
-            if (result == SearchResult.Complete || result == SearchResult.TagLimitReached)
+            if (result == SearchResult.Success || result == SearchResult.IncompleteDueResource)
             {
                 // Here groups come before signals, the reverse of the order used in
                 // ServerSignalGroupViewModel.

@@ -244,7 +244,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
                 // itself.
                 if (_tagsConnected)
                 {
-                    _tagsConnected = tag.Quality != TagQuality.TAG_UNKNOWN; // As IPS Tags can "find" the tag later, don't change to false, just because the tag can't be located.
+                    _tagsConnected = tag.Quality != TagQuality.Disconnected; // As IPS Tags can "find" the tag later, don't change to false, just because the tag can't be located.
                 }
                 lock (this._taglist)
                 {
@@ -356,7 +356,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
             get
             {
                 // Alarm status mirrors data access: OK while connected, DEAD otherwise.
-                return _ips.Connected ? ServerState.SERVER_OK : ServerState.SERVER_DEAD;
+                return _ips.Connected ? ServerState.Connected : ServerState.Disconnected;
             }
         }
 
@@ -402,7 +402,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
                 {
                     if (string.Compare(g.Name, groupName, true) == 0)
                     {
-                        Log.Msg(Log.Severity.WARNING, this.Name, "Duplicated group name : {0}", groupName);
+                        Log.Msg(Log.Severity.Warning, this.Name, "Duplicated group name : {0}", groupName);
                         break;
                     }
                 }
@@ -429,7 +429,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
                 tagList = CreateTagList(this, OnTagFound);
                 // Connected is checked again because the connection may have dropped while the
                 // list was being built.
-                result = _ips.Connected ? SearchResult.OK : SearchResult.SEARCH_ERROR;
+                result = _ips.Connected ? SearchResult.Success : SearchResult.Failure;
             }
             else
             {
@@ -529,19 +529,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
         /// </summary>
         private static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagType GetSignalType(string unitType)
         {
-            return TagType.TAG_TYPE_UNKNOWN;
+            return TagType.Unknown;
         }
 
         private static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagType GetSignalType(Type type)
         {
             if (type == typeof(bool))
-                return TagType.TAG_TYPE_BOOL;
+                return TagType.Boolean;
             if (type == typeof(float))
-                return TagType.TAG_TYPE_FLOAT;
+                return TagType.Double;
             if (type == typeof(long))
-                return TagType.TAG_TYPE_INT;
+                return TagType.UInt;
 
-            return TagType.TAG_TYPE_UNKNOWN;
+            return TagType.Unknown;
         }
 
         /// <summary>
@@ -551,10 +551,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
         private List<TagMetadata> CreateTagList(IPSServer server, TagFound OnTagFound)
         {
             var result = new List<TagMetadata>();
-            AddToTagList(server, "RefreshRate", result, TagType.TAG_TYPE_FLOAT, OnTagFound);
-            AddToTagList(server, "Version", result, TagType.TAG_TYPE_STRING, OnTagFound);
-            AddToTagList(server, "Command", result, TagType.TAG_TYPE_STRING, OnTagFound);
-            AddToTagList(server, "CommandResult", result, TagType.TAG_TYPE_STRING, OnTagFound);
+            AddToTagList(server, "RefreshRate", result, TagType.Double, OnTagFound);
+            AddToTagList(server, "Version", result, TagType.String, OnTagFound);
+            AddToTagList(server, "Command", result, TagType.String, OnTagFound);
+            AddToTagList(server, "CommandResult", result, TagType.String, OnTagFound);
 
             var devices = server._ips.Devices.ToArray();
 
@@ -690,15 +690,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
             {
                 if (_signal == null)
                 {
-                    return TagQuality.TAG_UNKNOWN;
+                    return TagQuality.Disconnected;
                 }
                 if (_server._ips.Connected)
                 {
-                    return TagQuality.TAG_OK;
+                    return TagQuality.Good;
                 }
                 else
                 {
-                    return TagQuality.TAG_READ_ERROR;
+                    return TagQuality.Bad;
                 }
             }
         }
@@ -875,14 +875,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
             {
                 if (_timer == null)
                 {
-                    _timer = new System.Threading.Timer(SetupSignal, null, _server.DataAccessStatus != ServerState.SERVER_OK ? 10000 : 500, -1);
+                    _timer = new System.Threading.Timer(SetupSignal, null, _server.DataAccessStatus != ServerState.Connected ? 10000 : 500, -1);
                 }
                 else
                 {
-                    _timer.Change(_server.DataAccessStatus != ServerState.SERVER_OK ? 10000 : 500, -1);
+                    _timer.Change(_server.DataAccessStatus != ServerState.Connected ? 10000 : 500, -1);
                 }
                 _setupSignalTries++;
-                if ((_setupSignalTries % (_server.DataAccessStatus != ServerState.SERVER_OK ? 30 : 120)) == 0)
+                if ((_setupSignalTries % (_server.DataAccessStatus != ServerState.Connected ? 30 : 120)) == 0)
                 {
                     Logger.Internal.LogWarningMessage(_server.Name, "Still trying after {0} attempts to setup signal {1}", _setupSignalTries, Name);
                 }
@@ -933,7 +933,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
         {
             get
             {
-                return TagQuality.TAG_OK;
+                return TagQuality.Good;
             }
         }
 

@@ -198,7 +198,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.GlobalServerGroup
             {
                 // Errors are logged, not rethrown, so one failing subscriber does not break the
                 // shared list's update callback.
-                DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(PluginAPI.Severity.Fatal, "GlobalServerGroup", "Global_OnDataUpdate() - {0}", excep.Message);
+                DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(PluginAPI.Severity.Error, "GlobalServerGroup", "Global_OnDataUpdate() - {0}", excep.Message);
             }
         }
 

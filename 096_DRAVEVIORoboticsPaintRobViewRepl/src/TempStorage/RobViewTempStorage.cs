@@ -260,7 +260,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica.TempStorage
         // Checks if the IPS is online
         private bool ReplicaIpsConnected(RobViewReplica robviewReplica)
         {
-			return robviewReplica.ReplicaElement == ReplicatorElement.Ips && robviewReplica.Machine.IPS != null && robviewReplica.Machine.IPS.Connected;
+			return robviewReplica.ReplicaElement == ReplicatorElement.IPS && robviewReplica.Machine.IPS != null && robviewReplica.Machine.IPS.Connected;
         }
 
         // Discard any work made and use the stored cache version.

@@ -25,7 +25,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
       private delegate void InvokeMethodDelegate();
       private delegate void AddOperatorLogEntryDelegate(string message, Severity severity, bool forceShow);
 
-      private Severity _currentDisplayedSeverity = Severity.Information;
+      private Severity _currentDisplayedSeverity = Severity.Info;
       private Timer _operatorLogEntryDurationTimer = null;
 
       private int _shortDuration = 30000;
@@ -200,7 +200,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
          BitmapImage image = null;
          switch (severity)
          {
-            case Severity.Information:
+            case Severity.Info:
                image = MainForm.theApp.InfoImage;
                _duration = _shortDuration;
                break;
@@ -236,7 +236,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
          if (severity == Severity.Warning && _currentDisplayedSeverity != Severity.Error)
             return true;
 
-         if (severity == Severity.Information && _currentDisplayedSeverity == Severity.Information)
+         if (severity == Severity.Info && _currentDisplayedSeverity == Severity.Info)
             return true;
 
          return false;
@@ -345,7 +345,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
          operatorLogImage.Source = null;
          operatorLogMessage.Text = "";
          // Resetting to Information lets the next entry of any severity be displayed.
-         _currentDisplayedSeverity = Severity.Information;
+         _currentDisplayedSeverity = Severity.Info;
       }
       #endregion
 

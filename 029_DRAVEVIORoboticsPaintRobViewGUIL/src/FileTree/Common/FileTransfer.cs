@@ -216,7 +216,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree.Common
         {
             // Only the Connected state counts as online; any other state takes the temporary
             // storage route.
-            return (replica.GetFileServiceState() == FileServiceState.Connected);
+            return (replica.GetFileServiceState() == FileServiceState.Online);
         }
 
         private static bool ContinueWithTempStorage(MachineFileItem target)

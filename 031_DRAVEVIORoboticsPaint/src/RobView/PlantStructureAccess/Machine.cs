@@ -915,9 +915,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
 		void Machine_OnServerStateChange(object content, ServerState state) {
 			ClearImage();
             if(this.ConnectionChanged != null) {
-                // Only ServerState.Up counts as connected; every other state is reported as
+                // Only ServerState.Connected counts as connected; every other state is reported as
                 // disconnected.
-                this.ConnectionChanged(this, content, (state ==  ServerState.Up));
+                this.ConnectionChanged(this, content, (state ==  ServerState.Connected));
             }
 		}
 		

@@ -35,7 +35,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
         public PlantStructure(string rootPath)
             : base(GetPlantStructureInfo(rootPath), null)
             {
-            Logger.Internal.LogMessage(Severity.Information, "PlantStructure", "PlantStructure created with path: {0}", rootPath);
+            Logger.Internal.LogMessage(Severity.Info, "PlantStructure", "PlantStructure created with path: {0}", rootPath);
             // The static Contains methods read this field, so a PlantStructure must be constructed
             // before they are called; the most recently constructed instance is the one they
             // search.
@@ -122,28 +122,28 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
                 }
             foreach (CompanyInfo tChildInfo in parentInfo.Companies)
                 {
-                Logger.Internal.LogMessage(Severity.Information, "PlantStructure", "Found comanyInfo: {0}", tChildInfo.Name);
+                Logger.Internal.LogMessage(Severity.Info, "PlantStructure", "Found comanyInfo: {0}", tChildInfo.Name);
                 BuildPlantStructure(tChildInfo, parent);
                 }
             foreach (PlantInfo tChildInfo in parentInfo.Plants)
                 {
-                Logger.Internal.LogMessage(Severity.Information, "PlantStructure", "Found PlantInfo: {0}", tChildInfo.Name);
+                Logger.Internal.LogMessage(Severity.Info, "PlantStructure", "Found PlantInfo: {0}", tChildInfo.Name);
                 BuildPlantStructure(tChildInfo, parent);
                 }
             foreach (LineInfo tChildInfo in parentInfo.Lines)
                 {
-                Logger.Internal.LogMessage(Severity.Information, "PlantStructure", "Found LineInfo: {0}", tChildInfo.Name);
+                Logger.Internal.LogMessage(Severity.Info, "PlantStructure", "Found LineInfo: {0}", tChildInfo.Name);
                 BuildPlantStructure(tChildInfo, parent);
                 }
             foreach (MachineInfo tChildInfo in parentInfo.Machines)
                 {
-                Logger.Internal.LogMessage(Severity.Information, "PlantStructure", "Found MachineInfo: {0}", tChildInfo.Name);
+                Logger.Internal.LogMessage(Severity.Info, "PlantStructure", "Found MachineInfo: {0}", tChildInfo.Name);
                 IMachine mach = CreateMachine(tChildInfo, (IElement)parent);
                 BuildPlantStructure(tChildInfo, mach);
                 }
             foreach (CellInfo tChildInfo in parentInfo.Cells)
                 {
-                Logger.Internal.LogMessage(Severity.Information, "PlantStructure", "Found CellInfo: {0}", tChildInfo.Name);
+                Logger.Internal.LogMessage(Severity.Info, "PlantStructure", "Found CellInfo: {0}", tChildInfo.Name);
                 ICell cell = CreateCell(tChildInfo, (IElement)parent);
                 BuildPlantStructure(tChildInfo, cell);
                 }
@@ -160,7 +160,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
             // handler still stops the handlers after it in the invocation list.
             try
             {
-                Logger.Internal.LogMessage(Severity.Debug1, "PlantStructure", "PlantStructure element created: {0}", element.Name);
+                Logger.Internal.LogMessage(Severity.Debug, "PlantStructure", "PlantStructure element created: {0}", element.Name);
                 if (ElementCreated != null)
                     ElementCreated(element);
             }

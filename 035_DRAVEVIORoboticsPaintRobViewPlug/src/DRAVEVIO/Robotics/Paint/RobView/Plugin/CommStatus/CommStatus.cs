@@ -404,7 +404,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus
 
                 // Only data servers can report problems. File servers are listed, but their state
                 // is shown as "N/A" and never counted.
-                if (dataServer.DataAccessStatus != ServerState.Good)
+                if (dataServer.DataAccessStatus != ServerState.Connected)
                 {
                   AddValueToKey(currentMachinesWithConnectionProblems, machine, server.Name);
                 }
@@ -421,7 +421,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus
                   machine.Controller.DataServer.GetNumberOfGroups(false), machine.Controller.DataServer.GetNumberOfTags(false),
                   machine.Controller.DataServer.DataAccessStatus.ToString(), machine.Controller.DataServer.IPAddress, machine.Name);
 
-                if (machine.Controller.DataServer.DataAccessStatus != ServerState.Good)
+                if (machine.Controller.DataServer.DataAccessStatus != ServerState.Connected)
                 {
                   AddValueToKey(currentMachinesWithConnectionProblems, machine, machine.Controller.DataServer.Name);
                 }
@@ -451,7 +451,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus
                   machine.IPS.DataServer.GetNumberOfGroups(true), machine.IPS.DataServer.GetNumberOfTags(true), machine.IPS.DataServer.GetNumberOfGroups(false),
                   machine.IPS.DataServer.GetNumberOfTags(false), machine.IPS.DataServer.DataAccessStatus.ToString(), machine.IPS.DataServer.IPAddress, machine.Name);
 
-                if (machine.IPS.DataServer.DataAccessStatus != ServerState.Good)
+                if (machine.IPS.DataServer.DataAccessStatus != ServerState.Connected)
                 {
                   // For the IPS, both checks use the IPS name, so they also add at most one entry.
                   AddValueToKey(currentMachinesWithConnectionProblems, machine, machine.IPS.Name);

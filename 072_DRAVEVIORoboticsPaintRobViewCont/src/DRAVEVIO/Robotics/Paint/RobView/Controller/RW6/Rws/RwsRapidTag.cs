@@ -91,7 +91,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
             get
             {
                 // Quality is Good only once the persistent has been resolved.
-                return (_persistent == null) ? TagQuality.Missing : TagQuality.Good;
+                return (_persistent == null) ? TagQuality.Disconnected : TagQuality.Good;
             }
         }
 
@@ -107,7 +107,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
         {
             if (signal.Type != null && signal.Type.StartsWith("D"))
             {
-                return TagType.Bool;
+                return TagType.Boolean;
             }
             else return TagType.Double;
         }

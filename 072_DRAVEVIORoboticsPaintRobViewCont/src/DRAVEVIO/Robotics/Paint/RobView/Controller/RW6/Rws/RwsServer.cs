@@ -34,11 +34,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
         {
             if (e.ConnectionState == RobApi2ConnectionState.Connected)
             {
-                FireOnServerStateChanged(ServerState.Success);
+                FireOnServerStateChanged(ServerState.Connected);
             }
             else
             {
-                FireOnServerStateChanged(ServerState.Failure);
+                FireOnServerStateChanged(ServerState.Disconnected);
             }
         }
 
@@ -184,7 +184,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
         /// </summary>
         public override ServerState DataAccessStatus
         {
-            get { return ServerState.Success; }
+            get { return ServerState.Connected; }
         }
 
         public override ServerState AlarmStatus
