@@ -4,3 +4,4 @@ using System.Runtime.CompilerServices;
 // reads RobView.Internals.
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView")]
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.GUILibrary")]
+[assembly: InternalsVisibleTo("PluginApi.Tests")]
