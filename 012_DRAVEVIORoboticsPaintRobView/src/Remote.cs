@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Remote.Remote;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Remote.Remote;
 using System;
 using System.Collections;
 using System.Runtime.Serialization.Formatters;

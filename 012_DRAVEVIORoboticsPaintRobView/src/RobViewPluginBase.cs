@@ -13,7 +13,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Custom;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.Security;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.Security.Memberships;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;

@@ -7,7 +7,7 @@ using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.Types;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using System.ComponentModel;
 

@@ -9,7 +9,7 @@ using DRAVEVIO.Robotics.Paint.RobView.GUILibrary;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess;

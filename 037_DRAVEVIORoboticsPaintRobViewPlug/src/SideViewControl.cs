@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using DRAVEVIO.Robotics.Paint.RobView.GUILibrary;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon

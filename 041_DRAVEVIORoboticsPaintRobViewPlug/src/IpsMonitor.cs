@@ -6,7 +6,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsMonitor
     using System.Text;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.NavigationTabs;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+    using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
     using System.Threading;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;

@@ -4,7 +4,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using System.Threading;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool {

@@ -8,7 +8,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
 {
     using DRAVEVIO.Robotics.Paint.RobView.GUILibrary;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+    using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
     using DRAVEVIO.Robotics.Paint.RobView.Replica;
     using DRAVEVIO.Robotics.Paint.RobView.Replica.TempStorage;
     using System.Drawing;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Data;
 using System.IO;
 using System.Windows.Forms;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator.VersionControl;
 using System.Threading;

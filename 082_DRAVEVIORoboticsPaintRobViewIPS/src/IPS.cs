@@ -16,7 +16,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
   using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
   using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
   using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
-  using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+  using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
   using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
   using ici;
   using ici.Debug;

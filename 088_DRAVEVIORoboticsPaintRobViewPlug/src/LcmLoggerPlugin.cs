@@ -6,7 +6,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,6 @@
 using System;
 using System.Data.Entity;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
 {

@@ -7,7 +7,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using System;
 using System.ComponentModel;
 using System.Collections;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor;
 using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor.Properties;

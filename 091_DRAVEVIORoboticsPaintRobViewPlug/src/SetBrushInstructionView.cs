@@ -18,7 +18,7 @@ using Dravevio.Robotics.Parsers;
 using Dravevio.Robotics.Parsers.Rapid;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 {

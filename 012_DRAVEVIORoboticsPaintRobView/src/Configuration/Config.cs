@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.Log;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Config;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
 using DRAVEVIO.Robotics.Paint.RobView.Properties;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git;

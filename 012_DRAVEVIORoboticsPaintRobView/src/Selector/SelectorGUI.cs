@@ -1,6 +1,6 @@
 using System;
 using DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Selector
 {

@@ -1,7 +1,7 @@
 using Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,7 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm
 
     using Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+    using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 
     #endregion

@@ -1,6 +1,6 @@
 using DRAVEVIO.Robotics.Paint.DDEClientLib;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using System.Collections.Generic;
 using System.Net;

@@ -1,4 +1,4 @@
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using System;
 using System.Linq;
 using System.Text;

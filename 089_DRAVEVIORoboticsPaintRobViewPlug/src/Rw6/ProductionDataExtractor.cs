@@ -7,7 +7,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using System.IO;
 using System.Data;
 

@@ -1,5 +1,5 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using System;
 using System.Collections.Generic;
 

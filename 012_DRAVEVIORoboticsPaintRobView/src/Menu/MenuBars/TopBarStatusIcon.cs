@@ -12,7 +12,7 @@ using System.Windows.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using API = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.API;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars

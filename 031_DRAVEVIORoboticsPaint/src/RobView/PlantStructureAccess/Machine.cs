@@ -4,7 +4,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
     using DRAVEVIO.Robotics.Paint.RobView.IPS;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
+    using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;

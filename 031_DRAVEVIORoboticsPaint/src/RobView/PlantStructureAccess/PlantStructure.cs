@@ -10,7 +10,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+    using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
     using DRAVEVIO.Robotics.Paint.IO.FileSystem;
     using DRAVEVIO.Robotics.Paint.PlantStructure;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProtoTypes.SignalLogger
