@@ -9,7 +9,6 @@ using DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Internals;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Common;
 using System.Threading.Tasks;
 using Image = System.Drawing.Image;
 

@@ -20,7 +20,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.WebServices;
 using DRAVEVIO.Robotics.Paint.RobView.Selector;
 using DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;

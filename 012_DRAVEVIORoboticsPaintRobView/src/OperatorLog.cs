@@ -7,9 +7,7 @@ using System.Threading;
 
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Impl;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Extensions.Drawing;
 using DRAVEVIO.Robotics.Paint.RobView.InternalPlugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
 using DRAVEVIO.Robotics.Paint.GUILibrary.TopBarStatusIcons;

@@ -7,15 +7,12 @@ using System.IO.Packaging;
 using System.Threading;
 using System.Windows.Forms;
 
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Exceptions;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Custom;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
 using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.Security;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.Security.Memberships;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 
 using DRAVEVIO.Robotics.Paint.RobView.Configuration;

@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Commands;
 using System.Drawing;
 
 namespace DRAVEVIO.Robotics.Paint.RobView

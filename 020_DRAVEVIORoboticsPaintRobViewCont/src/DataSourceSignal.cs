@@ -4,16 +4,7 @@ using System.Drawing.Design;
 
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Drawing;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Enumeration;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Locale;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Security;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Strings;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Strings.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trend;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UI;
 using DRAVEVIO.Robotics.Paint.RobView.Settings;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Components;
 using System.Collections;
 using System.Xml.Serialization;
 using System.Collections.Generic;

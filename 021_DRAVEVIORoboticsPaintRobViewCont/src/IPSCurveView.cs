@@ -11,11 +11,9 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Designer;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Designer.TypeConverters;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Designer.TypeEditors;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.FileAccess;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Recipes;
 
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.IPSCurveView

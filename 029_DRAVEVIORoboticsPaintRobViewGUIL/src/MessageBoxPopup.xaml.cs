@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Interop;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.MessageBox.MessageBoxService;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
 {

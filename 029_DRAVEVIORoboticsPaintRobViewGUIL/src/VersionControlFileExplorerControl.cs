@@ -10,7 +10,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.Internals;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 // ReSharper disable InconsistentlySynchronizedField

@@ -1,6 +1,5 @@
 using System;
 using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.ControlModules;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;

@@ -5,7 +5,6 @@ using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.ControlModules;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;

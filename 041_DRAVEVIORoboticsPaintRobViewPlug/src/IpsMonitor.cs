@@ -4,7 +4,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsMonitor
     using System.Collections.Generic;
     using System.Linq;
     using System.Text;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.NavigationTabs;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
     using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Custom;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Support;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.VersionControlEditor
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.DrawableComponents;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Configuration;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;

@@ -1,12 +1,9 @@
 using Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.EventArguments;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.PropertyGridSettings;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Signals;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 using System;
 using System.IO;

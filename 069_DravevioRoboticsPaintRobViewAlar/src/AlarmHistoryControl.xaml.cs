@@ -1,7 +1,5 @@
 using Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Events;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.EventArguments;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 using System;

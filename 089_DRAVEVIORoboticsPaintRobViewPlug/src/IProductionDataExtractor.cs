@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.DataModel;
 using System;
 using System.Collections.Generic;
 

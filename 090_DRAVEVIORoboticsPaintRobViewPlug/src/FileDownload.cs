@@ -15,7 +15,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using System.IO;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Security.Permissions;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
 {

@@ -2,7 +2,7 @@ using DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid.GUI;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid.Properties;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Extensions;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Extensions;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;

@@ -1,6 +1,5 @@
 using System.Windows;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Settings;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor

@@ -5,7 +5,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.IO.File;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Utility.IO;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Rapid;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Utility.IO;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Utility;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
 {

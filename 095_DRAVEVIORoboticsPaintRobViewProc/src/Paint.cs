@@ -13,7 +13,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Mappings;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.State;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue;
 using DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS;
 

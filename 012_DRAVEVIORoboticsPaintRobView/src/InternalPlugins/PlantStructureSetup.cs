@@ -8,7 +8,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.Properties;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Abstracts ;
 using System;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins

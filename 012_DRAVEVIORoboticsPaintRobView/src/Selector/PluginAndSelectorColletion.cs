@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Selection;
 using System.Collections.Generic;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Selector

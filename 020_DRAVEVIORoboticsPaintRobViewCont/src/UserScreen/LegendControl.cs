@@ -1,9 +1,6 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Devices.XMLDataTypes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Drawing;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Strings.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using System;
@@ -14,7 +11,6 @@ using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.Controls.Trend;
 using DRAVEVIO.Robotics.Paint.Controls.Trend.Dialog;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.TrendSetup;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Menus;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen
 {

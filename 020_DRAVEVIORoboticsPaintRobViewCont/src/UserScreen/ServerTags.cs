@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Designer;
 using System;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.World;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen
 {

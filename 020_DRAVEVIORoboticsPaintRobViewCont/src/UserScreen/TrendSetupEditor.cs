@@ -3,13 +3,9 @@ using System.Drawing.Design;
 using System.Windows.Forms.Design;
 using System.ComponentModel;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Locale;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using DRAVEVIO.Robotics.Paint.RobView.Settings.Trend;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Components;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.StringServer;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen

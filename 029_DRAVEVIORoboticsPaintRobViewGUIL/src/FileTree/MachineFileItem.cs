@@ -8,7 +8,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree
     using DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree.Common;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Events;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;

@@ -1,6 +1,5 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobotStudio;
 using Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.OPC.Client;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.SecurityLogging;
 using System.Net;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers

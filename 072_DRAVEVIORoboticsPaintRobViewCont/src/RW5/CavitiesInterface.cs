@@ -3,7 +3,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controller;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
 {

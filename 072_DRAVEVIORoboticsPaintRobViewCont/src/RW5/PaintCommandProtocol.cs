@@ -4,7 +4,6 @@ using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Parameters;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Remote;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 

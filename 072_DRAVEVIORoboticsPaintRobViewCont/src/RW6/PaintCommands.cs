@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Jobs;
 using DRAVEVIO.Robotics.RobApi2;
 using DRAVEVIO.Robotics.RobApi2.Paint;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;

@@ -1,7 +1,6 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Utilities.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -13,7 +13,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 using OxyPlot.Annotations;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Subscriptions;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Ims

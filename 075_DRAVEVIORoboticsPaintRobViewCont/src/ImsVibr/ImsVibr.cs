@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Timers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Security;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses;
 using System.ComponentModel.Design;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Designer;

@@ -12,7 +12,6 @@ using System.Drawing.Design;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using System.Windows.Forms.Integration;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Net.Events;
 using System.Reflection;
 using Brush = System.Windows.Media.Brush;
 using Brushes = System.Windows.Media.Brushes;

@@ -2,10 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Net.Events;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.Tags.Export.Basic;
 
 #pragma warning disable CS1591
 

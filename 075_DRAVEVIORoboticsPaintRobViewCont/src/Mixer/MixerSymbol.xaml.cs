@@ -7,7 +7,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Security;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Mixer

@@ -2,7 +2,6 @@ using System;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util.Behaviors;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor
 {

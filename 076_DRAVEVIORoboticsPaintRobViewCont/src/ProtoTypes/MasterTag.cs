@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IO;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;

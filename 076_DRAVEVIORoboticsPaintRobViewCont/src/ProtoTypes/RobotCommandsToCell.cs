@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Activity;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;

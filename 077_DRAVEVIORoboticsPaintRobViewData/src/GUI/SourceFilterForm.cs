@@ -7,7 +7,6 @@ using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.Common;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UI;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.GUI
 {

@@ -6,8 +6,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.IO.File;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Utility.IO;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Utility;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Mappings
 {

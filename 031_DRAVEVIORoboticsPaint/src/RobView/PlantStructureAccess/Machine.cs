@@ -11,7 +11,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.API;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
     using DRAVEVIO.Robotics.Paint.RobView.Process.Paint;
     using DRAVEVIO.Robotics.Paint.RobView.Replica;
