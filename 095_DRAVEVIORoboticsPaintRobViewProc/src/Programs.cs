@@ -218,6 +218,22 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             return program;
         }
 
+        /// <summary>
+        /// Get the lowest unused program number.
+        /// </summary>
+        public int GetNextIndex()
+        {
+            lock (_programs)
+            {
+                int index = 1;
+                while (_programs.Exists(p => p.Index == index))
+                {
+                    index++;
+                }
+                return index;
+            }
+        }
+
         public IProgram AddDefault()
         {
             Program program = new Program(GetNextIndex(), _progMapping);
