@@ -477,7 +477,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         {
             Uri iconUri = new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView;component/Resources/save16.png", UriKind.Absolute);
             BitmapImage image = new BitmapImage(iconUri);
-            _saveIcon = theRobView.GUI.AddTopBarStatusIcon("Save icon", "Save status", image, IconType.INF);
+            _saveIcon = theRobView.GUI.AddTopBarStatusIcon("Save icon", "Save status", image, IconType.Info);
         }
 
         private void CreateUASIcon()
@@ -502,9 +502,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
             _uasStatusIcon = theRobView.GUI.AddTopBarStatusIcon("UAS icon", "UAS status", image, IconType.HIDE);
             _uasStatusIcon.SetOnClickAction(clickAction);
-            _uasStatusIcon.AddOptionalImage(imageOkFull, IconType.INF);
-            _uasStatusIcon.AddOptionalImage(imageWarning, IconType.WARNING);
-            _uasStatusIcon.AddOptionalImage(imageError, IconType.ERROR);
+            _uasStatusIcon.AddOptionalImage(imageOkFull, IconType.Info);
+            _uasStatusIcon.AddOptionalImage(imageWarning, IconType.Warning);
+            _uasStatusIcon.AddOptionalImage(imageError, IconType.Error);
         }
 
         private void OnResize(object sender, EventArgs e)
@@ -1027,19 +1027,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                             // matches the active plugin, or no plugin is active, the info image is
                             // shown.
                             if (mixedAccess)
-                                _uasStatusIcon.Activate(IconType.WARNING, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                                _uasStatusIcon.Activate(IconType.Warning, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
                             else if (highestAccessLevel == AccessLevel.READONLY)
-                                _uasStatusIcon.Activate(IconType.ERROR, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                                _uasStatusIcon.Activate(IconType.Error, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
                             else if (highestAccessLevel == AccessLevel.FullAccess)
-                                _uasStatusIcon.Activate(IconType.INF, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                                _uasStatusIcon.Activate(IconType.Info, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
                             else
-                                _uasStatusIcon.Activate(IconType.ERROR, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                                _uasStatusIcon.Activate(IconType.Error, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
                         }
                         else
-                            _uasStatusIcon.Activate(IconType.INF, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                            _uasStatusIcon.Activate(IconType.Info, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
                     }
                     else
-                        _uasStatusIcon.Activate(IconType.INF, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                        _uasStatusIcon.Activate(IconType.Info, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
                 }
                 catch (Exception ex)
                 {
@@ -1413,7 +1413,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             {
                 UpdateMachineSelectorImage(null);
                 UpdateMachineName(Translation.GetString("PlantStructure.NoMachine"), "");
-                menuBar.SetMachineSelectorState(MachineState.Unknown);
+                menuBar.SetMachineSelectorState(MachineState.Gray);
             }
         }
 

@@ -148,17 +148,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         private void RobViewReplicaFactory_AfterRename(object sender, ReplicaUpdateRenameEventArgs e)
         {
-            Change.LogFileChange(new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeArgs(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeType.Renamed, e.StreamSize, e.Path, e.OldPath, e.CacheId));
+            Change.LogFileChange(new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeArgs(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeType.Rename, e.StreamSize, e.Path, e.OldPath, e.CacheId));
         }
 
         private void RobViewReplicaFactory_AfterDelete(object sender, ReplicaUpdateEventArgs e)
         {
-            Change.LogFileChange(new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeArgs(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeType.Removed, e.StreamSize, e.Path, e.Path, e.CacheId));
+            Change.LogFileChange(new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeArgs(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeType.Delete, e.StreamSize, e.Path, e.Path, e.CacheId));
         }
 
         private void RobViewReplicaFactory_AfterPut(object sender, ReplicaUpdateEventArgs e)
         {
-            Change.LogFileChange(new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeArgs(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeType.Updated, e.StreamSize, e.Path, e.Path, e.CacheId));
+            Change.LogFileChange(new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeArgs(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.ChangeLog.FileChangeType.Change, e.StreamSize, e.Path, e.Path, e.CacheId));
         }
         #endregion
         #region IRobView Members

@@ -307,7 +307,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
             get { return m_dtTimeStamp; }
         }
 
-        private PluginAPI.Discovery.MessageType m_Type = PluginAPI.Discovery.MessageType.unknown;
+        private PluginAPI.Discovery.MessageType m_Type = PluginAPI.Discovery.MessageType.Unknown;
         private string m_strSenderIPAddress = "";
         private string m_strSenderUser = "";
         private string m_strSenderVersion = "";
@@ -375,7 +375,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
         {
             Message retVal = null;
 
-            PluginAPI.Discovery.MessageType messageType = PluginAPI.Discovery.MessageType.unknown;
+            PluginAPI.Discovery.MessageType messageType = PluginAPI.Discovery.MessageType.Unknown;
             string strSenderUser = "";
             string strSenderVersion = "";
             int nSenderInPort = -1;
@@ -406,9 +406,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
             {
                 messageType = PluginAPI.Discovery.MessageType.WhoIsThere;
             }
-            else if (helpStr == PluginAPI.Discovery.MessageType.unknown.ToString())
+            else if (helpStr == PluginAPI.Discovery.MessageType.Unknown.ToString())
             {
-                messageType = PluginAPI.Discovery.MessageType.unknown;
+                messageType = PluginAPI.Discovery.MessageType.Unknown;
             }
 
             strSenderUser = lstresult[1];

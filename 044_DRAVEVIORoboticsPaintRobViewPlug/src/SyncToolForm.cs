@@ -148,7 +148,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
         {
             if (this.Plugin.TopBarStatusIcon != null)
             {
-                this.Plugin.TopBarStatusIcon.Activate(IconType.Notice, TimeActive.Medium, Flashing.Medium, false);
+                this.Plugin.TopBarStatusIcon.Activate(IconType.Info, TimeActive.Medium, Flashing.Medium, false);
                 this.Plugin.TopBarStatusIcon.SetToolTip(Translation.GetString("FilesReadyToPublish", "Files in temporary storage can now be published."));
             }
             

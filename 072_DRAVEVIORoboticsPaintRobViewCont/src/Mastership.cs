@@ -96,7 +96,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
                 if( m_Mastership != null && m_Mastership.IsMaster )
                 {
                     Logger.Internal.LogDebugMessage( m_Controller.Name, "RAPID Mastership was granted" );
-                    return MasterResult.Approved;
+                    return MasterResult.Granted;
                 } 
             }
             catch ( Exception e ) 

@@ -161,7 +161,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU
             this.bottomRow.Height = new System.Windows.GridLength(this.label.ActualHeight);
             break;
 
-          case PAPControlBase.LabelLocation.NoLabel:
+          case PAPControlBase.LabelLocation.None:
             this.label.Visibility = System.Windows.Visibility.Collapsed;
             break;
         }

@@ -94,13 +94,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
             this.InitializeComponent();
 
             // Populate the DisplayOptions-list with the different control options
-            this._displayOptions.Add(Display.compact, this.ACUcontrolCompact);
+            this._displayOptions.Add(Display.Compact, this.ACUcontrolCompact);
             // Both views must be registered before DisplayMode is assigned below, because the
             // DisplayMode setter calls ChangeDisplay with the mode just set.
-            this._displayOptions.Add(Display.full, this.ACUcontrolFull);
+            this._displayOptions.Add(Display.Full, this.ACUcontrolFull);
 
             // Set display mode to full
-            this.DisplayMode = Display.full;
+            this.DisplayMode = Display.Full;
         }
 
         protected override void SetDefaultFontSize(float size) {
@@ -189,7 +189,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
             // Channels are created only for the display mode that is active at this call. The call
             // order matters: the compact view gives the first call canvas1, the second canvas2 and
             // the third canvas3.
-            if (this._displayMode == Display.full) {
+            if (this._displayMode == Display.Full) {
                 this.ACUcontrolFull.CreateChannel(
                     this._machine, // machine
                     "ACU Test Signals CH1 (IPS)@",
@@ -212,7 +212,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
                     ACU_PS3_MINVAL_TAGNAME,
                     ACU_PS3_MAXVAL_TAGNAME);
             }
-            else if (this._displayMode == Display.compact) {
+            else if (this._displayMode == Display.Compact) {
                 this.ACUcontrolCompact.CreateChannel(
                     this._machine, // machine
                     "ACU Compact Test Signals CH1 (IPS)@",

@@ -78,10 +78,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
         /// </summary>
         private void label_SizeChanged(object sender, SizeChangedEventArgs e) {
             switch (this._labelLocation) {
-                case PAPControlBase.LabelLocation.top:
+                case PAPControlBase.LabelLocation.Top:
                     this.topRow.Height = new GridLength(this.label.ActualHeight);
                     break;
-                case PAPControlBase.LabelLocation.bottom:
+                case PAPControlBase.LabelLocation.Bottom:
                     this.bottomRow.Height = new GridLength(this.label.ActualHeight);
                     break;
                 default:
@@ -116,7 +116,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
                     // Make label visible and change placement and height
                 else {
                     switch (this._labelLocation) {
-                        case PAPControlBase.LabelLocation.top:
+                        case PAPControlBase.LabelLocation.Top:
                             this.label.Visibility = Visibility.Visible;
                             this.label.SetValue(Grid.RowProperty, 0);
                             this.topRow.Height = new GridLength(this.label.ActualHeight);
@@ -125,12 +125,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
                         case PAPControlBase.LabelLocation.middle:
                             // no label row
                             break;
-                        case PAPControlBase.LabelLocation.bottom:
+                        case PAPControlBase.LabelLocation.Bottom:
                             this.label.Visibility = Visibility.Visible;
                             this.label.SetValue(Grid.RowProperty, 2);
                             this.bottomRow.Height = new GridLength(this.label.ActualHeight);
                             break;
-                        case PAPControlBase.LabelLocation.none:
+                        case PAPControlBase.LabelLocation.None:
                             this.label.Visibility = Visibility.Collapsed;
                             break;
                         default:

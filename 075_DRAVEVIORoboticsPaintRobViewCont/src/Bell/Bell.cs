@@ -86,7 +86,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Bell
             InitializeComponent();
             // Registers the symbol as the Engineering display so the base class can show it for
             // that display option.
-            _displayOptions.Add(Display.Engineering, bellSymbol1);
+            _displayOptions.Add(Display.Compact, bellSymbol1);
         }
         
         #endregion

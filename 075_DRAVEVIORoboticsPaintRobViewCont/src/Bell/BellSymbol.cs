@@ -214,10 +214,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Bell
                 // Visible set above.
                 switch (_labelLocation)
                 {
-                    case PAPControlBase.LabelLocation.Up:
+                    case PAPControlBase.LabelLocation.Top:
                         label.SetValue(Grid.RowProperty, 0);
                         break;
-                    case PAPControlBase.LabelLocation.Down:
+                    case PAPControlBase.LabelLocation.Bottom:
                         label.SetValue(Grid.RowProperty, 2);
                         break;
                     case PAPControlBase.LabelLocation.None:

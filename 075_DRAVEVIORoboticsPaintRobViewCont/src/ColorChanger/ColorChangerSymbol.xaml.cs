@@ -162,13 +162,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ColorChanger
 			switch (_labelLocation)
 			{
 				// Rows 0 and 2 are the Auto rows above and below the symbol canvas in row 1.
-				case PAPControlBase.LabelLocation.Above:
+				case PAPControlBase.LabelLocation.Top:
 					this.label.SetValue(Grid.RowProperty, 0);
 					break;
-				case PAPControlBase.LabelLocation.Below:
+				case PAPControlBase.LabelLocation.Bottom:
 					this.label.SetValue(Grid.RowProperty, 2);
 					break;
-				case PAPControlBase.LabelLocation.Hidden:
+				case PAPControlBase.LabelLocation.None:
 					this.label.Visibility = Visibility.Collapsed;
 					break;
 				default:

@@ -16,7 +16,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Gun
         public Gun()
         {
             InitializeComponent();
-            _displayOptions.Add(Display.Default,this.gunSymbol1);
+            _displayOptions.Add(Display.Compact,this.gunSymbol1);
         }
 
         /// <summary>

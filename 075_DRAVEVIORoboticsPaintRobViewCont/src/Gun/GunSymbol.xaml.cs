@@ -155,13 +155,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Gun
 			switch (_labelLocation)
 			{
 				// Row 0 places the caption above and row 2 below the canvas in row 1.
-				case PAPControlBase.LabelLocation.Above:
+				case PAPControlBase.LabelLocation.Top:
 					this.label.SetValue(Grid.RowProperty, 0);
 					break;
-				case PAPControlBase.LabelLocation.Below:
+				case PAPControlBase.LabelLocation.Bottom:
 					this.label.SetValue(Grid.RowProperty, 2);
 					break;
-				case PAPControlBase.LabelLocation.Hidden:
+				case PAPControlBase.LabelLocation.None:
 					this.label.Visibility = Visibility.Collapsed;
 					break;
 				default:

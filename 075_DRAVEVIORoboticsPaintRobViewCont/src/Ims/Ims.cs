@@ -31,7 +31,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Ims
             InitializeComponent();
             // Registers the hosted WPF symbol as the control's display for the Control display
             // mode, so it must run after InitializeComponent has created imsSymbol.
-            this._displayOptions.Add(Display.Control, imsSymbol);
+            this._displayOptions.Add(Display.Compact, imsSymbol);
         }
 
         public override void OnTranslation(string language)

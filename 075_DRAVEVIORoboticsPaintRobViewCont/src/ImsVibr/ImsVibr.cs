@@ -69,7 +69,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ImsVibr
             InitializeComponent();
             // Registers the vibration symbol as the display for the Control display mode, so it
             // must run after InitializeComponent.
-            this._displayOptions.Add(Display.Control, imsVibrSymbol);
+            this._displayOptions.Add(Display.Compact, imsVibrSymbol);
         }
 
         public override void OnTranslation(string language)

@@ -16,7 +16,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Mixer
         public Mixer()
         {
             InitializeComponent();
-            _displayOptions.Add(Display.Default, this.mixerSymbol1);
+            _displayOptions.Add(Display.Compact, this.mixerSymbol1);
         }
 
         /// <summary>

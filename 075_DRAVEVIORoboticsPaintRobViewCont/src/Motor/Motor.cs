@@ -52,7 +52,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Motor
             this.InitializeComponent();
 
             //Add all displaymodes
-            _displayOptions.Add(Display.Normal, this.motorSymbol1);
+            _displayOptions.Add(Display.Compact, this.motorSymbol1);
 
             //Subscribe to Themechanged
             this.ForeColorChanged += Motor_ForeColorChanged;

@@ -121,7 +121,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Motor
                     valueField.SetValue(Grid.RowProperty, 2);
                     break;
 
-                case PAPControlBase.LabelLocation.NoDisplay:
+                case PAPControlBase.LabelLocation.None:
                     valueField.Visibility = Visibility.Collapsed;
                     break;
             }
@@ -155,7 +155,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Motor
                     label.SetValue(Grid.RowProperty, 2);
                     break;
 
-                case PAPControlBase.LabelLocation.NoDisplay:
+                case PAPControlBase.LabelLocation.None:
                     label.Visibility = Visibility.Collapsed;
                     break;
             }
@@ -177,7 +177,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Motor
 
             // Value tags are only looked for when the value is shown, so a hidden value field is
             // never updated.
-            if (_valueFieldLocation != PAPControlBase.LabelLocation.NoDisplay)
+            if (_valueFieldLocation != PAPControlBase.LabelLocation.None)
             {
                 changedSignal = newValue.Where(x => _valueSignalName.Contains(x.Name)).FirstOrDefault();
                 if (changedSignal != null && changedSignal.Value != null) UpdateValue(changedSignal);

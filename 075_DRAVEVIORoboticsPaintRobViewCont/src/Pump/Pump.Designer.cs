@@ -26,7 +26,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Pump
             this.InitializeComponent();
 
             // Update display options to use the contained control.
-            this._displayOptions.Add(Display.FigureState, this.pumpSymbol1);
+            this._displayOptions.Add(Display.Compact, this.pumpSymbol1);
 
             // Apply Foreground and Font.
             ForeColorChanged += new EventHandler(Pump_ForeColorChanged);

@@ -20,7 +20,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Pump
         private IDataSource _dataSource;
         private string _statusSignalName;
         private string _valueSignalName;
-        private PAPControlBase.LabelLocation _labelLocation = PAPControlBase.LabelLocation.Above;
+        private PAPControlBase.LabelLocation _labelLocation = PAPControlBase.LabelLocation.Top;
         private PAPControlBase.LabelLocation _valueFieldLocation;
         private int _valueDecimals = 3;
 
@@ -97,12 +97,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Pump
             {
                 switch (this.ValueLocation)
                 {
-                    case PAPControlBase.LabelLocation.Above:
+                    case PAPControlBase.LabelLocation.Top:
                         this.valueField.Visibility = Visibility.Visible;
                         this.valueField.SetValue(Grid.RowProperty, 0);
                         break;
 
-                    case PAPControlBase.LabelLocation.Below:
+                    case PAPControlBase.LabelLocation.Bottom:
                         this.valueField.Visibility = Visibility.Visible;
                         this.valueField.SetValue(Grid.RowProperty, 2);
                         break;
@@ -133,12 +133,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Pump
                 {
                     switch (this._labelLocation)
                     {
-                        case PAPControlBase.LabelLocation.Above:
+                        case PAPControlBase.LabelLocation.Top:
                             this.label.Visibility = Visibility.Visible;
                             this.label.SetValue(Grid.RowProperty, 0);
                             break;
 
-                        case PAPControlBase.LabelLocation.Below:
+                        case PAPControlBase.LabelLocation.Bottom:
                             this.label.Visibility = Visibility.Visible;
                             this.label.SetValue(Grid.RowProperty, 2);
                             break;

@@ -26,7 +26,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Transducer
             this.InitializeComponent();
 
             // Update display options to use the contained control.
-            this._displayOptions.Add(Display.FigureState, this.transducerSymbol);
+            this._displayOptions.Add(Display.Compact, this.transducerSymbol);
 
             // Apply Foreground and Font.
             ForeColorChanged += new EventHandler(Transducer_ForeColorChanged);

@@ -27,7 +27,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses
         {
             None,
             Top,
-            Bottom
+            Bottom,
+            Left,
+            Right,
+            middle
         };
 
         public enum ValueLocationExtended

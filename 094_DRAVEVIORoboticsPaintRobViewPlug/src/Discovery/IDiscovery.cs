@@ -18,6 +18,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Discovery
         LeavingNetWork = 2,
         FileChanged = 3,
         Unknown = 4,
+        InformationRequest = 5,
+        InformationReply = 6,
+        /// <summary>
+        /// Matches every type when finding messages.
+        /// </summary>
+        MessageTypeAny = 7,
     }
 
     /// <summary>

@@ -27,7 +27,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI
         Info,//grey
         Warning,//orange
         Error,//red
-        Disabled//grey
+        Disabled,//grey
+        HIDE,
+        RedLED,
+        FiveStopsAlarm
     }
 
     /// <summary>

@@ -422,7 +422,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
         /// <param name="severity"></param>
         /// <param name="message"></param>
         /// <param name="mode">Animation type</param>
-        public void SetSeverity(Severity severity, string message, AnimationType mode = AnimationType.Dynamic)
+        public void SetSeverity(Severity severity, string message, AnimationType mode = AnimationType.BlinkAndPersist)
         {
             // The message replaces the tooltip text; ClearSeverity does not change the tooltip, so
             // this message stays.

@@ -115,14 +115,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
 					{
 						// OverUnder leaves the timer running, so blinking continues until
 						// ClearSeverity stops it.
-						case AnimationType.OverUnder:
+						case AnimationType.BlinkForever:
 							break;
-						case Paint.RobView.PluginAPI.GUI.AnimationType.Yoyo:
+						case Paint.RobView.PluginAPI.GUI.AnimationType.BlinkAndPersist:
 							StopTimer();
 							NormalizeImage();
 							_counter = 0;
 							break;
-						case Paint.RobView.PluginAPI.GUI.AnimationType.SnapOff:
+						case Paint.RobView.PluginAPI.GUI.AnimationType.BlinkAndHide:
 							StopTimer();
 							HideImage();
 							_counter = 0;

@@ -27,7 +27,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
         {
             // The image sources are read from MainForm.theApp, so those images must exist before
             // this list is built.
-            AddImageType(IconType.Ok);
+            AddImageType(IconType.OK);
             AddImageType(IconType.Info);
             AddImageType(IconType.Warning);
             AddImageType(IconType.Error);
@@ -56,7 +56,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
                     image.Source = MainForm.theApp.ErrorImage;
                     break;
 
-                case IconType.Ok:
+                case IconType.OK:
                     image.Source = MainForm.theApp.OkImage;
                     break;
 

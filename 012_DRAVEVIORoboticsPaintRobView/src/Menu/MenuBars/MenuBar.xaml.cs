@@ -376,7 +376,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
                   brushColor = (FindResource("MachineRed") as LinearGradientBrush);
                   break;
             // Invalid and unknown states use the same dark gray as SetMachineSelectorDefaultState.
-            case MachineState.Invalid:  
+            case MachineState.Gray:  
             default:
                brushColor = Brushes.DarkGray;
                break;            

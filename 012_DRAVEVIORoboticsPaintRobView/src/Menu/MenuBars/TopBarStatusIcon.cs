@@ -70,7 +70,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 			_imageList = new IconImageList();
 
 			_currentType = IconType.Default;
-			_state = IconState.Active;
+			_state = IconState.Activate;
 
 			// The icon starts greyed out and Inactive until Activate is called.
 			DisableImage();
@@ -248,7 +248,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 				{
 					// Only an inactive icon is re-coloured. No overlay or animation is applied
 					// here.
-					if (_state != IconState.Active)
+					if (_state != IconState.Activate)
 					{
 
 						EnableImage(_colorSource);
@@ -311,7 +311,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 			{
 				try
 				{
-					if (_state != IconState.Inactive)
+					if (_state != IconState.Deactivate)
 					{
 						// Stopping the animation first keeps it from running on after the overlays
 						// are removed and the icon is greyed.
@@ -542,7 +542,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 		private void Canvas_MouseEnter(object sender, MouseEventArgs e)
 		{
 			// A greyed icon brightens on hover only when a click would do something.
-			if (_state == IconState.Inactive)
+			if (_state == IconState.Deactivate)
 			{
 				if (!string.IsNullOrEmpty(_pluginToStart) || _onClickAction != null)
 				    Canvas.Opacity = 1;
@@ -551,7 +551,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 
 		private void Canvas_MouseLeave(object sender, MouseEventArgs e)
 		{
-			if (_state == IconState.Inactive)
+			if (_state == IconState.Deactivate)
 			    Canvas.Opacity = 0.25;
 			else
 			Canvas.Opacity = 1;
@@ -620,7 +620,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 				Canvas.Opacity = 1;
 
 				SetImageEffect(_effect);
-				_state = IconState.Active;
+				_state = IconState.Activate;
 
 				_guiChangeComplete.Set();
 			}
@@ -638,7 +638,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 				_defaultImage.OpacityMask = new ImageBrush(_colorSource);
                 Canvas.Opacity = 0.25;
 
-				_state = IconState.Inactive;
+				_state = IconState.Deactivate;
 				_guiChangeComplete.Set();
 			}
 		}

@@ -183,14 +183,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
                 this._serversState == ElementState.Red ||
                 this._ipsState == ElementState.Red ||
                 this._processState == ElementState.Red) {
-                this._machineState = MachineState.Error;
+                this._machineState = MachineState.Red;
                 return;
             }
             if(this._controllerState == ElementState.Yellow ||
                 this._serversState == ElementState.Yellow ||
                 this._ipsState == ElementState.Yellow ||
                 this._processState == ElementState.Yellow) {
-                this._machineState = MachineState.Warning;
+                this._machineState = MachineState.Yellow;
                 return;
             }
             if(this._controllerState == ElementState.Gray ||
@@ -201,7 +201,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
                 return;
             }
             // all ok
-            this._machineState = MachineState.Ok;
+            this._machineState = MachineState.Green;
         }
 
         /// <summary>
