@@ -658,7 +658,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                 this.btnBrake2.Visible = false;
                 this.lbBrake2.Visible = false;
             }
-            else if (m_CBS.CBSType == CBSType.CompactCBSll)
+            else if (m_CBS.CBSType == CBSType.CompactCBS_II)
             {
                 this.btnServo.Location = new Point(177, 25);
                 this.lbServo.Location = new Point(231, 40);
@@ -1093,63 +1093,63 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
             Operation op = (Operation)operation;
             // Keeps this value when a selection check fails. In that case nothing is sent and
             // nothing is logged here.
-            PaintCommandResult result = PaintCommandResult.GeneralRuntimeError;
+            PaintCommandResult result = PaintCommandResult.CommandFailed;
             switch (op)
             {
                 case Operation.Servo:
                     // Servo and brake send the inverse of their lamp, so the lamp must reflect the
                     // controller's current state.
                     result = m_CBS.SetServo(!btnServo.LampOn);
-                    if (result != PaintCommandResult.NoError)
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to operate servo - {0}", result);
                     }
                     break;
                 case Operation.Brake:
                     result = m_CBS.SetBrake(!btnBrake.LampOn);
-                    if (result != PaintCommandResult.NoError)
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to operate brake - {0}", result);
                     }
                     break;
                 case Operation.MoveArmUp:
                     result = m_CBS.MoveVerticalArm(ArmDirection.Up);
-                    if (result != PaintCommandResult.NoError)
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to send vertical arm up- {0}", result);
                     }
                     break;
                 case Operation.MoveArmDown:
                     result = m_CBS.MoveVerticalArm(ArmDirection.Down);
-                    if (result != PaintCommandResult.NoError)
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to send vertical arm - {0}", result);
                     }
                     break;
                 case Operation.OpenLeftGripper:
-                    result = m_CBS.SetGripper(Gripper.Left, GripperAction.Open);
-                    if (result != PaintCommandResult.NoError)
+                    result = m_CBS.SetGripper(Gripper.LeftGripper, GripperAction.Open);
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to open left gripper - {0}", result);
                     }
                     break;
                 case Operation.CloseLeftGripper:
-                    result = m_CBS.SetGripper(Gripper.Left, GripperAction.Close);
-                    if (result != PaintCommandResult.NoError)
+                    result = m_CBS.SetGripper(Gripper.LeftGripper, GripperAction.Close);
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to close left gripper - {0}", result);
                     }
                     break;
                 case Operation.OpenRightGripper:
-                    result = m_CBS.SetGripper(Gripper.Right, GripperAction.Open);
-                    if (result != PaintCommandResult.NoError)
+                    result = m_CBS.SetGripper(Gripper.RightGripper, GripperAction.Open);
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to open right gripper - {0}", result);
                     }
                     break;
                 case Operation.CloseRightGripper:
-                    result = m_CBS.SetGripper(Gripper.Right, GripperAction.Close);
-                    if (result != PaintCommandResult.NoError)
+                    result = m_CBS.SetGripper(Gripper.RightGripper, GripperAction.Close);
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to close right gripper - {0}", result);
                     }
@@ -1157,7 +1157,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                 case Operation.Check:
                     {
                         result = m_CBS.Check();
-                        if (result != PaintCommandResult.NoError)
+                        if (result != PaintCommandResult.Success)
                         {
                             Logger.Operator.LogWarningMessage("CBS", "Failed to do integrity check - {0}", result);
                         }                        
@@ -1165,7 +1165,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     break;
                 case Operation.EmptyApplicator:
                     result = m_CBS.EmptyApplicator();
-                    if (result != PaintCommandResult.NoError)
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to empty applicator - {0}", result);
                     }
@@ -1176,7 +1176,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     if(IsCartridgeSelected())
                     {
                         result = m_CBS.ProcessCartridge(m_SelectedCartridge, CartridgeAction.FillSolvent);
-                        if (result != PaintCommandResult.NoError)
+                        if (result != PaintCommandResult.Success)
                         {
                             Logger.Operator.LogWarningMessage("CBS", "Failed to fill cartridge with solvent - {0}", result);
                         }
@@ -1186,7 +1186,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     if (IsCartridgeSelected())
                     {
                         result = m_CBS.ProcessCartridge(m_SelectedCartridge, CartridgeAction.FillAir);
-                        if (result != PaintCommandResult.NoError)
+                        if (result != PaintCommandResult.Success)
                         {
                             Logger.Operator.LogWarningMessage("CBS", "Failed to fill cartridge with air - {0}", result);
                         }
@@ -1196,7 +1196,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     if (IsCartridgeSelected())
                     {
                         result = m_CBS.FillCartridge(m_SelectedCartridge, GetSelectedMaterialIndex());
-                        if (result != PaintCommandResult.NoError)
+                        if (result != PaintCommandResult.Success)
                         {
                             Logger.Operator.LogWarningMessage("CBS", "Failed to fill cartridge with material - {0}", result);
                         }
@@ -1206,7 +1206,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     if (IsCartridgeSelected())
                     {
                         result = m_CBS.ProcessCartridge(m_SelectedCartridge, CartridgeAction.Clean);
-                        if (result != PaintCommandResult.NoError)
+                        if (result != PaintCommandResult.Success)
                         {
                             Logger.Operator.LogWarningMessage("CBS", "Failed to clean cartridge - {0}", result);
                         }
@@ -1214,7 +1214,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     break;
                 case Operation.Reset:
                     result = m_CBS.ResetData();
-                    if (result != PaintCommandResult.NoError)
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to reset CBS data - {0}", result);
                     }
@@ -1224,8 +1224,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     {
                         // Uses m_SelectedAddress from either selection mode, since a cartridge
                         // selection also sets it.
-                        result = m_CBS.MoveServo(Gripper.Left, m_SelectedAddress);
-                        if (result != PaintCommandResult.NoError)
+                        result = m_CBS.MoveServo(Gripper.LeftGripper, m_SelectedAddress);
+                        if (result != PaintCommandResult.Success)
                         {
                             Logger.Operator.LogWarningMessage("CBS", "Failed to move left gripper to new position - {0}", result);
                         }
@@ -1234,8 +1234,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                 case Operation.MoveGripperRight:
                     if (IsAddressSelected())
                     {
-                        result = m_CBS.MoveServo(Gripper.Right, m_SelectedAddress);
-                        if (result != PaintCommandResult.NoError)
+                        result = m_CBS.MoveServo(Gripper.RightGripper, m_SelectedAddress);
+                        if (result != PaintCommandResult.Success)
                         {
                             Logger.Operator.LogWarningMessage("CBS", "Failed to move right gripper to new position - {0}", result);
                         }
@@ -1246,14 +1246,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     // press with the lamp on sends VacuumOff, and a press with the lamp off sends
                     // VacuumOn. The Vacuum and VacuumPS buttons both queue this same operation.
                     result = m_CBS.ApplicatorControl(btnVacuum.LampOn ? ApplicatorAction.VacuumOff : ApplicatorAction.VacuumOn);
-                    if (result != PaintCommandResult.NoError)
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to operate vacuum - {0}", result);
                     }
                     break;
                 case Operation.RemoveAir:
                     result = m_CBS.ApplicatorControl(btnRemoveAir.LampOn ? ApplicatorAction.RemoveAirOff : ApplicatorAction.RemoveAirOn);
-                    if (result != PaintCommandResult.NoError)
+                    if (result != PaintCommandResult.Success)
                     {
                         Logger.Operator.LogWarningMessage("CBS", "Failed to operate RemoveAir - {0}", result);
                     }
@@ -1263,7 +1263,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     {
                         // Sends the opposite of the lamp set by SetLockButtonState.
                         result = this.m_CBS.StationLocking(this.m_SelectedAddress, !this.btnLock.LampOn);
-                        if (result != PaintCommandResult.NoError)
+                        if (result != PaintCommandResult.Success)
                         {
                             Logger.Operator.LogWarningMessage("CBS", "Failed to operate station lock - {0}", result);
                         }

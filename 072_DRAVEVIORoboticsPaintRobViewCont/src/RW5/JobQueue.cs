@@ -269,7 +269,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             // CommandSuccessful.
             IPcpResponse response = _paint.PaintCommands.ExecutePCPCommand(paintCommand, args);
 
-            if (response != null && response.Result == PaintCommandResult.CommandSuccessful)
+            if (response != null && response.Result == PaintCommandResult.Success)
                 return true;
 
             return false;
@@ -286,7 +286,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             int[] args = new int[] { nQueuePos };
             // Unlike SendPcpCommand, the response is not checked for null here.
             IPcpResponse response = _paint.PaintCommands.ExecutePCPCommand(PaintCommandIds.GetJobQueueEntry, args);
-            if (response.Result == PaintCommandResult.CommandSuccessful)
+            if (response.Result == PaintCommandResult.Success)
             {
                 // The reply carries the five values in constructor order, program first and id
                 // last, unlike the child order of the queue tag.

@@ -57,41 +57,41 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             // controller's verdict, and only a completed exchange with a non-OK result is logged
             // here.
             PCPCommandExecuteResult res = _pcp.ExecutePCPCommand(pcpCommand);
-            if (res.Success && res.PcpResponse.Result != PaintCommandResult.OPERATION_OK)
+            if (res.Success && res.PcpResponse.Result != PaintCommandResult.Success)
             {
                 switch (res.PcpResponse.Result)
                 {
-                    case PaintCommandResult.RESOURCE_UNAVAILABLE:
+                    case PaintCommandResult.ResourceUnavailable:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Resource Unavailable - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.ILLEGAL_SYSTEM_MODE:
+                    case PaintCommandResult.IllegalSystemMode:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Illegal System Mode - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.INVALID_VALUE:
+                    case PaintCommandResult.InvalidValue:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Invalid value - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.TIMEOUT_ERROR:
+                    case PaintCommandResult.Timeout:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Timeout - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.NOT_MASTER:
+                    case PaintCommandResult.NotMaster:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Not Master - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.UNKNOWN_COMMAND:
+                    case PaintCommandResult.UnknownCommand:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Unknown command - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.COMMAND_FAILED:
+                    case PaintCommandResult.CommandFailed:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Command Failed - {0}", res.PcpResponse.Result.ToString());
                             break;
@@ -144,9 +144,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 PCPCommand pcpCommand = new PCPCommand(commandId, true, objPar);
                 // If the exchange itself failed, the returned PcpResponse comes from the result
                 // object as is and may be null, so callers reading .Result can throw.
-                return pcpCommand != null ? ExecutePCPCommandPCPCommandResult(pcpCommand).PcpResponse : new PCPResponse(PaintCommandResult.COMMAND_FAILED);
+                return pcpCommand != null ? ExecutePCPCommandPCPCommandResult(pcpCommand).PcpResponse : new PCPResponse(PaintCommandResult.CommandFailed);
             }
-            return new PCPResponse(PaintCommandResult.UNKNOWN_COMMAND);
+            return new PCPResponse(PaintCommandResult.UnknownCommand);
         }
         /// <summary>
         /// Execute a PCP command without response data/values.
@@ -172,7 +172,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             // Unlike the internal bool overload, this compares Result to OPERATION_OK and does not
             // check Success first.
-            return (ExecutePCPCommand(commandId, args).Result == PaintCommandResult.OPERATION_OK);
+            return (ExecutePCPCommand(commandId, args).Result == PaintCommandResult.Success);
         }
         /// <summary>
         /// Executes a PCP command.
@@ -182,7 +182,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>Returns <c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool Execute(PaintCommandIds commandId, List<object> args)
         {
-            return (ExecutePCPCommandList(commandId, args).Result == PaintCommandResult.OPERATION_OK);
+            return (ExecutePCPCommandList(commandId, args).Result == PaintCommandResult.Success);
         }
 
 

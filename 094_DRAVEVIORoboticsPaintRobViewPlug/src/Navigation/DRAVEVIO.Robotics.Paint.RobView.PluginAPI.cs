@@ -748,7 +748,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         Timeout = -4,
         InvalidValue = -5,
         IllegalSystemMode = -6,
-        ResourceUnavailable = -7
+        ResourceUnavailable = -7,
+        /// <summary>
+        /// No command was sent, e.g. because the machine or its paint process is missing.
+        /// </summary>
+        NoCommand = -1000
     }
     public delegate void PaintProcessInializedDelegate(PluginAPI.Process.Paint.IPaint paint);
     /// <summary>
@@ -920,7 +924,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.Options.CBS
     public enum CBSType
     {
         CompactCBS = 0,
-        CompactCBS_II = 1
+        CompactCBS_II = 1,
+        Cylinder = 2,
+        LongArm = 3,
+        GlobalCBS = 4,
+        Upgrade = 5
     }
     public enum CartridgeAction
     {

@@ -1149,7 +1149,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
 			// Arguments are sent as a gripper code and an action code: left is 1, right is 2, open
 			// is 1 and close is 2.
 			return SendPCPCommand(PaintCommandIds.CBSSetGripper,
-				new int[] { gripper == Gripper.Left ? 1 : 2, action == GripperAction.Open ? 1 : 2 }, false);
+				new int[] { gripper == Gripper.LeftGripper ? 1 : 2, action == GripperAction.Open ? 1 : 2 }, false);
 		}
 
 		public PaintCommandResult MoveCartridge(IAddress source, IAddress destination)

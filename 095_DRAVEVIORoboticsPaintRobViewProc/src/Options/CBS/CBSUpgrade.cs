@@ -1233,7 +1233,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns></returns>
         public PaintCommandResult SetBrake(bool release)
         {
-            return PaintCommandResult.Ok;
+            return PaintCommandResult.Success;
         }
 
         /// <summary>
@@ -1268,7 +1268,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         {
             return SendPCPCommand(PaintCommandIds.CMD_SET_GRIPPER, new int[] 
                 { 
-                    (gripper == Gripper.Left ? 1 : 2),  // left = 1
+                    (gripper == Gripper.LeftGripper ? 1 : 2),  // left = 1
                     (action == GripperAction.Open ? 1 : 2)  // open = 1
                 }, false);
         }

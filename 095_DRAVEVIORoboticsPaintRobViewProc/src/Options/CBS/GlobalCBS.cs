@@ -874,7 +874,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// <param name="release">Releases or engages the brake control.</param>
         /// <returns>PCP reply.</returns>
         public PaintCommandResult SetBrake(bool release) {
-            return PaintCommandResult.Ok;
+            return PaintCommandResult.Success;
         }
 
         /// <summary>
@@ -905,8 +905,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
             // Protocol codes: 1 is left and 2 is right; 1 is grip and 2 is release. Any gripper
             // other than Left is sent as right.
             return SendPCPCommand(PaintCommandIds.SetGripper, new int[] {
-                (gripper == Gripper.Left) ? 1 : 2, 
-                (action == GripperAction.Grip) ? 1 : 2
+                (gripper == Gripper.LeftGripper) ? 1 : 2, 
+                (action == GripperAction.Close) ? 1 : 2
             }, false);
         }
 
