@@ -89,15 +89,15 @@ namespace PluginApi.Tests
         {
             var (lamp, source) = LoadScreen(e => new[]
             {
-                NewTrigger(e, "Level", ">", 5, Color.Blue),
                 NewTrigger(e, "Level", ">", 0, Color.Green),
+                NewTrigger(e, "Level", ">", 5, Color.Blue),
             });
 
             source.Update(new TestTag("Level", 9));
-            Assert.Equal(Color.Green, lamp.BackColor);   // both true: the last rule is applied last
+            Assert.Equal(Color.Blue, lamp.BackColor);    // both true: the last rule is applied last
 
             source.Update(new TestTag("Level", 3));
-            Assert.Equal(Color.Green, lamp.BackColor);   // the false rule's restore does not undo the true one
+            Assert.Equal(Color.Green, lamp.BackColor);   // the later false rule's restore does not undo the true one
         }
 
         [Theory]
