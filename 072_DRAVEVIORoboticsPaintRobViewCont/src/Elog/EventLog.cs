@@ -42,7 +42,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Elog
                     // leaves it false and a later call retries.
                     m_Controller._capiController.EventLog.MessageWritten += OnEventLogMessage;
                     bSubscribed = true;
-                    Logger.Internal.LogMessage(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Information, m_Controller.Name, "Subscribe for ElogMessages");
+                    Logger.Internal.LogMessage(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Info, m_Controller.Name, "Subscribe for ElogMessages");
                 }
             }
             catch (Exception ex)
@@ -66,7 +66,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Elog
                 {
                     m_Controller._capiController.EventLog.MessageWritten -= OnEventLogMessage;
                     bSubscribed = false;
-                    Logger.Internal.LogMessage(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Information, m_Controller.Name, "UnSubscribe ElogMessages");
+                    Logger.Internal.LogMessage(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Info, m_Controller.Name, "UnSubscribe ElogMessages");
                 }
             }
             catch (Exception ex)

@@ -88,7 +88,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         catch (Exception ex)
         {
           DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogException(ex);
-          DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Fatal, this.Name, "Failed to get IOSignals from controller (" + this.IPAddress + ") - " + ex.Message);
+          DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Error, this.Name, "Failed to get IOSignals from controller (" + this.IPAddress + ") - " + ex.Message);
         }
         try
         {
@@ -176,7 +176,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
           // a new group is still created and added, so two groups can share a name.
           if (string.Compare(rabServerGroup.Name, groupName, true) == 0)
           {
-            this.FireOnAlarmMessage(DateTime.Now, this.Name, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Information, "Duplicated group name : " + groupName);
+            this.FireOnAlarmMessage(DateTime.Now, this.Name, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Info, "Duplicated group name : " + groupName);
             break;
           }
         }
