@@ -313,7 +313,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 // Eight arguments with the job ID last; slots 3, 4 and 6 are sent as zero and
                 // quantity sits in slot 5.
                 int[] args = new int[]{ job.Program, job.Material, job.Option , 0, 0, job.Quantity, 0, job.ID };
-                return SendPcpCommand(PaintCommandIds.ModifyJob, args);
+                return SendPcpCommand(PaintCommandIds.JobQueueModify, args);
             }
              catch (Exception ex)
              {
@@ -330,7 +330,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         public bool Delete(IJobData job)
         {
             int[] args = new int[] { job.ID};
-            return SendPcpCommand(PaintCommandIds.DeleteJob, args);
+            return SendPcpCommand(PaintCommandIds.JobQueueDelete, args);
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             // Same leading six arguments as ModifyJob and InsertJob; append needs no position or
             // ID.
             int[] args = new int[] { job.Program, job.Material, job.Option, 0, 0, job.Quantity };
-            return SendPcpCommand(PaintCommandIds.AppendJob, args);
+            return SendPcpCommand(PaintCommandIds.JobQueueAppend, args);
         }
 
         /// <summary>
@@ -352,7 +352,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>True if the queue could be erased, false if not</returns>
         public bool Erase()
         {
-            return SendPcpCommand(PaintCommandIds.EraseJobQueue);
+            return SendPcpCommand(PaintCommandIds.JobQueueErase);
         }
 
         /// <summary>
@@ -365,7 +365,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             // Identical to the modify layout except that the eighth argument is the target
             // position instead of the job ID.
             int[] args = new int[] { job.Program, job.Material, job.Option, 0, 0, job.Quantity, 0, job.Position };
-            return SendPcpCommand(PaintCommandIds.InsertJob, args);
+            return SendPcpCommand(PaintCommandIds.JobQueueInsert, args);
         }
 
         /// <summary>
@@ -374,7 +374,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>True if the queue could be shifted, false if not</returns>
         public bool Shift()
         {
-            return SendPcpCommand(PaintCommandIds.ShiftJobQueue);
+            return SendPcpCommand(PaintCommandIds.JobQueueShift);
         }
 
         /// <summary>

@@ -248,7 +248,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5 {
             
             try {
                 Logger.Internal.LogMessage(Severity.Debug, _controller.Name, "RequestPCPMaster()");
-                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.REQUEST_PCPMASTER, true, new Object[] {1});
+                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.GetMaster, true, new Object[] {1});
                 pcpCommand.PCPMasterRequiered = false; // Avoid endless recursion in ExecutePCPCommand
 
                 PCPCommandExecuteResult commandResult = ExecutePCPCommandInternal(pcpCommand);
@@ -279,7 +279,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5 {
         
         private void ReleasePCPMasterInternal() {
             try {
-                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.RELEASE_PCPMASTER, true, new Object[] {1});
+                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ReleaseMaster, true, new Object[] {1});
                 pcpCommand.PCPMasterRequiered = false; // Avoid endless recursion in ExecutePCPCommand
 
                 PCPCommandExecuteResult commandResult = ExecutePCPCommandInternal(pcpCommand);

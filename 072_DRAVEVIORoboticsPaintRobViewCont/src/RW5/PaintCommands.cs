@@ -237,7 +237,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>Returns <c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool ResetError()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ResetError, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerResetError, true, null);
             return ExecutePCPCommand(pcpCommand);
         }
         /// <summary>
@@ -246,7 +246,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>Returns <c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool ResumeExecution()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ResumeExecution, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerStartContinueProgExec, true, null);
             return ExecutePCPCommand(pcpCommand);
         }
         /// <summary>
@@ -255,7 +255,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>Returns <c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool Stop()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.Stop, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerStopExecution, true, null);
             return ExecutePCPCommand(pcpCommand);
         }
 
@@ -352,7 +352,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             // The volume double is sent through its ToString, so it follows the current culture
             // and not _formatProvider.
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.AccumulatedVolumeSetWrite, 
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.SetAccumulatedVolume, 
                 true, new object[] { program, material, volume });
             
             return ExecutePCPCommand(pcpCommand);
@@ -370,7 +370,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
 
             try
             {
-                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.AccumulatedVolumeGetRead, 
+                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.GetAccumulatedVolume, 
                     true, new object[] { program, material });
                 PCPCommandExecuteResult res = ExecutePCPCommandPCPCommandResult(pcpCommand);
                 // Only Success is checked, so a controller error reply with no parameters makes
@@ -404,7 +404,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             {
                 args = new object[] { program, material };
             }
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.AccumulatedVolumeReset, 
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ResetAccumulatedVolume, 
                 true, args);
 
             return ExecutePCPCommand(pcpCommand);
@@ -422,7 +422,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             {
                 return true;
             }
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.MotorsOn, true, null);  
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.SystemMotorsOn, true, null);  
             return ExecutePCPCommand(pcpCommand);
         }
         #endregion
@@ -433,7 +433,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns><c>true</c> if the call succeeds; otherwise <c>false</c>.</returns>
         private bool Cancel()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.Cancel, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerCancelProgramExec, true, null);
             // Cancel gets 30 s instead of the 10 s default.
             pcpCommand.Timeout = (30000);
             return ExecutePCPCommand(pcpCommand);
@@ -463,7 +463,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         public bool SetBrushFactor(int applicator, int material, int channel, double factor)
         {
             // The factor double is sent through its ToString, so it follows the current culture.
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.BrushFactorSetWrite, true, 
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.SetBrushFactor, true, 
                 new object[] { applicator, material, channel, factor });
 
             return ExecutePCPCommand(pcpCommand);
@@ -482,7 +482,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             try
             {
                 // Use 0 as channel to get all channels for material.
-                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.BrushFactorGetRead, true, 
+                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.GetBrushFactor, true, 
                     new object[] { applicator, material, 0 });
                 // Channel 0 asks for every channel; the reply must carry at least five parameters,
                 // and too few raise an exception that is logged and reported as false.

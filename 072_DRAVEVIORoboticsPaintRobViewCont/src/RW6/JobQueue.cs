@@ -99,7 +99,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
             {
                 // The argument layout is program, material, option, two zeros, quantity, a zero,
                 // then the job ID that identifies which entry to modify.
-                return SendPcpCommand(PaintCommandIds.PCP_PROC_MOD_SHIFTQUEP, new[] {job.Program, job.Material, job.Option, 0, 0, job.Quantity, 0, job.ID});
+                return SendPcpCommand(PaintCommandIds.JobQueueModify, new[] {job.Program, job.Material, job.Option, 0, 0, job.Quantity, 0, job.ID});
             }
             catch (Exception ex)
             {
@@ -111,14 +111,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
 
         public bool Delete(IJobData job)
         {
-            return SendPcpCommand(PaintCommandIds.PCP_PROC_DEL_SHIFTQUEP, new[] {job.ID});
+            return SendPcpCommand(PaintCommandIds.JobQueueDelete, new[] {job.ID});
         }
 
         public bool Append(IJobData job)
         {
             // Same layout as ModifyJob without the trailing slot and ID; the controller places the
             // job at the end of the queue.
-            return SendPcpCommand(PaintCommandIds.PCP_PROC_APP_SHIFTQUEP, new[] { job.Program, job.Material, job.Option, 0, 0, job.Quantity});
+            return SendPcpCommand(PaintCommandIds.JobQueueAppend, new[] { job.Program, job.Material, job.Option, 0, 0, job.Quantity});
         }
 
         public bool Erase()
@@ -130,12 +130,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         {
             // Same layout as ModifyJob, but the last slot carries the target queue position
             // instead of the ID.
-            return SendPcpCommand(PaintCommandIds.PCP_PROC_INS_SHIFTQUEP, new[] { job.Program, job.Material, job.Option, 0, 0, job.Quantity, 0, job.Position});            
+            return SendPcpCommand(PaintCommandIds.JobQueueInsert, new[] { job.Program, job.Material, job.Option, 0, 0, job.Quantity, 0, job.Position});            
         }
 
         public bool Shift()
         {
-            return SendPcpCommand(PaintCommandIds.PCP_PROC_SHIFY_SHIFTQUEP);            
+            return SendPcpCommand(PaintCommandIds.JobQueueShift);            
         }
 
         private bool SendPcpCommand(PaintCommandIds paintCommand, params int[] args)

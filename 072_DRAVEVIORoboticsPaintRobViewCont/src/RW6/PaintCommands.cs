@@ -40,7 +40,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         /// <returns></returns>
         public bool LoadMaterial(int index)
         {
-            return Execute(PaintCommandIds.LoadMaterial, index);
+            return Execute(PaintCommandIds.MaterialLoad, index);
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         {
             // The controller takes the force flag as an integer, 1 for true and 0 for false. The
             // arguments are sent in the order index, force, cavity.
-            return Execute(PaintCommandIds.LoadMaterial, index, force?1:0,cavity);
+            return Execute(PaintCommandIds.MaterialLoad, index, force?1:0,cavity);
         }
         /// <summary>
         /// ResetError
@@ -62,7 +62,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         /// <returns></returns>
         public bool ResetError()
         {
-            return Execute(PaintCommandIds.ResetError);
+            return Execute(PaintCommandIds.ControllerResetError);
         }
         /// <summary>
         /// ResumeExecution
@@ -70,7 +70,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         /// <returns></returns>
         public bool ResumeExecution()
         {
-            return Execute(PaintCommandIds.ResumeExecution);
+            return Execute(PaintCommandIds.ControllerStartContinueProgExec);
         }
 
         public bool Stop()
@@ -101,7 +101,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         {
             // The priority enum goes out as its underlying integer value, so the enum values must
             // match what the controller expects.
-            return Execute(PaintCommandIds.ExecuteProgram, program, (int)priority);
+            return Execute(PaintCommandIds.ExecuteProgramByIndex, program, (int)priority);
         }
         /// <summary>
         /// InhibitProduction
@@ -162,7 +162,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         /// <returns></returns>
         public bool CancelMaterialChange()
         {
-            return Execute(PaintCommandIds.CancelMaterialChange);
+            return Execute(PaintCommandIds.MaterialChangeCancel);
         }
         /// <summary>
         /// ResumeMaterialChange

@@ -650,6 +650,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
     /// </summary>
     public enum PaintCommandIds
     {
+        /// <summary>
+        /// No command chosen.
+        /// </summary>
+        Unknown = 0,
         GetMaster = 1,
         ReleaseMaster = 2,
         FlushLogBuffers = 5,

@@ -1124,31 +1124,31 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
 		public PaintCommandResult SetServo(bool enable)
 		{
 			// The servo argument is inverted: enable sends 0 and disable sends 1.
-			return SendPCPCommand(PaintCommandIds.CBSSetServo, new int[] { enable ? 0 : 1 }, false);
+			return SendPCPCommand(PaintCommandIds.CBSServoEnable, new int[] { enable ? 0 : 1 }, false);
 		}
 
 		public PaintCommandResult SetBrake(bool release)
 		{
 			// Releasing the brake sends 1 and engaging it sends 2. Both BrakeAngleAxis and
 			// BrakeVerticalAxis report the single brake signal.
-			return SendPCPCommand(PaintCommandIds.CBSSetBrake, new int[] { release ? 1 : 2 }, false);
+			return SendPCPCommand(PaintCommandIds.CBSServoBrake, new int[] { release ? 1 : 2 }, false);
 		}
 
 		public PaintCommandResult ResetData()
 		{
-			return SendPCPCommand(PaintCommandIds.CBSResetData, null, false);
+			return SendPCPCommand(PaintCommandIds.CbsResetStatesAndRereadData, null, false);
 		}
 
 		public PaintCommandResult MoveVerticalArm(ArmDirection direction)
 		{
-			return SendPCPCommand(PaintCommandIds.CBSMoveVertical, new int[] { direction == ArmDirection.Up ? 1 : 2 }, false);
+			return SendPCPCommand(PaintCommandIds.CBSArmVerticalOp, new int[] { direction == ArmDirection.Up ? 1 : 2 }, false);
 		}
 
 		public PaintCommandResult SetGripper(Gripper gripper, GripperAction action)
 		{
 			// Arguments are sent as a gripper code and an action code: left is 1, right is 2, open
 			// is 1 and close is 2.
-			return SendPCPCommand(PaintCommandIds.CBSSetGripper,
+			return SendPCPCommand(PaintCommandIds.CbsGripperOp,
 				new int[] { gripper == Gripper.LeftGripper ? 1 : 2, action == GripperAction.Open ? 1 : 2 }, false);
 		}
 
@@ -1204,7 +1204,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
 		{
 			// The gripper is sent as its raw enum value, not through the 1/2 mapping that
 			// SetGripper uses.
-			return SendPCPCommand(PaintCommandIds.CBSMoveServo, new int[] { destination.AddressIndex, (int) gripper }, false);
+			return SendPCPCommand(PaintCommandIds.CBSServoMove, new int[] { destination.AddressIndex, (int) gripper }, false);
 		}
 
 		public PaintCommandResult StationLocking(IAddress address, bool stationLock)

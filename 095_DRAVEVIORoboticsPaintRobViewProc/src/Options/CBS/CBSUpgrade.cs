@@ -1222,7 +1222,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         public PaintCommandResult SetServo(bool enable)
         {
             // The servo value is inverted on purpose: enable sends 0 and disable sends 1.
-            return SendPCPCommand(PaintCommandIds.CMD_SERVO_SET, new int[] 
+            return SendPCPCommand(PaintCommandIds.CBSServoEnable, new int[] 
                 { (enable ? 0 : 1) }, false);
         }
         
@@ -1242,7 +1242,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns>The command result</returns>
         public PaintCommandResult ResetData()
         {
-            return SendPCPCommand(PaintCommandIds.CMD_RESET_DATA, null, false);
+            return SendPCPCommand(PaintCommandIds.CbsResetStatesAndRereadData, null, false);
         }
 
         /// <summary>
@@ -1252,7 +1252,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns>The command result</returns>
         public PaintCommandResult MoveVerticalArm(ArmDirection direction)
         {
-            return SendPCPCommand(PaintCommandIds.CMD_MOVE_VERTICAL_ARM, new int[] 
+            return SendPCPCommand(PaintCommandIds.CBSArmVerticalOp, new int[] 
                 { 
                     (direction == ArmDirection.Up ? 1 : 2) // Up = 1
                 }, false);
@@ -1266,7 +1266,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns>The command result</returns>
         public PaintCommandResult SetGripper(Gripper gripper, GripperAction action)
         {
-            return SendPCPCommand(PaintCommandIds.CMD_SET_GRIPPER, new int[] 
+            return SendPCPCommand(PaintCommandIds.CbsGripperOp, new int[] 
                 { 
                     (gripper == Gripper.LeftGripper ? 1 : 2),  // left = 1
                     (action == GripperAction.Open ? 1 : 2)  // open = 1
@@ -1366,7 +1366,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns>The command result</returns>
         public PaintCommandResult MoveServo(Gripper gripper, IAddress destination)
         {
-            return SendPCPCommand(PaintCommandIds.CMD_MOVE_ARM, new int[] 
+            return SendPCPCommand(PaintCommandIds.CBSServoMove, new int[] 
                 {
                     destination.AddressIndex,
                     (int)gripper
@@ -1381,7 +1381,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns>The command result</returns>
         public PaintCommandResult StationLocking(IAddress address, bool stationLock)
         {
-            return SendPCPCommand(PaintCommandIds.CMD_STATION_LOCK, new int[] 
+            return SendPCPCommand(PaintCommandIds.CBSStationLocking, new int[] 
                 { 
                     address.AddressIndex,
                     (stationLock == true ? 1 : 2) // 1 is lock, 2 is unlock
@@ -1395,7 +1395,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns>The command result</returns>
         public PaintCommandResult ApplicatorControl(ApplicatorAction action)
         {
-            return SendPCPCommand(PaintCommandIds.CMD_AP_CONTROL, new int[] {
+            return SendPCPCommand(PaintCommandIds.CBSApplicatorControl, new int[] {
                 (int)action
             }, false);
         }

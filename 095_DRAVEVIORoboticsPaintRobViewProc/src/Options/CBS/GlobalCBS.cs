@@ -865,7 +865,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// <returns>PCP reply.</returns>
         public PaintCommandResult SetServo(bool enable) {
             // The protocol uses 0 to enable and 1 to disable servo power, the reverse of the bool.
-            return SendPCPCommand(PaintCommandIds.SetCBSServo, new int[] { (enable) ? 0 : 1 }, false);
+            return SendPCPCommand(PaintCommandIds.CBSServoEnable, new int[] { (enable) ? 0 : 1 }, false);
         }
 
         /// <summary>
@@ -882,7 +882,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// </summary>
         /// <returns>PCP reply.</returns>
         public PaintCommandResult ResetData() {
-            return SendPCPCommand(PaintCommandIds.ResetCBSInternalData, null, false);
+            return SendPCPCommand(PaintCommandIds.CbsResetStatesAndRereadData, null, false);
         }
 
         /// <summary>
@@ -892,7 +892,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// <returns>PCP reply.</returns>
         public PaintCommandResult MoveVerticalArm(ArmDirection direction) {
             // Protocol codes: 1 moves up, 2 moves down.
-            return SendPCPCommand(PaintCommandIds.MoveVerticalArm, new int[] {(direction == ArmDirection.Up) ? 1 : 2},false);
+            return SendPCPCommand(PaintCommandIds.CBSArmVerticalOp, new int[] {(direction == ArmDirection.Up) ? 1 : 2},false);
         }
 
         /// <summary>
@@ -904,7 +904,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         public PaintCommandResult SetGripper(Gripper gripper, GripperAction action) {
             // Protocol codes: 1 is left and 2 is right; 1 is grip and 2 is release. Any gripper
             // other than Left is sent as right.
-            return SendPCPCommand(PaintCommandIds.SetGripper, new int[] {
+            return SendPCPCommand(PaintCommandIds.CbsGripperOp, new int[] {
                 (gripper == Gripper.LeftGripper) ? 1 : 2, 
                 (action == GripperAction.Close) ? 1 : 2
             }, false);
@@ -985,7 +985,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         public PaintCommandResult MoveServo(Gripper gripper, IAddress destination) {
             // The argument order is destination first, then the gripper's enum value as a raw
             // integer, unlike SetGripper's 1/2 mapping.
-            return SendPCPCommand(PaintCommandIds.CBS_MoveArm, new int[] { destination.AddressIndex, (int)gripper }, false);
+            return SendPCPCommand(PaintCommandIds.CBSServoMove, new int[] { destination.AddressIndex, (int)gripper }, false);
         }
 
         /// <summary>
@@ -996,7 +996,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// <returns>PCP reply.</returns>
         public PaintCommandResult StationLocking(IAddress address, bool stationLock) {
             // Protocol codes: 1 locks and 2 unlocks.
-            return SendPCPCommand(PaintCommandIds.CBS_StationLock, new int[] { address.AddressIndex, 
+            return SendPCPCommand(PaintCommandIds.CBSStationLocking, new int[] { address.AddressIndex, 
                 (stationLock) ? 1 : 2
             }, false);
         }
@@ -1007,7 +1007,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// <param name="action">Action.</param>
         /// <returns>PCP reply.</returns>
         public PaintCommandResult ApplicatorControl(ApplicatorAction action) {
-            return SendPCPCommand(PaintCommandIds.CBS_ApplicatorControl, new int[] { (int)action }, false);
+            return SendPCPCommand(PaintCommandIds.CBSApplicatorControl, new int[] { (int)action }, false);
         }
         #endregion
 
