@@ -9,7 +9,6 @@ using DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Internals;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Common;
 using System.Threading.Tasks;
 using Image = System.Drawing.Image;
 
@@ -158,7 +157,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception e)
             {
-                Log.Msg(Log.Severity.ERROR, type.Name,
+                Log.Msg(Log.Severity.Error, type.Name,
                     "Failed to load Image named '{0}' - Using default. - {1}", embeddedImageName, e.Message);
                 newImage = LoadDefaultImage(type);
             }
@@ -200,7 +199,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception e)
             {
-                Log.Msg(Log.Severity.ERROR, type.Name,
+                Log.Msg(Log.Severity.Error, type.Name,
                     "Failed to load Image named '{0}' - Using default. - {1}", embeddedImageName, e.Message);
                 newImage = LoadDefaultBitmapImage(type);
             }
@@ -249,7 +248,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception e)
             {
-                Log.Msg(Log.Severity.ERROR, type.Name,
+                Log.Msg(Log.Severity.Error, type.Name,
                    "Unable to load default Image - {0}", e.Message);
             }
             return newImage;
@@ -268,7 +267,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception e)
             {
-                Log.Msg(Log.Severity.ERROR, type.Name,
+                Log.Msg(Log.Severity.Error, type.Name,
                     "Unable to load default Image - {0}", e.Message);
             }
 

@@ -7,9 +7,7 @@ using System.Threading;
 
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Impl;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Extensions.Drawing;
 using DRAVEVIO.Robotics.Paint.RobView.InternalPlugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
 using DRAVEVIO.Robotics.Paint.GUILibrary.TopBarStatusIcons;
@@ -201,7 +199,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
                             //if this should be shown, add it to the list of not acknowledged messages
                             //debug messages are never shown to the operator
-                            if (forceShow || (m.Severity != Severity.Debug && m.Severity != Severity.Trace))
+                            if (forceShow || (m.Severity != Severity.Debug && m.Severity != Severity.Debug))
                             {
                                 // SetInputFocusToList uses BeginInvoke, which needs a window
                                 // handle.

@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
             , "Administration Tools"
             , "tempStorage24.png"
             , ""
-            , Vendors.Core
+            , Vendors.DRAVEVIO
             , (CreationData)6)
     , PluginStatusIcon("Temporary storage synctool" 
             , "Temporary storage synctool"
@@ -148,7 +148,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
         {
             if (this.Plugin.TopBarStatusIcon != null)
             {
-                this.Plugin.TopBarStatusIcon.Activate(IconType.Notice, TimeActive.Medium, Flashing.Medium, false);
+                this.Plugin.TopBarStatusIcon.Activate(IconType.Info, TimeActive.Medium, Flashing.Medium, false);
                 this.Plugin.TopBarStatusIcon.SetToolTip(Translation.GetString("FilesReadyToPublish", "Files in temporary storage can now be published."));
             }
             
@@ -278,7 +278,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
         private bool IsOffline(RobViewTempStorageInfo info)
         {
             // Only Disabled counts as offline; every other state lets a single file be published.
-            if (GetReplica(info.ReplicaId).GetFileServiceState() == FileServiceState.Disabled)
+            if (GetReplica(info.ReplicaId).GetFileServiceState() == FileServiceState.Offline)
             {
                 // offline
                 return true;
@@ -373,7 +373,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
                     try
                     {
                         IReplica replica = e.Machine.GetReplica(file.ReplicaId);
-                        if (replica.GetFileServiceState() == FileServiceState.Enabled)
+                        if (replica.GetFileServiceState() == FileServiceState.Online)
                         {
                             enablePublish = true;
                             break;

@@ -9,13 +9,12 @@ using System.Data.Entity.Migrations;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using System.IO;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Security.Permissions;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
 {

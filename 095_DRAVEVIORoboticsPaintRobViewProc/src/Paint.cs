@@ -7,13 +7,11 @@ using System.Runtime.CompilerServices;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Mappings;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.State;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue;
 using DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS;
 
@@ -456,7 +454,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
       // Runs on a pool thread because waiting for the controller can block for a long time.
       ThreadPool.QueueUserWorkItem((WaitCallback) (obj =>
       {
-        Logger.Internal.LogMessage(Severity.Information, machine.Name, "Creating Paint Process...");
+        Logger.Internal.LogMessage(Severity.Info, machine.Name, "Creating Paint Process...");
         machine.WaitForControllerReady();
         // Polls every 500 ms until the controller and its data server exist, or until Dispose
         // clears _isRunning.

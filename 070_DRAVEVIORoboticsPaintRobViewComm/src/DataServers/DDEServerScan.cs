@@ -1,6 +1,6 @@
 using DRAVEVIO.Robotics.Paint.DDEClientLib;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
+using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using System.Collections.Generic;
 using System.Net;
@@ -34,7 +34,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
             DDEClientLocation[] locations = DDEServer.EnumerateServers();
             foreach (DDEClientLocation location in locations)
             {
-               ServerTypes Type = ServerTypes.Data;
+               ServerTypes Type = ServerTypes.DataServer;
                // The service name serves as both alias and data program id, and the server path as
                // the second location part.
                m_lstServers.Add(new ServerLocationData(Type, "DDE", location.ServiceName, node.ToString(), location.ServiceName, location.ServerPath, ""));

@@ -4,7 +4,6 @@ using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Parameters;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Remote;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 
@@ -249,7 +248,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5 {
             
             try {
                 Logger.Internal.LogMessage(Severity.Debug, _controller.Name, "RequestPCPMaster()");
-                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.REQUEST_PCPMASTER, true, new Object[] {1});
+                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.GetMaster, true, new Object[] {1});
                 pcpCommand.PCPMasterRequiered = false; // Avoid endless recursion in ExecutePCPCommand
 
                 PCPCommandExecuteResult commandResult = ExecutePCPCommandInternal(pcpCommand);
@@ -280,7 +279,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5 {
         
         private void ReleasePCPMasterInternal() {
             try {
-                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.RELEASE_PCPMASTER, true, new Object[] {1});
+                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ReleaseMaster, true, new Object[] {1});
                 pcpCommand.PCPMasterRequiered = false; // Avoid endless recursion in ExecutePCPCommand
 
                 PCPCommandExecuteResult commandResult = ExecutePCPCommandInternal(pcpCommand);

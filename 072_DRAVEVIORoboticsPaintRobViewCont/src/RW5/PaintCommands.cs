@@ -2,7 +2,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Material;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -58,41 +57,41 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             // controller's verdict, and only a completed exchange with a non-OK result is logged
             // here.
             PCPCommandExecuteResult res = _pcp.ExecutePCPCommand(pcpCommand);
-            if (res.Success && res.PcpResponse.Result != PaintCommandResult.OPERATION_OK)
+            if (res.Success && res.PcpResponse.Result != PaintCommandResult.Success)
             {
                 switch (res.PcpResponse.Result)
                 {
-                    case PaintCommandResult.RESOURCE_UNAVAILABLE:
+                    case PaintCommandResult.ResourceUnavailable:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Resource Unavailable - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.ILLEGAL_SYSTEM_MODE:
+                    case PaintCommandResult.IllegalSystemMode:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Illegal System Mode - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.INVALID_VALUE:
+                    case PaintCommandResult.InvalidValue:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Invalid value - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.TIMEOUT_ERROR:
+                    case PaintCommandResult.Timeout:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Timeout - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.NOT_MASTER:
+                    case PaintCommandResult.NotMaster:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Not Master - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.UNKNOWN_COMMAND:
+                    case PaintCommandResult.UnknownCommand:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Unknown command - {0}", res.PcpResponse.Result.ToString());
                             break;
                         }
-                    case PaintCommandResult.COMMAND_FAILED:
+                    case PaintCommandResult.CommandFailed:
                         {
                             Logger.Operator.LogWarningMessage(_controller.Name, "Command Failed - {0}", res.PcpResponse.Result.ToString());
                             break;
@@ -145,9 +144,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 PCPCommand pcpCommand = new PCPCommand(commandId, true, objPar);
                 // If the exchange itself failed, the returned PcpResponse comes from the result
                 // object as is and may be null, so callers reading .Result can throw.
-                return pcpCommand != null ? ExecutePCPCommandPCPCommandResult(pcpCommand).PcpResponse : new PCPResponse(PaintCommandResult.COMMAND_FAILED);
+                return pcpCommand != null ? ExecutePCPCommandPCPCommandResult(pcpCommand).PcpResponse : new PCPResponse(PaintCommandResult.CommandFailed);
             }
-            return new PCPResponse(PaintCommandResult.UNKNOWN_COMMAND);
+            return new PCPResponse(PaintCommandResult.UnknownCommand);
         }
         /// <summary>
         /// Execute a PCP command without response data/values.
@@ -173,7 +172,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             // Unlike the internal bool overload, this compares Result to OPERATION_OK and does not
             // check Success first.
-            return (ExecutePCPCommand(commandId, args).Result == PaintCommandResult.OPERATION_OK);
+            return (ExecutePCPCommand(commandId, args).Result == PaintCommandResult.Success);
         }
         /// <summary>
         /// Executes a PCP command.
@@ -183,7 +182,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>Returns <c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool Execute(PaintCommandIds commandId, List<object> args)
         {
-            return (ExecutePCPCommandList(commandId, args).Result == PaintCommandResult.OPERATION_OK);
+            return (ExecutePCPCommandList(commandId, args).Result == PaintCommandResult.Success);
         }
 
 
@@ -238,7 +237,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>Returns <c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool ResetError()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ResetError, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerResetError, true, null);
             return ExecutePCPCommand(pcpCommand);
         }
         /// <summary>
@@ -247,7 +246,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>Returns <c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool ResumeExecution()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ResumeExecution, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerStartContinueProgExec, true, null);
             return ExecutePCPCommand(pcpCommand);
         }
         /// <summary>
@@ -256,7 +255,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns>Returns <c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool Stop()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.Stop, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerStopExecution, true, null);
             return ExecutePCPCommand(pcpCommand);
         }
 
@@ -353,7 +352,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             // The volume double is sent through its ToString, so it follows the current culture
             // and not _formatProvider.
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.AccumulatedVolumeSetWrite, 
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.SetAccumulatedVolume, 
                 true, new object[] { program, material, volume });
             
             return ExecutePCPCommand(pcpCommand);
@@ -371,7 +370,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
 
             try
             {
-                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.AccumulatedVolumeGetRead, 
+                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.GetAccumulatedVolume, 
                     true, new object[] { program, material });
                 PCPCommandExecuteResult res = ExecutePCPCommandPCPCommandResult(pcpCommand);
                 // Only Success is checked, so a controller error reply with no parameters makes
@@ -405,7 +404,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             {
                 args = new object[] { program, material };
             }
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.AccumulatedVolumeReset, 
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ResetAccumulatedVolume, 
                 true, args);
 
             return ExecutePCPCommand(pcpCommand);
@@ -423,7 +422,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             {
                 return true;
             }
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.MotorsOn, true, null);  
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.SystemMotorsOn, true, null);  
             return ExecutePCPCommand(pcpCommand);
         }
         #endregion
@@ -434,7 +433,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns><c>true</c> if the call succeeds; otherwise <c>false</c>.</returns>
         private bool Cancel()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.Cancel, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerCancelProgramExec, true, null);
             // Cancel gets 30 s instead of the 10 s default.
             pcpCommand.Timeout = (30000);
             return ExecutePCPCommand(pcpCommand);
@@ -464,7 +463,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         public bool SetBrushFactor(int applicator, int material, int channel, double factor)
         {
             // The factor double is sent through its ToString, so it follows the current culture.
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.BrushFactorSetWrite, true, 
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.SetBrushFactor, true, 
                 new object[] { applicator, material, channel, factor });
 
             return ExecutePCPCommand(pcpCommand);
@@ -483,7 +482,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             try
             {
                 // Use 0 as channel to get all channels for material.
-                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.BrushFactorGetRead, true, 
+                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.GetBrushFactor, true, 
                     new object[] { applicator, material, 0 });
                 // Channel 0 asks for every channel; the reply must carry at least five parameters,
                 // and too few raise an exception that is logged and reported as false.

@@ -88,7 +88,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         catch (Exception ex)
         {
           DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogException(ex);
-          DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Fatal, this.Name, "Failed to get IOSignals from controller (" + this.IPAddress + ") - " + ex.Message);
+          DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Error, this.Name, "Failed to get IOSignals from controller (" + this.IPAddress + ") - " + ex.Message);
         }
         try
         {
@@ -159,7 +159,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
       }
       if (OnTagSearchComplete == null)
         return;
-      OnTagSearchComplete((DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServer) this, (IEnumerable<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagMetadata>) tags, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.SearchResult.Complete);
+      OnTagSearchComplete((DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServer) this, (IEnumerable<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagMetadata>) tags, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.SearchResult.Success);
     }
 
     public override DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServerGroup AddServerGroup(string groupName)
@@ -176,7 +176,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
           // a new group is still created and added, so two groups can share a name.
           if (string.Compare(rabServerGroup.Name, groupName, true) == 0)
           {
-            this.FireOnAlarmMessage(DateTime.Now, this.Name, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Information, "Duplicated group name : " + groupName);
+            this.FireOnAlarmMessage(DateTime.Now, this.Name, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity.Info, "Duplicated group name : " + groupName);
             break;
           }
         }
@@ -235,7 +235,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     {
       get
       {
-        return this._IRC5Controller.Connected ? DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.ServerState.Active : DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.ServerState.Inactive;
+        return this._IRC5Controller.Connected ? DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.ServerState.Connected : DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.ServerState.Disconnected;
       }
     }
 

@@ -1,7 +1,6 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Utilities.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -162,7 +161,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU
             this.bottomRow.Height = new System.Windows.GridLength(this.label.ActualHeight);
             break;
 
-          case PAPControlBase.LabelLocation.NoLabel:
+          case PAPControlBase.LabelLocation.None:
             this.label.Visibility = System.Windows.Visibility.Collapsed;
             break;
         }

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Timers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Security;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses;
 using System.ComponentModel.Design;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Designer;
@@ -32,7 +31,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Ims
             InitializeComponent();
             // Registers the hosted WPF symbol as the control's display for the Control display
             // mode, so it must run after InitializeComponent has created imsSymbol.
-            this._displayOptions.Add(Display.Control, imsSymbol);
+            this._displayOptions.Add(Display.Compact, imsSymbol);
         }
 
         public override void OnTranslation(string language)

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Timers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Security;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses;
 using System.ComponentModel.Design;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Designer;
@@ -70,7 +69,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ImsVibr
             InitializeComponent();
             // Registers the vibration symbol as the display for the Control display mode, so it
             // must run after InitializeComponent.
-            this._displayOptions.Add(Display.Control, imsVibrSymbol);
+            this._displayOptions.Add(Display.Compact, imsVibrSymbol);
         }
 
         public override void OnTranslation(string language)

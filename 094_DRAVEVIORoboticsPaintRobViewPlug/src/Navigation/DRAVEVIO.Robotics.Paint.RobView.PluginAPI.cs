@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics.Paint.Log;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem;
 using System;
 using System.Collections.Generic;
@@ -194,7 +193,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins
         /// Two overloads: one looks the plugin up by name, the other takes the plugin itself. Both
         /// return whether activation happened.
         /// </summary>
-        bool ActivatePlugin(string pluginName, ActivationData activationData);
+        bool ActivatePlugin(string pluginName, ActivationData activationData = null);
         bool ActivatePlugin(IPlugin plugin, ActivationData activationData);
         IPlugin GetActivePlugin();
     }
@@ -212,7 +211,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes
         CreateOnLoad = 0x2,
         NeverDestroy = 0x4,
         Invisible = 0x8,
-        ForceCreateGroup = 0x10
+        ForceCreateGroup = 0x10,
+        BuiltIn = 0x20,
+        ContextMenu = 0x40,
+        V6 = 0x80
     }
 }
 namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Custom
@@ -387,6 +389,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         IList<ICavity> Cavities { get; }
         event ChangedEventHandler<IMaterialChange> CavityChanged;
         int NoOfCavities { get; }
+        System.Threading.Tasks.Task<IList<ICavity>> GetCavitiesAsync();
     }
     public interface IMaterialSupply
     {
@@ -535,6 +538,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         /// </summary>
         string BrushMapType { get; }
         bool ProductionLogOn { get; set; }
+        string ProductionLogFormat { get; }
     }
     public interface IProcessStatus
     {
@@ -646,6 +650,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
     /// </summary>
     public enum PaintCommandIds
     {
+        /// <summary>
+        /// No command chosen.
+        /// </summary>
+        Unknown = 0,
         GetMaster = 1,
         ReleaseMaster = 2,
         FlushLogBuffers = 5,
@@ -744,7 +752,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         Timeout = -4,
         InvalidValue = -5,
         IllegalSystemMode = -6,
-        ResourceUnavailable = -7
+        ResourceUnavailable = -7,
+        /// <summary>
+        /// No command was sent, e.g. because the machine or its paint process is missing.
+        /// </summary>
+        NoCommand = -1000
     }
     public delegate void PaintProcessInializedDelegate(PluginAPI.Process.Paint.IPaint paint);
     /// <summary>
@@ -916,7 +928,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.Options.CBS
     public enum CBSType
     {
         CompactCBS = 0,
-        CompactCBS_II = 1
+        CompactCBS_II = 1,
+        Cylinder = 2,
+        LongArm = 3,
+        GlobalCBS = 4,
+        Upgrade = 5
     }
     public enum CartridgeAction
     {

@@ -4,14 +4,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
     using DRAVEVIO.Robotics.Paint.RobView.IPS;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
+    using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
-    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.API;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
     using DRAVEVIO.Robotics.Paint.RobView.Process.Paint;
     using DRAVEVIO.Robotics.Paint.RobView.Replica;
@@ -184,14 +183,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
                 this._serversState == ElementState.Red ||
                 this._ipsState == ElementState.Red ||
                 this._processState == ElementState.Red) {
-                this._machineState = MachineState.Error;
+                this._machineState = MachineState.Red;
                 return;
             }
             if(this._controllerState == ElementState.Yellow ||
                 this._serversState == ElementState.Yellow ||
                 this._ipsState == ElementState.Yellow ||
                 this._processState == ElementState.Yellow) {
-                this._machineState = MachineState.Warning;
+                this._machineState = MachineState.Yellow;
                 return;
             }
             if(this._controllerState == ElementState.Gray ||
@@ -202,7 +201,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
                 return;
             }
             // all ok
-            this._machineState = MachineState.Ok;
+            this._machineState = MachineState.Green;
         }
 
         /// <summary>
@@ -915,9 +914,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
 		void Machine_OnServerStateChange(object content, ServerState state) {
 			ClearImage();
             if(this.ConnectionChanged != null) {
-                // Only ServerState.Up counts as connected; every other state is reported as
+                // Only ServerState.Connected counts as connected; every other state is reported as
                 // disconnected.
-                this.ConnectionChanged(this, content, (state ==  ServerState.Up));
+                this.ConnectionChanged(this, content, (state ==  ServerState.Connected));
             }
 		}
 		
