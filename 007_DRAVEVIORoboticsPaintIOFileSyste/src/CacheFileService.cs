@@ -331,8 +331,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
 		public string CacheId
 		{
 			get { return m_cache.ReplicaId; }
-			// The setter assigns to itself, so any call recurses until the stack overflows.
-			internal set { this.CacheId = value; }
+			internal set { m_ReplicaId = value; }
 		}
 
         /// <summary>

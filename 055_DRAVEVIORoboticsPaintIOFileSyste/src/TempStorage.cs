@@ -10,6 +10,8 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.TempStorage
     /// </summary>
     public class TempStorage : FileService
     {
+        private LocalFileService m_localFileService;
+
         /// <summary>
         /// Constructs the local file service. The root directory is created if it doesn't already exist
         /// </summary>

@@ -447,6 +447,59 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.IPS
             _cacheFileService.Put(GetIpsFullPath(path), stream);
         }
 
+        // The forms with user and comment hand both on, so the version log of the inner service
+        // records them.
+
+        // ReSharper disable once CSharpWarnings::CS1591
+        public override void DeleteFile(string path, string userName, string userComment)
+        {
+            _cacheFileService.DeleteFile(GetIpsFullPath(path), userName, userComment);
+        }
+
+        // ReSharper disable once CSharpWarnings::CS1591
+        public override void CreateDirectory(string path, string userName, string userComment)
+        {
+            _cacheFileService.CreateDirectory(GetIpsFullPath(path), userName, userComment);
+        }
+
+        // ReSharper disable once CSharpWarnings::CS1591
+        public override void DeleteDirectory(string path, string userName, string userComment)
+        {
+            _cacheFileService.DeleteDirectory(GetIpsFullPath(path), userName, userComment);
+        }
+
+        // ReSharper disable once CSharpWarnings::CS1591
+        public override void Rename(string oldPath, string newPath, string userName, string userComment)
+        {
+            _cacheFileService.Rename(GetIpsFullPath(oldPath), GetIpsFullPath(newPath), userName, userComment);
+        }
+
+        // ReSharper disable once CSharpWarnings::CS1591
+        public override void RenameDir(string oldPath, string newPath, string userName, string userComment)
+        {
+            _cacheFileService.RenameDir(GetIpsFullPath(oldPath), GetIpsFullPath(newPath), userName, userComment);
+        }
+
+        // ReSharper disable once CSharpWarnings::CS1591
+        public override void Put(string path, Stream stream, string userName, string userComment)
+        {
+            _cacheFileService.Put(GetIpsFullPath(path), stream, userName, userComment);
+        }
+
+        /// <summary>
+        /// The listing from the inner cache only; its entries keep the full IPS paths.
+        /// </summary>
+        public override Collection<FileSystemInfo> GetDirCached(string path)
+        {
+            return _cacheFileService.GetDirCached(GetIpsFullPath(path));
+        }
+
+        // ReSharper disable once CSharpWarnings::CS1591
+        public override Stream GetFileFromCache(string path)
+        {
+            return _cacheFileService.GetFileFromCache(GetIpsFullPath(path));
+        }
+
         /// <summary>
         /// Gets exlcusion filter. This can be used to ignore folder during index built. 
         /// </summary>

@@ -199,7 +199,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
 
                     // The status check and the staging both use the lower-case Unix form of the
                     // path, while filePath above uses the path as given.
-                    filestatus = _repo.Index.RetrieveStatus(_repoPath + FileSystemPath.ConvertToLowerUnixPath(relativeFilePath));
+                    filestatus = _repo.RetrieveStatus(_repoPath + FileSystemPath.ConvertToLowerUnixPath(relativeFilePath));
                 }
                 finally
                 {
@@ -325,7 +325,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             {
                 Monitor.Enter(_lockIndex, ref lockTaken);
 
-                filestatus = _repo.Index.RetrieveStatus(filePath);
+                filestatus = _repo.RetrieveStatus(filePath);
             }
             finally
             {
@@ -418,7 +418,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             {
                 Monitor.Enter(_lockIndex, ref lockTaken);
 
-                status = _repo.Index.RetrieveStatus();
+                status = _repo.RetrieveStatus();
             }
             finally
             {
@@ -458,7 +458,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 {
                     Monitor.Enter(_lockIndex, ref lockTaken);
 
-                    status = _repo.Index.RetrieveStatus();
+                    status = _repo.RetrieveStatus();
                 }
                 finally
                 {
@@ -694,7 +694,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 {
                     Monitor.Enter(_lockIndex, ref lockTaken);
 
-                    _repo.Index.Stage(_repoPath + FileSystemPath.ConvertToLowerUnixPath(path));
+                    Commands.Stage(_repo, _repoPath + FileSystemPath.ConvertToLowerUnixPath(path));
                 }
                 finally
                 {
@@ -721,7 +721,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                         {
                             Monitor.Enter(_lockIndex, ref lockTaken);
 
-                            _repo.Index.Stage(_repoPath + FileSystemPath.ConvertToLowerUnixPath(path));
+                            Commands.Stage(_repo, _repoPath + FileSystemPath.ConvertToLowerUnixPath(path));
                         }
                         finally
                         {
@@ -738,7 +738,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                         {
                             Monitor.Enter(_lockIndex, ref lockTaken);
 
-                            _repo.Index.Stage(path);
+                            Commands.Stage(_repo, path);
                         }
                         finally
                         {
@@ -838,7 +838,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                     {
                         File.Copy(_repoPath + "/.git/master_BACKUP",
                             _repoPath + "/.git/refs/heads/master", true);
-                        Commit commit = _repo.Commit(comment, sig);
+                        Commit commit = _repo.Commit(comment, sig, sig);
                         _firstCommit = commit;
                         firstTime = true;
                     }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
 {
@@ -73,7 +75,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
         public event EventHandler<CacheUpdateExceptionEventArgs> CacheUpdateException;
         public event EventHandler<CacheBeforeStartEventArgs> CacheUpdateBeforeStart;
         public event EventHandler<CacheUpdateStartEventArgs> CacheUpdateStart;
-        public event EventHandler<CacheUpdateCompletedEventArgs> CacheUpdateComplete;
+        public virtual event EventHandler<CacheUpdateCompletedEventArgs> CacheUpdateComplete;
         public event EventHandler<CacheFileUpdateStartEventArgs> CacheFileUpdateStart;
         public virtual event EventHandler<CacheFileUpdateCompleteEventArgs> CacheFileUpdateComplete;
 
@@ -154,8 +156,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
             CreateCache(cacheType);
 
             m_fileService.RootChanged += new EventHandler<RootChangedEventArgs>(m_fileService_RootChanged);
-            // Throws if versionLog is null. The overload that takes a CacheFileService passes null
-            // here.
+            // Every constructor hands in a version log (VersionLogFactory picks the configured one).
             _versionLog.OnFileServiceCreated(this);
             
             // Starting registers the cache with the scheduler, so it begins updating right away.
@@ -164,7 +165,12 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
         }
 
         internal CacheFileService(CacheFileService fileService, string replicaId, string root, CacheType cacheType) :
-            this((FileService)fileService, replicaId, root, cacheType, true, null, false)
+            this((FileService)fileService, replicaId, root, cacheType, true, VersionLogFactory.Current.GetVersionLog(), false)
+        {
+        }
+
+        internal CacheFileService(FileService fileService, string replicaId, string root, CacheType cacheType, bool start, bool test) :
+            this(fileService, replicaId, root, cacheType, start, VersionLogFactory.Current.GetVersionLog(), test)
         {
         }
 
@@ -183,6 +189,19 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
             {
                 return m_root;
             }
+        }
+
+        /// <summary>
+        /// The wrapped file service.
+        /// </summary>
+        internal FileService FileService
+        {
+            get { return m_fileService; }
+        }
+
+        internal bool Test
+        {
+            get { return _test; }
         }
 
         public virtual List<string> GetExclusionFilter
@@ -215,13 +234,17 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
             {
                 return m_cache;
             }
+            set
+            {
+                m_cache = value;
+            }
         }
 
         /// <summary>
         /// Any cacheType other than Local leaves m_cache null, and every member that uses the cache
         /// would then throw.
         /// </summary>
-        private void CreateCache(CacheType cacheType)
+        internal virtual void CreateCache(CacheType cacheType)
         {
             if(cacheType == CacheType.Local)
                 m_cache = new Local.LocalCache(m_fileService, this, m_ReplicaId, m_root);
@@ -758,9 +781,28 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
             m_cache.Pause();
         }
 
-        internal virtual void DeleteCache()
+        public virtual void DeleteCache()
         {
             m_cache.DeleteCache();
+        }
+
+        public virtual bool IsFileServiceStateOnline()
+        {
+            return !IsOffline;
+        }
+
+        /// <summary>
+        /// Completes when the wrapped file service is online.
+        /// </summary>
+        public virtual Task WaitForOnline()
+        {
+            return Task.Run(() =>
+            {
+                while (!IsFileServiceStateOnline())
+                {
+                    Thread.Sleep(500);
+                }
+            });
         }
 
         /// <summary>

@@ -130,6 +130,16 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
             _nextUpdate = -1;
         }
 
+        /// <summary>
+        /// Takes the cache off the schedule until Start. Unlike Stop, a pass that is running ends
+        /// normally.
+        /// </summary>
+        public void Pause()
+        {
+            CacheUpdaterScheduler.RemoveCache(this);
+            _nextUpdate = -1;
+        }
+
         public void Start()
         {
             _cacheUpdaterThreadRunning = true;

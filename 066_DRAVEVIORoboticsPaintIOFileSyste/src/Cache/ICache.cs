@@ -3,6 +3,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
     using System;
     using System.Collections.ObjectModel;
     using System.IO;
+    using FileSystemInfo = DRAVEVIO.Robotics.Paint.IO.FileSystem.FileSystemInfo;
 
     /// <summary>
     /// Contract for a local cache of a remote file service that is refreshed on a timer and can be

@@ -88,7 +88,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             {
                 // Stages everything, because a cache run writes straight into the working folder
                 // without going through these callbacks.
-                _repo.Stage("*");
+                Commands.Stage(_repo, "*");
                 // Commited from external FileService
                 const string externalUser = "External";
                 string comment = string.Format("External commit after cache run at {0}", DateTime.Now);
@@ -108,7 +108,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             lock (_lockObject)
             {
                 File.Delete(GetRepoFullPath(path));
-                _repo.Stage(path);
+                Commands.Stage(_repo, path);
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }
@@ -119,7 +119,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             lock (_lockObject)
             {
                 Directory.Delete(GetRepoFullPath(path), true);
-                _repo.Stage(path);
+                Commands.Stage(_repo, path);
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }
@@ -157,7 +157,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                     {
                         file.Value.CopyTo(fs);
                     }
-                    _repo.Stage(file.Key);
+                    Commands.Stage(_repo, file.Key);
                 }
                 Signature signature = CreateSignature(changeset.UserName);
                 this.DoCommitIfNeeded(changeset.UserComment, signature);
@@ -175,7 +175,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 {
                     stream.CopyTo(fs);
                 }
-                _repo.Stage(path);
+                Commands.Stage(_repo, path);
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }
@@ -188,7 +188,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 // The old file is copied, not moved, and only the new path is staged, so the old
                 // path stays in the repository.
                 File.Copy(GetRepoFullPath(oldPath), GetRepoFullPath(newPath));
-                _repo.Stage(newPath);
+                Commands.Stage(_repo, newPath);
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }
@@ -199,7 +199,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             lock (_lockObject)
             {
                 Directory.Move(GetRepoFullPath(oldPath), GetRepoFullPath(newPath));
-                _repo.Stage(newPath);
+                Commands.Stage(_repo, newPath);
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }

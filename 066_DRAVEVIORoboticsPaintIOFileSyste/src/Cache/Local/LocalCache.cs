@@ -43,13 +43,21 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Local
 
             m_fileService = fileService;
             CreateCacheDir(); 
-            m_cacheUpdater = new LocalCacheUpdater2( fileService, cacheFileService, replicaId, root);
+            m_cacheUpdater = CreateUpdater(fileService, cacheFileService, replicaId, root);
 
             // add special exclusion filters
             m_cacheUpdater.AddExclusionFilter("/.git");
             m_cacheUpdater.AddExclusionFilter("/.gitignore");
         }
 
+
+        /// <summary>
+        /// The updater that mirrors the file service into the cache folder.
+        /// </summary>
+        internal virtual LocalCacheUpdater2 CreateUpdater(FileService fileService, CacheFileService cacheFileService, string replicaId, string root)
+        {
+            return new LocalCacheUpdater2(fileService, cacheFileService, replicaId, root);
+        }
 
         public void Invalidate()
         {

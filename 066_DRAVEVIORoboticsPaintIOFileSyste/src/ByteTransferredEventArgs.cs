@@ -1,6 +1,6 @@
 using System;
 
-namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator
+namespace DRAVEVIO.Robotics.Paint.IO.FileSystem
 {
 	/// <summary>
 	/// Pairs a file name with a byte count; this class does not interpret the count.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator.Util
+namespace DRAVEVIO.Robotics.Paint.IO.FileSystem
 {
 	/// <summary>
 	/// Static path helpers. Paths are normalized to upper-case with '/' separators and compared
