@@ -580,7 +580,7 @@ private const int IDLEDISCONNECT_TIMEOUT = 5000;
     /// Disposes resources allocated by the
     /// FtpFileService.
     /// </summary>
-    public void Dispose()
+    public override void Dispose()
     {
         lock (ftpClient)
         {
@@ -603,7 +603,7 @@ private const int IDLEDISCONNECT_TIMEOUT = 5000;
     /// <summary>
     /// New credentials take effect on the next login; an open connection is not re-authenticated.
     /// </summary>
-    public void SetUserAndPassword(string user, string password)
+    public override void SetUserAndPassword(string user, string password)
     {
         m_UserName = user;
         m_Password = password;
