@@ -44,6 +44,26 @@ namespace FileSystem.Tests
             }
         }
 
+        /// <summary>A service that implements neither form of the listing and writing pairs.</summary>
+        class Bare : FileService
+        {
+            public override string CommunicationType => "BARE";
+            public override bool Connected => true;
+            public override bool FileExists(string path) => false;
+            public override bool DirectoryExists(string path) => false;
+            public override Stream GetFile(string path) => null;
+        }
+
+        [Fact]
+        public void FileService_ForwardingPairs_RefuseWhenNeitherFormIsImplemented()
+        {
+            var bare = new Bare();
+            Assert.Throws<NotSupportedException>(() => bare.GetDir("/"));
+            Assert.Throws<NotSupportedException>(() => bare.GetDir("/", true));
+            Assert.Throws<NotSupportedException>(() => bare.DeleteFile("/a", "alice", "why"));
+            Assert.Throws<NotSupportedException>(() => bare.Put("/a", Text.Of("A")));
+        }
+
         [Fact]
         public void TempStorage_StoresFilesInNewFoldersAndListsThemRecursively()
         {
