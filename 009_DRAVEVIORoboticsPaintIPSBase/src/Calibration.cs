@@ -168,15 +168,15 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
     {
       string parstr = generate_calcmd();
 
-      // True only for CmdOK; any other result counts as failure.
-      return m_IPSDevice.IPS.UserCommandClient.SendCommand(parstr) == CommandClient.UserCommandClient.CmdResult.CmdOK;
+      // True only for Success; any other result counts as failure.
+      return m_IPSDevice.IPS.UserCommandClient.SendCommand(parstr) == CommandClient.UserCommandClient.CmdResult.Success;
     }
 
     public bool Stop()
     {
       string parstr = "ips " + m_IPSDevice.Name + " cal abort";
 
-      return m_IPSDevice.IPS.UserCommandClient.SendCommand(parstr) == CommandClient.UserCommandClient.CmdResult.CmdOK;
+      return m_IPSDevice.IPS.UserCommandClient.SendCommand(parstr) == CommandClient.UserCommandClient.CmdResult.Success;
     }
   }
 }

@@ -398,7 +398,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
                         // Any result other than a communication failure marks the list as
                         // initiated, even with an empty or null text. Such a device then keeps an
                         // empty list.
-                        if (iterated != UserCommandClient.CmdResult.Communication_failure)
+                        if (iterated != UserCommandClient.CmdResult.Offline)
                         {
                             m_bCalibrationsInitiated = true;
                             if (txt != null)

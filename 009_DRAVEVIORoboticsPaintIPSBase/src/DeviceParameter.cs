@@ -83,7 +83,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
                 {
                     return;
                 }
-                if (Owner.IPS.UserCommandClient.SendCommand("ips ic 5 " + Owner.Name + " " + Name + " " + UnitTranslater.ToCodedString(value)) != UserCommandClient.CmdResult.Ok)
+                if (Owner.IPS.UserCommandClient.SendCommand("ips ic 5 " + Owner.Name + " " + Name + " " + UnitTranslater.ToCodedString(value)) != UserCommandClient.CmdResult.Success)
                 {
                     throw new Exception("Parameter could not be set");
                 }

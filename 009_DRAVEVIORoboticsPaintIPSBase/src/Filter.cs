@@ -90,7 +90,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
         internal bool SetFactor(Factor source, float value)
         {
             string CommandString = BuildString(source, value);
-            return this.m_Signal.Owner.IPS.UserCommandClient.SendCommand(CommandString) == CommandClient.UserCommandClient.CmdResult.Ok;
+            return this.m_Signal.Owner.IPS.UserCommandClient.SendCommand(CommandString) == CommandClient.UserCommandClient.CmdResult.Success;
 
         }
         /// <summary>

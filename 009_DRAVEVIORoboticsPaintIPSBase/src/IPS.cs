@@ -376,7 +376,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
         /// <returns>true if sucessful else false</returns>
         public bool SendCommand(string command, out string reply)
         {
-            return (_userCommandClient.SendCommand(command, out reply) == UserCommandClient.CmdResult.OK);
+            return (_userCommandClient.SendCommand(command, out reply) == UserCommandClient.CmdResult.Success);
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
         /// <param name="receiveTimeout">Milisecond to wait for a first reply.</param>
         public bool SendCommand(string command, UserCommandClient.CommandStatusCallback callback, int receiveTimeout)
         {
-            return (_userCommandClient.SendCommand(command, callback, receiveTimeout) == UserCommandClient.CmdResult.OK);
+            return (_userCommandClient.SendCommand(command, callback, receiveTimeout) == UserCommandClient.CmdResult.Success);
         }
     }
 }

@@ -20,6 +20,18 @@ namespace DRAVEVIO.Robotics.Paint.IPS.CommandClient
 	{
 		#region - Declaration - 
 		private static Int32 _port = 23;
+		/// <summary>
+		/// The console port: 23, or the IPS_CONSOLE_PORT setting (environment) where a console
+		/// listens elsewhere, such as a stand-in on this machine.
+		/// </summary>
+		private static Int32 Port
+		{
+			get
+			{
+				Int32 port;
+				return Int32.TryParse(Environment.GetEnvironmentVariable("IPS_CONSOLE_PORT"), out port) ? port : _port;
+			}
+		}
 		public enum CmdResult { Success, Error, Offline };
 		public delegate void CommandStatusCallback(String command, String[] status);
 
@@ -445,7 +457,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.CommandClient
 						// Cleared before connecting so a new session has to pass the ready check
 						// again.
 						IsIPSReady = false;
-						IPEndPoint hostEndPoint = new IPEndPoint(_host, _port);
+						IPEndPoint hostEndPoint = new IPEndPoint(_host, Port);
 						_socket.Connect(hostEndPoint);
 						StringBuilder reply = new StringBuilder();
 						while (_socket.Connected)
@@ -479,7 +491,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.CommandClient
 			{
 				String connectedMacID = reply.Substring(reply.LastIndexOf("\n") + 1).Replace(TXT_PROMPT, "");
 				_connectedMacID = Int32.Parse(connectedMacID);
-				Log.Msg(Log.Severity.Notice, Address.ToString(), "Connected to MAC ID = {0}", _connectedMacID);
+				Log.Msg(Log.Severity.Info, Address.ToString(), "Connected to MAC ID = {0}", _connectedMacID);
 			}
 			catch (Exception e)
 			{

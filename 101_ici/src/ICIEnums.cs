@@ -10,7 +10,44 @@ namespace ici
     Unavailable = 0,
     Online,
     Offline,
-    Deleted
+    Deleted,
+    /// <summary>
+    /// Reported by a node that is still starting; listeners see it as Offline.
+    /// </summary>
+    Startup
+  }
+
+  /// <summary>
+  /// Command codes of cmd.execute. The values only have to agree with the native ICI library.
+  /// </summary>
+  public enum IciService
+  {
+    ICI_CMD_THIS_NODE = 0x100,
+    ICI_CMD_DEVICE_INFO = 0x101
+  }
+
+  /// <summary>
+  /// Sub-commands of ICI_CMD_THIS_NODE, and the bits of the startup_complete reply.
+  /// </summary>
+  public enum this_info
+  {
+    execution_time = 0,
+    startup_complete = 1,
+    MaskComplete = 0x01,
+    MaskSuccess = 0x02
+  }
+
+  public enum this_general
+  {
+    execute_user_cmd = 0x10
+  }
+
+  /// <summary>
+  /// Unit numbers of event-log messages (ElogMessage.Unit).
+  /// </summary>
+  public static class ElogUnitType
+  {
+    public const int Device = 1;
   }
 
   #region Delegates
@@ -22,4 +59,33 @@ namespace ici
 
 
   #endregion
+}
+
+namespace ici.abbr
+{
+  /// <summary>
+  /// Command code of the XY-curve service.
+  /// </summary>
+  public enum cmd_t
+  {
+    XYC = 0x104
+  }
+
+  /// <summary>
+  /// Sub-commands of cmd_t.XYC: find lists the curve owners, get reads one curve.
+  /// </summary>
+  public enum action : byte
+  {
+    find = 0,
+    get = 1
+  }
+
+  /// <summary>
+  /// Multicast codes; 2 is the calibration progress multicast that Calibration subscribes.
+  /// </summary>
+  public enum mcast_id_t : byte
+  {
+    XYCURVE = 3,
+    CURVEPOINT = 4
+  }
 }

@@ -8,11 +8,6 @@ namespace ici
     using DRAVEVIO.Robotics.Paint.Logging;
     using System.Linq;
 
-    public delegate void OnDeviceCreateDelegate(Device device);
-    public delegate void OnDeviceChangedDelegate(Device device);
-    public delegate void OnLogMessageDelegate(IciNode fromNode, LogMessage logMsg);
-    public delegate void OnElogMessageDelegate(IciNode fromNode, ElogMessage elogMsg);
-
     /// <summary>
     /// Process-wide singleton that owns the node and device lists, starts the distribution thread
     /// and forwards native events to listeners.

@@ -58,6 +58,22 @@ namespace ici {
         /// </summary>
         private const string native_ici_dll = "ici.dll";
 
+        /// <summary>
+        /// Flag bits of a changed parameter number that mark a filter or linear-curve value; the
+        /// bits below them give the index.
+        /// </summary>
+        internal enum IpsObjectIndex : uint {
+            FilterBase = 0x10000,
+            LinearCurveBase = 0x20000
+        }
+
+        /// <summary>
+        /// First argument of IciService.ICI_CMD_DEVICE_INFO.
+        /// </summary>
+        internal enum IciDeviceInfoGroup : byte {
+            DevicesWithTypeName = 1
+        }
+
         #endregion
 
         #region *** METHODS **********************************************

@@ -70,6 +70,14 @@ namespace ici.ips
 
     public readonly string Text;
 
+    /// <summary>
+    /// Units without a unit code, named by their value type.
+    /// </summary>
+    public static class Unit
+    {
+      public static readonly IpsUnit Double = TypeCode.Double;
+    }
+
     public TypeCode UnitTypeCode
     {
       get { return m_type; }

@@ -190,7 +190,7 @@ namespace ici.ips
       List<signal_info> ret = new List<signal_info>();
       IntPtr cookie = util.cookie_marshal.MakePtr(ret);
       native.signal_list_cbd cb = new native.signal_list_cbd(signal_list_cb);
-      IntPtr svr_res = native.ici_signal_list(host, devname, cb, cookie);
+      IntPtr svr_res = native.ici_signal_list(host, (sbyte[])(util.cstr)devname, cb, cookie);
       GC.KeepAlive(cb);
       util.cookie_marshal.FreePtr(cookie);
       util.LogIciRes(svr_res);
@@ -240,7 +240,7 @@ namespace ici.ips
       // NaN remains only if the native read leaves the out value unset; the result code is not
       // checked.
       double val = double.NaN;
-      native.ici_read_signal(host, devname, signo, out val);
+      native.ici_read_signal(host, (sbyte[])(util.cstr)devname, signo, out val);
       return val;
     }
 
@@ -252,14 +252,14 @@ namespace ici.ips
         // The trigger time is passed as a pointer to a local FILETIME; a null pointer means write
         // immediately.
         long t = trig.Value.ToFileTime();
-        return native.ici_write_signal(host, devname, signo, ref value, new IntPtr(&t));
+        return native.ici_write_signal(host, (sbyte[])(util.cstr)devname, signo, ref value, new IntPtr(&t));
       }
-      return native.ici_write_signal(host, devname, signo, ref value, IntPtr.Zero);
+      return native.ici_write_signal(host, (sbyte[])(util.cstr)devname, signo, ref value, IntPtr.Zero);
     }
 
     public static ushort CreateDevice(byte server, string devpath)
     {
-      return native.ici_find_or_create_device(server, devpath);
+      return native.ici_find_or_create_device(server, (sbyte[])(util.cstr)devpath);
     }
 
     public static DeviceConnectionInfo[] GetDeviceConnections(IciNode host, string devName)
@@ -267,7 +267,7 @@ namespace ici.ips
       List<DeviceConnectionInfo> ret = new List<DeviceConnectionInfo>();
       IntPtr cookie = util.cookie_marshal.MakePtr(ret);
       native.conn_list_cbd cb = new native.conn_list_cbd(on_ici_conn_list);
-      IntPtr svr_res = native.ici_conn_list(host, devName, cb, cookie);
+      IntPtr svr_res = native.ici_conn_list(host, (sbyte[])(util.cstr)devName, cb, cookie);
       GC.KeepAlive(cb);
       util.cookie_marshal.FreePtr(cookie);
       util.LogIciRes(svr_res);

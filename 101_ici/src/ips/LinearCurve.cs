@@ -25,7 +25,7 @@ namespace ici.ips
             internal static LinearCurveData[] getfrom(IciNode node)
             {
                 object result = typeof(LinearCurveData[]);
-                if (cmd.execute(node, 261u, (object)(byte)0, ref result) != null)
+                if (cmd.execute(node, 261, (object)(byte)0, ref result) != null)
                     return null;
                 else
                     return result as LinearCurveData[];

@@ -5,7 +5,7 @@ namespace ici.ips
   #region Enumerator Data types
   public enum StatusCode
   {
-    Ready = 0,
+    Ok = 0,
     Locked,
     Disabled,
     Disconnected,
@@ -15,7 +15,13 @@ namespace ici.ips
     /// <summary>
     /// Set explicitly to 7 so it stays fixed even if codes are added before it.
     /// </summary>
-    Unknown = 7
+    Unknown = 7,
+    ConfigurationError,
+    Fatal,
+    HardwareProblem,
+    InputError,
+    Warning,
+    Answers
   }
 
   public enum PurgeState
@@ -34,7 +40,7 @@ namespace ici.ips
     /// The -1 marks a state that has not been read yet; 0 and up follow the device's codes.
     /// </summary>
     Unknown = -1,
-    Calibrating = 0,
+    Executing = 0,
     Success,
     Error
   }
