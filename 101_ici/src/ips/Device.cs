@@ -237,7 +237,12 @@ namespace ici.ips
                         if (info.is_param)
                             parameters.Add(new Parameter(this, info.name, unit, info.signo, info.settable ? new ParamInfo(unit, info.dflt_val, info.min_val, info.max_val) : null));
                         else
-                            signals.Add(new Signal(this, info.name, unit, info.signo));
+                        {
+                            // The list carries the current value; it is taken without an event.
+                            Signal signal = new Signal(this, info.name, unit, info.signo);
+                            signal.InternalUpdateNoEvent(info.value, DateTime.Now);
+                            signals.Add(signal);
+                        }
                     }
                     _parameters = parameters.ToArray();
                     _signals = signals.ToArray();
