@@ -112,6 +112,7 @@ namespace IpsStandIn
             bool echo = true, cr = true;
             using (client)
             {
+                client.NoDelay = true;
                 NetworkStream stream = client.GetStream();
                 Send(stream, "IPS user command console (stand-in)\r\n1" + Prompt);
                 StringBuilder line = new StringBuilder();
@@ -295,7 +296,7 @@ namespace IpsStandIn
         }
 
         /// <summary>
-        /// A calibration runs for 200 ms; when it ends, the dynamic curve of the channel follows
+        /// A calibration runs for one second; when it ends, the dynamic curve of the channel follows
         /// the calibrated volume.
         /// </summary>
         private int CalCommand(Dev dev, string[] w, out string text)
@@ -324,7 +325,7 @@ namespace IpsStandIn
                     int channel = (int)Find("Pump1").Signals[5].Value;
                     _curves[channel + 32] = _curves[channel].Select(x => x * volume / 100).ToArray();
                     dev.CalState = "calibrating";
-                    dev.CalDone = DateTime.Now.AddMilliseconds(200);
+                    dev.CalDone = DateTime.Now.AddSeconds(1);
                     return 0;
             }
             return 1;

@@ -16,10 +16,12 @@ namespace Ips.Tests
     public class IciTests
     {
         private readonly IciFixture _ici;
+        private readonly Device _pump;
 
         public IciTests(IciFixture ici)
         {
             _ici = ici;
+            _pump = ici.Ips.GetDevice("Pump1");
         }
 
         [Fact]
@@ -32,6 +34,126 @@ namespace Ips.Tests
             Assert.Equal(new Version(4, 60, 0, 12), ips.MainNode.Application.Version);
             Assert.Equal("Applicator1", ips.GetDevicesOfType("applicator").Single().Name);
             Assert.Equal("/ips/index", ips.PathToIndexFiles);
+        }
+
+        [Fact]
+        public void CalibrationRunsAndRenewsTheCurves()
+        {
+            Device owner = _ici.Ips.GetXYCurveDevices().Single();
+            Assert.Same(_pump, owner);
+            Assert.Equal(4, _pump.Curves.Length);
+            Assert.Equal(new float[] { 0, 10, 30, 50, 70, 90 }, _pump.Curves[2].Points);
+            Assert.Equal(20f, _pump.Curves[0].Step);
+
+            Calibrator calibrator = _ici.Ips.Calibrators.Single();
+            Assert.Equal("FlowCalibration", calibrator.Name);
+            Calibration calibration = calibrator.GetCalibrations(_ici.Ips.MainNode).Single();
+            Assert.Same(_pump, calibration.Device);
+            CalibrationArgument argument = calibration.GetArguments().Single();
+            Assert.Equal("Volume", argument.Name);
+            Assert.True(calibration.Start(new[] { 200f }));
+            Assert.True(SpinWait.SpinUntil(() => calibration.State == CalibrationState.Success, 5000));
+            Assert.Equal(100f, calibration.PercentDone);
+            Assert.Equal("started\nCalibration of Pump1 completed\n", calibration.Report);
+            Assert.True(SpinWait.SpinUntil(() => _pump.Curves[3].Points[5] == 200f, 5000), "the curve multicast renews the curve");
+        }
+
+        [Fact]
+        public void UserCommandsAndNodeQueriesGoThroughExecute()
+        {
+            usercmd.response ok = usercmd.execute(_ici.Ips.MainNode, "ver appinfo");
+            Assert.Equal((int)usercmd.result.ok, ok.result);
+            Assert.Equal("IPS v4.60 (ICI stand-in)", ok.reply);
+            Assert.Equal((int)usercmd.result.cmd_not_found, usercmd.execute(_ici.Ips.MainNode, "nonsense").result);
+
+            bool complete, success;
+            Assert.True(NodeInfo.GetStartupComplete(_ici.Ips.MainNode, out complete, out success));
+            Assert.True(complete && success);
+            Assert.Equal(TimeSpan.FromHours(1), NodeInfo.GetUptime(_ici.Ips.MainNode));
+            Assert.True(_ici.Ips.MainNode.IsConfigLoaded);
+        }
+
+        [Fact]
+        public void ScanFindsTheNodeAndConnectionsLinkTheDevices()
+        {
+            Assert.Contains(IciClientNode.Instance.Who(), n => n.Address == "127.0.0.1");
+            Device brush = _ici.Ips.GetDevice("Brush1");
+            DeviceConnection paint = brush.Children.Single();
+            Assert.Equal("Paint", paint.Name);
+            Assert.Same(_pump.FindSignal("SetPoint"), paint.Signal);
+            Assert.Same(brush, _pump.Parent);
+
+            LcmItem item = LcmItem.DiscoverFrom(_ici.Ips.MainNode).Single();
+            Assert.Equal("Value", item.SignalName);
+            item.Reset();
+            double max;
+            Assert.True(item.ReadValue(out max));
+        }
+    }
+
+    [Collection("ips")]
+    public class IciSignalTests
+    {
+        private readonly Device _pump;
+
+        public IciSignalTests(IciFixture ici)
+        {
+            _pump = ici.Ips.GetDevice("Pump1");
+        }
+
+        [Fact]
+        public void SignalsAndParametersAreReadAndWritten()
+        {
+            Signal setPoint = _pump.FindSignal("setpoint");
+            setPoint.Value = 250.0;
+            Thread.Sleep(1100); // past the one-second cache of an unsubscribed signal
+            Assert.Equal(250.0, setPoint.Value);
+            Assert.Equal(typeof(bool), _pump.FindSignal("Enable").Value.GetType());
+            Assert.Equal("ccm/min", setPoint.Unit);
+
+            Parameter maxVal = _pump.Parameters.Single(p => p.Name == "MaxVal");
+            Assert.Equal(1000.0, maxVal.Value);
+            Assert.Equal(2000.0, maxVal.Info.MaxValue);
+            maxVal.Value = 1500.0;
+            Assert.True(SpinWait.SpinUntil(() => 1500.0.Equals(maxVal.Value), 5000), "the parameter change reaches the parameter");
+        }
+
+        [Fact]
+        public void WritesTheNodeRefusesThrow()
+        {
+            Parameter serial = _pump.Parameters.Single(p => p.Name == "Serial");
+            Assert.False(serial.Settable);
+            Assert.Throws<IciException>(() => serial.Value = 1);
+            Assert.Throws<IciException>(() => _pump.Parameters.Single(p => p.Name == "MinVal").Value = 5000.0);
+        }
+
+        [Fact]
+        public void SubscribedSignalStreamsItsChanges()
+        {
+            Signal value = _pump.FindSignal("Value");
+            var seen = new System.Collections.Concurrent.ConcurrentQueue<object>();
+            ChangedEventHandler<SignalBase> handler = s => seen.Enqueue(s.Value);
+            value.ValueChanged += handler;
+            try
+            {
+                value.Value = 42.5;
+                Assert.True(SpinWait.SpinUntil(() => seen.Contains(42.5), 5000));
+            }
+            finally
+            {
+                value.ValueChanged -= handler;
+            }
+        }
+
+        [Fact]
+        public void SetPointAboveMaximumRaisesTheDeviceAlarm()
+        {
+            Signal setPoint = _pump.FindSignal("SetPoint");
+            setPoint.Value = 5000.0;
+            Assert.True(SpinWait.SpinUntil(() => _pump.Alarm.Code == 3214, 5000));
+            Assert.Equal("SetPoint Warning : SetPointHi", _pump.Alarm.Value);
+            Assert.Same(setPoint, _pump.Alarm.Signal);
+            setPoint.Value = 0.0;
         }
     }
 
@@ -53,7 +175,7 @@ namespace Ips.Tests
     }
 
     [CollectionDefinition("ips")]
-    public class IpsCollection : ICollectionFixture<IciFixture>
+    public class IpsCollection : ICollectionFixture<IciFixture>, ICollectionFixture<ConsoleFixture>
     {
     }
 }
