@@ -46,7 +46,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                     // 999999 would be read again on each call.
                     if (m_Max == 999999 && _deviceConnection != null && _deviceConnection.Signal != null)
                     {
-                        var signal = _deviceConnection.Signal as Signal;
+                        var signal = _deviceConnection.Signal as IPSSignal;
                         // Looks up the connection named after this signal among the owning
                         // device's children, then reads that connection's device parameter.
                         var deviceConnection = signal.Owner.FindChildConnection(_deviceConnection.Signal.Name) as DeviceConnection;
@@ -57,7 +57,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
 
                         // MaxVal is parsed from its string form with the current culture and
                         // rounded to a whole number.
-                        m_Max = Math.Round(double.Parse(((Parameter) ((Signal) (deviceConnection.Signal)).Owner.FindParameterByName("MaxVal")).Value.ToString()));
+                        m_Max = Math.Round(double.Parse(((Parameter) ((IPSSignal) (deviceConnection.Signal)).Owner.FindParameterByName("MaxVal")).Value.ToString()));
                     }
                 }
                 catch (Exception)
@@ -77,7 +77,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 {
                     if (m_Min == -999999 && _deviceConnection != null && _deviceConnection.Signal != null)
                     {
-                        var signal = _deviceConnection.Signal as Signal;
+                        var signal = _deviceConnection.Signal as IPSSignal;
                         var deviceConnection = signal.Owner.FindChildConnection(_deviceConnection.Signal.Name) as DeviceConnection;
                         if (null == deviceConnection)
                         {
@@ -86,7 +86,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
 
                         // Mirrors Max with the MinVal parameter; a device parameter value of
                         // -999999 would be read again on each call.
-                        m_Min = Math.Round(double.Parse(((Parameter)((Signal)(deviceConnection.Signal)).Owner.FindParameterByName("MinVal")).Value.ToString()));
+                        m_Min = Math.Round(double.Parse(((Parameter)((IPSSignal)(deviceConnection.Signal)).Owner.FindParameterByName("MinVal")).Value.ToString()));
                     }
                 }
                 catch (Exception)

@@ -21,6 +21,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     {
         #region event(s)
         public event BrushTableChangeDelegate OnBrushTableChanged;
+        public event EventHandler OnBrushFilesLoaded;
         #endregion event(s)
 
         #region types
@@ -103,7 +104,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 IBrushTable table = this.FindBrushTable(e.FileServiceInfo.Name);
                 // Only Removed and Added change the list. Any other change type passes along the
                 // existing table, if there is one, without reloading it.
-                if (e.FileChangeType == FileChangedType.Removed)
+                if (e.FileChangeType == FileChangedType.Deleted)
                 {
                     this.RemoveBrushTable(table as BrushTable);
                 }
@@ -194,6 +195,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 stopWatch.Stop();
                 Logger.Internal.LogDebugMessage(m_IPS.Name, "Finished loading brush tables (Table count = {0}, Elapsed time {1} msec)", m_BrushTables.Count, stopWatch.Elapsed.TotalMilliseconds);
             }
+            if (OnBrushFilesLoaded != null)
+                OnBrushFilesLoaded(this, EventArgs.Empty);
         }
 
         #endregion brush files
@@ -313,6 +316,28 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
         {
             get { return m_Channels.AsReadOnly(); }
         }
+
+        /// <summary>
+        /// The tables are listed from the device's folder in the replica, so they are offered as a
+        /// list and not typed in by number.
+        /// </summary>
+        public bool FolderMode
+        {
+            get { return false; }
+        }
+
+        public bool IgnoreBrushInReplica
+        {
+            get { return false; }
+        }
+
+        public IBrushTable GetBrushTable(int tableNumber)
+        {
+            lock (m_BrushTables)
+            {
+                return m_BrushTables.FirstOrDefault(t => t.Number == tableNumber);
+            }
+        }
         #endregion IBrushDevice Members
 
         public string Name
@@ -417,6 +442,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 stopWatch.Stop();
                 Logger.Internal.LogDebugMessage(m_IPS.Name, "Finished loading brush tables (Table count = {0}, Elapsed time {1} msec)", m_BrushTables.Count, stopWatch.Elapsed.TotalMilliseconds);
             }
+            if (OnBrushFilesLoaded != null)
+                OnBrushFilesLoaded(this, EventArgs.Empty);
         }
 
         #endregion

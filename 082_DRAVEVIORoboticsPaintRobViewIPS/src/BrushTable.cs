@@ -192,7 +192,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                         }
                         else
 	                    {
-                            Log.Msg(Log.Severity.ERROR, "BrushTable::Load()", "Values in line {0} has zero length", numberOfBrushesRead.ToString());
+                            Log.Msg(Log.Severity.Error, "BrushTable::Load()", "Values in line {0} has zero length", numberOfBrushesRead.ToString());
 	                    }
                     }
                 }
@@ -214,7 +214,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
             }
             catch (Exception ex)
             {
-                Log.Msg(Log.Severity.ERROR, "BrushTable", "Failed to load BrushTable - " + _file.Path, ex);
+                Log.Msg(Log.Severity.Error, "BrushTable", "Failed to load BrushTable - " + _file.Path, ex);
                 return false;
             }
             finally
@@ -272,7 +272,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 }
                 catch (Exception ex)
                 {
-                    Log.Msg(Log.Severity.ERROR, "Brush", "Failed to save BrushTable - " + _file.Path);
+                    Log.Msg(Log.Severity.Error, "Brush", "Failed to save BrushTable - " + _file.Path);
                     Log.Exception(ex);
                     return false;
                 }

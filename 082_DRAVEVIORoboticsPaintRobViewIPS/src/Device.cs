@@ -79,7 +79,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
         /// </summary>
         public ISignal FindSignalByName(string name)
         {
-            foreach (Signal sig in Signals)
+            foreach (IPSSignal sig in Signals)
             {
                 if (name.ToLower() == sig.Name.ToLower())
                 {

@@ -127,9 +127,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 {
                     // A file under the data folder takes precedence over the copy shipped beside
                     // the plug-in assembly in Resources.
-                    if (File.Exists(Path.Combine(Path.Combine(RobView.API.DataPath, _elogFolder), _elogFileName)))
+                    if (File.Exists(Path.Combine(Path.Combine(PluginAPI.RobView.API.DataPath, _elogFolder), _elogFileName)))
                     {
-                        _ipsDoc = XDocument.Load(Path.Combine(Path.Combine(RobView.API.DataPath, _elogFolder), _elogFileName));
+                        _ipsDoc = XDocument.Load(Path.Combine(Path.Combine(PluginAPI.RobView.API.DataPath, _elogFolder), _elogFileName));
                     }
                     else
                     {

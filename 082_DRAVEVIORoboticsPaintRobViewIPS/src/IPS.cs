@@ -16,11 +16,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
   using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
   using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
   using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
-  using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
+  using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
   using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
   using ici;
   using ici.Debug;
-  using Device = DRAVEVIO.Robotics.Paint.RobView.IPS.Device;
   using IIPS = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS.IIPS;
   using Log = DRAVEVIO.Robotics.Paint.Logging.Log;
 
@@ -42,7 +41,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     /// </summary>
     public event ConnectionChangedEventHandler ConnectionChanged;
 
-    public event IPSReadyStateChangedDelegate IPSReadyStateChanged;
+    public event PluginAPI.IPS.IPSReadyStateChangedDelegate IPSReadyStateChanged;
 
     public event ElogMessageDelegate ElogMessage;
 
@@ -288,10 +287,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
 
     private void _client_OnLogMessage(IciNode node, LogMessage msg)
     {
-      Severity severity = msg.Severity;
+      // The logging and the plug-in severities share their values.
+      Severity severity = (Severity)msg.Severity;
 
       // Log ICI info to operator log
-      if (logToOperatorLog && severity == Severity.Critical)
+      if (logToOperatorLog && msg.Severity == Log.Severity.Critical)
       {
         if (msg.Message.StartsWith("invalid multicast sequence number", StringComparison.InvariantCultureIgnoreCase))
         {
@@ -323,9 +323,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       }
     }
 
-    private void _ips_OnStateChange(IciNode node, NodeState newState, NodeState oldState)
+    private void _ips_OnStateChange(IciNode node, ici.NodeState newState, ici.NodeState oldState)
     {
-      bool connected = newState == NodeState.Running;
+      bool connected = newState == ici.NodeState.Online;
       StateChanged(connected, true);
     }
 
@@ -434,7 +434,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
             bool isIPSReady = false;
             if (_useIci)
             {
-              isIPSReady = (_ips.MainNode.State == NodeState.Running);
+              isIPSReady = (_ips.MainNode.State == ici.NodeState.Online);
             }
             else if (_ipsBase.Connected && _ipsBase.IsIPSReady)
             {
@@ -613,7 +613,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       if (_parameterFiles == null)
       {
         WaitForReplica();
-        Log.Msg(Log.Severity.DEBUG, Name, "LoadParameterFiles()");
+        Log.Msg(Log.Severity.Debug, Name, "LoadParameterFiles()");
         _parameterFiles = new List<IParameterFile>();
 
         try
@@ -664,7 +664,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       if (_parameterFiles != null)
       {
         WaitForReplica();
-        Log.Msg(Log.Severity.DEBUG, Name, "LoadParameterFile named {0}", name);
+        Log.Msg(Log.Severity.Debug, Name, "LoadParameterFile named {0}", name);
         IParameterFile parameterFile = FindParameterFile(name);
 
         if (parameterFile != null)
@@ -1067,6 +1067,40 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       }
 
       return result;
+    }
+
+    /// <summary>
+    /// The life-cycle monitoring items of the IPS node, read from it on each call; null when the
+    /// IPS is not reached through ICI.
+    /// </summary>
+    public IList<ILcmItem> LcmItems
+    {
+      get
+      {
+        if (!_isCreated || !_useIci)
+        {
+          return null;
+        }
+
+        return ici.ips.LcmItem.DiscoverFrom(_ips.MainNode).Select(item => (ILcmItem)new IciLcmItem(item, _ips.MainNode.AddressPath)).ToList();
+      }
+    }
+
+    /// <summary>
+    /// How long the IPS node has been running; zero when it is not reached through ICI.
+    /// </summary>
+    public TimeSpan GetPibUpTime()
+    {
+      return _isCreated && _useIci ? NodeInfo.GetUptime(_ips.MainNode) : TimeSpan.Zero;
+    }
+
+    /// <summary>
+    /// When the IPS node started, by this machine's clock; DateTime.MinValue when it is not
+    /// reached through ICI.
+    /// </summary>
+    public DateTime GetPibStartUpTime()
+    {
+      return _isCreated && _useIci ? NodeInfo.GetStartupTime(_ips.MainNode) : DateTime.MinValue;
     }
 
     /// <summary>

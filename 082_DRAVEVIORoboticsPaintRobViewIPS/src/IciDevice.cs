@@ -133,7 +133,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 {
                   // The matched signal may be null if the child device has no signal with that
                   // name; the connection is still added.
-                  Signal s = d.FindSignalByName(deviceCon.Signal.Name) as Signal;
+                  IPSSignal s = d.FindSignalByName(deviceCon.Signal.Name) as IPSSignal;
                   DeviceConnection con = new DeviceConnection(deviceCon.Name, d, s);
                   children.Add(con);
                 }

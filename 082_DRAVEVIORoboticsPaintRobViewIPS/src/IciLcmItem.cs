@@ -72,7 +72,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
             // Starts at 0, so if the wrapped ReadValue leaves the ref argument untouched, 0 is
             // returned.
             double retval = 0;
-            this._item.ReadValue(ref retval);
+            this._item.ReadValue(out retval);
             return retval;
         }
 

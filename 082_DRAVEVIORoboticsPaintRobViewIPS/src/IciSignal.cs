@@ -10,7 +10,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     /// <summary>
     /// Construct and expose an DRAVEVIO.Robotics.Paint.RobView.IPS.Signal for an ici signal.
     /// </summary>
-    internal class IciSignal : Signal
+    internal class IciSignal : IPSSignal
     {
         /// <summary>
         /// Wrapped ici signal; every member reads or writes through it, so the wrapper is live only

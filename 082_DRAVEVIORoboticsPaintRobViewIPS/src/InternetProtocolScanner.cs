@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using ici;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Cache;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
@@ -74,7 +73,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
             catch (Exception e)
             {
                 Logger.Internal.LogException(e);
-                Log.Msg(Log.Severity.NORMAL, "IPS Scanner", "Failed to scan for IPS on node {0}", node.ToString());
+                Log.Msg(Log.Severity.Info, "IPS Scanner", "Failed to scan for IPS on node {0}", node.ToString());
             }
             return data;
         }

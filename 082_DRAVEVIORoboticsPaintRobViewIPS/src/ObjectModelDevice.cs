@@ -113,7 +113,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                             // Owner and signal are found by name; if the owner is not known to the
                             // IPS the next line throws.
                             Device owner = _ips.FindDeviceByName(dc.Signal.Owner.Name) as Device;
-                            Signal sig = owner.FindSignalByName(dc.Signal.Name) as Signal;
+                            IPSSignal sig = owner.FindSignalByName(dc.Signal.Name) as IPSSignal;
                             DeviceConnection d = new DeviceConnection(dc.Name, owner, sig);
                             _children.Add(d);
                         }
@@ -125,9 +125,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
 
         public override string ProblemText { get { return _device.ProblemText; } }
 
-        public override ProblemCode Problem { get { return _device.Problem; } }
+        public override ProblemCode Problem { get { return (ProblemCode)_device.Problem; } }
 
         public override string Path { get { return _device.Path; } }
+
+        internal int MacId { get { return _device.MacId; } }
 
         #endregion
     }

@@ -6,7 +6,6 @@ using DRAVEVIO.Robotics.Paint.IO.FileSystem;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
-using ICI.Net;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.IPS
 {

@@ -6,7 +6,6 @@ using System.Threading;
 using RV = DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.Logging;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
@@ -244,7 +243,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
                 // itself.
                 if (_tagsConnected)
                 {
-                    _tagsConnected = tag.Quality != TagQuality.TAG_UNKNOWN; // As IPS Tags can "find" the tag later, don't change to false, just because the tag can't be located.
+                    _tagsConnected = tag.Quality != TagQuality.Uncertain; // As IPS Tags can "find" the tag later, don't change to false, just because the tag can't be located.
                 }
                 lock (this._taglist)
                 {
@@ -356,7 +355,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
             get
             {
                 // Alarm status mirrors data access: OK while connected, DEAD otherwise.
-                return _ips.Connected ? ServerState.SERVER_OK : ServerState.SERVER_DEAD;
+                return _ips.Connected ? ServerState.Connected : ServerState.Disconnected;
             }
         }
 
@@ -402,7 +401,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
                 {
                     if (string.Compare(g.Name, groupName, true) == 0)
                     {
-                        Log.Msg(Log.Severity.WARNING, this.Name, "Duplicated group name : {0}", groupName);
+                        Log.Msg(Log.Severity.Warning, this.Name, "Duplicated group name : {0}", groupName);
                         break;
                     }
                 }
@@ -429,7 +428,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
                 tagList = CreateTagList(this, OnTagFound);
                 // Connected is checked again because the connection may have dropped while the
                 // list was being built.
-                result = _ips.Connected ? SearchResult.OK : SearchResult.SEARCH_ERROR;
+                result = _ips.Connected ? SearchResult.Success : SearchResult.Failure;
             }
             else
             {
@@ -529,19 +528,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
         /// </summary>
         private static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagType GetSignalType(string unitType)
         {
-            return TagType.TAG_TYPE_UNKNOWN;
+            return TagType.Unknown;
         }
 
         private static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagType GetSignalType(Type type)
         {
             if (type == typeof(bool))
-                return TagType.TAG_TYPE_BOOL;
+                return TagType.Boolean;
             if (type == typeof(float))
-                return TagType.TAG_TYPE_FLOAT;
+                return TagType.Double;
             if (type == typeof(long))
-                return TagType.TAG_TYPE_INT;
+                return TagType.UDInt;
 
-            return TagType.TAG_TYPE_UNKNOWN;
+            return TagType.Unknown;
         }
 
         /// <summary>
@@ -551,17 +550,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
         private List<TagMetadata> CreateTagList(IPSServer server, TagFound OnTagFound)
         {
             var result = new List<TagMetadata>();
-            AddToTagList(server, "RefreshRate", result, TagType.TAG_TYPE_FLOAT, OnTagFound);
-            AddToTagList(server, "Version", result, TagType.TAG_TYPE_STRING, OnTagFound);
-            AddToTagList(server, "Command", result, TagType.TAG_TYPE_STRING, OnTagFound);
-            AddToTagList(server, "CommandResult", result, TagType.TAG_TYPE_STRING, OnTagFound);
+            AddToTagList(server, "RefreshRate", result, TagType.Double, OnTagFound);
+            AddToTagList(server, "Version", result, TagType.String, OnTagFound);
+            AddToTagList(server, "Command", result, TagType.String, OnTagFound);
+            AddToTagList(server, "CommandResult", result, TagType.String, OnTagFound);
 
             var devices = server._ips.Devices.ToArray();
 
             foreach (Device device in devices)
             {
                 var deviceNamePreffix = "ObjectModel." + device.Name;
-                foreach (Signal signal in device.Signals)
+                foreach (IPSSignal signal in device.Signals)
                 {
                     AddToTagList(server, deviceNamePreffix + ".Signal." + signal.Name, result,
                                  GetSignalType(signal.UnitType), OnTagFound);
@@ -690,15 +689,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
             {
                 if (_signal == null)
                 {
-                    return TagQuality.TAG_UNKNOWN;
+                    return TagQuality.Uncertain;
                 }
                 if (_server._ips.Connected)
                 {
-                    return TagQuality.TAG_OK;
+                    return TagQuality.Good;
                 }
                 else
                 {
-                    return TagQuality.TAG_READ_ERROR;
+                    return TagQuality.Bad;
                 }
             }
         }
@@ -875,14 +874,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
             {
                 if (_timer == null)
                 {
-                    _timer = new System.Threading.Timer(SetupSignal, null, _server.DataAccessStatus != ServerState.SERVER_OK ? 10000 : 500, -1);
+                    _timer = new System.Threading.Timer(SetupSignal, null, _server.DataAccessStatus != ServerState.Connected ? 10000 : 500, -1);
                 }
                 else
                 {
-                    _timer.Change(_server.DataAccessStatus != ServerState.SERVER_OK ? 10000 : 500, -1);
+                    _timer.Change(_server.DataAccessStatus != ServerState.Connected ? 10000 : 500, -1);
                 }
                 _setupSignalTries++;
-                if ((_setupSignalTries % (_server.DataAccessStatus != ServerState.SERVER_OK ? 30 : 120)) == 0)
+                if ((_setupSignalTries % (_server.DataAccessStatus != ServerState.Connected ? 30 : 120)) == 0)
                 {
                     Logger.Internal.LogWarningMessage(_server.Name, "Still trying after {0} attempts to setup signal {1}", _setupSignalTries, Name);
                 }
@@ -933,7 +932,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
         {
             get
             {
-                return TagQuality.TAG_OK;
+                return TagQuality.Good;
             }
         }
 

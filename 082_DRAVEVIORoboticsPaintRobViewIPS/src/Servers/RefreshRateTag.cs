@@ -1,6 +1,5 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
-using ICI.Net;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
 {
