@@ -291,7 +291,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       Severity severity = (Severity)msg.Severity;
 
       // Log ICI info to operator log
-      if (logToOperatorLog && msg.Severity == Log.Severity.Critical)
+      if (logToOperatorLog && severity == Severity.Error)
       {
         if (msg.Message.StartsWith("invalid multicast sequence number", StringComparison.InvariantCultureIgnoreCase))
         {

@@ -93,7 +93,7 @@ namespace ici.ips
                     attempts++;
                     if (10 < attempts)
                     {
-                        Log.Msg(Log.Severity.Critical, "Purger IPS not online, from (_ips.MainNode.State.Equals(NodeState.Online) == false)");
+                        Log.Msg(Log.Severity.Error, "Purger IPS not online, from (_ips.MainNode.State.Equals(NodeState.Online) == false)");
                         break;
                     }
                     Log.Msg(Log.Severity.Debug, "Purger IPS not online, ");
