@@ -157,11 +157,63 @@ namespace Ips.Tests
         }
     }
 
+    [Collection("ips")]
+    public class IciReconnectTests
+    {
+        private readonly IciFixture _ici;
+
+        public IciReconnectTests(IciFixture ici)
+        {
+            _ici = ici;
+        }
+
+        /// <summary>
+        /// A node that goes away and comes back keeps its device objects: they are rebound to the
+        /// new node, reported as changed, and their subscriptions are renewed.
+        /// </summary>
+        [Fact]
+        public void ReconnectedNodeKeepsItsDevicesAndSubscriptions()
+        {
+            Device pump = _ici.Ips.GetDevice("Pump1");
+            Signal value = pump.FindSignal("Value");
+            var seen = new System.Collections.Concurrent.ConcurrentQueue<object>();
+            ChangedEventHandler<SignalBase> handler = s => seen.Enqueue(s.Value);
+            value.ValueChanged += handler;
+            try
+            {
+                IciNode oldNode = _ici.Ips.MainNode;
+                var changed = new ManualResetEvent(false);
+                OnDeviceChangedDelegate onChanged = d => { if (d == pump) changed.Set(); };
+                IciClientNode.Instance.OnDeviceChanged += onChanged;
+                _ici.Ips.Dispose();
+                Assert.True(SpinWait.SpinUntil(() => !IciClientNode.Instance.Nodes.Contains(oldNode), 5000), "the node is dropped");
+                _ici.Connect();
+                Assert.True(changed.WaitOne(5000), "the device is reported again");
+                IciClientNode.Instance.OnDeviceChanged -= onChanged;
+
+                Assert.Same(pump, _ici.Ips.GetDevice("Pump1"));
+                Assert.NotSame(oldNode, pump.HostNode);
+                Assert.Same(_ici.Ips.MainNode, pump.HostNode);
+                value.Value = 7.5;
+                Assert.True(SpinWait.SpinUntil(() => seen.Contains(7.5), 5000), "the renewed subscription streams");
+            }
+            finally
+            {
+                value.ValueChanged -= handler;
+            }
+        }
+    }
+
     public class IciFixture : IDisposable
     {
-        public readonly IPS Ips;
+        public IPS Ips;
 
         public IciFixture()
+        {
+            Connect();
+        }
+
+        public void Connect()
         {
             Ips = new IPS(IPAddress.Loopback);
             for (int i = 0; i < 100 && !(Ips.MainNode.InitDevListCreated && Ips.Devices.Length == 3); i++)
