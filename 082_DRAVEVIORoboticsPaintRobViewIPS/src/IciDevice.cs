@@ -171,7 +171,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
             p = IP.ProblemCode.Unknown;
             break;
           case ici.ips.StatusCode.Ok:
-            p = IP.ProblemCode.Ok;
+            p = IP.ProblemCode.NoProblem;
             break;
           case ici.ips.StatusCode.ConfigurationError:
             p = IP.ProblemCode.ConfigurationError;

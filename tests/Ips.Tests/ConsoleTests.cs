@@ -60,6 +60,11 @@ namespace Ips.Tests
         [Fact]
         public void ModelListsTheDevicesOfItsMacWithSignalsAndParameters()
         {
+            int protocol = -1;
+            Version version = null;
+            Assert.True(IPS.IsHostIPS(IPAddress.Loopback, ref protocol, ref version), "the check IPSScanner makes first");
+            Assert.Equal(new Version(4, 40, 0, 12), version);
+
             IPS ips = _console.Ips;
             Assert.Equal(new Version(4, 40, 0, 12), ips.Version);
             Assert.Equal(3, ips.ProtocolVersion);
