@@ -20,7 +20,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
   using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
   using ici;
   using ici.Debug;
-  using Device = DRAVEVIO.Robotics.Paint.RobView.IPS.Device;
   using IIPS = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS.IIPS;
   using Log = DRAVEVIO.Robotics.Paint.Logging.Log;
 
@@ -42,7 +41,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     /// </summary>
     public event ConnectionChangedEventHandler ConnectionChanged;
 
-    public event IPSReadyStateChangedDelegate IPSReadyStateChanged;
+    public event PluginAPI.IPS.IPSReadyStateChangedDelegate IPSReadyStateChanged;
 
     public event ElogMessageDelegate ElogMessage;
 
@@ -288,7 +287,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
 
     private void _client_OnLogMessage(IciNode node, LogMessage msg)
     {
-      Severity severity = msg.Severity;
+      // The logging and the plug-in severities share their values.
+      Severity severity = (Severity)msg.Severity;
 
       // Log ICI info to operator log
       if (logToOperatorLog && severity == Severity.Error)
@@ -323,9 +323,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       }
     }
 
-    private void _ips_OnStateChange(IciNode node, NodeState newState, NodeState oldState)
+    private void _ips_OnStateChange(IciNode node, ici.NodeState newState, ici.NodeState oldState)
     {
-      bool connected = newState == NodeState.Running;
+      bool connected = newState == ici.NodeState.Online;
       StateChanged(connected, true);
     }
 
@@ -434,7 +434,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
             bool isIPSReady = false;
             if (_useIci)
             {
-              isIPSReady = (_ips.MainNode.State == NodeState.Running);
+              isIPSReady = (_ips.MainNode.State == ici.NodeState.Online);
             }
             else if (_ipsBase.Connected && _ipsBase.IsIPSReady)
             {
@@ -1067,6 +1067,40 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       }
 
       return result;
+    }
+
+    /// <summary>
+    /// The life-cycle monitoring items of the IPS node, read from it on each call; null when the
+    /// IPS is not reached through ICI.
+    /// </summary>
+    public IList<ILcmItem> LcmItems
+    {
+      get
+      {
+        if (!_isCreated || !_useIci)
+        {
+          return null;
+        }
+
+        return ici.ips.LcmItem.DiscoverFrom(_ips.MainNode).Select(item => (ILcmItem)new IciLcmItem(item, _ips.MainNode.AddressPath)).ToList();
+      }
+    }
+
+    /// <summary>
+    /// How long the IPS node has been running; zero when it is not reached through ICI.
+    /// </summary>
+    public TimeSpan GetPibUpTime()
+    {
+      return _isCreated && _useIci ? NodeInfo.GetUptime(_ips.MainNode) : TimeSpan.Zero;
+    }
+
+    /// <summary>
+    /// When the IPS node started, by this machine's clock; DateTime.MinValue when it is not
+    /// reached through ICI.
+    /// </summary>
+    public DateTime GetPibStartUpTime()
+    {
+      return _isCreated && _useIci ? NodeInfo.GetStartupTime(_ips.MainNode) : DateTime.MinValue;
     }
 
     /// <summary>

@@ -133,7 +133,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 {
                   // The matched signal may be null if the child device has no signal with that
                   // name; the connection is still added.
-                  Signal s = d.FindSignalByName(deviceCon.Signal.Name) as Signal;
+                  IPSSignal s = d.FindSignalByName(deviceCon.Signal.Name) as IPSSignal;
                   DeviceConnection con = new DeviceConnection(deviceCon.Name, d, s);
                   children.Add(con);
                 }
@@ -171,7 +171,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
             p = IP.ProblemCode.Unknown;
             break;
           case ici.ips.StatusCode.Ok:
-            p = IP.ProblemCode.Ok;
+            p = IP.ProblemCode.NoProblem;
             break;
           case ici.ips.StatusCode.ConfigurationError:
             p = IP.ProblemCode.ConfigurationError;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using ici;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Cache;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;

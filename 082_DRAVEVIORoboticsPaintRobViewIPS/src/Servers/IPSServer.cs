@@ -6,7 +6,6 @@ using System.Threading;
 using RV = DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.Logging;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
@@ -561,7 +560,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
             foreach (Device device in devices)
             {
                 var deviceNamePreffix = "ObjectModel." + device.Name;
-                foreach (Signal signal in device.Signals)
+                foreach (IPSSignal signal in device.Signals)
                 {
                     AddToTagList(server, deviceNamePreffix + ".Signal." + signal.Name, result,
                                  GetSignalType(signal.UnitType), OnTagFound);
