@@ -298,6 +298,10 @@ namespace RobotStudio.Services.RobApi
             Data = data;
         }
 
+        internal RobApiResult(RobHResult result) : this(result, null)
+        {
+        }
+
         private RobApiResult() {}
 
         /// <summary>

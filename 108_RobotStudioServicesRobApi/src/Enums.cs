@@ -141,6 +141,7 @@ namespace RobotStudio.Services.RobApi
     public enum RobInfoStreamMocSignalType
     {
         JointStream = 0x2694,
+        JointPos = 224,
         SegmentChange = 0x2693,
         TcpSpeed = 0x2692,
         ToolChange = 0x2691,
@@ -163,7 +164,11 @@ namespace RobotStudio.Services.RobApi
         RobotConfigcf6 = 0x26a2,
         RobotConfigcfx = 0x26a3,
         TotalMotorPower = 0x1F93,
-        PowerSupplyUtilization = 0x1F94
+        PowerSupplyUtilization = 0x1F94,
+        CalculatedMechanicalJointAxisLoad = 0x26a4,
+        CalculatedMechanicalJointSpeedRef = 0x26a5,
+        MechanicalJointSpeed = 0x26a6,
+        MechanicalJointTorque = 0x26a7
     }
 
     public enum RobInfoStreamProtocol
@@ -230,7 +235,8 @@ namespace RobotStudio.Services.RobApi
     public enum RobMastershipPolicy
     {
         Manual = 0,
-        Automatic = 1
+        Automatic = 1,
+        DontTake = 2
     }
 
     /// <summary>
@@ -302,9 +308,9 @@ namespace RobotStudio.Services.RobApi
     public enum RobNetworkInterfacePortSpeed
     {
         Unknown = 0,
-        Speed10 = 1,
-        Speed100 = 2,
-        Speed1000 = 3
+        Mbps10 = 1,
+        Mbps100 = 2,
+        Mbps1000 = 3
     }
 
     public enum RobNetworkPortSpeed

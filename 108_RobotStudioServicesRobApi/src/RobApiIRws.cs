@@ -273,8 +273,8 @@ namespace RobotStudio.Services.RobApi
   /// </summary>
   public enum RobAutoConditionConfiguration
   {
-    Reset = 1,
-    Keep = 2,
+    IsAllowed = 1,
+    KeepIsAllowed = 2,
   }
 
   /// <summary>

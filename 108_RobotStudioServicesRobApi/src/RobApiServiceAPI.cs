@@ -694,6 +694,7 @@ namespace RobotStudio.Services.RobApi
     ROB_E_TRANSFER_ERROR                  = 0xC0040607,
     ROB_E_LOCAL_DEVICE_FULL               = 0xC0040608,
     ROB_E_ALREADY_CONNECTED               = 0xC0040609,
+    ROB_E_SRVWIL_RCV_FAIL                 = 0xC004060A,
     ROB_E_VC_RELEASE_CORRUPT              = 0xC0040701,
     ROB_E_VC_SYSTEM_CORRUPT               = 0xC0040702,
     ROB_E_VC_RUNNING                      = 0xC0040703,

@@ -399,7 +399,7 @@ namespace RobotStudio.Services.RobApi
 						await this.TryStartInfostream(false).ConfigureAwait(false);
 					}
 				}
-				catch (RobApiException e) when (e.RobHResult == RobHResult.ROB_E_TIMEOUT || e.RobHResult == RobHResult.ROB_E_NOTCONNECTED)
+				catch (RobApiException ex) when (ex.RobHResult == RobHResult.ROB_E_TIMEOUT || ex.RobHResult == RobHResult.ROB_E_NOTCONNECTED)
 				{
 					// consider these errors as expected network glitches
 				}

@@ -2,59 +2,6 @@ using System;
 
 namespace RobotStudio.Services.RobApi
 {
-  /// <summary>
-  /// Flag values combine with bitwise OR. 0x8000 is unused, so Alias is 0x10000.
-  /// </summary>
-  public enum RobSymbolType
-  {
-    NoSymbol,
-    Variable = 0x01,
-    Constant = 0x02,
-    Persistent = 0x04,
-    Module = 0x08,
-    Task = 0x10,
-    Function = 0x20,
-    Procedure = 0x40,
-    Parameter = 0x80,
-    For = 0x100,
-    Label = 0x200,
-    At = 0x400,
-    Atomic = 0x800,
-    Record = 0x1000,
-    RecordComponent = 0x2000,
-    Trap = 0x4000,
-    Alias = 0x10000,
-    /// <summary>
-    /// Default omits Persistent, Task and the parameter and record kinds.
-    /// </summary>
-    Default = (Variable | Constant | Module | Procedure | Function),
-    /// <summary>
-    /// All leaves out For, Label and At, so a set containing only those never counts as All.
-    /// </summary>
-    All = (Variable | Constant | Persistent | Module | Task | Function | Procedure | Parameter | Atomic | Record | RecordComponent | Trap | Alias)
-  }
-
-  /// <summary>
-  /// Stored as uint but exposed as int; None is 0 and only positive values are sent as a search
-  /// key.
-  /// </summary>
-  public struct RobClassificationKey {
-    private uint _value;
-    public static readonly RobClassificationKey None = new RobClassificationKey(0);
-    public static readonly RobClassificationKey Classified = new RobClassificationKey(0x1000000);
-    public RobClassificationKey(int id) {
-      _value = (uint)id;
-    }
-    public static explicit operator int(RobClassificationKey key) {
-      return (int)key._value;
-    }
-  }
-
-  public enum RobSymbolSearchMethod
-  {
-    Block, Scope, Stack
-  }
-
   public struct RobPos
   {
     public int Line;

@@ -733,8 +733,8 @@ namespace RobotStudio.Services.RobApi
             {
                 try
                 {
-                    await _conn.Controller.Acknowledge((ackAuto) ? RobAcknowledgeType.Auto :
-                                          RobAcknowledgeType.ManualFullSpeed).ConfigureAwait(false);
+                    await _conn.Controller.Acknowledge((ackAuto) ? RobAcknowledgeType.AutoAck :
+                                          RobAcknowledgeType.ManfAck).ConfigureAwait(false);
                     break;
 
                 }

@@ -14,7 +14,7 @@ namespace RobotStudio.Services.RobApi.Internal
     {
         internal static async Task<T[]> GetItems(RobControllerConnectionRobApi1 conn, string cmd,
             string url, string prop, uint startNo, Func<uint, string> argFunc, Func<string, EnumResult<T>> unpacker,
-            RobHResult[] nonThrowingHResults = null)
+            params RobHResult[] nonThrowingHResults)
         {
             var allItems = new List<T>();
 

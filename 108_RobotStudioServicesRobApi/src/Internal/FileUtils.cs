@@ -98,7 +98,7 @@ namespace RobotStudio.Services.RobApi.Internal
             return err;
         }
 
-        public static void CopyStream(Stream src, Stream dst, Action<long> progress, SynchronizationContext ctx, CancellationToken ct)
+        public static void CopyStream(this Stream src, Stream dst, Action<long> progress, SynchronizationContext ctx, CancellationToken ct)
         {
             var buf = new byte[4096];
             var total = 0L;

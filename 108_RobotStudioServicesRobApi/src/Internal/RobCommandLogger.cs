@@ -5,7 +5,7 @@ namespace RobotStudio.Services.RobApi.Internal
 {
     public delegate void RobApiCommandLoggerCallback(RobCommandLogger sender, string msg);
 
-    public abstract class RobCommandLogger : IDisposable
+    public partial class RobCommandLogger : IDisposable
     {
         protected RobApiCommandLoggerCallback m_userCallback;
         private SynchronizationContext m_synchronizationContext;

@@ -1,4 +1,3 @@
-using RobotStudio.Services.RobApi.Rws;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -261,10 +261,10 @@ namespace RobotStudio.Services.RobApi.RWS
         }
 
         internal Task<uint> Subscribe(string resource, Action<IRwsResponseItem> eventHandler,
-            SynchronizationContext syncCtx = null, RwsEventPriority prio = RwsEventPriority.Medium,
-            bool suppressInitialEvent = false, Action<byte[]> binaryHandler = null)
+            SynchronizationContext syncCtx = null, RwsEventPriority priority = RwsEventPriority.Medium,
+            bool suppressInitialEvent = false, Action<byte[]> pbCallback = null)
         {
-            return _subscriptionManager.Subscribe(resource, eventHandler, syncCtx, prio, suppressInitialEvent, binaryHandler);
+            return _subscriptionManager.Subscribe(resource, eventHandler, syncCtx, priority, suppressInitialEvent, pbCallback);
         }
 
         /// <summary>

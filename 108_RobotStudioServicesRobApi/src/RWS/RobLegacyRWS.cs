@@ -71,7 +71,7 @@ namespace RobotStudio.Services.RobApi.RWS
             // Everything after "DEVICES" is rejoined as the device path, so "DEVICES/a/b" queries
             // "a/b".
             var path = string.Join("/", urlParts.Skip(1));
-            var children = await _conn.Devices.GetDeviceChildren(path, getEventLog: false).ConfigureAwait(false);
+            var children = await _conn.Devices.GetDeviceChildren(path, false).ConfigureAwait(false);
             return children.Select(device => device.Name).ToArray();
         }
 

@@ -67,7 +67,7 @@ namespace RobotStudio.Services.RobApi.RWS
 
         public async Task<RobTypePose> GetBaseFrame(string mechUnit)
         {
-            IRwsResponses resp = await _conn.RwsClient.GetAsync("/rw/motionsystem/mechunits/" + mechUnit + "/baseframe").ConfigureAwait(false);
+            IRwsResponse resp = await _conn.RwsClient.GetAsync("/rw/motionsystem/mechunits/" + mechUnit + "/baseframe").ConfigureAwait(false);
             // The same resource also returns a "baseframetype" item (see GetBaseFrameType); Single
             // picks the pose item and throws if it is missing or duplicated.
             return ParsePose(resp.Items.Single(i => i.Title == "baseframe"), true);
@@ -92,7 +92,7 @@ namespace RobotStudio.Services.RobApi.RWS
 
         public async Task<RobBaseFrameType> GetBaseFrameType(string mechUnit)
         {
-            IRwsResponses resp = await _conn.RwsClient.GetAsync("/rw/motionsystem/mechunits/" + mechUnit + "/baseframe").ConfigureAwait(false);
+            IRwsResponse resp = await _conn.RwsClient.GetAsync("/rw/motionsystem/mechunits/" + mechUnit + "/baseframe").ConfigureAwait(false);
             // SingleOrDefault gives null when no type item exists; the null-conditional then
             // routes to the default branch and the ArgumentException below.
             IRwsResponseItem baseframe = resp.Items.SingleOrDefault(i => i.Title == "baseframetype"); 
@@ -193,7 +193,7 @@ namespace RobotStudio.Services.RobApi.RWS
 
         public async Task<RobMechUnitData[]> GetMechanicalUnitsData()
         {
-            IRwsResponses resp = await _conn.RwsClient.GetAsync("/rw/motionsystem/mechunits").ConfigureAwait(false);
+            IRwsResponse resp = await _conn.RwsClient.GetAsync("/rw/motionsystem/mechunits").ConfigureAwait(false);
             // One entry per item in the response; drive-module is parsed with the current culture
             // and throws if not an integer.
             return resp.Items.Select(i => new RobMechUnitData
@@ -323,7 +323,7 @@ namespace RobotStudio.Services.RobApi.RWS
             // Use instead the axis resource.
             try
             {
-                IRwsResponses resp = await _conn.RwsClient.GetAsync("/rw/motionsystem/mechunits/" + mechUnit + "/axes/" + axis).ConfigureAwait(false);
+                IRwsResponse resp = await _conn.RwsClient.GetAsync("/rw/motionsystem/mechunits/" + mechUnit + "/axes/" + axis).ConfigureAwait(false);
                 // The axis resource holds several items; only the one titled "axisstatus" carries
                 // the status, and Single throws if it is absent or repeated.
                 IRwsResponseItem item = resp.Items.Single(i => i.Title == "axisstatus");

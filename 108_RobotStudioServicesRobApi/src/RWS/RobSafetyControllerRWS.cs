@@ -1,4 +1,5 @@
 using System;
+using RobotStudio.Services.RobApi.Transport.RWS;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;

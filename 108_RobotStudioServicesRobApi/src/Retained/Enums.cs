@@ -12,7 +12,7 @@ namespace RobotStudio.Services.RobApi.Retained
     public enum RobCfgInstanceVisibility
     {
         ShowAll = 0,
-        ShowWriteEnabled = 1
+        NoShow = 1
     }
 
     public enum RobCfgOperand
@@ -132,8 +132,8 @@ namespace RobotStudio.Services.RobApi.Retained
 
     public enum RobCfgParameterUserInput
     {
-        DefaultOk = 0,
-        DefaultNotOk = 1
+        Default = 0,
+        Required = 1
     }
 
     public enum RobCfgUserVisibility

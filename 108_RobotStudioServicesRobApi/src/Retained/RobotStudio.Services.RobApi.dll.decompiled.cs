@@ -35,7 +35,7 @@ namespace RobotStudio.Services.RobApi.Retained
 			string registryPath = "(INTERNAL$)/rapid_text_registry.xml";
 			if (await parent.Connection.InternalFileTransfer.FileExists(registryPath).ConfigureAwait(continueOnCapturedContext: false))
 			{
-				string regFile = await parent.GetText(registryPath, @internal: false).ConfigureAwait(continueOnCapturedContext: false);
+				string regFile = await parent.GetText(registryPath).ConfigureAwait(continueOnCapturedContext: false);
 				XDocument xDoc = XDocument.Parse(regFile);
 				XNamespace ns = "urn:dravevio-robotics-registry-rapid-text";
 				foreach (XElement entry in xDoc.Descendants(ns + "entry"))
@@ -96,7 +96,7 @@ namespace RobotStudio.Services.RobApi.Retained
 
 		private async Task LoadTextFile(RapidTextFile textFile, string resource)
 		{
-			string txtFile = await _parent.LoadFile(textFile.PrePath, textFile.PostPath, addLang: true, getDefault: false).ConfigureAwait(continueOnCapturedContext: false);
+			string txtFile = await _parent.LoadFile(textFile.PrePath, textFile.PostPath, appendLanguage: true, throwIfNotConnected: false).ConfigureAwait(continueOnCapturedContext: false);
 			// A missing file adds no texts, so its ids resolve to null.
 			if (txtFile == null)
 			{
@@ -522,7 +522,7 @@ namespace RobotStudio.Services.RobApi.Retained
 					{
 						try
 						{
-							string value = _conn.Configuration.GetAttributeValue(_domain, type.Name, inst.Name, attr.Name, @internal: true).Result;
+							string value = _conn.Configuration.GetAttributeValue(_domain, type.Name, inst.Name, attr.Name).Result;
 							inst.InternalSetValue(attr.Name, value);
 						}
 						catch (Exception e)

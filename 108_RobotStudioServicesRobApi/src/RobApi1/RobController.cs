@@ -1,6 +1,4 @@
-using RobotStudio.Services.RobApi.Constants;
 using RobotStudio.Services.RobApi.Internal;
-using RobotStudio.Services.RobApi.Internal.XService;
 using RobotStudio.Services.RobApi.Transport;
 using RobotStudio.Services.RobApi.Transport.FileTransfer;
 using System;

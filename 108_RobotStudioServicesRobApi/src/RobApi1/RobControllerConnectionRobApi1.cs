@@ -7,7 +7,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 using RobotStudio.Services.RobApi.Internal;
 using RobotStudio.Services.RobApi.RWS;
-using RobotStudio.Services.RobApi.RWS.Internal;
 using RobotStudio.Services.RobApi.Transport;
 
 using static RobotStudio.Services.RobApi.Internal.RobApi1ExtensionMethods;
@@ -56,7 +55,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
             Motion = new RobMotionControl(this);
             if (RobApiSettings.UseLogServer)
             {
-                InfoStream = new RobInfoStream(this as IRobControllerConnection);
+                InfoStream = new RobInfoStream(this);
             }
             User = new RobUser(this);
             RobData = new RobData(this);
@@ -578,7 +577,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
         }
 
 
-        internal Task<T> SendCommand<T>(string cmd, string url, string prop, string args, Func<string, T> unpacker, RobHResult[] ignoreErrors)
+        internal Task<T> SendCommand<T>(string cmd, string url, string prop, string args, Func<string, T> unpacker, params RobHResult[] ignoreErrors)
         {
             var tcs = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
             SendCommandInternal(cmd, url, prop, args, tcs, null, unpacker, ignoreErrors);

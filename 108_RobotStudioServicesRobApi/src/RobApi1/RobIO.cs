@@ -678,9 +678,9 @@ namespace RobotStudio.Services.RobApi.RobApi1
           var doc = XDocument.Parse(statusXml);
           var upgradeElement = doc.Root.Element("FirmwareUpgrade");
           return new RobIOFirmwareUpgradeDeviceStatus(
-            State: GetState(upgradeElement),
-            Status: GetStatus(upgradeElement),
-            Modules: GetModulesStatus(upgradeElement));
+            GetState(upgradeElement),
+            GetStatus(upgradeElement),
+            GetModulesStatus(upgradeElement));
         }
         catch (Exception)
         {
@@ -695,11 +695,11 @@ namespace RobotStudio.Services.RobApi.RobApi1
           var doc = XDocument.Parse(statusXml);
           return doc.Root.Elements("Module").Select(e =>
             new RobIOFirmwareUpgradeModuleInfo(
-              Id: GetModuleInfoId(e),
-              FirmwareProgramName: GetModuleProgramName(e),
-              LatestProgramNameAvailable: GetModuleLatestProgramName(e),
-              SerialNumber: GetModuleSerialNumber(e),
-              HardwareRevision: GetModuleHardwareRevision(e)
+              GetModuleInfoId(e),
+              GetModuleProgramName(e),
+              GetModuleLatestProgramName(e),
+              GetModuleSerialNumber(e),
+              GetModuleHardwareRevision(e)
             )).ToList();
         }
         catch (Exception)
@@ -714,9 +714,9 @@ namespace RobotStudio.Services.RobApi.RobApi1
         {
           return element.Elements("Module").Select(e =>
             new RobIOFirmwareUpgradeModuleStatus(
-              Id: GetModuleId(e),
-              State: GetState(e),
-              Status: GetStatus(e)
+              GetModuleId(e),
+              GetState(e),
+              GetStatus(e)
             )
           ).ToList();
         }
@@ -727,8 +727,8 @@ namespace RobotStudio.Services.RobApi.RobApi1
       }
 
       return new RobIOFirmwareUpgradeInfo(
-        Status: GetFirmwareUpgradeStatus(s),
-        Modules: GetModuleInfos(s)
+        GetFirmwareUpgradeStatus(s),
+        GetModuleInfos(s)
       );
     }
 

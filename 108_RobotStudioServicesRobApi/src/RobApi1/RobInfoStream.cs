@@ -140,7 +140,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
         {
           // The protocol is read each time an event arrives, so a later SetProtocol switches
           // decoding for a live subscription.
-          var vals = (_protocol == RobInfoStreamProtocol.StringMultipleValues) ? RobApiSetup.InfoStreamStringDecoder(data.Data) : ProtobufStringDecoder(data.Data);
+          var vals = (_protocol == RobInfoStreamProtocol.String) ? RobApiSetup.InfoStreamStringDecoder(data.Data) : ProtobufStringDecoder(data.Data);
           if (RobApiSettings.TraceInfoStream)
           {
             foreach (var v in vals)

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using RobotStudio.Messages;
 using RobotStudio.Services.RobApi.Internal;
 
 namespace RobotStudio.Services.RobApi.RobApi1
@@ -889,7 +888,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				{
 					string exceptionString = "SearchSymbols returned unexpected output";
 					string logText = _conn.CommandLogger.GetLogText();
-					RobHostServices.OnInternalException(new RobApiException(-84279293, exceptionString, logText), delayProcessing: false);
+					RobHostServices.OnInternalException(new RobApiException(-84279293, exceptionString, logText), false);
 					return new EnumResult<RobSymbol>
 					{
 						Items = Array.Empty<RobSymbol>(),

@@ -1,5 +1,4 @@
 using RobotStudio.Services.RobApi.Internal;
-using RobotStudio.Services.RobApi.Messages;
 using System;
 using System.Collections.Generic;
 using System.IO;

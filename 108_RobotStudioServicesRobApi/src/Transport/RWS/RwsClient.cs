@@ -13,6 +13,8 @@ namespace RobotStudio.Services.RobApi.Transport.RWS
 {
     internal abstract class RwsClient : IRwsClient
     {
+        internal const string Rws2VersionString = "2.0";
+
         private HttpClient _httpClient;
         private NetworkCredential _creds;
         private string _url;
@@ -192,7 +194,7 @@ namespace RobotStudio.Services.RobApi.Transport.RWS
                                         {
                                         }
                                     }
-                                    InternalLoggerHelper.AddToRobApiLog(displayText, rwMode: false);
+                                    InternalLoggerHelper.AddToRobApiLog(displayText, false);
                                 }
                             }
                             else

@@ -115,14 +115,5 @@ namespace RobotStudio.Services.RobApi.Transport.RobAPI1Direct
                 writer.Write(value);
             }
         }
-
-        /// <summary>
-        /// This reverses the array in place and returns the same instance, not a copy.
-        /// </summary>
-        public static byte[] Reverse(this byte[] b)
-        {
-            Array.Reverse(b);
-            return b;
-        }
     }
 }

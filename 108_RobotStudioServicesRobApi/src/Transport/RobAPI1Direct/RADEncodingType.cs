@@ -5,7 +5,7 @@ namespace RobotStudio.Services.RobApi.Transport.RobAPI1Direct
     /// </summary>
     public enum RADEncodingType : byte
     {
-        EncodingType_1 = 0,
+        ISO_8859_1 = 0,
         EncodingType_2 = 1
     }
 }

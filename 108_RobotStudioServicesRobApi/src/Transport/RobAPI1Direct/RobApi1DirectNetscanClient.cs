@@ -377,7 +377,7 @@ public sealed class RobApi1DirectNetscanClient : IRobNetscanProvider, IDisposabl
             info.Type = parameters.TryGetValue(NetscanParameterType.NetScanParameterTypeCtrlType, out val) &&
                         Enum.TryParse(val, out RobCtrlType result)
                 ? result
-                : RobCtrlType.Production;
+                : RobCtrlType.RC;
             info.VCSystemPath = "?";
             info.CompatibilityRevision = parameters.TryGetValue(NetscanParameterType.NetScanParameterTypeCompatibilityRevision, out val) &&
                                             uint.TryParse(val, out var result2)
@@ -402,8 +402,8 @@ public sealed class RobApi1DirectNetscanClient : IRobNetscanProvider, IDisposabl
             // falls back to Rsi.
             info.Level = parameters.TryGetValue(NetscanParameterType.NetScanParameterTypeCtrlLevel, out val) &&
                          int.TryParse(val, out var x) && x == 1
-                ? RobCtrlLevel.Standard
-                : RobCtrlLevel.Rsi;
+                ? RobCtrlLevel.SystemLevel
+                : RobCtrlLevel.BootLevel;
             info.Availability = RobCtrlAvailability.CtrlAvailable;
             info.VersionName =
                 parameters.TryGetValue(NetscanParameterType.NetScanParameterTypeVersionName, out val) ? val : string.Empty;

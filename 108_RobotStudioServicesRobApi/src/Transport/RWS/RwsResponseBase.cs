@@ -8,7 +8,7 @@ using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace RobotStudio.Services.RobApi.Desktop
+namespace RobotStudio.Services.RobApi.Transport.RWS
 {
     public abstract class RwsResponseBase : IRwsResponse
     {
@@ -41,32 +41,5 @@ namespace RobotStudio.Services.RobApi.Desktop
         }
 
         private List<IRwsResponseItem> _items = new List<IRwsResponseItem>();
-    }
-
-    public class RwsResponseRaw : IRwsResponseRaw
-    {
-        public RwsResponseRaw(HttpResponseMessage msg)
-        {
-            _msg = msg;
-        }
-        public IRwsError Error { get; internal set; }
-        public Task<Stream> GetStreamAsync() => _msg.Content.ReadAsStreamAsync();
-
-        public async Task<byte[]> GetBytesAsync(int numBytes)
-        {
-            if (numBytes < 0)
-                return await _msg.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-
-            using (var stream = await _msg.Content.ReadAsStreamAsync().ConfigureAwait(false))
-            {
-                var buf = new byte[numBytes];
-                var bytesRead = await stream.ReadAsync(buf, 0, numBytes).ConfigureAwait(false);
-                return bytesRead == numBytes ? buf : buf.Take(bytesRead).ToArray();
-            }
-        }
-
-        public Task<string> GetTextAsync() => _msg.Content.ReadAsStringAsync();
-
-        private HttpResponseMessage _msg;
     }
 }
