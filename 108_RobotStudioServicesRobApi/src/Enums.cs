@@ -529,27 +529,28 @@ namespace RobotStudio.Services.RobApi
     {
         CFG = 1,
         Modules = 2,
+        AllNonSystemSettings = CFG | Modules,
         All = 0xffff
     }
 
     [Flags]
     public enum RobRestoreIncludeControllerSettings
     {
-        None = 0,
+        Exclude = 0,
         Include = 1
     }
 
     [Flags]
     public enum RobRestoreIncludeSafetySettings
     {
-        None = 0,
+        Exclude = 0,
         Include = 1
     }
 
     [Flags]
     public enum RobRestoreIncludeUasSettings
     {
-        None = 0,
+        Exclude = 0,
         Include = 1
     }
 

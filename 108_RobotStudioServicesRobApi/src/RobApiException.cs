@@ -50,9 +50,9 @@ namespace RobotStudio.Services.RobApi
     /// </summary>
     public static class RobResult
     {
-        public const int RESULT_TIMEOUT = unchecked((int)RobHResult.ROB_E_TIMEOUT);
-        public const int RESULT_EXE = unchecked((int)RobHResult.ROB_E_CONNECT);
-        public const int RESULT_ERR = unchecked((int)RobHResult.ROB_E_FAIL);
-        public const int LOGIN_FAILED = unchecked((int)RobHResult.SYS_CTRL_E_UAS_REJECT);
+        public static readonly int RESULT_TIMEOUT = unchecked((int)RobHResult.ROB_E_TIMEOUT);
+        public static readonly int RESULT_EXE = unchecked((int)RobHResult.ROB_E_CONNECT);
+        public static readonly int RESULT_ERR = unchecked((int)RobHResult.ROB_E_FAIL);
+        public static readonly int LOGIN_FAILED = unchecked((int)RobHResult.SYS_CTRL_E_UAS_REJECT);
     }
 }

@@ -48,9 +48,9 @@ namespace RobotStudio.Services.RobApi
     /// <summary>
     /// None is 0 and the default. The other numbers come from position only.
     /// </summary>
-    None,
+    NoResponse,
     BackupFinished,
-    BackupError
+    Failure
   }
 
   /// <summary>
@@ -283,7 +283,8 @@ namespace RobotStudio.Services.RobApi
     ManualFullSpeed = 4,
     AutoChange = 5,
     ManualFullSpeedChange = 6,
-    Undefined = 7
+    Undefined = 7,
+    Virtual = 8
   }
 
   public enum RobControllerState
@@ -347,7 +348,8 @@ namespace RobotStudio.Services.RobApi
   public enum RobCtrlLevel
   {
     BootLevel = 2,
-    SystemLevel = 1
+    SystemLevel = 1,
+    MotorsOn = 3
   }
 
   public enum RobCtrlLocation
@@ -356,9 +358,10 @@ namespace RobotStudio.Services.RobApi
     /// NetworkRC is 0 and therefore the default value.
     /// </summary>
     NetworkRC = 0,
-    LocalVC = 1,
+    Local = 1,
     LegacyRemoteVC = 2,
-    RemoteVRC = 3
+    RemoteVRC = 3,
+    rclLocal = 4
   }
 
   /// <summary>
@@ -366,8 +369,11 @@ namespace RobotStudio.Services.RobApi
   /// </summary>
   public enum RobCtrlType
   {
+    rctNonSpecific = 0,
     RC = 1,
     VC = 2,
+    rctDockerVirtual = 3,
+    Robot = 4,
   }
 
   public enum RobDeviceObjectType
@@ -407,31 +413,35 @@ namespace RobotStudio.Services.RobApi
     /// <summary>
     /// System Failure (SF) has occurred.
     /// </summary>
-    SystemFailure = 2,
+    InSysFail = 2,
     /// <summary>
     /// User has not logged into controller.
     /// </summary>
-    LogonRequired = 3,
+    RequireUserLogon = 3,
     /// <summary>
     /// Another RWS client than "this" has mastership.
     /// </summary>
-    MastershipMissing = 4,
+    RequireMastership = 4,
     /// <summary>
     /// The client does not have the specified grant.
     /// </summary>
-    GrantMissing = 5,
+    NoGrants = 5,
     /// <summary>
     /// Controller is executing. (Legacy value. Not used with Robot API.)
     /// </summary>
-    ControllerExecuting = 6,
+    Executing = 6,
     /// <summary>
     /// Controller is in Manual Full speed.
     /// </summary>
-    ControllerInManualFullSpeed = 7,
+    InManualFullSpeed = 7,
     /// <summary>
     /// Controller is not loaded or established connection has been shut down.
     /// </summary>
-    NotConnected = 8
+    NotConnected = 8,
+    /// <summary>
+    /// A robot controller is at the motors-on level.
+    /// </summary>
+    MotorsOn = 9
   }
 
   public enum RobEnablingDeviceState
@@ -695,6 +705,8 @@ namespace RobotStudio.Services.RobApi
     ROB_E_LOCAL_DEVICE_FULL               = 0xC0040608,
     ROB_E_ALREADY_CONNECTED               = 0xC0040609,
     ROB_E_SRVWIL_RCV_FAIL                 = 0xC004060A,
+    MSG_BACKUP_UNDEFINED_ERROR            = 0xC004060B,
+    MSG_BACKUP_NIVUI_INTERNAL_ERROR       = 0xC004060C,
     ROB_E_VC_RELEASE_CORRUPT              = 0xC0040701,
     ROB_E_VC_SYSTEM_CORRUPT               = 0xC0040702,
     ROB_E_VC_RUNNING                      = 0xC0040703,

@@ -26,7 +26,7 @@ namespace RobotStudio.Services.RobApi
             // a directory.
             await RobFileServices.ExecuteWithDownload<object>(thisObject.Connection, destFile, async (ctrlPath) =>
             {
-                await thisObject.SaveToController(domain, ctrlPath, RobCfgSaveMode.RobCfgSave).ConfigureAwait(false);
+                await thisObject.SaveToController(domain, ctrlPath, RobCfgSaveMode.Normal).ConfigureAwait(false);
                 return null;
             }, true, false).ConfigureAwait(false);
         }
@@ -89,7 +89,7 @@ namespace RobotStudio.Services.RobApi
                 // UTF-16LE mark, and either way the file is rejected.
                 if (bom.SequenceEqual(utf32BEBOM) || bom.SequenceEqual(utf32LEBOM) || utf8BOM.SequenceEqual(new[] { bom[0], bom[1], bom[2] }) || utf16LEBOM.SequenceEqual(new[] { bom[0], bom[1] }) || utf16BEBOM.SequenceEqual(new[] { bom[0], bom[1] })) {
 
-                    throw new RobApiException(RobHResult.RobHRErrFileDiskFormat, "Invalid encoding.");
+                    throw new RobApiException(RobHResult.ROB_E_INVALIDENCODING, "Invalid encoding.");
                 }
             }
         }

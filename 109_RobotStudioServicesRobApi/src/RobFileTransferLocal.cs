@@ -13,7 +13,7 @@ namespace RobotStudio.Services.RobApi
     /// Serves controller file operations straight from the local file system, turning controller
     /// paths into local paths before each call.
     /// </summary>
-    internal class RobFileTransferLocal : IRobFileTransfer, IRobFileTransferLocal
+    internal class RobFileTransferLocal : IRobFileTransfer, IRobFileTransferDesktop
     {
         private RobControllerConnection _conn;
         /// <summary>
@@ -229,7 +229,7 @@ namespace RobotStudio.Services.RobApi
                     // File.Create truncates an existing destination before any bytes are copied.
                     using (var outstream = System.IO.File.Create(FixPath(destPath)))
                     {
-                        FileUtils.CopyStream(instream, outstream, ct, progress, ctx);
+                        FileUtils.CopyStream(instream, outstream, progress, ctx, ct);
                     }
                 }
             });
@@ -237,7 +237,7 @@ namespace RobotStudio.Services.RobApi
 
         public Task CopyDirectory(string sourcePath, string destPath)
         {
-            return Task.Run(()=>RobServices.CopyDirectory(FixPath(sourcePath), FixPath(destPath)));
+            return Task.Run(()=>RobFileServices.CopyDirectory(FixPath(sourcePath), FixPath(destPath), true));
         }
 
         public bool IsValidName(string name)
@@ -250,6 +250,46 @@ namespace RobotStudio.Services.RobApi
         public Task PutBytes(string remoteFile, byte[] data)
         {
             return Task.Run(()=>System.IO.File.WriteAllBytes(FixPath(remoteFile), data));
+        }
+
+        public Task<byte[]> GetBytes(string remoteFile, int numBytes)
+        {
+            return Task.Run(() => File.ReadAllBytes(FixPath(remoteFile)).Take(numBytes).ToArray());
+        }
+
+        public Task PutText(string remoteFile, string text, Encoding encoding)
+        {
+            return encoding == null ? PutText(remoteFile, text) : Task.Run(() => File.WriteAllText(FixPath(remoteFile), text, encoding));
+        }
+
+        public Task DeleteFile(string remoteFile, CancellationToken ct)
+        {
+            return DeleteFile(remoteFile);
+        }
+
+        public Task RemoveDirectory(string remotePath, CancellationToken ct)
+        {
+            return RemoveDirectory(remotePath);
+        }
+
+        public Task RemoveDirectoryRecursive(string remotePath, CancellationToken ct)
+        {
+            return RemoveDirectoryRecursive(remotePath);
+        }
+
+        public Task<RobFileInfo[]> ListDirectory(string remotePath, CancellationToken ct, string searchPattern)
+        {
+            return ListDirectory(remotePath, searchPattern);
+        }
+
+        public Task GetDirectory(string remotePath, string localPath, CancellationToken ct)
+        {
+            return GetDirectory(remotePath, localPath);
+        }
+
+        public PathError CheckPath(string path, bool isFile)
+        {
+            return FileUtils.CheckLocalPath(path);
         }
     }
 

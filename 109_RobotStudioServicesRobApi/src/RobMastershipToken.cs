@@ -68,7 +68,7 @@ namespace RobotStudio.Services.RobApi
                             {
                                 // A failed release is reported and the loop moves on, so the other
                                 // resources are still released and the semaphore is still freed.
-                                RobHostServices.OnUnhandledException(e);
+                                RobHostServices.OnInternalException(e);
                             }
                         }
                     }

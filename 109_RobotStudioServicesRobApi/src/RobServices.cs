@@ -1,8 +1,6 @@
-using DRAVEVIO.Robotics;
 using RobotStudio.Services.RobApi.Interop;
 using RobotStudio.Services.RobApi.Internal;
 using RobotStudio.Services.RobApi.Retained;
-using RobotStudio.Services.RobApi.Tasks;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -55,7 +53,7 @@ namespace RobotStudio.Services.RobApi
             foreach (var resource in resources)
             {
                 var mship = _connection.GetRetained().State.GetMaster(resource);
-                if (mship != null && mship.Status != RobMastershipStatus.Free && !mship.HeldByMe)
+                if (mship != null && mship.Status != RobMastershipStatus.None && !mship.HeldByMe)
                 {
                     return false;
                 }
@@ -70,9 +68,9 @@ namespace RobotStudio.Services.RobApi
         {
             // Releases Client, Motion and Configuration one after another, and only those this
             // client holds; resources held by others are left untouched.
-            await ReleaseMastership(RobMastershipResource.Client);
+            await ReleaseMastership(RobMastershipResource.RAPID);
             await ReleaseMastership(RobMastershipResource.Motion);
-            await ReleaseMastership(RobMastershipResource.Configuration);
+            await ReleaseMastership(RobMastershipResource.CFG);
         }
 
         async Task ReleaseMastership(RobMastershipResource robMastershipResource)
@@ -95,13 +93,13 @@ namespace RobotStudio.Services.RobApi
             {
                 string maxFilePath = path;
                 List<RobFileInfo> fileInfos = new List<RobFileInfo>();
-                fileInfos.AddRange(await _connection.FileTransfer.ListDirectory(maxFilePath, ct).ConfigureAwait(false));
+                fileInfos.AddRange(await _connection.FileTransfer.ListDirectory(maxFilePath, ct, null).ConfigureAwait(false));
                 for (int i = 0; i < fileInfos.Count; i++)
                 {
                     RobFileInfo fileInfo = fileInfos[i];
                     if (fileInfo.IsDirectory)
                     {
-                        fileInfos.AddRange(await _connection.FileTransfer.ListDirectory(fileInfo.Path, ct).ConfigureAwait(false));
+                        fileInfos.AddRange(await _connection.FileTransfer.ListDirectory(fileInfo.Path, ct, null).ConfigureAwait(false));
                     }
                 }
 
@@ -214,7 +212,7 @@ namespace RobotStudio.Services.RobApi
                         {
                             compress = false;
                         }
-                        if (_connection.ControllerInfo.LocationType == RobCtrlLocation.VirtualCabinet && _connection.VirtualRoot)
+                        if (_connection.ControllerInfo.LocationType == RobCtrlLocation.RemoteVRC && _connection.VirtualRoot)
                         {
                             compress = false;
                         }
@@ -272,15 +270,15 @@ namespace RobotStudio.Services.RobApi
                     // timeout.
                     if (!_connection.IsConnected)
                     {
-                        throw new RobApiException(RobHResult.HTTP_CANT_CONNECT, "");
+                        throw new RobApiException(RobHResult.ROB_E_CONNECT, "");
                     }
 
                     if (_connection.IsRWS)
                     {
                         var state = await _connection.BackupRestore.GetBackupState().ConfigureAwait(false);
-                        if (state == RobBackupState.Ok)
+                        if (state == RobBackupState.None)
                         {
-                            backupResult = RobBackupEvent.Ok;
+                            backupResult = RobBackupEvent.BackupFinished;
                         }
                         else if (state == RobBackupState.Error)
                         {
@@ -296,7 +294,7 @@ namespace RobotStudio.Services.RobApi
 
                 if (backupResult == RobBackupEvent.NoResponse)
                 {
-                    throw new RobApiException(RobHResult.HTTP_WAIT_TIMEOUT, "Backup timeout");
+                    throw new RobApiException(RobHResult.ROB_E_TIMEOUT, "Backup timeout");
                 }
                 else if (backupResult == RobBackupEvent.Failure)
                 {
@@ -343,7 +341,7 @@ namespace RobotStudio.Services.RobApi
                             // A .tar backup on a remote or virtual-root controller is fetched as a
                             // single file, so the path-length check and the compression step below
                             // are skipped.
-                            await RobFileTransferDesktopExtensionMethods.GetFile(_connection.FileTransfer, backupDir, targetPath, cancellationToken).ConfigureAwait(false);
+                            await RobFileTransferDesktopExtensionMethods.GetFile(_connection.FileTransfer, backupDir, targetPath, cancellationToken, null).ConfigureAwait(false);
                         }
                         else
                         {
@@ -414,7 +412,7 @@ namespace RobotStudio.Services.RobApi
                                 {
                                     tarTempPath = RobFileServices.GetTempPath();
                                     cleanup.Add(tarTempPath);
-                                    await RobFileTransferDesktopExtensionMethods.GetFile(_connection.FileTransfer, backupZipOutput, tarTempPath, cancellationToken).ConfigureAwait(false);
+                                    await RobFileTransferDesktopExtensionMethods.GetFile(_connection.FileTransfer, backupZipOutput, tarTempPath, cancellationToken, null).ConfigureAwait(false);
 
                                     // The archive is unpacked into the folder that holds the
                                     // downloaded file, and it holds a folder named after tempName,
@@ -527,7 +525,7 @@ namespace RobotStudio.Services.RobApi
         {
             if (destPath.StartsWith("ctrl:"))
             {
-                return TaskUtils.Fail<string>(new RobApiException(RobHResult.FAIL, "Compress - Not allowed to mix controller and local paths."));
+                return TaskUtils.Fail<string>(new RobApiException(RobHResult.ROB_E_FAIL, "Compress - Not allowed to mix controller and local paths."));
             }
             return Task.Run<string>(() =>
             {
@@ -559,7 +557,7 @@ namespace RobotStudio.Services.RobApi
         {
             if (destPath.StartsWith("ctrl:"))
             {
-                return TaskUtils.Fail(new RobApiException(RobHResult.FAIL, "Compress - Not allowed to mix controller and local paths."));
+                return TaskUtils.Fail(new RobApiException(RobHResult.ROB_E_FAIL, "Compress - Not allowed to mix controller and local paths."));
             }
             return Task.Run(() =>
             {
@@ -590,11 +588,11 @@ namespace RobotStudio.Services.RobApi
             });
             if (!process.WaitForExit(300000))
             {
-                throw new RobApiException(RobHResult.HTTP_WAIT_TIMEOUT, $"{exeName} timeout");
+                throw new RobApiException(RobHResult.ROB_E_TIMEOUT, $"{exeName} timeout");
             }
             if (process.ExitCode != 0)
             {
-                throw new RobApiException(RobHResult.HTTP_INTERNAL_ERROR, $"{exeName} returned {process.ExitCode}");
+                throw new RobApiException(RobHResult.ROB_E_FAIL, $"{exeName} returned {process.ExitCode}");
             }
         }
 
@@ -719,7 +717,7 @@ namespace RobotStudio.Services.RobApi
                         deleteBackup = true;
                     }
                 }
-                var hr = RobHResult.OK;
+                var hr = RobHResult.SYS_CTRL_S_OK;
 
                 // Repeats the check after each mismatch the user accepts, adding that mismatch to
                 // ignore, so a version and an options mismatch can each be accepted in turn. If
@@ -731,10 +729,10 @@ namespace RobotStudio.Services.RobApi
                     hr = (RobHResult)result.Status;
                     switch (hr)
                     {
-                        case RobHResult.OK:
+                        case RobHResult.SYS_CTRL_S_OK:
                             break;
-                        case RobHResult.MSG_RESTORE_VERSION_MISMATCH:
-                        case RobHResult.MSG_RESTORE_OPTIONS_MISMATCH:
+                        case RobHResult.SYS_CTRL_E_RESTORE_MISMATCH_TEMPLATE_ID:
+                        case RobHResult.SYS_CTRL_E_RESTORE_MISMATCH_SYSTEM_ID:
                             if (mismatchCallback != null)
                             {
                                 var mismatchInfo = new RobRestoreMismatchInfo { Mismatch = hr, ErrorInfo = result.Data };
@@ -760,7 +758,7 @@ namespace RobotStudio.Services.RobApi
 
                                 if (await tcs.Task)
                                 {
-                                    ignore |= hr == RobHResult.MSG_RESTORE_VERSION_MISMATCH ? RobRestoreIgnoreMismatch.VersionMismatch : RobRestoreIgnoreMismatch.OptionsMismatch;
+                                    ignore |= hr == RobHResult.SYS_CTRL_E_RESTORE_MISMATCH_TEMPLATE_ID ? RobRestoreIgnoreMismatch.TemplateId : RobRestoreIgnoreMismatch.SystemId;
                                     checkRestore = true;
                                     break;
                                 }
@@ -771,7 +769,7 @@ namespace RobotStudio.Services.RobApi
                     }
                 }
 
-                if (hr == RobHResult.OK)
+                if (hr == RobHResult.SYS_CTRL_S_OK)
                 {
                     Task restartTask = null;
                     if (waitForRestart)
@@ -802,7 +800,7 @@ namespace RobotStudio.Services.RobApi
                             }
                             break;
                         }
-                        catch (RobApiException ex) when (ex.HResult == (int)RobHResult.HTTP_WAIT_TIMEOUT)
+                        catch (RobApiException ex) when (ex.RobHResult == RobHResult.ROB_E_TIMEOUT)
                         {
                             // Retry not if timeout
                             throw;
@@ -878,7 +876,7 @@ namespace RobotStudio.Services.RobApi
                         // The abandoned task is observed so a later fault does not surface as an
                         // unobserved exception.
                         task.Observe();
-                        throw new RobApiException(RobHResult.HTTP_WAIT_TIMEOUT, "RobVC.exe no longer running");
+                        throw new RobApiException(RobHResult.ROB_E_TIMEOUT, "RobVC.exe no longer running");
                     }
                 }
                 else
@@ -887,7 +885,7 @@ namespace RobotStudio.Services.RobApi
                 }
             }
             task.Observe();
-            throw new RobApiException(RobHResult.HTTP_WAIT_TIMEOUT, "Restore timeout");
+            throw new RobApiException(RobHResult.ROB_E_TIMEOUT, "Restore timeout");
         }
 
         /// <param name="paths">Paths in local (normal) or controller (ctrl:) format.</param>
@@ -932,7 +930,7 @@ namespace RobotStudio.Services.RobApi
         /// <summary>
         /// Restarts the controller (as configured in service settings) and waits for connection to be reestablished.
         /// </summary>
-        public async Task RestartAndWaitForConnectionAsync(RobRestartMode mode = RobRestartMode.ServiceSetting)
+        public async Task RestartAndWaitForConnectionAsync(RobRestartMode mode = RobRestartMode.WarmStart)
         {
             // Subscribed before the restart so the reconnect event cannot be missed. There is no
             // timeout, so if the connection never comes back this waits forever.

@@ -173,7 +173,7 @@ namespace RobotStudio.Services.RobApi.Internal
         public static String FixVirtualRootPath(this RobControllerConnection conn, string path)
         {
             // Only for a local virtual controller with virtual roots enabled.
-            if (conn.VirtualRoot && conn.ControllerInfo.LocationType == RobCtrlLocation.LocalVC)
+            if (conn.VirtualRoot && conn.ControllerInfo.LocationType == RobCtrlLocation.Local)
             {
                 // attempt to convert full path to folders to path relative to
                 // these virtual folders if they are configured

@@ -192,10 +192,10 @@ namespace RobotStudio.Services.RobApi.RWS
                 switch (item["state"])
                 {
                     case "pending":
-                        callback(RobBackupEvent.None, (UInt32)code);
+                        callback(RobBackupEvent.NoResponse, (UInt32)code);
                         break;
                     case "error":
-                        callback(RobBackupEvent.BackupError, (UInt32)code);
+                        callback(RobBackupEvent.Failure, (UInt32)code);
                         break;
                     case "ready":
                         callback(RobBackupEvent.BackupFinished, (UInt32)code);

@@ -72,7 +72,7 @@ namespace RobotStudio.Services.RobApi.RWS
                     // On a virtual root that is not a local virtual controller, the RSF file is
                     // first generated into a fresh temp directory. Otherwise it is read from the
                     // internal location directly.
-                    if (_conn.RootConnection.VirtualRoot && (_conn.ControllerInfo.LocationType != RobCtrlLocation.LocalVC))
+                    if (_conn.RootConnection.VirtualRoot && (_conn.ControllerInfo.LocationType != RobCtrlLocation.Local))
                     {
                         // Eight hex characters of a new GUID keep each request's scratch directory
                         // separate, for example "$TEMP/3f9a0c1e".

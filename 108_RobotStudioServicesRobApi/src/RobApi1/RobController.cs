@@ -648,7 +648,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
                     // With a virtual root, any controller except a local VC reads controller.rsf
                     // through RWS; in every other case the file is read directly over file
                     // transfer.
-                    if (_conn.VirtualRoot && _conn.ControllerInfo.LocationType != RobCtrlLocation.LocalVC) {
+                    if (_conn.VirtualRoot && _conn.ControllerInfo.LocationType != RobCtrlLocation.Local) {
                         return await _conn.GetRWS().Controller.GetControllerInfoXml(type).ConfigureAwait(false);
                     } else {                 
                         // For all other cases get the controller info file from the controller directly.

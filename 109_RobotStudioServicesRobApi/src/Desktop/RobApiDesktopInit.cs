@@ -114,7 +114,7 @@ namespace RobotStudio.Services.RobApi.Desktop
                 }
                 var useRws = (ConfigurationManager.AppSettings["UseRWS"] ?? "").ToLowerInvariant() == "true";
                 if (useRws)
-                    RobApiSettings.ProtocolPreference = RobApiProtocolPreference.RWS;
+                    RobApiSettings.ProtocolPreference = RobApiProtocolPreference.PreferRWS;
                 
                 // Server certificate verification
                 if (enableServerCertificateValidationWithDefaultUI)

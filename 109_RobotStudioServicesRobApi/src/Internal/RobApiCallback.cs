@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Threading;
 using RobotStudio.Services.RobApi.Internal;
+using RobotStudio.Services.RobApi.Interop;
 
 namespace RobotStudio.Services.RobApi.Internal
 {
@@ -53,7 +54,7 @@ namespace RobotStudio.Services.RobApi.Internal
                 var = String.Empty;
 
             if (_completeAction != null)
-                _completeAction(new RobApiResult(prop.status, var, false));
+                _completeAction(new RobApiResult(prop.status, var));
             else
             {
                 // A negative status counts as failure. With throwOnFail off, a failure completes
@@ -88,7 +89,7 @@ namespace RobotStudio.Services.RobApi.Internal
 
             if (_completeAction != null)
             {
-                _completeAction(new RobApiResult(error, null, true));
+                _completeAction(new RobApiResult(error, null));
             }
             else
             {

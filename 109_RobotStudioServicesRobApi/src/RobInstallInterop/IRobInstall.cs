@@ -34,16 +34,10 @@ namespace RobotStudio.Services.RobApi.RobInstallInterop
         void GetRevision(out ushort wRevision);
     }
 
-    public enum RobInstallKeyType
-    {
-        ControlModule,
-        DriveModule
-    }
-
     public enum RobInstallOwner
     {
-        Serop,
-        Nofac
+        RiOwnerRobot,
+        RiOwnerPaint
     }
 
     /// <summary>

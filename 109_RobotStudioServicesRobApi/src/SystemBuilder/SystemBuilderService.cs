@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
+using RobotStudio.Services.RobApi;
 using RobotStudio.Services.RobApi.Interop;
 using RobotStudio.Services.RobApi.RobInstallInterop;
 
@@ -77,10 +78,10 @@ namespace SystemBuilder
         {
             // The COM objects are created once per service instance; with ConcurrencyMode.Single,
             // calls reach them one at a time.
-            _robInstallSystem = new RobInstallSystemClass();
-            _robInstallMedia = new RobInstallMediaClass();
-            _robInstallSystempool = new RobInstallSystempoolClass();
-            _robInstallController = new RobInstallControllerClass();
+            _robInstallSystem = (IRobInstallSystem)new RobInstallSystemClass();
+            _robInstallMedia = (IRobInstallMedia)new RobInstallMediaClass();
+            _robInstallSystempool = (IRobInstallSystempool)new RobInstallSystempoolClass();
+            _robInstallController = (IRobInstallController)new RobInstallControllerClass();
         }
 
         public void Dispose()

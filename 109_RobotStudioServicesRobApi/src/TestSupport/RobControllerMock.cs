@@ -364,7 +364,7 @@ namespace RobotStudio.Services.RobApi.TestSupport
 
         public RobCtrlAvailability GetControllerAvailability(uint netscanId)
         {
-            return RobCtrlAvailability.Available;
+            return RobCtrlAvailability.CtrlAvailable;
         }
     }
     
@@ -466,14 +466,14 @@ namespace RobotStudio.Services.RobApi.TestSupport
                 CtrlId = "CTRL-ID",
                 SystemId = new Guid().ToString(),
                 SystemName = "SYS-NAME",
-                Type = RobCtrlType.RealController,
+                Type = RobCtrlType.RC,
                 LocationType = RobCtrlLocation.Local,
                 ControllerName = "CTRL-NAME",
                 HostName = "localhost",
                 MacAddress = "",
                 CompatibilityRevision = 0,
-                Level = RobCtrlLevel.Admin,
-                Availability = RobCtrlAvailability.Available,
+                Level = RobCtrlLevel.SystemLevel,
+                Availability = RobCtrlAvailability.CtrlAvailable,
                 VCSystemPath = "VC-PATH",
                 IPAddress = "0.0.0.0",
                 RobotWareVersion = Version.Parse("5.60.0.0")

@@ -78,7 +78,7 @@ namespace RobotStudio.Services.RobApi.Transport.FileTransfer
         /// </summary>
         internal static IRobFileTransfer CreateFileTransfer(RobControllerConnection conn, NetworkCredential creds, bool isInternal)
         {
-            if (conn.ControllerInfo.LocationType == RobCtrlLocation.LocalVC)
+            if (conn.ControllerInfo.LocationType == RobCtrlLocation.Local)
             {
                 return new RobFileTransferLocalVC(conn);
             }

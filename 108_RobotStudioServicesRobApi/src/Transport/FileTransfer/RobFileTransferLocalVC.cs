@@ -37,7 +37,8 @@ namespace RobotStudio.Services.RobApi.Transport.FileTransfer
                 // "ctrl:" is five characters, so Substring(5) keeps everything after the prefix.
                 path = path.Substring(5);
             }
-            path = path.TrimStart('/');
+            // Where '/' is the root of the local file system, a leading slash starts a local path.
+            path = System.IO.Path.DirectorySeparatorChar == '/' ? path : path.TrimStart('/');
             path = path.Replace('/', '\\');
             // On RobotWare 5, the retained temp directory is created on demand so writes under it
             // do not fail on a missing folder.

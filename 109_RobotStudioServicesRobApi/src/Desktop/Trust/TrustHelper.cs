@@ -1,4 +1,3 @@
-using RobotStudio.Services.RobApi.Desktop.GUI;
 using RobotStudio.Services.RobApi.Internal;
 using System;
 using System.Collections.Generic;
@@ -167,7 +166,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Trust
             }
 
             var response = callback(ctrl, blockedCicos.ToArray());
-            if (response == ServerCertificateValidationResponse.Deny)
+            if (response == ServerCertificateValidationResponse.Reject)
             {
                 return false;
             }

@@ -171,7 +171,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
             // 200 is also the absolute cap checked in RobIPCQueue.Push.
             if(queueSize > ROBAPI_MAXMSGS_IPCQUEUE)
             {
-                return TaskUtils.Fail<short>(new RobApiException(RobHResult.IPCInvalidMaxMsg, 
+                return TaskUtils.Fail<short>(new RobApiException(RobHResult.SYS_CTRL_E_INVALIDSIZE, 
                     "Cannot create queues that large", null));
             }
             if(String.IsNullOrEmpty(name))
@@ -182,7 +182,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
             // sent.
             if(name.Any(c => c > 255))
             {
-                return TaskUtils.Fail<short>(new RobApiException(RobHResult.IPCProxyUnknown,
+                return TaskUtils.Fail<short>(new RobApiException(RobHResult.SYS_CTRL_E_INVALIDARG,
                     "name", null));
             }                        
 
@@ -249,7 +249,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
             var ipcHdr = new RobIPCHeaderInternal
             {
                 ipcParams = ipcParams,                
-                service = RobIPCServices.RAPI_IPC_SREQ,
+                service = RobIPCServices.RobIPCServiceSend,
                 bodySize = data.Length,
                 uasUid = _conn.Uid
             };
@@ -286,7 +286,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
             // This dictionary is read without _lock, unlike the other accesses to it.
             if (!_slotQueueMap.TryGetValue(slotId, out var queue))
             {
-                return TaskUtils.Fail<RobIPCOutParams>(new RobApiException(RobHResult.IPCNoAck,"Invalid slot id", null));
+                return TaskUtils.Fail<RobIPCOutParams>(new RobApiException(RobHResult.SYS_CTRL_E_INVALIDSLOTID,"Invalid slot id", null));
             }
             // The policy is to send an update to subscribers when the queue size reaches by one.
             // In this case this would mean reaching MaxSize - 1
@@ -318,7 +318,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
         public void OnMessage(ref RobIPCHeaderInternal ipcHdr, byte[] pdata, int size)
         {
             // A disconnect notice carries no body; did holds the remote proxy id, not a slot id.
-            if(ipcHdr.service == RobIPCServices.RAPI_IPC_SREQDIS && ipcHdr.bodySize == 0 && size == 0)
+            if(ipcHdr.service == RobIPCServices.RobIPCServiceDisconnect && ipcHdr.bodySize == 0 && size == 0)
             {
                 // A remote side disconnected
                 var proxy = ipcHdr.ipcParams.did;
@@ -370,7 +370,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
             }))
             {
                 // Clients should never send misbehaving packets (i.e. too many messages)
-                throw new RobApiException(RobHResult.IPCQueueFull, "Queue is full", null);
+                throw new RobApiException(RobHResult.SYS_CTRL_E_QUEUEFULL, "Queue is full", null);
             }
         }
 

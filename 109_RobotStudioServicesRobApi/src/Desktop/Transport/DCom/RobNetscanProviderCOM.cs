@@ -150,7 +150,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
 
                 // The RobAPI port is read only for non-real controllers and only when the identity
                 // supports IRobCtrlIdentity5; otherwise it stays 0.
-                if (type != RobCtrlType.rctReal)
+                if (type != RobCtrlType.RC)
                 {
                     if (ci is IRobCtrlIdentity5 ci5)
                         ci5.GetRobAPI2CommPortNumber(id, out rob2PortNumber); // RobAPI services
@@ -171,7 +171,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
             info.Type = type;
             // Real controllers are remote and everything else is virtual, before the Docker
             // override below.
-            info.LocationType = info.Type == RobCtrlType.rctReal ? RobCtrlLocation.rclRemote : RobCtrlLocation.rclVirtual;
+            info.LocationType = info.Type == RobCtrlType.RC ? RobCtrlLocation.NetworkRC : RobCtrlLocation.Local;
             if (type == RobCtrlType.rctDockerVirtual)
             { // the network scanner identify Docker virtual controllers as unknown, we will change this here.
                 info.Type = RobCtrlType.rctNonSpecific;
@@ -185,7 +185,7 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
             info.Availability = availability;
 
             // If it is a virtual controller read path not address
-            if ( info.LocationType == RobCtrlLocation.rclVirtual )
+            if ( info.LocationType == RobCtrlLocation.Local )
             {
                 info.VCSystemPath = address;
                 address = "127.0.0.1";
