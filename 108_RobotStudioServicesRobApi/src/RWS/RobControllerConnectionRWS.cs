@@ -66,6 +66,7 @@ namespace RobotStudio.Services.RobApi.RWS
             SafetyController = new RobSafetyControllerRWS(this);
             DeviceStream = new RobStreamRWS(this);
             User = new RobUserRWS(this);
+            UAS2 = new RobUAS2RWS(this);
             CertificateStore = new RobCertificateStoreRWS(this);
             Legacy = new RobLegacyRWS(this);
 

@@ -102,9 +102,15 @@ namespace RobotStudio.Services.RobApi.Desktop
 
                 RobApiSettings.UseProtoBuf = (ConfigurationManager.AppSettings["UseProtoBuf"] ?? "").ToLowerInvariant() == "true";
 
-                // RobAPIDirect takes precedence over registerRobApiComProvider. If neither
-                // applies, LocalContext is left as it was.
-                if (String.Equals(ConfigurationManager.AppSettings["RobAPIDirect"], "true", StringComparison.OrdinalIgnoreCase))
+                // RobApiContext names the type (assembly-qualified) of a context to use instead,
+                // such as a stand-in controller. RobAPIDirect takes precedence over
+                // registerRobApiComProvider. If none applies, LocalContext is left as it was.
+                var contextType = ConfigurationManager.AppSettings["RobApiContext"];
+                if (!String.IsNullOrEmpty(contextType))
+                {
+                    RobApiSetup.LocalContext = (IRobApiContext)Activator.CreateInstance(Type.GetType(contextType, true));
+                }
+                else if (String.Equals(ConfigurationManager.AppSettings["RobAPIDirect"], "true", StringComparison.OrdinalIgnoreCase))
                 {
                     RobApiSetup.LocalContext = new RobApiDesktopContextDirect();
                 }

@@ -1,0 +1,552 @@
+// Stand-in for a robot controller (RobotWare 6, reached over RobApi1). A real controller is a
+// device that cannot be had here; this one lives in the process, answers the RobApi1 commands the
+// controller API sends (log on, state and mode, RAPID data, IO signals, event log, mastership),
+// delivers events to subscriptions and keeps its file system in a local folder. It is found by
+// netscan as one controller on 127.0.0.1 and opens no network port.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using RobotStudio.Services.RobApi;
+using RobotStudio.Services.RobApi.Internal;
+
+namespace RobotController
+{
+    /// <summary>
+    /// The stand-in controller: its netscan record, its state and the answers to RobApi1
+    /// commands.
+    /// </summary>
+    public class StandInController : IRobNetscanProvider
+    {
+        private const uint NetscanId = 1;
+
+        private readonly object _lock = new object();
+        private readonly RobNetscanController _record;
+        private readonly Dictionary<string, string> _rapidData = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, Signal> _signals = new Dictionary<string, Signal>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<int, List<LogMessage>> _eventLog = new Dictionary<int, List<LogMessage>>();
+        private readonly Dictionary<string, uint> _masters = new Dictionary<string, uint>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<uint, User> _users = new Dictionary<uint, User>();
+        private readonly List<Subscription> _subscriptions = new List<Subscription>();
+        private readonly List<StandInCommServer> _sessions = new List<StandInCommServer>();
+        private uint _nextUid = 1;
+        private uint _nextCookie = 1;
+        private uint _nextSeqNo = 1;
+        private string _state = "stand_by";
+        private string _mode = "auto";
+
+        private class Signal
+        {
+            public string Type;
+            public double Value;
+        }
+
+        private class LogMessage
+        {
+            public uint SeqNo;
+            public int Domain;
+            public int Number;
+            public string Type;
+            public long TimeStamp;
+            public string[] Arguments;
+        }
+
+        private class User
+        {
+            public string Name;
+            public string Application;
+            public string Location;
+            public string Alias;
+        }
+
+        private class Subscription
+        {
+            public uint Cookie;
+            public StandInCommServer Session;
+            public string Url;
+            public string Prop;
+            public string PropArg;
+            public Action<RobEventData> Callback;
+        }
+
+        /// <summary>
+        /// A controller whose file system (HOME, TEMP, BACKUP, ...) lies below folder.
+        /// </summary>
+        public StandInController(string folder)
+        {
+            Folder = Path.GetFullPath(folder);
+            foreach (var dir in new[] { "HOME", "TEMP", "BACKUP", "INTERNAL", "SYSTEM", "RELEASE" })
+                Directory.CreateDirectory(Path.Combine(Folder, dir));
+            _record = new RobNetscanController
+            {
+                NetscanId = NetscanId,
+                CtrlId = "StandIn-1",
+                SystemId = Guid.NewGuid().ToString(),
+                SystemName = "StandIn",
+                ControllerName = "StandIn",
+                HostName = "localhost",
+                IPAddress = "127.0.0.1",
+                MacAddress = string.Empty,
+                Type = RobCtrlType.RC,
+                LocationType = RobCtrlLocation.Local,
+                Level = RobCtrlLevel.SystemLevel,
+                Availability = RobCtrlAvailability.CtrlAvailable,
+                VCSystemPath = Folder,
+                RobotWareVersion = new Version(6, 15, 0, 0),
+                VersionName = "6.15.00",
+                CompatibilityRevision = 0
+            };
+        }
+
+        public string Folder { get; }
+
+        public string SystemId => _record.SystemId;
+
+        #region Set-up and the operator's side
+
+        /// <summary>
+        /// Declares a RAPID data symbol, e.g. "T_ROB1", "MainModule", "reg1", "0".
+        /// </summary>
+        public void DeclareRapidData(string task, string module, string name, string value)
+        {
+            lock (_lock)
+                _rapidData[RapidUrl(task, module, name)] = value;
+        }
+
+        /// <summary>
+        /// Declares an IO signal; type is DI, DO, GI, GO, AI or AO.
+        /// </summary>
+        public void AddSignal(string name, string type, double value = 0)
+        {
+            lock (_lock)
+                _signals[name] = new Signal { Type = type.ToUpperInvariant(), Value = value };
+        }
+
+        /// <summary>
+        /// Writes an event log message as the controller's own software would; type is
+        /// Information, Warning or Error.
+        /// </summary>
+        public void WriteEventLog(int domain, int number, string type, params string[] arguments)
+        {
+            uint seqNo;
+            lock (_lock)
+            {
+                seqNo = _nextSeqNo++;
+                if (!_eventLog.TryGetValue(domain, out var list))
+                    _eventLog[domain] = list = new List<LogMessage>();
+                list.Add(new LogMessage
+                {
+                    SeqNo = seqNo,
+                    Domain = domain,
+                    Number = number,
+                    Type = type,
+                    TimeStamp = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds,
+                    Arguments = arguments
+                });
+            }
+            Raise("/EVENTLOGS", "ChangeCount", null, "-SeqNo " + seqNo);
+        }
+
+        /// <summary>
+        /// Turns the operating mode key: "auto", "manr" (manual reduced speed) or "manf".
+        /// </summary>
+        public void SetOperatingMode(string mode)
+        {
+            lock (_lock)
+                _mode = mode;
+            Raise("", "Mode", null, mode);
+        }
+
+        /// <summary>
+        /// The number of connections that are open.
+        /// </summary>
+        public int ConnectionCount
+        {
+            get
+            {
+                lock (_lock)
+                    return _sessions.Count;
+            }
+        }
+
+        #endregion
+
+        #region Netscan
+
+        public uint GetNetscanIdFromSystemId(string systemId)
+        {
+            return string.Equals(systemId?.TrimStart('/'), _record.SystemId, StringComparison.OrdinalIgnoreCase) ? NetscanId : 0;
+        }
+
+        public uint GetNetscanIdFromUrl(string url)
+        {
+            url = (url ?? string.Empty).TrimStart('/');
+            return GetNetscanIdFromSystemId(url) != 0 || url == _record.IPAddress || string.Equals(url, _record.HostName, StringComparison.OrdinalIgnoreCase) ? NetscanId : 0;
+        }
+
+        public uint[] GetAllNetscanIds() => new[] { NetscanId };
+
+        /// <summary>
+        /// Only this controller answers; any other address is not found (0).
+        /// </summary>
+        public uint AddRemoteController(string ipAddress) => ipAddress == _record.IPAddress ? NetscanId : 0;
+
+        public IRobNetscanController GetControllerInfoFromNetscanId(uint netscanId) => netscanId == NetscanId ? _record : null;
+
+        public IRobNetscanController[] GetAllControllerInfos() => new IRobNetscanController[] { _record };
+
+        public RobCtrlAvailability GetControllerAvailability(uint netscanId) => netscanId == NetscanId ? RobCtrlAvailability.CtrlAvailable : RobCtrlAvailability.CtrlRemoved;
+
+        #endregion
+
+        #region Connections and subscriptions
+
+        internal StandInCommServer Connect(Action<bool> connectionStateChanged)
+        {
+            var session = new StandInCommServer(this, connectionStateChanged);
+            lock (_lock)
+                _sessions.Add(session);
+            return session;
+        }
+
+        internal void Disconnect(StandInCommServer session)
+        {
+            lock (_lock)
+            {
+                _sessions.Remove(session);
+                _subscriptions.RemoveAll(s => s.Session == session);
+            }
+        }
+
+        internal uint Subscribe(StandInCommServer session, string url, string prop, string propArg, Action<RobEventData> callback)
+        {
+            lock (_lock)
+            {
+                var sub = new Subscription { Cookie = _nextCookie++, Session = session, Url = LocalUrl(url), Prop = prop, PropArg = propArg ?? string.Empty, Callback = callback };
+                _subscriptions.Add(sub);
+                return sub.Cookie;
+            }
+        }
+
+        internal bool Unsubscribe(uint cookie)
+        {
+            lock (_lock)
+                return _subscriptions.RemoveAll(s => s.Cookie == cookie) > 0;
+        }
+
+        /// <summary>
+        /// Delivers data to the subscriptions on url and prop (and propArg, when given), each on
+        /// the thread pool as a transport would.
+        /// </summary>
+        private void Raise(string url, string prop, string propArg, string data)
+        {
+            List<Subscription> targets;
+            lock (_lock)
+            {
+                targets = _subscriptions.Where(s => string.Equals(s.Url.TrimEnd('/'), url.TrimEnd('/'), StringComparison.OrdinalIgnoreCase)
+                                                   && string.Equals(s.Prop, prop, StringComparison.OrdinalIgnoreCase)
+                                                   && (propArg == null || s.PropArg.Contains(propArg))).ToList();
+            }
+            var ev = new RobEventData { Data = data, Status = 0, TimeStamp = DateTime.Now };
+            foreach (var sub in targets)
+                Task.Run(() => sub.Callback(ev));
+        }
+
+        #endregion
+
+        #region Commands
+
+        private static readonly int E_ServiceNotSupported = unchecked((int)RobHResult.SYS_CTRL_E_SERVICE_NOT_SUPPORTED);
+        private static readonly int E_UnresolvedUrl = unchecked((int)RobHResult.SYS_CTRL_E_UNRESOLVED_URL);
+        private static readonly int E_NoSuchSymbol = unchecked((int)RobHResult.SYS_CTRL_E_NO_SUCH_SYMBOL);
+        private static readonly int E_InvalidArg = unchecked((int)RobHResult.SYS_CTRL_E_INVALIDARG);
+        private static readonly int E_ResourceHeld = unchecked((int)RobHResult.SYS_CTRL_E_RESOURCE_HELD);
+        private static readonly int E_ResourceNotHeld = unchecked((int)RobHResult.SYS_CTRL_E_RESOURCE_NOT_HELD);
+        private static readonly int E_NotLoggedOn = unchecked((int)RobHResult.SYS_CTRL_E_NOT_LOGGED_ON);
+        private static readonly int E_MasterReject = unchecked((int)RobHResult.SYS_CTRL_E_MASTER_REJECT);
+
+        private static RobApiResult Ok(string data = "") => new RobApiResult(0, data);
+
+        private static RobApiResult Error(int status, string data) => new RobApiResult(status, data);
+
+        /// <summary>
+        /// The controller path of a url the connection sent ("/{system id}/RAPID/..." gives
+        /// "/RAPID/...").
+        /// </summary>
+        private string LocalUrl(string url)
+        {
+            url = url ?? string.Empty;
+            string prefix = "/" + _record.SystemId;
+            if (url.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                url = url.Substring(prefix.Length);
+            return url;
+        }
+
+        private static string RapidUrl(string task, string module, string name) => "/RAPID/" + task + "/" + module + "/" + name;
+
+        internal RobApiResult Execute(uint uid, string cmd, string url, string prop, string args)
+        {
+            url = LocalUrl(url).TrimEnd('/');
+            bool get = cmd.StartsWith("get", StringComparison.OrdinalIgnoreCase);
+            bool set = cmd.StartsWith("set", StringComparison.OrdinalIgnoreCase);
+            string root = url.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault() ?? string.Empty;
+            lock (_lock)
+            {
+                if (url.Length == 0)
+                    return ExecuteRoot(uid, get, set, prop, args);
+                switch (root.ToUpperInvariant())
+                {
+                    case "DHROOT":
+                        if (get && prop == "EnvironmentVar")
+                            return EnvironmentVariable(args);
+                        break;
+                    case "RAPID":
+                        return ExecuteRapid(uid, get, set, url, prop, args);
+                    case "IOSYSTEM":
+                        return ExecuteIO(get, set, url, prop, args);
+                    case "EVENTLOGS":
+                        return ExecuteEventLog(get, set, url, prop, args);
+                }
+            }
+            return Error(E_ServiceNotSupported, cmd + " " + url + " " + prop);
+        }
+
+        private RobApiResult ExecuteRoot(uint uid, bool get, bool set, string prop, string args)
+        {
+            var a = Arguments(args);
+            switch (prop)
+            {
+                case "LogonUser" when set:
+                    uint newUid = _nextUid++;
+                    _users[newUid] = new User { Name = Arg(a, "name"), Application = Arg(a, "app"), Location = Arg(a, "loc"), Alias = Arg(a, "alias") };
+                    return Ok("-Uid " + newUid);
+                case "LogoffUser" when set:
+                    uint.TryParse(Arg(a, "Uid"), out uint logoffUid);
+                    if (!_users.Remove(logoffUid))
+                        return Error(E_NotLoggedOn, "-Uid " + logoffUid);
+                    foreach (var domain in _masters.Where(m => m.Value == logoffUid).Select(m => m.Key).ToList())
+                        ReleaseMaster(domain);
+                    return Ok();
+                case "State" when get:
+                    return Ok(_state);
+                case "State" when set:
+                    string newState = (args ?? string.Empty).Trim().ToLowerInvariant();
+                    if (newState != "run" && newState != "stand_by")
+                        return Error(E_InvalidArg, args);
+                    if (newState == "run" && _mode != "auto")
+                        return Error(unchecked((int)RobHResult.SYS_CTRL_E_MODE_REJECT), "Motors on from remote needs automatic mode");
+                    _state = newState;
+                    Raise("", "State", null, _state);
+                    return Ok();
+                case "Mode" when get:
+                    return Ok(_mode);
+                case "CtrlName" when get:
+                    return Ok("-Name " + _record.ControllerName);
+                case "CtrlID" when get:
+                    return Ok("-ID " + _record.CtrlId);
+                case "IsOptionPresent" when get:
+                    return Ok("-OptionPresent 0");
+                case "StorageDevice2" when get:
+                    return Ok(Path.Combine(Folder, "HOME").Replace('\\', '/') + ";4;0;1;1");
+                case "RequestMaster2" when set:
+                    return RequestMaster(uid, Arg(a, "Domain"));
+                case "ReleaseMaster2" when set:
+                    string releaseDomain = Arg(a, "Domain");
+                    if (!_masters.TryGetValue(releaseDomain, out uint holder) || holder != uid)
+                        return Error(E_ResourceNotHeld, "-Domain " + releaseDomain);
+                    ReleaseMaster(releaseDomain);
+                    return Ok();
+                case "CurrentMaster2" when get:
+                    string domainName = Arg(a, "Domain");
+                    if (!_masters.TryGetValue(domainName, out uint master))
+                        return Ok("-status NoMaster");
+                    var user = _users[master];
+                    return Ok($"-status HeldRemote -uid {master} -name \"{user.Name}\" -app \"{user.Application}\" -loc \"{user.Location}\" -alias \"{user.Alias}\"");
+            }
+            return Error(E_ServiceNotSupported, prop);
+        }
+
+        /// <summary>
+        /// Mastership is granted to a logged-on user in automatic mode when nobody else holds it.
+        /// </summary>
+        private RobApiResult RequestMaster(uint uid, string domain)
+        {
+            if (!_users.ContainsKey(uid))
+                return Error(E_NotLoggedOn, "-Uid " + uid);
+            if (_mode != "auto")
+                return Error(E_MasterReject, "Mastership from remote needs automatic mode");
+            if (_masters.TryGetValue(domain, out uint holder))
+                return holder == uid ? Ok() : Error(E_ResourceHeld, "-Domain " + domain + " -Uid " + holder);
+            _masters[domain] = uid;
+            Raise("", "CurrentMasterUid", "-Domain " + domain, $"-Uid {uid} -Status HeldRemote");
+            return Ok();
+        }
+
+        private void ReleaseMaster(string domain)
+        {
+            _masters.Remove(domain);
+            Raise("", "CurrentMasterUid", "-Domain " + domain, "-Uid 0 -Status NoMaster");
+        }
+
+        private RobApiResult EnvironmentVariable(string name)
+        {
+            name = (name ?? string.Empty).Trim().ToUpperInvariant();
+            switch (name)
+            {
+                case "HOME":
+                case "TEMP":
+                case "BACKUP":
+                case "INTERNAL":
+                case "SYSTEM":
+                case "RELEASE":
+                    return Ok(Path.Combine(Folder, name).Replace('\\', '/'));
+            }
+            return Error(E_UnresolvedUrl, "/DHROOT/" + name);
+        }
+
+        private RobApiResult ExecuteRapid(uint uid, bool get, bool set, string url, string prop, string args)
+        {
+            if (get && prop == "Childs" && string.Equals(url, "/RAPID", StringComparison.OrdinalIgnoreCase))
+            {
+                var tasks = _rapidData.Keys.Select(k => k.Split('/')[2]).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+                return Ok($"-noelts,all,mark,cc {tasks.Count},1,0,0" + string.Concat(tasks.Select(t => "\t" + t + ";RapidTaskNM")));
+            }
+            if (prop != "Value" && prop != "Value2")
+                return Error(E_ServiceNotSupported, url + " " + prop);
+            if (!_rapidData.ContainsKey(url))
+                return Error(E_NoSuchSymbol, url);
+            if (get)
+                return Ok(_rapidData[url]);
+            if (!set)
+                return Error(E_ServiceNotSupported, url + " " + prop);
+            if (!_masters.TryGetValue("RAPID", out uint holder) || holder != uid)
+                return Error(E_ResourceNotHeld, "RAPID");
+            string value = prop == "Value2" ? Arguments(args).TryGetValue("data", out var v) ? v : args : args;
+            _rapidData[url] = value.Trim();
+            Raise(url, "Value", null, _rapidData[url]);
+            return Ok();
+        }
+
+        private RobApiResult ExecuteIO(bool get, bool set, string url, string prop, string args)
+        {
+            if (get && prop == "SignalSearch")
+                return SearchSignals(args);
+            const string signalsUrl = "/IOSYSTEM/IOSIGNALS/";
+            if (!url.StartsWith(signalsUrl, StringComparison.OrdinalIgnoreCase))
+                return Error(E_ServiceNotSupported, url + " " + prop);
+            string name = url.Substring(signalsUrl.Length);
+            if (!_signals.TryGetValue(name, out var signal))
+                return Error(E_UnresolvedUrl, url);
+            switch (prop)
+            {
+                case "Prop" when get:
+                    string v = Format(signal);
+                    return Ok($"-Value {Kind(signal)}/u/0/0/{v}/0/0/{v}/{(int)RobIOSignalValueQuality.Good}");
+                case "Value" when get:
+                    return Ok(Format(signal));
+                case "Value" when set:
+                    return WriteSignal(name, signal, args.Trim());
+                case "Write" when set:
+                case "Write2" when set:
+                case "WriteInputAsPhysical" when set:
+                    var a = Arguments(args.Substring(args.IndexOf(' ') + 1));
+                    string mode = Arg(a, "Mode");
+                    string value = mode == "InvV" ? (signal.Value == 0 ? "1" : "0") : Arg(a, "Value");
+                    return WriteSignal(name, signal, value);
+            }
+            return Error(E_ServiceNotSupported, url + " " + prop);
+        }
+
+        private RobApiResult WriteSignal(string name, Signal signal, string value)
+        {
+            if (!double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double d))
+                return Error(E_InvalidArg, value);
+            signal.Value = d;
+            Raise("/IOSYSTEM/IOSIGNALS/" + name, "StateAndValue", null, $"-V {Kind(signal)}/u/0/0/{Format(signal)}/{(int)RobIOSignalValueQuality.Good}");
+            return Ok();
+        }
+
+        private static string Kind(Signal s) => s.Type == "AI" || s.Type == "AO" ? "A" : "D";
+
+        private static string Format(Signal s) => Kind(s) == "A" ? s.Value.ToString("G8", CultureInfo.InvariantCulture) : ((uint)s.Value).ToString(CultureInfo.InvariantCulture);
+
+        /// <summary>
+        /// All signals that the first filter (-Name as a pattern, -Type as a bit set of
+        /// RobIOSignalType) lets through, in one page.
+        /// </summary>
+        private RobApiResult SearchSignals(string args)
+        {
+            string filter = args.Contains("\t") ? args.Substring(args.IndexOf('\t') + 1) : string.Empty;
+            var a = Arguments(filter);
+            int.TryParse(Arg(a, "Method"), out int method);
+            var found = _signals.Where(kv =>
+                ((method & (int)RobIOSignalSearchMethod.ByName) == 0 || Regex.IsMatch(kv.Key, "^" + Arg(a, "Name") + "$", RegexOptions.IgnoreCase))
+                && ((method & (int)RobIOSignalSearchMethod.ByType) == 0 || (int.Parse(Arg(a, "Type")) & (int)Enum.Parse(typeof(RobIOSignalType), kv.Value.Type)) != 0)).ToList();
+            var sb = new StringBuilder($"-noelts,all,mark,cc {found.Count},1,0,0");
+            foreach (var kv in found)
+            {
+                string v = Format(kv.Value);
+                sb.Append($"\t{kv.Key};IOSig{kv.Value.Type};u;{(int)RobIOSignalValueQuality.Good};0;0;{v};0;0;{v};;0");
+            }
+            return Ok(sb.ToString());
+        }
+
+        private RobApiResult ExecuteEventLog(bool get, bool set, string url, string prop, string args)
+        {
+            var parts = url.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 1)
+            {
+                if (set && prop == "ClearLog")
+                {
+                    _eventLog.Clear();
+                    return Ok();
+                }
+                if (get && prop == "Childs")
+                    return Ok($"-noelts,all,mark,cc {_eventLog.Count},1,0,0" + string.Concat(_eventLog.Keys.Select(d => "\t" + d + ";ElogDomain")));
+                return Error(E_ServiceNotSupported, url + " " + prop);
+            }
+            if (!int.TryParse(parts[1], out int domain))
+                return Error(E_UnresolvedUrl, url);
+            _eventLog.TryGetValue(domain, out var list);
+            list = list ?? new List<LogMessage>();
+            switch (prop)
+            {
+                case "NoOfEvents" when get:
+                    return Ok("-NoOfEvents " + list.Count);
+                case "ClearLog" when set:
+                    _eventLog.Remove(domain);
+                    return Ok();
+                case "Log" when get:
+                    var a = Arguments(args);
+                    uint.TryParse(Arg(a, "GTSeqNo"), out uint after);
+                    int.TryParse(Arg(a, "MaxNoMess"), out int max);
+                    var messages = list.Where(m => m.SeqNo > after).ToList();
+                    var page = max > 0 ? messages.Take(max).ToList() : messages;
+                    var sb = new StringBuilder($"-NoMess,All {page.Count},{(page.Count == messages.Count ? 1 : 0)}");
+                    foreach (var m in page)
+                        sb.Append($"\t-SQN {m.SeqNo} -Domain {m.Domain} -Number {m.Number} -TimeStamp {m.TimeStamp} -Type {m.Type} -Params {string.Join(",", m.Arguments)}");
+                    return Ok(sb.ToString());
+            }
+            return Error(E_ServiceNotSupported, url + " " + prop);
+        }
+
+        /// <summary>
+        /// "-Key value -Key2 \"quoted value\"" as a dictionary.
+        /// </summary>
+        private static Dictionary<string, string> Arguments(string args)
+        {
+            var result = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (Match m in Regex.Matches(args ?? string.Empty, "-(\\w+)\\s+(\"([^\"]*)\"|[^\\s]*)"))
+                result[m.Groups[1].Value] = m.Groups[3].Success ? m.Groups[3].Value : m.Groups[2].Value;
+            return result;
+        }
+
+        private static string Arg(Dictionary<string, string> args, string key) => args.TryGetValue(key, out var v) ? v : string.Empty;
+
+        #endregion
+    }
+}
