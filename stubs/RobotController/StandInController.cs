@@ -162,6 +162,19 @@ namespace RobotController
         }
 
         /// <summary>
+        /// Takes the network to the controller down or up again: every connection is told, as
+        /// its transport would tell it.
+        /// </summary>
+        public void SetNetworkUp(bool up)
+        {
+            List<StandInCommServer> sessions;
+            lock (_lock)
+                sessions = _sessions.ToList();
+            foreach (var session in sessions)
+                session.SetConnected(up);
+        }
+
+        /// <summary>
         /// The number of connections that are open.
         /// </summary>
         public int ConnectionCount

@@ -13,6 +13,7 @@ namespace RobApi.Tests
     /// The controller jobs, against the stand-in controller that the application setting
     /// RobApiContext (App.config) makes RobApiDesktopInit.Initialize install.
     /// </summary>
+    [Collection("StandIn")]
     public class ControllerJobTests : IAsyncLifetime
     {
         private static readonly TimeSpan EventTimeout = TimeSpan.FromSeconds(10);
