@@ -48,7 +48,7 @@ namespace RobotController
         public Task DisposeAsync(uint uid)
         {
             _disposed = true;
-            _controller.Disconnect(this);
+            _controller.Disconnect(this, uid);
             return Task.FromResult<object>(null);
         }
 

@@ -226,12 +226,20 @@ namespace RobotController
             return session;
         }
 
-        internal void Disconnect(StandInCommServer session)
+        /// <summary>
+        /// A closed connection ends the login of uid, and with it the masterships it held.
+        /// </summary>
+        internal void Disconnect(StandInCommServer session, uint uid)
         {
             lock (_lock)
             {
                 _sessions.Remove(session);
                 _subscriptions.RemoveAll(s => s.Session == session);
+                if (_users.Remove(uid))
+                {
+                    foreach (var domain in _masters.Where(m => m.Value == uid).Select(m => m.Key).ToList())
+                        ReleaseMaster(domain);
+                }
             }
         }
 
