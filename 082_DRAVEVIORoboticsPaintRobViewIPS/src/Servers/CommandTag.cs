@@ -59,9 +59,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
 		{
 			if (_commandResultTag == null)
 			{
-                // Looked up lazily on first use and cached; a failed lookup is retried on the next
-                // command.
-                _commandResultTag = _group.FindOrCreateTag(CommandResultTag.TAGNAME);
+                // Looked up lazily on first use and cached: the group's own CommandResult tag, so
+                // its readers see the reply; a failed lookup is retried on the next command.
+                _commandResultTag = Array.Find(_group.TagList, t => t.Name == CommandResultTag.TAGNAME) ?? _group.FindOrCreateTag(CommandResultTag.TAGNAME);
 			}
 			if (_commandResultTag != null)
 			{

@@ -30,9 +30,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Cache
         private readonly object _lock = new object();
         private bool _loaded;
 
+        /// <param name="cachePath">The folder the cache file is kept in, e.g. "&lt;machine&gt;\&lt;server&gt;\Cache\".</param>
         protected CacheBase(string cachePath)
         {
-            _cachePath = cachePath;
+            _cachePath = string.IsNullOrEmpty(cachePath) ? cachePath : Path.Combine(cachePath, "Cache.xml");
         }
 
         /// <summary>The file the cache is kept in.</summary>

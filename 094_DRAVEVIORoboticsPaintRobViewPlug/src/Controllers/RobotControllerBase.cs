@@ -69,6 +69,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers
 		public abstract void Login(string user, string password);
 		/// <summary>Implementation of IRobotController.GetService</summary>
 		public abstract T GetService<T>(IMachine machine, Process.Paint.IPaint paint);
+		/// <summary>Implementation of IController.GetProperty</summary>
+		public abstract object GetProperty(string name);
 
 
 		/// <summary>

@@ -17,7 +17,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS
         StoppedByChild,
         StoppedByAlarm,
         Offline,
-        Unknown
+        Unknown,
+        ConfigurationError,
+        Fatal,
+        HardwareProblem,
+        InputError,
+        Warning,
+        Answers
     }
 
     /// <summary>

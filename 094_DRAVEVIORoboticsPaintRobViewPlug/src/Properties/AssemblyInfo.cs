@@ -5,3 +5,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView")]
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.GUILibrary")]
 [assembly: InternalsVisibleTo("PluginApi.Tests")]
+[assembly: InternalsVisibleTo("Ips.Tests")]

@@ -176,7 +176,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers
             return v == null ? null : v.ToString();
         }
 
-        protected void FireDataChanged()
+        public void FireDataChanged()
         {
             _timeStamp = DateTime.Now;
             DataChangeCallback handler = OnDataChanged;
