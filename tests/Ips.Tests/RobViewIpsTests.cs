@@ -83,7 +83,7 @@ namespace Ips.Tests
         }
 
         [Fact]
-        public void WritesTheIpsRefusesAreLoggedAndTheValueStays()
+        public void WritesTheIpsRefusesAreSwallowedAndTheValueStays()
         {
             IDevice pump = _ips.FindDeviceByName("Pump1");
             IParameter serial = pump.FindParameterByName("Serial"), minVal = pump.FindParameterByName("MinVal");
@@ -142,10 +142,12 @@ namespace Ips.Tests
         [Fact]
         public void CurveIsTheXYPairThatCurveNoSelects()
         {
+            // Pump1 has two X curves, then two Y curves, and CurveNo 1.
             ICurve curve = _ips.FindDeviceByName("Pump1").Curve;
+            ici.ips.Device pump = ici.IciClientNode.Instance.GetDevicesFromNode(ici.IciClientNode.Instance).Single(d => d.Name == "Pump1");
             Assert.Equal("Pump1", curve.Name);
-            Assert.Equal(new float[] { 0, 20, 40, 60, 80, 100 }, curve.CalPoints);
-            Assert.Equal(new float[] { 0, 10, 30, 50, 70 }, curve.DynPoints.Take(5));
+            Assert.Equal(pump.Curves[1].Points, curve.CalPoints);
+            Assert.Equal(pump.Curves[3].Points, curve.DynPoints);
             Assert.Equal(20f, curve.Step);
         }
 
