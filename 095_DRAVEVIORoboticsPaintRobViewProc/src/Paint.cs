@@ -62,7 +62,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
     public Paint(IMachine machine)
     {
       this._machine = machine;
-      this._machine.Controller.ConnectionChanged += new ConnectionChangedEventHandler(this.Controller_ConnectionChanged);
+      this._machine.Controller.ConnectionChanged += new PluginAPI.Controllers.ConnectionChangedEventHandler(this.Controller_ConnectionChanged);
       this._machine.Controller.Replica.CacheInvalidate += new EventHandler<ReplicaCacheInvalidatedEventArgs>(this.Replica_CacheInvalidate);
       this._machine.Controller.Replica.FileChanged += new EventHandler<FileChangedEventArgs>(this.Replica_FileChanged);
       // Initialization runs on a thread-pool thread, so the object is returned before Initialized
@@ -223,7 +223,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             {
               DateTime timeBefore = DateTime.Now;
               Logger.Internal.LogMessage(Severity.Debug, this._machine.Name, "Creating MaterialSupply");
-              this._materialSupply = new MaterialSupply(this._machine, (IPaint) this);
+              this._materialSupply = new MaterialSupply(this._machine, this);
               Logger.Internal.LogInformationMessage("Paint", "MaterialSupply create time: " + DateTime.Now.Subtract(timeBefore).TotalMilliseconds + "ms");
             }
             catch (Exception ex)
@@ -327,7 +327,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             {
               var timeBefore = DateTime.Now;
               Logger.Internal.LogMessage(Severity.Debug, this._machine.Name, "Creating Materials");
-              this._materials = new Materials((IPaint)this);
+              this._materials = new Materials(this);
               Logger.Internal.LogInformationMessage("Paint", "Materials create time: " + DateTime.Now.Subtract(timeBefore).TotalMilliseconds + "ms");
             }
             catch (Exception ex)
@@ -352,7 +352,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             {
               var timeBefore = DateTime.Now;
               Logger.Internal.LogMessage(Severity.Debug, this._machine.Name, "Creating OptionCodes");
-              this._optionCodes = new OptionCodes((IPaint)this);
+              this._optionCodes = new OptionCodes(this);
               Logger.Internal.LogInformationMessage("Paint", "OptionCodes create time: " + DateTime.Now.Subtract(timeBefore).TotalMilliseconds + "ms");
             }
             catch (Exception ex)
@@ -377,7 +377,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             {
               var timeBefore = DateTime.Now;
               Logger.Internal.LogMessage(Severity.Debug, this._machine.Name, "Creating Programs");
-              this._programs = new Programs(this._machine, (IPaint)this);
+              this._programs = new Programs(this._machine, this);
               Logger.Internal.LogInformationMessage("Paint", "Programs create time: " + DateTime.Now.Subtract(timeBefore).TotalMilliseconds + "ms");
             }
             catch (Exception ex)
@@ -499,7 +499,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             this._brushMapType = BrushMapType.Option;
             break;
           case "advprogmtrl":
-            this._brushMapType = BrushMapType.AdvProgMaterial;
+            this._brushMapType = BrushMapType.AdvProgMtrl;
             break;
           case "advprogoption":
             this._brushMapType = BrushMapType.AdvProgOption;
@@ -589,7 +589,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         option.Dispose();
       if (this._paintCommands != null)
         this._paintCommands.Dispose();
-      this._machine.Controller.ConnectionChanged -= new ConnectionChangedEventHandler(this.Controller_ConnectionChanged);
+      this._machine.Controller.ConnectionChanged -= new PluginAPI.Controllers.ConnectionChangedEventHandler(this.Controller_ConnectionChanged);
       this._machine.Controller.Replica.CacheInvalidate -= new EventHandler<ReplicaCacheInvalidatedEventArgs>(this.Replica_CacheInvalidate);
       this._machine.Controller.Replica.FileChanged -= new EventHandler<FileChangedEventArgs>(this.Replica_FileChanged);
       if (this._programs != null)

@@ -129,14 +129,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         {
             // Any change anywhere under the programs folder, subfolders included, marks the list
             // stale.
-            if (PluginAPI.Replicator.Util.FileSystemPath.InPath(ProgramsPath, e.Path, SearchOption.AllDirectories))
+            if (DRAVEVIO.Robotics.Paint.IO.FileSystem.FileSystemPath.InPath(ProgramsPath, e.Path, SearchOption.AllDirectories))
                 InvalidateProgramList();
         }
 
         private void Replica_FileChanged(object sender, FileChangedEventArgs e)
         {
             // Is it a programs file?
-            if (PluginAPI.Replicator.Util.FileSystemPath.InPath(ProgramsPath, e.FileServiceInfo.Path, SearchOption.AllDirectories))
+            if (DRAVEVIO.Robotics.Paint.IO.FileSystem.FileSystemPath.InPath(ProgramsPath, e.FileServiceInfo.Path, SearchOption.AllDirectories))
                 InvalidateProgramList();
         }
 

@@ -727,6 +727,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         CbsMarkIfsAsUnclean = 726,
         CbsAddManualCartridge = 730,
         CbsRemoveManualCartridge = 731,
+        CBSMove = 720,
+        CBSEmptyApplicator = 721,
         CbsSemiAutomaticMaintenanceOp = 750,
         AesMoveApplicator  = 770,
         AesMoveCleaningUnit = 771,
@@ -900,14 +902,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.Options.CBS
         Denied = 0,
         RightGrip = 1,
         LeftGrip = 2,
-        BothGrip = 3
+        BothGrip = 3,
+        FrontUpper = 4,
+        FrontLower = 8,
+        BackUpper = 16,
+        BackLower = 32
     }
     public delegate void AddressContentChangedDelegate(IAddress address);
     public enum AddressType
     {
         Hole,
         Parking,
-        IFS
+        IFS,
+        QuickClean,
+        FeedOut
     }
     public enum ApplicatorAction
     {
@@ -938,7 +946,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.Options.CBS
     {
         Clean = 1,
         FillSolvent = 2,
-        FillAir = 3
+        FillAir = 3,
+        Fill = 4,
+        Inspect = 5,
+        FTClean = 6,
+        FTDispose = 7
     }
     public delegate void ChangedDelegate(ICBS cbs);
     /// <summary>
@@ -988,7 +1000,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.Options.CBS
         CHECK_SEC_CART = 26,
         REMOVE_SEC_CART = 27,
         PLACE_SEC_CART = 28,
-        PROBE_SEC_CART = 29
+        PROBE_SEC_CART = 29,
+        Error = 30
     }
     public interface IAddress
     {

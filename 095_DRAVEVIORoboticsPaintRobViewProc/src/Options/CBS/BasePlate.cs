@@ -188,13 +188,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
             switch (intValue)
             {
                 case 0:
-                    return AddressType.Regular;
+                    return AddressType.Hole;
                 case 1:
-                    return AddressType.Flush;
+                    return AddressType.QuickClean;
                 case 2:
                     return AddressType.FeedOut;
                 default:
-                    return AddressType.Regular;
+                    return AddressType.Hole;
             }
         }
 

@@ -358,7 +358,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         private NumberFormatInfo m_FormatProvider;
 
         private PluginAPI.Servers.IDataServerTag m_HandlerStateTag;
-        private PluginAPI.Process.Paint.Options.CBS.HandlerState m_State = PluginAPI.Process.Paint.Options.CBS.HandlerState.MainMenu;
+        private PluginAPI.Process.Paint.Options.CBS.HandlerState m_State = PluginAPI.Process.Paint.Options.CBS.HandlerState.HANDLER_IDLE;
         
         private PluginAPI.Servers.IDataServerTag m_CartridgesTag;
         private PluginAPI.Servers.IDataServerTag m_IFSesTag;
@@ -742,11 +742,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
 			// The semi-automatic operation is derived from the handler state first. Only when the
 			// state is neither MainMenu nor AutomaticRoutinesRunning is the selected material
 			// index consulted, read directly from its tag rather than from a cached field.
-			if (m_State == PluginAPI.Process.Paint.Options.CBS.HandlerState.MainMenu)
+			if (m_State == PluginAPI.Process.Paint.Options.CBS.HandlerState.HANDLER_IDLE)
 			{
 				SemiAutomaticOperation = SemiAutomaticOperation.MainMenu;
 			}
-			else if (m_State == PluginAPI.Process.Paint.Options.CBS.HandlerState.AutomaticRoutinesRunning)
+			else if (m_State == PluginAPI.Process.Paint.Options.CBS.HandlerState.HANDLER_START)
 			{
 				SemiAutomaticOperation = SemiAutomaticOperation.Run;
 			}
@@ -1165,17 +1165,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
 			int cbsAction = 1;
 			switch (action)
 			{
-				case CartridgeAction.Empty:
+				case CartridgeAction.Clean:
 					{
 						cbsAction = 1;
 						break;
 					}
-				case CartridgeAction.WashAir:
+				case CartridgeAction.FillAir:
 					{
 						cbsAction = 2;
 						break;
 					}
-				case CartridgeAction.WashSolvent:
+				case CartridgeAction.FillSolvent:
 					{
 						cbsAction = 3;
 						break;

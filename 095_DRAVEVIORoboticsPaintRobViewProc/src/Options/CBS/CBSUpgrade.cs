@@ -186,7 +186,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
             }
         }
 
-        private HandlerState m_State = HandlerState.idle;
+        private HandlerState m_State = HandlerState.HANDLER_IDLE;
         public HandlerState State
         {
             get
@@ -805,11 +805,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
                 Internal.LogException(ex);
             }
             //Also try to determine the operation mode of CBS
-            if (m_State == HandlerState.idle)
+            if (m_State == HandlerState.HANDLER_IDLE)
             {
                 SemiAutomaticOperation = SemiAutomaticOperation.None;
             }
-            else if (m_State == HandlerState.toRest)
+            else if (m_State == HandlerState.MOVE_ARM_HOME)
             {
                 SemiAutomaticOperation = SemiAutomaticOperation.RemoteReseting;
             }
@@ -1281,7 +1281,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns>The command result</returns>
         public PaintCommandResult MoveCartridge(IAddress source, IAddress destination)
         {
-            return SendPCPCommand(PaintCommandIds.CMD_CARTRIDGE_PROCESS, new int[] 
+            return SendPCPCommand(PaintCommandIds.CBSMove, new int[] 
                 { 
                     1, //1 for MOVE
                     source.AddressIndex,
@@ -1312,7 +1312,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
                     actionint = 3;
                     break;
             }
-            return SendPCPCommand(PaintCommandIds.CMD_CARTRIDGE_PROCESS, new int[] 
+            return SendPCPCommand(PaintCommandIds.CBSMove, new int[] 
                 { 
                     2, //2 for clean/ft cleaning/ft dispose process
                     (cartridge != null ? cartridge.Index : 0),
@@ -1328,7 +1328,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns>The command result</returns>
         public PaintCommandResult FillCartridge(ICartridge cartridge, int material)
         {
-            return SendPCPCommand(PaintCommandIds.CMD_CARTRIDGE_PROCESS, new int[] 
+            return SendPCPCommand(PaintCommandIds.CBSMove, new int[] 
                 { 
                     3,  // 3 for FILL process
                     (cartridge != null ? cartridge.Index : 0),
@@ -1342,7 +1342,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// <returns>The command result</returns>
         public PaintCommandResult Check()
         {
-            return SendPCPCommand(PaintCommandIds.CMD_CARTRIDGE_PROCESS, new int[] 
+            return SendPCPCommand(PaintCommandIds.CBSMove, new int[] 
                 {
                     4 //4 for CHECK process
                 }, false);
@@ -1353,7 +1353,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
         /// </summary>
         public PaintCommandResult EmptyApplicator()
         {
-            return SendPCPCommand(PaintCommandIds.CMD_EMPTY_AP, new int[] 
+            return SendPCPCommand(PaintCommandIds.CBSEmptyApplicator, new int[] 
                 {
                     0
                 }, false);

@@ -123,7 +123,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// Starts as Standby until the first poll delivers the handler state tag. Before that the
         /// value is a default, not a controller reading.
         /// </summary>
-        HandlerState m_State = HandlerState.Standby;
+        HandlerState m_State = HandlerState.HANDLER_IDLE;
         public HandlerState State { get { return m_State; } }
 
         CBSType _cbsType = CBSType.GlobalCBS;
@@ -539,7 +539,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
             // Derives the semi-automatic operation from the handler state and the selected
             // material tags. Standby maps to Idle and Error maps to Error. Any other state is read
             // from the material index.
-            if (m_State == HandlerState.Standby) {
+            if (m_State == HandlerState.HANDLER_IDLE) {
                 // reset static operation
                 SemiAutomaticOperation = SemiAutomaticOperation.Idle;
             } else if (m_State == HandlerState.Error) {
@@ -919,7 +919,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         public PaintCommandResult MoveCartridge(IAddress source, IAddress destination) {
             // The first argument selects the CBS subcommand: 1 moves a cartridge, 2 processes it,
             // 3 fills it, 4 checks. Addresses must not be null.
-            return SendPCPCommand(PaintCommandIds.CBS_Command,
+            return SendPCPCommand(PaintCommandIds.CBSMove,
                 new int[] { 1, source.AddressIndex, destination.AddressIndex }, false);
         }
 
@@ -945,7 +945,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
                     break;
             }
             // A null cartridge is sent as index 0 and is not rejected here.
-            return SendPCPCommand(PaintCommandIds.CBS_Command,
+            return SendPCPCommand(PaintCommandIds.CBSMove,
                 new int[] { 2, (cartridge != null) ? cartridge.Index : 0, temp }, false);
         }
 
@@ -956,7 +956,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// <param name="material">Material to fill the cartridge with.</param>
         /// <returns>PCP reply.</returns>
         public PaintCommandResult FillCartridge(ICartridge cartridge, int material) {
-            return SendPCPCommand(PaintCommandIds.CBS_Command,
+            return SendPCPCommand(PaintCommandIds.CBSMove,
                 new int[] { 3, (cartridge != null) ? cartridge.Index : 0, material }, false);
         }
 
@@ -965,7 +965,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// </summary>
         /// <returns>PCP reply.</returns>
         public PaintCommandResult Check() {
-            return SendPCPCommand(PaintCommandIds.CBS_Command, new int[] { 4 }, false);
+            return SendPCPCommand(PaintCommandIds.CBSMove, new int[] { 4 }, false);
         }
 
         /// <summary>
@@ -973,7 +973,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         /// </summary>
         /// <returns>PCP reply.</returns>
         public PaintCommandResult EmptyApplicator() {
-            return SendPCPCommand(PaintCommandIds.EmptyApplicator, new int[] { 0 }, false);
+            return SendPCPCommand(PaintCommandIds.CBSEmptyApplicator, new int[] { 0 }, false);
         }
 
         /// <summary>
