@@ -26,6 +26,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Elog
         private bool bSubscribed = false;
 
         private IElogMessage m_LastElogMsg;
+        internal EventLog(IRC5Controller controller)
+        {
+            m_Controller = controller;
+            m_Controller.ConnectionChanged += m_Controller_ConnectionChanged;
+        }
+
         internal bool IsSubscribed
         {
             get { return bSubscribed; }

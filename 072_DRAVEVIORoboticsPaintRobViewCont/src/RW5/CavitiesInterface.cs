@@ -273,7 +273,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 // indices reach the cast below; e.g. index 7 gives Running, index 0 gives
                 // (CavityState)0.
                 if (MtrlIndex >= 1)
-                    return CavityState.Running;
+                    return CavityState.READY;
 
                 try
                 {

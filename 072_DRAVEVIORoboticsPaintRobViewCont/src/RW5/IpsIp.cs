@@ -63,12 +63,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                     }
                     else
                     {
-                        Internal.LogWarningMessage(_controller.Name, "Unable to find '{0}' while trying to pair controller and PIB", path);
+                        Logger.Internal.LogWarningMessage(_controller.Name, "Unable to find '{0}' while trying to pair controller and PIB", path);
                     }
                 }
                 else
                 {
-                    Internal.LogWarningMessage(_controller.Name, "Unable to find '/hd0a/system.dir' while trying to pair controller and PIB");
+                    Logger.Internal.LogWarningMessage(_controller.Name, "Unable to find '/hd0a/system.dir' while trying to pair controller and PIB");
                 }
 
 			}
@@ -80,7 +80,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             }
             catch (Exception ex)
             {
-                Internal.LogException(ex);
+                Logger.Internal.LogException(ex);
                 //ignore,  could  not get a ftp session through 
                 //no  PIB  at this time
             }

@@ -285,7 +285,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             int[] args = new int[] { nQueuePos };
             // Unlike SendPcpCommand, the response is not checked for null here.
-            IPcpResponse response = _paint.PaintCommands.ExecutePCPCommand(PaintCommandIds.GetJobQueueEntry, args);
+            IPcpResponse response = _paint.PaintCommands.ExecutePCPCommand(PaintCommandIds.JobQueuePeek, args);
             if (response.Result == PaintCommandResult.Success)
             {
                 // The reply carries the five values in constructor order, program first and id

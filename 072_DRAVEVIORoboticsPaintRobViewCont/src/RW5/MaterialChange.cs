@@ -108,6 +108,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             }
         }
 
+        /// <summary>The cavities as Cavities reads them from the controller's tags.</summary>
+        public System.Threading.Tasks.Task<IList<ICavity>> GetCavitiesAsync()
+        {
+            return System.Threading.Tasks.Task.Run(() => Cavities);
+        }
+
         /// <summary>
         /// Returns 0 when the tag is missing or its value cannot be converted, so a failed read
         /// looks like no cavities.

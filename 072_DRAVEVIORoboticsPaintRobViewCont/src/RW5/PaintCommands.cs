@@ -199,7 +199,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             // The protocol carries the force flag as an integer, 1 or 0.
             int f = force ? 1 : 0;
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.MaterialChange, true, new object[] { index, f, cavity });
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.MaterialLoad, true, new object[] { index, f, cavity });
 
             return ExecutePCPCommand(pcpCommand);
         }
@@ -218,7 +218,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns><c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool ResumeMaterialChange()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.MaterialOkRequest, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ResumeMaterialChange, true, null);
             return ExecutePCPCommand(pcpCommand);
         }
         /// <summary>
@@ -228,7 +228,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns><c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool LoadMaterial(int index)
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.MaterialChange, true, new object[] { index });
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.MaterialLoad, true, new object[] { index });
             return ExecutePCPCommand(pcpCommand);
         }
         /// <summary>
@@ -267,7 +267,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             try
             {
-                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.UserStartupRecoverInterface, true, new object[] { (int)startMode });
+                PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerRecovery, true, new object[] { (int)startMode });
                 pcpCommand.Timeout = (15000);
                 bool result = ExecutePCPCommand(pcpCommand);
                 if (result == false)
@@ -288,7 +288,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns><c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool InhibitProduction()
         {
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.InhibitProductionRecover, true, null);
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ControllerInhibitProduction, true, null);
             return ExecutePCPCommand(pcpCommand);
         }
         /// <summary>
@@ -301,10 +301,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             // RunAfter is rejected locally and never reaches the controller; any other priority
             // that is not RunNow is sent as the queued form.
-            if (priority == ProgramPriority.RunAfter)   // Not supported.
+            if (priority == ProgramPriority.Medium)   // Not supported.
                 return false;               
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.UserProgramRun, true, null);
-            if (priority == ProgramPriority.RunNow)
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ExecuteProgramByIndex, true, null);
+            if (priority == ProgramPriority.High)
             {
                 // The second parameter is the run-now flag: 1 runs at once, 0 queues after the
                 // current program.
@@ -324,13 +324,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns><c>true</c> if the call succeeds otherwise; <c>false</c>.</returns>
         public bool ExecuteProgram(string program, ProgramPriority priority)
         {
-            if (priority == ProgramPriority.RunAfter)   // Not supported.
+            if (priority == ProgramPriority.Medium)   // Not supported.
                 return false;
 
             // The by-name variant uses a different command whose run-now flag comes first and
             // whose name is last, for example 1 0 name.
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.UserProgram, true, null);
-            if (priority == ProgramPriority.RunNow)
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.ExecuteProgramByName, true, null);
+            if (priority == ProgramPriority.High)
             {
                 pcpCommand.Parameters = new object[] { 1, 0, program };    // Execute user program now
             }

@@ -67,6 +67,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             get { return GetValueOf("BrushMapType"); }
         }
+        /// <summary>The production log's format as kernel.xml gives it; empty when it gives none.</summary>
+        public string ProductionLogFormat
+        {
+            get { return GetValueOf("ProductionLogFormat"); }
+        }
         public bool ProductionLogOn
         {
             get

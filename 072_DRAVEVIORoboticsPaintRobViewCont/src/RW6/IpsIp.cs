@@ -1,5 +1,6 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.RobApi2;
 using DRAVEVIO.Robotics.RobApi2.Paint;
 using System;
 using System.Threading.Tasks;

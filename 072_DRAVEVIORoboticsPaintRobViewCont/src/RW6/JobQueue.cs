@@ -80,7 +80,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
 
         public IJobData GetJob(int nQueuePos)
         {
-            IPcpResponse pcpResponse = _paint.PaintCommands.ExecutePCPCommand(PaintCommandIds.PCP_FUNC_GET_SHIFTQUEP_VALS, new[] { nQueuePos });
+            IPcpResponse pcpResponse = _paint.PaintCommands.ExecutePCPCommand(PaintCommandIds.JobQueuePeek, new[] { nQueuePos });
             // Unlike SendPcpCommand, a null response is not checked before reading Result.
             if (pcpResponse.Result == PaintCommandResult.Success)
             {
@@ -123,7 +123,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
 
         public bool Erase()
         {
-            return SendPcpCommand(PaintCommandIds.PCP_PROC_RESET_SHIFTQUEQ);
+            return SendPcpCommand(PaintCommandIds.JobQueueErase);
         }
 
         public bool Insert(IJobData job)

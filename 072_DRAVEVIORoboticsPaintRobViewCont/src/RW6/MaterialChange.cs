@@ -5,6 +5,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
+using DRAVEVIO.Robotics.RobApi2;
 using DRAVEVIO.Robotics.RobApi2.Paint;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
@@ -21,6 +22,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         int _mtrlIndex = -1;
 
         string _sequence = string.Empty;
+
+        public event ChangedEventHandler<ICavity, int> MtrlIndexChanged;
+        public event ChangedEventHandler<ICavity, string> SequenceChanged;
 
         public Cavity(MaterialChange parent, int cavityNum, CavityItem cavityItem)
         {
@@ -102,11 +106,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 if (!_cavityItem.Sequence.Equals(_sequence))
                 {
                     _sequence = _cavityItem.Sequence;
+                    SequenceChanged?.Invoke(this, _sequence);
                 }
 
                 if (!_cavityItem.Material.Equals(_mtrlIndex))
                 {
                     _mtrlIndex = _cavityItem.Material;
+                    MtrlIndexChanged?.Invoke(this, _mtrlIndex);
                 }
             });
         }

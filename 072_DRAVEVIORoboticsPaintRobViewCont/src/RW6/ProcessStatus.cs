@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
@@ -123,6 +124,76 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 return _controller.RobApi2Connection;
             }
         }
+
+        #region Brush and cavity
+        private IDataServerGroup _ipsGroup;
+        private readonly Dictionary<string, IDataServerTag> _ipsTags = new Dictionary<string, IDataServerTag>();
+
+        public int BrushNumber
+        {
+            get { return GetIpsSignalValue("ObjectModel.A1Brush.Signal.Number"); }
+        }
+
+        public int BrushTable
+        {
+            get { return GetIpsSignalValue("ObjectModel.A1Brush.Signal.Table"); }
+        }
+
+        /// <summary>
+        /// The first cavity whose state sorts below NotChanged, else the state of cavity 0; Unknown
+        /// without a material change or cavities.
+        /// </summary>
+        public CavityState CavityState
+        {
+            get
+            {
+                if (_paint.MaterialChange != null && _paint.MaterialChange.Cavities != null && _paint.MaterialChange.Cavities.Count > 0)
+                {
+                    foreach (ICavity cavity in _paint.MaterialChange.Cavities)
+                    {
+                        if (cavity.State < CavityState.NotChanged)
+                        {
+                            return cavity.State;
+                        }
+                    }
+                    return _paint.MaterialChange.Cavities[0].State;
+                }
+                return CavityState.Unknown;
+            }
+        }
+
+        /// <summary>The value of an IPS signal of the machine, 0 without an IPS and -1 when it cannot be read.</summary>
+        private int GetIpsSignalValue(string signalName)
+        {
+            try
+            {
+                if (_machine == null || _machine.IPS == null)
+                {
+                    return 0;
+                }
+                IDataServerTag tag;
+                lock (_ipsTags)
+                {
+                    if (_ipsGroup == null)
+                    {
+                        _ipsGroup = _machine.IPS.DataServer.AddServerGroup("ProcessStatus");
+                        _ipsGroup.Active = true;
+                    }
+                    if (!_ipsTags.TryGetValue(signalName, out tag))
+                    {
+                        tag = _ipsGroup.AddTag(signalName);
+                        _ipsTags.Add(signalName, tag);
+                    }
+                }
+                return tag == null || tag.Value == null ? 0 : Convert.ToInt32(tag.Value);
+            }
+            catch (Exception ex)
+            {
+                Logger.Internal.LogException(ex);
+                return -1;
+            }
+        }
+        #endregion
 
         #region ApplicatorState
         public bool ApplicatorExist

@@ -1,5 +1,4 @@
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
-using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6.Events;
 using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6.Rws;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.Attributes;

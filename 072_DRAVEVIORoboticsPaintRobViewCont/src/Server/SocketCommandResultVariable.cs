@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Net.Sockets;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
-using DataType = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.DataType;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
 {

@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
-using DataType = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.DataType;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
 {

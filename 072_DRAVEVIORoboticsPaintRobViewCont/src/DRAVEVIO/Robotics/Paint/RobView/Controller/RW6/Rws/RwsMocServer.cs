@@ -1,5 +1,6 @@
+extern alias paint065;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
-using DRAVEVIO.Robotics.RobApi2.Paint.InfoStream;
+using paint065::DRAVEVIO.Robotics.RobApi2.Paint.InfoStream;
 using System;
 using System.Collections.Generic;
 
@@ -11,14 +12,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
     /// </summary>
     class RwsMocServer
     {
-        private RobApi2.Paint.RobApi2Connection robApi2Connection;
+        private paint065::DRAVEVIO.Robotics.RobApi2.Paint.RobApi2Connection robApi2Connection;
         private bool _running;
         private RwsMocSignalTag _x;
         private RwsMocSignalTag _y;
         private RwsMocSignalTag _z;
         private RwsServer rwsServer;
 
-        public RwsMocServer(RwsServer rwsServer, RobApi2.Paint.RobApi2Connection robApi2Connection)
+        public RwsMocServer(RwsServer rwsServer, paint065::DRAVEVIO.Robotics.RobApi2.Paint.RobApi2Connection robApi2Connection)
         {
             this.rwsServer = rwsServer;
             this.robApi2Connection = robApi2Connection;
@@ -131,7 +132,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
             throw new NotImplementedException();
         }
 
-        internal void NewData(RobApi2.Paint.InfoStream.RobInfoStreamData robInfoStreamData)
+        internal void NewData(paint065::DRAVEVIO.Robotics.RobApi2.Paint.InfoStream.RobInfoStreamData robInfoStreamData)
         {
             // Raw values are scaled by 1000 to match the "mm" unit reported below.
             Value = robInfoStreamData.Value*1000;
@@ -139,7 +140,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
             FireDataChanged();
         }
 
-        private void AddToBulk(RobApi2.Paint.InfoStream.RobInfoStreamData value)
+        private void AddToBulk(paint065::DRAVEVIO.Robotics.RobApi2.Paint.InfoStream.RobInfoStreamData value)
         {
             //Bug fix for a bug in the DateTime copy-constructor in the .net framework. http://connect.microsoft.com/VisualStudio/feedback/details/635238/datetime-copy-constructor-returns-datetime-with-an-invalid-datetime-kind/
             var fileTime = value.TimeStampSynced.ToFileTime() | 0x0001;

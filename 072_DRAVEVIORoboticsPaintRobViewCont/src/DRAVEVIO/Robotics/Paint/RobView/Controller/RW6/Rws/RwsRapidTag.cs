@@ -1,7 +1,7 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
-using DRAVEVIO.Robotics.RobApi2.Paint.IoSystem;
-using DRAVEVIO.Robotics.RobApi2.Paint.Rapid;
+using DRAVEVIO.Robotics.RobApi2.IoSystem;
+using DRAVEVIO.Robotics.RobApi2.Rapid;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -14,7 +14,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
     /// </summary>
     class RwsRapidTag : RwsServerTag
     {
-        private RobApi2.Paint.Rapid.Persistent _persistent;
+        private RobApi2.Rapid.Persistent _persistent;
         int m_exceptionCount = 0;
         private string _symbolName;
         private string _signalType;

@@ -27,12 +27,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
             base("RW6/RWS", "RW6_" + hostId, hostId, hostId, hostId)
         {
             _robApi2Connection = robApi2Connection;
+            _robApi2Connection.ConnectionChanged += _transport_ConnectionChanged;
         }
 
         // Event Handler
         private void _transport_ConnectionChanged(object sender, RobApi2.ConnectionChangedEventArgs e)
         {
-            if (e.ConnectionState == RobApi2ConnectionState.Connected)
+            if (e.ConnectionState == RobApi2ConnectionState.StatlessConnected || e.ConnectionState == RobApi2ConnectionState.WebsocketOpen)
             {
                 FireOnServerStateChanged(ServerState.Connected);
             }
@@ -245,8 +246,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
         }
 
         /// <summary>
-        /// Accepts only three-part names with "IO" second, ignoring case, such as "RW.IO.DI1". Any
-        /// other name throws. Created tags are not added to _tags here.
+        /// Accepts three-part names with "IO" second, ignoring case, such as "RW.IO.DI1", and RAPID
+        /// persistents as "RW.PER.task.symbol[.index]". Any other name throws. Created tags are not
+        /// added to _tags here.
         /// </summary>
         internal RwsServerTag CreateTag(string name)
         {
@@ -254,14 +256,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
 
             string[] path = name.Split('.');
 
-            if (path.Length != 3)
+            if (path.Length < 3)
                 throw new Exception("Not a valid signal Name");
 
             // Find tag type
             switch (path[1].ToUpper())
             {
                 case "IO":
+                    if (path.Length != 3)
+                        throw new Exception("Not a valid signal Name");
                     return new RwsIoSignalTag(this, name);
+
+                case "PER":
+                    return new RwsRapidTag(this, name);
 
                 default:
                     throw new Exception("Not a valid signal Name");

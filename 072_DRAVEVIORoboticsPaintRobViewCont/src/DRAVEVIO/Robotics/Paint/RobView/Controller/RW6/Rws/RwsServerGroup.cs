@@ -52,7 +52,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
             {
                 // A failed refresh deactivates the group; it stays inactive until Active is set
                 // again.
-                Internal.LogException(x);
+                Logger.Internal.LogException(x);
                 _active = false;
                 Operator.LogWarningMessage(this.GetType().Name, String.Format("Signal group: {0} was set to inactive after a exception. See internal log for more details", this.Name));
             }
