@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
+using DRAVEVIO.Robotics.RobApi2;
+using Rw6StandIn;
+using Xunit;
+
+namespace Controller.Tests
+{
+    /// <summary>
+    /// The RW6 plug-in's RWS data server (072 RwsServer) as Rw6DataServer creates it, over the RWS
+    /// client (100) against the RW6 controller stand-in on 127.0.0.1.
+    /// </summary>
+    public class RwsTagTests : IDisposable
+    {
+        private readonly Rw6Controller _rws = new Rw6Controller("Default User", "robotics");
+        private readonly RwsServer _server;
+
+        public RwsTagTests()
+        {
+            _rws.AddSignal("doReady", "DO", "1");
+            _rws.AddRapidData("T_ROB1", "pntloop", "nProgramIndex", "per", "num", "3");
+            _rws.Start();
+            _server = new RwsServer(new RobApi2Connection(_rws.Host, "Default User", "robotics"), "127.0.0.1");
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            _rws.Dispose();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            Assert.True(SpinWait.SpinUntil(condition, 10000));
+        }
+
+        [Fact]
+        public void IoTagIsReadWrittenAndReportsChanges()
+        {
+            var states = new BlockingCollection<RobApi2ConnectionState>();
+            _server.Connection.ConnectionChanged += (s, e) => states.Add(e.ConnectionState);
+            IDataServerGroup group = _server.AddServerGroup("Paint");
+            IDataServerTag ready = group.AddTag("RW.IO.doReady");
+            WaitFor(() => "1".Equals(ready.Value));
+            // The change reaches the tag over the controller's subscription socket.
+            RobApi2ConnectionState state;
+            while (states.TryTake(out state, 10000) && state != RobApi2ConnectionState.WebsocketOpen) { }
+            Assert.Equal(RobApi2ConnectionState.WebsocketOpen, state);
+
+            var changes = new BlockingCollection<object>();
+            ready.OnDataChanged += tag => changes.Add(tag.Value);
+            ready.Value = "0";
+            object changed;
+            Assert.True(changes.TryTake(out changed, 10000));
+            Assert.Equal("0", changed);
+            Assert.Equal(1, _server.GetNumberOfGroups(false));
+        }
+
+        [Fact]
+        public void RapidPersistentTagReadsItsValue()
+        {
+            IDataServerTag index = _server.AddServerGroup("Rapid").AddTag("RW.PER.T_ROB1.nProgramIndex");
+            WaitFor(() => index.Value != null);
+            Assert.Equal("3", index.Value.ToString());
+        }
+
+        [Fact]
+        public void NamesOutsideIoAndPersistentsAreRefused()
+        {
+            IDataServerGroup group = _server.AddServerGroup("Other");
+            Assert.ThrowsAny<Exception>(() => group.AddTag("RW.IO.a.b"));
+            Assert.ThrowsAny<Exception>(() => group.AddTag("RW.XY.doReady"));
+            Assert.ThrowsAny<Exception>(() => _server.AddServerGroup(""));
+        }
+    }
+}
