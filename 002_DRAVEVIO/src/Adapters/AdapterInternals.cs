@@ -270,6 +270,15 @@ namespace Adapters
         /// Group.
         /// </summary>
         Group = 128,
+        /// <summary>
+        /// The kinds of signal: a direction and a value type.
+        /// </summary>
+        DigitalInput = Digital | Input,
+        DigitalOutput = Digital | Output,
+        AnalogInput = Analog | Input,
+        AnalogOutput = Analog | Output,
+        GroupInput = Group | Input,
+        GroupOutput = Group | Output,
     }
 
     /// <summary>

@@ -7,10 +7,9 @@ using System.Collections.Concurrent;
 
 using RES = DRAVEVIO.Robotics.Controllers.Properties.Resources;
 using DRAVEVIO.Robotics;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using RobApi = RobotStudio.Services.RobApi;
-using LogCategory = DRAVEVIO.Robotics.Controllers.LogCategory;
 
 
 
@@ -95,7 +94,7 @@ namespace Adapters
         protected static PCounter _reqCounter = new PCounter("Controller Requests");
         protected static PCounter _eventCounter = new PCounter("Controller Events");
 
-        internal Adapter(ControllerAPI.Internal.ControllerInternal ctrl, Url url)
+        internal Adapter(DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal ctrl, Url url)
         {
             _internalController = ctrl;
             _url = url;
@@ -106,7 +105,7 @@ namespace Adapters
         protected string _traceCategory;
         protected Url _url;
 
-        protected ControllerAPI.Internal.ControllerInternal _internalController;
+        protected DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal _internalController;
 
         /// <summary>
         /// Leaves the controller and url null; Connection cannot be used on an instance made this
@@ -144,7 +143,7 @@ namespace Adapters
             TaskPanelItem item = new TaskPanelItem();
 
             item.MotionTsk = itemRobTaskPanelItem.IsMotionTask;
-            item.state = itemRobTaskPanelItem.State;
+            item.state = (TaskSelectionState)itemRobTaskPanelItem.State;
             item.TskName = itemRobTaskPanelItem.Name;
             _liTaskPanelItem.Add(item);
         }
@@ -162,14 +161,14 @@ namespace Adapters
         //XML representation
         internal string _UIInstructionEventData = string.Empty;
 
-        protected RapidAdapterBase(ControllerAPI.Internal.ControllerInternal ctrl, Url url)
+        protected RapidAdapterBase(DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal ctrl, Url url)
             : base(ctrl, url)
         {
         }
 
         public static void InitSearchProps(RobApi.RobSymbolSearchProperties props, Url block)
         {
-            props.SearchMethod = RobApi.RobSymbolSearchMethod.All;
+            props.SearchMethod = RobApi.RobSymbolSearchMethod.Block;
             props.Position = new RobApi.RobPos(0, 0);
             props.BlockUrl = null;
             props.StackFrame = 0;
@@ -192,7 +191,7 @@ namespace Adapters
             props.GlobalVisibility = properties.GlobalSymbols;
             props.LocalVisibility = properties.LocalSymbols;
             props.OnlyUsed = properties.InUse;
-            props.SearchMethod = properties.SearchMethod;
+            props.SearchMethod = (RobApi.RobSymbolSearchMethod)properties.SearchMethod;
             props.Recursive = properties.Recursive;
         }
     }
@@ -305,7 +304,7 @@ namespace Adapters
 
         public void AddInstanceItemFactory(RobApi.Retained.RobRetainedCfgInstance itemCfgInstance)
         {
-            ControllerAPI.Internal.CfgInstance instanceItem = new ControllerAPI.Internal.CfgInstance();
+            DRAVEVIO.Robotics.Controllers.Internal.CfgInstance instanceItem = new DRAVEVIO.Robotics.Controllers.Internal.CfgInstance();
 
             instanceItem.Id = itemCfgInstance.InstanceId;
             instanceItem.Name = itemCfgInstance.Name;

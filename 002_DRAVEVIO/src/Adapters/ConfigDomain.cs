@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Discovery;
-using ControllerAPI;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 
 namespace Adapters

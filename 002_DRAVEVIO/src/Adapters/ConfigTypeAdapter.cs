@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ControllerAPI;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 using RobotStudio.Services.RobApi.Retained;
 
@@ -42,25 +41,25 @@ namespace Adapters
     {
       switch (type)
       {
-        case RobCliType.CliChar:
+        case RobCliType.CLI_CHAR:
           return TypeCode.Char;
-        case RobCliType.CliStr:
+        case RobCliType.CLI_STRING:
           return TypeCode.String;
-        case RobCliType.CliI16:
-        case RobCliType.CliNum:
+        case RobCliType.CLI_SHORT:
+        case RobCliType.CLI_WORD:
           return TypeCode.Int16;
-        case RobCliType.CliI32:
+        case RobCliType.CLI_LONG:
           return TypeCode.Int32;
-        case RobCliType.CliRef:
+        case RobCliType.CLI_FLOAT:
           return TypeCode.Single;
-        case RobCliType.CliBool:
-        case RobCliType.CliNov:
+        case RobCliType.CLI_BOOL:
+        case RobCliType.CLI_C99_BOOL:
           return TypeCode.Boolean;
-        case RobCliType.CliU8:
+        case RobCliType.CLI_BYTE:
           return TypeCode.Byte;
-        case RobCliType.CliU32:
+        case RobCliType.CLI_ULONG:
           return TypeCode.UInt32;
-        case RobCliType.CliU16:
+        case RobCliType.CLI_USHORT:
           return TypeCode.UInt16;
       }
       return TypeCode.Object;

@@ -1,6 +1,5 @@
 using System;
-using ControllerAPI;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 using GenericControllerException = DRAVEVIO.Robotics.GenericControllerException;
 

@@ -5,7 +5,7 @@ namespace Adapters
     using System.Threading.Tasks;
     using RobotStudio.Services.RobApi;
     using DRAVEVIO.Robotics.Controllers;
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
     using DRAVEVIO.Robotics;
     using System.Collections.Generic;
 
@@ -134,7 +134,7 @@ namespace Adapters
             {
                 try
                 {
-                    return this.Connection.MastershipHelper.Policy;
+                    return (ControllerMastershipPolicy)this.Connection.MastershipHelper.Policy;
                 }
                 catch (Exception ex)
                 {
@@ -147,7 +147,7 @@ namespace Adapters
                 {
                     // Policy is read from and written to the connection's mastership helper, not
                     // stored in this adapter.
-                    this.Connection.MastershipHelper.Policy = value;
+                    this.Connection.MastershipHelper.Policy = (RobMastershipPolicy)value;
                 }
                 catch (Exception ex)
                 {
@@ -163,7 +163,7 @@ namespace Adapters
         {
             try
             {
-                this.Connection.Controller.Acknowledge(ack).Wait();
+                this.Connection.Controller.Acknowledge((RobAcknowledgeType)ack).Wait();
             }
             catch (Exception ex)
             {
@@ -238,7 +238,7 @@ namespace Adapters
             {
                 // True only when this client holds the resource, not when another local client
                 // holds it.
-                return this.Connection.Mastership.GetInfo(resource).Result.HeldByMe;
+                return this.Connection.Mastership.GetInfo((RobMastershipResource)resource).Result.HeldByMe;
             }
             catch (Exception ex)
             {
@@ -253,7 +253,7 @@ namespace Adapters
         {
             try
             {
-                return this.Connection.Mastership.GetInfo(resource).Result.Status == RobMastershipStatus.Local;
+                return this.Connection.Mastership.GetInfo((RobMastershipResource)resource).Result.Status == RobMastershipStatus.HeldLocal;
             }
             catch (Exception ex)
             {
@@ -526,12 +526,12 @@ namespace Adapters
         {
             // The name argument is not used; the hardware info XML of the connected controller is
             // always returned. Whitespace nodes are skipped by the reader.
-            return System.Xml.XmlReader.Create(new System.IO.StringReader(this.Connection.Controller.GetControllerInfoXml(RobControllerInfoType.Hardware).Result), new System.Xml.XmlReaderSettings() { IgnoreWhitespace = true });
+            return System.Xml.XmlReader.Create(new System.IO.StringReader(this.Connection.Controller.GetControllerInfoXml(RobControllerInfoType.SystemInfo).Result), new System.Xml.XmlReaderSettings() { IgnoreWhitespace = true });
         }
         public System.Xml.XmlReader GetSystemOptionInfo(string name)
         {
             // The name argument is not used; always reads the options info XML.
-            return System.Xml.XmlReader.Create(new System.IO.StringReader(this.Connection.Controller.GetControllerInfoXml(RobControllerInfoType.Options).Result), new System.Xml.XmlReaderSettings() { IgnoreWhitespace = true });
+            return System.Xml.XmlReader.Create(new System.IO.StringReader(this.Connection.Controller.GetControllerInfoXml(RobControllerInfoType.ReleaseInfo).Result), new System.Xml.XmlReaderSettings() { IgnoreWhitespace = true });
         }
         public string GetVariable(string name)
         {
@@ -723,7 +723,7 @@ namespace Adapters
         {
             try
             {
-                this.Connection.Mastership.TryRelease(resource).Wait();
+                this.Connection.Mastership.TryRelease((RobMastershipResource)resource).Wait();
             }
             catch (Exception exception)
             {
@@ -734,7 +734,7 @@ namespace Adapters
         {
             try
             {
-                this.Connection.Mastership.Request(resource).Wait();
+                this.Connection.Mastership.Request((RobMastershipResource)resource).Wait();
             }
             catch (Exception ex)
             {
@@ -747,9 +747,9 @@ namespace Adapters
             {
                 // Requests mastership only when this client does not already hold it, so calling
                 // this repeatedly does not issue duplicate requests.
-                if (!this.Connection.Mastership.GetInfo(resource).Result.HeldByMe)
+                if (!this.Connection.Mastership.GetInfo((RobMastershipResource)resource).Result.HeldByMe)
                 {
-                    this.Connection.Mastership.Request(resource).Wait();
+                    this.Connection.Mastership.Request((RobMastershipResource)resource).Wait();
                 }
             }
             catch (Exception ex)
@@ -791,9 +791,9 @@ namespace Adapters
             switch (mode)
             {
                 case ControllerStartMode.Warm:
-                    return RobRestartMode.Warm;
+                    return RobRestartMode.WarmStart;
                 case ControllerStartMode.Cold:
-                    return RobRestartMode.Cold;
+                    return RobRestartMode.ColdStart;
                 case ControllerStartMode.PStart:
                     return RobRestartMode.PStart;
                 case ControllerStartMode.IStart:
@@ -1065,7 +1065,7 @@ namespace Adapters
                     case RobControllerOperatingMode.ManualReducedSpeed:
                         return ControllerOperatingMode.ManualReducedSpeed;
 
-                    case RobControllerOperatingMode.NotApplicable:
+                    case RobControllerOperatingMode.Undefined:
                         return ControllerOperatingMode.NotApplicable;
 
                     case RobControllerOperatingMode.Unknown:
@@ -1086,7 +1086,7 @@ namespace Adapters
             {
                 // The request asks for command-mode privileges. Granting is asynchronous;
                 // PollRMMPRequest reports when it completes and CancelRMMPRequest withdraws it.
-                robStatusCode = this.Connection.User.RequestManualModePrivileges(RobManualModePrivileges.CmdMode).Result.Status;
+                robStatusCode = this.Connection.User.RequestManualModePrivileges(RobManualModePrivileges.Exec).Result.Status;
             }
             catch (Exception ex)
             {
@@ -1272,7 +1272,7 @@ namespace Adapters
             // are.
             controllerAutoCondition.Id = (int)condition.ConditionID;
             controllerAutoCondition.AllowKeep = condition.KeepIsAllowed;
-            controllerAutoCondition.Type = condition.Condition;
+            controllerAutoCondition.Type = (ControllerAutoConditionType)condition.Condition;
 
             this._list.Add(controllerAutoCondition);
         }

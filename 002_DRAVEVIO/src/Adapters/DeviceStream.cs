@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using DRAVEVIO.Robotics.Controllers;
 using System.IO;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 
 namespace Adapters

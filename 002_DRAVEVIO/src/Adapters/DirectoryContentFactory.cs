@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 
 namespace Adapters
 {

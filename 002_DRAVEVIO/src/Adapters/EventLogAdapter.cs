@@ -1,5 +1,5 @@
 using DRAVEVIO.Robotics;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using System;
 using System.Collections.Generic;
 

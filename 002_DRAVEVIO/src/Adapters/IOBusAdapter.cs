@@ -1,4 +1,4 @@
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using System;
 using RAPI = RobotStudio.Services.RobApi;
 using DRAVEVIO.Robotics;

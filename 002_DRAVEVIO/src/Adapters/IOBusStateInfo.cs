@@ -1,6 +1,6 @@
 namespace Adapters
 {
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
 
     /// <summary>
     /// Encapsulates IO Bus state information;

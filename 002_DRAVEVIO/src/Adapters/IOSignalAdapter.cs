@@ -1,5 +1,5 @@
 using System;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using DRAVEVIO.Robotics;
 using RAPI = RobotStudio.Services.RobApi;
 
@@ -81,7 +81,7 @@ namespace Adapters
 
                     sigVal.AnalogValue = value;
                 }
-                Connection.IO.WriteIOSignal(_url.LastPartAsName,RAPI.RobIOSignalWriteMode.Set, sigVal, robArgs,  inputAsPhysical,  log).Wait();
+                Connection.IO.WriteIOSignal(_url.LastPartAsName,RAPI.RobIOSignalWriteMode.Value, sigVal, robArgs,  inputAsPhysical,  log).Wait();
             }
             catch (Exception e)
             {
@@ -99,7 +99,7 @@ namespace Adapters
                 RAPI.RobIOSignalWriteArguments robArgs = new RAPI.RobIOSignalWriteArguments();
                 sigVal.DigitalValue = value;
 
-                Connection.IO.WriteIOSignal(_url.LastPartAsName, RAPI.RobIOSignalWriteMode.Set, sigVal, robArgs, inputAsPhysical, log).Wait();
+                Connection.IO.WriteIOSignal(_url.LastPartAsName, RAPI.RobIOSignalWriteMode.Value, sigVal, robArgs, inputAsPhysical, log).Wait();
             }
             catch (Exception e)
             {
@@ -185,7 +185,7 @@ namespace Adapters
         {
             return new RAPI.RobIOSignalSearchProperties()
             {
-                Method = RAPI.RobIOSignalSearchMethod.Name,
+                Method = RAPI.RobIOSignalSearchMethod.ByName,
                 Name = _url.LastPartAsName
             };
         }

@@ -12,17 +12,17 @@ namespace Adapters
     {
         public static IOSignalTypes Convert(RobIOSignalType type)
         {
-            if (type == RobIOSignalType.DigitalInput)
+            if (type == RobIOSignalType.DI)
                 return IOSignalTypes.DigitalInput;
-            if (type == RobIOSignalType.DigitalOutput)
+            if (type == RobIOSignalType.DO)
                 return IOSignalTypes.DigitalOutput;
-            if (type == RobIOSignalType.GroupInput)
+            if (type == RobIOSignalType.GI)
                 return IOSignalTypes.GroupInput;
-            if (type == RobIOSignalType.GroupOutput)
+            if (type == RobIOSignalType.GO)
                 return IOSignalTypes.GroupOutput;
-            if (type == RobIOSignalType.AnalogInput)
+            if (type == RobIOSignalType.AI)
                 return IOSignalTypes.AnalogInput;
-            if (type == RobIOSignalType.AnalogOutput)
+            if (type == RobIOSignalType.AO)
                 return IOSignalTypes.AnalogOutput;
             // Any type not listed, including types added later, throws instead of falling back to
             // a default.

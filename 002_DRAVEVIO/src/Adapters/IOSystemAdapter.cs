@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using DRAVEVIO.Robotics;
 using RAPI = RobotStudio.Services.RobApi;
 
@@ -18,7 +18,7 @@ namespace Adapters
         /// </summary>
         private static void InitSearchForCategory(RAPI.RobIOSignalSearchProperties propRobIOSignalSearch, string category)
         {
-            propRobIOSignalSearch.Method = RAPI.RobIOSignalSearchMethod.IOSignalCategoryName;
+            propRobIOSignalSearch.Method = RAPI.RobIOSignalSearchMethod.ByCategory;
             propRobIOSignalSearch.Category = category;
         }
 

@@ -1,4 +1,4 @@
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 using System;
 using System.Collections.Generic;
@@ -144,7 +144,7 @@ namespace Adapters
 
       switch (logicalState)
       {
-        case RobIOUnitLogicalState.Undefined:
+        case RobIOUnitLogicalState.Unknown:
           IOUnitState.LogicalValue = IOUnitLogState.Unknown;
           break;
 
@@ -192,7 +192,7 @@ namespace Adapters
           IOUnitState.PhysicalValue = IOUnitPhysState.Unconnected;
           break;
 
-        case RobIOUnitPhysicalState.Undefined:
+        case RobIOUnitPhysicalState.Unknown:
           IOUnitState.PhysicalValue = IOUnitPhysState.Unknown;
           break;
 

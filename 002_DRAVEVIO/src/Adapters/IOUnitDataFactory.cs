@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 
 namespace Adapters

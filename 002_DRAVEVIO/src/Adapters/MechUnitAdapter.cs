@@ -1,5 +1,5 @@
 using DRAVEVIO.Robotics.Controllers.MotionDomain;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 using System;
 using DRAVEVIO.Robotics;
@@ -21,7 +21,7 @@ namespace Adapters
         {
           // True only for MOTORS_OFF_CALIBRATED. Every other status, including the synchronized
           // and motors-on ones, gives false.
-          return Connection.Motion.GetMechUnitStatus(_url.LastPartAsName).Result == RobMechUnitStatus.MOTORS_OFF_CALIBRATED;
+          return Connection.Motion.GetMechUnitStatus(_url.LastPartAsName).Result == RobMechUnitStatus.Synchronized;
         }
         catch (Exception e)
         {
@@ -258,28 +258,26 @@ namespace Adapters
 
       switch (rstaus)
       {
-        case RobMechUnitStatus.UNDEFINED:
+        case RobMechUnitStatus.Undefined:
           status = MechanicalUnitStatus.Undefined;
           break;
 
-        case RobMechUnitStatus.MOTORS_ON_SYNCHRONIZED:
-        case RobMechUnitStatus.MOTORS_OFF_SYNCHRONIZED:
-        case RobMechUnitStatus.INACTIVE_SYNCHRONIZED:
+        case RobMechUnitStatus.Synchronized:
           status = MechanicalUnitStatus.Synchronized;
           break;
 
-        case RobMechUnitStatus.MOTORS_ON_UNSYNCHRONIZED:
-        case RobMechUnitStatus.MOTORS_OFF_UNSYNCHRONIZED:
+        case RobMechUnitStatus.NotAMSSynchronized:
+        case RobMechUnitStatus.NotSMSSynchronized:
           status = MechanicalUnitStatus.NotSynchronized;
           break;
 
-        case RobMechUnitStatus.MOTORS_OFF_UNCALIBRATED:
+        case RobMechUnitStatus.NotCalibrated:
           status = MechanicalUnitStatus.NotCalibrated;
           break;
-        case RobMechUnitStatus.MOTORS_OFF_UNCOMMUTATED:
+        case RobMechUnitStatus.NotCommutated:
           status = MechanicalUnitStatus.NotCommutated;
           break;
-        case RobMechUnitStatus.INIT:
+        case RobMechUnitStatus.Initiated:
           status = MechanicalUnitStatus.Initiated;
           break;
 

@@ -1,4 +1,4 @@
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 using System;
 using System.Collections.Generic;
@@ -31,7 +31,7 @@ namespace Adapters
           muInfo.DriveModule = mu.driveModule;
 
           // Activated is true only for ACTIVATED mode; every other mode reads as false.
-          if (mu.mode == RobMechUnitMode.ACTIVATED)
+          if (mu.mode == RobMechUnitMode.Activated)
           {
             muInfo.Activated = true;
           }

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net;
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 
 namespace Adapters
@@ -114,8 +114,8 @@ namespace Adapters
     {
       try
       {
-        // Only a VC controller maps to SAFER; every other controller type is reported as IRC5.
-        return RobNetscan.Local.GetControllerInfo((uint)id).Result.Type != RobCtrlType.VC ? ControllerType.IRC5 : ControllerType.SAFER;
+        // Only a VC controller maps to Virtual; every other controller type is reported as Real.
+        return RobNetscan.Local.GetControllerInfo((uint)id).Result.Type != RobCtrlType.VC ? ControllerType.Real : ControllerType.Virtual;
       }
       catch (Exception ex)
       {

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
-using ControllerAPI;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 using GenericControllerException = DRAVEVIO.Robotics.GenericControllerException;
 
@@ -56,8 +55,6 @@ namespace Adapters
             return 1;
           case RobControllerExecutionState.Stopped:
             return 2;
-          case RobControllerExecutionState.Starting:
-            return 0;
           case RobControllerExecutionState.Unknown:
           default:
             return 0;
@@ -189,7 +186,7 @@ namespace Adapters
     {
       try
       {
-        Connection.Rapid.SetTaskSelectionState(tskname, state).Wait();
+        Connection.Rapid.SetTaskSelectionState(tskname, (RobTaskSelectionState)state).Wait();
       }
       catch (Exception e)
       {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RS = RobotStudio.Services.RobApi;
 
 /// All interfaces under Adapters are unsupported and may be altered in future releases of RobotStudio.
@@ -342,7 +342,7 @@ namespace Adapters
                 // fetched in a second call.
                 var result = Connection.Rapid.Build(taskName).Result;
 
-                if (result != RobotStudio.Services.RobApi.RobRapidError.Ok)
+                if (result != RobotStudio.Services.RobApi.RobRapidError.None)
                 {
                     return new CheckProgramResult(Connection.Rapid.GetLastBuildErrors(taskName).Result.Select(e => new ProgramError()
                     {
@@ -367,7 +367,7 @@ namespace Adapters
             {
                 RS.RobSymbolSearchProperties props = new RS.RobSymbolSearchProperties();
                 InitSearchProps(props, block, properties);
-                props.SymbolTypes = properties.Types;
+                props.SymbolTypes = (RS.RobSymbolType)properties.Types;
                 props.RegEx = pattern;
                 props.DataType = dataType;
 
@@ -402,7 +402,7 @@ namespace Adapters
             {
                 RS.RobSymbolSearchProperties props = new RS.RobSymbolSearchProperties();
                 InitSearchProps(props, block);
-                props.SymbolTypes = types;
+                props.SymbolTypes = (RS.RobSymbolType)types;
                 props.RegEx = pattern;
 
                 RS.RobSymbol[] symbols = Connection.Rapid.SearchSymbols(props).Result;
@@ -469,7 +469,7 @@ namespace Adapters
                     case RS.RobTaskType.Normal:
                         taskType = TaskType.Normal;
                         break;
-                    case RS.RobTaskType.Background:
+                    case RS.RobTaskType.Static:
                         taskType = TaskType.Static;
                         break;
                     case RS.RobTaskType.SemiStatic:

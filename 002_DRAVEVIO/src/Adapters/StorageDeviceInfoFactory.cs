@@ -4,18 +4,6 @@ using RobotStudio.Services.RobApi;
 
 namespace Adapters
 {
-  /// <summary>Public struct to be used as object in StorageDeviceInfoFactory/StorageDeviceInfo.</summary>
-  public struct StorageDeviceInfo
-  {
-    public string Name { get; set; }
-
-    public DriveType Type { get; set; }
-
-    public bool ReadOnly { get; set; }
-
-    public bool Enabled { get; set; }
-  }
-
   /// <summary>An internal class for the storage device function.</summary>
   public class StorageDeviceInfoFactory
   {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using RobotStudio.Services.RobApi;
 
 namespace Adapters
@@ -43,57 +43,57 @@ namespace Adapters
       // kind of symbol below.
       RapidSymbolData rapidSymbolData = new RapidSymbolData();
       rapidSymbolData.Name = rsSymbol.Name;
-      rapidSymbolData.Type = rsSymbol.Type;
+      rapidSymbolData.Type = (SymbolTypes)rsSymbol.Type;
       rapidSymbolData.Url = (Url)symbolUrl;
       // Each case casts to the matching RobSymbol subtype, so a symbol whose Type does not match
       // its runtime class throws InvalidCastException.
       switch (rsSymbol.Type)
       {
-        case RobSymbolType.RapidSymbolTypeAtomic:
+        case RobSymbolType.Atomic:
           RobSymbolAtomic robSymbolAtomic = (RobSymbolAtomic)rsSymbol;
-          rapidSymbolData.SymbolProperties = (object)new AtomicProperties(rapidSymbolData.Type, robSymbolAtomic.TypeUrl, robSymbolAtomic.DataType);
+          rapidSymbolData.SymbolProperties = (SymbolProperties)new AtomicProperties(rapidSymbolData.Type, robSymbolAtomic.TypeUrl, robSymbolAtomic.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolAtomic.TypeUrl);
           break;
-        case RobSymbolType.RapidSymbolTypeRecord:
+        case RobSymbolType.Record:
           RobSymbolRecord robSymbolRecord = (RobSymbolRecord)rsSymbol;
           // Record symbols carry no type URL, so TypeUrl is built from an empty string.
-          rapidSymbolData.SymbolProperties = (object)new RecordProperties(rapidSymbolData.Type, robSymbolRecord.Local);
+          rapidSymbolData.SymbolProperties = (SymbolProperties)new RecordProperties(rapidSymbolData.Type, robSymbolRecord.Local);
           rapidSymbolData.TypeUrl = BlockUrl.Create(string.Empty);
           break;
-        case RobSymbolType.RapidSymbolTypeAlias:
+        case RobSymbolType.Alias:
           RobSymbolAlias robSymbolAlias = (RobSymbolAlias)rsSymbol;
-          rapidSymbolData.SymbolProperties = (object)new AliasProperties(rapidSymbolData.Type, robSymbolAlias.Local, robSymbolAlias.TypeUrl, robSymbolAlias.DataType);
+          rapidSymbolData.SymbolProperties = (SymbolProperties)new AliasProperties(rapidSymbolData.Type, robSymbolAlias.Local, robSymbolAlias.TypeUrl, robSymbolAlias.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolAlias.TypeUrl);
           break;
-        case RobSymbolType.RapidSymbolTypeRecordComponent:
+        case RobSymbolType.RecordComponent:
           RobSymbolRecordComponent rsSym1 = (RobSymbolRecordComponent)rsSymbol;
-          rapidSymbolData.SymbolProperties = (object)new RecordComponentProperties(rapidSymbolData.Type, (string)rsSym1.TypeUrl, rsSym1.DataType);
+          rapidSymbolData.SymbolProperties = (SymbolProperties)new RecordComponentProperties(rapidSymbolData.Type, (string)rsSym1.TypeUrl, rsSym1.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create((string)rsSym1.TypeUrl);
           break;
-        case RobSymbolType.RapidSymbolTypeConstant:
+        case RobSymbolType.Constant:
           RobSymbolConstant robSymbolConstant = (RobSymbolConstant)rsSymbol;
-          rapidSymbolData.SymbolProperties = (object)new ConstantProperties(rapidSymbolData.Type, (bool)robSymbolConstant.Local, (string)robSymbolConstant.TypeUrl, robSymbolConstant.DataType);
+          rapidSymbolData.SymbolProperties = (SymbolProperties)new ConstantProperties(rapidSymbolData.Type, (bool)robSymbolConstant.Local, (string)robSymbolConstant.TypeUrl, robSymbolConstant.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create((string)robSymbolConstant.TypeUrl);
           // Only constants, variables and persistents set Dim; every other kind leaves it at its
           // default.
           rapidSymbolData.Dim = robSymbolConstant.Dimensions;
           break;
-        case RobSymbolType.RapidSymbolTypeVariable:
+        case RobSymbolType.Variable:
           RobSymbolVariable robSymbolVariable = (RobSymbolVariable)rsSymbol;
-          rapidSymbolData.SymbolProperties = (object)new VariableProperties(rapidSymbolData.Type, (bool)robSymbolVariable.Local, (string)robSymbolVariable.TypeUrl, robSymbolVariable.DataType);
+          rapidSymbolData.SymbolProperties = (SymbolProperties)new VariableProperties(rapidSymbolData.Type, (bool)robSymbolVariable.Local, (string)robSymbolVariable.TypeUrl, robSymbolVariable.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create((string)robSymbolVariable.TypeUrl);
           rapidSymbolData.Dim = robSymbolVariable.Dimensions;
           break;
-        case RobSymbolType.RapidSymbolTypePersistent:
+        case RobSymbolType.Persistent:
           RobSymbolPersistent robSymbolPersistent = (RobSymbolPersistent)rsSymbol;
           // Persistents are the only kind that also pass the TaskPers flag.
-          rapidSymbolData.SymbolProperties = (object)new PersistentProperties(rapidSymbolData.Type, (bool)robSymbolPersistent.Local, (bool)robSymbolPersistent.TaskPers, (string)robSymbolPersistent.TypeUrl, robSymbolPersistent.DataType);
+          rapidSymbolData.SymbolProperties = (SymbolProperties)new PersistentProperties(rapidSymbolData.Type, (bool)robSymbolPersistent.Local, (bool)robSymbolPersistent.TaskPers, (string)robSymbolPersistent.TypeUrl, robSymbolPersistent.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create((string)robSymbolPersistent.TypeUrl);
           rapidSymbolData.Dim = robSymbolPersistent.Dimensions;
           break;
-        case RobSymbolType.RapidSymbolTypeParameter:
+        case RobSymbolType.Parameter:
           RobSymbolParameter robSymbolParameter = (RobSymbolParameter)rsSymbol;
-          rapidSymbolData.SymbolProperties = (object)new ParameterProperties(rapidSymbolData.Type, robSymbolParameter.TypeUrl, robSymbolParameter.DataType);
+          rapidSymbolData.SymbolProperties = (SymbolProperties)new ParameterProperties(rapidSymbolData.Type, robSymbolParameter.TypeUrl, robSymbolParameter.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolParameter.TypeUrl);
           // A symbol type with no case falls through with SymbolProperties and TypeUrl left unset.
           break;

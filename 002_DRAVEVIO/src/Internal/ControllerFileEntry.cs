@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	/// <summary>
 	/// Holds information about one file.

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	/// <summary>
 	/// Holds mastership information.

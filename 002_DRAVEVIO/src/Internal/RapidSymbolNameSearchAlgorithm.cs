@@ -2,7 +2,7 @@ using System.ComponentModel;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using System.Collections.Generic;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	internal class RapidSymbolNameSearchAlgorithm : RapidSymbolSearchAlgorithm
@@ -16,7 +16,7 @@ namespace Internal
 		/// </summary>
 		public override List<RapidSymbolData> Search(SymbolTypes types, IRapidSymbolSource source, string expression)
 		{
-			Adapters.Task adapter = source.Task.Adapter;
+			Adapters.TaskAdapter adapter = source.Task.Adapter;
 			return adapter.SearchForSymbols(types, Url, expression);
 		}
 	}

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using System.Collections.Generic;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	internal class RapidSymbolSearchPropertiesAlgorithm : RapidSymbolSearchAlgorithm
@@ -22,7 +22,7 @@ namespace Internal
 		/// </summary>
 		public override List<RapidSymbolData> Search(SymbolTypes types, IRapidSymbolSource source, string expression)
 		{
-			Adapters.Task adapter = source.Task.Adapter;
+			Adapters.TaskAdapter adapter = source.Task.Adapter;
 			return adapter.SearchForSymbols(_props, Url, expression, _dataType);
 		}
 	}

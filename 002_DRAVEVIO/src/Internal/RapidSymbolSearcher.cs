@@ -2,7 +2,7 @@ using System.ComponentModel;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using System.Collections.Generic;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	internal class RapidSymbolSearcher

@@ -2,16 +2,16 @@ using System.ComponentModel;
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	internal class RapidSymbolSource : UrlBoundObject, IRapidSymbolSource
 	{
 		protected Url _block;
 		protected string _name;
-		protected RapidTask _task;
+		protected RapidTaskInternal _task;
 
-        public RapidSymbolSource(RapidTask task, Url url)
+        public RapidSymbolSource(RapidTaskInternal task, Url url)
             :base(url)
 		{
 			_task = task;
@@ -29,7 +29,7 @@ namespace Internal
 			}
 		}
 
-        public RapidTask Task
+        public RapidTaskInternal Task
 		{
 			get { return _task; }
 		}

@@ -3,7 +3,7 @@ using System.IO;
 using Adapters;
 using DRAVEVIO.Robotics.Controllers;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	internal class RemoveDirectoryCmd : FileSystemCmd
 	{
@@ -26,7 +26,7 @@ namespace Internal
 
 		#region CreateDirectoryCmd implements
 
-		public override void Execute(FileSystem filesystem)
+		public override void Execute(FileSystemInternal filesystem)
 		{
 		    _path = filesystem.ExpandPath(_path);
 

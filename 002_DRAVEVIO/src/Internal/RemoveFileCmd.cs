@@ -3,7 +3,7 @@ using System.IO;
 using Adapters;
 using DRAVEVIO.Robotics.Controllers;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	internal class RemoveFileCmd : FileSystemCmd
 	{
@@ -24,7 +24,7 @@ namespace Internal
 
 		#region FileSystemCmd implements
 
-		public override void Execute(FileSystem filesystem)
+		public override void Execute(FileSystemInternal filesystem)
 		{
 			FileBrowser browser = filesystem.Browser;
 			_path = filesystem.ExpandPath(_path);

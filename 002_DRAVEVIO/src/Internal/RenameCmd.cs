@@ -5,7 +5,7 @@ using Adapters;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	internal class RenameCmd : FileSystemCmd
 	{
@@ -37,7 +37,7 @@ namespace Internal
 
 		#region CreateDirectoryCmd implements
 
-		public override void Execute(FileSystem filesystem)
+		public override void Execute(FileSystemInternal filesystem)
 		{
 			string expandedPath = filesystem.ExpandPath(_path);
 

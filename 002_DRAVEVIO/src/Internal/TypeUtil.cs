@@ -1,6 +1,6 @@
 using System;
 
-namespace Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	public static class TypeUtil
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     internal static class AsyncHelper
     {

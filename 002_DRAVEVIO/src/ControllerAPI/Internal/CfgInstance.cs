@@ -1,5 +1,5 @@
 /// All interfaces under Adapters are unsupported and may be altered in future releases of RobotStudio.
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>   An instance.   </summary>
     public struct CfgInstance

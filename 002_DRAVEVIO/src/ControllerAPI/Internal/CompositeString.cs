@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Xml;
 using System.Text;
 
-namespace ControllerAPI.Internal {
+namespace DRAVEVIO.Robotics.Controllers.Internal {
 
 	internal class CompositeString {
 

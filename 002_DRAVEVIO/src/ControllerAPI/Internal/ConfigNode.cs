@@ -1,4 +1,4 @@
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Cached CONFIG node; clearing it also clears its EIO subtree.

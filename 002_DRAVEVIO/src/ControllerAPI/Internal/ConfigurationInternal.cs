@@ -4,13 +4,12 @@ using System.IO;
 using System.Xml;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
-using ControllerAPI.Adapters;
-using RobotStudio.Services.RobApi.InductiveUI;
+using Adapters;
 using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
 using Type = DRAVEVIO.Robotics.Controllers.ConfigurationDomain.Type;
 using Attribute = DRAVEVIO.Robotics.Controllers.ConfigurationDomain.Attribute;
 
-namespace ControllerAPI.Internal {
+namespace DRAVEVIO.Robotics.Controllers.Internal {
 	/// <summary>
 	/// Caches domains, types, attributes and attribute info per controller connection; all caches
 	/// are cleared on disconnect.

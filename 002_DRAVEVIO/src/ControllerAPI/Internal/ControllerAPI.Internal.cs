@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using DRAVEVIO.Robotics;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	/// <summary>
 	/// Copies a directory on the controller. Paths are expanded first, so all existence checks and

@@ -1,7 +1,7 @@
 using System;
 using DRAVEVIO.Robotics.Controllers;
 
-namespace ControllerAPI.Internal {
+namespace DRAVEVIO.Robotics.Controllers.Internal {
 	/// <summary>
 	/// Base for objects tied to one controller; subclasses override the Handle hooks and
 	/// Dispose(bool).

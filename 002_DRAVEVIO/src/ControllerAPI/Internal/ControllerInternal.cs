@@ -1,4 +1,4 @@
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	using System;
 	using System.Collections;
@@ -16,8 +16,8 @@ namespace ControllerAPI.Internal
 	using DRAVEVIO.Robotics;
 	using DRAVEVIO.Robotics.Controllers;
 	using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
-	using ControllerAPI.Internal.Adapters;
-	using ControllerAPI.Internal.DAL;
+	using Adapters;
+	using DRAVEVIO.Robotics.Controllers.Internal.DAL;
 
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	internal sealed class ControllerInternal : UrlBoundObject, IDisposable
@@ -628,7 +628,7 @@ namespace ControllerAPI.Internal
 			// Packages and IRBT items are never included here; the same zeros are used in Restore.
 			int includePackagesInt = 0;
 			int includeIrbtInt = 0;
-			CheckResult res = ControllerAdapter.CheckRestore(path, includesInt, ignoresInt, includeControllerSettingsInt, includePackagesInt, includeIrbtInt);
+			ControllerAdapter.CheckRestoreResult res = ControllerAdapter.CheckRestore(path, includesInt, ignoresInt, includeControllerSettingsInt, includePackagesInt, includeIrbtInt);
 			return res.Success;
 		}
 

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Threading;
 using DRAVEVIO.Robotics;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     using System.Xml.Serialization;
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using DRAVEVIO.Robotics.Controllers;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Weak references let client handles be collected while this object still owns the shared

@@ -1,6 +1,6 @@
 using DRAVEVIO.Robotics.Controllers;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
     class Devices : ControllerBoundObject

@@ -1,4 +1,4 @@
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Reports whether a directory exists. Exists stays false until Execute runs.

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	/// <summary>
 	/// Downloads a controller directory to the local file system. The destination is a local path

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	/// <summary>
 	/// Downloads a controller file to a local path. The source is checked before any local file is

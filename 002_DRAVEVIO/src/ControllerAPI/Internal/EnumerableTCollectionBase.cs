@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Adds typed enumeration on top of the untyped CollectionBase. Cast throws if an inner item is

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DRAVEVIO.Robotics.Controllers.EventLogDomain;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 	class EventLogCategoryInternal : DRAVEVIO.Robotics.Controllers.NamedObject, IUrlBoundObject

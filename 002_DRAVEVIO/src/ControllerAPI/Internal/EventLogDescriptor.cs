@@ -3,7 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Xml;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     class EventLogDescriptor
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DRAVEVIO.Robotics;
-using ControllerAPI.Adapters;
+using Adapters;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
@@ -11,7 +11,7 @@ using DRAVEVIO.Robotics.Controllers.EventLogDomain;
 using RobotStudio.Services.RobApi;
 using ArgusExecutionState = RobotStudio.Services.RobApi.RobControllerExecutionState;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Forwards controller notifications to listeners held in weak events. Each kind of event opens
@@ -93,7 +93,7 @@ namespace ControllerAPI.Internal
                     // Mastership.Subscribe takes an array of resources and returns one cookie per
                     // resource. Only the configuration resource is passed here, so element 0 is
                     // the cookie to keep.
-                    _masterCfgChanged.Cookie = ControllerInternal.Connection.Mastership.Subscribe(new RobMastershipResource[] { RobMastershipResource.OmniCore_Configuration },
+                    _masterCfgChanged.Cookie = ControllerInternal.Connection.Mastership.Subscribe(new RobMastershipResource[] { RobMastershipResource.CFG },
                     (RobMastershipResource r, RobMastershipStatus s, uint u, bool h) =>
                     {
                         _masterCfgChanged.WeakEvent.Raise(CreateMasterShipEventArgs(r, s, u, h));
@@ -181,7 +181,7 @@ namespace ControllerAPI.Internal
                     // Separate from the public connection event, with its own listener list, so
                     // internal listeners and external listeners are attached and detached
                     // independently.
-                    ControllerInternal.Connection.ConnectionStateChangedInternal += Connection_ConnectionStateChangedInternal;
+                    ControllerInternal.Connection.ConnectionStateChanged += Connection_ConnectionStateChangedInternal;
                 }
                 catch (Exception ex)
                 {
@@ -219,7 +219,7 @@ namespace ControllerAPI.Internal
         {
             if (_connectionChangedInternal.WeakEvent.Unsubscribe(handler) == 0)
             {
-                ControllerInternal.Connection.ConnectionStateChangedInternal -= new EventHandler(Connection_ConnectionStateChangedInternal);
+                ControllerInternal.Connection.ConnectionStateChanged -= new EventHandler(Connection_ConnectionStateChangedInternal);
             }
         }
 
@@ -262,7 +262,7 @@ namespace ControllerAPI.Internal
                         // The listener gets a flag that is true only for the Completed backup
                         // event, plus the sequence number. Every other backup event kind arrives
                         // as false.
-                        _backupEvent.WeakEvent.Raise(new BackupEventArgs(be == RobBackupEvent.Completed, seq));
+                        _backupEvent.WeakEvent.Raise(new BackupEventArgs(be == RobBackupEvent.BackupFinished, seq));
                     }).Result;
                 }
                 catch (Exception ex)
@@ -324,7 +324,7 @@ namespace ControllerAPI.Internal
                 {
                     // Same pattern as the configuration mastership: one resource requested, so the
                     // single returned cookie is at index 0.
-                    _masterRapidChanged.Cookie = ControllerInternal.Connection.Mastership.Subscribe(new RobMastershipResource[] { RobMastershipResource.Rapid },
+                    _masterRapidChanged.Cookie = ControllerInternal.Connection.Mastership.Subscribe(new RobMastershipResource[] { RobMastershipResource.RAPID },
                         (RobMastershipResource r, RobMastershipStatus s, uint u, bool h) =>
                         {
                             _masterRapidChanged.WeakEvent.Raise(CreateMasterShipEventArgs(r, s, u, h));

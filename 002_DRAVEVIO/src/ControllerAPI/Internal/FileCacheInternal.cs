@@ -4,7 +4,7 @@ using System.IO;
 
 using DRAVEVIO.Robotics.Controllers;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Maps caller keys to copies of stream contents kept under a per-controller folder in the temp

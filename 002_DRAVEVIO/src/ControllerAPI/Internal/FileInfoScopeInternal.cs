@@ -1,6 +1,6 @@
 using System;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Deletes the wrapped file on Dispose; being a struct, copies share the same file, so

@@ -3,7 +3,7 @@ using System.Threading;
 
 using DRAVEVIO.Robotics.Controllers;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Base for queued file operations. The object itself serves as both the IAsyncResult and the

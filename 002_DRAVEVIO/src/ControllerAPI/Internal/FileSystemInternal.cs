@@ -6,7 +6,7 @@ using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
 using System.Threading;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     [EditorBrowsable(EditorBrowsableState.Never)]
     internal sealed class FileSystemInternal : ControllerBoundObject

@@ -1,4 +1,4 @@
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Uncached IOSYSTEM node, so its base ClearCache does nothing and only the signals node holds

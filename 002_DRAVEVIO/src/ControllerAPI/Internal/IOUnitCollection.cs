@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
 

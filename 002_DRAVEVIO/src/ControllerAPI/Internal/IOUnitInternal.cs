@@ -5,7 +5,7 @@ using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using System;
 using System.ComponentModel;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
 

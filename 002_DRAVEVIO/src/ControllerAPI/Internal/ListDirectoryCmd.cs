@@ -2,7 +2,7 @@ using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
 using System.Collections.Generic;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     internal class ListDirectoryCmd : FileSystemCmd
     {

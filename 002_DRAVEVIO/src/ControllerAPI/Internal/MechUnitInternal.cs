@@ -5,7 +5,7 @@ using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     // Actual implementation of MechanicalUnit
     internal class MechUnitInternal : NamedObject
@@ -102,7 +102,7 @@ namespace ControllerAPI.Internal
                 catch (Exception x)
                 {
                     CapiDebug.TraceException(x, "[MechUnit.Model]");
-                    return String.Empty;
+                    return string.Empty;
                 }
             }
         }
@@ -146,18 +146,18 @@ namespace ControllerAPI.Internal
                 {
                     using (var serialNumberDAL = new DAL.RobotSerialNumber(_motion.ControllerInternal))
                     {
-                        String name = Name;
-                        String high = serialNumberDAL.GetHighPart(name);
+                        string name = Name;
+                        string high = serialNumberDAL.GetHighPart(name);
                         int low = serialNumberDAL.GetLowPart(name);
                         // The result is the high part, a dash, then the low part as a plain
                         // integer. For example, "1234" and 56 give "1234-56".
-                        return String.Format("{0}-{1}", high, low);
+                        return string.Format("{0}-{1}", high, low);
                     }
                 }
                 catch (Exception x)
                 {
                     CapiDebug.TraceException(x, "[MechUnit.SerialNumber]");
-                    return String.Empty;
+                    return string.Empty;
                 }
             }
         }
@@ -237,7 +237,7 @@ namespace ControllerAPI.Internal
         {
             // The service data is read from the device that the configuration maps to this unit
             // name.
-            String txMechID = _config.GetDeviceId(Name, false);
+            string txMechID = _config.GetDeviceId(Name, false);
             using (DAL.MechUnitDevice mech = new DAL.MechUnitDevice(_motion.ControllerInternal, txMechID))
             {
                 var serviceInfo = new MechanicalUnitServiceInfo()

@@ -5,7 +5,7 @@ using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.MotionDomain;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
     // A container of mechanical units

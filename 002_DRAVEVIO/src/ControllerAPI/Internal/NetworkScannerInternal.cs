@@ -1,4 +1,4 @@
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     using DRAVEVIO.Robotics.Controllers;
     using DRAVEVIO.Robotics.Controllers.Discovery;

@@ -5,7 +5,6 @@ using DRAVEVIO.Robotics.Controllers.Discovery;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Text;
-using DRAVEVIO.Robotics.Utilities;
 using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using DRAVEVIO.Robotics;
@@ -14,7 +13,7 @@ using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
 using RapidDomain = DRAVEVIO.Robotics.Controllers.RapidDomain;
 
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	
 
@@ -280,8 +279,8 @@ namespace ControllerAPI.Internal
         public RapidTaskInternal[] GetTasks()
         {
             List<string> taskNames = null;
-            using (ControllerAPI.Internal.DAL.Rapid dalRapid =
-                new ControllerAPI.Internal.DAL.Rapid(this.ControllerInternal))
+            using (DRAVEVIO.Robotics.Controllers.Internal.DAL.Rapid dalRapid =
+                new DRAVEVIO.Robotics.Controllers.Internal.DAL.Rapid(this.ControllerInternal))
             {
                 taskNames = dalRapid.GetTasks();
             }

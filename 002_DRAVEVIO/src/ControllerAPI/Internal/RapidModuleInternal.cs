@@ -1,11 +1,11 @@
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
-using ControllerAPI.Internal.Adapters;
+using Adapters;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     [EditorBrowsable(EditorBrowsableState.Never)]
     internal class RapidModuleInternal : RapidSymbolSource
@@ -38,7 +38,7 @@ namespace ControllerAPI.Internal
             {
                 // Only the first match is used; the routine URL is built by appending the symbol's
                 // block to this module's URL.
-                Url url = BlockUrl.AppendBlock(Url, list[0].Url, 2);
+                Url url = DRAVEVIO.Robotics.BlockUrl.AppendBlock(Url, list[0].Url, 2);
                 return new RapidRoutineInternal(this, url);
             }
             // Reached only when the search finds no routine.
@@ -67,7 +67,7 @@ namespace ControllerAPI.Internal
         }
         private RapidRoutineInternal CreateRoutine(RapidSymbol symbol)
         {
-            Url url = BlockUrl.AppendBlock(Url, symbol.Url, 2);
+            Url url = DRAVEVIO.Robotics.BlockUrl.AppendBlock(Url, symbol.Url, 2);
             return new RapidRoutineInternal(this, url);
         }
     }

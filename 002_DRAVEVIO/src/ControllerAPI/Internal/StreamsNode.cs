@@ -1,4 +1,4 @@
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Uncached STREAMS node; its children are fetched on every request.

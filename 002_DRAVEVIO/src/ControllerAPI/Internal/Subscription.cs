@@ -1,7 +1,7 @@
 using RS = RobotStudio.Services.RobApi;
 using System;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// A subscription base class.

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     internal static class TempFileNameHelper
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     // Wraps a file to be temporary and forces it to be deleted when disposed.
     // Intended to be used for temporary downloaded copies of files.

@@ -3,7 +3,7 @@ using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using RobotStudio.Services.RobApi;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Event args for UI instruction event.

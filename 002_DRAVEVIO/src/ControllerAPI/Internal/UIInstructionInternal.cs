@@ -1,9 +1,9 @@
 using System;
-using ControllerAPI.Internal.Adapters;
+using Adapters;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using System.Collections.Generic;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// A name/value pair exchanged with a UI instruction.

@@ -6,7 +6,7 @@ using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Hosting;
 using DRAVEVIO.Robotics.Controllers.UserAuthorizationManagement;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// User authorization subsystem (UAS) manager. This class is used to handle

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
-using ControllerAPI.Internal.Adapters;
+using Adapters;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     internal class UploadFileCmd : FileSystemCmd
     {

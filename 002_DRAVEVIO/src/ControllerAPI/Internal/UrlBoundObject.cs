@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using DRAVEVIO.Robotics;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
     /// <summary>
     /// Base class for objects that are bound to a certain URL.

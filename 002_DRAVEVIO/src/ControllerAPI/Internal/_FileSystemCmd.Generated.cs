@@ -1,6 +1,6 @@
-using Resources = ControllerAPI.Properties.Resources;
+using Resources = DRAVEVIO.Robotics.Controllers.Properties.Resources;
 
-namespace ControllerAPI.Internal
+namespace DRAVEVIO.Robotics.Controllers.Internal
 {
 	internal class FileExistsCmd : FileSystemCmd
 	{

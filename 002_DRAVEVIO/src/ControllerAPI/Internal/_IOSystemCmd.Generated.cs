@@ -1,11 +1,11 @@
 using System;
 using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
-using Resources = ControllerAPI.Properties.Resources;
-using Adapter = ControllerAPI.Internal.Adapters;
-using DAL = ControllerAPI.Internal.DAL;
-using ControllerAPI.Internal;
+using Resources = DRAVEVIO.Robotics.Controllers.Properties.Resources;
+using Adapter = global::Adapters;
+using DAL = DRAVEVIO.Robotics.Controllers.Internal.DAL;
+using DRAVEVIO.Robotics.Controllers.Internal;
 
-namespace ControllerAPI.Internal 
+namespace DRAVEVIO.Robotics.Controllers.Internal 
 {
 	using System;
 
@@ -128,7 +128,7 @@ namespace ControllerAPI.Internal
 	}
 }
 
-namespace ControllerAPI.Internal 
+namespace DRAVEVIO.Robotics.Controllers.Internal 
 {
 	using System;
 

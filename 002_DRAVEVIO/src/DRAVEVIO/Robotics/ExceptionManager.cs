@@ -1,5 +1,4 @@
 using System;
-using DRAVEVIO.Robotics.Controllers.Communication;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using DRAVEVIO.Robotics.Controllers;

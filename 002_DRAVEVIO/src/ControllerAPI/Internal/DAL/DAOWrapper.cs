@@ -1,9 +1,9 @@
 using System.CodeDom;
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
-using ControllerAPI.Internal.Adapters;
+using Adapters;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal class DAOWrapper : DataAccessObject
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using DRAVEVIO.Robotics;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal abstract class DataAccessObject : IDisposable
     {

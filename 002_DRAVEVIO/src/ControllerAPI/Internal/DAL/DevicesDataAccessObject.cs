@@ -1,7 +1,7 @@
 using DRAVEVIO.Robotics;
-using ControllerAPI.Internal.Adapters;
+using Adapters;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal abstract class DevicesDataAccessObject : DataAccessObject
     {

@@ -1,8 +1,8 @@
 using System.Linq;
 using DRAVEVIO.Robotics;
-using ControllerAPI.Internal.Adapters;
+using Adapters;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal class IOBus : DataAccessObject
     {

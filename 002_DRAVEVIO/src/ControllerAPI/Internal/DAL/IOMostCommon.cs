@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using DRAVEVIO.Robotics;
-using ControllerAPI.Internal.Adapters;
+using Adapters;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal class IOMostCommon : DataAccessObject
     {

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal class IOSignal : DataAccessObject
     {

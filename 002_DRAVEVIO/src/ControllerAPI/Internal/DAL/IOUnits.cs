@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     /// <summary>
     /// List all IO units from a bus given by name. 

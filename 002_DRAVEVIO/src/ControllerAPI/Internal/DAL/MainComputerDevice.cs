@@ -1,8 +1,7 @@
 using System;
 using System.Globalization;
-using DRAVEVIO.Robotics.Controllers.DeviceDomain;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal class MainComputerDevice : DevicesDataAccessObject
     {

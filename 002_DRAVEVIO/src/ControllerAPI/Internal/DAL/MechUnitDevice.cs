@@ -1,10 +1,8 @@
 using System;
 using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
-using DRAVEVIO.Robotics.Controllers.DiagnosticDomain;
-using DRAVEVIO.Robotics.Controllers.DeviceDomain;
 using Type = System.Type;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal class MechUnitDevice : DevicesDataAccessObject
     {

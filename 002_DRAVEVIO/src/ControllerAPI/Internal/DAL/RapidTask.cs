@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal class RapidTask : DataAccessObject
     {

@@ -1,6 +1,6 @@
 using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     internal class Robot: DataAccessObject
     {

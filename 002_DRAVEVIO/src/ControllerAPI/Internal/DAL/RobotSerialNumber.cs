@@ -1,6 +1,6 @@
 using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
 
-namespace ControllerAPI.Internal.DAL
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
 {
     /// <summary>
     /// The serial number is read in two parts: the high part as a string and the low part as an

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace ControllerAPI.Internal.IOSignalEnumerators
+namespace DRAVEVIO.Robotics.Controllers.Internal.IOSignalEnumerators
 {
     internal class NameEnumerator : SignalEnumerator
     {

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 
-namespace ControllerAPI.Internal.IOSignalEnumerators
+namespace DRAVEVIO.Robotics.Controllers.Internal.IOSignalEnumerators
 {
     /// <summary>
     /// Each instance is its own enumerator, and GetEnumerator returns it without resetting. Call

@@ -1,6 +1,6 @@
-using ControllerAPI.Internal.Adapters;
+using Adapters;
 
-namespace ControllerAPI.Internal.IOSignalEnumerators
+namespace DRAVEVIO.Robotics.Controllers.Internal.IOSignalEnumerators
 {
     internal class TypeEnumerator : SignalEnumerator
     {
@@ -23,11 +23,11 @@ namespace ControllerAPI.Internal.IOSignalEnumerators
             {
                 if (_unit == signal.Unit)
                 {
-                    IOSignalTypes type = IOSignalTypes.DI
-                          | IOSignalTypes.DO
-                          | IOSignalTypes.AI
-                          | IOSignalTypes.AO
-                          | IOSignalTypes.GI;
+                    IOSignalTypes type = IOSignalTypes.DigitalInput
+                          | IOSignalTypes.DigitalOutput
+                          | IOSignalTypes.AnalogInput
+                          | IOSignalTypes.AnalogOutput
+                          | IOSignalTypes.GroupInput;
 
                     return ((_types & type & signal.Type) == (_types & type));
                 }

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using DRAVEVIO.Robotics.Controllers.ControllerAPI;
 
 namespace DRAVEVIO.Robotics.Controllers
 {
@@ -38,7 +37,7 @@ namespace DRAVEVIO.Robotics.Controllers
         #region Data
 
         // bridge to Controller.InternalController
-        private ControllerAPI.Internal.ControllerInternal _controller = null;
+        private DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal _controller = null;
 
         /// <summary>
         /// Each thread keeps its own current context. The initializer runs only for the first
@@ -62,7 +61,7 @@ namespace DRAVEVIO.Robotics.Controllers
             ControllerContext.Use(this);
         }
 
-        public ControllerContext(ControllerAPI.Internal.ControllerInternal controller)
+        public ControllerContext(DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal controller)
         {
             // The controller must be assigned before Use, because Use reads it to look up the
             // current user.
@@ -118,7 +117,7 @@ namespace DRAVEVIO.Robotics.Controllers
             }
         }
 
-        public ControllerAPI.Internal.ControllerInternal InternalController
+        public DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal InternalController
         {
             get
             { 

@@ -5,9 +5,7 @@ using System.Net;
 using System.Runtime.Versioning;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
-using DRAVEVIO.Robotics.Controllers.ControllerAPI;
-using DRAVEVIO.Robotics.Controllers.NetworkPC;
-using DRAVEVIO.Robotics.Controllers.Adapters;
+using Adapters;
 
 namespace DRAVEVIO.Robotics.Controllers
 {

@@ -14,6 +14,16 @@ namespace DRAVEVIO.Robotics.Controllers
         /// <summary>
         /// Controller ip-address property.
         /// </summary>
-        IPAddress
+        IPAddress,
+
+        /// <summary>
+        /// Nothing special about the controller.
+        /// </summary>
+        Undefined,
+
+        /// <summary>
+        /// The controller is a virtual one.
+        /// </summary>
+        RunVirtual
     }
 } // namespace DRAVEVIO.Robotics.Controllers

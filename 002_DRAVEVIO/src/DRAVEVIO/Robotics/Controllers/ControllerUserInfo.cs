@@ -1,7 +1,4 @@
 using System;
-using DRAVEVIO.Robotics.Controllers.NetworkPC;
-using DRAVEVIO.Robotics.Controllers.ControllerAPI;
-using DRAVEVIO.Robotics.Controllers.Configurations;
 using DRAVEVIO.Robotics.Controllers.Messaging;
 using System.Net.NetworkInformation;
 

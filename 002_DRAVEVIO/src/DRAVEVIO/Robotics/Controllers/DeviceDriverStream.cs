@@ -17,7 +17,7 @@ namespace DRAVEVIO.Robotics.Controllers
         DeviceAccess access;
         int flags;
         string name;
-        DRAVEVIO.Robotics.Controllers.Adapters.DeviceStream stream;
+        global::Adapters.DeviceStream stream;
 
         /// <summary>
         /// Creates an instance of the DeviceStream class.

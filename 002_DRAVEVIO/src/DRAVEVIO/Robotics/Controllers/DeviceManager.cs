@@ -9,7 +9,7 @@ namespace DRAVEVIO.Robotics.Controllers
     using System.Xml;
     using System.Xml.XPath;
 
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
 
     #endregion
 

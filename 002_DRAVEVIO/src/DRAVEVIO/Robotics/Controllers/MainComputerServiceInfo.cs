@@ -111,7 +111,7 @@ namespace DRAVEVIO.Robotics.Controllers
             RobotStudio.Services.RobApi.RobMastershipResource resource,
             RobotStudio.Services.RobApi.RobMastershipInfo robMastershipInfo)
         {
-            _resource = resource;
+            _resource = (MastershipResource)resource;
             _info = robMastershipInfo;
         }
 
@@ -129,7 +129,7 @@ namespace DRAVEVIO.Robotics.Controllers
         /// </summary>
         public MastershipStatus Status
         {
-            get{ return _info.Status; }
+            get{ return (MastershipStatus)_info.Status; }
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace DRAVEVIO.Robotics.Controllers
                 case ControllerOperatingMode.ManualFullSpeedChange:
                     return RobotStudio.Services.RobApi.RobControllerOperatingMode.ManualFullSpeedChange;
                 default:
-                    return RobotStudio.Services.RobApi.RobControllerOperatingMode.Invalid;
+                    return RobotStudio.Services.RobApi.RobControllerOperatingMode.Unknown;
             }
         }
 

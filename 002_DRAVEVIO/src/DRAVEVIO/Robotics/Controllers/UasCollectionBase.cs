@@ -8,7 +8,7 @@ namespace DRAVEVIO.Robotics.Controllers
     /// Class has a read/write flag, and throws an exception
     /// if a write operation is attempted on a locked object.
     /// </summary>
-    public class UasCollectionBase : CollectionBase
+    public class UasCollectionBase<T> : CollectionBase
     {
         /// <summary>
         /// Once true, no member here sets it back to false.

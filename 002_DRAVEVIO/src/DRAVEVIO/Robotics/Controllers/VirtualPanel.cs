@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using DRAVEVIO.Robotics.Controllers.Adapters;
-using DRAVEVIO.Robotics.Controllers.ControllerAPI.Internal;
+using Adapters;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using DRAVEVIO.Robotics.Controllers.Properties;
 
 namespace DRAVEVIO.Robotics.Controllers

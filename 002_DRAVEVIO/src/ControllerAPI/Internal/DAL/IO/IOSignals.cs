@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
 
-namespace ControllerAPI.Internal.DAL.IO
+namespace DRAVEVIO.Robotics.Controllers.Internal.DAL.IO
 {
     internal class IOSignals: DataAccessObject
     {

@@ -1,7 +1,7 @@
 namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain
 {
     using DRAVEVIO.Robotics;
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
     using System;
     using System.Runtime.InteropServices;
 

@@ -1,9 +1,9 @@
 namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain
 {
     using DRAVEVIO.Robotics;
-    using DRAVEVIO.Robotics.Controllers.ConfigurationDomain.Adapters;
-    using ControllerAPI.Internal;
-    using ControllerAPI.Internal.DAL;
+    using Adapters;
+    using DRAVEVIO.Robotics.Controllers.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal.DAL;
     using System;
 
     /// <summary>

@@ -1,5 +1,4 @@
 using DRAVEVIO.Robotics.Controllers.Internal.DAL;
-using ConfigTypeSet = Adapters.ConfigType;
 using InternalDomain = DRAVEVIO.Robotics.Controllers.Internal;
 
 namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain

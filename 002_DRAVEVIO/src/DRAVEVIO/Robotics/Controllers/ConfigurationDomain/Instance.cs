@@ -1,7 +1,7 @@
-using DRAVEVIO.Robotics.Controllers.ConfigurationDomain.Adapters;
+using Adapters;
 using DRAVEVIO.Robotics.Controllers.Properties;
 using System;
-using DRAVEVIO.Robotics.Controllers.ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 
 namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain
 {

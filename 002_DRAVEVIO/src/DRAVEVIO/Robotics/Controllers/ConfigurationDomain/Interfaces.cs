@@ -1,5 +1,4 @@
 using System;
-using DRAVEVIO.Robotics.Controllers.Configuration.Generated;
 
 namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain
 {

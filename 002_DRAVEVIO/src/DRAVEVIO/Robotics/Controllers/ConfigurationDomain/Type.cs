@@ -1,5 +1,5 @@
-using DRAVEVIO.Robotics.Controllers.ConfigurationDomain.Adapters;
-using DRAVEVIO.Robotics.Controllers.ControllerAPI.Internal;
+using Adapters;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using System;
 
 namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain

@@ -1,5 +1,4 @@
 using System;
-using DRAVEVIO.Robotics.Controllers.Discovery.Internal;
 using System.Net;
 using System.Net.Sockets;
 

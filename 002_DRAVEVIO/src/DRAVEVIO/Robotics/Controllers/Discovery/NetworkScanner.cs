@@ -5,7 +5,7 @@ namespace DRAVEVIO.Robotics.Controllers.Discovery
     using System.Collections.Generic;
     using System.Net;
     using System.Net.Sockets;
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
     using System.Globalization;
     using DRAVEVIO.Robotics.Controllers.Properties;
     using System.Threading.Tasks;
@@ -102,7 +102,7 @@ namespace DRAVEVIO.Robotics.Controllers.Discovery
         /// </summary>
         static NetworkScanner()
         {
-            RobAPIHelper.InitializeRobAPI();
+            RobotStudio.Services.RobApi.Desktop.RobApiDesktopInit.Initialize();
             CapiDebug.Init();
         }
 

@@ -1,8 +1,8 @@
 namespace DRAVEVIO.Robotics.Controllers.Discovery
 {
     using DRAVEVIO.Robotics;
-    using DRAVEVIO.Robotics.Controllers.Discovery.Adapters;
-    using ControllerAPI.Internal;
+    using Adapters;
+    using DRAVEVIO.Robotics.Controllers.Internal;
     using System;
     using System.Collections;
     using System.Diagnostics;

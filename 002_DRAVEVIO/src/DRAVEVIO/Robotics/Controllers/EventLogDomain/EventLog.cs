@@ -2,7 +2,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
 {
     using DRAVEVIO.Robotics.Controllers;
     using DRAVEVIO.Robotics.Controllers.Properties;
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -104,7 +104,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             if (this._written.Subscribe(this, handler, false) == 1)
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     EventLogMessageCollection msgs;
                     msgs = this.GetCategory(0).Messages;
@@ -120,7 +120,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             if (this._written.Unsubscribe(handler) == 0)
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     EventServer.UnsubscribeEventLogMessageWritten(new EventHandler<MessageWrittenEventArgs>(this.OnMessageWritten));
                 }
@@ -129,7 +129,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
 
         public void ClearAll()
         {
-            using (this.CurrentContext())
+            using (this.CurrentContext)
             {
                 this.InternalController.EventLog.Clear();
             }
@@ -161,7 +161,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
             {
                 throw new ArgumentException(Resources.UnknownCategory, "type");
             }
-            using (this.CurrentContext())
+            using (this.CurrentContext)
             {
                 foreach (EventLogCategory category in this.GetCategories())
                 {
@@ -179,7 +179,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         /// </summary>
         public EventLogCategory GetCategory(int id)
         {
-            using (this.CurrentContext())
+            using (this.CurrentContext)
             {
                 foreach (EventLogCategory category in this.GetCategories())
                 {
@@ -197,7 +197,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         /// </summary>
         public int[] GetCategoryIds()
         {
-            using (this.CurrentContext())
+            using (this.CurrentContext)
             {
                 List<EventLogCategoryInternal> cats;
                 cats = this._log.GetCategories(false);
@@ -211,7 +211,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         /// </summary>
         public EventLogCategory[] GetCategories()
         {
-            using (this.CurrentContext())
+            using (this.CurrentContext)
             {
                 List<EventLogCategoryInternal> catList;
                 catList = this._log.GetCategories(true);

@@ -1,6 +1,6 @@
 namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
 {
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
     using System;
     using System.Collections.Generic;
 
@@ -20,7 +20,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
 
         public void Clear()
         {
-            using (this.CurrentContext())
+            using (this.CurrentContext)
             {
                 this._category.Clear();
             }
@@ -47,7 +47,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         /// </summary>
         internal System.Collections.Generic.Stack<EventLogMessageInternal> GetNewMessages()
         {
-            using (this.CurrentContext())
+            using (this.CurrentContext)
             {
                 return this._category.UpdateMessages(null);
             }
@@ -77,7 +77,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             get
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     Stack<EventLogMessageInternal> newMessages;
                     newMessages = this._category.UpdateMessages(this._messages.GetInternalList());

@@ -1,6 +1,6 @@
 namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
 {
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
     using System;
 
     /// <summary>
@@ -21,7 +21,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             get
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     return (CategoryType)this._message.DomainId;
                 }
@@ -32,7 +32,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             get
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     return this._message.DomainId;
                 }
@@ -43,7 +43,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             get
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     return this._message.GetTitle();
                 }
@@ -54,7 +54,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             get
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     return this._message.GetBody();
                 }
@@ -65,7 +65,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             get
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     return this._message.Number;
                 }
@@ -84,7 +84,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             get
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     return this._message.Timestamp;
                 }
@@ -95,7 +95,7 @@ namespace DRAVEVIO.Robotics.Controllers.EventLogDomain
         {
             get
             {
-                using (this.CurrentContext())
+                using (this.CurrentContext)
                 {
                     return this._message.Type;
                 }

@@ -6,7 +6,7 @@ namespace DRAVEVIO.Robotics.Controllers.FileSystemDomain
         /// Internal, so client code cannot create one; entry and file system go straight to the
         /// base.
         /// </summary>
-        internal ControllerDirectoryInfo(ControllerAPI.Internal.ControllerFileEntry entry, FileSystem fileSystem) : base(entry, fileSystem)
+        internal ControllerDirectoryInfo(DRAVEVIO.Robotics.Controllers.Internal.ControllerFileEntry entry, FileSystem fileSystem) : base(entry, fileSystem)
         {
         }
     }

@@ -6,7 +6,7 @@ namespace DRAVEVIO.Robotics.Controllers.FileSystemDomain
         /// Internal, so only this assembly creates instances; this type adds nothing beyond the
         /// base class.
         /// </summary>
-        internal ControllerFileInfo(ControllerAPI.Internal.ControllerFileEntry entry, FileSystem fileSystem) : base(entry, fileSystem)
+        internal ControllerFileInfo(DRAVEVIO.Robotics.Controllers.Internal.ControllerFileEntry entry, FileSystem fileSystem) : base(entry, fileSystem)
         {
         }
     }

@@ -1,7 +1,7 @@
 namespace DRAVEVIO.Robotics.Controllers.FileSystemDomain
 {
     using DRAVEVIO.Robotics;
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
     using System;
     using System.IO;
 
@@ -14,6 +14,11 @@ namespace DRAVEVIO.Robotics.Controllers.FileSystemDomain
         private FileSystem _fs;
         private string _local;
         private string _remote;
+        public FileSystemScope(FileSystem fileSystem, string remoteDirectory)
+            : this(fileSystem, remoteDirectory, null)
+        {
+        }
+
         public FileSystemScope(FileSystem fileSystem, string remoteDirectory, string localDirectory)
         {
             // Both saved values start as null, meaning nothing to restore. Dispose relies on this

@@ -1,8 +1,7 @@
 using System;
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
-using ControllerAPI.Internal;
-using DRAVEVIO.Robotics.Controllers.Hosting.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 
 
 

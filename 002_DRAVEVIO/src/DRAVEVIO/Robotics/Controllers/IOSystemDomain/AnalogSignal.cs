@@ -1,7 +1,7 @@
 using System;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Internal;
-using DRAVEVIO.Robotics.Controllers.Adapters;
+using Adapters;
 using DRAVEVIO.Robotics.Controllers.Properties;
 
 namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain

@@ -10,14 +10,14 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 	/// </summary>
 	public struct IOBusPhysicalState
 	{
-		private ControllerAPI.Internal.IOBusPhysState _physState;
+		private DRAVEVIO.Robotics.Controllers.Internal.IOBusPhysState _physState;
 
-		internal IOBusPhysicalState(ControllerAPI.Internal.IOBusPhysState physState)
+		internal IOBusPhysicalState(DRAVEVIO.Robotics.Controllers.Internal.IOBusPhysState physState)
 		{
 			_physState = physState;
 		}
 		
-		public ControllerAPI.Internal.IOBusPhysState PhysicalState
+		public DRAVEVIO.Robotics.Controllers.Internal.IOBusPhysState PhysicalState
 		{
 			get
 			{
@@ -28,14 +28,14 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 	
 	public struct IOBusLogicalState
 	{
-		private ControllerAPI.Internal.IOBusLogState _logState;
+		private DRAVEVIO.Robotics.Controllers.Internal.IOBusLogState _logState;
 
-		internal IOBusLogicalState(ControllerAPI.Internal.IOBusLogState logState)
+		internal IOBusLogicalState(DRAVEVIO.Robotics.Controllers.Internal.IOBusLogState logState)
 		{
 			_logState = logState;
 		}
 		
-		public ControllerAPI.Internal.IOBusLogState LogicalState
+		public DRAVEVIO.Robotics.Controllers.Internal.IOBusLogState LogicalState
 		{
 			get
 			{
@@ -50,9 +50,9 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 	/// </summary>
 	public class Bus : SDKControllerBoundBase, INamedObject
 	{
-		private ControllerAPI.Internal.IOBusInternal _bus;
+		private DRAVEVIO.Robotics.Controllers.Internal.IOBusInternal _bus;
 		
-		internal ControllerAPI.Internal.IOBusInternal InternalBus
+		internal DRAVEVIO.Robotics.Controllers.Internal.IOBusInternal InternalBus
 		{
 			get
 			{
@@ -107,7 +107,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 	/// <summary>
 	/// Typed collection of buses; duplicates are allowed.
 	/// </summary>
-	public class BusCollection : ControllerAPI.Internal.EnumerableTCollectionBase<Bus>
+	public class BusCollection : DRAVEVIO.Robotics.Controllers.Internal.EnumerableTCollectionBase<Bus>
 	{
 		public BusCollection()
 		{
@@ -140,7 +140,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			_controller = controller;
 		}
 		
-		public Bus Create(string name, ControllerAPI.Internal.IOBusInternal internalBus)
+		public Bus Create(string name, DRAVEVIO.Robotics.Controllers.Internal.IOBusInternal internalBus)
 		{
 			Bus bus = new Bus(_controller, name);
 			bus.InternalBus = internalBus;
@@ -153,7 +153,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 		public BusCollection Create(System.Collections.IEnumerable units)
 		{
 			BusCollection busCollection = new BusCollection();
-			foreach (ControllerAPI.Internal.IOBusInternal unit in units)
+			foreach (DRAVEVIO.Robotics.Controllers.Internal.IOBusInternal unit in units)
 			{
 				busCollection.Add(Create(unit.Name, unit)); 
 			}

@@ -2,7 +2,7 @@ using System;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Internal;
 using System.Collections.Generic;
-using DRAVEVIO.Robotics.Controllers.Adapters;
+using Adapters;
 
 namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 {			
@@ -34,7 +34,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			Signal result = null;
 			using (CurrentContext)
 			{
-				ControllerAPI.Internal.IOSignalInternal initernalSignal = InternalController.IOSystem.Signals.Find(name);
+				DRAVEVIO.Robotics.Controllers.Internal.IOSignalInternal initernalSignal = InternalController.IOSystem.Signals.Find(name);
 				if (initernalSignal != null)
 				{
 					result = _factory.Create(name, initernalSignal, initernalSignal.Type);
@@ -111,7 +111,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			Bus result = null;
 			using (CurrentContext)
 			{
-				ControllerAPI.Internal.IOBusInternal internalBus = InternalController.IOSystem.Buses.Find(name);
+				DRAVEVIO.Robotics.Controllers.Internal.IOBusInternal internalBus = InternalController.IOSystem.Buses.Find(name);
 				if (internalBus != null)
 				{
 					result = _busFactory.Create(name, internalBus);
@@ -136,7 +136,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			using (CurrentContext)
 			{
 				Unit unit = null;
-				ControllerAPI.Internal.IOUnitInternal uInternal = InternalController.IOSystem.Units.Find(name);
+				DRAVEVIO.Robotics.Controllers.Internal.IOUnitInternal uInternal = InternalController.IOSystem.Units.Find(name);
 				if (uInternal != null)
 				{
 					unit = _unitFactory.Create(name, uInternal);	

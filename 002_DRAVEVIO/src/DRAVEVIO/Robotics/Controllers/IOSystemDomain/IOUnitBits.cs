@@ -12,9 +12,9 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
         /// <summary>
         /// Holds the data as it was when this object was built; its bytes are never written here.
         /// </summary>
-        private ControllerAPI.Internal.IOUnitData _data;
+        private DRAVEVIO.Robotics.Controllers.Internal.IOUnitData _data;
 
-        internal IOUnitBits(ControllerAPI.Internal.IOUnitData unitData)
+        internal IOUnitBits(DRAVEVIO.Robotics.Controllers.Internal.IOUnitData unitData)
         {
             this._data = unitData;
         }

@@ -1,7 +1,5 @@
 using System;
-using Adapters.IOSystemDomain;
 using DRAVEVIO.Robotics.Controllers.Internal;
-using DRAVEVIO.Robotics.Controllers.IOSystemDomain.Internal;
 
 
 namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
@@ -16,6 +14,11 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
         /// All objects
         /// </summary>
         All = 0x0,
+
+        /// <summary>
+        /// No filter bit set.
+        /// </summary>
+        None = 0x0,
 
         /// <summary>
         /// Systems object

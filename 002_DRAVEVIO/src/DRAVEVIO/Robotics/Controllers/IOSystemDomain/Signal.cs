@@ -1,7 +1,7 @@
 using System;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Internal;
-using DRAVEVIO.Robotics.Controllers.Adapters;
+using Adapters;
 using RobotStudio.Services.RobApi;
 using System.Collections.Generic;
 
@@ -14,10 +14,10 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 	public abstract class Signal : SDKControllerBoundBase, INamedObject 
 	{
 		private bool _digital;
-		private ControllerAPI.Internal.IOSignalInternal _signal;
+		private DRAVEVIO.Robotics.Controllers.Internal.IOSignalInternal _signal;
 		private bool _inputAsPhysical;
 
-		internal ControllerAPI.Internal.IOSignalInternal InternalSignal
+		internal DRAVEVIO.Robotics.Controllers.Internal.IOSignalInternal InternalSignal
 		{
 			get
 			{
@@ -224,7 +224,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 	/// <summary>
 	/// Typed collection of signals; duplicates are allowed.
 	/// </summary>
-	public class SignalCollection : ControllerAPI.Internal.EnumerableTCollectionBase<Signal>
+	public class SignalCollection : DRAVEVIO.Robotics.Controllers.Internal.EnumerableTCollectionBase<Signal>
 	{
 		public SignalCollection()
 		{
@@ -276,7 +276,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 		/// Chooses the subclass from the kind bits only; a type with no kind bit, or with more than
 		/// one, throws.
 		/// </summary>
-		public Signal Create(string name, ControllerAPI.Internal.IOSignalInternal internalSignal, IOSignalTypes type)
+		public Signal Create(string name, DRAVEVIO.Robotics.Controllers.Internal.IOSignalInternal internalSignal, IOSignalTypes type)
 		{
 			Signal signal = null;
 			switch(type & (IOSignalTypes.Analog | IOSignalTypes.Digital | IOSignalTypes.Group))
@@ -302,7 +302,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			SignalCollection signalCollection = new SignalCollection();
 			// Each item must be an IOSignalInternal, or the foreach cast throws
 			// InvalidCastException.
-			foreach (ControllerAPI.Internal.IOSignalInternal internalSignal in signals)
+			foreach (DRAVEVIO.Robotics.Controllers.Internal.IOSignalInternal internalSignal in signals)
 			{
 				signalCollection.Add(Create(internalSignal.Name, internalSignal, internalSignal.Type)); 
 			}
@@ -392,8 +392,8 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			// The value comes from the digital or analog field according to the signal kind;
 			// simulated means the logical state is Simulated.
 			_newSignalState = new SignalState(value.IsDigital ? value.DigitalValue : value.AnalogValue, 
-			                                  state == RobIOSignalLogicalState.Simulated,
-			                                  value.Quality);
+			                                  state == RobIOSignalLogicalState.Blocked,
+			                                  (SignalQuality)value.Quality);
 		}
 
 		/// <summary>

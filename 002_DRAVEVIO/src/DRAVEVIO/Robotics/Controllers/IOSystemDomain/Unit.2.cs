@@ -15,13 +15,13 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
         /// Stays null until a caller inside the assembly sets InternalUnit, so every member that
         /// reads it needs that assignment to have happened first.
         /// </summary>
-        private ControllerAPI.Internal.IOUnitInternal _unit;
+        private DRAVEVIO.Robotics.Controllers.Internal.IOUnitInternal _unit;
 
         protected internal Unit(Controller controller, string name): base (controller, name)
         {
         }
 
-        internal ControllerAPI.Internal.IOUnitInternal InternalUnit
+        internal DRAVEVIO.Robotics.Controllers.Internal.IOUnitInternal InternalUnit
         {
             get { return this._unit; }
             set { this._unit = value; }

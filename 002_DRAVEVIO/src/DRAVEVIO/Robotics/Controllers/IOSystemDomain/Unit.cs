@@ -1,7 +1,7 @@
 using System;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Internal;
-using DRAVEVIO.Robotics.Controllers.Adapters;
+using Adapters;
 using RobotStudio.Services.RobApi;
 
 namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
@@ -19,7 +19,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			_state = state;
 		}
 		
-		public ControllerAPI.Internal.IOUnitPhysState PhysicalState
+		public DRAVEVIO.Robotics.Controllers.Internal.IOUnitPhysState PhysicalState
 		{
 			get
 			{
@@ -27,7 +27,7 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			}
 		}
 				
-		public ControllerAPI.Internal.IOUnitLogState LogicalState
+		public DRAVEVIO.Robotics.Controllers.Internal.IOUnitLogState LogicalState
 		{
 			get
 			{
@@ -38,14 +38,14 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 	
 	public struct IOUnitPhysicalState
 	{
-		private ControllerAPI.Internal.IOUnitPhysState _physState;
+		private DRAVEVIO.Robotics.Controllers.Internal.IOUnitPhysState _physState;
 
-		internal IOUnitPhysicalState(ControllerAPI.Internal.IOUnitPhysState physState)
+		internal IOUnitPhysicalState(DRAVEVIO.Robotics.Controllers.Internal.IOUnitPhysState physState)
 		{
 			_physState = physState;
 		}
 		
-		public ControllerAPI.Internal.IOUnitPhysState PhysicalState
+		public DRAVEVIO.Robotics.Controllers.Internal.IOUnitPhysState PhysicalState
 		{
 			get
 			{
@@ -56,14 +56,14 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 	
 	public struct IOUnitLogicalState
 	{
-		private ControllerAPI.Internal.IOUnitLogState _logState;
+		private DRAVEVIO.Robotics.Controllers.Internal.IOUnitLogState _logState;
 		
-		internal IOUnitLogicalState(ControllerAPI.Internal.IOUnitLogState logState)
+		internal IOUnitLogicalState(DRAVEVIO.Robotics.Controllers.Internal.IOUnitLogState logState)
 		{
 			_logState = logState;
 		}
 		
-		public ControllerAPI.Internal.IOUnitLogState LogicalState
+		public DRAVEVIO.Robotics.Controllers.Internal.IOUnitLogState LogicalState
 		{
 			get
 			{

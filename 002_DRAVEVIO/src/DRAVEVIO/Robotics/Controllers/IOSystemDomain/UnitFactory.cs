@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using ErrorCode = DRAVEVIO.Robotics.Controllers.RapidDomain.ErrorCode;
 using ControllerAPI = DRAVEVIO.Robotics.Controllers;
 using ControllerAPIInternal = DRAVEVIO.Robotics.Controllers.Internal;
 

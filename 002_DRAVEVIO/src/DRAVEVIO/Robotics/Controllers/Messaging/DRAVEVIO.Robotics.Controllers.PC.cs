@@ -1,7 +1,7 @@
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Messaging;
-using DRAVEVIO.Robotics.Controllers.Adapters;
+using Adapters;
 using DRAVEVIO.Robotics.Controllers.Internal;
 using System;
 using System.Collections.Generic;
@@ -16,13 +16,13 @@ public class Ipc: SDKBase
 {
 	
 	[Obsolete("IPC_MAXMSGSIZE is deprecated, please use GetMaximumMessageSize() instead", false)]	public const int IPC_MAXMSGSIZE=444;
-	private ControllerAPI.Internal.ControllerInternal _controller;
+	private DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal _controller;
 	
 	/// <summary>
 	/// Keeps the controller for the queue adapter and wraps it with the URL in an adapter used only
 	/// to read slot information.
 	/// </summary>
-	internal Ipc(Url ControllerUrl, ControllerAPI.Internal.ControllerInternal controller)
+	internal Ipc(Url ControllerUrl, DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal controller)
 	{
 			_controller = controller;
 			_adaptCtrl  = new Adapters.ControllerAdapter(controller, ControllerUrl);
@@ -123,7 +123,7 @@ public class Ipc: SDKBase
 	public IpcQueue CreateQueue(string name, int capacity, int msgSize)
 	{
 			IpcQueue result=null;		
-			ControllerAPI.Internal.IIpcAdapter ipcAdapter = GetIpcAdapter();
+			DRAVEVIO.Robotics.Controllers.Internal.IIpcAdapter ipcAdapter = GetIpcAdapter();
 			// A name that is already in use is rejected here, before any queue is created.
 			if (string.IsNullOrEmpty(name) || Exists(name))
 			{
@@ -170,9 +170,9 @@ public class Ipc: SDKBase
 			{
 				throw new ArgumentException("name");
 			}
-			ControllerAPI.Internal.IIpcAdapter ipcAdapter = GetIpcAdapter();
+			DRAVEVIO.Robotics.Controllers.Internal.IIpcAdapter ipcAdapter = GetIpcAdapter();
 			bool flag = true;
-			ControllerAPI.Internal.IIpcAdapter ipcAdapter2 = ipcAdapter;
+			DRAVEVIO.Robotics.Controllers.Internal.IIpcAdapter ipcAdapter2 = ipcAdapter;
 			try
 			{
 				ipcAdapter2.GetQueueId(name);
@@ -289,7 +289,7 @@ public class Ipc: SDKBase
 			return result;
 	}
 	
-	internal ControllerAPI.Internal.IIpcAdapter GetIpcAdapter()
+	internal DRAVEVIO.Robotics.Controllers.Internal.IIpcAdapter GetIpcAdapter()
 	{
 		return _controller.ControllerAdapter;
 	}

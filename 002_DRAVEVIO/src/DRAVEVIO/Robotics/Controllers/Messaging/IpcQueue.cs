@@ -8,7 +8,7 @@ namespace DRAVEVIO.Robotics.Controllers.Messaging
 	/// </summary>
 	public class IpcQueue : SDKBase, IDisposable
 	{
-		private ControllerAPI.Internal.ControllerInternal _controllerInternal;
+		private DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal _controllerInternal;
 		private string _name;
 		private int _id;
 		private int _capacity;
@@ -59,7 +59,7 @@ namespace DRAVEVIO.Robotics.Controllers.Messaging
 		
 		
 
-		internal IpcQueue(ControllerAPI.Internal.ControllerInternal controller, string Name, int Id, int Capacity, int MsgSize, bool Remote)
+		internal IpcQueue(DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal controller, string Name, int Id, int Capacity, int MsgSize, bool Remote)
 		{
 			if (controller == null)
 			{
@@ -76,7 +76,7 @@ namespace DRAVEVIO.Robotics.Controllers.Messaging
 			_maxPackageSize = controller.ControllerAdapter.GetMaxPackageSize();
 		}
 
-		internal ControllerAPI.Internal.ControllerInternal ControllerInternal
+		internal DRAVEVIO.Robotics.Controllers.Internal.ControllerInternal ControllerInternal
 		{
 			get
 			{
@@ -107,7 +107,7 @@ namespace DRAVEVIO.Robotics.Controllers.Messaging
 			{				
 				throw new ArgumentOutOfRangeException("Data");
 			}
-			ControllerAPI.Internal.IIpcAdapter ipcAdapter = ControllerInternal.ControllerAdapter;
+			DRAVEVIO.Robotics.Controllers.Internal.IIpcAdapter ipcAdapter = ControllerInternal.ControllerAdapter;
 			try
 			{
 				short type = (short)((Data.Length > _msgSize) ? 5 : 1);

@@ -1,5 +1,5 @@
 using System;
-using DRAVEVIO.Robotics.Controllers.ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 
 namespace DRAVEVIO.Robotics.Controllers.MotionDomain
 {

@@ -1,4 +1,4 @@
-using DRAVEVIO.Robotics.Controllers.ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 
 namespace DRAVEVIO.Robotics.Controllers.MotionDomain
 {

@@ -1,6 +1,6 @@
 namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 {
-    using DRAVEVIO.Robotics.Controllers.RapidDomain.Adapters;
+    using Adapters;
 
     /// <summary>
     /// This contains data describing a change in execution state on a <see cref="Task"/>.
@@ -34,46 +34,46 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             // number, so the two enums may differ in numbering without breaking this mapping.
             switch (data.EventInfo)
             {
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopRegainReady:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.RegainStop_Ready:
                     _info = ExecutionEventInfo.StopRegainReady;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Started:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Start:
                     _info = ExecutionEventInfo.Started;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.EventRoutineStarted:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Start_EventRoutine:
                     _info = ExecutionEventInfo.EventRoutineStarted;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopOrdered:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop:
                     _info = ExecutionEventInfo.StopOrdered;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopAtStructure:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_AtStructure:
                     _info = ExecutionEventInfo.StopAtStructure;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopBreak:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_Break:
                     _info = ExecutionEventInfo.StopBreak;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopError:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_Error:
                     _info = ExecutionEventInfo.StopError;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopEventRoutineReady:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_EventRoutineReady:
                     _info = ExecutionEventInfo.StopEventRoutineReady;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopExit:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_Exit:
                     _info = ExecutionEventInfo.StopExit;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopInstr:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_Instr:
                     _info = ExecutionEventInfo.StopInstr;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopMotion:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_Motion:
                     _info = ExecutionEventInfo.StopMotion;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopReady:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_Ready:
                     _info = ExecutionEventInfo.StopReady;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopStep:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_Step:
                     _info = ExecutionEventInfo.StopStep;
                     break;
-                case RobotStudio.Services.RobApi.RobExecutionEventInfo.StopUserRoutineReady:
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_UserRoutineReady:
                     _info = ExecutionEventInfo.StopUserRoutineReady;
                     break;
                 // Repeats the initial assignment; the result for an unmatched value is Undefined

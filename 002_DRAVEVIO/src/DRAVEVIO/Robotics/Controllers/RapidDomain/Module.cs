@@ -4,7 +4,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 	using System.IO;
 	using DRAVEVIO.Robotics.Controllers.Properties;
 	using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
-	using ControllerAPI.Internal;
+	using DRAVEVIO.Robotics.Controllers.Internal;
 
 	/// <summary>
 	/// Represents a RAPID module.

@@ -1,6 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using ControllerAPIInternal = DRAVEVIO.Robotics.Controllers.ControllerAPI.Internal;
+using ControllerAPIInternal = DRAVEVIO.Robotics.Controllers.Internal;
 using System.Diagnostics.CodeAnalysis;
 
 namespace DRAVEVIO.Robotics.Controllers.RapidDomain
@@ -499,19 +499,19 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             {
                 paramName = "regain";
             }
-            else if (execution < ExecutionMode.Once || execution > ExecutionMode.Forward)
+            else if (execution < ExecutionMode.Continuous || execution > ExecutionMode.StepMotion)
             {
                 paramName = "execution";
             }
-            else if (cycle < ExecutionCycle.As_Is || cycle > ExecutionCycle.Many)
+            else if (cycle < ExecutionCycle.AsIs || cycle > ExecutionCycle.Max)
             {
                 paramName = "cycle";
             }
-            else if (check < StartCheck.None || check > StartCheck.BeforeStart)
+            else if (check < StartCheck.None || check > StartCheck.CallChain)
             {
                 paramName = "check";
             }
-            else if (taskPanelExecutionMode < TaskPanelExecutionMode.NormalTasks || taskPanelExecutionMode > TaskPanelExecutionMode.TaskPanelTasks)
+            else if (taskPanelExecutionMode < TaskPanelExecutionMode.NormalTasks || taskPanelExecutionMode > TaskPanelExecutionMode.AllTasks)
             {
                 paramName = "taskPanelExecutionMode";
             }
@@ -588,12 +588,12 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         {
             // Unlike Start, Stop has no non-throwing mode: bad arguments always throw, and
             // controller failures propagate.
-            if (mode < StopMode.Instr || mode > StopMode.Immediate)
+            if (mode < StopMode.Instruction || mode > StopMode.Immediate)
             {
                 throw new ArgumentOutOfRangeException("mode");
             }
 
-            if (taskPanelExecutionMode < TaskPanelExecutionMode.NormalTasks || taskPanelExecutionMode > TaskPanelExecutionMode.TaskPanelTasks)
+            if (taskPanelExecutionMode < TaskPanelExecutionMode.NormalTasks || taskPanelExecutionMode > TaskPanelExecutionMode.AllTasks)
             {
                 throw new ArgumentOutOfRangeException("taskPanelExecutionMode");
             }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using ControllerAPIInternal = DRAVEVIO.Robotics.Controllers.ControllerAPI.Internal;
+using ControllerAPIInternal = DRAVEVIO.Robotics.Controllers.Internal;
 
 namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 {

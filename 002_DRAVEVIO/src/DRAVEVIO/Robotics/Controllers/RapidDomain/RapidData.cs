@@ -1,7 +1,6 @@
 using DRAVEVIO.Robotics.Controllers.Discovery;
 using DRAVEVIO.Robotics.Controllers.Messaging;
-using ControllerAPI;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using DRAVEVIO.Robotics.Controllers.EventLogDomain;
 using System;
 using System.Collections.Generic;
@@ -106,7 +105,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             string strGetValue = "";
             // Unlike ReadItem, these indices are not shifted by BaseIndex and are treated as
             // zero-based.
-            String baseUrl = (string)FormatItemUrl(z, y, x);
+            string baseUrl = (string)FormatItemUrl(z, y, x);
             string indexofrowNCol = GetRowInfo(z, y, x);
 
             try
@@ -457,7 +456,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             {
                 using (CurrentContext)
                 {
-                    String rapidType = String.Empty;
+                    string rapidType = string.Empty;
                     SymbolProperties symbolProperties = _symbol.SymbolData.SymbolProperties;
                     if (symbolProperties is AtomicProperties)
                     {
@@ -778,12 +777,12 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             int k, j;
             for (k = 0; k < _col; k++)
             {
-                url = Url.Create(this._fullSymbolUrl.ToString() + "{" + String.Format("{0}", (k + 1).ToString()) + "}");
+                url = Url.Create(this._fullSymbolUrl.ToString() + "{" + string.Format("{0}", (k + 1).ToString()) + "}");
                 //for 2-d array
                 if (row != null)
                 {
                     //VAR.stInt32[4][2]
-                    url = Url.Create(this._fullSymbolUrl.ToString() + "{" + String.Format("{0},{1}", row, (k + 1).ToString()) + "}");
+                    url = Url.Create(this._fullSymbolUrl.ToString() + "{" + string.Format("{0},{1}", row, (k + 1).ToString()) + "}");
                 }
                 IDataAdapter rapidDataAdapter = GetDataAdapter(url);
                 j = 0;
@@ -812,11 +811,11 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             //write all the data
             for (int l = 0; l < _col; l++)
             {
-                url = Url.Create(this._fullSymbolUrl.ToString() + "{" + String.Format("{0}", (l + 1).ToString()) + "}");
+                url = Url.Create(this._fullSymbolUrl.ToString() + "{" + string.Format("{0}", (l + 1).ToString()) + "}");
                 //for 2-d array
                 if (row != null)
                 {
-                    url = Url.Create(this._fullSymbolUrl.ToString() + "{" + String.Format("{0},{1}", row, (l + 1).ToString()) + "}");
+                    url = Url.Create(this._fullSymbolUrl.ToString() + "{" + string.Format("{0},{1}", row, (l + 1).ToString()) + "}");
                 }
                 //var.stInt32{7}{2,2}
                 IDataAdapter rapidDataAdapter = GetDataAdapter(url);

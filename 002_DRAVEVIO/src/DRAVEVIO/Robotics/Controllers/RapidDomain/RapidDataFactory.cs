@@ -2,7 +2,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 {
     using System;
     using DRAVEVIO.Robotics.Controllers.Internal;
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
 
     /// <summary>
     /// Builds IRapidData values for a RAPID symbol from either text or a parsed DataNode tree,
@@ -10,7 +10,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
     /// </summary>
     internal sealed class RapidDataFactory
     {
-        private ControllerAPI.Internal.RapidInternal _rapid;
+        private DRAVEVIO.Robotics.Controllers.Internal.RapidInternal _rapid;
 
         /// <summary>
         /// Position of the type segment within the symbol's type block Url; CreateBuiltIn switches
@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// </summary>
         private const int TypeIndex = 1;
 
-        public RapidDataFactory(ControllerAPI.Internal.RapidInternal rapid)
+        public RapidDataFactory(DRAVEVIO.Robotics.Controllers.Internal.RapidInternal rapid)
         {
             _rapid = rapid;
         }

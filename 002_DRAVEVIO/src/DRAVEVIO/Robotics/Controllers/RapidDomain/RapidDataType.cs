@@ -7,9 +7,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 	using System.Text;
 	using DRAVEVIO.Robotics;
 	using DRAVEVIO.Robotics.Controllers;
-	using DRAVEVIO.Robotics.Controllers.Utility;
 	using DRAVEVIO.Robotics.Controllers.Properties;
-	using DRAVEVIO.Robotics.Controllers.RapidDomain.ExceptionHandlers;
 	using DRAVEVIO.Robotics.Controllers.EventLogDomain;
 	using DRAVEVIO.Robotics.Controllers.ConfigurationDomain;
 	using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
@@ -267,7 +265,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 
         byte IConvertible.ToByte(System.IFormatProvider provider)
         {
-            return Byte.Parse(_value, provider);
+            return byte.Parse(_value, provider);
         }
 
         char IConvertible.ToChar(System.IFormatProvider provider)
@@ -302,7 +300,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// <summary>
         /// ToType is not supported, so Convert.ChangeType to types outside the members above fails.
         /// </summary>
-        object IConvertible.ToType(Type conversionType, System.IFormatProvider provider)
+        object IConvertible.ToType(System.Type conversionType, System.IFormatProvider provider)
         {
             throw new NotSupportedException();
         }
@@ -899,7 +897,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// <param name="symbols">Symbols from the data type.</param>
         /// <param name="value">Data node containing the actual data.</param>
         /// <returns>Return the array of components of data type</returns>
-        private IRapidData[] CreateComponents(ControllerAPI.Internal.RapidInternal rapid, RapidSymbol[] symbols, DataNode value)
+        private IRapidData[] CreateComponents(DRAVEVIO.Robotics.Controllers.Internal.RapidInternal rapid, RapidSymbol[] symbols, DataNode value)
         {
             IRapidData[] components = new IRapidData[symbols.Length];
             RapidDataFactory factory = rapid.DataFactory;

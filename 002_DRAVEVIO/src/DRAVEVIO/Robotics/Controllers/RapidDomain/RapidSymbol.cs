@@ -1,5 +1,4 @@
-using ControllerAPI;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using System;
 
 namespace DRAVEVIO.Robotics.Controllers.RapidDomain
@@ -116,6 +115,18 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         internal void SetArrayDimensions(int[] dim)
         {
             _data.Dim = dim;
+        }
+
+        /// <summary>
+        /// Searches the symbols declared in this symbol (e.g. the data of a routine).
+        /// </summary>
+        public RapidSymbol[] SearchRapidSymbol(RapidSymbolSearchProperties searchProperties, string dataType, string searchExpression)
+        {
+            Argument.CheckString(dataType, "dataType", ArgumentStringChecks.Null);
+            Argument.CheckString(searchExpression, "searchExpression", ArgumentStringChecks.Null);
+            RapidTaskInternal task = Rapid.GetTask(Scope[0]);
+            var source = new RapidSymbolSource(task, DRAVEVIO.Robotics.BlockUrl.AppendBlock(task.Url, Url, 1));
+            return Rapid.SearchSymbols(source, searchProperties, dataType, searchExpression);
         }
     }
     #endregion

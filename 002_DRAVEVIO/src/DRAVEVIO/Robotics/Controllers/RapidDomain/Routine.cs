@@ -8,10 +8,10 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
     public sealed class Routine : SDKControllerBoundBase, IRapidSymbol, INamedObject
     {
         #region fields
-        private ControllerAPI.Internal.RapidRoutineInternal _routine;
+        private DRAVEVIO.Robotics.Controllers.Internal.RapidRoutineInternal _routine;
         #endregion
         #region Constructors
-        internal Routine(Controller controller, ControllerAPI.Internal.RapidRoutineInternal routine)
+        internal Routine(Controller controller, DRAVEVIO.Robotics.Controllers.Internal.RapidRoutineInternal routine)
             : base(controller, routine.Name)
         {
             _routine = routine;

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using ControllerAPI.Internal;
+using DRAVEVIO.Robotics.Controllers.Internal;
 using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
 
 namespace DRAVEVIO.Robotics.Controllers.RapidDomain
@@ -430,7 +430,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 		public void DeleteModule( string moduleName )
 		{
 			// Null or empty names are rejected before any controller call.
-			if ( String.IsNullOrEmpty( moduleName ) )
+			if ( string.IsNullOrEmpty( moduleName ) )
 			{
 				throw new ArgumentException();
 			}
@@ -830,11 +830,11 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 			string argument = null;
 			// Each range check relies on the enum declaring its values in this order with these
 			// members as the lowest and highest.
-			if ( ( regain < RegainMode.Default ) || ( regain > RegainMode.NoRegain ) )
+			if ( ( regain < RegainMode.Continue ) || ( regain > RegainMode.Clear ) )
 			{
 				argument = "regain";
 			}
-			else if ( ( execution < ExecutionMode.Once ) || ( execution > ExecutionMode.Stop ) )
+			else if ( ( execution < ExecutionMode.Continuous ) || ( execution > ExecutionMode.StepMotion ) )
 			{
 				argument = "execution";
 			}
@@ -842,7 +842,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 			{
 				argument = "cycle";
 			}
-			else if ( ( check < StartCheck.None ) || ( check > StartCheck.All ) )
+			else if ( ( check < StartCheck.None ) || ( check > StartCheck.CallChain ) )
 			{
 				argument = "check";
 			}
@@ -907,7 +907,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 		{
 			// Modes outside the Instruction..Program range are rejected before any controller
 			// call.
-			if ( ( mode < StopMode.Instruction ) || ( mode > StopMode.Program ) )
+			if ( ( mode < StopMode.Instruction ) || ( mode > StopMode.Immediate ) )
 			{
 				throw new ArgumentOutOfRangeException( "mode" );
 			}

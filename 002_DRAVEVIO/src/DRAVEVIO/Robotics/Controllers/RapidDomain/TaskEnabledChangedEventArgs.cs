@@ -23,7 +23,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         internal TaskEnabledChangedEventArgs(RobTaskPanelItem item)
         {
             this._taskName = item.Name;
-            this._enabled = item.State == RobTaskSelectionState.Selected;
+            this._enabled = item.State == RobTaskSelectionState.On;
         }
 
         public string TaskName

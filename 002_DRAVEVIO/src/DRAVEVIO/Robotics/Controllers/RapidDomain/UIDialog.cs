@@ -41,7 +41,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         internal string _message;
         internal List<string> _msgArry;
         internal bool _wrap;
-        internal String _initString;
+        internal string _initString;
         internal UIIcon _icons;
         internal List<UIListItem> _lstItem;
         internal int _defaultIndex;

@@ -1,6 +1,6 @@
 namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 {
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
     using System;
 
     /// <summary>

@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         bool _argumentsRead;
         UIInstructionType _instructionType;
         private Controller _controller;
-        private ControllerAPI.Internal.UIInstructionChangedInternalEventArgs _eventArgs;
+        private DRAVEVIO.Robotics.Controllers.Internal.UIInstructionChangedInternalEventArgs _eventArgs;
 
         internal bool ArgumentRead
         {
@@ -31,7 +31,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                 _argumentsRead = value;
             }
         }
-        internal UIInstructionEventArgs(Controller controller, ControllerAPI.Internal.UIInstructionChangedInternalEventArgs e)
+        internal UIInstructionEventArgs(Controller controller, DRAVEVIO.Robotics.Controllers.Internal.UIInstructionChangedInternalEventArgs e)
         {
             _controller = controller;
             // Subclasses set the real type in their constructors; the base stays Undefined.
@@ -125,7 +125,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// Send response for message box instructions
         /// </summary>
         /// <param name="rspData"></param>
-        internal void SendResponse(List<ControllerAPI.Internal.UIInstructionParameters> rspData)
+        internal void SendResponse(List<DRAVEVIO.Robotics.Controllers.Internal.UIInstructionParameters> rspData)
         {
             // Writes the reply to the instruction at this task and stack URL; the controller
             // context is scoped to the single call.
@@ -138,7 +138,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// <summary>
         /// Get all arguments messages
         /// </summary>
-        internal List<ControllerAPI.Internal.UIInstructionParameters> GetAllArguments()
+        internal List<DRAVEVIO.Robotics.Controllers.Internal.UIInstructionParameters> GetAllArguments()
         {
             using (DRAVEVIO.Robotics.Controllers.SDKCtrlContext c = SDKBase.GetContext(this._controller.InternalController))
             {
@@ -355,7 +355,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             return rapidString.Substring(begin, end - begin);
         }
 
-        internal void ParseUIParameters(List<ControllerAPI.Internal.UIInstructionParameters> inputParams, ref UIPararameters uiParams)
+        internal void ParseUIParameters(List<DRAVEVIO.Robotics.Controllers.Internal.UIInstructionParameters> inputParams, ref UIPararameters uiParams)
         {
             // Default buttons; a later BTNARRAY turns standard buttons off and a BUTTONS value
             // replaces them.
@@ -638,7 +638,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// </summary>
         /// <param name="controller"></param>
         /// <param name="e"></param>
-        internal UIAlphaEntryEventArgs(Controller controller, ControllerAPI.Internal.UIInstructionChangedInternalEventArgs e)
+        internal UIAlphaEntryEventArgs(Controller controller, DRAVEVIO.Robotics.Controllers.Internal.UIInstructionChangedInternalEventArgs e)
             : base(controller, e)
         {
             this.InstructionType = UIInstructionType.UIAlphaEntry;
@@ -657,7 +657,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             {
                 return;
             }
-            List<ControllerAPI.Internal.UIInstructionParameters> inputParams = GetAllArguments();
+            List<DRAVEVIO.Robotics.Controllers.Internal.UIInstructionParameters> inputParams = GetAllArguments();
             this.ParseUIParameters(inputParams, ref this._uiparams);
             ArgumentRead = true;
         }
@@ -667,10 +667,10 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// </summary>
         public void SendAnswer(string inputString)
         {
-            List<ControllerAPI.Internal.UIInstructionParameters> rspData = new List<ControllerAPI.Internal.UIInstructionParameters>();
+            List<DRAVEVIO.Robotics.Controllers.Internal.UIInstructionParameters> rspData = new List<DRAVEVIO.Robotics.Controllers.Internal.UIInstructionParameters>();
             // Wraps the answer in quotes as a RAPID string; quotes inside inputString are not
             // escaped.
-            rspData.Add(new ControllerAPI.Internal.UIInstructionParameters("Result", "\"" + inputString + "\""));
+            rspData.Add(new DRAVEVIO.Robotics.Controllers.Internal.UIInstructionParameters("Result", "\"" + inputString + "\""));
             SendResponse(rspData);
         }
     }

@@ -1,6 +1,6 @@
 namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 {
-    using ControllerAPI.Internal;
+    using DRAVEVIO.Robotics.Controllers.Internal;
 
     /// <summary>
     /// Teach pendant erase; carries no arguments and takes no answer.

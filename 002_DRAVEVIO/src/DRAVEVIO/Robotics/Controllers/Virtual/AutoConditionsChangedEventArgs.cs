@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DRAVEVIO.Robotics.Controllers.Adapters;
+using Adapters;
 
 namespace DRAVEVIO.Robotics.Controllers.Virtual
 {
