@@ -192,7 +192,7 @@ namespace RobotController
 
         public uint GetNetscanIdFromSystemId(string systemId)
         {
-            return string.Equals(systemId?.TrimStart('/'), _record.SystemId, StringComparison.OrdinalIgnoreCase) ? NetscanId : 0;
+            return Guid.TryParse(systemId?.TrimStart('/'), out Guid id) && id == Guid.Parse(_record.SystemId) ? NetscanId : 0;
         }
 
         public uint GetNetscanIdFromUrl(string url)
