@@ -62,5 +62,14 @@ namespace ControllerApi.Tests
             Assert.Equal(ControllerOperatingMode.Auto, controller.OperatingMode);
             Assert.Equal(ControllerState.MotorsOff, controller.State);
         }
+    
+        [Fact]
+        public void RequestsAndReleasesRapidMastership()
+        {
+            Controller controller = Connect();
+            using (DRAVEVIO.Robotics.Controllers.Mastership.Request(controller.Rapid))
+                Assert.True(controller.Rapid.IsMaster);
+            Assert.False(controller.Rapid.IsMaster);
+        }
     }
 }
