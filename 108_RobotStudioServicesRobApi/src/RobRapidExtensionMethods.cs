@@ -1,12 +1,11 @@
-// The RAPID load/save helpers that 002's adapters call on the RobApi library (108) under
-// RobotStudio.Services.RobApi.RobRapidExtensionMethods; 108 does not hold them yet, so they stand
-// here, over the controller-path methods IRobRapid has. They belong in 108.
+// The RAPID load/save helpers that the controller API's adapters (002) call, over the
+// controller-path methods IRobRapid has.
 using System;
 using System.Threading.Tasks;
 
 namespace RobotStudio.Services.RobApi
 {
-    internal static class RobRapidExtensionMethods
+    public static class RobRapidExtensionMethods
     {
         /// <summary>
         /// Loads the module file at controller path path into task; the text and code the
