@@ -598,7 +598,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                         // With a single one, its folder is taken without asking.
                         if (dlg.Count > 1)
                         {
-                            Translation.TranslateGUI(null, dlg);
+                            Translation.TranslateGUI(null, dlg, null);
                             dlg.ShowDialog(_mainForm);
                         }
                         plantstructurePath = Path.Combine(plantstructurePath, dlg.PlantStructureFolder);
@@ -858,7 +858,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                         MainForm.theApp.BringToFront();
                         result = UASControl.ShowLogin();
                     }));
-                    if (result == UASControl.LoginResult.Ok)
+                    if (result == UASControl.LoginResult.LoggedIn)
                     {
                         // Logged in..
                         currentUser = UASBase.GetCurrentUser();

@@ -56,10 +56,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 
 		public enum LoginResult
 		{
+			Nothing,
 			LoggedIn,
 			LoggedOut,
 			Failed,
-			Cancel
+			Canceled
 		};
 
 		public UASControl()
@@ -573,7 +574,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 		private void OnAddUser(object sender, System.EventArgs e)
 		{
 			Form dlgNewUser = new NewUser ();
-			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgNewUser);
+			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgNewUser, null);
 			// ShowDialog blocks, so the refresh afterwards shows whatever the dialog added.
 			dlgNewUser.ShowDialog ();
 			UpdateGUI ();
@@ -582,7 +583,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 		private void OnAddGroup(object sender, System.EventArgs e)
 		{
 			Form dlgNewGroup = new NewGroup ();
-			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgNewGroup);
+			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgNewGroup, null);
 			dlgNewGroup.ShowDialog ();
 			UpdateGUI ();
 		}
@@ -603,7 +604,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 				return;
 			}
 			Form dlgNewGroup = new UserProperties (lvUsers.SelectedItems [0].Text);
-			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgNewGroup);
+			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgNewGroup, null);
 			dlgNewGroup.ShowDialog ();
 			UpdateGUI ();
 			theUASBase.SaveConfig ();
@@ -615,7 +616,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 				return;
 			}
 			Form dlgNewGroup = new GroupProperties (lvGroups.SelectedItems [0].Text);
-			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgNewGroup);
+			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgNewGroup, null);
 			dlgNewGroup.ShowDialog ();
 			UpdateGUI ();
 			theUASBase.SaveConfig ();
@@ -682,7 +683,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 			// resets what the last login left in it.
 			if (_dlgLogin == null) {
 				_dlgLogin = new UserLogin ();	// this dialog need to be translated
-				Translation.TranslateGUI (null, _dlgLogin);
+				Translation.TranslateGUI (null, _dlgLogin, null);
 			}
 
 			_dlgLogin.Clear ();
@@ -724,7 +725,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 		private void btnAdminProperties_Click(object sender, System.EventArgs e)
 		{
 			Form dlgAdminProperties = new AdminProperties ();
-			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgAdminProperties);
+			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), dlgAdminProperties, null);
 			dlgAdminProperties.ShowDialog ();
 		}
 		#endregion
@@ -733,7 +734,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 
 		public void OnTranslation(string language)
 		{
-			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), this);
+			Translation.TranslateGUI (Assembly.GetAssembly (this.GetType ()), this, null);
 		}
 
 		#endregion
