@@ -26,9 +26,9 @@ namespace MoveUserfiles
                 {
                     // Assembly is located in the Program Files folder
                     this._programFilesPath = System.Reflection.Assembly.GetExecutingAssembly().ManifestModule.FullyQualifiedName;
-                    // Keeps everything before the last backslash, e.g. C:\App\Setup.dll gives
-                    // C:\App, the folder the relative sources are resolved against.
-                    this._programFilesPath = _programFilesPath.Substring(0, _programFilesPath.LastIndexOf(@"\"));
+                    // Keeps the folder of the assembly, e.g. C:\App\Setup.dll gives C:\App, the
+                    // folder the relative sources are resolved against.
+                    this._programFilesPath = Path.GetDirectoryName(_programFilesPath);
                 }
                 return _programFilesPath;
             }

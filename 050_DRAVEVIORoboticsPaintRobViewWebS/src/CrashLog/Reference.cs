@@ -124,4 +124,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.WebServices.CrashLog {
             }
         }
     }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30319.1")]
+    public delegate void LogErrorCompletedEventHandler(object sender, LogErrorCompletedEventArgs e);
 }
