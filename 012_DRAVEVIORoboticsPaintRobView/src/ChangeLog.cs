@@ -50,9 +50,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             {
                 foreach (ChangeLogEntry entry in entries)
                 {
-                    // With diff logging off, Changed entries are saved without old and new values.
+                    // With diff logging off, File entries are saved without old and new values.
                     // Other change types keep theirs.
-                    if (!Config.LogDiff && entry.ChangeType == ChangeType.Changed)
+                    if (!Config.LogDiff && entry.ChangeType == ChangeType.File)
                     {
                         entry.OldValue = null;
                         entry.NewValue = null;

@@ -12,10 +12,7 @@ using System.Drawing;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using DRAVEVIO.Robotics.Paint.RobView.Database.Query;
-using DRAVEVIO.Robotics.Paint.RobView.Menu.AuxilarySubMenus;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens;
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 
 namespace DRAVEVIO.Robotics.Paint.RobView
 {
@@ -290,7 +287,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             {
                 Logger.Operator.LogInformationMessage(true, "Internal log", "Export to file started......");
                 streamWriter = new StreamWriter(File.Create(fileName));
-                streamWriter.WriteLine("*********************** RobView version " + RobView.Configuration.Config.Version + " ***********************" + "\n");
+                streamWriter.WriteLine("*********************** RobView version " + Configuration.Config.Version + " ***********************" + "\n");
                 LogAllLoadedPlugins(streamWriter);
                 var errorLogBroker = Database.ErrorLog.ErrorLogBrokerFactory.Current.GetErrorLogBroker();
                 Logger.Internal.LogDebugMessage("Internal log", "ErrorLogBroker created");

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
-using DRAVEVIO.Robotics.Paint.RobView.Database.Associators;
 using DRAVEVIO.Robotics.Paint.RobView.GUI;
 using DRAVEVIO.Robotics.Paint.RobView.GUILibrary;
 using DRAVEVIO.Robotics.Paint.RobView.Menu.Main;
@@ -27,9 +26,8 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Navigation;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using DRAVEVIO.Robotics.Paint.RobView.Replica;
 using DRAVEVIO.Robotics.Paint.RobView.UAS;
-using DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox;
+using static DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox;
 using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
-using DRAVEVIO.Robotics.Paint.Log;
 using DRAVEVIO.Robotics.Paint.RobView.Configuration;
 using System.Reflection;
 using DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars;
@@ -189,7 +187,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                 // The save and access-control icons and the navigation history hook are created
                 // only outside integration mode. They need theRobView.GUI and topBar, so this must
                 // come after RobView is constructed.
-                if (!Settings.Default.IntegrationMode)
+                if (!Properties.Settings.Default.IntegrationMode)
                 {
                     // setup additional gui events
                     CreateSaveIcon();
@@ -365,21 +363,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             // The designer controls are built only outside integration mode. In integration mode
             // topBar, menuBar, quickMenu and the element hosts stay null, which is why most
             // members below return early on IntegrationMode.
-            if (!Settings.Default.IntegrationMode)
+            if (!Properties.Settings.Default.IntegrationMode)
             {
                 InitializeComponent();
             }
             
             SetupMainForm();
             
-            if (!Settings.Default.IntegrationMode)
+            if (!Properties.Settings.Default.IntegrationMode)
             {
                 CreateSeverityImages();
                 SetGUIReadyState(false);
             }
 
             _GUIAccess = new GUIAccess();
-            if (!Settings.Default.IntegrationMode)
+            if (!Properties.Settings.Default.IntegrationMode)
             {
                 _startMenu = new OutlookBar.OutlookBar();
             
@@ -416,7 +414,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             
             Name = "MainForm";
             Text = "RobView 5";
-            if (!Settings.Default.IntegrationMode)
+            if (!Properties.Settings.Default.IntegrationMode)
             {
                
                 Icon = ((Icon) (resources.GetObject("$this.Icon")));
@@ -437,7 +435,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         internal void StartupCompleted()
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -477,7 +475,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         {
             Uri iconUri = new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView;component/Resources/save16.png", UriKind.Absolute);
             BitmapImage image = new BitmapImage(iconUri);
-            _saveIcon = theRobView.GUI.AddTopBarStatusIcon("Save icon", "Save status", image, IconType.Info);
+            _saveIcon = theRobView.GUI.AddTopBarStatusIcon("Save icon", "Save status", image, 1);
         }
 
         private void CreateUASIcon()
@@ -500,7 +498,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             BitmapImage imageWarning = new BitmapImage(iconWarningUri);
             BitmapImage imageError = new BitmapImage(iconErrorUri);
 
-            _uasStatusIcon = theRobView.GUI.AddTopBarStatusIcon("UAS icon", "UAS status", image, IconType.HIDE);
+            _uasStatusIcon = theRobView.GUI.AddTopBarStatusIcon("UAS icon", "UAS status", image, 2);
             _uasStatusIcon.SetOnClickAction(clickAction);
             _uasStatusIcon.AddOptionalImage(imageOkFull, IconType.Info);
             _uasStatusIcon.AddOptionalImage(imageWarning, IconType.Warning);
@@ -733,7 +731,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         internal void SetGUIReadyState(bool state)
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -750,7 +748,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         internal void AddPlugin(RobViewPluginBase app)
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1027,19 +1025,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                             // matches the active plugin, or no plugin is active, the info image is
                             // shown.
                             if (mixedAccess)
-                                _uasStatusIcon.Activate(IconType.Warning, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                                _uasStatusIcon.Activate(IconType.Warning, TimeActive.Long, PluginAPI.GUI.Flashing.None, true);
                             else if (highestAccessLevel == AccessLevel.READONLY)
-                                _uasStatusIcon.Activate(IconType.Error, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                                _uasStatusIcon.Activate(IconType.Error, TimeActive.Long, PluginAPI.GUI.Flashing.None, true);
                             else if (highestAccessLevel == AccessLevel.FullAccess)
-                                _uasStatusIcon.Activate(IconType.Info, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                                _uasStatusIcon.Activate(IconType.Info, TimeActive.Long, PluginAPI.GUI.Flashing.None, true);
                             else
-                                _uasStatusIcon.Activate(IconType.Error, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                                _uasStatusIcon.Activate(IconType.Error, TimeActive.Long, PluginAPI.GUI.Flashing.None, true);
                         }
                         else
-                            _uasStatusIcon.Activate(IconType.Info, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                            _uasStatusIcon.Activate(IconType.Info, TimeActive.Long, PluginAPI.GUI.Flashing.None, true);
                     }
                     else
-                        _uasStatusIcon.Activate(IconType.Info, TimeActive.SLOW, PluginAPI.GUI.Flashing.FALSE, true);
+                        _uasStatusIcon.Activate(IconType.Info, TimeActive.Long, PluginAPI.GUI.Flashing.None, true);
                 }
                 catch (Exception ex)
                 {
@@ -1136,8 +1134,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         {
             try
             {
-                Process.GetCurrentProcess().Refresh();
-                Int64 privateMem = Process.GetCurrentProcess().WorkingSet64 / 1024;
+                System.Diagnostics.Process.GetCurrentProcess().Refresh();
+                Int64 privateMem = System.Diagnostics.Process.GetCurrentProcess().WorkingSet64 / 1024;
                 Logger.Internal.LogDebugMessage("RobView", "Total allocated RV5 process memory: {0} KB", privateMem);
             }
             catch (Exception ex)
@@ -1302,7 +1300,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         /// </summary>
         internal void HideMainMenu()
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1323,7 +1321,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         internal void ShowMachineSelectorMenu()
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1344,7 +1342,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         private void HideMachineSelectorMenu()
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1378,7 +1376,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         #region Other Menu stuff
         internal void UpdateMachineSelectorMenu()
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1387,7 +1385,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
 		internal void SetMenuBarMachineColor()
 		{
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1555,7 +1553,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         internal void AddPlugin(System.Windows.Forms.Control tabPage)
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 // Integration mode holds a single plugin control directly on the form. Adding
                 // another one replaces the previous control.
@@ -1576,7 +1574,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         {
             get
             {
-                if (Settings.Default.IntegrationMode)
+                if (Properties.Settings.Default.IntegrationMode)
                 {
                     return _integrationControl;
                 }
@@ -1594,7 +1592,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         internal bool IsPluginVisible(Control _tabPage)
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return this.Controls.Contains(_tabPage);
             }
@@ -1629,7 +1627,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         internal void QuickMenuLoadOrder()
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1638,7 +1636,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
 		internal void SaveIconDeactivate()
 		{
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1647,7 +1645,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
 		internal void SaveIconActivate(IconType iconType, TimeActive timeActive, Flashing flashing)
 		{
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1656,7 +1654,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 		
 		internal void SelectorGUIShowSelector(IBaseGUISelector baseGUISelector)
 		{
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1673,7 +1671,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
 		internal void OrganizeMenuItems()
 		{
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }
@@ -1682,7 +1680,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         internal void OrganizeTopBarIcons()
         {
-            if (Settings.Default.IntegrationMode)
+            if (Properties.Settings.Default.IntegrationMode)
             {
                 return;
             }

@@ -10,13 +10,12 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.InternalPlugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
-using DRAVEVIO.Robotics.Paint.GUILibrary.TopBarStatusIcons;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 
 namespace DRAVEVIO.Robotics.Paint.RobView
 {
     [PluginInfo("Operator Log", "Diagnostics", @"Resources.Bitmap.user_message24.png")]
-    [PluginStatusIcon("Operator Log", "Operator Log", @"Resources.Bitmap.user_message16.png", TimeActive.EnoughTimeToRead)]
+    [PluginStatusIcon("Operator Log", "Operator Log", @"Resources.Bitmap.user_message16.png", 0)]
     public class OperatorLog : PluginBase
     {
         /// <summary>
@@ -333,26 +332,26 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                 // Severities not listed below, Info and Trace included, keep default(IconType) and
                 // EnoughTimeToRead. Only errors stay on the top bar.
                 IconType icontype = default(IconType);
-                TimeActive time = TimeActive.EnoughTimeToRead;
+                TimeActive time = TimeActive.Long;
 
                 switch (severity)
                 {
                     case Severity.Debug:
                         icontype = IconType.Info;
-                        time = TimeActive.EnoughTimeToRead;
+                        time = TimeActive.Long;
                         break;
                     case Severity.Warning:
                         icontype = IconType.Warning;
-                        time = TimeActive.EnoughTimeToRead;
+                        time = TimeActive.Long;
                         break;
                     case Severity.Error:
                         icontype = IconType.Error;
-                        time = TimeActive.Stay;
+                        time = TimeActive.Continuous;
                         break;
                 }
 
                 //Set icon and time active
-                this.Plugin.TopBarStatusIcon.Activate(icontype, time, Flashing.OneTime, false);
+                this.Plugin.TopBarStatusIcon.Activate(icontype, time, Flashing.Short, false);
 
                 //Set tooltip
                 this.Plugin.TopBarStatusIcon.SetToolTip(msg);

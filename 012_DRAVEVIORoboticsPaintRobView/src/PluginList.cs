@@ -78,7 +78,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                         plugin.Deactivate();
                     }
                 }
-                catch (Exception e) { Internal.LogException(e); }
+                catch (Exception e) { Logger.Internal.LogException(e); }
             }
         }
     }

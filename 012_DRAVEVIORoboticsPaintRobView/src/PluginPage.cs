@@ -151,7 +151,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
 		void PluginPage_Enter(object sender, EventArgs e)
 		{
-			m_Plugin.Show();
+			m_Plugin.Show(null);
 			MainForm.theApp.SetCurrentNavigationHistory(m_Plugin);
 		}
 

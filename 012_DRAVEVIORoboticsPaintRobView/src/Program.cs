@@ -122,12 +122,12 @@ public class Program
 
         try
         {
-            if (Settings.Default.CheckForAdmin)
+            if (Properties.Settings.Default.CheckForAdmin)
             {
                 CheckForAdministratorPrivileges();
             }
 
-            if (Settings.Default.CheckDPI)
+            if (Properties.Settings.Default.CheckDPI)
             {
                 CheckDPI();
             }
@@ -147,7 +147,7 @@ public class Program
             ShowMessageAndLog(ex);
         }
 
-		Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.AboveNormal;
+		System.Diagnostics.Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.AboveNormal;
 		Thread.CurrentThread.Name = "GUI Thread";
 		Application.EnableVisualStyles();
 
@@ -264,8 +264,8 @@ public class Program
 				int dpi = (int)(maxtextdpi * 100);
 				string message = "A DPI setting of " + dpi + "% has been detected, but RobView only supports DPI setting of 100%.\nThis has no impact on the functionality of RobView, but you might experience some layout issues. To avoid this, use DPI setting 100% (see Help for info).";
                 MessageBoxPopup.Show("DPI Settings", message, GUILibrary.MessageBox.Button.OK, GUILibrary.MessageBox.Image.Warning, "http://windows.microsoft.com/en-us/windows7/Make-the-text-on-your-screen-larger-or-smaller");
-				Settings.Default.CheckDPI = false;
-				Settings.Default.Save();
+				Properties.Settings.Default.CheckDPI = false;
+				Properties.Settings.Default.Save();
 
 			}
 		}

@@ -57,12 +57,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                     }
                     catch (ReplicaException ex)
                     {
-                        Internal.LogException(ex);
+                        Logger.Internal.LogException(ex);
                     }
                 }
                 else
                 {
-                    Internal.LogWarningMessage("ReplicaChangeLog", String.Format("Could not put {0} in to dictonary the file is to large size: {1}", CreateKey(e), e.StreamSize));
+                    Logger.Internal.LogWarningMessage("ReplicaChangeLog", String.Format("Could not put {0} in to dictonary the file is to large size: {1}", CreateKey(e), e.StreamSize));
                 }
             }
             SetSaveProgress(true, "Started saving file " + e.Name + " to " + e.CacheId);
@@ -167,7 +167,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             // then logged without a diff.
             if (!beforePutStreams.ContainsKey(CreateKey(e)))
             {
-                Internal.LogWarningMessage("ReplicaChangeLog", String.Format("could not find {0} in dictonary diff not possible", CreateKey(e)));
+                Logger.Internal.LogWarningMessage("ReplicaChangeLog", String.Format("could not find {0} in dictonary diff not possible", CreateKey(e)));
                 Change.LogFileChange(e.CacheId,e.Path, "The file has been changed by the current user, but there was no diff");
                 return;
             }
@@ -187,7 +187,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception ex)
             {
-                Internal.LogException(ex);
+                Logger.Internal.LogException(ex);
                 string path = e != null && e.Path != null ? e.Path : "";
                 Operator.LogErrorMessage("Change Log", "Exception occured while trying to log changes on path: {0}, see internal log for more details", new object[] { path });
             }
@@ -209,7 +209,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             // One of the texts is still null only when an exception was caught above.
             if (beforeText == null || afterText == null)
             {
-                Internal.LogWarningMessage("ReplicaChangeLog", String.Format("one of the text to be compared was null, beforeText == null:{0} || afterText == null:{1}", beforeText == null , afterText ==null));
+                Logger.Internal.LogWarningMessage("ReplicaChangeLog", String.Format("one of the text to be compared was null, beforeText == null:{0} || afterText == null:{1}", beforeText == null , afterText ==null));
                 Change.LogFileChange(e.CacheId,e.Path, "The file has been changed by the current user, but there was no diff");
                 return;
             }

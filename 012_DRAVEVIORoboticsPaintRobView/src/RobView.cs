@@ -45,7 +45,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         private MainForm _mainForm;
         private Plugins _plugins = new Plugins();
         private RobViewPluginBase _activePlugin;
-        private Controls _controls = new Controls();
+        private PluginManagement.Controls _controls = new PluginManagement.Controls();
         private GUILog _guiLog;
         internal LogPage _logPage;
         internal OperatorLog _operatorLog;
@@ -186,6 +186,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         }
         public Version Version { get { return Assembly.GetExecutingAssembly().GetName().Version; } }
         public string TargetPath { get { return DRAVEVIO.Robotics.Paint.RobView.Configuration.Config.TargetPath; } }
+        public string DataPath { get { return DRAVEVIO.Robotics.Paint.RobView.Configuration.Config.TargetPath; } }
         public System.Globalization.CultureInfo ExportCultureInfo { get { return _exportCultureInfo; } }
         internal PluginList Plugins { get { return _pluginList; } }
 
@@ -411,7 +412,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             // failures are dropped.
             if (_mainForm != null)
             {
-                MainForm.theApp.SaveIconActivate(Robotics.Paint.RobView.PluginAPI.GUI.IconType.RedLED, TimeActive.ShortTime, Flashing.Short);
+                MainForm.theApp.SaveIconActivate(Robotics.Paint.RobView.PluginAPI.GUI.IconType.RedLED, TimeActive.Short, Flashing.Short);
                 PluginAPI.Logger.Operator.LogInformationMessage(e.Replica.Name, string.Format("{0}: Replica operation '{1}' failed on '{2}' in '{3}'", e.CallingPlugin, e.ReplicaOperation.ToString(), e.Path, e.Replica.Name));
                 _mainForm.CacheOperationFailed(e);
             }

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.IO;
 using System.Net;
 using System.Windows.Forms;
-using DRAVEVIO.Robotics.Paint.Log;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Config;
 using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
@@ -73,25 +72,25 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 				Logger.Internal.LogDebugMessage( "RobView", "Configuration path = {0}", userConfig );
 
 				// Check for Upgrade of settings
-				if (Settings.Default.CallUpgrade)
+				if (Properties.Settings.Default.CallUpgrade)
                 {
                     // Copy settings from the previous version
-                    Settings.Default.Upgrade();
+                    Properties.Settings.Default.Upgrade();
                     // Don't upgrade again unless CallUpgrade is set to True
-                    Settings.Default.CallUpgrade = false;
+                    Properties.Settings.Default.CallUpgrade = false;
                     // Saving right away stores CallUpgrade = false, so settings are copied from
                     // the previous version only once, not on every start.
-                    Settings.Default.Save();
+                    Properties.Settings.Default.Save();
                 }
 
 				// The language is applied after the upgrade so that a value carried over from the
 				// previous version takes effect.
-				Translation.CurrentLanguage = Settings.Default.Language;
+				Translation.CurrentLanguage = Properties.Settings.Default.Language;
 
 				SplashScreen.SetProgressText("Finished loading configuration");
 
-				bool commentsOn = Settings.Default.GitCommentsOn;
-				bool watcherOn  = Settings.Default.GitWatcherOn;
+				bool commentsOn = Properties.Settings.Default.GitCommentsOn;
+				bool watcherOn  = Properties.Settings.Default.GitWatcherOn;
 
 				// GitSettingsManager gets its values only here. The GitWatcher and GitCommentsOn
 				// setters change Settings alone, so VersionControlRunning and
@@ -117,7 +116,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 		/// Controls if the command control service should be started on program start-up.
 		/// </summary>
 		public bool StartCmdControlService
-		{ get { return Settings.Default.StartCmdControlService; } }
+		{ get { return Properties.Settings.Default.StartCmdControlService; } }
 
 		/// <summary>
 		/// Controls if the version control should be in use.
@@ -135,19 +134,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 		/// Controls the interval when extracting data in the alarm history database
 		/// </summary>
 		public TimeSpan SignalAnalyzerInterval
-		{ get { return Settings.Default.SignalAnalyzerInterval; } }
+		{ get { return Properties.Settings.Default.SignalAnalyzerInterval; } }
 
 		/// <summary>
 		/// Controls whether replicator debug messages should be shown.
 		/// </summary>
 		public bool ShowReplicatorDebugMessages
-		{ get { return Settings.Default.ShowReplicatorDebugMessages; } }
+		{ get { return Properties.Settings.Default.ShowReplicatorDebugMessages; } }
 
 		/// <summary>
 		/// Check id RobView is run in integrator mode, without plant structure
 		/// </summary>
 		public bool IntegrationMode
-        { get { return Settings.Default.IntegrationMode; } }
+        { get { return Properties.Settings.Default.IntegrationMode; } }
 
         /// <summary>
         /// Current plant structure.
@@ -155,8 +154,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
         public string CurrentPlantStructure
         { 
             // The value is not saved here. It is stored only when Save or Dispose runs.
-            get { return Settings.Default.CurrentPlantStructure; }
-            set { Settings.Default.CurrentPlantStructure = value; }
+            get { return Properties.Settings.Default.CurrentPlantStructure; }
+            set { Properties.Settings.Default.CurrentPlantStructure = value; }
         }
 
         /// <summary>
@@ -164,8 +163,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
         /// </summary>
         public bool SelectPlantStructureAtStartup
         {
-            get { return Settings.Default.SelectPlantStructureAtStartup; }
-            set { Settings.Default.SelectPlantStructureAtStartup = value; }
+            get { return Properties.Settings.Default.SelectPlantStructureAtStartup; }
+            set { Properties.Settings.Default.SelectPlantStructureAtStartup = value; }
+        }
+
+        /// <summary>
+        /// A user data setting (for example a plug-in's connection string) from the appSettings
+        /// of the program's configuration file, or null.
+        /// </summary>
+        public string GetUserDataSetting(string name)
+        {
+            return ConfigurationManager.AppSettings[name];
         }
 		#endregion
 
@@ -177,8 +185,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 		{
 			// The setter changes the value in memory only. Nothing is written until Save is
 			// called.
-			get { return Settings.Default.LogFileDiff; }
-			set { Settings.Default.LogFileDiff = value; }
+			get { return Properties.Settings.Default.LogFileDiff; }
+			set { Properties.Settings.Default.LogFileDiff = value; }
 		}
 
 		/// <summary>
@@ -188,8 +196,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 		{
 			// The list is returned as stored, so changes to it show up in Settings. They are kept
 			// only after Save.
-			get { return Settings.Default.PluginExcludeList; }
-			set { Settings.Default.PluginExcludeList = value; }
+			get { return Properties.Settings.Default.PluginExcludeList; }
+			set { Properties.Settings.Default.PluginExcludeList = value; }
 		}
 
 		/// <summary>
@@ -197,8 +205,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 		/// </summary>
 		internal static bool ShowDebugMessages
 		{
-			get { return Settings.Default.ShowDebugMessages; }
-			set { Settings.Default.ShowDebugMessages = value; }
+			get { return Properties.Settings.Default.ShowDebugMessages; }
+			set { Properties.Settings.Default.ShowDebugMessages = value; }
 		}
 
 		/// <summary>
@@ -214,7 +222,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 				// The translation is switched first, then the choice is stored and saved at once,
 				// unlike most other setters here.
 				Translation.CurrentLanguage = value;
-				Settings.Default.Language = value;
+				Properties.Settings.Default.Language = value;
 				Config.Save();
 			}
 		}
@@ -224,8 +232,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 		/// </summary>
 		internal static bool GitWatcher
 		{
-			get { return Settings.Default.GitWatcherOn; }
-			set { Settings.Default.GitWatcherOn = value; }
+			get { return Properties.Settings.Default.GitWatcherOn; }
+			set { Properties.Settings.Default.GitWatcherOn = value; }
 		}
 
 		/// <summary>
@@ -233,8 +241,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 		/// </summary>
 		internal static bool GitCommentsOn
 		{
-			get { return Settings.Default.GitCommentsOn; }
-			set { Settings.Default.GitCommentsOn = value; }
+			get { return Properties.Settings.Default.GitCommentsOn; }
+			set { Properties.Settings.Default.GitCommentsOn = value; }
 		}
 
 		/// <summary>
@@ -296,11 +304,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 		/// </summary>
 		internal static string StartupPluginName
 		{
-			get { return Settings.Default.StartupPlugin; }
+			get { return Properties.Settings.Default.StartupPlugin; }
 			set 
 			{ 
 				// This is saved immediately so the choice survives even if Dispose never runs.
-				Settings.Default.StartupPlugin = value; 
+				Properties.Settings.Default.StartupPlugin = value; 
 
 				// Save it on regardless of the normal save policy.
 				Config.Save();
@@ -322,8 +330,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 			Properties.Settings.Default.Save();
 		}
         /// <summary>
-        /// This is the folder of the executing assembly, found by cutting at the last backslash.
-        /// For example, C:\A\B\RobView.exe gives C:\A\B, and PlantStructuresRoot then gives
+        /// This is the folder of the executing assembly. For example, C:\A\B\RobView.exe gives C:\A\B, and PlantStructuresRoot then gives
         /// C:\A\B\PlantStructures.
         /// </summary>
         internal static string TargetPath
@@ -335,7 +342,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
                 if (String.IsNullOrEmpty(m_strTargetPath))
                 {
                     m_strTargetPath = System.Reflection.Assembly.GetExecutingAssembly().ManifestModule.FullyQualifiedName;
-                    m_strTargetPath = m_strTargetPath.Substring(0, m_strTargetPath.LastIndexOf("\\"));
+                    m_strTargetPath = System.IO.Path.GetDirectoryName(m_strTargetPath);
                 }
                 return m_strTargetPath;
             }

@@ -14,6 +14,7 @@ using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
 using DRAVEVIO.Robotics.Paint.RobView.Database.ChangeLog;
 
 using ZedGraph;
+using Label = System.Windows.Forms.Label;
 
 using DRAVEVIO.Robotics.Paint.RobView.InternalPlugins.DatabaseAdmin;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;

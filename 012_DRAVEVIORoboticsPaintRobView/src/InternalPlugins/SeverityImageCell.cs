@@ -3,7 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
-using DRAVEVIO.Robotics.Log;
+using DRAVEVIO.Robotics.Paint.Logging;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
 {
@@ -40,10 +40,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
 			imageList.ColorDepth = ColorDepth.Depth32Bit;
 			imageList.ImageSize = new Size(16, 16);
         
-			imageList.Images.Add(RobView.Properties.Resources.information48);
-			imageList.Images.Add(RobView.Properties.Resources.warning);
-			imageList.Images.Add(RobView.Properties.Resources.error48);
-            imageList.Images.Add(RobView.Properties.Resources.debug);
+			imageList.Images.Add(Properties.Resources.information48);
+			imageList.Images.Add(Properties.Resources.warning);
+			imageList.Images.Add(Properties.Resources.error48);
+            imageList.Images.Add(Properties.Resources.debug);
 		}
 
 
@@ -62,11 +62,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
 				// index 3.
 				switch ((int)value)
 				{
-					case (int)MessageSeverity.Information :
+					case (int)Log.Severity.Info :
 						return imageList.Images[0];
-					case (int)MessageSeverity.Warning :
+					case (int)Log.Severity.Warning :
 						return imageList.Images[1];
-					case (int)MessageSeverity.Error :
+					case (int)Log.Severity.Error :
 						return imageList.Images[2];
 					default :
 						return imageList.Images[3];

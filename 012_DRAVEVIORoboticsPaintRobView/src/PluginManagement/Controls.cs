@@ -1,6 +1,5 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
-using DRAVEVIO.Robotics.Paint.Log;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.PluginManagement
 {

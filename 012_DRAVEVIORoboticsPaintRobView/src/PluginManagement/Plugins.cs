@@ -36,7 +36,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginManagement
             }
             catch (Exception ex)
             {
-                Internal.LogException(ex);
+                Logger.Internal.LogException(ex);
             }
 
             return false;
@@ -54,7 +54,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginManagement
             }
             catch (Exception ex)
             {
-                Internal.LogException(ex);
+                Logger.Internal.LogException(ex);
             }
 
             return false;
@@ -68,7 +68,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginManagement
             }
             catch (Exception ex)
             {
-                Internal.LogException(ex);
+                Logger.Internal.LogException(ex);
             }
 
             return null;

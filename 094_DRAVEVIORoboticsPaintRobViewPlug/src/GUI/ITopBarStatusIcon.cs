@@ -13,7 +13,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI
         Medium,
         Long,
         Continuous,
-        Default
+        Default,
+        /// <summary>Active while the current page is shown.</summary>
+        CurrentPage,
+        /// <summary>Active until the state changes.</summary>
+        AfterChange
     }
 
     /// <summary>

@@ -38,7 +38,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
             _defaultImageSource = this.machineSelectorImage.Source;
 
             // The effect is created once and reused on every mouse-enter.
-            _machineSelectorDropShadowEffect = RobView.MainForm.CreateMouseOverItemEffect();
+            _machineSelectorDropShadowEffect = MainForm.CreateMouseOverItemEffect();
         }
 
         public double DesiredWidth
@@ -96,6 +96,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
         {
             this.OpenMachineSelector();
         }
+
+        // The storyboards are keyed resources of the XAML; x:Name there makes no field.
+        private System.Windows.Media.Animation.Storyboard FadeIn { get { return (System.Windows.Media.Animation.Storyboard)FindResource("FadeIn"); } }
+        private System.Windows.Media.Animation.Storyboard FadeOut { get { return (System.Windows.Media.Animation.Storyboard)FindResource("FadeOut"); } }
 
         private void AnimateFadeIn()
         {

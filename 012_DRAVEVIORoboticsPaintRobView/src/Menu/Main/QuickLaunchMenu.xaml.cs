@@ -322,6 +322,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
             return result;
         }
 
+        // The storyboards are keyed resources of the XAML; x:Name there makes no field.
+        private System.Windows.Media.Animation.Storyboard FormFadeIn { get { return (System.Windows.Media.Animation.Storyboard)FindResource("FormFadeIn"); } }
+        private System.Windows.Media.Animation.Storyboard FormFadeOut { get { return (System.Windows.Media.Animation.Storyboard)FindResource("FormFadeOut"); } }
+
         private void AnimateFadeOut()
         {
             // Clears any earlier stop so this fade can collapse the menu.

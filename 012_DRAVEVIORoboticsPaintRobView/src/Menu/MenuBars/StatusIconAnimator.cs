@@ -66,12 +66,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
             _flashing = flashing;
             _duration = duration;
 
-            if (_flashing != Flashing.NoFlashing)
+            if (_flashing != Flashing.None)
             {
                 StartFlashTimer();
             }
 
-            if (_duration != TimeActive.Static)
+            if (_duration != TimeActive.Continuous)
             {
                 StartDurationTimer();
             }
@@ -132,7 +132,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
             if (!_flashingStopped && _flashing == Flashing.Short && _flashCount <= (_shortFlashing * 2 - 1) ||
                 _flashing == Flashing.Medium && _flashCount <= (_mediumFlashing * 2 - 1) ||
                 _flashing == Flashing.Long && _flashCount <= (_longFlashing * 2 - 1) ||
-                _flashing == Flashing.Forever)
+                _flashing == Flashing.Continuous)
             {
                 ShowHideIcon();
                 _flashCount++;

@@ -13,7 +13,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
 using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView;
-using API = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.API;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 {
@@ -378,7 +377,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 			switch (type)
 			{
 				case IconType.Error:
-					timeActive = TimeActive.UntilCleared;
+					timeActive = TimeActive.Continuous;
 					break;
 				case IconType.Warning:
 					timeActive = TimeActive.CurrentPage;
@@ -401,13 +400,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.MenuBars
 			switch (type)
 			{
 				case IconType.Error:
-					flashing = Flashing.Slow;
+					flashing = Flashing.Long;
 					break;
 				case IconType.Warning:
-					flashing = Flashing.Fast;
+					flashing = Flashing.Medium;
 					break;
 				case IconType.FiveStopsAlarm:
-					flashing = Flashing.Alarm;
+					flashing = Flashing.Continuous;
 					break;
 			}
 

@@ -1,0 +1,57 @@
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
+using DRAVEVIO.Robotics.Paint.RobView.UAS;
+using Xunit;
+
+namespace MainProgram.Tests
+{
+    public class UasTests
+    {
+        [Fact]
+        public void UserLogsInAndGetsTheAccessOfHisGroup()
+        {
+            UASBase uas = new UASBase();
+            uas.UASEnabled = true;
+            Function edit = uas.AddProduct("Alias Editor", "").AddFunction("Update", "", FunctionType.Show);
+            Group painters = uas.AddGroup("Painters", "");
+            painters.SetAccess(edit, AccessLevel.READONLY);
+            User anna = uas.AddUser("anna", "", "en", "secret");
+            anna.JoinGroup(painters);
+
+            Assert.Equal(AccessLevel.NoAccess, uas.GetAccessLevel("Alias Editor", "Update"));
+            Assert.True(uas.Login("anna", "secret"));
+            Assert.Equal(AccessLevel.READONLY, uas.GetAccessLevel("Alias Editor", "Update"));
+            Assert.Equal(AccessLevel.NoAccess, uas.GetAccessLevel("Alias Editor", "Delete"));
+            uas.Logout();
+            Assert.Null(uas.CurrentUser);
+        }
+
+        [Fact]
+        public void LoginRefusesWrongPasswordLockedUserAndSecondUser()
+        {
+            UASBase uas = new UASBase();
+            uas.UASEnabled = true;
+            User bob = uas.AddUser("bob", "", "en", "pw");
+            string message;
+
+            Assert.False(uas.Login("bob", "wrong", null, out message));
+            Assert.Contains("Wrong password", message);
+            Assert.False(uas.Login("nobody", "pw", null, out message));
+            bob.Locked = true;
+            Assert.False(uas.Login("bob", "pw", null, out message));
+            bob.Locked = false;
+            Assert.True(uas.Login("bob", "pw"));
+            Assert.False(uas.Login("admin", "admin", null, out message));
+            Assert.Contains("already logged in", message);
+        }
+
+        [Fact]
+        public void DisabledUasGivesFullAccessWithoutLogin()
+        {
+            UASBase uas = new UASBase();
+            uas.UASEnabled = false;
+            Function f = uas.AddProduct("P", "").AddFunction("F", "", FunctionType.Show);
+            Assert.Equal(AccessLevel.FullAccess, uas.GetAccessLevel(f));
+            Assert.True(uas.Login("anyone", "anything"));
+        }
+    }
+}
