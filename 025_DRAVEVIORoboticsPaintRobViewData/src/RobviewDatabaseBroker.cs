@@ -227,6 +227,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database
             }
            
             TableStatus status = CheckForTable(table.TableName);
+            if (status == TableStatus.Exist)
+            {
+                foreach (ITableIndexChecker index in table.TableIndexes)
+                {
+                    if (!CheckForIndex(index))
+                    {
+                        status = TableStatus.MissingIndexes;
+                    }
+                }
+            }
             
             try
             {
@@ -248,7 +258,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database
         {
             if (BrokerStatus == DatabaseBrokerStatus.Error)
             {
-                return TableStatus.UnableToCheck;
+                return TableStatus.Error;
             }
 
             try
@@ -271,7 +281,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database
             catch (ConnectionFailureException cex)
             {
                 Logger.Internal.LogException(cex);
-                return TableStatus.UnableToCheck;
+                return TableStatus.Error;
             }
         }
 

@@ -18,6 +18,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database
         /// <summary>
         /// The table could not be checked.
         /// </summary>
-        UnableToCheck = 2
+        Error = 2,
+
+        /// <summary>
+        /// The table exists, but one of its indexes is missing.
+        /// </summary>
+        MissingIndexes = 3
     }
 }

@@ -65,13 +65,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ChangeLog
 				m_error = true;
 				return;
 			}
-			TableStatus status = TableStatus.NotFound;
+			TableStatus status = TableStatus.Missing;
 			try
 			{
 				// CheckForTable failing is not taken as fatal by itself; the status is set to
 				// Error and a live size query decides below.
 				status = DatabaseBrokerFactory.Current.RobView.CheckForTable(new ChangeLogTableChecker());
-				if (status == TableStatus.NotFound)
+				if (status == TableStatus.Missing)
 				{
 					try
 					{

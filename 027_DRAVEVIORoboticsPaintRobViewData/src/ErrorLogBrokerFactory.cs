@@ -39,7 +39,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ErrorLog
         {
             // Check connection to database
 
-            if (DatabaseBrokerFactory.Current.RobView.GetBrokerStatus() == DatabaseBrokerStatus.DatabaseError)
+            if (DatabaseBrokerFactory.Current.RobView.GetBrokerStatus() == DatabaseBrokerStatus.Error)
             {
                 m_error = true;
                 return;
@@ -47,7 +47,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ErrorLog
 
             TableStatus status = DatabaseBrokerFactory.Current.RobView.CheckForTable(new ErrorLogTableCheckerHelper());
 
-            if (status == TableStatus.Create)
+            if (status == TableStatus.Missing)
             {
                 // The table is created before the broker exists, so the broker's first insert has
                 // a table to write to.
@@ -59,7 +59,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ErrorLog
 
             // The status check only runs for an existing table; a freshly created table is not
             // checked.
-            if (status == TableStatus.Ready)
+            if (status == TableStatus.Exist)
             {
                 if (m_errorLogBroker.GetStatus() == null)
                 {

@@ -61,7 +61,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog
             // When the database is offline the factory stops here with Error set, so no table
             // check or creation is attempted.
             DatabaseBrokerStatus dbStatus = DatabaseBrokerFactory.Current.RobView.GetBrokerStatus();
-            if (dbStatus == DatabaseBrokerStatus.Offline)
+            if (dbStatus == DatabaseBrokerStatus.Error)
             {
                 m_error = true;
                 return;
@@ -92,7 +92,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog
 
             // A null status is taken as the database being in a bad state; the factory still
             // finishes but reports Error.
-            if (msgStatus == TableStatus.Ok)
+            if (msgStatus == TableStatus.Exist)
             {
                 // Check if Database is in bad state
                 IEventLogStatus eventLogStatus = GetEventLogStatus();
@@ -109,7 +109,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog
             }
 
             // Test Database connectivity
-            if (customErrosStatus == TableStatus.Ok)
+            if (customErrosStatus == TableStatus.Exist)
             {
                 try
                 {
@@ -137,7 +137,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog
             catch (System.Exception exception)
             {
                 Logger.Internal.LogException(exception);
-                Logger.Internal.LogMessage(Severity.Error,
+                Logger.Internal.LogMessage(PluginAPI.Severity.Error,
                     "Database.EventLog", "EventLogMessage/CustomError table could not be created");
             }
         }

@@ -57,7 +57,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
                 // Only the log's start bounds this query, and strictly: a value stamped exactly at
                 // log.Start is left out, and values after the log ends are included. It compares
                 // the stored ticks with log.Start directly.
-                var query = from i in this.AnalogValue.CreateSourceQuery() where i.Timestamp > log.Start select new TimeAndValue() { Value = i.Value, Ticks = i.Timestamp };
+                var query = from i in this.AnalogValue.CreateSourceQuery() where i.Timestamp > log.Start select new TimeAndValue() { Value = i.Value, Ticks = i.Timestamp.Value };
 
                 return query.ToList();
             }
@@ -65,7 +65,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
             {
                 // Digital values are mapped to 1 for true and 0 for false so both signal kinds
                 // share the TimeAndValue shape.
-                var query = from i in this.DigitalValue.CreateSourceQuery() where i.Timestamp > log.Start select new TimeAndValue() { Value = i.Value ? 1 : 0, Ticks = i.Timestamp };
+                var query = from i in this.DigitalValue.CreateSourceQuery() where i.Timestamp > log.Start select new TimeAndValue() { Value = i.Value ? 1 : 0, Ticks = i.Timestamp.Value };
 
                 return query.ToList();
             }
@@ -77,13 +77,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
             {
                 // Both ends are inclusive and compared in DateTime ticks; the log argument is not
                 // used, so values from every log of this signal in the range are returned.
-                var query = from i in this.AnalogValue.CreateSourceQuery() where i.Timestamp >= start.Ticks && i.Timestamp <= end.Ticks select new TimeAndValue() { Value = i.Value, Ticks = i.Timestamp };
+                var query = from i in this.AnalogValue.CreateSourceQuery() where i.Timestamp >= start.Ticks && i.Timestamp <= end.Ticks select new TimeAndValue() { Value = i.Value, Ticks = i.Timestamp.Value };
 
                 return query.ToList();
             }
             else
             {
-                var query = from i in this.DigitalValue.CreateSourceQuery() where i.Timestamp >= start.Ticks && i.Timestamp <= end.Ticks select new TimeAndValue() { Value = i.Value ? 1 : 0, Ticks = i.Timestamp };
+                var query = from i in this.DigitalValue.CreateSourceQuery() where i.Timestamp >= start.Ticks && i.Timestamp <= end.Ticks select new TimeAndValue() { Value = i.Value ? 1 : 0, Ticks = i.Timestamp.Value };
 
                 return query.ToList();
             }

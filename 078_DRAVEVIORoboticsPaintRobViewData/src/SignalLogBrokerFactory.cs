@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.Database;
-using DRAVEVIO.Robotics.Paint.RobView.Database.TableCheckers;
 using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
 using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog.TableCheckers;
 using System.Data.Common;
@@ -27,7 +26,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
 			var brokerStatus = brokerDb.GetBrokerStatus();
 			// If the main RobView database is not usable, only Error is set and none of the
 			// logging tables below are checked or created.
-			if (brokerStatus == DatabaseBrokerStatus.NotOK)
+			if (brokerStatus == DatabaseBrokerStatus.Error)
 			{
 				this.m_error = true;
 				return;
@@ -143,13 +142,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
 			var tableStatus = brokerSignallog.CheckForTable(tableChecker);
 
 
-			if(tableStatus == TableStatus.NotExisting)
+			if(tableStatus == TableStatus.Missing)
 			{
 				CreateTable(tableChecker);
 			}
 		
 			// This is the status from before any creation, so a table that was just created still
-			// reports NotExisting.
+			// reports Missing.
 			return tableStatus;
 
 		}

@@ -7,6 +7,7 @@ using System.Threading;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL
 {
+    using Severity = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity;
     /// <summary>
     /// Class use to read/save rows from/to the EventLopMessage table 
     /// </summary>
