@@ -9,6 +9,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using IElogMessage = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.IElogMessage;
+using Severity = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity;
 using System.Threading;
 using System.Threading.Tasks;
 
