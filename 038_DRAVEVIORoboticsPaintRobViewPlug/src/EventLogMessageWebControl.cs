@@ -8,7 +8,6 @@ using System.Text;
 
 using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
-using DRAVEVIO.Robotics.Paint.RobView.Database.Services;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using System.Reflection;
 
