@@ -54,9 +54,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Histogram
             string sqlCommand = "Select DatePart(mi, TimeStamp) as minOfHour, count(*) as DataCount from EventLogMessage where" +
             " DatePart(m, TimeStamp) = " +(int) month + " AND DatePart(yy, TimeStamp) = "+year+" AND DatePart(d, TimeStamp) = "+day
                 +" AND DatePart(hh, TimeStamp) = " + hour + " " + sourceAndSeverityFilter + " Group By Datepart(mi, TimeStamp) order by minOfHour";
-            // Minutes start at 0 but the upper bound is 60 inclusive, so this range yields 61
-            // buckets when fully filled.
-            return ReadDataFromDatabase(sqlCommand, parameters, 60, 0, new HistogramDataCollection(year, month, day, hour));
+            // Minutes run from 0 to 59, so the range is 0 to 59 inclusive, 60 buckets.
+            return ReadDataFromDatabase(sqlCommand, parameters, 59, 0, new HistogramDataCollection(year, month, day, hour));
         }
 
         private string CreateSourceAndSeverityFilter(List<string> sources, List<Severity> severities, List<SqlParameter> parameters)

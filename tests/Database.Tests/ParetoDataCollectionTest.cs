@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
-using NUnit.Framework;
+using Xunit;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
 {
-    [TestFixture]
     public class ParetoDataCollectionTest
     {
-        [Test]
+        [Fact]
         public void TotalErrorCount()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -22,10 +21,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
             // UpdateIndices must run after the last Add and before any total or list is read; the
             // tests never query without it.
             target.UpdateIndices();
-            Assert.AreEqual(errorCount * 5, target.TotalErrorCount);
+            Assert.Equal(errorCount * 5, target.TotalErrorCount);
         }
 
-        [Test]
+        [Fact]
         public void NumberOfSources()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -37,10 +36,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
             }
             target.UpdateIndices();
             // Five adds with the same source name count as one source, not five.
-            Assert.AreEqual(1, target.GetNumberOfSources());
+            Assert.Equal(1, target.GetNumberOfSources());
         }
 
-        [Test]
+        [Fact]
         public void GetErrorCountForSource()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -60,22 +59,22 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
 
             target.UpdateIndices();
 
-            Assert.AreEqual(2, target.GetNumberOfSources());
-            Assert.AreEqual(10 * errorCount, target.TotalErrorCount);
+            Assert.Equal(2, target.GetNumberOfSources());
+            Assert.Equal(10 * errorCount, target.TotalErrorCount);
 
             // Per-source counts are listed by message number, one entry per index; here each index
             // holds only this source's 5 errors.
             IList<int> result = target.GetErrorCount("Test");
 
-            Assert.AreEqual(5, result.Count);
+            Assert.Equal(5, result.Count);
 
             for (int i = 0; i < 5; ++i)
             {
-                Assert.AreEqual(errorCount, result[i]);
+                Assert.Equal(errorCount, result[i]);
             }
         }
 
-        [Test]
+        [Fact]
         public void GetErrorCount()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -92,22 +91,22 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
             }
 
             target.UpdateIndices();
-            Assert.AreEqual(2, target.GetNumberOfSources());
-            Assert.AreEqual(10 * errorCount, target.TotalErrorCount);
+            Assert.Equal(2, target.GetNumberOfSources());
+            Assert.Equal(10 * errorCount, target.TotalErrorCount);
 
             // Without a source the counts are summed over all sources: 5 + 5 = 10 per message
             // number.
             IList<int> result = target.GetErrorCount();
 
-            Assert.AreEqual(5, result.Count);
+            Assert.Equal(5, result.Count);
 
             for (int i = 0; i < 5; ++i)
             {
-                Assert.AreEqual(errorCount * 2, result[i]);
+                Assert.Equal(errorCount * 2, result[i]);
             }
         }
 
-        [Test]
+        [Fact]
         public void GetPercentage()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -124,24 +123,24 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
             }
 
             target.UpdateIndices();
-            Assert.AreEqual(2, target.GetNumberOfSources());
-            Assert.AreEqual(10 * errorCount, target.TotalErrorCount);
+            Assert.Equal(2, target.GetNumberOfSources());
+            Assert.Equal(10 * errorCount, target.TotalErrorCount);
 
             // Percentages are cumulative over the total of 50: each message adds 10 / 50 = 20,
             // giving 20, 40, 60, 80, 100.
             IList<double> result = target.GetPercentage();
-            Assert.AreEqual(5, result.Count);
+            Assert.Equal(5, result.Count);
 
             double step = 0;
             for (int i = 0; i < 5; ++i)
             {
                 step += 20;
 
-                Assert.AreEqual(step, result[i]);
+                Assert.Equal(step, result[i]);
             }
         }
 
-        [Test]
+        [Fact]
         public void GetPercentageWithFilter()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -166,13 +165,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
             // totals without re-running it.
             target.Filter = filters;
 
-            Assert.AreEqual(2, target.GetNumberOfSources());
+            Assert.Equal(2, target.GetNumberOfSources());
             // Filtering message 1 and 2 of "Test" removes 2 * 5 errors, leaving 40, yet both
             // sources are still counted.
-            Assert.AreEqual(8 * errorCount, target.TotalErrorCount);
+            Assert.Equal(8 * errorCount, target.TotalErrorCount);
 
             IList<double> result = target.GetPercentage();
-            Assert.AreEqual(5, result.Count);
+            Assert.Equal(5, result.Count);
 
             // The remaining counts by message are 5, 5, 10, 10, 10 of 40, which sum cumulatively
             // to 12.5, 25, 50, 75, 100; the expected values only match if the list runs from the
@@ -182,11 +181,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
 
             for (int i = 0; i < 5; ++i)
             {
-                Assert.AreEqual(expected[i], result[i]);
+                Assert.Equal(expected[i], result[i]);
             }
         }
 
-        [Test]
+        [Fact]
         public void GetIndices()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -205,16 +204,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
             target.UpdateIndices();
             // Indices are the distinct message numbers, ascending from 1, with no duplicates
             // across sources.
-            Assert.AreEqual(5, target.GetIndices().Count);
+            Assert.Equal(5, target.GetIndices().Count);
 
             int index = 1;
             foreach (int result in target.GetIndices())
             {
-                Assert.AreEqual(index++, result);
+                Assert.Equal(index++, result);
             }
         }
 
-        [Test]
+        [Fact]
         public void GetErrorCountWithDifferentNumberOnSources()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -222,15 +221,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
             target.Add(new ParetoData(2, 5, Severity.Error, "Test1"));
 
             target.UpdateIndices();
-            Assert.AreEqual(2, target.Count);
+            Assert.Equal(2, target.Count);
             // Each source's list is padded to the full index count, so a source lacking a number
             // still gets an entry.
-            Assert.AreEqual(2, target.GetIndices().Count);
-            Assert.AreEqual(2, target.GetErrorCount("Test").Count);
-            Assert.AreEqual(2, target.GetErrorCount("Test1").Count);
+            Assert.Equal(2, target.GetIndices().Count);
+            Assert.Equal(2, target.GetErrorCount("Test").Count);
+            Assert.Equal(2, target.GetErrorCount("Test1").Count);
         }
 
-        [Test]
+        [Fact]
         public void GetErrorCountOnSourceWhenHaveSameNumber()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -243,20 +242,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
             target.Add(new ParetoData(3, 5, Severity.Error, "Test1"));
 
             target.UpdateIndices();
-            Assert.AreEqual(3, target.GetIndices().Count);
+            Assert.Equal(3, target.GetIndices().Count);
 
             IList<int> result = target.GetErrorCount("Test");
-            Assert.AreEqual(3, result.Count);
+            Assert.Equal(3, result.Count);
 
             // Index order here is 1, 3, 2: message 1 totals 10, message 3 totals 4 + 5 = 9 and
             // message 2 totals 5, so "Test" gets 10, 4 and 0; the lists follow descending total
             // count.
-            Assert.AreEqual(10, result[0]);
-            Assert.AreEqual(4, result[1]);
-            Assert.AreEqual(0, result[2]);
+            Assert.Equal(10, result[0]);
+            Assert.Equal(4, result[1]);
+            Assert.Equal(0, result[2]);
         }
 
-        [Test]
+        [Fact]
         public void GetErrorCountWithFilter()
         {
             ParetoDataCollection target = new ParetoDataCollection(DateTime.Now.AddDays(-1), DateTime.Now);
@@ -279,18 +278,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Pareto.Tests
             filters.Add(new MessageFilter("Test", 2));
             target.Filter = filters;
 
-            Assert.AreEqual(2, target.GetNumberOfSources());
-            Assert.AreEqual(8 * errorCount, target.TotalErrorCount);
+            Assert.Equal(2, target.GetNumberOfSources());
+            Assert.Equal(8 * errorCount, target.TotalErrorCount);
 
             IList<int> result = target.GetErrorCount("Test");
-            Assert.AreEqual(5, result.Count);
+            Assert.Equal(5, result.Count);
             // With messages 1 and 2 of "Test" filtered, its counts remain only for 3, 4 and 5;
             // sorted by descending total those come first and the zero entries last.
             int[] expected = new int[]{errorCount, errorCount, errorCount, 0, 0}; 
 
             for (int i = 0; i < 5; ++i)
             {
-                Assert.AreEqual(expected[i], result[i]);
+                Assert.Equal(expected[i], result[i]);
             }
         }
     }
