@@ -17,7 +17,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView.Controls;
 
-using GUI = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView.API.GUI;
 
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView
@@ -186,11 +185,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView
             {
                 if (value)
                 {
-                    GUI.ShowProgress("Loading...", Plugin, dgvEventLog, -1);
+                    API.GUI.ShowProgress("Loading...", Plugin, dgvEventLog, -1);
                 }
                 else
                 {
-                    GUI.HideProgress(Plugin);
+                    API.GUI.HideProgress(Plugin);
                 }
             }
         }
