@@ -13,7 +13,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using ZedGraph;
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 
 namespace ProductionLogControl
 {
@@ -216,7 +215,7 @@ namespace ProductionLogControl
             {
                 if (API.PlantStructure != null)
                 {
-                    IMachine[] machines = API.PlantStructure.GetAllElements<IMachine>();
+                    IList<IMachine> machines = API.PlantStructure.GetAllElements<IMachine>();
 
                     foreach (IMachine t in machines)
                     {

@@ -12,7 +12,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 using Dravevio.Robotics.Parsers.Rapid;
 using Dravevio.Robotics.Parsers.Rapid.Dom;
 
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid.GUI {
   /// <summary>
