@@ -165,6 +165,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins
 			}
 		}
 
+		/// <summary>
+		/// The plugin's own folder under the user data folder (IRobView.DataPath), named after the
+		/// derived type's assembly, where the plugin keeps its settings and data files.
+		/// </summary>
+		public string PluginDataPath => Path.Combine(RobView.API.DataPath, GetType().Assembly.GetName().Name);
+
 		private void OnSizeChanged(object sender, EventArgs e)
 		{
 			SetConnectionStatusControlLocation();
