@@ -17,6 +17,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS.Attributes;
 using CalreLin = DRAVEVIO.Robotics.Paint.Controls.CalreLin;
+using Localization = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS

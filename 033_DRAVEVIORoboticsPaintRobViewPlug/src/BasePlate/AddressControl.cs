@@ -52,7 +52,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS.BasePlate
 
       try
       {
-        if (m_BasePlate.SelectionMode == BasePlateSelectionMode.Cartridge)
+        if (m_BasePlate.SelectionMode == SelectionMode.Cartridge)
         {
           if (m_Address.Type == AddressType.Hole)
           {
@@ -169,7 +169,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS.BasePlate
     private void panel1_Click(object sender, EventArgs e)
     {
       // In cartridge mode, clicking an empty address changes nothing.
-      if (m_BasePlate.SelectionMode == BasePlateSelectionMode.Cartridge)
+      if (m_BasePlate.SelectionMode == SelectionMode.Cartridge)
       {
         if (m_Address.Cartridge != null)
           m_BasePlate.SelectedCartridge = m_Address.Cartridge;

@@ -176,7 +176,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS.BasePlate
 
 		private void panel1_Click(object sender, EventArgs e)
 		{
-			if ( m_SelectionMode == SelectionMode.Content  )
+			if ( m_SelectionMode == SelectionMode.Cartridge  )
 			{
 				CBS.theCBSPlugin.chkSelectAll.Checked = false;
 				SelectedCartridge = null;

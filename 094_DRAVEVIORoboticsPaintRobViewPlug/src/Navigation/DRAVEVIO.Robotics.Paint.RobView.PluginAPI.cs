@@ -907,7 +907,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.Options.CBS
     {
         Hole,
         Parking,
-        IFS
+        IFS,
+        QuickClean,
+        SpecialStation
     }
     public enum ApplicatorAction
     {
