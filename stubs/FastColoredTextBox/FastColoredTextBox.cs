@@ -1,5 +1,5 @@
 // Stand-in for the FastColoredTextBox code editor control (the library is not served). Only the
-// members 054 CcControl calls: a RichTextBox whose text ranges can be coloured by regular
+// members 054 CcControl and 034 CcEditor call: a RichTextBox whose text ranges can be coloured by regular
 // expression, and whose TextChanged event hands the changed range to the handler.
 using System;
 using System.Drawing;
@@ -18,6 +18,22 @@ namespace FastColoredTextBoxNS
             WordWrap = false;
             AcceptsTab = true;
             Font = new Font(FontFamily.GenericMonospace, 9.75f);
+        }
+
+        /// <summary>Layout settings the 034 CcEditor designer assigns; kept, as the text box has no glyph grid.</summary>
+        public Size AutoScrollMinSize { get; set; }
+        public Brush BackBrush { get; set; }
+        public int CharHeight { get; set; } = 14;
+        public int CharWidth { get; set; } = 8;
+        public Color DisabledColor { get; set; }
+        public bool IsReplaceMode { get; set; }
+        public Padding Paddings { get; set; }
+
+        /// <summary>Zoom in percent.</summary>
+        public int Zoom
+        {
+            get { return (int)Math.Round(ZoomFactor * 100); }
+            set { ZoomFactor = value / 100f; }
         }
 
         /// <summary>Brackets the editor pairs; '\0' switches a pair off.</summary>
