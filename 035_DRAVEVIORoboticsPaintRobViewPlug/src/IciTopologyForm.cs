@@ -10,7 +10,7 @@ using DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.ModelView;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology
 {
-	[PluginInfoAttribute("Ici Topology", "Diagnostics", "Node.png", "first_aid_box32.png")]
+	[PluginInfo("Ici Topology", "Diagnostics", "Node.png", "first_aid_box32.png")]
 	public class IciTopologyForm : MachinePluginBase
 	{
 		private MainViewModel _mainViewModel;

@@ -1,3 +1,4 @@
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using System.Collections.Generic;
 
