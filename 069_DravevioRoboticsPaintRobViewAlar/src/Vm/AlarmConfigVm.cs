@@ -5,6 +5,7 @@ using System.Text;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 using DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup;
 using Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model;
+using System.Windows;
 using System.Windows.Media;
 
 namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm

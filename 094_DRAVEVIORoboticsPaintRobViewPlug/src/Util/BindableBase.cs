@@ -43,7 +43,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util
         /// support CallerMemberName.</param>
         /// <returns>True if the value was changed, false if the existing value matched the
         /// desired value.</returns>
-        protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
+        protected virtual bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
         {
             // object.Equals treats two nulls as equal and calls the type's Equals override, so an
             // unchanged value raises no event.
@@ -78,10 +78,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util
             }
         }
         /// <summary>
-        /// Queues the action on the shared dispatcher; if none is set the action is silently
-        /// dropped and never runs.
+        /// Notifies listeners that the property named by the expression (() => Property) changed.
         /// </summary>
-        protected void BeginInvoke(System.Action action)
+        protected void OnPropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            var member = property.Body as System.Linq.Expressions.MemberExpression;
+            this.OnPropertyChanged(member != null ? member.Member.Name : null);
+        }
+
+        /// <summary>
+        /// Queues the action on the shared dispatcher; if none is set the action is silently
+        /// dropped and never runs. Static, as views call it on the class to reach the UI thread.
+        /// </summary>
+        public static void BeginInvoke(System.Action action)
         {
             if (_dispatcher != null)
             {
