@@ -29,6 +29,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor.Properties;
+using Localization = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
 {
@@ -554,15 +555,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
 
                             switch (_paint.BrushMapType)
                             {
-                                case BrushMapType.ByMaterial:
+                                case BrushMapType.Material:
                                     lbMaterial.Visible = cbMaterials.Visible = true;
                                     lbProgram.Visible = cbPrograms.Visible = false; lbOption.Visible = cbOptions.Visible = false;
                                     break;
-                                case BrushMapType.ByProgram:
+                                case BrushMapType.Program:
                                     lbMaterial.Visible = cbMaterials.Visible = false;
                                     lbProgram.Visible = cbPrograms.Visible = true; lbOption.Visible = cbOptions.Visible = false;
                                     break;
-                                case BrushMapType.ByOption:
+                                case BrushMapType.Option:
                                     // No masks available (ByOption), then we move up
                                     lbMaterial.Visible = cbMaterials.Visible = false;
                                     lbProgram.Visible = cbPrograms.Visible = false;
@@ -571,18 +572,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                                     lbOption.Location = _labelRightLocation; cbOptions.Location = _cmbBoxRightLocation;
                                     lbOption.Visible = cbOptions.Visible = true;
                                     break;
-                                case BrushMapType.ByProgMat:
+                                case BrushMapType.AdvProgMtrl:
                                     lbMaterial.Visible = cbMaterials.Visible = true;
                                     lbProgram.Visible = cbPrograms.Visible = true; lbOption.Visible = cbOptions.Visible = false;
                                     break;
-                                case BrushMapType.ByProgOpt:
+                                case BrushMapType.AdvProgOption:
                                     // No masks available (ByOption), then we move up
                                     lbMaterial.Visible = cbMaterials.Visible = false;
                                     lbProgram.Visible = cbPrograms.Visible = true;
                                     lbOption.Location = _labelRightLocation; cbOptions.Location = _cmbBoxRightLocation;
                                     lbOption.Visible = cbOptions.Visible = true;
                                     break;
-                                case BrushMapType.ByMatOpt:
+                                case BrushMapType.AdvMtrlOption:
                                     lbMaterial.Visible = cbMaterials.Visible = true;
                                     lbProgram.Visible = cbPrograms.Visible = false;
                                     // Material takes the right-hand slot here, so the option combo
@@ -961,7 +962,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                 if (_temporaryStorageFile != null)
                 {
                     // Cleanup old offline version 
-                    m_ActiveMachine.IPS.Replica.TempStorage.DeleteFile(_temporaryStorageFile);
+                    m_ActiveMachine.IPS.Replica.TempStorage.DeleteFile(_temporaryStorageFile.Path);
                     Logger.Internal.LogMessage(Severity.Info, m_ActiveMachine.Name,
                     "BrushTable named: {0} has been saved to the machine and deleted from temporary storage", _temporaryStorageFile.Name);
                     _temporaryStorageFile = null;
@@ -1467,21 +1468,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
             {
                 switch (_paint.BrushMapType)
                 {
-                    case BrushMapType.ByMaterial:
+                    case BrushMapType.Material:
                         lookupNumber = material_index;
                         break;
 
-                    case BrushMapType.ByProgram:
+                    case BrushMapType.Program:
                         lookupNumber = program_index;
                         break;
 
-                    case BrushMapType.ByOption:
+                    case BrushMapType.Option:
                         // ByOption uses the option code index directly as the table number, with
                         // no multiplier.
                         lookupNumber = option_index; // Default (No masks) option = 2 normal 
                         break;
 
-                    case BrushMapType.ByProgMat:
+                    case BrushMapType.AdvProgMtrl:
                         // Two indexes are packed into one table number, with program in the
                         // hundreds and material in the units. For example, program 3 and material
                         // 7 give table 307. A second index of 100 or more would carry into the
@@ -1489,11 +1490,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                         lookupNumber = program_index * 100 + material_index;
                         break;
 
-                    case BrushMapType.ByProgOpt:
+                    case BrushMapType.AdvProgOption:
                         lookupNumber = program_index * 100 + option_index; // Mask IDX , Mask color
                         break;
 
-                    case BrushMapType.ByMatOpt:
+                    case BrushMapType.AdvMtrlOption:
                         lookupNumber = material_index * 100 + option_index; // Mask IDX , Mask color
                         break;
                 }
@@ -1830,7 +1831,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
 
                 if (m_ActiveMachine.Controller != null)
                 {
-                    m_ActiveMachine.Controller.ConnectionChanged += new ConnectionChangedEventHandler(Controller_ConnectionChanged);
+                    m_ActiveMachine.Controller.ConnectionChanged += new PluginAPI.Controllers.ConnectionChangedEventHandler(Controller_ConnectionChanged);
                 }
 
                 LoadBrushData();
@@ -1861,7 +1862,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                 {
                     // A new delegate over the same method removes the earlier subscription,
                     // because delegates with the same target and method are equal.
-                    m_ActiveMachine.Controller.ConnectionChanged -= new ConnectionChangedEventHandler(Controller_ConnectionChanged);
+                    m_ActiveMachine.Controller.ConnectionChanged -= new PluginAPI.Controllers.ConnectionChangedEventHandler(Controller_ConnectionChanged);
                 }
 
                 if (m_ActiveMachine.IPS != null)
@@ -1982,19 +1983,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                 // Make reverse look up, to indentify material/program/option
                 switch (_paint.BrushMapType)
                 {
-                    case BrushMapType.ByMaterial:
+                    case BrushMapType.Material:
                         materialIndex = bt.Number;
                         break;
 
-                    case BrushMapType.ByProgram:
+                    case BrushMapType.Program:
                         programIndex = bt.Number;
                         break;
 
-                    case BrushMapType.ByOption:
+                    case BrushMapType.Option:
                         optionIndex = bt.Number; // Default (No masks) option = 2 normal 
                         break;
 
-                    case BrushMapType.ByProgMat:
+                    case BrushMapType.AdvProgMtrl:
                         // This reverses the packing done in GetSelectedTableNumber. Integer
                         // division recovers the first index and the remainder the second. For
                         // example, table 307 gives program 3 and material 7.
@@ -2004,12 +2005,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                         materialIndex = bt.Number - (programIndex * 100);
                         break;
 
-                    case BrushMapType.ByProgOpt:
+                    case BrushMapType.AdvProgOption:
                         programIndex = bt.Number / 100;
                         optionIndex = bt.Number - (programIndex * 100);
                         break;
 
-                    case BrushMapType.ByMatOpt:
+                    case BrushMapType.AdvMtrlOption:
                         materialIndex = bt.Number / 100;
                         optionIndex = bt.Number - (materialIndex * 100);
                         break;

@@ -12,7 +12,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
 {
-    internal class BrushTable : IBrushTable, IComparable
+    internal class BrushTable : IBrushTable, IComparable, IEditableBrushTable
     {
         private bool _isDirty;
         private bool _loadedOnce;
@@ -83,6 +83,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
             get { return _isDirty; }
             internal set { _isDirty = value; }
         }
+
+        bool IEditableBrushTable.IsDirty { get => IsDirty; set => IsDirty = value; }
 
         public string Name
         {

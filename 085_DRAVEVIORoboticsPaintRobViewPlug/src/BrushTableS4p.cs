@@ -10,12 +10,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
     using Dravevio.Robotics.Parsers.Rapid;
     using Dravevio.Robotics.Parsers.Rapid.Dom;
+    using Severity = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity;
 
     /// <summary>
     /// Backed by one brushdata variable of a ProgramFileS4p. Brush values and descriptions can be
     /// edited, but brushes cannot be added or removed.
     /// </summary>
-    internal class BrushTableS4p : IBrushTable, IComparable
+    internal class BrushTableS4p : IBrushTable, IComparable, IEditableBrushTable
     {
         private string _name = "";
         private int _number = -1;

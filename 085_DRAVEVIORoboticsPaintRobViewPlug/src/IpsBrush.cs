@@ -14,7 +14,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
         /// </summary>
         private double[] m_Values;
         private string _description;
-        private BrushTable _table;
+        private IEditableBrushTable _table;
 
         public string Description
         {
@@ -40,7 +40,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
 
         readonly System.Globalization.NumberFormatInfo m_FormatProvider = new System.Globalization.NumberFormatInfo();
 
-        internal IpsBrush(double[] values, BrushTable owner)
+        internal IpsBrush(double[] values, IEditableBrushTable owner)
         {
             m_FormatProvider = new System.Globalization.NumberFormatInfo();
 
@@ -69,4 +69,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
             return resStr;
         }
     } // class IpsBrush
+
+    /// <summary>
+    /// A brush table whose brushes mark it unsaved when edited: the file table and the S4P+ table.
+    /// </summary>
+    internal interface IEditableBrushTable
+    {
+        bool IsDirty { get; set; }
+    }
 } // namespace

@@ -11,6 +11,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
     using Dravevio.Robotics.Parsers.Rapid;
     using Dravevio.Robotics.Parsers.Rapid.Dom;
+    using Severity = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity;
     using Dravevio.Robotics.Parsers.Rapid.RobApi2;
     
     /// <summary>
