@@ -5,4 +5,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView")]
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.GUILibrary")]
 [assembly: InternalsVisibleTo("PluginApi.Tests")]
+[assembly: InternalsVisibleTo("Plugins.Tests")]
 [assembly: InternalsVisibleTo("Ips.Tests")]
