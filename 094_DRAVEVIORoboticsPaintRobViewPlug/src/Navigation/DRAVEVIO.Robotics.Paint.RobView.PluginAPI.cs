@@ -915,7 +915,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.Options.CBS
         Parking,
         IFS,
         QuickClean,
-        FeedOut
+        FeedOut,
+        SpecialStation
     }
     public enum ApplicatorAction
     {
