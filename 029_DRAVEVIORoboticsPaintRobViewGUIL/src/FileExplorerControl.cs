@@ -23,7 +23,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
     /// 
     /// FileExplorerControl objects can be added using designer to a Plugin's custom window, dragged
     /// </summary>
-    public class FileExplorerControl : TreeView
+    public class FileExplorerControl : System.Windows.Forms.TreeView
     {
         #region Constructor
         /// <summary>
@@ -309,7 +309,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         {
             // While the main window is disposed or has no handle, this does not marshal at all;
             // callers see this as "nothing selected".
-            if (GUIInternal.MainWindow.IsDisposed || !GUIInternal.MainWindow.IsHandleCreated)
+            if (PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsDisposed || !PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsHandleCreated)
                 return null;
             //test if node selected and IFileServiceInfo object stored as a field
             if (this.InvokeRequired)
@@ -461,7 +461,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         /// <returns></returns>
         private TreeNode GetSelectedNode()
         {
-            if (GUIInternal.MainWindow.IsDisposed || !GUIInternal.MainWindow.IsHandleCreated)
+            if (PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsDisposed || !PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsHandleCreated)
                 return null;
 
             //test if node selected and IFileServiceInfo object stored as a field

@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
     /// <summary>
     /// A control that can display a selectable FileManagerTreeView of files and folders on a VersionControlled machine. 
     /// </summary>
-    public class VersionControlFileExplorerControl : TreeView
+    public class VersionControlFileExplorerControl : System.Windows.Forms.TreeView
     {
         #region Events
 
@@ -229,7 +229,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         public IList<string> GetListOfDeletedFiles(bool getIPSFiles)
         {
             // Returns null rather than an empty list once the main window is gone.
-            if (GUIInternal.MainWindow.IsDisposed || !GUIInternal.MainWindow.IsHandleCreated)
+            if (PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsDisposed || !PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsHandleCreated)
             {
                 return null;
             }
@@ -419,7 +419,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
 
         private NodeTagInfo GetNodeTagInfo()
         {
-            if (GUIInternal.MainWindow.IsDisposed || !GUIInternal.MainWindow.IsHandleCreated)
+            if (PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsDisposed || !PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsHandleCreated)
             {
                 return null;
             }
@@ -532,7 +532,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
 
         private TreeNode GetSelectedNode()
         {
-            if (GUIInternal.MainWindow.IsDisposed || !GUIInternal.MainWindow.IsHandleCreated)
+            if (PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsDisposed || !PluginAPI.RobView.Internals.GUIInternal.MainWindow.IsHandleCreated)
             {
                 return null;
             }

@@ -123,7 +123,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree
         /// BeginInvoke needs a concrete delegate type to re-enter SetDataContext on the dispatcher
         /// thread.
         /// </summary>
-        private delegate void SetDataContextDelegate(TreeView treeView, FileTreeModelView modelView);
+        private delegate void SetDataContextDelegate(System.Windows.Controls.TreeView treeView, FileTreeModelView modelView);
 
         private void SetRoot(string root)
         {
@@ -131,7 +131,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree
             this.SetDataContext(fileSystemTree, this._fileTreeModelView);
         }
 
-        private void SetDataContext(TreeView treeView, FileTreeModelView dataContext)
+        private void SetDataContext(System.Windows.Controls.TreeView treeView, FileTreeModelView dataContext)
         {
             // Off the UI thread the assignment is queued with BeginInvoke, so DataContext may
             // still hold the old value when this method returns.
@@ -238,7 +238,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree
         /// </summary>
         private void fileSystemTree_Drop(object sender, DragEventArgs e)
         {
-            var treeview = sender as TreeView;
+            var treeview = sender as System.Windows.Controls.TreeView;
             if (treeview != null)
             {
                 var selectedItem = treeview.SelectedItem as TreeItemModelView;

@@ -82,8 +82,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree
         }
 
         
-        private delegate void SetDataContextDelegate(TreeView treeView, MachineTreeModelView modelView);
-        private void SetDataContext(TreeView treeView, MachineTreeModelView dataContext)
+        private delegate void SetDataContextDelegate(System.Windows.Controls.TreeView treeView, MachineTreeModelView modelView);
+        private void SetDataContext(System.Windows.Controls.TreeView treeView, MachineTreeModelView dataContext)
         {
             // Off the UI thread the assignment is queued with BeginInvoke and happens later, so
             // DataContext may still be stale when this returns.
