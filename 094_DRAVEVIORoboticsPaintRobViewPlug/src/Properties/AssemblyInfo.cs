@@ -4,5 +4,6 @@ using System.Runtime.CompilerServices;
 // reads RobView.Internals.
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView")]
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.GUILibrary")]
+[assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess")]
 [assembly: InternalsVisibleTo("PluginApi.Tests")]
 [assembly: InternalsVisibleTo("Ips.Tests")]

@@ -1,5 +1,6 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.PlantStructure;
 using Internal = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
@@ -21,7 +22,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 			get { return "This is a Cell Element\nMore useful info will be added later"; }
 		}
 
-		public Cell(PlantStructure.CellInfo info, IElement parent)
+		public Cell(CellInfo info, IElement parent)
 			: base(info, parent)
 		{
 			// The image is loaded from an embedded resource associated with the Cell type.

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
+using DRAVEVIO.Robotics.Paint.PlantStructure;
 using Internal = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
@@ -22,7 +23,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 		/// Holds the name, type name and folder of this element; the Name setter writes straight
 		/// through to it.
 		/// </summary>
-		private PlantStructure.ElementInfo m_ElementInfo;
+		private ElementInfo m_ElementInfo;
 		/// <summary>
 		/// Internal so that CreateCell and CreateMachine can add to another Element's list when it
 		/// is the given parent.
@@ -37,7 +38,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 		/// </summary>
 		private string m_strID = "";
 
-		public Element(PlantStructure.ElementInfo info, IElement parent)
+		public Element(ElementInfo info, IElement parent)
 		{
 			this.m_strID = info.ID;
 			this.m_parent = parent;
@@ -57,7 +58,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 			}
 		}
 
-		internal PlantStructure.ElementInfo Info
+		internal ElementInfo Info
 		{
 			get { return m_ElementInfo; }
 		}
@@ -92,7 +93,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 		/// <param name="info"></param>
 		/// <param name="parent"></param>
 		/// <returns></returns>
-		protected Cell CreateCell(PlantStructure.CellInfo info, IElement parent)
+		protected Cell CreateCell(CellInfo info, IElement parent)
 		{
 			// The new cell goes into the given parent's list, which need not be this element; the
 			// parent must be an Element or the cast throws.
@@ -109,7 +110,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 		/// <param name="info"></param>
 		/// <param name="parent"></param>
 		/// <returns></returns>
-		protected Machine CreateMachine(PlantStructure.MachineInfo info, IElement parent)
+		protected Machine CreateMachine(MachineInfo info, IElement parent)
 		{
 			// Same rule as CreateCell: the parent must be an Element, and the event fires after
 			// the add.
@@ -167,7 +168,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 				m_Cells.Remove(cell);
 				// Steps run in this order: list, info, dispose, then the Removed event, which
 				// fires last.
-				Info.RemoveCellInfo((PlantStructure.CellInfo)cell.Info);
+				Info.RemoveCellInfo((CellInfo)cell.Info);
 				cell.Dispose();
 				PlantStructure.thePlantStructure.FireElementRemoved(cell);
 			}
@@ -189,7 +190,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 				m_Machines.Remove(machine);
 				// Here Dispose runs before the info is removed, the reverse of RemoveCell.
 				machine.Dispose();
-				Info.RemoveMachineInfo((PlantStructure.MachineInfo)machine.Info);
+				Info.RemoveMachineInfo((MachineInfo)machine.Info);
 
 				// Fired after removal, but element.Parent is unchanged, so Cell listeners can
 				// still match their own machines.

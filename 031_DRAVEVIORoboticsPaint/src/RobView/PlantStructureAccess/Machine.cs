@@ -956,10 +956,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
 			// Robot users are removed by system id for a local controller and by IP address
 			// otherwise.
 			if(Net.IsLocalHost(this.Controller.IPAddress)) {
-				UAS.RemoveRobotUserBySystemId(this.Controller.SystemID);
+				PluginAPI.RobView.API.UAS.RemoveRobotUserBySystemId(this.Controller.SystemID);
 			}
 			else {
-				UAS.RemoveRobotUserByIpAddress(this.Controller.IPAddress);
+				PluginAPI.RobView.API.UAS.RemoveRobotUserByIpAddress(this.Controller.IPAddress);
 			}
 			this.DisposeController(true);
 		}

@@ -6,6 +6,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
     using System.Diagnostics;
     using System.Linq;
 
+    using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
