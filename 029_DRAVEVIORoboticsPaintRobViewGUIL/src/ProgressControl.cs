@@ -24,6 +24,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         private readonly Label _label = new Label();
         private readonly ProgressBar _progressBar = new ProgressBar();
         private readonly PictureBox _picture = new PictureBox();
+        private int _percent = -1;
 
         public ProgressControl()
         {
@@ -51,7 +52,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         /// <summary>The percentage now shown, -1 when none is.</summary>
         public int Percent
         {
-            get { return _progressBar.Visible ? _progressBar.Value : -1; }
+            get { return _percent; }
         }
 
         public void ShowProgressIndicator(string message, IPlugin plugin, Control control, int percent)
@@ -93,10 +94,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
             }
             if (current == null)
             {
+                _percent = -1;
                 Visible = false;
                 return;
             }
             _label.Text = current.Message;
+            _percent = current.Percent;
             _progressBar.Visible = current.Percent >= 0;
             if (current.Percent >= 0)
                 _progressBar.Value = Math.Min(100, current.Percent);

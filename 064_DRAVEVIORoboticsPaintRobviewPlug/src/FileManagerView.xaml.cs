@@ -71,7 +71,7 @@ namespace DRAVEVIO.Robotics.Paint.Robview.Plugin.FileManager
         return;
       }
 
-      MessageBoxPopup.Show(title, message, MessageBox.Button.Ok, MessageBox.Image.Error);
+      MessageBoxPopup.Show(title, message, MessageBox.Button.OK, MessageBox.Image.Error);
     }
 
     internal void SetMachine(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.IMachine machine)

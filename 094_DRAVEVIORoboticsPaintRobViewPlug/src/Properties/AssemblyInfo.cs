@@ -7,3 +7,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess")]
 [assembly: InternalsVisibleTo("PluginApi.Tests")]
 [assembly: InternalsVisibleTo("Ips.Tests")]
+[assembly: InternalsVisibleTo("PlantStructure.Tests")]

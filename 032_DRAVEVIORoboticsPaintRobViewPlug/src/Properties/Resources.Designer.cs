@@ -1,0 +1,33 @@
+namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Properties {
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up the images in Resources.resx.
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal class Resources {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("DRAVEVIO.Robotics.Paint.RobView.Plugin.Properties.Resources", typeof(Resources).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap floppy_disk32 {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("floppy_disk32")));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap delete32 {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("delete32")));
+            }
+        }
+    }
+}
