@@ -4,7 +4,9 @@ using System.Runtime.CompilerServices;
 // reads RobView.Internals.
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView")]
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.GUILibrary")]
+[assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess")]
 [assembly: InternalsVisibleTo("PluginApi.Tests")]
 [assembly: InternalsVisibleTo("Plugins.Tests")]
 [assembly: InternalsVisibleTo("Ips.Tests")]
 [assembly: InternalsVisibleTo("MainProgram.Tests")]
+[assembly: InternalsVisibleTo("PlantStructure.Tests")]
