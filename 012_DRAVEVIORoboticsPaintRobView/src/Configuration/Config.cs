@@ -271,7 +271,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 			{
 				if ( m_strHostName == null )
 				{
-					m_strHostName = Net.GetHostName();
+					m_strHostName = PluginAPI.Helpers.Net.GetHostName();
 				}
 				
 				return m_strHostName;
@@ -289,9 +289,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 				{
 					// When LocalHost is null the cache stays null, so this returns null and tries
 					// again on the next call.
-					if ( Net.LocalHost != null )
+					if ( PluginAPI.Helpers.Net.LocalHost != null )
 					{
-						m_strIPAddress = Net.LocalHost.ToString();
+						m_strIPAddress = PluginAPI.Helpers.Net.LocalHost.ToString();
 					}
 				}
 				
