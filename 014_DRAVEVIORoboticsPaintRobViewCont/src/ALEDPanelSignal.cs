@@ -177,7 +177,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ALEDPanel
         image = Resources.red;
       }
 
-      if (ledStatus == LEDStatus.DoesNotLight)
+      if (ledStatus == LEDStatus.Extinguished)
       {
         image = null;
       }
