@@ -227,7 +227,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup
                     // again later.
                     if (pair.Server == null)
                     {
-                        IDataServer[] dataServers = API.PlantStructure.GetAllElements<IDataServer>();
+                        IList<IDataServer> dataServers = API.PlantStructure.GetAllElements<IDataServer>();
                         foreach(IDataServer dataServer in dataServers)
                         {
                             if (dataServer.Name == serverName)
