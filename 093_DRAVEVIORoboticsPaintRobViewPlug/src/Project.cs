@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Xml;
 using System.Resources;
-using IO = System.IO;
 using PaintXmlDocument = DRAVEVIO.Robotics.Paint.XML.XmlDocument;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host;
@@ -11,6 +10,7 @@ using System.Windows.Forms;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
 {
+    using IO = System.IO;
     /// <summary>
     /// Project
     /// --------------

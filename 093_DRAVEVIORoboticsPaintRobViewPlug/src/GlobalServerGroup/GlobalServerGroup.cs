@@ -91,7 +91,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.GlobalServerGroup
         [DesignerVisible(true)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         [ReadOnly(true)]
-        public override string Name
+        public new string Name
         {
             get
             {

@@ -19,6 +19,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Custom;
     using xmldoc = XML.XmlDocument;
     using xmlnode = System.Xml.XmlNode;
+    using View = DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.View;
 
     /// <summary>
     /// Holds a reference-typed property read from XML whose target is looked up by name only after

@@ -6,3 +6,6 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.GUILibrary")]
 [assembly: InternalsVisibleTo("PluginApi.Tests")]
 [assembly: InternalsVisibleTo("Ips.Tests")]
+// The user-screen loader initializes screen controls and components and tells them when the screen shows.
+[assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens")]
+[assembly: InternalsVisibleTo("Controls.Tests")]
