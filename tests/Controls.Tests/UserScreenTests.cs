@@ -1,0 +1,97 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup;
+using DRAVEVIO.Robotics.Paint.Controls.CalreLin;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.CalreLin;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.SignalSetter;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens;
+using Xunit;
+
+namespace Controls.Tests
+{
+    /// <summary>
+    /// The user-screen runner (093 UserScreenRunForm, as 012 starts it for a stand-alone screen):
+    /// it reads a screen file, builds its controls and data sources, and the controls show and
+    /// write the values of the server's tags.
+    /// </summary>
+    public class UserScreenTests
+    {
+        static string Obj(Type type, string props) =>
+            $"<Object Type=\"{type.AssemblyQualifiedName}\">{props}</Object>";
+
+        /// <summary>A screen as the designer saves it: a data server group and two controls bound to it.</summary>
+        static string WriteScreen()
+        {
+            string xml = "<UserScreens><Screen><Property Name=\"Screen1\" /><Objects>" +
+                Obj(typeof(DataServerGroup), "<Property Name=\"Signals\" /><Property GroupDescriptor=\"50|Speed@Srv;Pump.Running@Srv;Pump.Start@Srv|\" />") +
+                Obj(typeof(SignalSetter), "<Property Name=\"Speed\" /><Reference DataSource=\"Signals\" /><Property Signal=\"Speed@Srv\" /><Property ValueDecimals=\"1\" />") +
+                Obj(typeof(CalreLin), "<Property Name=\"Pump\" /><Reference DataSource=\"Signals\" /><Property LampSignal=\"Pump.Running@Srv\" />" +
+                    "<Property ButtonSignal=\"Pump.Start@Srv\" />") +
+                "</Objects></Screen></UserScreens>";
+            string dir = Path.Combine(Path.GetDirectoryName(typeof(UserScreens).Assembly.Location), "Projects");
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "Screen1.xml");
+            File.WriteAllText(file, xml);
+            return file;
+        }
+
+        static void WaitFor(Func<bool> condition, string what)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Application.DoEvents();
+                Assert.True(watch.ElapsedMilliseconds < 10000, "timed out waiting for " + what);
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>Raises a control's input event as the window would.</summary>
+        static void Invoke(Control control, string method, EventArgs e) =>
+            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+
+        [Fact]
+        public void RunnerLoadsAScreenWhoseControlsShowAndWriteTagValues()
+        {
+            var plant = new TestPlant();
+            plant.Tag("Speed").Value = 12.34;
+            plant.Tag("Pump.Running").Value = 1;
+
+            using (var form = new UserScreenRunForm())
+            {
+                var handle = form.Handle;
+                form.SetFile(WriteScreen());
+                WaitFor(() => form.Controls.OfType<ScreenRootControl>().Any(), "the screen");
+                var root = form.Controls.OfType<ScreenRootControl>().Single();
+                var setter = root.Controls.OfType<SignalSetter>().Single();
+                var button = root.Controls.OfType<CalreLin>().Single();
+                var lamp = button.Controls.OfType<CalreLin1>().Single();
+                TextBox text = setter.Controls.OfType<TextBox>().Single();
+
+                // The group subscribes the tags at the server once the screen is shown.
+                WaitFor(() => { plant.Publish(); return text.Text == "12.3"; }, "the value");
+                WaitFor(() => { plant.Publish(); return lamp.LampOn; }, "the lamp");
+                plant.Tag("Pump.Running").Value = 0;
+                WaitFor(() => { plant.Publish(); return !lamp.LampOn; }, "the lamp off");
+
+                // Pressing the button writes its pressed value, releasing it the released one.
+                var press = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+                Invoke(lamp, "OnMouseDown", press);
+                Assert.Equal("1", plant.Tag("Pump.Start").Value);
+                Invoke(lamp, "OnMouseUp", press);
+                Assert.Equal("0", plant.Tag("Pump.Start").Value);
+
+                // The operator types a value and presses Enter: it is written to the tag.
+                Invoke(text, "OnKeyDown", new KeyEventArgs(Keys.D5));
+                text.Text = "56.7";
+                Invoke(text, "OnKeyDown", new KeyEventArgs(Keys.Return));
+                Assert.Equal("56.7", plant.Tag("Speed").Value);
+            }
+        }
+    }
+}
