@@ -1,5 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
+using System.Security;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger.Action;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger.UI;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -24,12 +32,27 @@ namespace Controls.Tests
         static string Obj(Type type, string props) =>
             $"<Object Type=\"{type.AssemblyQualifiedName}\">{props}</Object>";
 
+        /// <summary>The designer's trigger editor: BackColor turns red while Speed is above 50.</summary>
+        static string SpeedAlarmRule()
+        {
+            var editor = new TriggerFormController();
+            editor.Databind(new ControlBase(), new TriggerList(), new List<IDataSource> { new DataServerGroup { Name = "Signals" } });
+            var action = (ChangePropertyAction)editor.CreateAction("Change BackColor");
+            action.ActionValue = Color.Red;
+            var oper = editor.GetOperator(">");
+            oper.TriggerValue = 50;
+            var rules = new TriggerList { DataSourceName = "Signals" };
+            rules.Add(new Trigger("Speed", oper, action));
+            return SecurityElement.Escape(TypeDescriptor.GetConverter(typeof(TriggerList)).ConvertToInvariantString(rules));
+        }
+
         /// <summary>A screen as the designer saves it: a data server group and two controls bound to it.</summary>
         static string WriteScreen()
         {
             string xml = "<UserScreens><Screen><Property Name=\"Screen1\" /><Objects>" +
                 Obj(typeof(DataServerGroup), "<Property Name=\"Signals\" /><Property GroupDescriptor=\"50|Speed@Srv;Pump.Running@Srv;Pump.Start@Srv|\" />") +
-                Obj(typeof(SignalSetter), "<Property Name=\"Speed\" /><Reference DataSource=\"Signals\" /><Property Signal=\"Speed@Srv\" /><Property ValueDecimals=\"1\" />") +
+                Obj(typeof(SignalSetter), "<Property Name=\"Speed\" /><Reference DataSource=\"Signals\" /><Property Signal=\"Speed@Srv\" /><Property ValueDecimals=\"1\" />" +
+                    $"<Property Triggers=\"{SpeedAlarmRule()}\" />") +
                 Obj(typeof(CalreLin), "<Property Name=\"Pump\" /><Reference DataSource=\"Signals\" /><Property LampSignal=\"Pump.Running@Srv\" />" +
                     "<Property ButtonSignal=\"Pump.Start@Srv\" />") +
                 "</Objects></Screen></UserScreens>";
@@ -56,7 +79,7 @@ namespace Controls.Tests
             control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
 
         [Fact]
-        public void RunnerLoadsAScreenWhoseControlsShowAndWriteTagValues()
+        public void RunnerLoadsAScreenWhoseControlsShowAndWriteTagValuesAndRunItsTriggers()
         {
             var plant = new TestPlant();
             plant.Tag("Speed").Value = 12.34;
@@ -91,6 +114,13 @@ namespace Controls.Tests
                 text.Text = "56.7";
                 Invoke(text, "OnKeyDown", new KeyEventArgs(Keys.Return));
                 Assert.Equal("56.7", plant.Tag("Speed").Value);
+
+                // The screen's trigger rule acts on the control once the new value arrives.
+                Color before = setter.BackColor;
+                Assert.NotEqual(Color.Red, before);
+                WaitFor(() => { plant.Publish(); return setter.BackColor == Color.Red; }, "the trigger");
+                plant.Tag("Speed").Value = 20.0;
+                WaitFor(() => { plant.Publish(); return setter.BackColor == before; }, "the trigger to restore");
             }
         }
     }
