@@ -1234,9 +1234,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Ims
 		///   Renders the model on the specified render context.
 		/// </summary>
 		/// <param name = "rc">The rendering context to use.</param>
-		/// <param name = "width">The width of the area to render.</param>
-		/// <param name = "height">The height of the area to render.</param>
-		public void Render(IRenderContext rc, double width, double height)
+		/// <param name = "rect">The area to render.</param>
+		public void Render(IRenderContext rc, OxyRect rect)
 		{
 			// Rendering only invalidates the current model. The content is replaced on each timer
 			// tick.

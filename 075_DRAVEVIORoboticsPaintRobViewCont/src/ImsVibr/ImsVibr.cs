@@ -15,7 +15,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using System.Windows.Forms.Integration;
 using System.Windows.Forms;
-using DRAVEVIO.Robotics.Paint.RobView.Controls.Symbols;
 
 
 

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
-using DRAVEVIO.Robotics.Paint.RobView.Controls.Symbols;
 using System.Drawing;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using OxyPlot.Wpf;

@@ -839,7 +839,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ImsVibr
     /// <param name="rc">Visual representation of plot.</param>
     /// <param name="width">Width of plot model.</param>
     /// <param name="height">Height of plot model.</param>
-    public void Render(IRenderContext rc, double width, double height)
+    public void Render(IRenderContext rc, OxyRect rect)
     {
       // Rendering only invalidates the model, so the plot view redraws it. Before Model is first
       // set this throws.
