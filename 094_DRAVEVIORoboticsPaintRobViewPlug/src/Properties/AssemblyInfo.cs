@@ -10,3 +10,6 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("Ips.Tests")]
 [assembly: InternalsVisibleTo("MainProgram.Tests")]
 [assembly: InternalsVisibleTo("PlantStructure.Tests")]
+// The user-screen loader initializes screen controls and components and tells them when the screen shows.
+[assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens")]
+[assembly: InternalsVisibleTo("Controls.Tests")]
