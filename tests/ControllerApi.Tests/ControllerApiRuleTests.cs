@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using System.Threading;
+using DRAVEVIO.Robotics;
+using DRAVEVIO.Robotics.Controllers;
+using DRAVEVIO.Robotics.Controllers.Discovery;
+using RobotController;
+using RobotStudio.Services.RobApi;
+using Xunit;
+
+namespace ControllerApi.Tests
+{
+    /// <summary>
+    /// The rules and error paths the controller API's jobs rest on, against the stand-in
+    /// controller (see ControllerApiJobTests).
+    /// </summary>
+    [Collection("StandIn")]
+    public class ControllerApiRuleTests : IDisposable
+    {
+        private readonly NetworkScanner _scanner = new NetworkScanner();
+        private readonly StandInController _standIn;
+        private Controller _controller;
+
+        public ControllerApiRuleTests()
+        {
+            _standIn = ((StandInRobApiContext)RobApiSetup.LocalContext).Controller;
+            _scanner.Scan();
+            _controller = Controller.Connect(_scanner.Controllers.Single(), ConnectionType.Standalone);
+        }
+
+        public void Dispose()
+        {
+            _standIn.SetNetworkUp(true);
+            _controller.Dispose();
+        }
+
+        [Fact]
+        public void ControllersOfOneSystemShareOneConnectionAndOnlyAHostSharesItsOwn()
+        {
+            int connections = _standIn.ConnectionCount;
+
+            using (Controller second = Controller.Connect(_scanner.Controllers.Single(), ConnectionType.Standalone))
+            {
+                Assert.Equal(connections, _standIn.ConnectionCount);
+                Assert.Equal(_controller.Name, second.Name);
+                Assert.Throws<NotSupportedException>(() => Controller.Connect(_scanner.Controllers.Single(), ConnectionType.RobotStudio));
+            }
+            Assert.True(_controller.Connected);
+        }
+
+        [Fact]
+        public void ArgumentsAreCheckedBeforeTheControllerIsAsked()
+        {
+            Assert.Throws<ArgumentNullException>(() => Controller.Connect(null, ConnectionType.Standalone));
+            Assert.Throws<ArgumentNullException>(() => _controller.Logon(null));
+            Assert.Throws<ArgumentException>(() => _controller.Backup(string.Empty));
+            Assert.Throws<ArgumentNullException>(() => Mastership.Ensure(null));
+        }
+
+        [Fact]
+        public void ControllerErrorCodesBecomeTheirExceptions()
+        {
+            var held = new RobApiException(RobHResult.SYS_CTRL_E_RESOURCE_HELD);
+
+            Assert.IsType<ResourceHeldException>(ExceptionManager.Create(held));
+            Assert.IsType<ResourceHeldException>(ExceptionManager.Create(new AggregateException(held)));
+            Assert.IsType<MasterRejectException>(ExceptionManager.Create(unchecked((int)RobHResult.SYS_CTRL_E_MASTER_REJECT)));
+            Assert.IsType<GenericControllerException>(ExceptionManager.Create(unchecked((int)RobHResult.ROB_E_NOTCONNECTED)));
+            Assert.IsType<ArgumentException>(ExceptionManager.Create(0));
+            Assert.IsType<Exception>(ExceptionManager.Create(unchecked((int)0x80004005)));
+        }
+
+        [Fact]
+        public void MastershipHeldByAnotherClientOrAlreadyHeldIsRefused()
+        {
+            RobControllerConnection other = RobControllerConnection.Connect(_standIn.SystemId).Result;
+            try
+            {
+                other.Login(RobCredentials.Default).Wait();
+                other.Mastership.Request(RobMastershipResource.RAPID).Wait();
+
+                Assert.ThrowsAny<GeneralException>(() => Mastership.Request(_controller.Rapid));
+                Assert.False(_controller.Rapid.IsMaster);
+            }
+            finally
+            {
+                other.LogoffUser().Wait();
+                other.DisposeAsync().Wait();
+            }
+
+            Mastership mastership = Mastership.Request(_controller.Rapid);
+            Assert.Throws<InvalidOperationException>(() => Mastership.Request(_controller.Rapid));
+            mastership.Dispose();
+            Assert.Throws<ObjectDisposedException>(() => mastership.Dispose());
+        }
+
+        [Fact]
+        public void ALostConnectionIsToldAndTheControllerServesAgainWhenItReturns()
+        {
+            var changes = new System.Collections.Concurrent.BlockingCollection<bool>();
+            _controller.ConnectionChanged += (s, e) => changes.Add(e.Connected);
+
+            _standIn.SetNetworkUp(false);
+            Assert.True(changes.TryTake(out bool down, 10000));
+            Assert.False(down);
+            Assert.False(_controller.Connected);
+
+            _standIn.SetNetworkUp(true);
+            Assert.True(changes.TryTake(out bool up, 10000));
+            Assert.True(up);
+            Assert.True(_controller.Connected);
+            Assert.Equal(ControllerOperatingMode.Auto, _controller.OperatingMode);
+        }
+    }
+}
