@@ -8,7 +8,7 @@ namespace DRAVEVIO.Robotics.RobotStudio
         /// <summary>
         /// No quantity.
         /// </summary>
-        None = 0,
+        Scalar = 0,
 
         /// <summary>
         /// Represents time.

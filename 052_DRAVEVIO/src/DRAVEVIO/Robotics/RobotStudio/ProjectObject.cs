@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics.RobotStudio.Environment;
 using RobotStudio.API.Core;
 using RobotStudio.API.Internal;
 using RobotStudio.API.Persistence;

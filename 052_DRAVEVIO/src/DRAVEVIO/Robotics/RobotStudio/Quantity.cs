@@ -322,7 +322,7 @@ namespace DRAVEVIO.Robotics.RobotStudio
 			// same active unit. Values with no case throw ArgumentException.
 			switch (builtinQuantity)
 			{
-				case BuiltinQuantity.None:
+				case BuiltinQuantity.Scalar:
 					return Quantity.None;
 
 				case BuiltinQuantity.Time:

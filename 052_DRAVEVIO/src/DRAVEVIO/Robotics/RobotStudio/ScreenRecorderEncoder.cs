@@ -1,3 +1,4 @@
+using RobotStudio.API.Internal;
 using DRAVEVIO.Robotics.RobotStudio.Diagnostics;
 using System;
 using System.Collections.Concurrent;

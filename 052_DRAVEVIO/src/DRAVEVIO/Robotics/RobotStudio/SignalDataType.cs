@@ -12,11 +12,11 @@ namespace DRAVEVIO.Robotics.RobotStudio
         /// <summary>
         /// Number signal type (for AO and GO signals).
         /// </summary>
-        Number,
+        Analog,
         /// <summary>
         /// Bit signal type (for AI, DI, DO, and GI signals).
         /// </summary>
-        Bit,
+        Digital,
         /// <summary>
         /// String signal type (for SI and SO signals).
         /// </summary>

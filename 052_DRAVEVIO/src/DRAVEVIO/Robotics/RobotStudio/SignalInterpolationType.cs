@@ -11,10 +11,14 @@ namespace DRAVEVIO.Robotics.RobotStudio {
         /// <summary>
         /// Linear interplation.
         /// </summary>
-        Continuous,
+        Linear,
         /// <summary>
         /// Discrete events evaluation. Signals are evaluated to closest previous simulation event.
         /// </summary>
-        Discrete
+        Step,
+        /// <summary>
+        /// The value is held constant until the next value.
+        /// </summary>
+        Constant
     }
 }

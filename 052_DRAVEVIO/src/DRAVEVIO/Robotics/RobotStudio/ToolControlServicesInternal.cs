@@ -1,3 +1,4 @@
+using RobotStudio.API.Internal;
 namespace DRAVEVIO.Robotics.RobotStudio
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DRAVEVIO.Robotics.RobotStudio.Diagnostics;
-using Utilities;
 
 namespace RobotStudio.API.Core
 {

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.IO.Compression;
 using System.Linq;
 using System.Windows.Forms;
-using Utilities;
 using System.Threading.Tasks;
 
 namespace RobotStudio.API.Internal

@@ -10,6 +10,7 @@ using System.Net;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using DRAVEVIO.Robotics.RobotStudio;
 using DRAVEVIO.Robotics.RobotStudio.Diagnostics;
 
 namespace RobotStudio.API.Internal

@@ -243,7 +243,7 @@ namespace RobotStudio.API.Internal
             // Local login to a real controller needs confirmation unless the SOSAF option is
             // present. In that case ConfirmLocalClientHandler must be set, or the call throws; its
             // token and callback are passed to Login.
-            if (creds.Local && conn.ControllerInfo.Type == RobCtrlType.RealController)
+            if (creds.Local && conn.ControllerInfo.Type == RobCtrlType.RC)
             {
                 if (await conn.IsOptionPresent("SOSAF"))
                 {

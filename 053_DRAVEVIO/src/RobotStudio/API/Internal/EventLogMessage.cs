@@ -18,7 +18,7 @@ namespace RobotStudio.API.Internal
         /// </summary>
         public EventLogMessage(string ctrlName, Guid systemId, RobRetainedEventLogMessage msg)
             : base(string.Format("{0}: {1} - {2}", ctrlName, msg.Id, msg.Title), "EventLog",
-            msg.Message.Type == RobEventLogMessageType.Fault ? LogMessageSeverity.Error :
+            msg.Message.Type == RobEventLogMessageType.Error ? LogMessageSeverity.Error :
             (msg.Message.Type == RobEventLogMessageType.Warning ? LogMessageSeverity.Warning : LogMessageSeverity.Information))
         {
             CtrlId = systemId;

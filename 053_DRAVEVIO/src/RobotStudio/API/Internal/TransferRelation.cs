@@ -279,7 +279,7 @@ namespace RobotStudio.API.Internal
         {
             var conn = ctrl.RobControllerConnection;
 
-            if ( conn != null &&  conn.ControllerInfo.Type == RobotStudio.Services.RobApi.RobCtrlType.VirtualController)
+            if ( conn != null &&  conn.ControllerInfo.Type == RobotStudio.Services.RobApi.RobCtrlType.VC)
             {
                 // Relations left in a virtual controller's system folder are imported once: the
                 // first endpoint is rebound to this controller, and the file is deleted

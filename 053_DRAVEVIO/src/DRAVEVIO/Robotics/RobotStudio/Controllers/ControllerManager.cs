@@ -1,5 +1,4 @@
 using DRAVEVIO.Robotics.RobotStudio.Diagnostics;
-using DRAVEVIO.Robotics.RobotStudio.Environment;
 using RobotStudio.Services.RobApi;
 using RobotStudio.Services.RobApi.Internal;
 using System;
@@ -263,7 +262,7 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
                         }
                         catch (RobApiException robex)
                         {
-                            if (robex.RobHResult != RobHResult.AccountNotAvailableOrInvalidPassword)
+                            if (robex.RobHResult != RobHResult.SYS_CTRL_E_INVALID_PASSWD)
                                 throw;
                             // Handlers get the connection and the last user name tried, and set
                             // Handled plus new credentials to trigger another attempt.

@@ -5,7 +5,6 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
   using System.Collections.Generic;
   using System.Diagnostics.CodeAnalysis;
   using System.Linq;
-  using DRAVEVIO.Robotics.RobotStudio.Stations;
 
   /// <summary>
   /// Defines a reference to a controller object.
@@ -59,9 +58,9 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
     internal ControllerObjectReference(string systemId, bool isStationController, global::RobotStudio.Services.RobApi.RobControllerConnection conn)
       : this(systemId,  conn)
     {
-      // A station controller always wins; otherwise only an IRC5 connection type gives IRC5 and
+      // A station controller always wins; otherwise only a real controller (RC) gives RC and
       // every other type becomes VC.
-      this.ControllerType = this.ControllerType = isStationController ? ControllerType.StationVC : (conn.ControllerInfo.Type == global::RobotStudio.Services.RobApi.RobCtrlType.IRC5 ? ControllerType.IRC5 : ControllerType.VC);
+      this.ControllerType = this.ControllerType = isStationController ? ControllerType.StationVC : (conn.ControllerInfo.Type == global::RobotStudio.Services.RobApi.RobCtrlType.RC ? ControllerType.RC : ControllerType.VC);
     }
 
     /// <summary>

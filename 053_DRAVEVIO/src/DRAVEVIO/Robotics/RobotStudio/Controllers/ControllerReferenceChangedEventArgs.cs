@@ -3,7 +3,6 @@ using System;
 using RobotStudio.Services.RobApi;
 using RobotStudio.Services.RobApi.Internal;
 
-using DRAVEVIO.Robotics.RobotStudio.Environment;
 
 namespace DRAVEVIO.Robotics.RobotStudio.Controllers
 {

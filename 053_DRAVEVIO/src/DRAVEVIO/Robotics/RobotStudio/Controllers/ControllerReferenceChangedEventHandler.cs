@@ -1,7 +1,6 @@
 using RobotStudio.Services.RobApi;
 using RobotStudio.Services.RobApi.Internal;
 
-using DRAVEVIO.Robotics.RobotStudio.Environment;
 
 namespace DRAVEVIO.Robotics.RobotStudio.Controllers
 {

@@ -196,7 +196,7 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
 
             // Near-limit is only calculated for units of robot type. This blocks on a controller
             // query for every joint sample.
-            bool isRob = conn.Motion.GetMechUnitType(mechUnitName).Result == RobMechUnitType.Robot;
+            bool isRob = conn.Motion.GetMechUnitType(mechUnitName).Result == RobMechUnitType.TcpRobot;
             if (isRob)
             {
                 var limitId = ControllerManager.BuiltInDataRecorderSignals.OnlineControllerSignals.GetMotionId
@@ -535,7 +535,7 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
                 {
                     // Digital inputs and outputs are stepped. Every other analog or digital type
                     // is treated as analog with linear interpolation.
-                    var type = (entry.Type == RobIOSignalType.DigitalInput || entry.Type == RobIOSignalType.DigitalOutput)
+                    var type = (entry.Type == RobIOSignalType.DI || entry.Type == RobIOSignalType.DO)
                         ? SignalDataType.Digital
                         : SignalDataType.Analog;
                     var interpolationMode = type == SignalDataType.Analog
@@ -704,7 +704,7 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
                         addedController = true;
                     }
 
-                    if (conn.Motion.GetMechUnitType(mechUnit.Name).Result == RobMechUnitType.Robot)
+                    if (conn.Motion.GetMechUnitType(mechUnit.Name).Result == RobMechUnitType.TcpRobot)
                     {
                         var id = ControllerManager.BuiltInDataRecorderSignals.OnlineControllerSignals.
                             GetMotionId(conn.ControllerInfo.SystemId, mechUnit.Name, BuiltInOnlineDataRecorderMotionSignal.MaximumLinearAccelerationInWorld);
@@ -716,7 +716,7 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
                     }
 
                     // Everything below applies to robot-type units only.
-                    if (conn.Motion.GetMechUnitType(mechUnit.Name).Result != RobMechUnitType.Robot)
+                    if (conn.Motion.GetMechUnitType(mechUnit.Name).Result != RobMechUnitType.TcpRobot)
                     {
                         continue;
                     }
@@ -785,7 +785,7 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
                             GetMotionId(conn.ControllerInfo.SystemId, mechUnit.Name, BuiltInOnlineDataRecorderMotionSignal.OrientationSpeedInCurrentWorkObject);
                         var path = GetDisplayMotionSignalUrl(conn, mechUnit.Name, Strings.DataRecorderTCPDisplayName, Strings.DataRecorderTCPOrientationSpeedInCurrentWobjDisplayName);
                         var info = new DataRecorderSignalInfo(SignalDataType.Analog, SignalInterpolationType.Linear,
-                            description, BuiltinQuantity.Twist, 0.0, 10000.0);
+                            description, BuiltinQuantity.AngularVelocity, 0.0, 10000.0);
                         ret.Add(CreateSignal(Id, id, info, path));
                     }
                     {
@@ -1018,7 +1018,7 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
                     // Total power is requested for each robot unit while a derived signal exists.
                     // Union removes duplicates by comparing MocSignal.
                     if (derivedSignal != null && connection.Motion.GetMechUnitType(mechUnit.Name).Result ==
-                        RobMechUnitType.Robot)
+                        RobMechUnitType.TcpRobot)
                     {
                         mocInfos = mocInfos.Union(new[]
                         {

@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.RobotStudio;
 using DRAVEVIO.Robotics.RobotStudio.Diagnostics;
 using RobotStudio.Services.RobApi;
@@ -33,7 +32,12 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
     private RobControllerConnection _conn;
     private List<String> _listMechUnits = new List<string>();
 
-    internal OnlineDataRecorder() { }
+    // The recorder offers the signals of the connected controllers through its one source, which
+    // StartRecording and the built-in signals look up by this id.
+    internal OnlineDataRecorder()
+    {
+      Sources.Add(new DataRecorderOnlineControllerSource("RobotStudio.OnlineControllerSource"));
+    }
 
     public override double CurrentTime { get { return _currentTime; } }
 

@@ -228,7 +228,7 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
                   // scan, so it is registered as a remote controller.
                   if ( !_localSubnets.Any((sub) => (sub.Item1 & sub.Item2) == (remoteSubnet & sub.Item2)) )
                   {
-                    RobNetscan.AddRemoteController(ipAddr.ToString());
+                    RobNetscan.Local.AddRemoteController(ipAddr.ToString());
                   }
                 }
               }
