@@ -1,11 +1,19 @@
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using DRAVEVIO.Robotics.Paint.RobView.UAS;
 using Xunit;
 
 namespace MainProgram.Tests
 {
+    /// <summary>The UAS reports log-in changes through the host, as in the program.</summary>
+    [Collection("RobView.API")]
     public class UasTests
     {
+        public UasTests()
+        {
+            RobView.API = new Host();
+        }
+
         [Fact]
         public void UserLogsInAndGetsTheAccessOfHisGroup()
         {
