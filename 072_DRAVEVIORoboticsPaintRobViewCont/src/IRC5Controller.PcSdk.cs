@@ -161,15 +161,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
             }
         }
 
-        partial void OnSetDateTime(DateTime value)
-        {
-            var controller = _capiController;
-            if (controller != null)
-            {
-                controller.DateTime = value;
-            }
-        }
-
         partial void OnGetProperty(string name, ref object value)
         {
             var controller = _capiController;

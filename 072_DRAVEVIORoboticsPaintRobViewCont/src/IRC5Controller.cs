@@ -145,7 +145,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
             }
         }
 
-        /// <summary>The controller clock; DateTime.MinValue while it cannot be read.</summary>
+        /// <summary>The controller clock; DateTime.MinValue while it cannot be read. The controller API sets no clock.</summary>
         public override DateTime DateTime
         {
             get

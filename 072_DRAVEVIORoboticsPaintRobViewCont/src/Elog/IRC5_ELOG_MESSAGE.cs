@@ -63,7 +63,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Elog
                         return Severity.Warning;
                     case DRAVEVIO.Robotics.Controllers.EventLogDomain.EventLogEntryType.Error:
                         return Severity.Error;
-                    case DRAVEVIO.Robotics.Controllers.EventLogDomain.EventLogEntryType.Informational:
+                    case DRAVEVIO.Robotics.Controllers.EventLogDomain.EventLogEntryType.Information:
                         return Severity.Info;
                     default:
                         return Severity.Info;
@@ -148,31 +148,31 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Elog
                     case 0:
                         return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Common;
                     case 12:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.IO;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Configuration;
                     case 3:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Program;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Hardware;
                     case 10:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Operation;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Internal;
                     case 7:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Jogging;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.IOCommunication;
                     case 5:
                         return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Motion;
                     case 1:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Configuration;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Operational;
                     case 6:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.License;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Operator;
                     case 13:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.SystemFirstdef;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Paint;
                     case 11:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.RW;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Process;
                     case 4:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Logic;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Program;
                     case 2:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Communication;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.System;
                     case 8:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Kernel;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.User;
                     case 15:
-                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Exception;
+                        return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.RAPID;
                     default:
                         return DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog.Category.Common;
                 }

@@ -538,7 +538,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
 
         public bool MotorsOn
         {
-            get { return ControllerState == ControllerState.MotorOn; }
+            get { return ControllerState == ControllerState.MotorsOn; }
         }
 
         /// <summary>
@@ -594,7 +594,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 catch (Exception ex)
                 {
                     Logger.Internal.LogException(ex);
-                    return RAPID.Status.Error;
+                    return RAPID.Status.SystemFailure;
                 }
             }
         }
@@ -630,7 +630,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 catch(Exception ex)
                 {
                     Logger.Internal.LogException(ex);
-                    return MaterialChangeState.NotConnected;
+                    return MaterialChangeState.Unknown;
                 }
             }
         }
@@ -650,7 +650,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 catch(Exception ex)
                 {                    
                     Logger.Internal.LogException(ex);
-                    return RAPID.RapidState.Ready;
+                    return RAPID.RapidState.Ready_Enable;
                 }
             }
         }
@@ -685,19 +685,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 try
                 {
                     if (_paint.Applicators == null)
-                        return RAPID.RapidState.Ready;
+                        return RAPID.RapidState.Ready_Enable;
 
                     bool toRet = _paint.Applicators.Count > 0;
                     foreach (IApplicator app in _paint.Applicators)
                     {
                         toRet = toRet && app.Enable;
                     }
-                    return (toRet? RAPID.RapidState.Production : RAPID.RapidState.Ready);
+                    return (toRet? RAPID.RapidState.Execute : RAPID.RapidState.Ready_Enable);
                 }
                 catch (Exception ex)
                 {
                     Logger.Internal.LogException(ex);
-                    return RAPID.RapidState.Ready;
+                    return RAPID.RapidState.Ready_Enable;
                 }
 
             }
@@ -708,7 +708,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
             get {
                 // All three must hold: process state Production, every applicator enabled, and
                 // robot status ReadyForProduction.
-                return (ProcessState == RAPID.RapidState.Production && ApplicatorState == RAPID.RapidState.Production && RobotState == RAPID.Status.ReadyForProduction);
+                return (ProcessState == RAPID.RapidState.Execute && ApplicatorState == RAPID.RapidState.Execute && RobotState == RAPID.Status.ExecutingIdle);
             }
         }
 
@@ -725,14 +725,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
 
                     foreach (ICavity cavity in _paint.MaterialChange.Cavities)
                     {
-                        if (cavity.State < CavityState.NotChanged)
+                        if (cavity.State < CavityState.UNKNOWN)
                         {
                             return cavity.State;
                         }
                     }
                     return _paint.MaterialChange.Cavities[0].State;
                 }
-                return CavityState.Unknown;
+                return CavityState.UNKNOWN;
             }
         }
 
@@ -748,7 +748,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             if (iDataServerTag == null || iDataServerTag.Value == null)
             {
-                return RAPID.RapidState.Ready;
+                return RAPID.RapidState.Ready_Enable;
             }
 
             // int.Parse on the text form throws FormatException for a value that is not an
@@ -766,7 +766,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             if (iDataServerTag == null || iDataServerTag.Value == null)
             {
-                return MaterialChangeState.NotConnected;
+                return MaterialChangeState.Unknown;
             }
 
             int i = int.Parse(iDataServerTag.Value.ToString());
@@ -782,20 +782,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             if (iDataServerTag == null || iDataServerTag.Value == null)
             {
-                return RAPID.Status.Undefined;
+                return RAPID.Status.Unknown;
             }
 
             int i = int.Parse(iDataServerTag.Value.ToString());
 
             switch (i)
             {
-                case 0: return RAPID.Status.EmergencyStop;                    //CStatusEmergencyStop;
-                case 1: return RAPID.Status.Error;                            //CStatusError;
-                case 2: return RAPID.Status.EditMode;                         //CStatusEditMode;
-                case 3: return RAPID.Status.ReadyForProduction;               //CStatusReadyForProduction;
-                case 4: return RAPID.Status.ReturningToHome;                  //CStatusReturningToHome;
-                case 5: return RAPID.Status.PreparingProduction;              //CStatusPreparingProduction;
-                default: return RAPID.Status.Undefined;                       //CStatusUndefined;
+                case 0: return RAPID.Status.Stopped;                    //CStatusEmergencyStop;
+                case 1: return RAPID.Status.SystemFailure;                            //CStatusError;
+                case 2: return RAPID.Status.Disabled;                         //CStatusEditMode;
+                case 3: return RAPID.Status.ExecutingIdle;               //CStatusReadyForProduction;
+                case 4: return RAPID.Status.ExecutingJob;                  //CStatusReturningToHome;
+                case 5: return RAPID.Status.Initializing;              //CStatusPreparingProduction;
+                default: return RAPID.Status.Unknown;                       //CStatusUndefined;
             }
         }
 

@@ -55,12 +55,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                     catch (Exception e)
                     {
                         Logger.Internal.LogException(e);
-                        state = CavityState.Cleaned;
+                        state = CavityState.CLEANED;
                     }
                 }
                 else
                 {
-                    return CavityState.Filled;//Filled 
+                    return CavityState.READY;//Filled 
                 }
 
                 return state;

@@ -269,7 +269,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
             _robApi2Res = robApi2Res;
         }
 
-        public PaintCommandResult Result => _robApi2Res.Result;
+        public PaintCommandResult Result => (PaintCommandResult)_robApi2Res.Result;
         
 
         /// <summary>
@@ -395,6 +395,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
             set
             {
                 throw new NotImplementedException();
+            }
+        }
+
+        /// <summary>
+        /// The production log format of the paint services configuration; null when the
+        /// controller has none, and the caller then uses its default format.
+        /// </summary>
+        public string ProductionLogFormat
+        {
+            get
+            {
+                var format = _configurationType.GetInstance("ProdLogFormat")?.GetAttribute("value");
+                return format?.ToString();
             }
         }
 

@@ -151,14 +151,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 {
                     foreach (ICavity cavity in _paint.MaterialChange.Cavities)
                     {
-                        if (cavity.State < CavityState.NotChanged)
+                        if (cavity.State < CavityState.UNKNOWN)
                         {
                             return cavity.State;
                         }
                     }
                     return _paint.MaterialChange.Cavities[0].State;
                 }
-                return CavityState.Unknown;
+                return CavityState.UNKNOWN;
             }
         }
 
@@ -305,7 +305,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         #region ControllerConnMode OperationMode
         /// <summary>
         /// Returns the operation mode in effect currently in the cabinet.
-        /// <remarks><para>Returns <code>ControllerMode.unknown</code> when it cannot retrieve anything.</para></remarks>
+        /// <remarks><para>Returns <code>ControllerMode.Unknown</code> when it cannot retrieve anything.</para></remarks>
         /// </summary>
         public DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.ControllerMode OperationMode
         {
@@ -314,7 +314,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 if (_controller != null)
                     return _controller.Mode;
 
-                return PluginAPI.Controllers.ControllerMode.unknown;
+                return PluginAPI.Controllers.ControllerMode.Unknown;
             }
         }
         #endregion
@@ -322,7 +322,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         #region ControllerState ControllerState
         /// <summary>
         /// Returns the current <code>ControllerState</code> of the cabinet.
-        /// <remarks><para>Returns <code>ControllerState.unknown</code> when it cannot retrieve anything.</para></remarks>
+        /// <remarks><para>Returns <code>ControllerState.Unknown</code> when it cannot retrieve anything.</para></remarks>
         /// </summary>
         public PluginAPI.Controllers.ControllerState ControllerState
         {
@@ -331,7 +331,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 if (_controller != null)
                     return _controller.State;
 
-                return PluginAPI.Controllers.ControllerState.unknown;
+                return PluginAPI.Controllers.ControllerState.Unknown;
             }
         }
         #endregion
@@ -349,9 +349,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         {
             // True only when the material-change engine is idle-completed, every applicator is
             // enabled and the robot is idle; any one failing gives false.
-            get { return (ProcessState == PluginAPI.Process.Paint.RapidState.COMPLETED) && 
-                    (ApplicatorState == PluginAPI.Process.Paint.RapidState.COMPLETED) && 
-                    (RobotState == Status.CnvStatIdle); }
+            get { return (ProcessState == PluginAPI.Process.Paint.RapidState.Ready_Enable) && 
+                    (ApplicatorState == PluginAPI.Process.Paint.RapidState.Ready_Enable) && 
+                    (RobotState == Status.ExecutingIdle); }
         }
 
         #endregion
@@ -364,7 +364,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 try
                 {
                     if (_paint.Applicators == null)
-                        return PluginAPI.Process.Paint.RapidState.FAILED;
+                        return PluginAPI.Process.Paint.RapidState.Disabled;
 
                     // Starting from Count > 0 makes an empty list report FAILED rather than
                     // COMPLETED.
@@ -372,12 +372,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                     foreach (PluginAPI.IPS.IApplicator app in _paint.Applicators)
                         check = check && app.Enable;
 
-                    return check ? PluginAPI.Process.Paint.RapidState.COMPLETED : PluginAPI.Process.Paint.RapidState.FAILED;
+                    return check ? PluginAPI.Process.Paint.RapidState.Ready_Enable : PluginAPI.Process.Paint.RapidState.Disabled;
                 }
                 catch (Exception error)
                 {
                     Internal.LogException(error);
-                    return PluginAPI.Process.Paint.RapidState.FAILED;
+                    return PluginAPI.Process.Paint.RapidState.Disabled;
                 }
             }
         }
@@ -496,8 +496,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 // case 1 and reports COMPLETED, while state 8 becomes case 9 and reports PAUSED.
                 switch ((int)MaterialChangeState + 1)
                 {
-                    case 0: return RapidState.BUSY;
-                    case 1: return RapidState.COMPLETED;
+                    case 0: return RapidState.Execute;
+                    case 1: return RapidState.Ready_Enable;
                     case 2:
                     case 3:
                     case 4:
@@ -506,9 +506,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                     case 7:
                     // Intermediate material-change states fall through to UNKNOWN.
                     case 8: break;
-                    case 9: return RapidState.PAUSED;
+                    case 9: return RapidState.Paused;
                 }
-                return RapidState.UNKNOWN;
+                return RapidState.Uninizialize;
             
             }
         }

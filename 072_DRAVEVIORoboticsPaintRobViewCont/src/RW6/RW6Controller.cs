@@ -26,8 +26,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         private readonly object _lockObject = new object();
 
         /// <summary>
-        /// Static so that all controller instances share one logger, which is added to Logger every
-        /// time a connection is created.
+        /// Static so that all controller instances share one logger; RobApi2 logs to it from its
+        /// creation on.
         /// </summary>
         private static RobApi2Logger _logger = new RobApi2Logger();
 
@@ -72,7 +72,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                         // Always connects as the default user at the controller's IP address; the
                         // connection is kept for the controller's lifetime.
                         _robApi2Connection = new RobApi2Connection(IPAddress, DEFAULT_USER.Name, DEFAULT_USER.Password);
-                        Logger.AddLogger(_logger);
                     }
                     return _robApi2Connection;
                         }

@@ -102,11 +102,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
 
                                 }
                                 // Commands 104 and 107 are refused while this tool holds Rapid
-                                // mastership, with SocketError as the result.
+                                // mastership, with Error as the result.
                                 if (cmdNr == 104 || cmdNr == 107)
                                 {
                                     Operator.LogWarningMessage("Paint Commands", string.Format("RobView can not hold master when sending paint command {0}", cmdNr));
-                                    SetResultVariable(CommandResultCode.SocketError.ToString());
+                                    SetResultVariable(CommandClient.CmdResult.Error.ToString());
                                     return;
                                 }
 
@@ -114,7 +114,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                             }
                             // Blocks this worker thread until the controller answers; any
                             // exception lands in the catch below and becomes an "error:" result.
-                            CommandResult cr = ((RW6Controller)_server._IRC5Controller).RobApi2Connection.Paint.Command.ExecuteCommandAsync(cmdNr, cmdArgs).Result;
+                            CommandResult cr = ((RW6Controller)_server._IRC5Controller).RobApi2Connection.Paint.Command.ExecuteCommandAsync((CommandId)cmdNr, cmdArgs.ToArray()).Result;
 
                             // for paint command, we log every command sent
                             Change.LogDataChange("RW6_" + _server.IPAddress + "@" + _server.ParentMachine.Name, "Socket PCP", "Socket command was sent to the controller",
@@ -125,7 +125,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                             {
                                 if (cr.Success)
                                 {
-                                    if (cr.HaveData)
+                                    if (!string.IsNullOrEmpty(cr.Data))
                                     {
                                         result = cr.Data;
                                     }

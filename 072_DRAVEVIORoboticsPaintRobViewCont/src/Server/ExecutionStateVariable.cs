@@ -38,13 +38,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
 			switch( _server._IRC5Controller._capiController.Rapid.ExecutionStatus )
 			{
 				case DRAVEVIO.Robotics.Controllers.RapidDomain.ExecutionStatus.Running:
-					value = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.ExecutionState.RUNNING;
+					value = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.ExecutionState.Production;
 					break;
 				case DRAVEVIO.Robotics.Controllers.RapidDomain.ExecutionStatus.Stopped:
-					value = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.ExecutionState.STOPPED;
+					value = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.ExecutionState.Stopped;
 					break;
 				default:
-					value = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.ExecutionState.UNKNOWN;
+					value = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.ExecutionState.Unknown;
 					break;
 			}
 			// Change is fired only when the mapped state differs, so a steady state raises no

@@ -95,9 +95,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
                 case SignalType.DigitalInput:
                 case SignalType.DigitalOutput:
                     return TagType.Boolean;
-                case SignalType.SafetyLevel:
-                case SignalType.TimeAnalogInput:
-                    return TagType.String;                    
             }
             return TagType.Unknown;
                 

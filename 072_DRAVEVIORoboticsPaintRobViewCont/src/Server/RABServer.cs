@@ -97,8 +97,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
           if (this._rapidSymbolSearchProperties == null)
           {
             this._rapidSymbolSearchProperties = DRAVEVIO.Robotics.Controllers.RapidDomain.RapidSymbolSearchProperties.CreateDefault();
-            this._rapidSymbolSearchProperties.SearchMethod = DRAVEVIO.Robotics.Controllers.RapidDomain.SymbolSearchMethod.Reflection;
-            this._rapidSymbolSearchProperties.Types = DRAVEVIO.Robotics.Controllers.RapidDomain.SymbolTypes.PersistentVariable;
+            this._rapidSymbolSearchProperties.SearchMethod = DRAVEVIO.Robotics.Controllers.RapidDomain.SymbolSearchMethod.Block;
+            this._rapidSymbolSearchProperties.Types = DRAVEVIO.Robotics.Controllers.RapidDomain.SymbolTypes.Persistent;
           }
           DRAVEVIO.Robotics.Controllers.RapidDomain.Task[] tasks = this._IRC5Controller._capiController.Rapid.GetTasks();
           foreach (DRAVEVIO.Robotics.Controllers.RapidDomain.Task task in tasks)

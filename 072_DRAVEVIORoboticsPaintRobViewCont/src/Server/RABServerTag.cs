@@ -44,7 +44,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         /// Retries every 500 ms until the controller is connected, then creates the tag once and
         /// stops the timer.
         /// </summary>
-        protected void CreateTag(object state)
+        protected void CreateTag(object state = null)
         {
             // A timer tick can still arrive after Dispose; this stops it from creating a tag on a
             // disposed object.

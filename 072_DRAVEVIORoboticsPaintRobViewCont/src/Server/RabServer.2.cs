@@ -7,12 +7,9 @@ using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
 using DRAVEVIO.Robotics.Paint;
 using DRAVEVIO.Robotics.Paint.IO;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem;
-using DRAVEVIO.Robotics.Paint.IO.FileSystem.Local;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem.FTP;
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
-using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.File.IO;
 using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
@@ -25,7 +22,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         /// <summary>
         /// Name is passed through to SystemVariable unchanged.
         /// </summary>
-        internal VersionVariable(RABServer server, String name):
+        internal VersionVariable(RABServer server, string name):
             base(server, name)
         {
         }
@@ -68,7 +65,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     /// </summary>
     internal class XPositionVariable : SystemVariable
     {
-        internal XPositionVariable(RABServer server, String name) :
+        internal XPositionVariable(RABServer server, string name) :
             base(server, name)
         {
         }
@@ -102,7 +99,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     /// </summary>
     internal class YPositionVariable : SystemVariable
     {
-        internal YPositionVariable(RABServer server, String name) :
+        internal YPositionVariable(RABServer server, string name) :
             base(server, name)
         {
         }
@@ -135,7 +132,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     /// </summary>
     internal class ZPositionVariable : SystemVariable
     {
-        internal ZPositionVariable(RABServer server, String name) :
+        internal ZPositionVariable(RABServer server, string name) :
             base(server, name)
         {
         }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DRAVEVIO.Robotics.Controllers;
-using DRAVEVIO.Robotics.Controllers.PanelDomain;
 using DRAVEVIO.Robotics.Controllers.RapidDomain;
-using DRAVEVIO.Robotics.Controllers.PCDomain;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
@@ -159,7 +157,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
                 if (arrayData != null)
                 {
                     // Value mode makes the indexers return element values rather than references.
-                    arrayData.Mode = ArrayModes.valueMode;
+                    arrayData.Mode = ArrayModes.Snapshot;
 
                     List<IDataNode> dataNodes = new List<IDataNode>();
                     // Only element 0 is checked for a user-defined type. In the user-defined
@@ -295,6 +293,23 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
             {
                 Logger.Internal.LogException(ex);
             }
+        }
+
+        /// <summary>
+        /// Writes value to the RAPID data under RAPID mastership: RAPID data as it is, any other
+        /// value in its text form ("3.5", "TRUE", "\"text\""). The caller releases the mastership.
+        /// </summary>
+        private void SetVal(object value)
+        {
+            if (_rapidData == null)
+                throw new GenericControllerException("RAPID variable " + Name + " is not connected to the controller");
+            if (_server._IRC5Controller.Mastership.RequestMaster() != MasterResult.Granted)
+                throw new MasterRejectException("RAPID mastership was rejected");
+            IRapidData data = value as IRapidData;
+            if (data != null)
+                _rapidData.Value = data;
+            else
+                _rapidData.StringValue = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private void SetValue(object value)

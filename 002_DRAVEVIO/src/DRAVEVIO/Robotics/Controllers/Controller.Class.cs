@@ -176,6 +176,15 @@ namespace DRAVEVIO.Robotics.Controllers
             get { using (CurrentContext) return InternalController.Time; }
         }
 
+        /// <summary>
+        /// Restarts the controller in mode; returns when the controller took the order.
+        /// </summary>
+        public void Restart(ControllerStartMode mode)
+        {
+            using (CurrentContext)
+                InternalController.Restart(mode, false);
+        }
+
         public bool IsOptionPresent(string option)
         {
             using (CurrentContext)

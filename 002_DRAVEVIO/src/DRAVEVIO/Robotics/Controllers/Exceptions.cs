@@ -148,6 +148,18 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
     }
 
     /// <summary>
+    /// The task has no module of that name.
+    /// </summary>
+    [Serializable]
+    public class RapidModuleNotFoundException : GeneralException
+    {
+        public RapidModuleNotFoundException() { }
+        public RapidModuleNotFoundException(string message) : base(message) { }
+        public RapidModuleNotFoundException(string message, Exception innerException) : base(message, innerException) { }
+        protected RapidModuleNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+    }
+
+    /// <summary>
     /// The module has no routine of that name.
     /// </summary>
     [Serializable]
