@@ -219,15 +219,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
 
         public override void Dispose(bool disposing)
         {
-            OnDisconnect();
-            SetConnected(false);
             lock (_lockObject)
             {
+                // The tags let go of their controller objects while the connection still stands.
                 if (_dataServer != null)
                 {
                     _dataServer.Dispose();
                     _dataServer = null;
                 }
+            }
+            OnDisconnect();
+            SetConnected(false);
+            lock (_lockObject)
+            {
                 if (m_FileService is IDisposable)
                 {
                     ((IDisposable)m_FileService).Dispose();

@@ -27,6 +27,7 @@ namespace RobotController
         private readonly object _lock = new object();
         private readonly RobNetscanController _record;
         private readonly Dictionary<string, string> _rapidData = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, string> _rapidTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, Signal> _signals = new Dictionary<string, Signal>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<int, List<LogMessage>> _eventLog = new Dictionary<int, List<LogMessage>>();
         private readonly Dictionary<string, uint> _masters = new Dictionary<string, uint>(StringComparer.OrdinalIgnoreCase);
@@ -109,12 +110,18 @@ namespace RobotController
         #region Set-up and the operator's side
 
         /// <summary>
-        /// Declares a RAPID data symbol, e.g. "T_ROB1", "MainModule", "reg1", "0".
+        /// Declares a RAPID persistent, e.g. "T_ROB1", "MainModule", "reg1", "0"; its data type is
+        /// dataType, else bool for TRUE/FALSE, string for a quoted value and num for any other.
         /// </summary>
-        public void DeclareRapidData(string task, string module, string name, string value)
+        public void DeclareRapidData(string task, string module, string name, string value, string dataType = null)
         {
+            if (dataType == null)
+                dataType = value == "TRUE" || value == "FALSE" ? "bool" : value.StartsWith("\"") ? "string" : "num";
             lock (_lock)
+            {
                 _rapidData[RapidUrl(task, module, name)] = value;
+                _rapidTypes[RapidUrl(task, module, name)] = dataType;
+            }
         }
 
         /// <summary>
@@ -436,6 +443,17 @@ namespace RobotController
                 var tasks = _rapidData.Keys.Select(k => k.Split('/')[2]).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
                 return Ok($"-noelts,all,mark,cc {tasks.Count},1,0,0" + string.Concat(tasks.Select(t => "\t" + t + ";RapidTaskNM")));
             }
+            if (get && prop == "SymbolProperties" && string.Equals(url, "/RAPID", StringComparison.OrdinalIgnoreCase))
+            {
+                // A persistent declared in the module: PER;named;-;local;type url;type;dimensions;read only;-;-
+                string symbol = LocalUrl((args ?? string.Empty).Trim());
+                // The atomic types the declared data use: ATM;named;-;value type;type url;type;-;-;key
+                if (_rapidTypes.Values.Any(t => string.Equals("/RAPID/" + t, symbol, StringComparison.OrdinalIgnoreCase)))
+                    return Ok($"ATM;1;0;1;{symbol};{symbol.Substring("/RAPID/".Length)};0;0;0");
+                if (!_rapidTypes.TryGetValue(symbol, out string dataType))
+                    return Error(E_NoSuchSymbol, symbol);
+                return Ok($"PER;1;0;0;/RAPID/{dataType};{dataType};0;0;0;0");
+            }
             if (prop != "Value" && prop != "Value2")
                 return Error(E_ServiceNotSupported, url + " " + prop);
             if (!_rapidData.ContainsKey(url))
@@ -456,6 +474,8 @@ namespace RobotController
         {
             if (get && prop == "SignalSearch")
                 return SearchSignals(args);
+            if (get && prop == "Childs" && string.Equals(url, "/IOSYSTEM/IOSIGNALS", StringComparison.OrdinalIgnoreCase))
+                return Ok($"-noelts,all,mark,cc {_signals.Count},1,0,0" + string.Concat(_signals.Select(kv => "\t" + kv.Key + ";IOSig" + kv.Value.Type)));
             const string signalsUrl = "/IOSYSTEM/IOSIGNALS/";
             if (!url.StartsWith(signalsUrl, StringComparison.OrdinalIgnoreCase))
                 return Error(E_ServiceNotSupported, url + " " + prop);

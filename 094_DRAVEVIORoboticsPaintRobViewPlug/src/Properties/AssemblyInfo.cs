@@ -7,3 +7,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("PluginApi.Tests")]
 [assembly: InternalsVisibleTo("Ips.Tests")]
 [assembly: InternalsVisibleTo("MainProgram.Tests")]
+[assembly: InternalsVisibleTo("Controller.Tests")]

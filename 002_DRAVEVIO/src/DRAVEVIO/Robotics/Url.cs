@@ -140,13 +140,16 @@ namespace DRAVEVIO.Robotics
             get { return _length; }
         }
 
+        /// <summary>
+        /// Part index with its leading '/', e.g. "/num" of /RAPID/num (as the data factory reads it).
+        /// </summary>
         public string this[int index]
         {
             get
             {
                 if (index < 0 || index >= _length)
                     throw new IndexOutOfRangeException();
-                return _parts[index];
+                return "/" + _parts[index];
             }
         }
 
