@@ -82,6 +82,7 @@ namespace RobotController
             Folder = Path.GetFullPath(folder);
             foreach (var dir in new[] { "HOME", "TEMP", "BACKUP", "INTERNAL", "SYSTEM", "RELEASE" })
                 Directory.CreateDirectory(Path.Combine(Folder, dir));
+            WriteEventLogDomains();
             _record = new RobNetscanController
             {
                 NetscanId = NetscanId,
@@ -104,6 +105,21 @@ namespace RobotController
         }
 
         public string Folder { get; }
+
+        /// <summary>
+        /// The event log's domains (RELEASE/language/en/Controller/Elog/elog_domains.xml) and a
+        /// text registry without message texts (INTERNAL/elogtext_registry.xml), as a controller
+        /// keeps them.
+        /// </summary>
+        private void WriteEventLogDomains()
+        {
+            string[] names = { "Common", "Operational", "System", "Hardware", "Program", "Motion", "Operator", "IO & Communication", "User", "", "Internal", "Process", "Configuration", "Paint", "", "RAPID" };
+            string elogFolder = Path.Combine(Folder, "RELEASE", "language", "en", "Controller", "Elog");
+            Directory.CreateDirectory(elogFolder);
+            File.WriteAllText(Path.Combine(elogFolder, "elog_domains.xml"), "<elog_domains xmlns=\"urn:dravevio-robotics-elog-domains\">"
+                + string.Concat(names.Select((n, i) => n.Length == 0 ? "" : $"<domain id=\"{i}\">{n.Replace("&", "&amp;")}</domain>")) + "</elog_domains>");
+            File.WriteAllText(Path.Combine(Folder, "INTERNAL", "elogtext_registry.xml"), "<elogtext_registry xmlns=\"urn:dravevio-robotics-registry-elog-text\"/>");
+        }
 
         public string SystemId => _record.SystemId;
 
@@ -143,17 +159,21 @@ namespace RobotController
             lock (_lock)
             {
                 seqNo = _nextSeqNo++;
-                if (!_eventLog.TryGetValue(domain, out var list))
-                    _eventLog[domain] = list = new List<LogMessage>();
-                list.Add(new LogMessage
+                // The common log (domain 0) holds every message besides its own domain.
+                foreach (int logDomain in new[] { 0, domain }.Distinct())
                 {
-                    SeqNo = seqNo,
-                    Domain = domain,
-                    Number = number,
-                    Type = type,
-                    TimeStamp = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds,
-                    Arguments = arguments
-                });
+                    if (!_eventLog.TryGetValue(logDomain, out var list))
+                        _eventLog[logDomain] = list = new List<LogMessage>();
+                    list.Add(new LogMessage
+                    {
+                        SeqNo = seqNo,
+                        Domain = domain,
+                        Number = number,
+                        Type = type,
+                        TimeStamp = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds,
+                        Arguments = arguments
+                    });
+                }
             }
             Raise("/EVENTLOGS", "ChangeCount", null, "-SeqNo " + seqNo);
         }

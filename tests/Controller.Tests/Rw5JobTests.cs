@@ -1,54 +1,214 @@
 using System;
+using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using DRAVEVIO.Robotics.Controllers.Discovery;
 using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.Attributes;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
+using Moq;
 using RobotController;
 using RobotStudio.Services.RobApi;
 using Xunit;
 
 namespace Controller.Tests
 {
-    [Collection("StandIn")]
-    public class Rw5JobTests : IDisposable
+    /// <summary>
+    /// The RW5 controller plug-in ("IRC5") as the plug-in loader finds it by its attribute and
+    /// the plant structure starts it, connected through the controller API to the stand-in
+    /// controller that the application setting RobApiContext (App.config) installs.
+    /// </summary>
+    public sealed class Rw5Fixture : IDisposable
     {
-        private readonly StandInController _standIn;
-        private readonly RobotControllerBase _controller;
+        public readonly StandInController StandIn;
+        public readonly RobotControllerBase Controller;
 
-        public Rw5JobTests()
+        public Rw5Fixture()
         {
-            new NetworkScanner();
-            _standIn = ((StandInRobApiContext)RobApiSetup.LocalContext).Controller;
-            _standIn.AddSignal("doReady", "DO", 1);
-            _standIn.DeclareRapidData("T_ROB1", "pntloop", "nProgramIndex", "3");
-            Type type = typeof(IRC5Controller).Assembly.GetTypes().Single(t =>
-                t.GetCustomAttributes(typeof(RobotControllerInfo), true).Cast<RobotControllerInfo>().Any(a => a.TypeName == "IRC5"));
-            _controller = (RobotControllerBase)Activator.CreateInstance(type, "Robot1", "127.0.0.1", _standIn.SystemId, "StandIn", "/tmp/g5c/ps", "Robot1");
-            _controller.InitPlugin();
-            Assert.True(SpinWait.SpinUntil(() => _controller.Connected, 20000), _controller.ConnectionStatus);
+            // An English user interface: the controller API reads the event log texts of its language.
+            System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = new System.Globalization.CultureInfo("en-US");
+            new NetworkScanner(); // installs the stand-in as the process's controller network
+            StandIn = ((StandInRobApiContext)RobApiSetup.LocalContext).Controller;
+            StandIn.AddSignal("doReady", "DO", 1);
+            StandIn.AddSignal("doHomePos", "DO", 1);
+            StandIn.DeclareRapidData("T_ROB1", "pntloop", "nProgramIndex", "3");
+            StandIn.DeclareRapidData("pnttask", "global", "nRobotState", "3");
+            StandIn.DeclareRapidData("pnttask", "global", "nProcessState", "5");
+            Controller = CreateController("IRC5", "127.0.0.1", StandIn.SystemId);
+            Controller.InitPlugin();
+            Assert.True(SpinWait.SpinUntil(() => Controller.Connected, 30000), Controller.ConnectionStatus);
         }
 
-        public void Dispose() => _controller.Dispose();
+        /// <summary>
+        /// The controller type that carries [RobotControllerInfo(typeName)], created with the
+        /// arguments the plant structure hands every controller.
+        /// </summary>
+        public static RobotControllerBase CreateController(string typeName, string node, string systemId)
+        {
+            Type type = typeof(IRC5Controller).Assembly.GetTypes().Single(t => t.GetCustomAttributes(typeof(RobotControllerInfo), true)
+                .Cast<RobotControllerInfo>().Any(a => a.TypeName == typeName));
+            string plantStructure = Path.Combine(Path.GetTempPath(), "Controller.Tests");
+            return (RobotControllerBase)Activator.CreateInstance(type, "Robot1", node, systemId, "StandIn", plantStructure, "Robot1");
+        }
+
+        public void Dispose() => Controller.Dispose();
+    }
+
+    [CollectionDefinition("StandIn")]
+    public class StandInCollection : ICollectionFixture<Rw5Fixture>
+    {
+    }
+
+    [Collection("StandIn")]
+    public class Rw5JobTests
+    {
+        private readonly Rw5Fixture _fixture;
+        private readonly RobotControllerBase _controller;
+
+        public Rw5JobTests(Rw5Fixture fixture)
+        {
+            _fixture = fixture;
+            _controller = fixture.Controller;
+        }
+
+        private static void WaitFor(Func<bool> condition) => Assert.True(SpinWait.SpinUntil(condition, 10000));
 
         [Fact]
-        public void Explore()
+        public void ConnectsAndReportsStateAndMode()
         {
+            Assert.Equal("6.15.0.0", _controller.Version);
             Assert.Equal(ControllerState.MotorsOff, _controller.State);
             Assert.Equal(ControllerMode.Auto, _controller.Mode);
-            var capi = (DRAVEVIO.Robotics.Controllers.Controller)typeof(IRC5Controller).GetField("_capiController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_controller);
-            try { var sig = capi.IOSystem.GetSignal("doReady"); Console.WriteLine("SIG " + sig.Value); } catch (Exception e) { Console.WriteLine("EXC " + e); }
-            try { var rd = capi.Rapid.GetRapidData("T_ROB1", "pntloop", "nProgramIndex"); Console.WriteLine("RD " + rd.StringValue); Console.WriteLine("RD2 " + rd.Value);
-            try { var f = typeof(DRAVEVIO.Robotics.Controllers.RapidDomain.RapidData); var ri = f.GetField("_rapid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rd); var sym = f.GetField("_symbol", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rd); var df = ri.GetType().GetProperty("DataFactory", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(ri); Console.WriteLine("CR " + df.GetType().GetMethod("Create", new[] { sym.GetType(), typeof(string) }).Invoke(df, new object[] { sym, "3" })); } catch (Exception e) { Console.WriteLine("EXC3 " + e); }
- try { typeof(DRAVEVIO.Robotics.Controllers.RapidDomain.RapidData).GetMethod("GetRapidDataSize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(rd, new object[] { "x" }); } catch (Exception e) { Console.WriteLine("EXC2 " + e); } } catch (Exception e) { Console.WriteLine("EXC " + e); }
-            IDataServerGroup group = _controller.DataServer.AddServerGroup("g");
-            IDataServerTag io = group.AddTag("IO.Digital.doReady");
-            Assert.Equal(1f, Convert.ToSingle(io.Value));
-            IDataServerTag rapid = group.AddTag("Rapid.T_ROB1.pntloop.nProgramIndex");
-            Assert.Equal("3", rapid.Value?.ToString());
+            try
+            {
+                _fixture.StandIn.SetOperatingMode("manr");
+                WaitFor(() => _controller.Mode == ControllerMode.Manual);
+            }
+            finally
+            {
+                _fixture.StandIn.SetOperatingMode("auto");
+                WaitFor(() => _controller.Mode == ControllerMode.Auto);
+            }
+        }
+
+        [Fact]
+        public void IoSignalTagIsReadWrittenAndReportsChanges()
+        {
+            IDataServerGroup group = _controller.DataServer.AddServerGroup("Io");
+            try
+            {
+                IDataServerTag ready = group.AddTag("IO.Digital.doReady");
+                Assert.Equal(1f, ready.Value);
+                Assert.Equal(TagType.Boolean, ready.Type);
+                var changes = new BlockingCollection<object>();
+                ready.OnDataChanged += tag => changes.Add(tag.Value);
+                ready.Value = 0;
+                Assert.True(changes.TryTake(out object changed, 10000));
+                Assert.Equal(0f, changed);
+            }
+            finally
+            {
+                _controller.DataServer.RemoveServerGroup(group);
+            }
+        }
+
+        [Fact]
+        public void RapidVariableTagIsWrittenUnderMastershipThatIsReleasedAfterwards()
+        {
+            IDataServerGroup group = _controller.DataServer.AddServerGroup("Rapid");
+            try
+            {
+                IDataServerTag index = group.AddTag("Rapid.T_ROB1.pntloop.nProgramIndex");
+                Assert.Equal("3", index.Value.ToString());
+                Assert.Equal(TagType.Double, index.Type);
+                index.Value = 7;
+                WaitFor(() => "7".Equals(index.Value?.ToString()));
+                WaitFor(() => !_controller.Mastership.IsMaster);
+            }
+            finally
+            {
+                _controller.DataServer.RemoveServerGroup(group);
+            }
+        }
+
+        [Fact]
+        public void SystemStateTagFollowsTheControllerWhileItsGroupIsActive()
+        {
+            IDataServerGroup group = _controller.DataServer.AddServerGroup("System");
+            try
+            {
+                IDataServerTag state = group.AddTag("System.Controller.State");
+                Assert.Null(group.AddTag("System.Controller.Unknown"));
+                group.Active = true;
+                WaitFor(() => "MotorsOff".Equals(state.Value?.ToString()));
+            }
+            finally
+            {
+                _controller.DataServer.RemoveServerGroup(group);
+            }
+        }
+
+        [Fact]
+        public void EventLogMessagesReachTheApplication()
+        {
+            var messages = new BlockingCollection<IElogMessage>();
+            ElogMessageEventHandler handler = (c, m) => messages.Add(m);
+            _controller.EventLog.ElogMessage += handler;
+            try
+            {
+                _fixture.StandIn.WriteEventLog(7, 71058, "Warning", "doReady");
+                Assert.True(messages.TryTake(out IElogMessage message, 10000));
+                Assert.Equal(Severity.Warning, message.Severity);
+                Assert.Equal(Category.IOCommunication, message.Category);
+                Assert.Same(message, _controller.EventLog.LastElogMessage);
+                _controller.EventLog.Acknowledge();
+                Assert.Null(_controller.EventLog.LastElogMessage);
+            }
+            finally
+            {
+                _controller.EventLog.ElogMessage -= handler;
+            }
+        }
+
+        [Fact]
+        public void MastershipIsGrantedInAutoAndRejectedInManual()
+        {
+            Assert.Equal(MasterResult.Granted, _controller.Mastership.RequestMaster());
+            Assert.True(_controller.Mastership.IsMaster);
+            _controller.Mastership.ReleaseMaster();
+            Assert.False(_controller.Mastership.IsMaster);
+            try
+            {
+                _fixture.StandIn.SetOperatingMode("manr");
+                WaitFor(() => _controller.Mode == ControllerMode.Manual);
+                Assert.Equal(MasterResult.Rejected, _controller.Mastership.RequestMaster());
+                Assert.False(_controller.Mastership.IsMaster);
+            }
+            finally
+            {
+                _fixture.StandIn.SetOperatingMode("auto");
+                WaitFor(() => _controller.Mode == ControllerMode.Auto);
+            }
+        }
+
+        [Fact]
+        public void ProcessStatusReadsTheRobotsStatusSignals()
+        {
+            var machine = new Mock<IMachine>();
+            machine.Setup(m => m.Controller).Returns(_controller);
+            var paint = new Mock<IPaint>();
+            IProcessStatus status = _controller.GetService<IProcessStatus>(machine.Object, paint.Object);
+            Assert.Equal(Status.ExecutingIdle, status.RobotState);
+            Assert.Equal(RapidState.Execute, status.ProcessState);
+            Assert.True(status.HomePosition);
+            Assert.False(status.MotorsOn);
+            Assert.Equal(ControllerMode.Auto, status.OperationMode);
         }
     }
 }
