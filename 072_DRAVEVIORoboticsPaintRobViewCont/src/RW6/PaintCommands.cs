@@ -254,7 +254,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
             // Runs the async library call on a thread-pool thread and blocks on Result. This keeps
             // the caller's synchronization context out of the continuation. The caller still waits
             // for the command to finish, and a failure arrives wrapped in an AggregateException.
-            return Task.Run(async () => await RobApi2Connection.Paint.Command.ExecuteCommandAsync(commandId, args)).Result;
+            return Task.Run(async () => await RobApi2Connection.Paint.Command.ExecuteCommandAsync(commandId, args.ToArray())).Result;
         }
     }
     #endregion PaintCommands
