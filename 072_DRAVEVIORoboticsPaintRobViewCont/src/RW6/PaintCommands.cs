@@ -254,7 +254,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
             // Runs the async library call on a thread-pool thread and blocks on Result. This keeps
             // the caller's synchronization context out of the continuation. The caller still waits
             // for the command to finish, and a failure arrives wrapped in an AggregateException.
-            return Task.Run(async () => await RobApi2Connection.Paint.Command.ExecuteCommandAsync(commandId, args)).Result;
+            return Task.Run(async () => await RobApi2Connection.Paint.Command.ExecuteCommandAsync(commandId, args.ToArray())).Result;
         }
     }
     #endregion PaintCommands
@@ -269,7 +269,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
             _robApi2Res = robApi2Res;
         }
 
-        public PaintCommandResult Result => _robApi2Res.Result;
+        public PaintCommandResult Result => (PaintCommandResult)_robApi2Res.Result;
         
 
         /// <summary>
@@ -395,6 +395,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
             set
             {
                 throw new NotImplementedException();
+            }
+        }
+
+        /// <summary>
+        /// The production log format of the paint services configuration; null when the
+        /// controller has none, and the caller then uses its default format.
+        /// </summary>
+        public string ProductionLogFormat
+        {
+            get
+            {
+                var format = _configurationType.GetInstance("ProdLogFormat")?.GetAttribute("value");
+                return format?.ToString();
             }
         }
 

@@ -13,3 +13,4 @@ using System.Runtime.CompilerServices;
 // The user-screen loader initializes screen controls and components and tells them when the screen shows.
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens")]
 [assembly: InternalsVisibleTo("Controls.Tests")]
+[assembly: InternalsVisibleTo("Controller.Tests")]
