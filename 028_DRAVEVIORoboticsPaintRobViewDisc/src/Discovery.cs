@@ -62,7 +62,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
         private static MessageSink m_messageSink;
         private PluginAPI.Discovery.IMessage m_syncronizedMessage;
         
-        private bool m_bRunning = true;
+        private bool m_bRunning = false;
         private int m_nNetWorkCommunicationOK;
         private Timer m_timer;
         private int m_nCheckIntervall = 5000;
