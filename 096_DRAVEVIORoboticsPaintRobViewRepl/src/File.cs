@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem;
+using FileSystemInfo = DRAVEVIO.Robotics.Paint.IO.FileSystem.FileSystemInfo;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Replica

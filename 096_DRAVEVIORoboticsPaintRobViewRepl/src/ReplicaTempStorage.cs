@@ -88,8 +88,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
     /// <param name="e">The <see cref="DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.CacheFileUpdateCompleteEventArgs"/> instance containing the event data.</param>
     void m_cacheFileService_CacheFileUpdateComplete(object sender, CacheFileUpdateCompleteEventArgs e)
     {
-      // Any cache action other than removed, renamed or modified is reported as Unknown rather
-      // than being dropped.
+      // Any cache action other than delete or update is reported as Unknown rather than being
+      // dropped.
       OnFileChanged(new FileChangedEventArgs(GetFileChangedType(e), new FileServiceInfo(e.FileSystemInfo, m_name)));
     }
 
@@ -100,15 +100,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
     /// <returns></returns>
     private FileChangedType GetFileChangedType(CacheFileUpdateCompleteEventArgs e)
     {
-      if (e.CacheAction == CacheAction.Removed)
+      if (e.CacheAction == CacheAction.Delete)
       {
         return FileChangedType.Deleted;
       }
-      else if (e.CacheAction == CacheAction.Renamed)
-      {
-        return FileChangedType.Renamed;
-      }
-      else if (e.CacheAction == CacheAction.Modified)
+      else if (e.CacheAction == CacheAction.Update)
       {
         return FileChangedType.Changed;
       }
@@ -671,7 +667,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
       try
       {
         string filePath = Path.Combine(m_root, m_name) + ".xml";
-        if (File.Exists(filePath))
+        if (System.IO.File.Exists(filePath))
         {
           GenericXmlSerializer<SerializableDictionary<string, TempStorageFileInfo>> serializer = new GenericXmlSerializer<SerializableDictionary<string, TempStorageFileInfo>>();
           m_descriptions = serializer.Load(filePath);

@@ -270,22 +270,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
 
 
         /// <summary>
-        /// Maps cache actions to plugin change types. A created file is reported as Changed, not as
-        /// a new kind of event, and any other action becomes Unknown.
+        /// Maps cache actions to plugin change types. A file fetched into the cache, new or updated,
+        /// is reported as Changed, not as a new kind of event, and any other action becomes
+        /// Unknown. The cache reports a remote rename as a delete and a get.
         /// </summary>
         private FileChangedType GetFileChangedType(CacheFileUpdateCompleteEventArgs e)
         {
-            if(e.CacheAction == CacheAction.SomethingRenamed)
-            {
-                return FileChangedType.Renamed;
-            }
-
-            if (e.CacheAction == CacheAction.SomethingCreated)
+            if (e.CacheAction == CacheAction.Get || e.CacheAction == CacheAction.Update)
             {
                 return FileChangedType.Changed;
             }
 
-            if (e.CacheAction == CacheAction.SomethingDeleted)
+            if (e.CacheAction == CacheAction.Delete)
             {
                 return FileChangedType.Deleted;
             }

@@ -215,7 +215,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
         else
         {
           // The cache lives under root\Replica.
-          return GitFactory.Current.CreateLocalCache(fileService, replicaName, root + "\\Replica", false);
+          return GitFactory.Current.CreateLocalCache(fileService, replicaName, Path.Combine(root, "Replica"), false);
         }
       }
       else
@@ -226,7 +226,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
         }
         else
         {
-          return CacheFactory.Current.CreateLocalCache(fileService, replicaName, root + "\\Replica", false);
+          return CacheFactory.Current.CreateLocalCache(fileService, replicaName, Path.Combine(root, "Replica"), false);
         }
       }
     }
@@ -302,8 +302,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
           realStub(null, new LocalCacheDeletionPathEventArgs(file, false));
         }
         // Attributes are reset first because File.Delete throws on a read-only file.
-        File.SetAttributes(file, FileAttributes.Normal);
-        File.Delete(file);
+        System.IO.File.SetAttributes(file, FileAttributes.Normal);
+        System.IO.File.Delete(file);
       }
 
       foreach (string dir in dirs)

@@ -1,6 +1,7 @@
 using System;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache;
+using DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator.VersionControl;
 

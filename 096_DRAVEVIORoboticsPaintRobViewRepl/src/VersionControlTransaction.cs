@@ -93,7 +93,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
         }
 
         /// <see cref="IVersionControlTransaction.CommitTransaction"/>
-        public void CommitTransaction()
+        public virtual void CommitTransaction()
         {
             // we don't want to invoke this method from CommitTransaction(string comment)
             // because that method is used by the RobViewReplica when we're not trying to
@@ -108,7 +108,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
         /// Commit changes in list to repository with commit comment.
         /// </summary>
         /// <param name="comment">Comment.</param>
-        public void CommitTransaction(string comment)
+        public virtual void CommitTransaction(string comment)
         {
             try
             {

@@ -40,7 +40,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 absolutePath = absolutePath.Substring(1);
             }
 
-            FileAttributes attr = File.GetAttributes(absolutePath + relativePath); 
+            FileAttributes attr = File.GetAttributes(Path.Combine(_root, fileSystemInfo.Path.TrimStart('/'))); 
 
             // Directories carry no versions, so only files are recorded.
             if ((attr & FileAttributes.Directory) != FileAttributes.Directory)

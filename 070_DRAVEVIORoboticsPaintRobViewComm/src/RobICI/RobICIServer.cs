@@ -33,7 +33,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.RobICI
         {
             // The node string must be a literal IP address; a host name makes IPAddress.Parse
             // throw and the server is not created.
-            _robIciConnection = new RobIciConnection(IPAddress.Parse(node), ConnectionType.Tcp);
+            _robIciConnection = new RobIciConnection(System.Net.IPAddress.Parse(node), ConnectionType.TCP);
             _robIciConnection.ConnectionChanged += _robIciConnection_ConnectionChanged;
         }
 
@@ -128,12 +128,22 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.RobICI
 
         public override int GetNumberOfTags(bool onlyActive)
         {
-            return _tags.Count;
+            return _group.Sum(x => x.TagList.Length);
         }
 
         public override void RemoveServerGroup(IDataServerGroup group)
         {
             _group.Remove(group);
+        }
+
+        public override void Dispose(bool disposing)
+        {
+            if (disposing && _robIciConnection != null)
+            {
+                _robIciConnection.ConnectionChanged -= _robIciConnection_ConnectionChanged;
+                _robIciConnection.Dispose();
+                _robIciConnection = null;
+            }
         }
     }
 }

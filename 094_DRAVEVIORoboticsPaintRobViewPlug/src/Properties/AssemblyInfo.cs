@@ -6,3 +6,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.GUILibrary")]
 [assembly: InternalsVisibleTo("PluginApi.Tests")]
 [assembly: InternalsVisibleTo("Ips.Tests")]
+[assembly: InternalsVisibleTo("Communication.Tests")]

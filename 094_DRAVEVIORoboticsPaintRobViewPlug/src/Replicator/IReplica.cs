@@ -51,6 +51,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator
     {
         event EventHandler<TempStorageChangedEventArgs> TempStorageChanged;
 
+        string Root { get; }
+
         IList<ITempStorageFile> GetFiles(string directory);
         IList<ITempStorageFile> GetFiles(string directory, string searchPattern);
         IList<ITempStorageFile> GetFiles(string directory, string searchPattern, SearchOption searchOption);
@@ -101,6 +103,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator
         void Rename(IFile file, string newPath);
 
         bool VersionControlRepositoryExists { get; }
+        string VersionControlRepositoryPath { get; }
+        string VersionControlGetNewestVersion(string path);
         IVersionControlTransaction VersionControlCreateTransaction(params IReplica[] replicas);
         void VersionControlStageAndCommit(string relativeFilePath, string comment, string author);
         void VersionControlGetHistory(string path, bool IsDirectory);
