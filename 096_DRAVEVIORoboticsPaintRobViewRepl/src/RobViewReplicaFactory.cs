@@ -234,6 +234,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
     public static IReplica CreateReplica(FileService fileService, IMachine machine, string replicaName, ReplicatorElement replicaElement, string root, params string[] exclusionFilter)
     {
       CacheFileService cfs = GetCacheFileService(fileService, replicaName, root);
+      foreach (string directory in exclusionFilter)
+      {
+        cfs.AddExclusionFilter(directory);
+      }
       // Without a loaded API or config, the cache keeps its own debug-message setting.
       if ((RobView.API != null) && (RobView.API.Config != null))
         cfs.ShowDebugMessages = RobView.API.Config.ShowReplicatorDebugMessages;
