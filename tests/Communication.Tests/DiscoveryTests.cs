@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using DRAVEVIO.Robotics.Paint.RobView.Discovery;
+using Xunit;
+
+namespace Communication.Tests
+{
+    /// <summary>
+    /// Discovery of other RobView instances (028) as the program starts it, with a second
+    /// instance played by a UDP socket on 127.0.0.1.
+    /// </summary>
+    public class DiscoveryTests
+    {
+        private const int InPort = 6556, OutPort = 6557;
+
+        [Fact]
+        public void Discovery_AnswersWhoIsThere_ListsOtherRobViews_AndSaysGoodbye()
+        {
+            using (UdpClient peer = Bind())
+            {
+                int peerPort = ((IPEndPoint)peer.Client.LocalEndPoint).Port;
+                var logs = new BlockingCollection<string>();
+                var discovery = new Discovery("1.0");
+                discovery.OnNewLogMessage += m => logs.Add(m);
+                discovery.Start();
+
+                // Another instance asks who is there (its listening port rides in the message).
+                string reply = null;
+                Wait.Until(() =>
+                {
+                    Send(peer, OutPort, "WhoIsThere^peer^2.0^" + peerPort + "^main;/plant");
+                    reply = Receive(peer, 1500);
+                    return reply != null;
+                });
+                Assert.StartsWith("WhoIsThereReply^", reply);
+                Assert.Equal("1.0", reply.Split('^')[2]);
+
+                // It answers this instance's question: it is listed as another RobView.
+                Send(peer, InPort, "WhoIsThereReply^peer^2.0^" + peerPort + "^main;/plant");
+                string log;
+                Assert.True(logs.TryTake(out log, 10000));
+                Assert.Equal("Detected RobView Instance: Computer 127.0.0.1, User peer, version 2.0", log);
+                var other = discovery.OtherRobViews.Single();
+                Assert.Equal("127.0.0.1", other.SenderIPAddress);
+                Assert.Equal("peer", other.SenderUser);
+
+                discovery.Dispose();
+                Assert.StartsWith("LeavingNetWork^", Receive(peer, 5000));
+            }
+        }
+
+        /// <summary>The messages carry the port as a 16-bit number, as RobView's own 6556 is.</summary>
+        private static UdpClient Bind()
+        {
+            for (int port = 16556; ; port++)
+            {
+                try
+                {
+                    return new UdpClient(new IPEndPoint(IPAddress.Loopback, port));
+                }
+                catch (SocketException) when (port < 16656)
+                {
+                }
+            }
+        }
+
+        private static void Send(UdpClient client, int port, string message)
+        {
+            byte[] data = Encoding.ASCII.GetBytes(message + "^" + DateTime.Now.ToLongTimeString() + ";\r\n");
+            client.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, port));
+        }
+
+        private static string Receive(UdpClient client, int milliseconds)
+        {
+            client.Client.ReceiveTimeout = milliseconds;
+            var from = new IPEndPoint(IPAddress.Any, 0);
+            try
+            {
+                return Encoding.ASCII.GetString(client.Receive(ref from));
+            }
+            catch (SocketException)
+            {
+                return null;
+            }
+        }
+    }
+}
