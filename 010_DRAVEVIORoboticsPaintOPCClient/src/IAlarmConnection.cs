@@ -19,7 +19,7 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
 			OPC_AE.OPCEVENTSERVERSTATUS st = (OPC_AE.OPCEVENTSERVERSTATUS)Marshal.PtrToStructure(pt, typeof(OPC_AE.OPCEVENTSERVERSTATUS));
 			Marshal.FreeCoTaskMem(pt);
 
-			status.State = st.dwServerState;
+			status.State = (ServerStatus.States)st.dwServerState;
 			// Version and vendor are set only on the first update. Later calls refresh just the
 			// state and times.
 			if (status.Version == null)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using OPCDA = Interop.OPCDA;
 using DRAVEVIO.Robotics.Paint.Logging;
 
 namespace DRAVEVIO.Robotics.Paint.OPC.Client
@@ -83,7 +82,7 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
 			OPCDA.tagOPCSERVERSTATUS OpcStatus = (OPCDA.tagOPCSERVERSTATUS)System.Runtime.InteropServices.Marshal.PtrToStructure(full, typeof(OPCDA.tagOPCSERVERSTATUS));
 			System.Runtime.InteropServices.Marshal.FreeCoTaskMem(full);
 
-			status.State = OpcStatus.dwServerState;
+			status.State = (ServerStatus.States)OpcStatus.dwServerState;
 			// Version and vendor are read only on the first update; state and times are refreshed
 			// on every call.
 			if (status.Version == null)

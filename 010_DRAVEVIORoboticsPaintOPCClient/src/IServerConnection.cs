@@ -98,7 +98,7 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
 				catch (Exception e)
 				{
 					Log.Exception(e);
-					mStatus.State = ServerStatus.States.OffLine;
+					mStatus.State = ServerStatus.States.Disconnected;
 					DisconnectServer();
 					LogMsg("Connection failed : " + e.Message);
 				}

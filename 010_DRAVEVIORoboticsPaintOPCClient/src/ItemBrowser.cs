@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices.ComTypes;
 using System.Collections;
-using OPCDA = Interop.OPCDA;
 using Log = DRAVEVIO.Robotics.Paint.Logging.Log;
 
 namespace DRAVEVIO.Robotics.Paint.OPC.Client

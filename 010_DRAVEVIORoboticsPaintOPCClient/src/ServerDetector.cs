@@ -7,7 +7,7 @@ using System.Threading;
 
 namespace DRAVEVIO.Robotics.Paint.OPC.Client
 {
-    public enum ServerCategories { DataServer, AlarmServer, Combined, Merged };
+    public enum ServerCategories { DataServer, AlarmServer, Combined, Merged, None };
 
     /// <summary>
     /// Results of a server search. Each entry is a data server, an alarm server or a data/alarm

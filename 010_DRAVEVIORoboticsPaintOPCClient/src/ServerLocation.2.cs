@@ -20,7 +20,7 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
         public string Vendor;
         public Version Version;
 
-        public enum States { OffLine, Running, Failed, NoConfig, Suspended, TestMode }
+        public enum States { Disconnected, Connected, Failed, NoConfig, Suspended, TestMode }
         public States State;
 
         public DateTime StartTime;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Net;
 using DRAVEVIO.Robotics.Paint.OPC.Client;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
+using ServerLocationData = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.ServerLocationData;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
 {
