@@ -95,10 +95,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         #region Event handling
         private void CacheFactory_CacheFileChanged(object sender, CacheFileChangedEventArgs e)
 		{
-			// GetfromController and GetFromProjectFolder both map to CACHE_GET, and Delete maps to
+			// Get maps to CACHE_GET, and Delete maps to
 			// CACHE_DEL. Any other action is logged as CACHE_UNKNOWN.
 			string action = "CACHE_UNKNOWN";
-			if (e.Action == DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.CacheAction.GetfromController || e.Action == DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.CacheAction.GetFromProjectFolder)
+			if (e.Action == DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.CacheAction.Get)
 				action = "CACHE_GET";
 			else if (e.Action == DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.CacheAction.Delete)
 				action = "CACHE_DEL";

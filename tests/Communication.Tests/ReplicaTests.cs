@@ -187,5 +187,37 @@ namespace Communication.Tests
                 }
             }
         }
+
+        [Fact]
+        public void Replica_KeepsExcludedFoldersOut_RefusesACacheAsItsService_AndVersionControlWhenOff()
+        {
+            using (var remote = new TempDir())
+            using (var root = new TempDir())
+            {
+                Directory.CreateDirectory(remote["INTERNAL"]);
+                File.WriteAllText(remote["INTERNAL/KEY.TXT"], "K");
+                File.WriteAllText(remote["OPEN.TXT"], "O");
+                string name = "ips4@" + Guid.NewGuid().ToString("N");
+                GitSettingsManager.WatcherOn = false;
+                IReplica replica = Create(remote.Path, root.Path, name, "internal");
+                try
+                {
+                    GoOnline(replica);
+                    Assert.Equal(new[] { "OPEN.TXT" }, replica.GetFiles("/").Select(f => f.Name));
+                    Assert.Empty(replica.Dir("/INTERNAL"));
+
+                    Assert.Throws<ReplicaException>(() => replica.VersionControlStageAndCommit("/OPEN.TXT", "c", "alice"));
+                    Assert.Throws<ReplicaException>(() => replica.VersionControlFoundFileInHistory += (s, e) => { });
+
+                    var machine = new Mock<IMachine>();
+                    Assert.Throws<ArgumentException>(() => RobViewReplicaFactory.CreateReplica(CacheFactory.Current.GetCacheFileService(name), machine.Object, name + "-again", ReplicatorElement.IPS, root.Path));
+                }
+                finally
+                {
+                    GitSettingsManager.WatcherOn = true;
+                    RobViewReplicaFactory.DeleteReplica(replica);
+                }
+            }
+        }
     }
 }
