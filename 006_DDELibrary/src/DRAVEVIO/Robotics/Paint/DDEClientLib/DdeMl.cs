@@ -20,6 +20,7 @@ namespace DRAVEVIO.Robotics.Paint.DDEClientLib
         private const uint APPCMD_CLIENTONLY = 0x10;
         private const int CP_WINUNICODE = 1200;
         internal const uint Timeout = 5000;
+        private const uint QID_SYNC = 0xFFFFFFFF;
 
         [DllImport("user32.dll")]
         private static extern uint DdeInitialize(ref uint pidInst, DdeCallback pfnCallback, uint afCmd, uint ulRes);
@@ -259,7 +260,7 @@ namespace DRAVEVIO.Robotics.Paint.DDEClientLib
                 {
                     CONVINFO info = new CONVINFO();
                     info.cb = (uint)Marshal.SizeOf(typeof(CONVINFO));
-                    if (DdeQueryConvInfo(conv, 0x0001 /* QID_SYNC */, ref info) != 0)
+                    if (DdeQueryConvInfo(conv, QID_SYNC, ref info) != 0)
                     {
                         servers.Add(new DDEClientLocation(QueryString(info.hszSvcPartner), QueryString(info.hszTopic)));
                     }
