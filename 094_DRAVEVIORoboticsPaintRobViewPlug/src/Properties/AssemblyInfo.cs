@@ -14,3 +14,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens")]
 [assembly: InternalsVisibleTo("Controls.Tests")]
 [assembly: InternalsVisibleTo("Controller.Tests")]
+[assembly: InternalsVisibleTo("Communication.Tests")]
