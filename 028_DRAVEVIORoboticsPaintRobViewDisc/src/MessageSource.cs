@@ -90,7 +90,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 			m_lstOtherRobViews = lstOtherRobViews;
 
 			m_messageReceive = new MessageReceive(m_nInPort);
-			m_messageSend = new Transport(IPAddress.Broadcast, m_nOutPort);
+			// The app setting DiscoveryAddress, where present, takes the place of the broadcast address.
+			string address = System.Configuration.ConfigurationManager.AppSettings["DiscoveryAddress"];
+			m_messageSend = new Transport(address == null ? IPAddress.Broadcast : IPAddress.Parse(address), m_nOutPort);
 
 			m_messageReceive.OnReceiveMessage += OnReceiveMessage;
 		}

@@ -41,10 +41,12 @@ namespace Communication.Tests
 
                 // It answers this instance's question: it is listed as another RobView.
                 Send(peer, InPort, "WhoIsThereReply^peer^2.0^" + peerPort + "^main;/plant");
+                // On one machine the instance also hears its own question (same address as the peer); the peer is the one named peer.
                 string log;
-                Assert.True(logs.TryTake(out log, 10000));
+                do Assert.True(logs.TryTake(out log, 10000));
+                while (!log.Contains("User peer"));
                 Assert.Equal("Detected RobView Instance: Computer 127.0.0.1, User peer, version 2.0", log);
-                var other = discovery.OtherRobViews.Single();
+                var other = discovery.OtherRobViews.Single(o => o.SenderUser == "peer");
                 Assert.Equal("127.0.0.1", other.SenderIPAddress);
                 Assert.Equal("peer", other.SenderUser);
 
