@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
+using EventLog = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon.Columns

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.ComponentModel;
 using System.Globalization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
+using EventLog = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.GUILibrary.DataGrid;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 
