@@ -34,6 +34,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram
         public HistogramForm()
         {
             InitializeComponent();
+            SetupGraph();
             // Handlers are attached after InitializeComponent because the controls exist only
             // then.
             this.cmbMonth.SelectedIndexChanged += new System.EventHandler(this.cmbMonth_SelectedIndexChanged);
