@@ -26,7 +26,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Navigation;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using DRAVEVIO.Robotics.Paint.RobView.Replica;
 using DRAVEVIO.Robotics.Paint.RobView.UAS;
-using static DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox;
 using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
 using DRAVEVIO.Robotics.Paint.RobView.Configuration;
 using System.Reflection;
@@ -215,7 +214,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                             "Critical exception has occurred.\nPlease take a screenshot of this message box and send it to the RobView 5 developer team.",
                             e.ToString(),
                             DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox.Button.OK,
-                            DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox.Image.ERROR, "");
+                            DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox.Image.Error, "");
                     }));
                 }
                 Logger.Internal.LogException(e);
@@ -540,7 +539,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             // The prompt appears only when a signal log broker exists and is logging. Answering NO
             // cancels the close, and the quick menu order is then not saved.
             if (SignalLogBrokerFactory.CurrentCreated && SignalLogBrokerFactory.Current.LogRunning)
-                if (MessageBoxPopup.Show(Translation.GetString("SignalAnalyzerClose"), Translation.GetString("SignalAnalyzerRunning") , DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox.Button.YESNO, DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox.Image.QUESTION, "") == DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox.Result.NO)
+                if (MessageBoxPopup.Show(Translation.GetString("SignalAnalyzerClose"), Translation.GetString("SignalAnalyzerRunning") , DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox.Button.YesNo, DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox.Image.Question, "") == DRAVEVIO.Robotics.Paint.RobView.GUILibrary.MessageBox.Result.No)
                 {
                     e.Cancel = true;
                     return;

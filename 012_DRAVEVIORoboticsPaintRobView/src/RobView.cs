@@ -665,7 +665,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             // through BeginInvoke.
             MainForm.theApp.BeginInvokeCheckDisposed(new Action(() =>
             {
-                MessageBoxPopup.Show("RobView 5 - Startup Error", "RobView has thrown an exception and must be closed.\n\n" + ex.Message, ex.ToString(), GUILibrary.MessageBox.Button.Ok, GUILibrary.MessageBox.Image.Error, "");
+                MessageBoxPopup.Show("RobView 5 - Startup Error", "RobView has thrown an exception and must be closed.\n\n" + ex.Message, ex.ToString(), GUILibrary.MessageBox.Button.OK, GUILibrary.MessageBox.Image.Error, "");
             }));
             PluginAPI.Logger.Internal.LogMessage(Severity.Info, PROD_ROBVIEW, "Forcing RobView ShutDown");
             Application.Exit();
