@@ -30,7 +30,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
             this.BeginInvokeCheckDisposed(() =>
             {
                 this.chkHighlight.Checked = false;
-                using (var entities = SignalLogBrokerFactory.Current.GetEntities())
+                using (var entities = new SignalLogContext("SignalLog"))
                 {
                     var log = this.GetCurrentLog(entities);
                     var oldCol = this.cmbColor.SelectedItem as Item;
@@ -100,7 +100,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
                     }
                     catch (Exception e)
                     {
-                        Logger.Internal.LogExceptionAsDebug(e);
+                        PluginAPI.Logger.Internal.LogExceptionAsDebug(e);
                     }
                 });
             
@@ -118,7 +118,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
 
         private void GetDataFromDb(int idX, int idY, int idCol, bool retry)
         {
-            using (var entities = SignalLogBrokerFactory.Current.GetEntities())
+            using (var entities = new SignalLogContext("SignalLog"))
             {
                 var log = this.GetCurrentLog(entities);
                 var end = (log.End != null && log.End.Value < this._end.Ticks) ? DateTime.FromBinary(log.End.Value) : this._end;
@@ -128,13 +128,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
                     List<TimeAndValue> valuesx = null, valuesy = null, valuesColor = null;
 
                     var fx = log.Signal.FirstOrDefault(x => x.SignalId == idX);
-                    valuesx = fx.GetValuesXy(log, this._start, end);
+                    valuesx = fx.GetValues(log, this._start, end);
                     var fy = log.Signal.FirstOrDefault(x => x.SignalId == idY);
-                    valuesy = fy.GetValuesXy(log, this._start, end);
+                    valuesy = fy.GetValues(log, this._start, end);
                     if (idCol != -1)
                     {
                         var fc = log.Signal.FirstOrDefault(x => x.SignalId == idCol);
-                        valuesColor = fc.GetValuesXy(log, this._start, end);
+                        valuesColor = fc.GetValues(log, this._start, end);
                     }
 
                     this.BeginInvokeCheckDisposed(() =>
@@ -144,7 +144,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
                 }
                 catch (EntityCommandCompilationException e)
                 {
-                    Logger.Internal.LogExceptionAsDebug(e);
+                    PluginAPI.Logger.Internal.LogExceptionAsDebug(e);
                     if (retry)
                     {
                         return;
@@ -159,13 +159,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
                         }
                         catch (SqlException exs)
                         {
-                            Logger.Internal.LogExceptionAsDebug(exs);
+                            PluginAPI.Logger.Internal.LogExceptionAsDebug(exs);
                         }
                     }
                 }
                 catch (SqlException ex)
                 {
-                    Logger.Internal.LogExceptionAsDebug(ex);
+                    PluginAPI.Logger.Internal.LogExceptionAsDebug(ex);
                 }
             }
         }
@@ -224,7 +224,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
             {
                 if ((colorResample != null && colorResample.Length <= i) || yResample.Length <= i)
                 {
-                    Logger.Internal.LogDebugMessage("XYPLOT", "xResample: {0}, yResample:{1}, cResample:{2}", xResample.Length, yResample.Length, colorResample == null ? 0 : colorResample.Length);
+                    PluginAPI.Logger.Internal.LogDebugMessage("XYPLOT", "xResample: {0}, yResample:{1}, cResample:{2}", xResample.Length, yResample.Length, colorResample == null ? 0 : colorResample.Length);
                     break;
                 }
 
@@ -281,7 +281,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
                 {
                     if ((colorResample != null && colorResample.Length <= i) || yResample.Length <= i)
                     {
-                        Logger.Internal.LogDebugMessage("XYPLOT", "xResample: {0}, yResample:{1}, cResample:{2}", xResample.Length, yResample.Length, colorResample == null ? 0 : colorResample.Length);
+                        PluginAPI.Logger.Internal.LogDebugMessage("XYPLOT", "xResample: {0}, yResample:{1}, cResample:{2}", xResample.Length, yResample.Length, colorResample == null ? 0 : colorResample.Length);
                         break;
                     }
 

@@ -42,7 +42,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
 
         public bool CanSearch { get { return SelectedSignal != null; } }
 
-        public bool IsDigital { get { return _selectedSignal != null && _selectedSignal.SignalType == SignalType.DigitalSignal; } }
+        public bool IsDigital { get { return _selectedSignal != null && _selectedSignal.SignalType == SignalType.Digital; } }
         public List<string> Operations { get { return _operations; } }
         public ObservableCollection<DateTime> Results { get { return _results; } }
 
@@ -86,7 +86,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                     tcs.SetResult(null);
                     return;
                 }
-                using (SignalLogContext context = SignalLogBrokerFactory.Current.GetEntities())
+                using (SignalLogContext context = new SignalLogContext("SignalLog"))
                 {
                     var searchValue = SearchValue;
                     var signalId = _selectedSignal.SignalId;
@@ -204,7 +204,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                 {
                     try
                     {
-                        using (SignalLogContext context = SignalLogBrokerFactory.Current.GetEntities())
+                        using (SignalLogContext context = new SignalLogContext("SignalLog"))
                         {
                             var log = context.Log.FirstOrDefault(x => x.LogId == _logId);
                             if (log == null)
@@ -276,11 +276,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                             }
                             // Results is bound to the UI, so it is added to through BeginInvoke
                             // rather than from this worker thread.
-                            BeginInvoke(() => { Results.Add(new DateTime(av.Timestamp)); });
+                            BeginInvoke(() => { Results.Add(new DateTime(av.Timestamp.Value)); });
 
                             // Timestamp comparisons are strict, so advancing to the hit keeps the
                             // next query from returning it again.
-                            LastSearchFrom = av.Timestamp;
+                            LastSearchFrom = av.Timestamp.Value;
                             AnalogValue av2 = null;
                             // The inverse condition finds where the matching run ends. Without
                             // this step the next round would return the very next sample of the
@@ -304,7 +304,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                             {
                                 break;
                             }
-                            LastSearchFrom = av2.Timestamp;
+                            LastSearchFrom = av2.Timestamp.Value;
                         }
             // Reaching 0 means the round limit cut the search short. An earlier break leaves the
             // count above 0 and hides the button.
@@ -327,9 +327,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                 {
                     break;
                 }
-                BeginInvoke(() => { Results.Add(new DateTime(av.Timestamp)); });
+                BeginInvoke(() => { Results.Add(new DateTime(av.Timestamp.Value)); });
 
-                LastSearchFrom = av.Timestamp;
+                LastSearchFrom = av.Timestamp.Value;
 
                 var av2 = context.DigitalValue.FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value != searchValue);
 
@@ -337,7 +337,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                 {
                     break;
                 }
-                LastSearchFrom = av2.Timestamp;
+                LastSearchFrom = av2.Timestamp.Value;
             }
             ShowNextButton = searchlimit == 0;
         }
@@ -353,7 +353,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
             _logId = logId;
             BeginInvoke(() => { OnPropertyChanged("HaveLog"); });
 
-            using (SignalLogContext context = SignalLogBrokerFactory.Current.GetEntities())
+            using (SignalLogContext context = new SignalLogContext("SignalLog"))
             {
                 var log = context.Log.FirstOrDefault(x => x.LogId == _logId);
                 if (log == null)

@@ -353,7 +353,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger
         private bool IsPrimaryKeyAlreadyLogged(SignalType signalType, int signalID, long ticks)
         {
             bool ret = false;
-            if (signalType == SignalType.AnalogType)
+            if (signalType == SignalType.Analog)
             {
                 SignalLogTDS.AnalogValueRow row = _tds.AnalogValue.FindBySignalIdTimestamp(signalID, ticks);
                 row = row ?? ((_tdsSave != null) ? _tdsSave.AnalogValue.FindBySignalIdTimestamp(signalID, ticks) : null);
@@ -382,7 +382,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger
                 if (IsPrimaryKeyAlreadyLogged(signal.SignalType, signal.SignalId, timestamp))
                     return;
 
-                if (signal.SignalType == SignalType.DigitalType)
+                if (signal.SignalType == SignalType.Digital)
                 {
                     _tds.DigitalValue.AddDigitalValueRow(signal.SignalId, timestamp, Convert.ToBoolean(newValue));
                 }

@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics.Paint.RobView.GUILibrary.Setting;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger.Model;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger.Server;
 using System.Windows;
