@@ -57,11 +57,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.ModelVie
 			//Add some modules the PowerPac ips used for testing
 			if (p > 1)
 			{
-				_moduleInfos.Add(new MockModuleInfo(InfoCategory.BOOT, "mrtk", new Version(1, 0, 0, 0)));
-				_moduleInfos.Add(new MockModuleInfo(InfoCategory.KERNEL, "bcpuBsp", new Version(1, 0, 0, 0)));
-				_moduleInfos.Add(new MockModuleInfo(InfoCategory.APPLICATION, "McoB-02", new Version(1, 0, 0, 0)));
-				_moduleInfos.Add(new MockModuleInfo(InfoCategory.IPS, "IPS", new Version(1, 0, 0, 0)));
-				_moduleInfos.Add(new MockModuleInfo(InfoCategory.CONTROLLER, "MCOB_02_TOP.rbf", new Version(1, 0, 0, 0)));
+				_moduleInfos.Add(new MockModuleInfo(InfoCategory.Firmware, "mrtk", new Version(1, 0, 0, 0)));
+				_moduleInfos.Add(new MockModuleInfo(InfoCategory.System, "bcpuBsp", new Version(1, 0, 0, 0)));
+				_moduleInfos.Add(new MockModuleInfo(InfoCategory.Application, "McoB-02", new Version(1, 0, 0, 0)));
+				_moduleInfos.Add(new MockModuleInfo(InfoCategory.Library, "IPS", new Version(1, 0, 0, 0)));
+				_moduleInfos.Add(new MockModuleInfo(InfoCategory.Hardware, "MCOB_02_TOP.rbf", new Version(1, 0, 0, 0)));
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.ModelVie
 
 		public NodeState State
 		{
-			get { return NodeState.RUNNING; }
+			get { return NodeState.Online; }
 		}
 
 		private List<MockModuleInfo> _moduleInfos = new List<MockModuleInfo>();
@@ -232,11 +232,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.ModelVie
 			{
 				switch (_node.State)
 				{
-				case NodeState.NOT_INITIALIZED:
+				case NodeState.Offline:
 					return new SolidColorBrush(Colors.Yellow);
-				case NodeState.RUNNING:
+				case NodeState.Online:
 					return new SolidColorBrush(Colors.Green);
-				case NodeState.SHUTDOWN:
+				case NodeState.Deleted:
 					return new SolidColorBrush(Colors.Red);
 				default:
 					return new SolidColorBrush(Colors.Aqua);

@@ -105,13 +105,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
                 // state falls through to green.
                 switch (node.State)
                 {
-                    case NodeState.Unknown:
+                    case NodeState.Unavailable:
                         return "shape=box, color=" + GRAY;
 
-                    case NodeState.Error:
+                    case NodeState.ErrorInConfig:
                         return "shape=box, color=" + RED;
 
-                    case NodeState.Missing:
+                    case NodeState.Deleted:
                         return "shape=box, color=" + RED;
 
                     case NodeState.Replaced:

@@ -323,7 +323,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses
                 RobView.API.Plugins.ActivatePlugin("PlantStructure Setup");
                 return;
             }
-            RobView.API.Plugins.ActivatePlugin("CommStatus");
+            RobView.API.Plugins.ActivatePlugin("Communication Status");
         }
 
         /// <summary>

@@ -355,7 +355,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS
         Offline,
         Deleted,
         LoadingConfig,
-        ErrorInConfig
+        ErrorInConfig,
+        /// <summary>A node answers in place of the configured one.</summary>
+        Replaced,
+        /// <summary>The node address is held by more than one node.</summary>
+        Duplicated
     }
 
     /// <summary>

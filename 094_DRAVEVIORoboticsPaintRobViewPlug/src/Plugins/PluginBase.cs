@@ -62,9 +62,29 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins
 			// when HiddenByUAS is set.
 			if (Plugin != null && Plugin.HiddenByUAS)
 			{
+				WillBeClosedByUAS();
 				Plugin.CloseOrHide();
 			}
+			else
+			{
+				UpdatePluginUAS();
+			}
 		}
+
+		/// <summary>
+		/// Called before the screen is closed or hidden because the logged-in user lost access.
+		/// </summary>
+		protected virtual void WillBeClosedByUAS() {}
+
+		/// <summary>
+		/// Called after a login change when the screen stays open, to apply the user's access.
+		/// </summary>
+		protected virtual void UpdatePluginUAS() {}
+
+		/// <summary>
+		/// Keys the host hands to the screen; returns true when the screen handled the key.
+		/// </summary>
+		protected virtual bool OnProcessCommandKey(ref Message msg, Keys keyData) { return false; }
 
 		/// <summary>
 		/// Always reports false; assigned values are ignored.

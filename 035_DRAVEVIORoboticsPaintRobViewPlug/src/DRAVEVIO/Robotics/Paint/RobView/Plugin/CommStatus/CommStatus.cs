@@ -134,12 +134,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus
             if (AllMachinesDisconnected(currentMachinesWithConnectionProblems, totalMachineCount))
             {
               Operator.LogErrorMessage("Communication Status", "Lost communication with all machines");
-              Plugin.TopBarStatusIcon.Activate(IconType.Error, TimeActive.UntilSeen, Flashing.MultipleTimes, false);
+              Plugin.TopBarStatusIcon.Activate(IconType.Error, TimeActive.Continuous, Flashing.Medium, false);
             }
             else
             {
               Operator.LogWarningMessage("Communication Status", String.Format("Communication problems with {0} machine(s)", currentMachinesWithConnectionProblems.Count));
-              Plugin.TopBarStatusIcon.Activate(IconType.Warning, TimeActive.UntilSeen, Flashing.MultipleTimes, true);
+              Plugin.TopBarStatusIcon.Activate(IconType.Warning, TimeActive.Continuous, Flashing.Medium, true);
             }
           }
           else if (currentMachinesWithConnectionProblems.Count != _previousMachinesWithConnectionProblems.Count ||
@@ -154,7 +154,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus
             // not replaced by a warning.
             if (!AllMachinesDisconnected(currentMachinesWithConnectionProblems, totalMachineCount))
             {
-              Plugin.TopBarStatusIcon.Activate(IconType.Warning, TimeActive.UntilSeen, Flashing.None, true);
+              Plugin.TopBarStatusIcon.Activate(IconType.Warning, TimeActive.Continuous, Flashing.None, true);
             }
           }
           Plugin.TopBarStatusIcon.SetToolTip(CreateStringFromDictionary(currentMachinesWithConnectionProblems));
