@@ -140,7 +140,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm
 
                     // A failure for a single machine that escapes the per-item catch aborts the
                     // remaining machines and marks the DB connection as failed.
-                    foreach (var machine in API.PlantStructure.GetAllElements<PluginAPI.PlantStructure.IMachine>())
+                    foreach (var machine in PluginAPI.RobView.API.PlantStructure.GetAllElements<PluginAPI.PlantStructure.IMachine>())
                     {
                         if (machine.IPS == null) //Emulated robot
                         {

@@ -175,6 +175,31 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
         {
             return ConfigurationManager.AppSettings[name];
         }
+
+        private System.Configuration.Configuration _userDataConfig;
+
+        /// <summary>
+        /// Sets a user data setting in the appSettings of the program's configuration file, where
+        /// GetUserDataSetting reads it; SaveUserSetting writes the file.
+        /// </summary>
+        public void SetUserDataSetting(string name, string value)
+        {
+            if (_userDataConfig == null)
+                _userDataConfig = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            var settings = _userDataConfig.AppSettings.Settings;
+            if (settings[name] == null)
+                settings.Add(name, value);
+            else
+                settings[name].Value = value;
+        }
+
+        public void SaveUserSetting()
+        {
+            if (_userDataConfig == null)
+                return;
+            _userDataConfig.Save(ConfigurationSaveMode.Modified);
+            ConfigurationManager.RefreshSection("appSettings");
+        }
 		#endregion
 
 		#region Internals

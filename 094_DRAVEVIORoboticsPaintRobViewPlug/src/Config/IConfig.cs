@@ -45,5 +45,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Config
         /// <summary>The user data setting named <paramref name="name"/>, or null.</summary>
         string GetUserDataSetting(string name);
 
+        /// <summary>Sets a user data setting; SaveUserSetting stores it.</summary>
+        void SetUserDataSetting(string name, string value);
+
+        /// <summary>Stores the user data settings set since the last save.</summary>
+        void SaveUserSetting();
+
     }
 }
