@@ -105,7 +105,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
                 Programs.Insert(0, new NoProgram());
 
                 // populate program collection from paint process 
-                foreach (var prog in paintProcess.Programs)
+                foreach (IProgram prog in paintProcess.Programs)
                     Programs.Add(prog);
 
                 // init materials collection
@@ -115,7 +115,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
                     Materials.Clear();
 
                 // populate material collection from paint process 
-                foreach (var mat in paintProcess.Materials)
+                foreach (IMaterial mat in paintProcess.Materials)
                     Materials.Add(mat);
 
                 //Select item in list if we are passed an appropriate IJobData

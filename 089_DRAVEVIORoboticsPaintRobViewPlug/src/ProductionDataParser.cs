@@ -1,5 +1,6 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using System;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl.Rw5;
 using System.IO;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl

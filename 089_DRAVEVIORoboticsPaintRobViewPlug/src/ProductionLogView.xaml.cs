@@ -11,6 +11,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
     using System.Windows.Media;
     using DRAVEVIO.Robotics.Paint.RobView.GUILibrary;
     using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
+    using DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl.Rw5;
     public partial class ProductionLogView : UserControl, INotifyPropertyChanged
     {
         /// <summary>

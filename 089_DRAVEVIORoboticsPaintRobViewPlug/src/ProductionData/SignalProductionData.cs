@@ -1,4 +1,4 @@
-namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl.ProductionData
+namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 {
     /// <summary>
     /// Holds no state and does nothing beyond default construction.

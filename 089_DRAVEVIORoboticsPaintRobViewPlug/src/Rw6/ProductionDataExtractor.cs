@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
-
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
