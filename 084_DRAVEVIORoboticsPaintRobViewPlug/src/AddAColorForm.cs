@@ -9,12 +9,11 @@ using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
-using Logger = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
-
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process;
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
 {
     [PluginAPI.Plugins.Attributes.PluginInfo("Add-a-color Editor", "Editors", "Resources.palette24.png", null, PluginAPI.Attributes.Vendors.DRAVEVIO)]
@@ -108,7 +107,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
             }
             catch (Exception ex)
             {
-                Logger.LogException(ex);
+                Logger.Internal.LogException(ex);
             }
         }
 
@@ -271,7 +270,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
             }
             catch (Exception ex)
             {
-                Logger.LogException(ex);
+                Logger.Internal.LogException(ex);
             }
         }
 
@@ -282,7 +281,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
         /// <param name="e">Event arguments, new/changed mapping file</param>
         void _mappingFiles_Changed(object sender, MappingFilesChangedEventArgs e)
         {
-            if (e.MappingFileState == MappingFileState.NewOrUpdate)
+            if (e.MappingFileState == MappingFileState.Created)
             {
                 string columnName = AddAColorTableFactory.GetColumnName(e.Cavity, e.Map);
                 // The Changed event can arrive off the GUI thread, so the table and grid are only

@@ -7,6 +7,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
     using System.Data;
     using System.Linq;
     using System.Text;
+    using DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process;
     /// <summary>
     /// Builds the editor grid's backing table: one row per material and one int column per mapping
     /// file, and writes grid edits back to the mapping files and material names.
@@ -68,7 +69,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                 }
             }
 
-            if (paint.BrushMapType == BrushMapType.PerChannelMapping)
+            if (paint.BrushMapType == BrushMapType.Material)
             {
                 // Brush table columns are numbered from 1 in the order the files are returned, for
                 // example "Brush table mapping 1", "Brush table mapping 2". FillTableWithData
@@ -143,7 +144,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                         UpdateMappingFile(addAColorTable, col, mappingFile);
                         // Brush table files are sent to the IPS right away. Cavity files go
                         // through the state-based save loop below.
-                        mappingFiles.SaveToIps(mappingFile);
+                        mappingFiles.SaveToIps(mappingFile, paint.BrushMapType);
                     }
                 }
             }
@@ -286,7 +287,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                     }
                 }
 
-                if (paint.BrushMapType == BrushMapType.PerChannelMapping)
+                if (paint.BrushMapType == BrushMapType.Material)
                 {
                     var brushTableFileCount = 1;
                     foreach (var file in mappingFiles.GetBrushTableMappingFiles())

@@ -90,7 +90,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                 }
             }
             
-            if (paint.BrushMapType == BrushMapType.BrushTable)
+            if (paint.BrushMapType == BrushMapType.Material)
             {
                 // Brush table columns are numbered from 1 in the order the files are returned, so
                 // the order must match the one used in FillTableWithData.
@@ -102,7 +102,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                 }
             }
 
-            if (paint.BrushMapType == BrushMapType.BTabNDX)
+            if (paint.BrushMapType == BrushMapType.AdvProgMtrl)
             {
                 // In index mode the Program Index column holds the program segments object as its
                 // Tag; it is not a MappingFile, so SaveAddAColorTable does not write it.
@@ -178,7 +178,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                     {
                         // Brush table values are copied from the table only in BrushTable mode,
                         // but the file is written to the controller in either mode.
-                        if (paint.BrushMapType == BrushMapType.BrushTable)
+                        if (paint.BrushMapType == BrushMapType.Material)
                         {
                             UpdateMappingFile(addAColorTable, col, mapping);
                         }
@@ -291,7 +291,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                 {
                     row.RejectChanges();
                     int materialIndex = (int) row[MATERIAL_INDEX];
-                    mapping.DeleteMaterial(materialIndex, BrushMapType.BrushTable);
+                    mapping.DeleteMaterial(materialIndex, BrushMapType.Material);
                     row.Delete();
                 }
                 else
@@ -357,7 +357,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                         }
                     }
 
-                    if (paint.BrushMapType == BrushMapType.BrushTable)
+                    if (paint.BrushMapType == BrushMapType.Material)
                     {
                         var index = 1;
                         foreach (MappingFile bTabFile in pythonMappingFile.GetBrushTableMappingFiles())

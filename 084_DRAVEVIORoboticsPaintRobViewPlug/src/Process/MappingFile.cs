@@ -102,10 +102,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process
             _state = MappingFileState.Deleted;
         }
 
-        public string ToCsv(BrushMapType brushMapType = BrushMapType.BrushTable)
+        public string ToCsv(BrushMapType brushMapType = BrushMapType.Material)
         {
             IEnumerable<KeyValuePair<int,int>> orderedData;
-            if (brushMapType == BrushMapType.BTabNDX)
+            if (brushMapType == BrushMapType.AdvProgMtrl)
             {
                 // In index mode a key holds the material in its last two digits and a group in the
                 // higher digits. The keys are sorted by material, then by group, e.g. 101, 201,
@@ -127,9 +127,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process
             return sb.ToString();
         }
 
-        public void DeleteMaterial(int materialToRemove, BrushMapType brushMapType = BrushMapType.BrushTable)
+        public void DeleteMaterial(int materialToRemove, BrushMapType brushMapType = BrushMapType.Material)
         {
-            if (brushMapType == BrushMapType.BTabNDX)
+            if (brushMapType == BrushMapType.AdvProgMtrl)
             {
                 // In index mode every key whose last two digits equal the material is removed,
                 // e.g. material 5 removes 5, 105 and 205.

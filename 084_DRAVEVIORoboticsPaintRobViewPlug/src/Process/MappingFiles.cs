@@ -190,7 +190,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process
             return _storage.Select(x => x._mappingFile).GetEnumerator();
         }
 
-        private void Delete(MappingFile mappingFile)
+        internal void Delete(MappingFile mappingFile)
         {
             _machine.Controller.Replica.DeleteFile(mappingFile.FullPath);
         }
@@ -199,14 +199,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process
         /// The CSV is written into memory and the stream rewound to 0 before upload. Without the
         /// Seek the replica would read from the end and receive nothing.
         /// </summary>
-        private void Save(MappingFile mappingFile)
+        internal void Save(MappingFile mappingFile)
         {
             var getBytes = new MemoryStream();
             // Disposing the writer also closes the underlying MemoryStream, so the upload has to
             // happen inside this block.
             using (var writer = new StreamWriter(getBytes))
             {
-                var csv = mappingFile.ToCsv(BrushMapType.A1BTABNDX);
+                var csv = mappingFile.ToCsv(BrushMapType.AdvProgMtrl);
                 writer.Write(csv);
                 writer.Flush();
                 getBytes.Seek(0, SeekOrigin.Begin);
@@ -272,7 +272,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process
         /// </summary>
         public MaterialChangeLanguage MaterialChangeLanguage
         {
-            get { return MaterialChangeLanguage.RW5; }
+            get { return MaterialChangeLanguage.Rapid; }
         }
     }
 

@@ -244,7 +244,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process.Rw6
 
         public MaterialChangeLanguage MaterialChangeLanguage
         {
-            get { return MaterialChangeLanguage.RW6; }
+            get { return MaterialChangeLanguage.Python; }
         }
     }
 }
