@@ -756,14 +756,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 			{
 				switch (dev.Problem)
 				{
-					case ProblemCode.PROBLEM_COMMANDING: // CommandError
-					case ProblemCode.PROBLEM_UNKNOWN: // Unknow
+					case ProblemCode.InputError: // CommandError
+					case ProblemCode.Unknown: // Unknow
 						st += "shape=circle, color=" + GRAY;
 						break;
 
-					case ProblemCode.PROBLEM_COMMUNICATION: // ValueError
-					case ProblemCode.PROBLEM_DEVIATION: // Deviation
-					case ProblemCode.PROBLEM_LIMITS: // LimitError
+					case ProblemCode.Disconnected: // ValueError
+					case ProblemCode.Warning: // Deviation
+					case ProblemCode.Fatal: // LimitError
 						st += "shape=Mcircle, color=" + RED;
 						break;
 

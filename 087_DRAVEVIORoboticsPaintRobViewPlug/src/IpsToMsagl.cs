@@ -402,13 +402,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
                 switch (problem)
                 {
                     case ProblemCode.NoProblem:
-                    case ProblemCode.InConsistentPLC:
+                    case ProblemCode.ConfigurationError:
                         node.Attr.Shape = Shape.Circle;
                         node.Attr.Color = Microsoft.Msagl.Drawing.Color.LightGray;
                         break;
-                    case ProblemCode.Info:
+                    case ProblemCode.Answers:
                     case ProblemCode.Warning:
-                    case ProblemCode.Error:
+                    case ProblemCode.Fatal:
                         node.Attr.Shape = Shape.DoubleCircle;
                         node.Attr.Color = Microsoft.Msagl.Drawing.Color.OrangeRed;
                         break;
