@@ -24,7 +24,7 @@ using Xunit;
 
 namespace Plugins.Tests
 {
-    public class PluginTests
+    public partial class PluginTests
     {
         private static Assembly _wpfTypes;
 
