@@ -30,7 +30,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Robot
 
         IMachine _machine;
         string _machineName;
-        Robot.RobotType _robotType = Robot.RobotType.Default;
+        Robot.RobotType _robotType = Robot.RobotType.None;
         Size _offset = new Size();
         float _zoom = 100;
         IMachineSelector _machineSelector;
@@ -174,7 +174,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Robot
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         [Category("Appearance")]
         [DesignerVisible(true)]
-        public override Color BackColor
+        public override System.Drawing.Color BackColor
         {
             get
             {
@@ -334,8 +334,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Robot
             {
                 float? radius = null;
 
-                // The Default type never asks for a radius, so its distance is always 2000.
-                if (_robotType != Robot.RobotType.Default)
+                // The None type never asks for a radius, so its distance is always 2000.
+                if (_robotType != Robot.RobotType.None)
                 {
                     radius = _robotComponent.Radius;
                 }
@@ -381,7 +381,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Robot
                     offsetVector.Z = -((scene1.DistanceFromCenter / 3) + _offset.Height);
                     offsetVector.X = -_offset.Width;
                     break;
-                case CameraView.Rear:
+                case CameraView.Back:
                     offsetVector.Z = -((scene1.DistanceFromCenter / 3) + _offset.Height);
                     offsetVector.X = _offset.Width;
                     break;

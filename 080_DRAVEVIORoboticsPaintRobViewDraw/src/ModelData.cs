@@ -3,7 +3,6 @@ using System.Linq;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Design;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents

@@ -14,7 +14,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents
     /// Loads and draw the robot model
     /// Visualizes the movements of the robot based on robot position
     /// </summary>
-    public class Robot : DrawableComponent
+    public class Robot : ModelComponent
     {
         #region Fields
 

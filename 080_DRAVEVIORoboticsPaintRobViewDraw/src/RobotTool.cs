@@ -9,7 +9,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents
     /// Draws the spray tool model at the program's current robot target, hiding the spray fan mesh
     /// while the brush is zero.
     /// </summary>
-    public class RobotTool : DrawableComponent
+    public class RobotTool : ModelComponent
     {
         #region Enums
 

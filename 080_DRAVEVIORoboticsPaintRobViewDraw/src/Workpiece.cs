@@ -12,7 +12,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents
     /// Draws the loaded workpiece with its mapping and tests whether a screen point hits its
     /// bounding sphere.
     /// </summary>
-    public class Workpiece : DrawableComponent
+    public class Workpiece : ModelComponent
     {
         #region Attributes
 

@@ -1,6 +1,6 @@
 namespace DRAVEVIO.Robotics.Paint.RobView.Scene
 {
-    using System.Drawing;
+    using Color = Microsoft.Xna.Framework.Color;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
 
