@@ -417,7 +417,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
         /// </summary>
         private void m_ana_OnSignalStateChanged(object sender, SignalChangedEventArgs e)
         {
-            if (e.SignalStatus == SignalStatus.ShowChange)
+            if (e.SignalStatus == SignalStatus.ShowChanged)
             {
                 IServerTagSignal ana = (e.Signal as IServerTagSignal);
                 if (ana != null)

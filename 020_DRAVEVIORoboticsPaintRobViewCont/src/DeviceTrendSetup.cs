@@ -106,7 +106,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
       }
     }
 
-    private static string GetSettingsPath(string pluginPath)
+    internal static string GetSettingsPath(string pluginPath)
     {
       // Example: plugin path "C:\P" and folder "Trend" give "C:\P\Trend"; a rooted folder path
       // replaces the plugin path.

@@ -8,16 +8,12 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
 using System.Resources;
-using DRAVEVIO.Robotics.Paint.Controls.Trend.DataAccess.DataProviders;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Designer;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
-using DRAVEVIO.Robotics.Paint.Controls.Trend.DataAccess;
 using DRAVEVIO.Robotics.Paint.Controls.Trend;
 using DRAVEVIO.Robotics.Paint.Controls.Trend.Controls;
-using DRAVEVIO.Robotics.Paint.Controls.Trend.Controls.Axis;
-using DRAVEVIO.Robotics.Paint.Controls.Trend.DataAccess.Configuration;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 using System.Xml.Serialization;
-using DRAVEVIO.Robotics.Paint.Controls.Trend.Controls.Signal;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.Properties;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using System.ComponentModel;
@@ -96,7 +92,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen
         private Thread m_thread;
         private bool m_threadRunning = true;
         private TrendSetupWraper wrapper = new TrendSetupWraper();
-        private DRAVEVIO.Robotics.Paint.RobView.Controls.TrendSetup m_trendSetup;
+        private DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen.TrendSetup m_trendSetup;
         private System.ComponentModel.IContainer components;
         private DRAVEVIO.Robotics.Paint.Controls.Trend.AnalogGraph analogGraph;
 
@@ -152,7 +148,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen
 
         AnalogAxis m_axis;
 
-        [Editor(typeof(DRAVEVIO.Robotics.Paint.RobView.Controls.TrendSetupEditor), typeof(System.Drawing.Design.UITypeEditor))]
+        [Editor(typeof(DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen.TrendSetupEditor), typeof(System.Drawing.Design.UITypeEditor))]
         [DesignerVisible(true)]
         [Category("DRAVEVIO")]
         public TrendSetupWraper Wrapper
@@ -169,7 +165,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen
         }
 
         [DesignerVisible(false)]
-        public DRAVEVIO.Robotics.Paint.RobView.Controls.TrendSetup TrendSetup
+        public DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen.TrendSetup TrendSetup
         {
             get
             {

@@ -9,8 +9,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.Controls.Trend;
-using DRAVEVIO.Robotics.Paint.Controls.Trend.Dialog;
-using DRAVEVIO.Robotics.Paint.RobView.Controls.TrendSetup;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen
 {

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using DRAVEVIO.Robotics.Paint.RobView.Settings.Trend;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen
