@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
     /// <summary>
     /// Control to be used for commands usually used during production
     /// </summary>
-    [ControlInfoAttribute("DRAVEVIO CommandPanel", "Controller Related", "DRAVEVIO AS, Robotics")]
+    [ControlInfo("DRAVEVIO CommandPanel", "Controller Related", "DRAVEVIO AS, Robotics")]
     [ToolboxBitmap(typeof(CommandPanelControl), "window_gear.ico")]
     public class CommandPanelControl : ControlBase, IMachineTypeConverterUser
     {
@@ -33,7 +33,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
         private bool m_sendingCommand = false;
 
         private IMachine m_machine = null;
-        private StartupMode m_startupMode = StartupMode.UnloadProgram;
+        private StartupMode m_startupMode = StartupMode.Cancel;
 
         /// <summary>
         /// The name of the controller to use in the machine selection feature, if not using the IO group
@@ -278,8 +278,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
         /// </summary>
         private void SetRadioButtons()
         {
-            chkUnloadJob.Tag = StartupMode.UnloadProgram;
-            chkMoveHome.Tag = StartupMode.MoveHome;
+            chkUnloadJob.Tag = StartupMode.Cancel;
+            chkMoveHome.Tag = StartupMode.CancelHome;
         }
 
         /// <summary>
@@ -524,7 +524,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
 
             // While the robot runs or homes, only Stop is offered. Start and its mode boxes stay
             // off until it halts.
-            if ((this.m_processStatus.RobotState == Status.Running) ||
+            if ((this.m_processStatus.RobotState == Status.ExecutingJob) ||
                 (this.m_processStatus.RobotState == Status.Homing))
             {
                 this.btnStart.Enabled = false;
@@ -533,7 +533,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
                 this.btnStop.Enabled = true;
             }
             else if ((this.m_processStatus.RobotState == Status.Resetting) ||
-                (this.m_processStatus.RobotState == Status.RobotIsNotConnected))
+                (this.m_processStatus.RobotState == Status.Unknown))
             {
                 // Resetting or not connected allows a start but not a stop.
                 this.btnStart.Enabled = true;
@@ -695,7 +695,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
                     }
                     else
                     {
-                        if (!paintProcess.PaintCommands.Start(StartupMode.StartProgram))
+                        if (!paintProcess.PaintCommands.Start(StartupMode.Continue))
                         {
                             this.SetStatus("CommandPanel.Message.StartWorkError");
                         }
@@ -769,7 +769,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
                 if (paintProcess != null)
                 {
                     // Cancel is sent as a start that unloads the program.
-                    if (!paintProcess.PaintCommands.Start(StartupMode.UnloadProgram))
+                    if (!paintProcess.PaintCommands.Start(StartupMode.Cancel))
                     {
                         this.SetStatus("CommandPanel.Message.CancelWorkError");
                     }
@@ -1057,7 +1057,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
             string tooltipTextForStartButton = Translation.GetString("Start production", "Start production");
             // The Tag set here is what DoStartWork reads on the pool thread, so it must always be
             // a StartupMode.
-            btnStart.Tag = StartupMode.StartProgram;
+            btnStart.Tag = StartupMode.Continue;
 
             if (chkUnloadJob.Checked == true)
             {
@@ -1066,7 +1066,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
             }
 
             // Move Home wins over Unload job for the start mode. With both ticked the tooltip
-            // reads "Move Home, Unload job, Start production" and Tag is StartupMode.MoveHome.
+            // reads "Move Home, Unload job, Start production" and Tag is StartupMode.CancelHome.
             if (chkMoveHome.Checked == true)
             {
                 // Move Home always implies Unload job. Setting Checked raises CheckedChanged

@@ -788,15 +788,23 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         Paused = 4,
         [Description("Execute"), StateAttribute(StateColor.Green)]
         Execute = 5,
+        [Description("Seal"), StateAttribute(StateColor.Green)]
+        Seal = 6,
+        [Description("Modified seal"), StateAttribute(StateColor.Green)]
+        ModifiedSeal = 7,
     }
     /// <summary>
-    /// Values are fixed explicitly, from Continue = 0 to CancelHome = 2.
+    /// Values are fixed explicitly, from Continue = 0 to StartBeforeAnalog = 5; the number is what
+    /// the recovery command sends to the controller.
     /// </summary>
     public enum StartupMode
     {
         Continue = 0,
         Cancel = 1,
-        CancelHome = 2
+        CancelHome = 2,
+        StartAfterAnalog = 3,
+        ContinueAfterAnalog = 4,
+        StartBeforeAnalog = 5
     }
     /// <summary>
     /// Unknown comes after Gray, so it takes the value 4.
@@ -833,6 +841,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         ExecutingIdle = 32,
         [Description("Executing Job"), StateAttribute(StateColor.Green)]
         ExecutingJob = 64,
+        [Description("Homing"), StateAttribute(StateColor.Green)]
+        Homing = 128,
+        [Description("Resetting"), StateAttribute(StateColor.Yellow)]
+        Resetting = 256,
     }
 }
 namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue
