@@ -445,7 +445,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl
         {
             try
             {
-                if (m_Paint.ProcessStatus.RobotState == Status.RunState || m_Paint.ProcessStatus.RobotState == Status.ReadyState)
+                if (m_Paint.ProcessStatus.RobotState == Status.ExecutingJob || m_Paint.ProcessStatus.RobotState == Status.ExecutingIdle)
                 {
                     this.BeginInvoke((MethodInvoker)delegate()
                     {
@@ -671,8 +671,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl
         {
             try
             {
-                // Production is restarted in the specified startup mode.
-                if (m_Paint.PaintCommands.Start(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.StartupMode.SpecifiedMode))
+                // Production is restarted with a plain start (Continue).
+                if (m_Paint.PaintCommands.Start(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.StartupMode.Continue))
                 {
                     SetStatusTextFromResources("Production.Start");
                 }
