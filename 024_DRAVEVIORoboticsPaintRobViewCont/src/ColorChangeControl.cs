@@ -319,9 +319,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
             {
                 this.btnResume.BeginInvoke(new MethodInvoker(() =>
                 {
-                    // Resume is allowed only while the material change state is UnSynced. With no
+                    // Resume is allowed only while the material change state is Suspended. With no
                     // paint process or no status it stays disabled.
-                    this.btnResume.Enabled = (this.m_paint != null && this.m_paint.ProcessStatus != null) ? this.m_paint.ProcessStatus.MaterialChangeState == MaterialChangeState.UnSynced : false;
+                    this.btnResume.Enabled = (this.m_paint != null && this.m_paint.ProcessStatus != null) ? this.m_paint.ProcessStatus.MaterialChangeState == MaterialChangeState.Suspended : false;
                 }));
             }
         }

@@ -70,7 +70,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
                     // When the cavity state is not Normal, that state name replaces the material.
                     // A supplied name is only used in the Normal state. A null or blank name falls
                     // back to the status material, or "N/A".
-                    if (m_processStatus.CavityState == CavityState.Normal)
+                    if (m_processStatus.CavityState == CavityState.READY)
                     {
                         if (!string.IsNullOrWhiteSpace(materialName))
                         {

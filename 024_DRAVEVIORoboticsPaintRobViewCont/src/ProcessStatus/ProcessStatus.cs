@@ -105,7 +105,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
 						catch (Exception e)
 						{ // exception
 							Logger.Internal.LogException(e);
-							return CavityState.COLOR_CHANGE_UNLOADED; //Default to unloaded.
+							return CavityState.CLEANED; //Default to unloaded.
 						} // exception
 					}
 					else
@@ -126,7 +126,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
 
 				// Reached for non-int values such as null, and for positive numbers while no
 				// materials are set.
-				return CavityState.COLOR_CHANGE_UNLOADED;
+				return CavityState.CLEANED;
 			} // try
 			catch (Exception e)
 			{ // GetFormattedValue

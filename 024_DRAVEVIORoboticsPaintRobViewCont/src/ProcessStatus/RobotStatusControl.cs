@@ -143,7 +143,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
                             break;
                         // Paused in a job is shown as the job mark plus the same motor-dependent
                         // stop mark as Stopped.
-                        case Status.InJogging:
+                        case Status.StoppedInJob:
                             toolTip.SetToolTip(this, Translation.GetString("Robot is paused in job"));
                             gr.DrawImageUnscaledAndClipped(
                                 Resources.OverlayJob48, ClientRectangle);
@@ -160,14 +160,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
                             break;
                         // Running shows the job mark with the play mark, while Ready shows the
                         // play mark alone.
-                        case Status.Executeing:
+                        case Status.ExecutingJob:
                             toolTip.SetToolTip(this, Translation.GetString("Robot is Executeing"));
                             gr.DrawImageUnscaledAndClipped(
                                 Resources.OverlayJob48, ClientRectangle);
                             gr.DrawImageUnscaledAndClipped(
                                 Resources.OverlayPlay48, ClientRectangle);
                             break;
-                        case Status.Ready:
+                        case Status.ExecutingIdle:
                             toolTip.SetToolTip(this, Translation.GetString("Robot is Ready"));
                             gr.DrawImageUnscaledAndClipped(
                                 Resources.OverlayPlay48, ClientRectangle);
