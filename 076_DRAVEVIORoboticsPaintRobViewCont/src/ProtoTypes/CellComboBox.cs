@@ -11,7 +11,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
 {
     [ControlInfo("Cell Argument ComboBox", "Cell controls", PluginAPI.Attributes.Vendors.None)]
-    [ToolboxBitmap(typeof(CellInputBox), "Resources.Bitmaps.arrayView.png")]
+    [ToolboxBitmap(typeof(CellComboBox), "Resources.Bitmaps.arrayView.png")]
     public class CellComboBox : ControlBase
     {
         private const char DELETE = '\b';

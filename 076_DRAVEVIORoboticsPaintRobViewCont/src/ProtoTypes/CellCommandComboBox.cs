@@ -21,7 +21,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
 {
     [ControlInfo("Cell Command ComboBox", "Cell controls")]
-    [ToolboxBitmap(typeof(Controls.ProtoTypes.CellInputBox), "Resources.Bitmaps.arrayView.png")]
+    [ToolboxBitmap(typeof(Controls.ProtoTypes.CellComboBox), "Resources.Bitmaps.arrayView.png")]
     
     public partial class CellCommandComboBox : ControlBase
     {

@@ -75,7 +75,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
         /// <summary>
         /// Gets or sets InternalValue.
         /// </summary>
-        public int InternalValue
+        public virtual int InternalValue
         {
             get
             {
@@ -103,7 +103,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
         /// Updates the private field and the base _value together so both readers see the same
         /// number.
         /// </summary>
-        internal void SetValue(int value)
+        internal virtual void SetValue(int value)
         {
             _internalValue = value;
             _value = value;

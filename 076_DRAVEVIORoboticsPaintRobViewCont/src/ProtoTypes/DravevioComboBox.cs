@@ -17,7 +17,7 @@ using LinqExpressions = System.Linq.Expressions;
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
 {
     [ControlInfo("Combo Box", "Controls", Attributes.Vendors.None)]
-    [System.Drawing.ToolboxBitmap(typeof(CellInputBox), "Resources.Bitmaps.drop_down_list.png")]
+    [System.Drawing.ToolboxBitmap(typeof(CellComboBox), "Resources.Bitmaps.drop_down_list.png")]
     public class DravevioComboBox : ControlBase
     {
         /// <summary>
