@@ -127,7 +127,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
                             _tags.Add(new CellTag(tag, machine, this));
                         else
                         {
-                            CellTag newTag = new CellTag(tag, this);
+                            CellTag newTag = tag.Equals("CommandNumber", StringComparison.OrdinalIgnoreCase) ? new CellCommandTag(tag, this) : new CellTag(tag, this);
                             if (tag.Equals("error", StringComparison.OrdinalIgnoreCase))
                                 _errorTag = newTag;
                             if (tag.Equals("errorcode", StringComparison.OrdinalIgnoreCase))
@@ -307,9 +307,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
             );
         }
 
-        internal CellTag GetCommandTag()
+        internal CellCommandTag GetCommandTag()
         {
-            return _tags.Where(x => x.Name.Equals("CommandNumber", StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+            return _tags.OfType<CellCommandTag>().FirstOrDefault();
         }
 
         /// <summary>
