@@ -363,7 +363,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
         private void SetupGlobalMachineSelector()
         {
-            _plantStructure.Selector.SelectorChangedEvent += new PlantStructureAccess.SelectorChangedDelegate(RobView_SelectorChangedEvent);
+            ((PlantStructureAccess.Selector)_plantStructure.Selector).SelectorChangedEvent += new PlantStructureAccess.SelectorChangedDelegate(RobView_SelectorChangedEvent);
             _globalMachineSelector = _plantStructure.Selector.GetMachineSelector();
             // Without a machine selector, machine change events are never hooked, and
             // SelectedMachine stays null.

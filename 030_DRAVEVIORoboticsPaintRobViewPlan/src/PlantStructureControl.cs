@@ -73,14 +73,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructure.GUI
             get { return _tree.SelectedNode != null ? _tree.SelectedNode.Tag as Machine : null; }
         }
 
-        public void Init(PlantStructureAccess.PlantStructure plantStructure)
+        public void Init(IPlantStructure plantStructure)
         {
             if (_plantStructure != null)
             {
                 _plantStructure.ElementCreated -= PlantStructure_ElementChanged;
                 _plantStructure.ElementRemoved -= PlantStructure_ElementChanged;
             }
-            _plantStructure = plantStructure;
+            _plantStructure = plantStructure as PlantStructureAccess.PlantStructure;
             if (_plantStructure != null)
             {
                 _plantStructure.ElementCreated += PlantStructure_ElementChanged;

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon.Columns;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
 {

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using DRAVEVIO.Robotics.Paint.Logging;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon.Columns;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
 {
