@@ -2,7 +2,6 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.RobView.Controls;
 using DRAVEVIO.Robotics.Paint.Controls.Trend;
-using DRAVEVIO.Robotics.Paint.RobView.Controls.IpsControls;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsMonitor
 {
