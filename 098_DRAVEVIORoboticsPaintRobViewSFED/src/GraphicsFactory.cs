@@ -1,4 +1,5 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
+using LabelInfo = DRAVEVIO.Robotics.Paint.RobView.DrawableComponents.LabelInfo;
 using DRAVEVIO.Robotics.Paint.RobView.SFE_Scene;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

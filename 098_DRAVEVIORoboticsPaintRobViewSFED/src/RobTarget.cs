@@ -7,6 +7,7 @@ using DRAVEVIO.Robotics.Paint.RobView.SFE_Scene;
 using Microsoft.Xna.Framework;
 using System.Linq;
 using Color = Microsoft.Xna.Framework.Color;
+using Matrix = Microsoft.Xna.Framework.Matrix;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
 {

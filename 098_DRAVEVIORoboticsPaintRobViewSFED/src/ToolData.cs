@@ -1,7 +1,6 @@
 using System;
 using DRAVEVIO.Robotics.Paint.Rapid;
 using System.Globalization;
-using Dravevio.Robotics.RobotStudio;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using Microsoft.Xna.Framework;

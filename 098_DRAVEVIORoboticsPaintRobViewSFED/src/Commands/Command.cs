@@ -12,5 +12,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         internal abstract bool Execute(DrawableController drawableController);
 
         internal abstract bool Undo(DrawableController drawableController);
+
+        /// <summary>
+        /// Runs the command again after an undo; by default the same as Execute.
+        /// </summary>
+        internal virtual bool Redo(DrawableController drawableController)
+        {
+            return Execute(drawableController);
+        }
+
+        /// <summary>
+        /// The program the command edits; null for commands that edit no single program.
+        /// </summary>
+        internal virtual RapidProgram RapidProgram
+        {
+            get { return null; }
+        }
     }
 }

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using SFE_Scene;
 using DRAVEVIO.Robotics.Paint.Rapid;
 using Microsoft.Xna.Framework;
-using Dravevio.Robotics.Parsers.Rapid.AST;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands

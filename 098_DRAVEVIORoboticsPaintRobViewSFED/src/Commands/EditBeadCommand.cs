@@ -1,5 +1,4 @@
 using DRAVEVIO.Robotics.Paint.Rapid;
-using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Controller;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
 {

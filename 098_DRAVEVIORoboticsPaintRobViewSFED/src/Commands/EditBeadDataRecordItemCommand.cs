@@ -1,8 +1,6 @@
 using System;
-using SFE_Scene;
 using Microsoft.Xna.Framework;
 using DRAVEVIO.Robotics.Paint.Rapid;
-using Dravevio.Robotics.Parsers.Rapid.AST;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
 {

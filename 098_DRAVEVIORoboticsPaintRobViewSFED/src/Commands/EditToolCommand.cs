@@ -1,5 +1,4 @@
 using System;
-using SFE_Scene;
 using DRAVEVIO.Robotics.Paint.Rapid;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands

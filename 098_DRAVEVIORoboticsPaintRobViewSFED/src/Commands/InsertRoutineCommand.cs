@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DRAVEVIO.Robotics.Paint.Rapid;
-using SFE_Scene;
 using Dravevio.Robotics.Parsers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 

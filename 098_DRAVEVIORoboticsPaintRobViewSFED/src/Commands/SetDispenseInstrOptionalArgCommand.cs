@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SFE_Scene;
 using DRAVEVIO.Robotics.Paint.Rapid;
 using Dravevio.Robotics.Parsers.Rapid;
 using Dravevio.Robotics.Parsers.Rapid.Table;
