@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Paint.RobView.Controls;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
+using Moq;
+using Xunit;
+
+namespace Controls.Tests
+{
+    /// <summary>The IPS monitor's device pages and the conveyor prototype's object list.</summary>
+    public class IpsMonitorAndConveyorTests
+    {
+        static Mock<IDataServerTag> Tag(string name, object value, string unit)
+        {
+            var tag = new Mock<IDataServerTag>();
+            tag.SetupGet(t => t.Name).Returns(name);
+            tag.SetupProperty(t => t.Value, value);
+            tag.SetupGet(t => t.Unit).Returns(unit);
+            tag.Setup(t => t.ValueToString()).Returns(() => System.Convert.ToString(tag.Object.Value, System.Globalization.CultureInfo.CurrentCulture));
+            return tag;
+        }
+
+        [Fact]
+        public void DevicePageListsTheGroupsTagsAndWritesAnEditedValue()
+        {
+            var server = new Mock<IDataServer>();
+            server.SetupGet(s => s.DataProgId).Returns("DRAVEVIO.IPS.OPC.Server");
+            var flow = Tag("Ips.Device.A1Fluid.Param.Flow", 120.0, "ccm");
+            var group = new Mock<IDataServerGroup>();
+            group.SetupGet(g => g.TagList).Returns(new[] { flow.Object, Tag("Ips.Device.A1Fluid.Signal.Actual", 3.5, "bar").Object });
+
+            using (var page = new DeviceParam())
+            {
+                page.Databind(group.Object, server.Object, "A1Fluid");
+                var grid = page.Controls.OfType<DataGridView>().Single();
+
+                // Names are the device and the last part of the tag; values and units as the tags give them.
+                Assert.Equal(new[] { "A1Fluid.Flow", "A1Fluid.Actual" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
+                Assert.Equal("ccm", grid.Rows[0].Cells[2].Value);
+
+                grid.Rows[0].Cells[1].Value = (150.5).ToString(System.Globalization.CultureInfo.CurrentCulture);
+                typeof(DataGridView).GetMethod("OnCellEndEdit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(grid, new object[] { new DataGridViewCellEventArgs(1, 0) });
+                Assert.Equal(150.5, flow.Object.Value);
+
+                // Unbinding empties the page.
+                page.Databind(null, null, null);
+                Assert.Equal(0, grid.Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void ConveyorObjectsAreEditedAsCopiesAndStoredAsScreenText()
+        {
+            var item = new ConveyorObjectData { Header = "Car", PositionSignal = "Pos", Signal1 = "Color", SignalHeader1 = "Colour", Width = 80, Background = Color.Red, Style = ConveyorObjectStyle.ImageBelowText };
+            using (var editor = new ConveyorObjectEditorForm())
+            {
+                editor.Databind(new List<ConveyorObjectData> { item.Copy() }, null);
+                editor.AddItem();
+                editor.MoveSelected(-1);
+                List<ConveyorObjectData> edited = editor.GetItems();
+                Assert.Equal(new[] { "Empty", "Car" }, edited.Select(o => o.ToString()));
+                editor.RemoveSelected();
+                Assert.Equal("Car", editor.GetItems().Single().Header);
+            }
+
+            var converter = new ConveyorObjectDataConverter();
+            string text = (string)converter.ConvertTo(null, null, new List<ConveyorObjectData> { item }, typeof(string));
+            var back = ((List<ConveyorObjectData>)converter.ConvertFrom(null, null, text)).Single();
+            Assert.Equal(new object[] { "Car", "Pos", "Color", "Colour", 80, Color.Red.ToArgb(), ConveyorObjectStyle.ImageBelowText },
+                         new object[] { back.Header, back.PositionSignal, back.Signal1, back.SignalHeader1, back.Width, back.Background.ToArgb(), back.Style });
+            // A record with fewer than the eight leading fields is refused.
+            Assert.Throws<System.IndexOutOfRangeException>(() => converter.ConvertFrom(null, null, "Car;Pos|"));
+        }
+    }
+}
