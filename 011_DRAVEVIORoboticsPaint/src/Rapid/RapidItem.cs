@@ -518,6 +518,11 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
         /// </summary>
 		public string Name { get { return m_InstructionStatement.Text; } }        
 
+        /// <summary>
+        /// Gets the instruction's name as it stands in the code, with its range.
+        /// </summary>
+        public RapidText Statement { get { return m_InstructionStatement; } }
+
 		private RapidText m_InstructionStatement;
 
 		#region Constructor
