@@ -110,14 +110,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
         }
 
         /// <summary>
-        /// Gets whether the file service of the replica is on-line
+        /// Gets whether the file service of the replica is off-line
         /// </summary>
         private bool IsOffline(RobViewTempStorageInfo info)
         {
             IReplica replica = this.GetReplica(info.MachineName, info.ReplicaId);
             if (replica != null)
             {
-                if (replica.GetFileServiceState() != FileServiceState.Online)
+                if (replica.GetFileServiceState() == FileServiceState.Online)
                 {
                     return false;
                 }

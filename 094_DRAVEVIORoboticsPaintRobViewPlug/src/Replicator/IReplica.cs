@@ -105,6 +105,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator
         bool VersionControlRepositoryExists { get; }
         string VersionControlRepositoryPath { get; }
         string VersionControlGetNewestVersion(string path);
+        IVersionControlFile VersionControlGetFileFromHistory(string path, string versionId);
         IVersionControlTransaction VersionControlCreateTransaction(params IReplica[] replicas);
         void VersionControlStageAndCommit(string relativeFilePath, string comment, string author);
         void VersionControlGetHistory(string path, bool IsDirectory);

@@ -11,6 +11,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator.VersionControl
         string Comment { get; }
         string FilePath { get; }
         string VersionId { get; }
+        string Content { get; }
         DateTimeOffset LastModified { get; }
     }
 
