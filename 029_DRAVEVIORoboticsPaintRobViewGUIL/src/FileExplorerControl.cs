@@ -170,6 +170,22 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         public void SetSelectedNode(IFile undoFile)
         { }
 
+        /// <summary>
+        /// True for a folder node of a replica.
+        /// </summary>
+        public static bool IsFolderNode(TreeNode node)
+        {
+            return node != null && node.Tag is NodeTagInfo info && info.FileServiceInfo.IsDirectory;
+        }
+
+        /// <summary>
+        /// True for a top node, which stands for a replica (controller, IPS or file server) of the machine.
+        /// </summary>
+        public static bool IsMachineNode(TreeNode node)
+        {
+            return node != null && node.Tag is IReplica;
+        }
+
         #region Fields
         /// <summary>
         /// When a file event occurs in a machine element, this will refresh the Tree.  Probably some serious

@@ -22,6 +22,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
+using MessageBox = System.Windows.Forms.MessageBox;
+using Severity = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Severity;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
 {
@@ -421,7 +423,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                 }
                 // The token ties this tree load to this selection, so the next machine change can
                 // cancel it.
-                fileExplorerControl.SetMachine(m_ActiveMachine, _cancellationTokenSource.Token);
+                fileExplorerControl.SetMachine(m_ActiveMachine);
 
             });
                       
@@ -477,7 +479,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                 // machine, that copy is removed so the user is not offered it again.
                 if (_temporaryStorageFile != null)
                 {
-                    fileExplorerControl.GetSelectedReplica().TempStorage.DeleteFile(_temporaryStorageFile);
+                    fileExplorerControl.GetSelectedReplica().TempStorage.DeleteFile(_temporaryStorageFile.Path);
                     Logger.Internal.LogMessage(Severity.Info, m_ActiveMachine.Name, "File named: {0} has been saved to the machine and deleted from temporary storage", _temporaryStorageFile.Name);
                     _temporaryStorageFile = null;
                 }
@@ -526,7 +528,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
             var directory = fileExplorerControl.GetSelectedDirectoryPath();
             var replica = fileExplorerControl.GetSelectedReplica();
             var saveAsDialog = new SaveAsDialog(directory);
-            Translation.TranslateGUI(GetType().Assembly, saveAsDialog);
+            Translation.TranslateGUI(GetType().Assembly, saveAsDialog, null);
             // Save As to robot needs a machine and a selected directory. Otherwise the user gets a
             // message instead.
             if (m_ActiveMachine != null && fileExplorerControl.GetSelectedDirectoryPath() != null)
@@ -662,7 +664,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                             // Built from the replica and folder that were selected when the
                             // command started.
                             var dialog = new NewFolderForm(fileExplorerControl.GetSelectedReplica(), folder);
-                            Translation.TranslateGUI(this.GetType().Assembly, dialog);
+                            Translation.TranslateGUI(this.GetType().Assembly, dialog, null);
                             result = dialog.ShowDialog(this);
                             fullPath = dialog.GetFullPath();
                         });
@@ -784,7 +786,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
             var directory = fileExplorerControl.GetSelectedDirectoryPath();
             var replica = fileExplorerControl.GetSelectedReplica();
             var dialog = new RenameDialog(replica, directory, filename);
-            Translation.TranslateGUI(GetType().Assembly, dialog);
+            Translation.TranslateGUI(GetType().Assembly, dialog, null);
 
             if (dialog.ShowDialog(this) == DialogResult.OK)
             {
@@ -823,7 +825,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                         {
                             if (m_fileCopy == null)
                                 EnablePaste(false);
-                            fileExplorerControl.SetSelectedFile(m_currentFile);
+                            fileExplorerControl.SetSelectedNode(m_currentFile);
                             fileExplorerControl.ReloadSelected();
                             EnableAllRobotButtons(false);
                             SetBusyCursor(false); 
@@ -886,7 +888,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                     }
                 }
                 else
-                    fileExplorerControl.SetSelectedFile(CurrentFile);
+                    fileExplorerControl.SetSelectedNode(CurrentFile);
             }
         }
 
@@ -1359,6 +1361,25 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
             _fileLoadedState = FileLoadedState.LocalFile;
             EnableTextEditorSaveAndReload(false);
             SetBusyCursor(false); 
+        }
+
+        /// <summary>
+        /// Opens the local file in an editor window of its own beside the plug-in; closing it asks
+        /// about unsaved changes as the plug-in does (FormClosing).
+        /// </summary>
+        void OpenInNewWindow(string filePath)
+        {
+            var window = new MainForm { Plugin = Plugin, Text = Path.GetFileName(filePath) };
+            window.Show();
+            window.OpenLocal(filePath);
+        }
+
+        /// <summary>
+        /// Where a dialog of the editor opens: a quarter in from the top left of the plug-in.
+        /// </summary>
+        System.Drawing.Point DialogLocation()
+        {
+            return PointToScreen(new System.Drawing.Point(Width / 4, Height / 4));
         }
 
         private void tsbTextEditorOpenFileLocalNewWindow_Click(object sender, EventArgs e)
