@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 {
@@ -105,6 +106,31 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
             }
 
             return filter;
+        }
+
+        /// <summary>
+        /// Removes the applied filter, or applies the ticked one when none is applied (Ctrl+U).
+        /// </summary>
+        internal void ToggleFilter()
+        {
+            if (_currentExcludeList.Count > 0)
+                removeButton_Click(this, null);
+            else
+                applyButton_Click(this, null);
+        }
+
+        /// <summary>
+        /// Translates the button captions; from another thread the work is queued on the box's own.
+        /// </summary>
+        internal void Translate()
+        {
+            if (!mainGrid.Dispatcher.CheckAccess())
+            {
+                mainGrid.Dispatcher.BeginInvoke(new InvokeMethodDelegate(Translate));
+                return;
+            }
+            applyButton.Content = Translation.GetString("Apply", "Apply");
+            removeButton.Content = Translation.GetString("Remove", "Remove");
         }
 
         private void applyButton_Click(object sender, RoutedEventArgs e)

@@ -10,9 +10,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 
-using IpsToDot;
-
-using DRAVEVIO.Robotics.Paint.RobView.Controls.IpsControls;
 
 
 
@@ -95,7 +92,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer {
         private System.ComponentModel.IContainer components = null;
         private IMachine m_Machine = null;
         private IMachineSelector m_MachineSelector = null;
-        private DRAVEVIO.Robotics.Paint.RobView.Controls.IpsControls.IpsExplorerControl m_IpsExplorerControl1;
+        private IpsExplorerControlDot m_IpsExplorerControl1;
 
         /// <summary>
         /// Required method for Designer support - do not modify
@@ -103,7 +100,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer {
         /// </summary>
         private void InitializeComponent() {
             
-            this.m_IpsExplorerControl1 = new DRAVEVIO.Robotics.Paint.RobView.Controls.IpsControls.IpsExplorerControl();
+            this.m_IpsExplorerControl1 = new IpsExplorerControlDot();
             this.SuspendLayout();
             // 
             // m_IpsExplorerControl1

@@ -12,11 +12,11 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
-using Microsoft.Msagl.GraphViewerGdi;
 using System.Drawing;
 using Microsoft.Win32;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer.Properties;
 using System.ComponentModel;
+using Localization = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 {
@@ -218,8 +218,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
             SetBusyUpdating(false);
         }
 
-        private void _ipsToDot_OnNewImage(Stream image)
+        private void _ipsToDot_OnNewImage(System.Drawing.Image treeImage)
         {
+            // The picture control reads a stream; the generator disposes its image on the next run.
+            var image = new MemoryStream();
+            treeImage.Save(image, System.Drawing.Imaging.ImageFormat.Png);
+            image.Position = 0;
             // A new image is dropped, not queued, while no machine is selected, the image control
             // is busy, a zoom button is held or the context menu or signals window is open. The
             // next image from _ipsToDot is the only way the view catches up, so a dropped image

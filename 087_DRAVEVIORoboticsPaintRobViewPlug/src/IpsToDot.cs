@@ -75,6 +75,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 		private Thread _updateThread;
 		private System.Timers.Timer _updateTimer;
 		private Hashtable _mappings = new Hashtable();
+		private int _findNext;
 		private ThreadStart _threadStart;
 		private Process _dotProcess;
 
@@ -492,6 +493,44 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 			catch (Exception ex)
 			{
 				Logger.Internal.LogException(ex);
+			}
+		}
+
+		/// <summary>
+		/// The next search starts again at the first matching device.
+		/// </summary>
+		internal void ClearFindNext()
+		{
+			_findNext = 0;
+		}
+
+		/// <summary>
+		/// The middle, in picture pixels, of the next device (by name) whose name contains the text;
+		/// each call moves on to the following match, after the last back to the first. Point.Empty
+		/// when no device matches.
+		/// </summary>
+		internal Point GetCoordinate(string searchString)
+		{
+			if (string.IsNullOrEmpty(searchString))
+			{
+				return Point.Empty;
+			}
+			lock (_mappings)
+			{
+				List<Mapping> found = new List<Mapping>();
+				foreach (Mapping mapping in _mappings.Values)
+				{
+					if (mapping.Name != null && mapping.Name.IndexOf(searchString, StringComparison.OrdinalIgnoreCase) >= 0)
+					{
+						found.Add(mapping);
+					}
+				}
+				if (found.Count == 0)
+				{
+					return Point.Empty;
+				}
+				found.Sort((a, b) => string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
+				return found[_findNext++ % found.Count].Center;
 			}
 		}
 

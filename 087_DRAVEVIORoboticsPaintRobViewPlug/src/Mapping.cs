@@ -11,6 +11,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 	{
 		private string m_Name;
 		private Region m_region;
+		private Rectangle m_bounds;
 
 		internal string Name
 		{
@@ -35,6 +36,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 				{
 					path.AddEllipse(center.X - r, center.Y - r, r * 2, r * 2);
 					m_region = new Region(path);
+					m_bounds = Rectangle.Round(path.GetBounds());
 				}
 			}
 			else if (shape == "rect")
@@ -46,6 +48,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 					int.Parse(values[2]),
 					int.Parse(values[3]));
 				m_region = new Region(rect);
+				m_bounds = rect;
 			}
 			else if (shape == "poly")
 			{
@@ -61,8 +64,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 				{
 					path.AddPolygon(points);
 					m_region = new Region(path);
+					m_bounds = Rectangle.Round(path.GetBounds());
 				}
 			}
+		}
+
+		/// <summary>
+		/// The middle of the area, in picture pixels.
+		/// </summary>
+		internal Point Center
+		{
+			get { return new Point(m_bounds.X + m_bounds.Width / 2, m_bounds.Y + m_bounds.Height / 2); }
 		}
 
 		internal bool IsPointInRegion(Point point)
