@@ -100,11 +100,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 		private Dictionary<StateColor, BitmapSource> _subStateIndicatorImages = new Dictionary<StateColor, BitmapSource>();
 		private Dictionary<StateColor, LinearGradientBrush> _stateIndicatorBrushes = new Dictionary<StateColor, LinearGradientBrush>();
 		private Dictionary<StateColor, int> _robotSubstates = new Dictionary<StateColor, int>();
-		private StateColor _robotState = StateColor.None;
+		private StateColor _robotState = StateColor.Unknown;
 		private Dictionary<StateColor, int> _ipsSubstates = new Dictionary<StateColor, int>();
-		private StateColor _ipsState = StateColor.None;
+		private StateColor _ipsState = StateColor.Unknown;
 		private Dictionary<StateColor, int> _materialSubstates = new Dictionary<StateColor, int>();
-		private StateColor _materialState = StateColor.None;
+		private StateColor _materialState = StateColor.Unknown;
 
 		private Visibility _robotDisconnected = Visibility.Hidden;
 		private Visibility _ipsDisconnected = Visibility.Hidden;
@@ -466,25 +466,25 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 			_stateIndicatorBrushes.Add(StateColor.Green, (LinearGradientBrush)FindResource("LinearGreenBrush"));
 			_stateIndicatorBrushes.Add(StateColor.Yellow, (LinearGradientBrush)FindResource("LinearYellowBrush"));
 			_stateIndicatorBrushes.Add(StateColor.Red, (LinearGradientBrush)FindResource("LinearRedBrush"));
-			_stateIndicatorBrushes.Add(StateColor.None, (LinearGradientBrush)FindResource("LinearDefaultBrush"));
+			_stateIndicatorBrushes.Add(StateColor.Unknown, (LinearGradientBrush)FindResource("LinearDefaultBrush"));
 			_stateIndicatorBrushes.Add(StateColor.Gray, (LinearGradientBrush)FindResource("LinearGrayBrush"));
 		}
 
 		private void CreateStateImages()
 		{
-			// None and Gray share one image. The None key is still needed, because
-			// GetEnumStateColor returns None for unattributed values.
+			// Unknown and Gray share one image. The Unknown key is still needed, because
+			// GetEnumStateColor returns Unknown for unattributed values.
 			_mainStateIndicatorImages.Add(StateColor.Green, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_green64.png", UriKind.Absolute)));
 			_mainStateIndicatorImages.Add(StateColor.Yellow, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_yellow64.png", UriKind.Absolute)));
 			_mainStateIndicatorImages.Add(StateColor.Red, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_red64.png", UriKind.Absolute)));
 			_mainStateIndicatorImages.Add(StateColor.Gray, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_grayLight64.png", UriKind.Absolute)));
-			_mainStateIndicatorImages.Add(StateColor.None, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_grayLight64.png", UriKind.Absolute)));
+			_mainStateIndicatorImages.Add(StateColor.Unknown, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_grayLight64.png", UriKind.Absolute)));
 
 			_subStateIndicatorImages.Add(StateColor.Green, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_green32.png", UriKind.Absolute)));
 			_subStateIndicatorImages.Add(StateColor.Yellow, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_yellow32.png", UriKind.Absolute)));
 			_subStateIndicatorImages.Add(StateColor.Red, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_red32.png", UriKind.Absolute)));
 			_subStateIndicatorImages.Add(StateColor.Gray, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_grayLight32.png", UriKind.Absolute)));
-			_subStateIndicatorImages.Add(StateColor.None, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_grayLight32.png", UriKind.Absolute)));
+			_subStateIndicatorImages.Add(StateColor.Unknown, new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/nav_plain_grayLight32.png", UriKind.Absolute)));
 
 			_errorIndicator = new BitmapImage(new Uri("pack://application:,,,/DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl;component/Resources/error32.png", UriKind.Absolute));
 
@@ -508,19 +508,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 			_robotSubstates.Add(StateColor.Yellow, 0);
 			_robotSubstates.Add(StateColor.Red, 0);
 			_robotSubstates.Add(StateColor.Gray, 0);
-			_robotSubstates.Add(StateColor.None, 0);
+			_robotSubstates.Add(StateColor.Unknown, 0);
 
 			_ipsSubstates.Add(StateColor.Green, 0);
 			_ipsSubstates.Add(StateColor.Yellow, 0);
 			_ipsSubstates.Add(StateColor.Red, 0);
 			_ipsSubstates.Add(StateColor.Gray, 0);
-			_ipsSubstates.Add(StateColor.None, 0);
+			_ipsSubstates.Add(StateColor.Unknown, 0);
 
 			_materialSubstates.Add(StateColor.Green, 0);
 			_materialSubstates.Add(StateColor.Yellow, 0);
 			_materialSubstates.Add(StateColor.Red, 0);
 			_materialSubstates.Add(StateColor.Gray, 0);
-			_materialSubstates.Add(StateColor.None, 0);
+			_materialSubstates.Add(StateColor.Unknown, 0);
 		}
 
 		/// <summary>
@@ -561,14 +561,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 		}
 
 		/// <summary>
-		/// Any state other than Moving pauses the timer without resetting it, so time keeps adding
+		/// Any state other than ExecutingJob pauses the timer without resetting it, so time keeps adding
 		/// up across pauses within one job.
 		/// </summary>
 		private void SetExecutionTimerState(Status robotState)
 		{
 			switch (robotState)
 			{
-				case Status.Moving:
+				case Status.ExecutingJob:
 					CheckToStartExecutionTimer();
 					break;
 				default:
@@ -600,14 +600,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 		{
 			if (motorsOn)
 			{
-				MotorStateImage = _subStateIndicatorImages[GetEnumStateColor(ControllerState.On)];
-				MotorStateText = GetEnumDescription(ControllerState.On);
+				MotorStateImage = _subStateIndicatorImages[GetEnumStateColor(ControllerState.MotorsOn)];
+				MotorStateText = GetEnumDescription(ControllerState.MotorsOn);
 				_robotSubstates[StateColor.Green] = _robotSubstates[StateColor.Green] + 1;
 			}
 			else
 			{
-				MotorStateImage = _subStateIndicatorImages[GetEnumStateColor(ControllerState.Idle)];
-				MotorStateText = GetEnumDescription(ControllerState.Idle);
+				MotorStateImage = _subStateIndicatorImages[GetEnumStateColor(ControllerState.MotorsOff)];
+				MotorStateText = GetEnumDescription(ControllerState.MotorsOff);
 				_robotSubstates[StateColor.Red] = _robotSubstates[StateColor.Red] + 1;
 			}
 		}
@@ -890,15 +890,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 		{
 			if (_robotSubstates.All(x => x.Value == 0))
 			{
-				RobotStateImage = _mainStateIndicatorImages[StateColor.None];
-				_robotState = StateColor.None;
+				RobotStateImage = _mainStateIndicatorImages[StateColor.Unknown];
+				_robotState = StateColor.Unknown;
 			}
 			else if (_robotSubstates[StateColor.Red] > 0)
 			{
 				RobotStateImage = _mainStateIndicatorImages[StateColor.Red];
 				_robotState = StateColor.Red;
 			}
-			else if (_robotSubstates[StateColor.Yellow] > 0 || _robotSubstates[StateColor.None] > 0)
+			else if (_robotSubstates[StateColor.Yellow] > 0 || _robotSubstates[StateColor.Unknown] > 0)
 			{
 				RobotStateImage = _mainStateIndicatorImages[StateColor.Yellow];
 				_robotState = StateColor.Yellow;
@@ -914,15 +914,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 		{
 			if (_ipsSubstates.All(x => x.Value == 0))
 			{
-				IpsStateImage = _mainStateIndicatorImages[StateColor.None];
-				_ipsState = StateColor.None;
+				IpsStateImage = _mainStateIndicatorImages[StateColor.Unknown];
+				_ipsState = StateColor.Unknown;
 			}
 			else if (_ipsSubstates[StateColor.Red] > 0)
 			{
 				IpsStateImage = _mainStateIndicatorImages[StateColor.Red];
 				_ipsState = StateColor.Red;
 			}
-			else if (_ipsSubstates[StateColor.Yellow] > 0 || _ipsSubstates[StateColor.None] > 0)
+			else if (_ipsSubstates[StateColor.Yellow] > 0 || _ipsSubstates[StateColor.Unknown] > 0)
 			{
 				IpsStateImage = _mainStateIndicatorImages[StateColor.Yellow];
 				_ipsState = StateColor.Yellow;
@@ -938,15 +938,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 		{
 			if (_materialSubstates.All(x => x.Value == 0))
 			{
-				MaterialStateImage = _mainStateIndicatorImages[StateColor.None];
-				_materialState = StateColor.None;
+				MaterialStateImage = _mainStateIndicatorImages[StateColor.Unknown];
+				_materialState = StateColor.Unknown;
 			}
 			else if (_materialSubstates[StateColor.Red] > 0)
 			{
 				MaterialStateImage = _mainStateIndicatorImages[StateColor.Red];
 				_materialState = StateColor.Red;
 			}
-			else if (_materialSubstates[StateColor.Yellow] > 0 || _materialSubstates[StateColor.None] > 0)
+			else if (_materialSubstates[StateColor.Yellow] > 0 || _materialSubstates[StateColor.Unknown] > 0)
 			{
 				MaterialStateImage = _mainStateIndicatorImages[StateColor.Yellow];
 				_materialState = StateColor.Yellow;
@@ -977,11 +977,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 			{
 				MachineBackground = _stateIndicatorBrushes[StateColor.Yellow];
 			}
-			else if (_robotState == StateColor.None ||
+			else if (_robotState == StateColor.Unknown ||
 				_robotState == StateColor.Gray ||
-				_ipsState == StateColor.None ||
+				_ipsState == StateColor.Unknown ||
 				_ipsState == StateColor.Gray ||
-				_materialState == StateColor.None ||
+				_materialState == StateColor.Unknown ||
 				_materialState == StateColor.Gray)
 			{
 				MachineBackground = _stateIndicatorBrushes[StateColor.Gray];
@@ -1063,7 +1063,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 			_executionTime = 0.0;
 			CurrentExecutionTime = String.Format("{0:0.00}", Math.Round(_executionTime, 2, MidpointRounding.AwayFromZero)) + " sec";
 
-			if (_robotExecutionState == Status.Moving)
+			if (_robotExecutionState == Status.ExecutingJob)
 			{
 				_executionTimer.Start();
 			}
@@ -1190,7 +1190,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 			IpsDisconnected = Visibility.Hidden;
 
 			MachineName = "No machine";
-			MachineBackground = _stateIndicatorBrushes[StateColor.None];
+			MachineBackground = _stateIndicatorBrushes[StateColor.Unknown];
 
 			_lastCurrentJobUpdate = DateTime.Now;
 
@@ -1216,37 +1216,37 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 			ConveyorSpeedLabel = "";
 			ConveyorSpeed = "";
 
-			RobotStateImage = _mainStateIndicatorImages[StateColor.None];
-			IpsStateImage = _mainStateIndicatorImages[StateColor.None];
-			MaterialStateImage = _mainStateIndicatorImages[StateColor.None];
+			RobotStateImage = _mainStateIndicatorImages[StateColor.Unknown];
+			IpsStateImage = _mainStateIndicatorImages[StateColor.Unknown];
+			MaterialStateImage = _mainStateIndicatorImages[StateColor.Unknown];
 
-			RobotExecutionStateImage = _subStateIndicatorImages[StateColor.None];
+			RobotExecutionStateImage = _subStateIndicatorImages[StateColor.Unknown];
 			RobotExecutionStateText = "";
-			ControllerModeImage = _subStateIndicatorImages[StateColor.None];
+			ControllerModeImage = _subStateIndicatorImages[StateColor.Unknown];
 			ControllerModeText = "";
-			MotorStateImage = _subStateIndicatorImages[StateColor.None];
+			MotorStateImage = _subStateIndicatorImages[StateColor.Unknown];
 			MotorStateText = "";
-			RunChainStateImage = _subStateIndicatorImages[StateColor.None];
+			RunChainStateImage = _subStateIndicatorImages[StateColor.Unknown];
 			RunChainStateText = "";
-			RobotErrorStateImage = _subStateIndicatorImages[StateColor.None];
+			RobotErrorStateImage = _subStateIndicatorImages[StateColor.Unknown];
 			RobotErrorStateText = "";
 
-			ApplicatorConnectedImage = _subStateIndicatorImages[StateColor.None];
+			ApplicatorConnectedImage = _subStateIndicatorImages[StateColor.Unknown];
 			ApplicatorConnectedText = "";
-			ApplicatorEnabledImage = _subStateIndicatorImages[StateColor.None];
+			ApplicatorEnabledImage = _subStateIndicatorImages[StateColor.Unknown];
 			ApplicatorEnabledText = "";
-			ApplicatorErrorImage = _subStateIndicatorImages[StateColor.None];
+			ApplicatorErrorImage = _subStateIndicatorImages[StateColor.Unknown];
 			ApplicatorErrorText = "";
 			BrushTable = "";
-			BrushTableImage = _subStateIndicatorImages[StateColor.None];
+			BrushTableImage = _subStateIndicatorImages[StateColor.Unknown];
 			BrushNumber = "";
-			BrushNumberImage = _subStateIndicatorImages[StateColor.None];
+			BrushNumberImage = _subStateIndicatorImages[StateColor.Unknown];
 
-			MaterialSupplyStateImage = _subStateIndicatorImages[StateColor.None];
+			MaterialSupplyStateImage = _subStateIndicatorImages[StateColor.Unknown];
 			MaterialSupplyStateText = "";
-			MaterialErrorImage = _subStateIndicatorImages[StateColor.None];
+			MaterialErrorImage = _subStateIndicatorImages[StateColor.Unknown];
 			MaterialErrorText = "";
-			MaterialChangeStateImage = _subStateIndicatorImages[StateColor.None];
+			MaterialChangeStateImage = _subStateIndicatorImages[StateColor.Unknown];
 			MaterialChangeStateText = "";
 		}
 
@@ -1406,7 +1406,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 		/// </summary>
 		private StateColor GetEnumStateColor(Enum value)
 		{
-			StateColor color = StateColor.None;
+			StateColor color = StateColor.Unknown;
 			FieldInfo fi = value.GetType().GetField(value.ToString());
 			if (fi != null)
 			{

@@ -424,7 +424,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
           }
           else
           {
-            if (!this._paintProcess.PaintCommands.Start(StartupMode.Normal))
+            if (!this._paintProcess.PaintCommands.Start(StartupMode.Continue))
             {
               Logger.Operator.LogWarningMessage("Production Control", "Failed to start robot");
             }
@@ -597,7 +597,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
       if (IsControllerConnected())
       {
         // Material Supply
-        if (this._paintProcessStatus.ProcessState == RapidState.On || 
+        if (this._paintProcessStatus.ProcessState == RapidState.Execute || 
           this._paintProcessStatus.ProcessState == RapidState.Starting)
         {
           this.btnMaterialSupply.Enabled = this.ProcessControlAccess();

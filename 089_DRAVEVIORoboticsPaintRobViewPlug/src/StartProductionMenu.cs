@@ -105,12 +105,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 
         private void unloadJobHomeProduction_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            FireOnButtonClicked(StartupMode.HomeUnloadJob);
+            FireOnButtonClicked(StartupMode.CancelHome);
         }
 
         private void unloadJobProduction_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            FireOnButtonClicked(StartupMode.UnloadJob);
+            FireOnButtonClicked(StartupMode.Cancel);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 
         private void homeStartProduction_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            FireOnButtonClicked(StartupMode.HomeUnloadJob);
+            FireOnButtonClicked(StartupMode.CancelHome);
         }
 
         #endregion

@@ -226,6 +226,24 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers
         [State(StateColor.Unknown)]
         [Description("Unknown State")]
         Unknown = 0x0000,
+        [State(StateColor.Red)]
+        [Description("Disabled")]
+        Disabled = 0x0007,
+        [State(StateColor.Green)]
+        [Description("Ready")]
+        Ready = 0x0008,
+        [State(StateColor.Green)]
+        [Description("Run Chain OK")]
+        RunChainOk = 0x0009,
+        [State(StateColor.Green)]
+        [Description("Program Running")]
+        ProgramRunning = 0x000A,
+        [State(StateColor.Yellow)]
+        [Description("Pause External")]
+        PauseExternal = 0x000B,
+        [State(StateColor.Green)]
+        [Description("Continue Running")]
+        ContinueRunning = 0x000C,
         [State(StateColor.Yellow)]
         [Description("Inititalizing")]
         Init = 0x0001,

@@ -776,6 +776,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
     /// </summary>
     public enum RapidState
     {
+        [Description("Starting"), StateAttribute(StateColor.Yellow)]
+        Starting = 8,
         [Description("Unknown"), StateAttribute(StateColor.Unknown)]
         Uninizialize = 0,
         [Description("Disabled"), StateAttribute(StateColor.Yellow)]
@@ -817,6 +819,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
     [Flags]
     public enum Status
     {
+        [Description("Stopping"), StateAttribute(StateColor.Yellow)]
+        Stopping = 512,
+        [Description("Started by soft PLC"), StateAttribute(StateColor.Yellow)]
+        StartedBySoftPLC = 1024,
+        [Description("Waiting for further startup action"), StateAttribute(StateColor.Yellow)]
+        WaitingForFurtherStartupAction = 2048,
         [Description("Unknown"), StateAttribute(StateColor.Unknown)]
         Unknown = 0,
         [Description("Initializing"), StateAttribute(StateColor.Yellow)]
@@ -833,6 +841,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint
         ExecutingIdle = 32,
         [Description("Executing Job"), StateAttribute(StateColor.Green)]
         ExecutingJob = 64,
+        [Description("Homing"), StateAttribute(StateColor.Green)]
+        Homing = 128,
+        [Description("Resetting"), StateAttribute(StateColor.Yellow)]
+        Resetting = 256,
     }
 }
 namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue
