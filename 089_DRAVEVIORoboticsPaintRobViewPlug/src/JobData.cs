@@ -61,7 +61,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
         /// One row per queued job as the job queue control lists it: job number from 1 in queue
         /// order, program and material by alias (else by name), option and quantity.
         /// </summary>
-        internal static List<JobData> FromQueue(IList<IJobData> queue)
+        public static List<JobData> FromQueue(IList<IJobData> queue)
         {
             var rows = new List<JobData>();
             if (queue == null)
@@ -85,7 +85,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
         /// Puts the job the editor returned into the queue: a new job is appended, an inserted one
         /// goes to its position, an edited one is changed in place. False when the queue refuses it.
         /// </summary>
-        internal static bool Save(IJobQueue queue, IJobData job, EditType editType)
+        public static bool Save(IJobQueue queue, IJobData job, EditType editType)
         {
             switch (editType)
             {
