@@ -273,6 +273,59 @@ namespace Plugins.Tests
             }
         }
 
+        [Fact]
+        public void SyncToolTreeMarksHeldFilesReadyOnlyWhileTheirReplicaIsOnline()
+        {
+            var machine = new Mock<IMachine>();
+            machine.Setup(m => m.Name).Returns("Machine2");
+            var plant = new Mock<IPlantStructure>();
+            plant.Setup(p => p.GetAllElements<IMachine>()).Returns(new List<IMachine>());
+            plant.Setup(p => p.GetElement<IMachine>("Machine2")).Returns(machine.Object);
+            Mock.Get(RobView.API).Setup(h => h.PlantStructure).Returns(plant.Object);
+            string remote = Path.Combine(Path.GetTempPath(), "synctree-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(remote);
+            string name = "rob@" + Guid.NewGuid().ToString("N");
+            IReplica replica = RobViewReplicaFactory.CreateReplica(new LocalFileService(remote), machine.Object, name,
+                ReplicatorElement.Controller, remote + "-root", new string[0]);
+            var controller = new Mock<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.IController>();
+            controller.Setup(c => c.Replica).Returns(replica);
+            machine.Setup(m => m.Controller).Returns(controller.Object);
+            machine.Setup(m => m.GetReplica(name)).Returns(replica);
+            try
+            {
+                replica.SetFileServiceState(FileServiceState.Offline);
+                replica.TempStorage.CreateFile("/Y.MOD").Write(new MemoryStream(Encoding.UTF8.GetBytes("Y")));
+                using (var tree = new PlantStructureTree())
+                {
+                    var handle = tree.Handle;
+                    // The file node's picture: the plain 16 px document, or the 24 px "ready to
+                    // publish" document.
+                    Func<int> fileImageWidth = () =>
+                    {
+                        tree.Refresh();
+                        // The old nodes go and the new come through the tree's message queue.
+                        Application.DoEvents();
+                        Pump(() => tree.Nodes.Count == 1 && tree.Nodes[0].Nodes.Count == 1 && tree.Nodes[0].Nodes[0].Nodes.Count == 1);
+                        return ((DRAVEVIO.Robotics.Paint.RobView.GUILibrary.TreeView.ImageTreeNode)tree.Nodes[0].Nodes[0].Nodes[0]).Image.Width;
+                    };
+                    Assert.Equal(16, fileImageWidth());
+
+                    using (var updated = new ManualResetEvent(false))
+                    {
+                        replica.CacheUpdateComplete += (s, e) => updated.Set();
+                        replica.SetFileServiceState(FileServiceState.Online);
+                        Assert.True(updated.WaitOne(30000));
+                    }
+                    Assert.Equal(24, fileImageWidth());
+                }
+            }
+            finally
+            {
+                RobViewReplicaFactory.DeleteReplica(replica);
+                Directory.Delete(remote, true);
+            }
+        }
+
         private static Mock<IDevice> Device(string name, ProblemCode problem, params IDeviceConnection[] children)
         {
             var device = new Mock<IDevice>();
