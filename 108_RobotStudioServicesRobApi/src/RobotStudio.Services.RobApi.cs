@@ -437,10 +437,10 @@ namespace RobotStudio.Services.RobApi
                 var mastershipCounterBackup = new Dictionary<RobMastershipResource, int>(this._mastershipCounter);
                 try
                 {
-                    // Operating mode is set to Auto at most once per call, and only when the
-                    // credentials are not marked Local (a null Credentials counts as not local),
-                    // before the first real request.
-                    var setAutoMode = _connection.Credentials?.Local != true;
+                    // Operating mode is set to Auto at most once per call, and only on a virtual
+                    // controller (the only one with a panel) when the credentials are not marked
+                    // Local (a null Credentials counts as not local), before the first real request.
+                    var setAutoMode = _connection.Credentials?.Local != true && _connection.ControllerInfo.Type == RobCtrlType.VC;
                     foreach (var res in resources)
                     {
                         // TryGetValue sets counter to 0 when the key is absent, so a new key and a

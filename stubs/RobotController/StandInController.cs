@@ -1,8 +1,11 @@
 // Stand-in for a robot controller (RobotWare 6, reached over RobApi1). A real controller is a
 // device that cannot be had here; this one lives in the process, answers the RobApi1 commands the
-// controller API sends (log on, state and mode, RAPID data, IO signals, event log, mastership),
-// delivers events to subscriptions and keeps its file system in a local folder. It is found by
-// netscan as one controller on 127.0.0.1 and opens no network port.
+// controller API sends (log on, state and mode, RAPID data, IO signals, event log, mastership,
+// configuration, motion system), delivers events to subscriptions and keeps its file system in a
+// local folder. Its users, configuration domains and event-log texts are plain files in that
+// folder (SYSTEM/users.txt, SYSTEM/<domain>.cfg, RELEASE/language/en/Controller/Elog/), written
+// with their defaults when missing. It is found by netscan as one controller on 127.0.0.1 and
+// opens no network port.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,6 +86,9 @@ namespace RobotController
             foreach (var dir in new[] { "HOME", "TEMP", "BACKUP", "INTERNAL", "SYSTEM", "RELEASE" })
                 Directory.CreateDirectory(Path.Combine(Folder, dir));
             WriteEventLogDomains();
+            WriteDefault(Path.Combine("SYSTEM", "users.txt"), "Default User;robotics\nAdmin;robotics\n");
+            WriteDefault(Path.Combine("SYSTEM", "EIO.cfg"), DefaultEio);
+            WriteDefault(Path.Combine("SYSTEM", "MOC.cfg"), DefaultMoc);
             _record = new RobNetscanController
             {
                 NetscanId = NetscanId,
@@ -107,9 +113,10 @@ namespace RobotController
         public string Folder { get; }
 
         /// <summary>
-        /// The event log's domains (RELEASE/language/en/Controller/Elog/elog_domains.xml) and a
-        /// text registry without message texts (INTERNAL/elogtext_registry.xml), as a controller
-        /// keeps them.
+        /// The event log's domains (RELEASE/language/en/Controller/Elog/elog_domains.xml), the
+        /// texts of the messages the controller writes in the Operational and IO domains
+        /// (elogtext_1.xml, elogtext_7.xml beside it) and the text registry that points at them
+        /// (INTERNAL/elogtext_registry.xml), as a controller keeps them.
         /// </summary>
         private void WriteEventLogDomains()
         {
@@ -118,8 +125,33 @@ namespace RobotController
             Directory.CreateDirectory(elogFolder);
             File.WriteAllText(Path.Combine(elogFolder, "elog_domains.xml"), "<elog_domains xmlns=\"urn:dravevio-robotics-elog-domains\">"
                 + string.Concat(names.Select((n, i) => n.Length == 0 ? "" : $"<domain id=\"{i}\">{n.Replace("&", "&amp;")}</domain>")) + "</elog_domains>");
-            File.WriteAllText(Path.Combine(Folder, "INTERNAL", "elogtext_registry.xml"), "<elogtext_registry xmlns=\"urn:dravevio-robotics-registry-elog-text\"/>");
+            File.WriteAllText(Path.Combine(elogFolder, "elogtext_1.xml"), ElogTexts(1,
+                "<Message number=\"15\"><Title>Program stopped in task <arg format=\"%s\" ordinal=\"1\"/></Title><Description>Task <arg format=\"%s\" ordinal=\"1\"/> stopped in module <arg format=\"%s\" ordinal=\"2\"/>.</Description><Actions>Start the program again.</Actions></Message>"));
+            File.WriteAllText(Path.Combine(elogFolder, "elogtext_7.xml"), ElogTexts(7,
+                "<Message number=\"1058\"><Title>Signal <arg format=\"%s\" ordinal=\"1\"/> not ready</Title><Description>The IO signal <arg format=\"%s\" ordinal=\"1\"/> did not become ready in time.</Description><Causes>The device that sets the signal is off.</Causes><Actions>Check the device.</Actions></Message>"));
+            string prepath = Path.Combine(Folder, "RELEASE", "language").Replace('\\', '/') + "/";
+            File.WriteAllText(Path.Combine(Folder, "INTERNAL", "elogtext_registry.xml"), "<elogtext_registry xmlns=\"urn:dravevio-robotics-registry-elog-text\">"
+                + string.Concat(new[] { 1, 7 }.Select(d => $"<entry domain_no=\"{d}\" min=\"0\" max=\"9999\" prepath=\"{prepath}\" postpath=\"/Controller/Elog/elogtext_{d}.xml\"/>"))
+                + "</elogtext_registry>");
         }
+
+        private static string ElogTexts(int domain, string messages) => $"<ElogTexts><Domain number=\"{domain}\">{messages}</Domain></ElogTexts>";
+
+        /// <summary>
+        /// Writes a file of the controller's own data below its folder unless it is there.
+        /// </summary>
+        private void WriteDefault(string relativePath, string text)
+        {
+            string path = Path.Combine(Folder, relativePath);
+            if (!File.Exists(path))
+                File.WriteAllText(path, text);
+        }
+
+        private const string DefaultEio = "EIO:CFG_1.0:6:1::\n#\nEIO_SIGNAL:\n\n      -Name \"doReady\" -SignalType \"DO\" -Device \"d652\" -DeviceMap \"0\"\n\n"
+            + "      -Name \"doHomePos\" -SignalType \"DO\" -Device \"d652\" -DeviceMap \"1\"\n";
+
+        private const string DefaultMoc = "MOC:CFG_1.0:6:0::\n#\nMECHANICAL_UNIT:\n\n      -name \"ROB_1\" -use_robot \"ROB_1\" -allow_move_of_user_frame\n"
+            + "#\nROBOT_SERIAL_NUMBER:\n\n      -name \"ROB_1\" -robot_serial_number_high_part \"5400\"\\\n      -robot_serial_number_low_part 12345\n";
 
         public string SystemId => _record.SystemId;
 
@@ -358,6 +390,19 @@ namespace RobotController
                         return ExecuteIO(get, set, url, prop, args);
                     case "EVENTLOGS":
                         return ExecuteEventLog(get, set, url, prop, args);
+                    case "CONFIG":
+                        if (get && prop == "Value")
+                            return ReadConfiguration(url);
+                        break;
+                    case "MOTIONSYSTEM":
+                        if (get && prop == "MechUnitsInfo")
+                        {
+                            var units = ReadConfigurationDomain("MOC", "MECHANICAL_UNIT");
+                            return Ok(units.Count + string.Concat(units.Select(u => "\tname " + Arg(u, "name") + " mode Activated dm 1")));
+                        }
+                        if (get && prop == "MechUnit")
+                            return Ok(ReadConfigurationDomain("MOC", "MECHANICAL_UNIT").Select(u => Arg(u, "name")).FirstOrDefault() ?? string.Empty);
+                        break;
                 }
             }
             return Error(E_ServiceNotSupported, cmd + " " + url + " " + prop);
@@ -369,6 +414,9 @@ namespace RobotController
             switch (prop)
             {
                 case "LogonUser" when set:
+                    string logonError = CheckUser(Arg(a, "name"), Arg(a, "pwd"));
+                    if (logonError != null)
+                        return Error(unchecked((int)(logonError == "name" ? RobHResult.SYS_CTRL_E_USER_NOT_EXIST : RobHResult.SYS_CTRL_E_WRONG_PASSW)), "-name " + Arg(a, "name"));
                     uint newUid = _nextUid++;
                     _users[newUid] = new User { Name = Arg(a, "name"), Application = Arg(a, "app"), Location = Arg(a, "loc"), Alias = Arg(a, "alias") };
                     return Ok("-Uid " + newUid);
@@ -416,6 +464,69 @@ namespace RobotController
                     return Ok($"-status HeldRemote -uid {master} -name \"{user.Name}\" -app \"{user.Application}\" -loc \"{user.Location}\" -alias \"{user.Alias}\"");
             }
             return Error(E_ServiceNotSupported, prop);
+        }
+
+        /// <summary>
+        /// Checks a log-on against the users in SYSTEM/users.txt ("name;password" lines); the
+        /// password comes encoded as "NN;" and NN characters shifted by 1, 2, 3, 1, ... followed by
+        /// the rest in clear. Null when the user may log on, else "name" or "pwd".
+        /// </summary>
+        private string CheckUser(string name, string encodedPassword)
+        {
+            int sep = encodedPassword.IndexOf(';');
+            if (sep < 0 || !int.TryParse(encodedPassword.Substring(0, sep), out int count))
+                return "pwd";
+            var password = new StringBuilder();
+            string rest = encodedPassword.Substring(sep + 1);
+            for (int i = 0; i < rest.Length; i++)
+                password.Append(i < count ? (char)(rest[i] - (i % 3 + 1)) : rest[i]);
+            var user = File.ReadAllLines(Path.Combine(Folder, "SYSTEM", "users.txt")).Select(l => l.Split(new[] { ';' }, 2))
+                .FirstOrDefault(u => u.Length == 2 && u[0] == name);
+            return user == null ? "name" : user[1] == password.ToString() ? null : "pwd";
+        }
+
+        /// <summary>
+        /// An attribute of a configuration instance, /CONFIG/domain/type/instance/attribute, from
+        /// SYSTEM/domain.cfg.
+        /// </summary>
+        private RobApiResult ReadConfiguration(string url)
+        {
+            var parts = url.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 5)
+                return Error(E_UnresolvedUrl, url);
+            var instance = ReadConfigurationDomain(parts[1], parts[2]).FirstOrDefault(i => string.Equals(Arg(i, "name"), parts[3], StringComparison.OrdinalIgnoreCase));
+            if (instance == null || !instance.TryGetValue(parts[4], out string value))
+                return Error(E_UnresolvedUrl, url);
+            return Ok(value);
+        }
+
+        /// <summary>
+        /// The instances of one type in a configuration file as the controller saves it: a header
+        /// line, then "TYPE:" lines each followed by instances of "-attribute value" pairs, one
+        /// instance a line ("\" continues a line), a flag attribute without value being TRUE.
+        /// </summary>
+        private List<Dictionary<string, string>> ReadConfigurationDomain(string domain, string type)
+        {
+            var result = new List<Dictionary<string, string>>();
+            string path = Path.Combine(Folder, "SYSTEM", domain + ".cfg");
+            if (!File.Exists(path))
+                return result;
+            string currentType = null;
+            foreach (string line in File.ReadAllText(path).Replace("\\\r\n", " ").Replace("\\\n", " ").Split('\n').Skip(1).Select(l => l.Trim()))
+            {
+                if (line.Length == 0 || line.StartsWith("#"))
+                    continue;
+                if (!line.StartsWith("-") && line.EndsWith(":"))
+                    currentType = line.TrimEnd(':');
+                else if (string.Equals(currentType, type, StringComparison.OrdinalIgnoreCase))
+                {
+                    var instance = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    foreach (Match m in Regex.Matches(line, "-(\\w+)(?:\\s+(?:\"([^\"]*)\"|(?!-[A-Za-z_])(\\S+)))?"))
+                        instance[m.Groups[1].Value] = m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Success ? m.Groups[3].Value : "TRUE";
+                    result.Add(instance);
+                }
+            }
+            return result;
         }
 
         /// <summary>
