@@ -114,6 +114,7 @@ namespace Obreria
 						}
 						while (num4 < num3);
 					}
+					_dataReceived = true;
 					// Raised once per record, so one buffer can fire the event several times.
 					OnStateChangedDelegate onStateChangedDelegate = this.m_onStateChanged;
 					if (onStateChangedDelegate != null)

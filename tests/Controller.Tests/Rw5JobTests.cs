@@ -162,8 +162,10 @@ namespace Controller.Tests
             _controller.EventLog.ElogMessage += handler;
             try
             {
-                _fixture.StandIn.WriteEventLog(7, 71058, "Warning", "doReady");
+                _fixture.StandIn.WriteEventLog(7, 1058, "Warning", "doReady");
                 Assert.True(messages.TryTake(out IElogMessage message, 10000));
+                Assert.Equal("71058", message.Number);
+                Assert.Equal("Signal doReady not ready", message.Title);
                 Assert.Equal(Severity.Warning, message.Severity);
                 Assert.Equal(Category.IOCommunication, message.Category);
                 Assert.Same(message, _controller.EventLog.LastElogMessage);

@@ -21,13 +21,15 @@ namespace RobApi.Tests
         }
 
         [Fact]
-        public async Task WrongPasswordIsRefused()
+        public async Task WrongPasswordIsRefusedAndTheRightOneTakenAfterwards()
         {
             var conn = await ConnectAsync();
             try
             {
                 var wrong = await Assert.ThrowsAsync<RobApiException>(() => conn.Login(new RobCredentials("Default User", "robotic")));
                 Assert.Equal(RobHResult.SYS_CTRL_E_WRONG_PASSW, wrong.RobHResult);
+                await conn.Login(RobCredentials.Default);
+                Assert.Equal("Default User", conn.LoggedInUser);
             }
             finally
             {

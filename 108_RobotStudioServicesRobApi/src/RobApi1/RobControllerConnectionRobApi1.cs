@@ -408,7 +408,16 @@ namespace RobotStudio.Services.RobApi.RobApi1
                 await Task.Run(() => ConfirmLocalLogin(localLoginProgress, localLoginCancellationToken)).ConfigureAwait(false);
             }
 
-            await _actionQueue.Run(() => LoginOnCurrentThread(creds)).ConfigureAwait(false);
+            try
+            {
+                await _actionQueue.Run(() => LoginOnCurrentThread(creds)).ConfigureAwait(false);
+            }
+            catch
+            {
+                // A refused log-on leaves nobody logged on, so the next Login has no user to log off.
+                Credentials = null;
+                throw;
+            }
             if (ControllerInfo.Type == RobCtrlType.VC)
                 await CreateVcPanel();
         }

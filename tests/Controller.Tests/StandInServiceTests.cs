@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Threading;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue;
+using Moq;
+using Obreria;
+using Rw5StandIn;
+using Xunit;
+
+namespace Controller.Tests
+{
+    /// <summary>
+    /// The RW5 controller plug-in's log-on, robot serial and paint commands against the stand-in
+    /// controller and the stand-in paint-command server on 127.0.0.1:8888.
+    /// </summary>
+    [Collection("StandIn")]
+    public class Rw5ServiceTests
+    {
+        private readonly Rw5Fixture _fixture;
+
+        public Rw5ServiceTests(Rw5Fixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        [Fact]
+        public void LogonWithAWrongPasswordIsRefused()
+        {
+            RobotControllerBase controller = Rw5Fixture.CreateController("IRC5", "127.0.0.1", _fixture.StandIn.SystemId);
+            try
+            {
+                controller.Login("Default User", "wrong");
+                controller.InitPlugin();
+                Assert.True(SpinWait.SpinUntil(() => (controller.ConnectionStatus ?? "").StartsWith("Failed to connect"), 30000), controller.ConnectionStatus);
+                Assert.False(controller.Connected);
+            }
+            finally
+            {
+                controller.Dispose();
+                // The refused log-on ended the log-on of the connection the fixture shares.
+                var scanner = new DRAVEVIO.Robotics.Controllers.Discovery.NetworkScanner();
+                scanner.Scan();
+                DRAVEVIO.Robotics.Controllers.Controller.Connect(scanner.Controllers[0], DRAVEVIO.Robotics.Controllers.ConnectionType.Standalone)
+                    .Logon(DRAVEVIO.Robotics.Controllers.UserInfo.DefaultUser);
+            }
+        }
+
+        [Fact]
+        public void ReportsTheRobotSerialNumber()
+        {
+            Assert.Equal("5400-12345", _fixture.Controller.GetProperty("RobotSerial"));
+        }
+
+        [Fact]
+        public void PaintCommandsAndJobQueueRunOnThePaintCommandServer()
+        {
+            foreach (var name in new[] { "qdata.nJobQueueSize", "global.nCurrProgIndex", "global.nCurrMtrlIndex", "mcglobal.nSelMtrlIndex", "global.nCurrJobOption" })
+                _fixture.StandIn.DeclareRapidData("pnttask", name.Split('.')[0], name.Split('.')[1], "0");
+            _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "JobQueue", "[]", "jobdata");
+            _fixture.StandIn.DeclareRapidData("pnttask", "global", "stCurrModule", "\"\"");
+            // The host the plug-in logs its commands to.
+            var host = new Mock<IRobView>();
+            host.Setup(h => h.Plugins).Returns(new Mock<IPlugins>().Object);
+            if (RobView.API == null)
+                typeof(RobView).GetProperty("API").SetValue(null, host.Object);
+            var machine = new Mock<IMachine>();
+            var paint = new Mock<IPaint>();
+            machine.Setup(m => m.Controller).Returns(_fixture.Controller);
+            IPaintCommands commands = _fixture.Controller.GetService<IPaintCommands>(machine.Object, paint.Object);
+            paint.Setup(p => p.PaintCommands).Returns(commands);
+            using (var server = new PaintCommandServer())
+            {
+                server.Start();
+                Assert.Equal(PaintCommandResult.Success, commands.ExecutePCPCommand(PaintCommandIds.MaterialLoad, 5).Result);
+                Assert.Equal(5, server.Material);
+                Assert.Equal(PaintCommandResult.InvalidValue, commands.ExecutePCPCommand(PaintCommandIds.MaterialLoad, -1).Result);
+                Assert.True(commands.SetAccumulatedVolume(2, 5, 12.5));
+                Assert.True(commands.GetAccumulatedVolume(2, 5, out double volume));
+                Assert.Equal(12.5, volume);
+
+                IJobQueue queue = _fixture.Controller.GetService<IJobQueue>(machine.Object, paint.Object);
+                Assert.True(queue.Erase());
+                Assert.True(queue.Append(queue.CreateJobData(12, 3, 0, 2)));
+                IJobData first = queue.CreateJobData(7, 4, 0, 1);
+                first.Position = 1;
+                Assert.True(queue.Insert(first));
+                Assert.Equal(7, queue.GetJob(1).Program);
+                Assert.Equal(12, queue.GetJob(2).Program);
+                Assert.Null(queue.GetJob(3));
+                Assert.True(queue.Shift());
+                Assert.Equal(12, queue.GetJob(1).Program);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The tracker (106) reads the records of the stand-in tracker device on its COM port.
+    /// </summary>
+    public class TrackerTests
+    {
+        [Fact]
+        public void TrackerReportsTheRecordsItReceives()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".pdi");
+            using (var w = new BinaryWriter(File.Create(file)))
+            {
+                w.Write(new byte[6]);
+                w.Write((short)32);
+                w.Write(1234);
+                w.Write(0);
+                foreach (float v in new[] { 1.5f, 2f, 3f, 10f, 20f, 30f })
+                    w.Write(v);
+            }
+            Environment.SetEnvironmentVariable("PDI_TRACKER_FILE", file);
+            try
+            {
+                using (var tracker = new Tracker())
+                {
+                    Assert.True(SpinWait.SpinUntil(() => !tracker.NoData, 10000));
+                    Assert.True(tracker.Connected);
+                    Assert.Equal(1234u, tracker.PositionTimestamp);
+                    Assert.Equal(new[] { 15.0, 20, 30, 10, 20, 30 }, tracker.PositionData);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PDI_TRACKER_FILE", null);
+                File.Delete(file);
+            }
+        }
+    }
+}
