@@ -153,8 +153,8 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
         }
 
         /// <summary>
-        /// Strings are tried as long, then float, then bool. A string matching none of these, or
-        /// any other type such as double, reaches the float cast and throws.
+        /// Strings are tried as long, then float, then bool. A string matching none of these
+        /// reaches the float conversion and throws; other numbers (double) are converted to float.
         /// </summary>
         public static String ToCodedString(Object value)
         {
@@ -198,7 +198,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
             else
             {
                 // The cast truncates toward zero, so 0.0003 * 4096 = 1.2288 is sent as "1".
-                ret = (long)((float)value * 4096);
+                ret = (long)(Convert.ToSingle(value) * 4096);
             }
             return ret.ToString();
         }

@@ -83,7 +83,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       CheckConnectionAndCreateIPS();
 
       _ipsServer = new IPSServer(this);
-      _fileService = new FtpFileService(IPAddress, IPS_USER_AND_PASSWORD, IPS_USER_AND_PASSWORD, HomeFolder);
+      // The IPS_FTP setting (environment, ftp://user:password@host:port/folder), where it is set,
+      // points the IPS's file transfer at that FTP server instead of the IPS itself.
+      Uri ftp;
+      if (Uri.TryCreate(Environment.GetEnvironmentVariable("IPS_FTP"), UriKind.Absolute, out ftp))
+      {
+        string[] user = ftp.UserInfo.Split(':');
+        _fileService = new FtpFileService(ftp.Authority, Uri.UnescapeDataString(user[0]), Uri.UnescapeDataString(user.Length > 1 ? user[1] : ""), ftp.AbsolutePath);
+      }
+      else
+      {
+        _fileService = new FtpFileService(IPAddress, IPS_USER_AND_PASSWORD, IPS_USER_AND_PASSWORD, HomeFolder);
+      }
     }
 
     public PluginAPI.IPS.INode Node
@@ -764,6 +775,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
         else if (!Connected && _cache != null)
         {
           // try to load from cache
+          _brushDevices = new List<IBrushDevice>();
           foreach (BrushDeviceInfo brushDevice in _cache.BrushDeviceInfo)
           {
             List<IBrushChannel> channels = new List<IBrushChannel>();           
@@ -772,10 +784,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
               channels.Add(new BrushChannel(ch.Name, ch.Unit, ch.Min, ch.Max));
             }
 
-            if (_brushDevices != null)
-            {
-              _brushDevices.Add(new BrushDevice(brushDevice.Name, brushDevice.Path, channels, this));     
-            }
+            _brushDevices.Add(new BrushDevice(brushDevice.Name, brushDevice.Path, channels, this));     
           }
         }
       }
