@@ -3,10 +3,11 @@
  * Not the real library: it exports the 26 entry points with the signatures 101 declares and
  * answers as one IPS node with a small fixed device tree, whose values the calls change.
  * The node is reached at the address in the ICI_STUB_ADDRESS setting (environment), by
- * default 127.0.0.1, this machine. Built to libici.so, which Mono loads for "ici.dll".
+ * default 127.0.0.1, this machine; "call <file>" runs a parameter file from ICI_STUB_HOME. Built to libici.so, which Mono loads for "ici.dll".
  */
 #include <pthread.h>
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
@@ -202,11 +203,64 @@ static void send_mcast(int code, out_t *payload)
         cb(node_path, payload->len, cookie);
 }
 
+int ici_write_signal(const char *server, const char *dev_name, uint32_t signo, double *value, const uint8_t *trig);
+
+/*
+ * "call <file>" runs a parameter file: each line "[node 1] ips <device> wp|ws|cff <name> <value>"
+ * writes the value as ici_write_signal does; '#' lines are comments. The file is read below the
+ * node's home folder, the ICI_STUB_HOME setting (environment), by default the current folder.
+ * The reply names each value as the node then holds it; the first refused line ends the call.
+ */
+static int call_file(const char *file, char *reply, size_t size)
+{
+    const char *home = getenv("ICI_STUB_HOME");
+    char path[1024], line[512];
+    snprintf(path, sizeof(path), "%s/%s", home && *home ? home : ".", file);
+    FILE *f = fopen(path, "r");
+    if (!f) { snprintf(reply, size, "file not found: %s", file); return 5; }
+    int result = 0, n = 0;
+    reply[0] = 0;
+    while (result == 0 && fgets(line, sizeof(line), f)) {
+        char *t[8];
+        int c = 0;
+        n++;
+        for (char *p = strtok(line, " \t\r\n"); p && c < 8; p = strtok(NULL, " \t\r\n")) t[c++] = p;
+        if (c == 0 || t[0][0] == '#') continue;
+        int i = (c > 2 && strcmp(t[0], "node") == 0) ? 2 : 0;
+        char *end = NULL;
+        double v = c == i + 5 ? strtod(t[i + 4], &end) : 0;
+        dev_t_ *dev = c == i + 5 && strcmp(t[i], "ips") == 0 ? find_device(t[i + 1]) : NULL;
+        sig_t_ *sig = NULL;
+        for (int s = 0; dev && s < MAX_SIGNALS && dev->sig[s].name; s++)
+            if (strcmp(dev->sig[s].name, t[i + 3]) == 0) sig = &dev->sig[s];
+        if (i && atoi(t[1]) != NODE_ID) result = 3;
+        else if (!sig || !end || *end || (strcmp(t[i + 2], "wp") && strcmp(t[i + 2], "ws") && strcmp(t[i + 2], "cff"))) result = 3;
+        else if (!ici_write_signal(node_path, dev->name, sig->signo, &v, NULL)) result = 3;
+        size_t len = strlen(reply);
+        if (result) {
+            snprintf(reply + len, size - len, "%s line %d refused", file, n);
+        } else {
+            pthread_mutex_lock(&lock);
+            v = sig->value;
+            pthread_mutex_unlock(&lock);
+            snprintf(reply + len, size - len, "%s %s %g\n", dev->name, sig->name, v);
+        }
+    }
+    fclose(f);
+    return result;
+}
+
 static void usercmd(const char *command, out_t *o)
 {
+    char reply[2048];
     if (command && strcmp(command, "ver appinfo") == 0) {
         put_s(o, "IPS v4.60 (ICI stand-in)");
         put_i(o, 0);
+    } else if (command && strncmp(command, "call", 4) == 0 && (command[4] == ' ' || command[4] == 0)) {
+        const char *file = command + 4 + strspn(command + 4, " ");
+        int result = *file ? call_file(file, reply, sizeof(reply)) : 2;
+        put_s(o, *file ? reply : "file name missing");
+        put_i(o, result);
     } else {
         put_s(o, "command not found");
         put_i(o, 1);

@@ -89,9 +89,12 @@ namespace RobIciStandIn
                 node.AddSignal("dev:1/flow", "Float", "ccm", 0.0);
                 node.AddSignal("dev:1/enable", "Boolean", "", false);
                 node.AddSignal("dev:2/pressure", "Integer", "mbar", 0);
-                node.Start();
-                Console.WriteLine("RobICI node stand-in on 127.0.0.1:" + DefaultPort + " (Enter stops it)");
-                Console.ReadLine();
+                // Announces to the discovery port on 127.0.0.1, where RobICI.NET's discovery listens.
+                node.Start(DefaultPort, new IPEndPoint(IPAddress.Loopback, DiscoveryGroup.Port));
+                Console.WriteLine("RobICI node stand-in on 127.0.0.1:" + DefaultPort + " (Ctrl+C stops it)");
+                var stopped = new ManualResetEvent(false);
+                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stopped.Set(); };
+                stopped.WaitOne();
             }
         }
 
