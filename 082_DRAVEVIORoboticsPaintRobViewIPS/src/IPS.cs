@@ -157,8 +157,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
           _ips = new ici.ips.IPS(System.Net.IPAddress.Parse(ipAddress));
           _ips.OnStateChange += _ips_OnStateChange;
           _ips.OnDeviceCreate += _ips_OnDeviceCreate;
-          // ParentMachine must already be set when the queued work runs, or this line throws. The
-          // exception is caught and logged below, and _isCreated stays false.
+          // The machine sets ParentMachine before the Replica, so waiting for the Replica lets
+          // this queued work find ParentMachine set.
+          WaitForReplica();
           if (ParentMachine.Controller == null)
           {
             // Only log elog messages from machine, that have no controller
@@ -647,6 +648,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
           }
           else
           {
+            // Tried again on the next access: the replica may not have listed the IPS's files yet.
+            _parameterFiles = null;
             Logger.Internal.LogWarningMessage(Name, "IPS param directory does not exist.");
           }
         }
@@ -973,9 +976,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     {
       get
       {
-        // While offline, parameter files are loaded lazily from the replica on first access.
-        // Online, they are loaded during the config analysis instead.
-        if (!Connected && _parameterFiles == null)
+        // Loaded during the config analysis, or from the replica on access while offline or
+        // while the replica had no param folder yet.
+        if (_parameterFiles == null)
         {
           LoadParameterFiles();
         }

@@ -56,8 +56,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     }
     internal IList<BrushDeviceInfo> BrushDeviceInfo
     {
-      // Callers get a read-only view, so they cannot alter the cached brush data.
-      get { return _cacheData.BrushDeviceInfo.AsReadOnly(); }
+      // Read from the cache file the first time, as DataAccessTags is. Callers get a read-only
+      // view, so they cannot alter the cached brush data.
+      get { Load(); return _cacheData.BrushDeviceInfo.AsReadOnly(); }
     }
   }
 }

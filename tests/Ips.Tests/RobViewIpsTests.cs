@@ -260,7 +260,8 @@ namespace Ips.Tests
         private static Assembly _wpfTypes;
         public readonly IPS Ips;
 
-        public RobViewIpsFixture()
+        /// <summary>The host the program sets as RobView.API; the plant structure is left to the test.</summary>
+        internal static Mock<IRobView> StartHost()
         {
             // IGUI names WPF's BitmapImage, which Mono lacks: an empty type lets a host GUI load.
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
@@ -278,7 +279,12 @@ namespace Ips.Tests
             host.Setup(h => h.GUI).Returns(new Mock<IGUI>().Object);
             host.Setup(h => h.Plugins).Returns(new Mock<IPlugins>().Object);
             RobView.API = host.Object;
+            return host;
+        }
 
+        public RobViewIpsFixture()
+        {
+            StartHost();
             Directory.CreateDirectory(Full("param"));
             Directory.CreateDirectory(Full(BrushPath));
             File.WriteAllText(Full("param/spray.par"), "# spray\nnode 1 ips Pump1 wp MaxVal 1200\nips Pump1 wp MinVal 10\n");

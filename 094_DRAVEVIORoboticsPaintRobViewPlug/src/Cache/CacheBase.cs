@@ -81,7 +81,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Cache
             }
         }
 
-        private void Load()
+        protected void Load()
         {
             lock (_lock)
             {
