@@ -83,7 +83,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       CheckConnectionAndCreateIPS();
 
       _ipsServer = new IPSServer(this);
-      _fileService = new FtpFileService(IPAddress, IPS_USER_AND_PASSWORD, IPS_USER_AND_PASSWORD, HomeFolder);
+      // The IPS_FTP setting (environment, ftp://user:password@host:port/folder), where it is set,
+      // points the IPS's file transfer at that FTP server instead of the IPS itself.
+      Uri ftp;
+      if (Uri.TryCreate(Environment.GetEnvironmentVariable("IPS_FTP"), UriKind.Absolute, out ftp))
+      {
+        string[] user = ftp.UserInfo.Split(':');
+        _fileService = new FtpFileService(ftp.Authority, Uri.UnescapeDataString(user[0]), Uri.UnescapeDataString(user.Length > 1 ? user[1] : ""), ftp.AbsolutePath);
+      }
+      else
+      {
+        _fileService = new FtpFileService(IPAddress, IPS_USER_AND_PASSWORD, IPS_USER_AND_PASSWORD, HomeFolder);
+      }
     }
 
     public PluginAPI.IPS.INode Node
@@ -146,8 +157,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
           _ips = new ici.ips.IPS(System.Net.IPAddress.Parse(ipAddress));
           _ips.OnStateChange += _ips_OnStateChange;
           _ips.OnDeviceCreate += _ips_OnDeviceCreate;
-          // ParentMachine must already be set when the queued work runs, or this line throws. The
-          // exception is caught and logged below, and _isCreated stays false.
+          // The machine sets ParentMachine before the Replica, so waiting for the Replica lets
+          // this queued work find ParentMachine set.
+          WaitForReplica();
           if (ParentMachine.Controller == null)
           {
             // Only log elog messages from machine, that have no controller
@@ -636,6 +648,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
           }
           else
           {
+            // Tried again on the next access: the replica may not have listed the IPS's files yet.
+            _parameterFiles = null;
             Logger.Internal.LogWarningMessage(Name, "IPS param directory does not exist.");
           }
         }
@@ -764,6 +778,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
         else if (!Connected && _cache != null)
         {
           // try to load from cache
+          _brushDevices = new List<IBrushDevice>();
           foreach (BrushDeviceInfo brushDevice in _cache.BrushDeviceInfo)
           {
             List<IBrushChannel> channels = new List<IBrushChannel>();           
@@ -772,10 +787,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
               channels.Add(new BrushChannel(ch.Name, ch.Unit, ch.Min, ch.Max));
             }
 
-            if (_brushDevices != null)
-            {
-              _brushDevices.Add(new BrushDevice(brushDevice.Name, brushDevice.Path, channels, this));     
-            }
+            _brushDevices.Add(new BrushDevice(brushDevice.Name, brushDevice.Path, channels, this));     
           }
         }
       }
@@ -964,9 +976,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     {
       get
       {
-        // While offline, parameter files are loaded lazily from the replica on first access.
-        // Online, they are loaded during the config analysis instead.
-        if (!Connected && _parameterFiles == null)
+        // Loaded during the config analysis, or from the replica on access while offline or
+        // while the replica had no param folder yet.
+        if (_parameterFiles == null)
         {
           LoadParameterFiles();
         }
