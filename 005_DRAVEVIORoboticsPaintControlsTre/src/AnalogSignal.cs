@@ -106,11 +106,8 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Trend
             {
                 // The last sample before the limit stays, so the line still starts at the left
                 // edge of the graph.
-                int firstKept = m_samples.FindIndex(s => s.Time >= datetime) - 1;
-                if (firstKept < 0)
-                {
-                    firstKept = m_samples.Count - 1;
-                }
+                int firstNew = m_samples.FindIndex(s => s.Time >= datetime);
+                int firstKept = firstNew < 0 ? m_samples.Count - 1 : firstNew - 1;
                 if (firstKept > 0)
                 {
                     m_samples.RemoveRange(0, firstKept);

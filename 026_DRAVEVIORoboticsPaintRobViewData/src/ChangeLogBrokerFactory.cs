@@ -39,9 +39,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ChangeLog
 		/// <summary>
 		/// Gets the change log broker.
 		/// </summary>
-		/// <returns>A new change log broker</returns>
+		/// <returns>A new change log broker, or null when setup failed (Error)</returns>
 		public static IChangeLogBroker GetBroker()
 		{
+			if (m_error)
+			{
+				return null;
+			}
 			try
 			{
 				return new ChangeLogBroker();

@@ -87,8 +87,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView
                     if (EventLogBrokerFactory.Current.Error)
                     {
                         Logger.Operator.LogWarningMessage(true, "EventLog", "Could not connect to Database, see previous erros and internal log for more details");
-                        // Returning here still runs the finally block, so the loading screen is
-                        // always hidden.
+                        // Without stored messages the live ones still show. Returning here still
+                        // runs the finally block, so the loading screen is always hidden.
+                        EventLogBrokerFactory.Current.NewEventLogMessageEvent += new NewEventLogMessage(Current_NewEventLogMessageEvent);
+                        SetDataSource();
                         return;
                     }
                     GetBroker();

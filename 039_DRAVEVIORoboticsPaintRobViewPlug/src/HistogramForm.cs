@@ -75,9 +75,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram
             // This runs on a thread-pool thread, so the selected month is read on the UI thread
             // through Invoke before the broker is queried off it.
             Invoke(new MethodInvoker(delegate() { current = cmbMonth.SelectedItem as YearMonth; }));
-            m_currentHistogramData = m_histogramBroker.GetData(current.Year, current.Month, m_sources, m_severities);
-            SetBackButtonVisible(false);
-            ForceGraphRedraw();
+            if (EventLogBrokerFactory.Current.Error)
+            {
+                return;
+            }
+            try
+            {
+                m_currentHistogramData = m_histogramBroker.GetData(current.Year, current.Month, m_sources, m_severities);
+                SetBackButtonVisible(false);
+                ForceGraphRedraw();
+            }
+            catch (Exception ex)
+            {
+                Logger.Internal.LogException(ex);
+            }
 
         }
 
@@ -97,12 +108,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram
                     // The drill target is the bar's Indicator, the same value shown as its axis
                     // label.
                     i = m_currentHistogramData[i].Indicator;
-                    // Month data drills into one day; day data drills into one hour.
-                    if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Month)
+                    // The resolution is the bar's size: a day bar drills into that day's hours, an
+                    // hour bar into that hour's minutes.
+                    if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Day)
                     {
                         m_currentHistogramData = m_histogramBroker.GetData(m_currentHistogramData.Year, m_currentHistogramData.Month, i ,m_sources,m_severities);                        
                     }
-                    else if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Day)
+                    else if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Hour)
                     {
                         m_currentHistogramData = m_histogramBroker.GetData(m_currentHistogramData.Year, m_currentHistogramData.Month, m_currentHistogramData.Day, i, m_sources, m_severities);
                     }
@@ -115,14 +127,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram
 
         private void btnBack_Click(object sender, EventArgs e)
         {
-            // Back steps up one level; after hour to day the button stays visible because a day to
-            // month step remains.
-            if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Hour)
+            // Back steps up one level; after minutes to hours the button stays visible because an
+            // hours to days step remains.
+            if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Minute)
             {
                 m_currentHistogramData = m_histogramBroker.GetData(m_currentHistogramData.Year, m_currentHistogramData.Month,m_currentHistogramData.Day,m_sources,m_severities);
                 
             }
-            else if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Day)
+            else if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Hour)
             {
                 m_currentHistogramData = m_histogramBroker.GetData(m_currentHistogramData.Year, m_currentHistogramData.Month, m_sources, m_severities);                
                 SetBackButtonVisible(false);   
@@ -194,15 +206,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram
         private void SetXAxisTitle()
         {
             string title = "";
-            if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Hour)
+            if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Minute)
             {
                 title = String.Format("{0}:00 {1} {2}", m_currentHistogramData.Hour, m_currentHistogramData.Day, m_currentHistogramData.Month);
             }
-            if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Day)
+            if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Hour)
             {
                 title = String.Format("{0} {1}", m_currentHistogramData.Day, m_currentHistogramData.Month);
             }
-            if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Month)
+            if (m_currentHistogramData.GetDataResolution() == HistogramResolution.Day)
             {
                 title = m_currentHistogramData.Month.ToString();
             }

@@ -170,15 +170,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog
         }
 
         /// <summary>
-        /// The connection string is built here in code, not read from the application configuration
-        /// file named by the parameterless context constructor.
+        /// The connection string is built here from the database settings' rvConnectionString, not
+        /// read from the application configuration file named by the parameterless context constructor.
         /// </summary>
         public DRAVEVIO_Robotics_Paint_RobView_DBEntities1 GetEntities()
         {
             EntityConnectionStringBuilder connectionStringBuilder = new EntityConnectionStringBuilder(
                 "metadata=res://*/Entities.Model1.csdl|res://*/Entities.Model1.ssdl|res://*/Entities.Model1.msl;" +
-                "provider=System.Data.SqlClient;" +
-                "provider connection string='Data Source=localhost\\sqlexpress;Initial Catalog=DRAVEVIO_Robotics_Paint_RobView_DB;Integrated Security=True;MultipleActiveResultSets=True'");
+                "provider=System.Data.SqlClient");
+            connectionStringBuilder.ProviderConnectionString = Settings.GlobalSettings.Current[typeof(DatabaseSettings)]["rvConnectionString"] + ";MultipleActiveResultSets=True";
             return new DRAVEVIO_Robotics_Paint_RobView_DBEntities1(connectionStringBuilder.ConnectionString);
         }
 

@@ -132,6 +132,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
         /// <returns>The count</returns>
         public int GetSampleCount()
         {
+            // Without a database the log holds no samples.
+            if (SignalLogBrokerFactory.Current.Error)
+            {
+                return 0;
+            }
             // The two counts come from separate calls on separate connections, so they are not
             // taken at the same instant.
             return GetDigitalSampleCount() + GetAnalogSampleCount();

@@ -74,6 +74,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
 			{
 				Logger.Internal.LogMessage(Severity.Error, "SignalLog", "error");
 			}
+
+			tableChecker = new GenericTableChecker("TriggerEvent");
+			if (CheckTable(tableChecker) == TableStatus.Error)
+			{
+				Logger.Internal.LogMessage(Severity.Error, "SignalLog", "error");
+			}
 		}
 
 		public static SignalLogBrokerFactory Current
@@ -124,7 +130,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
 			entityString.Metadata = "res://*/SignalLog5.csdl|res://*/SignalLog5.ssdl|res://*/SignalLog5.msl";
 			entityString.Provider = "System.Data.SqlClient";
 			// MultipleActiveResultSets allows several open readers on one connection.
-			entityString.ProviderConnectionString = "Data Source=localhost\\sqlexpress;Initial Catalog=SignalLog;Integrated Security=True;MultipleActiveResultSets=True";
+			entityString.ProviderConnectionString = Settings.GlobalSettings.Current[typeof(DatabaseSettings)]["SignalLogConnectionString"] + ";MultipleActiveResultSets=True";
 			
 			return new SignalLog5Entities(entityString.ConnectionString);
 		}

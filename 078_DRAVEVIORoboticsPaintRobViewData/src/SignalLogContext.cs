@@ -32,6 +32,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
         public virtual DbSet<TriggerEvent> TriggerEvent { get; set; }
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
+            // Keys and column names as the tables' create scripts give them.
+            modelBuilder.Entity<AnalogValue>().HasKey(e => new { e.SignalId, e.Timestamp });
+            modelBuilder.Entity<DigitalValue>().HasKey(e => new { e.SignalId, e.Timestamp });
+            modelBuilder.Entity<SignalMetaData>().HasKey(e => e.SignalId);
+            modelBuilder.Entity<Log>().Property(e => e.Name).HasColumnName("LogName").HasMaxLength(150);
+            modelBuilder.Entity<Log>().Property(e => e.Start).HasColumnName("StartTimestamp");
+            modelBuilder.Entity<Log>().Property(e => e.End).HasColumnName("EndTimestamp");
+            modelBuilder.Entity<Signal>().Property(e => e.Name).HasColumnName("SignalName").HasMaxLength(200).IsRequired();
+            modelBuilder.Entity<SignalMetaData>().Property(e => e.MinValue).HasColumnName("Minimum");
+            modelBuilder.Entity<SignalMetaData>().Property(e => e.MaxValue).HasColumnName("Maximum");
+            modelBuilder.Entity<SignalMetaData>().Property(e => e.Unit).HasMaxLength(50);
+            modelBuilder.Entity<SignalMetaData>().Property(e => e.DisplayName).HasColumnName("Address").HasMaxLength(150);
+
             // Many-to-many through the LogSignal join table, so one Signal can be shared by many
             // logs.
             modelBuilder.Entity<Log>()

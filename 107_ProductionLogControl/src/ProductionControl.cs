@@ -170,6 +170,8 @@ namespace ProductionLogControl
             // swallowed, and the chart keeps its previous bars.
             try
             {
+                // One job is one rising edge of JobComplete; the falling edge adds nothing.
+                if (!Convert.ToBoolean(tag.Value)) return;
                 // The oldest time is dropped only once the list already holds more than
                 // m_numberOfColumns entries, so the chart settles at 16 bars: at 16 entries one is
                 // removed, leaving 15, and the add brings it back to 16.

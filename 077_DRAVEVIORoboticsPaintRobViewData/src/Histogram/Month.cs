@@ -18,6 +18,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Histogram
     September = 09,
     October = 10,
     November = 11,
-    Descember = 12
+    December = 12
   }
 }

@@ -575,6 +575,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL
 
         public EventLogStatus GetEventLogStatus()
         {
+            // Without a database the log holds no rows.
+            if (DatabaseBrokerFactory.Current.RobView.GetBrokerStatus() == DatabaseBrokerStatus.Error)
+            {
+                return new EventLogStatus(0, 0);
+            }
             SqlConnection connection = null;
             SqlDataReader dataReader = null;
             SqlTransaction m_transaction = null;
