@@ -32,7 +32,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
         public virtual DbSet<TriggerEvent> TriggerEvent { get; set; }
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            // Keys and column names as the tables' create scripts give them.
+            // Keys and column names as the tables' create scripts give them; the entity base's key
+            // and the enum view of Signal.Type are no columns.
+            modelBuilder.Ignore<System.Data.EntityKey>();
+            modelBuilder.Entity<Signal>().Ignore(e => e.SignalType);
             modelBuilder.Entity<AnalogValue>().HasKey(e => new { e.SignalId, e.Timestamp });
             modelBuilder.Entity<DigitalValue>().HasKey(e => new { e.SignalId, e.Timestamp });
             modelBuilder.Entity<SignalMetaData>().HasKey(e => e.SignalId);

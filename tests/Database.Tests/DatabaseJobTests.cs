@@ -1,0 +1,204 @@
+using System;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Data.Entity.Migrations.Infrastructure;
+using System.Drawing;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using DRAVEVIO.Robotics.Paint.Controls.Trend;
+using DRAVEVIO.Robotics.Paint.RobView.Database.ChangeLog;
+using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog;
+using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Histogram;
+using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
+using Moq;
+using ProductionLogControl;
+using Xunit;
+using ZedGraph;
+
+namespace Database.Tests
+{
+    /// <summary>The trend, histogram, production chart and database jobs of issue 16, without a server.</summary>
+    public class DatabaseJobTests
+    {
+        private class Resolver : IManifestTokenResolver
+        {
+            public string ResolveManifestToken(System.Data.Common.DbConnection connection) => "2008";
+        }
+
+        static DatabaseJobTests()
+        {
+            // No server answers for the provider version here: the model is built for SQL Server 2008.
+            DbConfiguration.Loaded += (s, e) => e.ReplaceService<IManifestTokenResolver>((r, k) => new Resolver());
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        private static void Pump(int ms)
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(20)) Application.DoEvents();
+        }
+
+        // Trend job: samples all inside the shown window stay, so the device trend draws a line.
+        [Fact]
+        public void Trend_SamplesInsideTheWindowStayAndDrawALine()
+        {
+            var document = new AnalogDocument();
+            var axis = new AnalogAxis("A", 0, 10);
+            document.AddAxis(axis);
+            var signal = new AnalogSignal("A1Fluid.Flow") { Axis = axis, Show = true };
+            document.AddSignal(signal);
+            DateTime now = DateTime.Now;
+            foreach (int s in new[] { 15, 8, 5, 2 }) signal.AddSample(s % 10, now.AddSeconds(-s));
+
+            document.CleanOldDataForAllSignals(now.AddSeconds(-10));
+            Point[] points = signal.GetPointsForSignalGraph(now, now.AddSeconds(-10), 10, new Rectangle(0, 0, 100, 100));
+            // The sample before the window stays too, so the line starts at the left edge.
+            Assert.Equal(new[] { 0, 20, 50, 80 }, points.Select(p => p.X));
+
+            document.CleanOldDataForAllSignals(now.AddSeconds(1));
+            Assert.Single(signal.GetPointsForSignalGraph(now, now.AddSeconds(-10), 10, new Rectangle(0, 0, 100, 100)));
+        }
+
+        private class Histograms : IHistogramDataBroker
+        {
+            public string Asked;
+            private IHistogramDataCollection Data(string asked, IHistogramDataCollection data)
+            {
+                Asked = asked;
+                for (int i = 0; i < 24; i++) ((HistogramDataCollection)data).Add(new HistogramData(i, 1));
+                return data;
+            }
+            public IHistogramDataCollection GetData(int year, System.Collections.Generic.List<string> s, System.Collections.Generic.List<Severity> v) => Data("year", new HistogramDataCollection(year));
+            public IHistogramDataCollection GetData(int year, Month month, System.Collections.Generic.List<string> s, System.Collections.Generic.List<Severity> v) => Data($"{month}", new HistogramDataCollection(year, month));
+            public IHistogramDataCollection GetData(int year, Month month, int day, System.Collections.Generic.List<string> s, System.Collections.Generic.List<Severity> v) => Data($"{month} {day}", new HistogramDataCollection(year, month, day));
+            public IHistogramDataCollection GetData(int year, Month month, int day, int hour, System.Collections.Generic.List<string> s, System.Collections.Generic.List<Severity> v) => Data($"{month} {day} {hour}:00", new HistogramDataCollection(year, month, day, hour));
+        }
+
+        // Histogram job: without a database the month view stays empty and the program runs on; a
+        // double-click on day bar 10 shows that day's hours, Back the month's days.
+        [Fact]
+        public void Histogram_WithoutDatabaseRunsOnAndDrillsByBarSize()
+        {
+            using (var form = new HistogramForm())
+            {
+                form.Show();
+                Pump(1000);
+                Assert.Null(Field<IHistogramDataCollection>(form, "m_currentHistogramData"));
+
+                var broker = new Histograms();
+                typeof(HistogramForm).GetField("m_histogramBroker", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, broker);
+                typeof(HistogramForm).GetField("m_currentHistogramData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, broker.GetData(2024, Month.December, null, null));
+                ZedGraphControl graph = Field<ZedGraphControl>(form, "zedGrapControl");
+                graph.GraphPane.XAxis.Scale.Min = 0;
+                graph.GraphPane.XAxis.Scale.Max = 30;
+                graph.GraphPane.AxisChange();
+                Cursor.Position = graph.PointToScreen(Point.Round(graph.GraphPane.GeneralTransform(11, 1, CoordType.AxisXYScale)));
+                typeof(HistogramForm).GetMethod("zedGrapControl_DoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { graph, EventArgs.Empty });
+                Pump(300);
+                Assert.Equal("December 10", broker.Asked);
+                Assert.Equal("10 December", graph.GraphPane.XAxis.Title.Text);
+
+                typeof(HistogramForm).GetMethod("btnBack_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                Pump(300);
+                Assert.Equal("December", broker.Asked);
+                Assert.Equal("December", graph.GraphPane.XAxis.Title.Text);
+            }
+        }
+
+        // Production job: one job (JobComplete up, then down) gives one cycle-time bar.
+        [Fact]
+        public void Production_OneJobGivesOneBar()
+        {
+            var jobComplete = new Mock<IDataServerTag>();
+            var cycleTime = new Mock<IDataServerTag>();
+            cycleTime.Setup(t => t.Value).Returns("12,5");
+            var group = new Mock<IDataServerGroup>();
+            group.Setup(g => g.AddTag("IO.Output.JobComplete")).Returns(jobComplete.Object);
+            group.Setup(g => g.AddTag("Rapid.pnttask.global.nLastCycleTime")).Returns(cycleTime.Object);
+            var server = new Mock<IDataServer>();
+            server.Setup(s => s.AddServerGroup(It.IsAny<string>())).Returns(group.Object);
+            var machine = new Mock<IMachine>();
+            machine.Setup(m => m.Controller.DataServer).Returns(server.Object);
+
+            using (var control = new ProductionControl())
+            {
+                typeof(ProductionControl).GetProperty("Machine", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(control, machine.Object);
+                foreach (object value in new object[] { true, false })
+                {
+                    jobComplete.Setup(t => t.Value).Returns(value);
+                    jobComplete.Raise(t => t.OnDataChanged += null, jobComplete.Object);
+                }
+                CurveItem bars = Field<ZedGraphControl>(control, "zedGraphControl").GraphPane.CurveList.Single();
+                Assert.Equal(1, bars.Points.Count);
+                Assert.Equal(12.5, bars.Points[0].Y);
+            }
+        }
+
+        // Change log job: without a database no broker is handed out, so a change batch saves
+        // nothing and throws nothing (no forced operator warning).
+        [Fact]
+        public void ChangeLog_WithoutDatabaseHandsOutNoBroker()
+        {
+            Assert.True(ChangeLogBrokerFactory.Error);
+            Assert.Null(ChangeLogBrokerFactory.GetBroker());
+        }
+
+        // Database Admin job: the page's two charts read empty logs instead of failing.
+        [Fact]
+        public void DatabaseAdmin_LogsReadEmptyWithoutDatabase()
+        {
+            Assert.Equal(0, EventLogBrokerFactory.Current.GetEventLogStatus().RowCount);
+            Assert.Equal(0, SignalLogBrokerFactory.Current.GetBroker().GetSampleCount());
+        }
+
+        private static XDocument Edmx(Action<System.Xml.XmlWriter> write)
+        {
+            var doc = new XDocument();
+            using (var writer = doc.CreateWriter()) write(writer);
+            return doc;
+        }
+
+        // Signal log job: the code-first model validates with the tables' keys and column names,
+        // and each migration's target model loads; the last one is the current model.
+        [Fact]
+        public void SignalLog_ModelValidatesAndMigrationTargetsLoad()
+        {
+            XDocument model;
+            using (var context = new SignalLogContext("Data Source=127.0.0.1;Initial Catalog=SignalLog"))
+            {
+                model = Edmx(w => EdmxWriter.WriteEdmx(context, w));
+            }
+            string[] columns = model.Descendants().Where(e => e.Name.LocalName == "ScalarProperty").Select(e => (string)e.Attribute("Name") + "=" + (string)e.Attribute("ColumnName")).ToArray();
+            Assert.Contains("Name=LogName", columns);
+            Assert.Contains("Start=StartTimestamp", columns);
+            Assert.Contains("Name=SignalName", columns);
+            Assert.Contains("TriggerName=TriggerName", columns);
+            Assert.DoesNotContain(columns, c => c.Contains("EntityKey"));
+
+            string[] targets = typeof(SignalLogContext).Assembly.GetTypes().Where(t => typeof(IMigrationMetadata).IsAssignableFrom(t))
+                .OrderBy(t => ((IMigrationMetadata)Activator.CreateInstance(t)).Id).Select(t => ((IMigrationMetadata)Activator.CreateInstance(t)).Target).ToArray();
+            Assert.Equal(3, targets.Length);
+            XDocument last = null;
+            foreach (string target in targets)
+            {
+                using (var zip = new GZipStream(new MemoryStream(Convert.FromBase64String(target)), CompressionMode.Decompress))
+                {
+                    last = XDocument.Load(zip);
+                }
+            }
+            Assert.True(XNode.DeepEquals(model.Root, last.Root));
+        }
+    }
+}
