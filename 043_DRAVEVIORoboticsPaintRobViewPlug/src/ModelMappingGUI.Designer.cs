@@ -53,7 +53,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProgramVisualizer {
             this.dataGridView1.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.dataGridView1.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells;
             this.dataGridView1.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.dataGridView1.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.colBrowseModule,
@@ -67,6 +66,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProgramVisualizer {
             this.colRotYDegrees,
             this.colRotZDegrees,
             this.colScale});
+            // Set once the columns are in: Mono sizes each added column against the new-row's cells, which are not there yet.
+            this.dataGridView1.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells;
             this.dataGridView1.Location = new System.Drawing.Point(0, 0);
             this.dataGridView1.MultiSelect = false;
             this.dataGridView1.Name = "dataGridView1";

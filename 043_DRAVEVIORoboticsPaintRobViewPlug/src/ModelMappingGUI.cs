@@ -64,7 +64,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProgramVisualizer {
 
             // Selects the tool before the robot, so that the robot handler sees a tool it accepts.
             cbToolType.SelectedItem = RobotTool.ToolType.EMU_24K;
-            cbRobotType.SelectedItem = Robot.RobotType.IRB5400;
+            cbRobotType.SelectedItem = Robot.RobotType.IRB5400_12_1200_1620;
         }
 
         public ModelMappingGUI(ModelMapping modelMapping, string mappingPath) : this() {
@@ -99,7 +99,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProgramVisualizer {
                 if (cbRobotType.SelectedItem == null) {
                     // This fallback differs from the initial IRB5400 selection. IRB5500 accepts
                     // every tool type, so the pair still follows the rule.
-                    return Robot.RobotType.IRB5500;
+                    return Robot.RobotType.IRB5500_ProArm_A_1300_1720;
                 }
 
                 return (Robot.RobotType)cbRobotType.SelectedItem;
@@ -245,7 +245,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProgramVisualizer {
             // Any robot other than IRB5500 forces the EMU_24K tool. Setting the tool to EMU_24K
             // does not trigger the reverse rule at 237, so the two handlers cannot keep firing
             // each other.
-            if ((Robot.RobotType)cbRobotType.SelectedItem != Robot.RobotType.IRB5500) {
+            if (!IsIrb5500((Robot.RobotType)cbRobotType.SelectedItem)) {
                 cbToolType.SelectedItem = RobotTool.ToolType.EMU_24K;
             }
         }
@@ -253,9 +253,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProgramVisualizer {
         private void cbToolType_SelectedIndexChanged(object sender, EventArgs e) {
             // Any tool other than EMU_24K is allowed only with IRB5500, so the robot is switched
             // to match. Selecting IRB5500 leaves the tool alone, which ends the chain.
-            if((RobotTool.ToolType)cbToolType.SelectedItem != RobotTool.ToolType.EMU_24K) {
-                cbRobotType.SelectedItem = Robot.RobotType.IRB5500;
+            if((RobotTool.ToolType)cbToolType.SelectedItem != RobotTool.ToolType.EMU_24K && !IsIrb5500(RobotType)) {
+                cbRobotType.SelectedItem = Robot.RobotType.IRB5500_ProArm_A_1300_1720;
             }
+        }
+
+        /// <summary>
+        /// The robot types name each IRB5500 variant; the rule holds for all of them.
+        /// </summary>
+        private static bool IsIrb5500(Robot.RobotType robotType) {
+            return robotType.ToString().StartsWith("IRB5500");
         }
 
         protected override void OnShown(EventArgs e) {

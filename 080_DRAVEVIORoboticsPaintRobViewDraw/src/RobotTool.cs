@@ -14,9 +14,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents
         #region Enums
 
         /// <summary>
-        /// None has no case in Load, so loading it passes a null asset name to the model loader.
+        /// None and EMU_24K have no case in Load, so loading them passes a null asset name to the model loader.
         /// </summary>
-        public enum ToolType { RoboBell925, Bell_G1, SprayGun, RB1000_SAD, RB1000_WSC, RB1000_EXT_L, AGMD_PRO, None };
+        public enum ToolType { RoboBell925, Bell_G1, SprayGun, RB1000_SAD, RB1000_WSC, RB1000_EXT_L, AGMD_PRO, None, EMU_24K };
 
         #endregion
 
