@@ -16,7 +16,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using Microsoft.Xna.Framework.Content.Pipeline;
 using Microsoft.Xna.Framework.Content.Pipeline.Graphics;
 using Microsoft.Xna.Framework.Content.Pipeline.Processors;
-using Microsoft.Xna.Framework.Content.Pipeline.Tasks;
 
 using Microsoft.Win32;
 using DRAVEVIO.Robotics.Paint.RobView.ContentCompiler;

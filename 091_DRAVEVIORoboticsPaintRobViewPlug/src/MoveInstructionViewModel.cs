@@ -1,10 +1,8 @@
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents;
-using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Serialization;
 using System;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.UndoStacks.Action;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 {

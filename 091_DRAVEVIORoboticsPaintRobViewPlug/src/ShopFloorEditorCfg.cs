@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor.FilesToBeModified;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Util;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 

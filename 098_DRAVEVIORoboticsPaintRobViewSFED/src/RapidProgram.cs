@@ -124,6 +124,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             return _moveInstructions;
         }
 
+        /// <summary>One motion path per routine that has move instructions, in module order.</summary>
+        public List<MotionPath> MotionPaths
+        {
+            get
+            {
+                return _moveInstructions.GroupBy(m => m.ModuleLocation.RoutineName)
+                    .Select(g => new MotionPath(g.Key, g.ToList())).ToList();
+            }
+        }
+
         public IEnumerable<RobTarget> GetRobTargets()
         {
             return _moveInstructions.Select(m => m.ToPoint).Where(t => t != null);
