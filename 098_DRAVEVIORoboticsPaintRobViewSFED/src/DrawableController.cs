@@ -99,7 +99,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 return false;
             }
             Command command = _redoStack.Pop();
-            command.Redo(this);
+            if (!command.Redo(this))
+            {
+                return false;
+            }
             _undoStack.Push(command);
             Rebuild(command);
             FireModelUpdated(DrawableControllerReason.Execute);

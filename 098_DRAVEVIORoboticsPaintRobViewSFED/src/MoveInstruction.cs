@@ -97,8 +97,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 Logger.Internal.LogWarningMessage("Shop Floor Editor", "RobTarget named {0} was not found", value.Value);
                 return null;
             }
-            // Only an inline target carries its instruction: commands edit a named one in its data declaration.
-            RobTarget target = RobTarget.Create(inline ? "" : value.Value, data, speed, zone, _rapidProgram._numberFormatInfo, inline ? Instruction : null, scene);
+            RobTarget target = RobTarget.Create(inline ? "" : value.Value, data, speed, zone, _rapidProgram._numberFormatInfo, Instruction, scene);
             target.Inline = inline;
             return target;
         }

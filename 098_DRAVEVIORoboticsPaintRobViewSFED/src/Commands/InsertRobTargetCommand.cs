@@ -20,6 +20,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         /// </summary>
         private int _variableLineInserted = -1; // -1 is a flag that indicates that the variable-setting-line was not inserted
         private int _instructionLineInserted;
+        private string _instructionText;
+        private string _variableText;
 
         private RobTarget _robTarget;
         private RapidProgram _rapidProgram;
@@ -66,7 +68,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                         // swapped for the new position. Every occurrence of that text in the
                         // instruction is replaced.
                         string newLine = this._robTarget.Instructions.FirstOrDefault().ToString().Replace(pos, positionString);
-                        this._rapidProgram.InsertLine(this._instructionLineInserted, newLine);
+                        this._rapidProgram.InsertLine(this._instructionLineInserted, this._instructionText = newLine);
                         // The selected target's first instruction is moved to the inserted line.
                         // This assumes the selection holds at least one target with an
                         // instruction.
@@ -101,8 +103,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                             // deletes the variable line before the instruction line. Both line
                             // numbers were computed before either insert, so the inserts are
                             // assumed not to shift each other.
-                            this._rapidProgram.InsertLine(this._instructionLineInserted, newInstruction);
-                            this._rapidProgram.InsertLine(this._variableLineInserted, newModuleVariable);
+                            this._rapidProgram.InsertLine(this._instructionLineInserted, this._instructionText = newInstruction);
+                            this._rapidProgram.InsertLine(this._variableLineInserted, this._variableText = newModuleVariable);
                             // The selected target is renamed to the copy's name, which assumes the
                             // selection holds at least one target.
                             this._rapidProgram.SelectedRobTargets.First().Name = newVariable;
@@ -134,6 +136,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                 result = this._rapidProgram.DeleteLine(this._instructionLineInserted); // robtarget
             }
             return result;
+        }
+
+        /// <summary>
+        /// Inserts again the lines Undo deleted, where Execute put them: the program's targets were
+        /// made anew since, so the target this command was given is no longer in the program.
+        /// </summary>
+        internal override bool Redo(DrawableController controller)
+        {
+            return this._rapidProgram.InsertLine(this._instructionLineInserted, this._instructionText)
+                && (this._variableLineInserted == -1 || this._rapidProgram.InsertLine(this._variableLineInserted, this._variableText));
         }
 
         /// <summary>

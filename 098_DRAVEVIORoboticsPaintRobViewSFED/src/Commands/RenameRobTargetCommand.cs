@@ -43,7 +43,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         {
             // Only targets declared as module variables can be renamed. Inline targets return
             // false here.
-            _oldName = this._robTarget.Name;
+            // The old name is kept from the first run: Redo renames the same target again.
+            _oldName = _oldName ?? this._robTarget.Name;
+            this._newRangeInstructions.Clear();
             Variable variable = RapidFacade.GetModuleVariable(this._rapidProgram.Document, this._oldName);
 
             if (variable != null)
@@ -55,7 +57,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                 // keeps the list in document order.
                 foreach (MoveInstruction moveInstruction in moveInstructions.Reverse<MoveInstruction>())
                 {
-                    if (moveInstruction.GetLastRobTarget().Name == this._oldName)
+                    if (moveInstruction.GetLastRobTarget() != null && moveInstruction.GetLastRobTarget().Name == this._oldName)
                     {
                         arg = moveInstruction.Instruction.GetArgumentType("robtarget");
                         if (arg != null)
@@ -69,7 +71,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                 // touch text later in the document first, which only holds if the declaration
                 // precedes every move that uses it.
                 this._newRangeVariable = this._rapidProgram.Replace(variable.VarName.Range, this._newName);
-                this._rapidProgram.SelectedRobTargets.First().Name = this._newName;
+                this._robTarget.Name = this._newName;
                 return true;
             }
             return false;
