@@ -147,6 +147,23 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
 
 
         /// <summary>
+        /// The path in git's form ("/folder/file"), each part named as it stands in the folder
+        /// root (a part not there is kept as given).
+        /// </summary>
+        internal static string GitPath(string root, string path)
+        {
+            string gitPath = "";
+            foreach (string part in FileSystemPath.SplitPath(path ?? ""))
+            {
+                string dir = root + gitPath;
+                string name = Directory.Exists(dir) ? Directory.GetFileSystemEntries(dir).Select(Path.GetFileName)
+                    .OrderBy(n => n != part).FirstOrDefault(n => n.Equals(part, StringComparison.OrdinalIgnoreCase)) : null;
+                gitPath += "/" + (name ?? part);
+            }
+            return gitPath == "" ? "/" : gitPath;
+        }
+
+        /// <summary>
         /// Gets the latest commit.
         /// </summary>
         /// <value>The latest commit.</value>
@@ -197,9 +214,9 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 {
                     Monitor.Enter(_lockIndex, ref lockTaken);
 
-                    // The status check and the staging both use the lower-case Unix form of the
-                    // path, while filePath above uses the path as given.
-                    filestatus = _repo.RetrieveStatus(_repoPath + FileSystemPath.ConvertToLowerUnixPath(relativeFilePath));
+                    // The status check and the staging both name the file as it stands in the
+                    // repository folder, while filePath above uses the path as given.
+                    filestatus = _repo.RetrieveStatus(_repoPath + GitPath(_repoPath, relativeFilePath));
                 }
                 finally
                 {
@@ -211,10 +228,10 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 {
                     Stage(relativeFilePath, true);
                     Commit(comment, author);
-                    var lowerPath = FileSystemPath.ConvertToLowerUnixPath(relativeFilePath);
-                    // Removal uses the lower-case form; an entry added with different casing by
+                    var gitPath = GitPath(_repoPath, relativeFilePath);
+                    // Removal uses the form on disk; an entry added with different casing by
                     // GetUserComment is only removed if it already matched this form.
-                    _waitingForUserComment.Remove(lowerPath);
+                    _waitingForUserComment.Remove(gitPath);
                 }
             }
             else
@@ -236,7 +253,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
         {
             // Substring(1) assumes the path starts with one separator character; an empty path
             // throws here.
-            path = FileSystemPath.ConvertToLowerUnixPath(path).Substring(1); // Removes the leading \\.
+            path = GitPath(_repoPath, path).Substring(1); // Removes the leading \\.
             Commit commit = _repo.Lookup<Commit>(SHA);
             TreeEntry file = commit[path];
             Blob fileBlob = (Blob)file.Target;
@@ -537,7 +554,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
         /// <param name="IsDirectory">if set to <c>true</c> [is directory].</param>
         internal void GetHistory(string path, bool IsDirectory)
         {
-            path = FileSystemPath.ConvertToLowerUnixPath(path);
+            path = GitPath(_repoPath, path);
 
             if (!GitEntriesExist)
                 return;
@@ -606,7 +623,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             // Null when the repository has no commits or the path is not in the latest commit.
             if (LatestCommit == null)
                 return null;
-            path = FileSystemPath.ConvertToLowerUnixPath(path).Substring(1);
+            path = GitPath(_repoPath, path).Substring(1);
 
             TreeEntry file = LatestCommit[path];
             if (file != null)
@@ -694,7 +711,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 {
                     Monitor.Enter(_lockIndex, ref lockTaken);
 
-                    Commands.Stage(_repo, _repoPath + FileSystemPath.ConvertToLowerUnixPath(path));
+                    Commands.Stage(_repo, _repoPath + GitPath(_repoPath, path));
                 }
                 finally
                 {
@@ -721,7 +738,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                         {
                             Monitor.Enter(_lockIndex, ref lockTaken);
 
-                            Commands.Stage(_repo, _repoPath + FileSystemPath.ConvertToLowerUnixPath(path));
+                            Commands.Stage(_repo, _repoPath + GitPath(_repoPath, path));
                         }
                         finally
                         {
@@ -779,7 +796,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
         {
             foreach (StatusEntry se in statusEntries)
             {
-                var filePath = FileSystemPath.ConvertToLowerUnixPath(se.FilePath);
+                var filePath = GitPath(_repoPath, se.FilePath);
                 if (ShouldFileCommitBeSkiped(filePath))
                     continue;
                 // se.FilePath is relative to the repository while isPathRelative is false; only

@@ -30,7 +30,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 base.RunGetAction(fileSystemInfo);
             }
 
-            string relativePath = FileSystemPath.ConvertToLowerUnixPath(fileSystemInfo.Path);
+            string relativePath = GitFileServiceOperations.GitPath(_root, fileSystemInfo.Path);
             string absolutePath = FileSystemPath.ConvertToLowerUnixPath(_root);
 
             // On a rooted path the drive letter is stripped and the colon kept, so only the
