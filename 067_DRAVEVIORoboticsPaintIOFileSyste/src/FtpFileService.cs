@@ -419,8 +419,8 @@ private const int IDLEDISCONNECT_TIMEOUT = 5000;
                 Connect();
                 lock (ftpClient)
                 {
-                    // Existence is tested by changing into the directory; the server's error text
-                    // is matched to tell "not found" from other failures, which are rethrown.
+                    // Existence is tested by changing into the directory; the reply code 550 tells
+                    // "not found" from other failures, which are rethrown.
                     ftpClient.ChDir(GetFTPFullPath(path));
                     UpdateLastUsed();
                     return true;
@@ -428,9 +428,7 @@ private const int IDLEDISCONNECT_TIMEOUT = 5000;
             }
             catch (EnterpriseDT.Net.Ftp.FTPException ex)
             {
-                // Depends on the wording of the server reply; a server that phrases the error
-                // differently makes this throw instead of returning false.
-                if (ex.Message.Contains("CWD failed") || ex.Message.ToLower().Contains("directory non existent"))
+                if (ex.ReplyCode == 550 || ex.Message.Contains("CWD failed") || ex.Message.ToLower().Contains("directory non existent"))
                 {
                     return false;
                 }
