@@ -282,6 +282,39 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.IPS
         }
 
         /// <summary>
+        /// See <see cref="FileService.GetDir"/>
+        /// </summary>
+        /// <param name="path"></param>
+        /// <returns></returns>
+        public override Collection<FileSystemInfo> GetDir(string path)
+        {
+            return ChangeToIpsRelativePaths(_cacheFileService.GetDir(GetIpsFullPath(path)));
+        }
+
+        /// <summary>
+        /// See <see cref="FileService.GetDir"/>
+        /// </summary>
+        /// <param name="path"></param>
+        /// <param name="searchPattern"></param>
+        /// <returns></returns>
+        public override Collection<FileSystemInfo> GetDir(string path, string searchPattern)
+        {
+            return ChangeToIpsRelativePaths(_cacheFileService.GetDir(GetIpsFullPath(path), searchPattern));
+        }
+
+        /// <summary>
+        /// See <see cref="FileService.GetDir"/>
+        /// </summary>
+        /// <param name="path"></param>
+        /// <param name="searchPattern"></param>
+        /// <param name="searchOption"></param>
+        /// <returns></returns>
+        public override Collection<FileSystemInfo> GetDir(string path, string searchPattern, SearchOption searchOption)
+        {
+            return ChangeToIpsRelativePaths(_cacheFileService.GetDir(GetIpsFullPath(path), searchPattern, searchOption));
+        }
+
+        /// <summary>
         /// Gets all files in a directory 
         /// </summary>
         /// <param name="path">A directory to scan</param>
