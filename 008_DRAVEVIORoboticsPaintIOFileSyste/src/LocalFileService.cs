@@ -160,6 +160,21 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Local
         }
 
         /// <summary>
+        /// Renames a directory on the local file system.
+        /// </summary>
+        /// <param name="oldPath">The current name of the directory, i.e. the old name.</param>
+        /// <param name="newPath">The new name of the directory.</param>
+        public override void RenameDir(string oldPath, string newPath)
+        {
+            // As with Rename, only an existing directory is moved; Directory.Move throws if the
+            // target already exists.
+            if ((CheckValidPath(oldPath) == true) && (CheckValidPath(newPath) == true) && (this.DirectoryExists(oldPath) == true))
+            {
+                Directory.Move(GetFullPath(oldPath), GetFullPath(newPath));
+            }
+        }
+
+        /// <summary>
         /// Retrieves a specified file from the local file system.
         /// </summary>
         /// <param name="path">The location and name of the file to be retrieved.</param>

@@ -121,6 +121,16 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.TempStorage
         }
 
         /// <summary>
+        /// Renames a directory.
+        /// </summary>
+        /// <param name="oldPath">The path of the directory to be renamed.</param>
+        /// <param name="newPath">The new path of the directory.</param>
+        public override void RenameDir(string oldPath, string newPath)
+        {
+            m_localFileService.RenameDir(oldPath, newPath);
+        }
+
+        /// <summary>
         /// Gets a stream with the contents of a file.
         /// </summary>
         /// <param name="path">The path of the file Which will be returned.</param>
