@@ -11,6 +11,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Config;
 using static DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Helpers;
 using DRAVEVIO.Robotics.Paint.RobView.Properties;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
+using DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
@@ -98,6 +99,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Configuration
 				// constructed.
 				GitSettingsManager.WatcherOn  = watcherOn;
 				GitSettingsManager.CommentsOn = commentsOn;
+
+				// The version log every cache made from now on gets (None, FILE, GIT or CMD); the
+				// FILE log is kept in the current plant structure's folder.
+				VersionLogFactory.Current.Configure(new VersionLogSettings
+				{
+					Type = Properties.Settings.Default.VersionLogType,
+					PlantStructurePath = System.IO.Path.Combine(PlantStructuresRoot, CurrentPlantStructure),
+					CmdProcessPath = Properties.Settings.Default.VersionLogCmdProcessPath,
+					CmdScriptUseFile = Properties.Settings.Default.VersionLogCmdScriptUseFile
+				});
 			}
             catch ( Exception ex )
             {

@@ -189,6 +189,42 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Properties {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("None")]
+        public string VersionLogType {
+            get {
+                return ((string)(this["VersionLogType"]));
+            }
+            set {
+                this["VersionLogType"] = value;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string VersionLogCmdProcessPath {
+            get {
+                return ((string)(this["VersionLogCmdProcessPath"]));
+            }
+            set {
+                this["VersionLogCmdProcessPath"] = value;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool VersionLogCmdScriptUseFile {
+            get {
+                return ((bool)(this["VersionLogCmdScriptUseFile"]));
+            }
+            set {
+                this["VersionLogCmdScriptUseFile"] = value;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public bool GitWatcherOn {
             get {

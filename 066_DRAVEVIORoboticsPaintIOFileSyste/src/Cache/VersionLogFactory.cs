@@ -20,7 +20,6 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
             }
         }
 
-        private FileChangeLog _fileChangeLog;
         private VersionLogFactory()
         {
         }
@@ -55,11 +54,8 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
 
         private IVersionLog GetFileChangeLog()
         {
-            if (_fileChangeLog == null)
-            {
-                _fileChangeLog = new FileChangeLog(_settings.PlantStructurePath);
-            }
-            return _fileChangeLog;
+            // One log per cache, since each log writes its own cache's id; they share the file.
+            return new FileChangeLog(_settings.PlantStructurePath);
         }
 
         public IVersionLogHistory GetVersionLogHistory(CacheFileService fileServices)

@@ -22,8 +22,8 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             // Only the newest 1000 commits are read, to bound the cost of the listing.
             foreach (Commit c in _repo.Commits.Take(1000))
             {
-                // A root commit has nothing to diff against, so every top-level tree entry is
-                // reported as added.
+                // A root commit is compared with the empty tree, so every file in it is reported
+                // as added.
                 if (c.Parents.Count() == 0)
                 {
                     VersionLogCommit commit = new VersionLogCommit();
@@ -31,7 +31,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                     commit.Comment = c.Message;
                     commit.SHA = c.Sha;
 
-                    foreach (TreeEntry entry in c.Tree)
+                    foreach (TreeEntryChanges entry in _repo.Diff.Compare<TreeChanges>(null, c.Tree))
                     {
                         commit.Files.Add(entry.Path, VersionLogCommitAction.Add);
                     }
@@ -210,7 +210,8 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
         /// </summary>
         private string GetRepoFullPath(string path)
         {
-            string combined = Path.Combine(_repoPath, path);
+            // The cache's paths start with "/"; they are taken relative to the repository folder.
+            string combined = Path.Combine(_repoPath, path.TrimStart('/', '\\'));
             string fullRoot = Path.GetFullPath(string.IsNullOrEmpty(_repoPath) ? "." : _repoPath)
                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
             string fullPath = Path.GetFullPath(combined);
