@@ -908,6 +908,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
                 // too short. "/" stays "/", and "/prog/" becomes "/prog".
                 newPath = (newPath.Length > 2 ? newPath.Substring(0, newPath.Length - 1) : newPath);
 
+                // A file under a missing folder is not found either.
+                if (!m_cacheFileService.DirectoryExists(newPath))
+                    return null;
                 files = GetFiles(newPath);
                 if (files != null)
                 {
