@@ -27,14 +27,14 @@ namespace Communication.Tests
             Host.Set();
         }
 
-        private static IReplica Create(string remote, string root, string name, params string[] exclusionFilter)
+        internal static IReplica Create(string remote, string root, string name, params string[] exclusionFilter)
         {
             var machine = new Mock<IMachine>();
             machine.Setup(m => m.Name).Returns("Machine1");
             return RobViewReplicaFactory.CreateReplica(new LocalFileService(remote), machine.Object, name, ReplicatorElement.Controller, root, exclusionFilter);
         }
 
-        private static void GoOnline(IReplica replica)
+        internal static void GoOnline(IReplica replica)
         {
             using (var updated = new ManualResetEvent(false))
             {
