@@ -108,7 +108,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             lock (_lockObject)
             {
                 File.Delete(GetRepoFullPath(path));
-                Commands.Stage(_repo, path);
+                Commands.Stage(_repo, GetRepoFullPath(path));
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }
@@ -119,7 +119,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             lock (_lockObject)
             {
                 Directory.Delete(GetRepoFullPath(path), true);
-                Commands.Stage(_repo, path);
+                Commands.Stage(_repo, GetRepoFullPath(path));
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }
@@ -157,7 +157,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                     {
                         file.Value.CopyTo(fs);
                     }
-                    Commands.Stage(_repo, file.Key);
+                    Commands.Stage(_repo, GetRepoFullPath(file.Key));
                 }
                 Signature signature = CreateSignature(changeset.UserName);
                 this.DoCommitIfNeeded(changeset.UserComment, signature);
@@ -175,7 +175,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 {
                     stream.CopyTo(fs);
                 }
-                Commands.Stage(_repo, path);
+                Commands.Stage(_repo, GetRepoFullPath(path));
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }
@@ -188,7 +188,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 // The old file is copied, not moved, and only the new path is staged, so the old
                 // path stays in the repository.
                 File.Copy(GetRepoFullPath(oldPath), GetRepoFullPath(newPath));
-                Commands.Stage(_repo, newPath);
+                Commands.Stage(_repo, GetRepoFullPath(newPath));
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }
@@ -199,7 +199,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             lock (_lockObject)
             {
                 Directory.Move(GetRepoFullPath(oldPath), GetRepoFullPath(newPath));
-                Commands.Stage(_repo, newPath);
+                Commands.Stage(_repo, GetRepoFullPath(newPath));
                 Signature signature = CreateSignature(userName);
                 this.DoCommitIfNeeded(userComment, signature);
             }
@@ -210,7 +210,8 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
         /// </summary>
         private string GetRepoFullPath(string path)
         {
-            // The cache's paths start with "/"; they are taken relative to the repository folder.
+            // The cache's paths start with "/"; they are taken relative to the repository folder,
+            // and staged by this full path.
             string combined = Path.Combine(_repoPath, path.TrimStart('/', '\\'));
             string fullRoot = Path.GetFullPath(string.IsNullOrEmpty(_repoPath) ? "." : _repoPath)
                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
