@@ -7,6 +7,7 @@ using ProgramSettings = DRAVEVIO.Robotics.Paint.RobView.Properties.Settings;
 
 namespace MainProgram.Tests
 {
+    [Collection("Program settings")]
     public class ConfigTests
     {
         [Fact]

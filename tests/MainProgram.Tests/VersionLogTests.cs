@@ -11,6 +11,7 @@ using ProgramSettings = DRAVEVIO.Robotics.Paint.RobView.Properties.Settings;
 
 namespace MainProgram.Tests
 {
+    [Collection("Program settings")]
     public class VersionLogTests
     {
         [Fact]
