@@ -64,7 +64,7 @@ namespace Rapid.Tests
             }
         }
 
-        private static bool ContainsColour(Bitmap bmp, Color colour)
+        internal static bool ContainsColour(Bitmap bmp, Color colour)
         {
             for (int y = 0; y < bmp.Height; y++)
                 for (int x = 0; x < bmp.Width; x++)

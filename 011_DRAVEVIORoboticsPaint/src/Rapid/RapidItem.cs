@@ -920,11 +920,12 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 
 			if (value.Length == 0)
 				return false;
-			// Only an argument already present is changed, matched by its written name without
-			// regard to case. A missing one is not added, and false is returned.
+			// Only an argument already present is changed, matched by its argument type's name
+			// without regard to case, as GetArgumentName does. A missing one is not added, and
+			// false is returned.
 			foreach (InstructionArgument arg in m_lstArguments)
 			{
-				if (arg.Name.Text.Equals(name, StringComparison.OrdinalIgnoreCase))
+				if (arg.ArgumentType.Name.Equals(name, StringComparison.OrdinalIgnoreCase))
 				{
 					arg.Value.Value = value;
 					return true;

@@ -44,8 +44,9 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
         }
 
         private IntellisenseListBox m_IntellisenseCombo;
-        private ScrollBar _scrollbarV;
-        private ScrollBar _scrollbarH;
+        // Made with the object: the base constructor already resizes and paints this view.
+        private ScrollBar _scrollbarV = new VScrollBar();
+        private ScrollBar _scrollbarH = new HScrollBar();
         protected int m_WordSpacing;
         protected Bitmap m_bmpOffscreen;
         protected Timer m_Timer;
@@ -83,8 +84,6 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
             m_MousePositionOld = new Point(MousePosition.X, MousePosition.Y);
             m_bCtrl = false;
             m_bShift = false;
-            _scrollbarV = new VScrollBar();
-            _scrollbarH = new HScrollBar();
             this.Controls.Add(_scrollbarV);
             this.Controls.Add(_scrollbarH);
             _scrollbarH.ValueChanged += new EventHandler(m_ScrollbarH_ValueChanged);
@@ -290,8 +289,9 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
         protected override void OnResize(EventArgs e)
         {
             // A minimized or zero-sized control is skipped because a Bitmap cannot have a zero
-            // width or height.
-            if (base.ClientRectangle.Height != 0 && base.ClientRectangle.Width != 0)
+            // width or height. The base constructor's first resize comes before the character size
+            // is measured; the constructor lays the scrollbars out itself afterwards.
+            if (m_sizeCharacter.Width != 0 && base.ClientRectangle.Height != 0 && base.ClientRectangle.Width != 0)
             {
                 if (m_bmpOffscreen != null)
                     m_bmpOffscreen.Dispose();
@@ -402,8 +402,7 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
                         if (Selection.Start == Selection.End)
                         {
                             _document.Insert(Selection.Start, "  ", out rchanged);
-                            Selection.Start.SetFrom(rchanged.End);
-                            Selection.End.SetFrom(rchanged.Start);
+                            Selection = new TextRange(rchanged.End, rchanged.Start);
                             m_bIsDirty = true;
                             Fire_SelectionChanged();
                         }
@@ -664,7 +663,7 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
                 // Without Shift or Ctrl held, the selection collapses to the caret after every
                 // key, so only Shift-navigation or Ctrl commands leave a range selected.
                 if (!m_bShift && !this.m_bCtrl)
-                    Selection.End.SetFrom(Selection.Start);
+                    Selection = new TextRange(Selection.Start, Selection.Start);
                 this.Fire_SelectionChanged();
                 if (this.CursorPositionChanged != null)
                     this.CursorPositionChanged(this, this.Selection.Start);
@@ -1335,29 +1334,25 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
                     TextRange trHeader = routine.Header;
                     if (trHeader.Contains(Selection.Start) && (style == ToogleHeaderFooterStyle.Down || style == ToogleHeaderFooterStyle.Toggle))
                     {
-                        Selection.Start.SetFrom(routine.Footer.End);
-                        Selection.End.SetFrom(Selection.Start);
+                        Selection = new TextRange(routine.Footer.End, routine.Footer.End);
                         break;
                     }
                     TextRange trFooter = routine.Footer;
                     if (trFooter.Contains(Selection.Start) && (style == ToogleHeaderFooterStyle.Up || style == ToogleHeaderFooterStyle.Toggle))
                     {
-                        Selection.Start.SetFrom(routine.Header.Start);
-                        Selection.End.SetFrom(Selection.Start);
+                        Selection = new TextRange(routine.Header.Start, routine.Header.Start);
                     }
                     break;
                 case Module module:
                     TextRange trModuleHeader = module.Header;
                     if (trModuleHeader.Contains(Selection.Start) && (style == ToogleHeaderFooterStyle.Down || style == ToogleHeaderFooterStyle.Toggle))
                     {
-                        Selection.Start.SetFrom(module.Footer.End);
-                        Selection.End.SetFrom(Selection.Start);
+                        Selection = new TextRange(module.Footer.End, module.Footer.End);
                         break;
                     }
                     if (module.Footer.Contains(Selection.Start) && (style == ToogleHeaderFooterStyle.Up || style == ToogleHeaderFooterStyle.Toggle))
                     {
-                        Selection.Start.SetFrom(module.Header.Start);
-                        Selection.End.SetFrom(Selection.Start);
+                        Selection = new TextRange(module.Header.Start, module.Header.Start);
                     }
                     break;
             }

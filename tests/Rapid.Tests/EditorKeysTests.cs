@@ -1,0 +1,64 @@
+using System.Drawing;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Paint.Controls.Editor;
+using DRAVEVIO.Robotics.Paint.Rapid;
+using Xunit;
+
+namespace Rapid.Tests
+{
+    public class EditorKeysTests
+    {
+        private class KeyEditor : EditorView
+        {
+            public void Press(Keys key, char typed = '\0')
+            {
+                OnKeyDown(new KeyEventArgs(key));
+                if (typed != '\0') OnKeyPress(new KeyPressEventArgs(typed));
+                OnKeyUp(new KeyEventArgs(Keys.None));
+            }
+        }
+
+        [Fact]
+        public void DockedEditorMovesTheCaretWithTabBracketAndAltArrows()
+        {
+            using (Form form = new Form { ClientSize = new Size(700, 300) })
+            using (KeyEditor editor = new KeyEditor { Dock = DockStyle.Fill })
+            {
+                Document doc = new Document { Text = DocumentTests.Module };
+                editor.Document = doc;
+                form.Controls.Add(editor);
+                form.Show();
+                Application.DoEvents();
+                Assert.Equal(form.ClientSize, editor.Size);
+                using (Bitmap bmp = new Bitmap(editor.Width, editor.Height))
+                {
+                    editor.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                    Assert.True(EditorViewTests.ContainsColour(bmp, Color.Blue));
+                }
+
+                // Tab puts two spaces before MoveL and the caret after them; the next key types there.
+                editor.Selection = new TextRange(4, 6, 4, 6);
+                editor.Press(Keys.Tab);
+                Assert.Equal(new TextRange(4, 8, 4, 8), editor.Selection);
+                editor.Press(Keys.X, 'x');
+                Assert.Equal("        xMoveL p1, v800, z10, tGun;", doc.GetLine(4));
+
+                // Typing after a selection puts the character at its start and keeps the text.
+                editor.Selection = new TextRange(4, 8, 4, 9);
+                editor.Press(Keys.Y, 'y');
+                Assert.Equal("        yxMoveL p1, v800, z10, tGun;", doc.GetLine(4));
+
+                // Ctrl+] and Alt+Down go from the routine header to its footer, Alt+Up from the footer back.
+                editor.Selection = new TextRange(3, 5, 3, 5);
+                editor.Press(Keys.Control | Keys.OemCloseBrackets);
+                Routine routine = doc.Modules[0].GetRoutine("m10");
+                Assert.Equal(new TextRange(routine.Footer.End, routine.Footer.End), editor.Selection);
+                editor.Selection = new TextRange(7, 5, 7, 5);
+                editor.Press(Keys.Alt | Keys.Up);
+                Assert.Equal(new TextRange(routine.Header.Start, routine.Header.Start), editor.Selection);
+                editor.Press(Keys.Alt | Keys.Down);
+                Assert.Equal(new TextRange(routine.Footer.End, routine.Footer.End), editor.Selection);
+            }
+        }
+    }
+}
