@@ -16,6 +16,10 @@ namespace Dravevio.Robotics.Parsers.Rapid.Dom
 
         private Module _module;
         /// <summary>
+        /// Types are looked up here, so the module's own RECORD and ALIAS types resolve.
+        /// </summary>
+        private IScope _moduleScope;
+        /// <summary>
         /// Null until a module declaration has been entered.
         /// </summary>
         public Module Module => _module;
@@ -40,6 +44,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Dom
         {
             _module = new Module(context.IDENTIFIER().GetText(), context);
             string module_name = context.IDENTIFIER().GetText();
+            _moduleScope = symbolTable.CurrentScope.GetScope(module_name);
         }
         public override void EnterRoutineDeclaration([NotNull] RapidParser.RoutineDeclarationContext context)
         {
@@ -55,8 +60,8 @@ namespace Dravevio.Robotics.Parsers.Rapid.Dom
         public override void EnterFunctionDeclaration([NotNull] RapidParser.FunctionDeclarationContext context)
         {
             string dataTypeName = context.dataType().GetText();
-            // Null when the return type name cannot be resolved in the current scope.
-            IRapidType currentType = symbolTable.CurrentScope.Resolve(dataTypeName) as IRapidType;
+            // Null when the return type name cannot be resolved in the module's scope.
+            IRapidType currentType = _moduleScope.Resolve(dataTypeName) as IRapidType;
             _currentRoutine = new Routine(context.IDENTIFIER().GetText(), _currentRoutineDeclarationContext, currentType);
             _module.AddRoutine(_currentRoutine);
         }
@@ -75,7 +80,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Dom
             string name = context.varPersDefinition().IDENTIFIER().GetText();
             string declarationType = context.PERS().ToString();
             string dataTypeName = context.dataType().GetText();
-            IRapidType currentType = symbolTable.CurrentScope.Resolve(dataTypeName) as IRapidType;
+            IRapidType currentType = _moduleScope.Resolve(dataTypeName) as IRapidType;
 
             _currentVariable = new Variable(name, declarationType, currentType, _currentDataDeclIsLocal, _currentDataDeclarationContext);
             // Declarations outside a routine belong to the module; those inside go to the current
@@ -94,7 +99,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Dom
             string name = context.varPersDefinition().IDENTIFIER().GetText();
             string declarationType = context.VAR().ToString();
             string dataTypeName = context.dataType().GetText();
-            IRapidType currentType = symbolTable.CurrentScope.Resolve(dataTypeName) as IRapidType;
+            IRapidType currentType = _moduleScope.Resolve(dataTypeName) as IRapidType;
 
             _currentVariable = new Variable(name, declarationType, currentType, _currentDataDeclIsLocal, _currentDataDeclarationContext);
             if (_currentRoutine == null)
@@ -111,7 +116,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Dom
             string name = context.IDENTIFIER().GetText();
             string declarationType = context.CONST().ToString();
             string dataTypeName = context.dataType().GetText();
-            IRapidType currentType = symbolTable.CurrentScope.Resolve(dataTypeName) as IRapidType;
+            IRapidType currentType = _moduleScope.Resolve(dataTypeName) as IRapidType;
 
             _currentVariable = new Variable(name, declarationType, currentType, _currentDataDeclIsLocal, _currentDataDeclarationContext);
             if (_currentRoutine == null)
