@@ -259,7 +259,8 @@ namespace DRAVEVIO.Robotics.RobApi2
                 Logger.LogDebugMessage("PostAsync", url);
                 var request = new HttpRequest(url);
                 // A null dictionary throws here and goes to the general catch. An empty one sends
-                // a request with no parameters.
+                // an empty form: the parameters, once added, take the entity's place.
+                request.SetEntity(string.Empty);
                 foreach (var parameter in parameters)
                 {
                     request.AddParameter(parameter.Key, parameter.Value);
