@@ -66,7 +66,7 @@ namespace RobICI.NET
                     while ((bytesRec = s.Receive(outBuffer)) > 0)
                     {
                         var strValue = Encoding.UTF8.GetString(outBuffer, 0, bytesRec);
-                        var moduleInfoString = TcpConnection.ReadNextMessage(new StringReader(strValue)) as RobICI.NET.JsonRpc.Response;
+                        var moduleInfoString = TcpConnection.ReadNextMessage(new Newtonsoft.Json.JsonTextReader(new StringReader(strValue))) as RobICI.NET.JsonRpc.Response;
 
 
                         var mod = moduleInfoString.Result.Select(m => new ModuleInfo(m)).FirstOrDefault(m => m.Category == "Application");

@@ -135,7 +135,7 @@ namespace RobICI.NET
             var request = new Request ("Signal.Read");
             var param = new JObject (new JProperty ("path", signal.Path));
 
-            if (!signal.Handle.HasValue)
+            if (signal.Handle.HasValue)
                 param.Add (new JProperty ("handle", signal.Handle));
 
             request.Parameters = param;
@@ -150,7 +150,7 @@ namespace RobICI.NET
             var param = new JObject (new JProperty ("path", signal.Path) ,
                                      new JProperty("value" , value));
 
-            if (!signal.Handle.HasValue)
+            if (signal.Handle.HasValue)
                 param.Add (new JProperty ("handle", signal.Handle));
 
             request.Parameters = param;

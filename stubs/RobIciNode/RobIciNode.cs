@@ -58,7 +58,6 @@ namespace RobIciStandIn
         public void Start(int port = DefaultPort, IPEndPoint announceTo = null)
         {
             _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             _listener.Start();
             _running = true;
             _announcer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
@@ -321,10 +320,7 @@ namespace RobIciStandIn
             return new JObject(new JProperty("jsonrpc", "2.0"), new JProperty("method", "Signal"), new JProperty("params", parameters));
         }
 
-        /// <summary>
-        /// Messages to one client go out at least 20 ms apart: the client takes one message from
-        /// each receive.
-        /// </summary>
+        /// <summary>Messages go out as they come, with no separator between them.</summary>
         private static void Send(Client client, JObject message)
         {
             var bytes = Encoding.UTF8.GetBytes(message.ToString(Formatting.None));
@@ -333,7 +329,6 @@ namespace RobIciStandIn
                 try
                 {
                     client.Socket.GetStream().Write(bytes, 0, bytes.Length);
-                    Thread.Sleep(20);
                 }
                 catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is InvalidOperationException)
                 {

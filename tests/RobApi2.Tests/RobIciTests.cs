@@ -30,7 +30,7 @@ namespace RobApi2.Tests
     }
 
     /// <summary>The RobICI JSON-RPC client (104) against the node stand-in.</summary>
-    public class RobIciTests : IClassFixture<RobIciNodeFixture>
+    public partial class RobIciTests : IClassFixture<RobIciNodeFixture>
     {
         private static void WaitUntil(Func<bool> condition)
         {

@@ -17,6 +17,7 @@ namespace RobICI.NET.Transport
 		int		m_buflevel;
 		int		m_consumed;
 		Socket	m_sock;
+		Decoder	m_decoder = Encoding.UTF8.GetDecoder();
 
 		public SocketReader(Socket sock)
 		{
@@ -40,23 +41,28 @@ namespace RobICI.NET.Transport
 		}
 
 		/// <summary>
-		/// Returns at most what one Receive delivered. Counting consumed bytes as decoded chars
-		/// assumes one byte per char, so multi-byte UTF-8 throws this count off. A Receive of 0 on
-		/// a closed peer yields 0, which ends the read.
+		/// Returns at most what one Receive delivered. The decoder keeps a multi-byte UTF-8
+		/// character split between receives, and receives go on until a whole character came. A
+		/// Receive of 0 on a closed peer yields 0, which ends the read.
 		/// </summary>
 		public override int Read(char[] buffer, int index, int count)
 		{
-			if (m_consumed == m_buflevel)
+			int converted = 0;
+			while (converted == 0)
 			{
-				m_buflevel = m_sock.Receive(m_buffer);
-				m_consumed = 0;
+				if (m_consumed == m_buflevel)
+				{
+					m_buflevel = m_sock.Receive(m_buffer);
+					m_consumed = 0;
+					if (m_buflevel == 0) return 0;
+				}
+
+				int unread = m_buflevel - m_consumed;
+				int reading = Math.Min(count, unread);
+				converted = m_decoder.GetChars(m_buffer, m_consumed, reading, buffer, index, false);
+
+				m_consumed += reading;
 			}
-
-			int unread = m_buflevel - m_consumed;
-			int reading = Math.Min(count, unread);
-			int converted = Encoding.UTF8.GetChars(m_buffer, m_consumed, reading, buffer, index);
-
-			m_consumed += converted;
 
 			return converted;
 		}
@@ -122,9 +128,10 @@ namespace RobICI.NET.Transport
 					// The backoff restarts from the shortest delay after a successful connect.
 					_reconnectCount = 0;
 
-					// Read and dispatch incoming messages until disconnected
+					// Read and dispatch incoming messages until disconnected; one reader for the
+					// connection keeps what a receive delivered beyond the current message.
 
-					SocketReader reader = new SocketReader(m_command);
+					JsonReader reader = new JsonTextReader(new SocketReader(m_command)) { SupportMultipleContent = true };
 
 					while (m_command.Connected)
 					{
@@ -180,13 +187,13 @@ namespace RobICI.NET.Transport
 			}
 		}
 
-		public static MessageBase ReadNextMessage(TextReader tr)
+		public static MessageBase ReadNextMessage(JsonReader reader)
 		{
-			JsonReader reader = new JsonTextReader(tr);
 			JsonSerializer serializer = new JsonSerializer();
-			serializer.CheckAdditionalContent = false; // !!! disable CheckAdditionalContent, to allow trailing garbage, otherwise occasional Deserialize exception with JsonReaderException, thrown by OnCheckAdditionalContent. The garbage is a consequence of unreliable assumptions about how data might be received from the server, and discarding that data. The server knows all, but it doesn't talk.
+			serializer.CheckAdditionalContent = false; // the next message follows with no separator and is read by the next call
 			try
 			{
+				reader.Read(); // on to the start of the next message
 				var jo = serializer.Deserialize(reader) as JObject;
 				var jid = jo["id"];
 				if (jid != null)
