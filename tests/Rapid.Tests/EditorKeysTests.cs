@@ -6,6 +6,8 @@ using Xunit;
 
 namespace Rapid.Tests
 {
+    // WinForms and GDI+ text drawing are not safe on two test threads at once.
+    [Collection("WinForms")]
     public class EditorKeysTests
     {
         private class KeyEditor : EditorView

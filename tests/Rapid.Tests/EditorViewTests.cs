@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Rapid.Tests
 {
+    [Collection("WinForms")]
     public class EditorViewTests
     {
         /// <summary>Gives the test the key input a user would send to the control.</summary>
