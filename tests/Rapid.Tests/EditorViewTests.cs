@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Rapid.Tests
 {
+    [Collection("WinForms")]
     public class EditorViewTests
     {
         /// <summary>Gives the test the key input a user would send to the control.</summary>
@@ -64,7 +65,7 @@ namespace Rapid.Tests
             }
         }
 
-        private static bool ContainsColour(Bitmap bmp, Color colour)
+        internal static bool ContainsColour(Bitmap bmp, Color colour)
         {
             for (int y = 0; y < bmp.Height; y++)
                 for (int x = 0; x < bmp.Width; x++)
