@@ -252,7 +252,7 @@ namespace Rw6StandIn
             if (method == "POST" && action == "set")
             {
                 string value = Value(form, "lvalue");
-                if (value == null || (signal[1].StartsWith("D", StringComparison.OrdinalIgnoreCase) && value != "0" && value != "1"))
+                if (!ValidSignalValue(signal[1], value))
                 {
                     return Error(400, "invalid value for " + signal[0]);
                 }
@@ -263,6 +263,19 @@ namespace Rw6StandIn
             return Show(action, href, "/" + href + ";state",
                 () => Ok(Doc(signal[0], Self(href), Ul(SignalLi("ios-signal", signal)))),
                 Form("set", href + "?action=set", Field("lvalue", signal[2]), Field("lstate", signal[3])));
+        }
+
+        /// <summary>A digital signal takes 0 or 1, an analog one a number, a group one a whole number of 0 or more.</summary>
+        private static bool ValidSignalValue(string type, string value)
+        {
+            if (value == null) return false;
+            switch (char.ToUpperInvariant(type.Length > 0 ? type[0] : ' '))
+            {
+                case 'D': return value == "0" || value == "1";
+                case 'A': return double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _);
+                case 'G': return ulong.TryParse(value, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out _);
+                default: return true;
+            }
         }
 
         private Reply Symbols(string method, string action, List<KeyValuePair<string, string>> form)

@@ -19,6 +19,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.RobICI
             this.groupName = groupName;
             this.robIciServer = robIciServer;
             this._robIciConnection = robIciConnection;
+            // One-shot timer rearmed after each tick, as the RW6 group does.
+            _updateTimer = new System.Threading.Timer(WorkerThread, null, UpdateRate, System.Threading.Timeout.Infinite);
         }
 
         public override bool Active
@@ -87,13 +89,51 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.RobICI
 
         public override bool RemoveAllTags()
         {
-            // Reports success without removing anything from the tag list.
+            lock (_tags)
+            {
+                foreach (var tag in _tags)
+                    ((ServerTagBase)tag).Dispose();
+                _tags.Clear();
+            }
             return true;
         }
 
         public override bool RemoveTag(IDataServerTag Tag)
         {
+            lock (_tags)
+            {
+                if (!_tags.Remove(Tag))
+                    return false;
+            }
+            ((ServerTagBase)Tag).Dispose();
             return true;
+        }
+
+        private System.Threading.Timer _updateTimer;
+        private bool _disposed;
+
+        private void WorkerThread(object state)
+        {
+            if (_disposed)
+                return;
+            // The tags follow their signals by subscription; the group tells its listeners each period.
+            if (_active)
+                FireOnGroupDataUpdate();
+            _updateTimer?.Change(UpdateRate, System.Threading.Timeout.Infinite);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (_disposed) return;
+            if (disposing)
+            {
+                _active = false;
+                RemoveAllTags();
+                _updateTimer?.Dispose();
+                _updateTimer = null;
+            }
+            _disposed = true;
+            base.Dispose(disposing);
         }
     }
 }

@@ -55,6 +55,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.GlobalServerGroup
     /// Gives screen controls the process-wide tag list, refreshing them every 250 ms.
     /// </summary>
     [DoNotPersist]
+    [ControlInfo("GlobalServerGroup", "Data Binding", "DRAVEVIO AS, Robotics")]
     [ToolboxBitmap(typeof(GlobalServerGroup), "server_earth.png")]
     public class GlobalServerGroup : ComponentBase, IDataSource
     {

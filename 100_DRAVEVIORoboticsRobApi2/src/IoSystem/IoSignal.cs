@@ -85,8 +85,9 @@ namespace DRAVEVIO.Robotics.RobApi2.IoSystem
             set
             {
                 // Blocks the caller until the post completes; a failed post surfaces as an
-                // AggregateException from Wait().
-                SetValue(value).Wait();
+                // AggregateException from Wait(). The post runs on the pool, so a caller on the
+                // GUI thread does not wait for its own continuation.
+                Task.Run(() => SetValue(value)).Wait();
             }
         }
 
