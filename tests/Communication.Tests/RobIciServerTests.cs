@@ -82,6 +82,31 @@ namespace Communication.Tests
         }
 
         [Fact]
+        public void RobIciGroup_TellsAScreenEachPeriodAndRemovesItsTags()
+        {
+            using (var server = new RobIciServer("RobIci", "ici2", "127.0.0.1", "", ""))
+            {
+                Wait.Until(() => server.DataAccessStatus == ServerState.Connected);
+                IDataServerGroup group = server.AddServerGroup("screen");
+                IDataServerTag flow = group.AddTag("dev:1/flow");
+                group.Active = true;
+                // As the screen's data source (016) does: it reads its tags on each group update.
+                var shown = new BlockingCollection<object>();
+                group.OnGroupUpdate += g => shown.Add(flow.Value);
+                flow.Value = 2.5;
+                object value;
+                do
+                {
+                    Assert.True(shown.TryTake(out value, 10000));
+                }
+                while (!2.5.Equals(value));
+                Assert.True(group.RemoveTag(flow));
+                Assert.False(group.RemoveTag(flow));
+                Assert.Empty(group.TagList);
+            }
+        }
+
+        [Fact]
         public void RobIciServerScan_FindsTheAnnouncingNode()
         {
             // Mono does not report the loopback interface as up, so discovery would not listen

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
+using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.RobApi2;
@@ -57,6 +58,48 @@ namespace Controller.Tests
             Assert.True(changes.TryTake(out changed, 10000));
             Assert.Equal("0", changed);
             Assert.Equal(1, _server.GetNumberOfGroups(false));
+        }
+
+        /// <summary>A signal's tag in a new group, once the controller's changes reach it over the subscription socket.</summary>
+        private IDataServerTag Subscribed(string name)
+        {
+            var states = new BlockingCollection<RobApi2ConnectionState>();
+            _server.Connection.ConnectionChanged += (s, e) => states.Add(e.ConnectionState);
+            IDataServerTag tag = _server.AddServerGroup(name).AddTag(name);
+            WaitFor(() => tag.Value != null);
+            RobApi2ConnectionState state;
+            while (states.TryTake(out state, 10000) && state != RobApi2ConnectionState.WebsocketOpen) { }
+            Assert.Equal(RobApi2ConnectionState.WebsocketOpen, state);
+            return tag;
+        }
+
+        [Fact]
+        public void IoTagWrittenFromTheGuiThreadReachesTheController()
+        {
+            IDataServerTag ready = Subscribed("RW.IO.doReady");
+            // A button press: the write runs on a thread whose WinForms context only that thread serves.
+            var gui = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                ready.Value = "0";
+            }) { IsBackground = true };
+            gui.SetApartmentState(ApartmentState.STA);
+            gui.Start();
+            Assert.True(gui.Join(10000), "the GUI thread hangs in the write");
+            WaitFor(() => "0".Equals(ready.Value));
+        }
+
+        [Fact]
+        public void AnalogTagRefusesText()
+        {
+            _rws.AddSignal("aoFlow", "AO", "1.5");
+            IDataServerTag flow = Subscribed("RW.IO.aoFlow");
+            var changes = new BlockingCollection<object>();
+            flow.OnDataChanged += tag => changes.Add(tag.Value);
+            flow.Value = "abc";
+            flow.Value = "2.5";
+            Assert.True(changes.TryTake(out object changed, 10000));
+            Assert.Equal("2.5", changed);
         }
 
         [Fact]

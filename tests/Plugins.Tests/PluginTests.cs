@@ -110,6 +110,17 @@ namespace Plugins.Tests
         }
 
         [Fact]
+        public void BrushEditorOpensAsTheLoaderCreatesIt()
+        {
+            Mock.Get(RobView.API).Setup(h => h.UAS).Returns(new Mock<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS.IUAS>().Object);
+            using (var editor = (BrushEditor)Activator.CreateInstance(typeof(BrushEditor)))
+            {
+                Assert.NotEqual(IntPtr.Zero, editor.Handle);
+                Assert.NotNull(((System.Windows.Forms.PictureBox)editor.Controls.Find("picMappingUsed", true)[0]).Image);
+            }
+        }
+
+        [Fact]
         public void BrushTableWithoutBrushLinesFailsToLoad()
         {
             var table = new BrushTable(MemoryFile("A1Brush/Table1.bt", "\n").Object);
