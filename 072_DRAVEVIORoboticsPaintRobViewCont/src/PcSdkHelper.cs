@@ -51,8 +51,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
             }
 
             // Matches on the textual IP address; returns null when no scanned controller has that
-            // address. ToArray takes a snapshot of the list before filtering.
-            return _netScanner.Controllers.ToArray().Where( x => x.IPAddress.ToString() == ip ).FirstOrDefault();
+            // address. ToArray takes a snapshot of the list before filtering. A node given as
+            // host:port (the port of its web service) is found by its host.
+            string host = ip.Split(':')[0];
+            return _netScanner.Controllers.ToArray().Where( x => x.IPAddress.ToString() == host ).FirstOrDefault();
         }
 
         /// <summary>

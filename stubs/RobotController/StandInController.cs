@@ -2,10 +2,10 @@
 // device that cannot be had here; this one lives in the process, answers the RobApi1 commands the
 // controller API sends (log on, state and mode, RAPID data, IO signals, event log, mastership,
 // configuration, motion system), delivers events to subscriptions and keeps its file system in a
-// local folder. Its users, configuration domains and event-log texts are plain files in that
-// folder (SYSTEM/users.txt, SYSTEM/<domain>.cfg, RELEASE/language/en/Controller/Elog/), written
-// with their defaults when missing. It is found by netscan as one controller on 127.0.0.1 and
-// opens no network port.
+// local folder. Its users, options, configuration domains and event-log texts are plain files in
+// that folder (SYSTEM/users.txt, SYSTEM/options.txt, SYSTEM/<domain>.cfg,
+// RELEASE/language/en/Controller/Elog/), written with a paint controller's defaults when missing.
+// It is found by netscan as one controller on 127.0.0.1 and opens no network port.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -87,6 +87,7 @@ namespace RobotController
                 Directory.CreateDirectory(Path.Combine(Folder, dir));
             WriteEventLogDomains();
             WriteDefault(Path.Combine("SYSTEM", "users.txt"), "Default User;robotics\nAdmin;robotics\n");
+            WriteDefault(Path.Combine("SYSTEM", "options.txt"), "PaintWare\n");
             WriteDefault(Path.Combine("SYSTEM", "EIO.cfg"), DefaultEio);
             WriteDefault(Path.Combine("SYSTEM", "MOC.cfg"), DefaultMoc);
             _record = new RobNetscanController
@@ -445,7 +446,9 @@ namespace RobotController
                 case "CtrlID" when get:
                     return Ok("-ID " + _record.CtrlId);
                 case "IsOptionPresent" when get:
-                    return Ok("-OptionPresent 0");
+                    // The installed options, one a line in SYSTEM/options.txt.
+                    bool present = File.ReadAllLines(Path.Combine(Folder, "SYSTEM", "options.txt")).Any(l => l.Trim() == Arg(a, "Option"));
+                    return Ok("-OptionPresent " + (present ? 1 : 0));
                 case "StorageDevice2" when get:
                     return Ok(Path.Combine(Folder, "HOME").Replace('\\', '/') + ";4;0;1;1");
                 case "RequestMaster2" when set:

@@ -231,7 +231,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers
 				lock (this)
 				{
 					m_bInitializing = false;
+					m_startupCompleted = true;
 				}
+				// The machine's paint process waits for this before it initializes.
+				if (ParentMachine != null)
+					ParentMachine.SetControllerStartupCompleted();
 			}
 			catch (Exception ex)
 			{
