@@ -1,5 +1,8 @@
 using System;
 using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using System.ServiceModel;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Config;
@@ -11,6 +14,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Custom;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
+using DRAVEVIO.Robotics.Paint.RobView.Configuration;
 using DRAVEVIO.Robotics.Paint.RobView.UAS;
 using DRAVEVIO.Robotics.Paint.RobView.WebServices;
 using DRAVEVIO.Robotics.Paint.RobView.WebServices.CmdControl;
@@ -19,8 +23,8 @@ using Client = RvControlCmd.RemoteAPI;
 
 namespace MainProgram.Tests
 {
-    /// <summary>The part of the main program the control service asks: the UAS.</summary>
-    class Host : IRobView
+    /// <summary>The part of the main program the control service asks: the UAS, and a plug-in list with no plug-ins.</summary>
+    class Host : IRobView, IPlugins
     {
         public readonly UASBase Uas = new UASBase();
         public IPlantStructure PlantStructure => null;
@@ -28,7 +32,12 @@ namespace MainProgram.Tests
         public IUAS UAS => Uas;
         public IConfig Config => null;
         public IDiscovery Discovery => null;
-        public IPlugins Plugins => null;
+        public IPlugins Plugins => this;
+        public IPlugin GetPluginByName(string name) => null;
+        public System.Collections.Generic.IList<IPlugin> GetPluginApps() => new IPlugin[0];
+        public bool ActivatePlugin(string name, ActivationData data = null) => false;
+        public bool ActivatePlugin(IPlugin plugin, ActivationData data) => false;
+        public IPlugin GetActivePlugin() => null;
         public IUserPlugins UserPlugins => null;
         public IControls Controls => null;
         public ILicense License => DRAVEVIO.Robotics.Paint.RobView.License.License.Current;
@@ -71,6 +80,53 @@ namespace MainProgram.Tests
             finally
             {
                 CmdControlServiceProcess.StopService();
+            }
+        }
+
+        /// <summary>
+        /// As RobView.Initialize and StartCmdService do it (the RobView class does not load under Mono: its
+        /// OperatorLog field is a WPF host). Main of the copy below.
+        /// </summary>
+        internal static void StartAsTheProgram()
+        {
+            Host host = new Host();
+            host.Uas.UASEnabled = true;
+            host.Uas.AddUser("anna", "", "en", "secret");
+            RobView.API = host;
+            if (new Config().StartCmdControlService)
+                CmdControlServiceProcess.StartService();
+        }
+
+        [Fact]
+        public void ShippedConfigWithTheSettingSetStartsTheServiceForRvControlCmd()
+        {
+            XDocument config = XDocument.Load(typeof(Config).Assembly.Location + ".config");
+            config.Descendants("setting").Single(s => (string)s.Attribute("name") == "StartCmdControlService").Element("value").Value = "True";
+            // The settings come from the running program's exe.config: a copy of this assembly runs as the program.
+            string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RobViewProgram.exe");
+            File.Copy(typeof(ControlServiceTests).Assembly.Location, program, true);
+            config.Save(program + ".config");
+            AppDomain domain = AppDomain.CreateDomain("RobView", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = program + ".config" });
+            try
+            {
+                domain.ExecuteAssembly(program, new[] { "control" });
+                var client = new Client.ControlServiceClient(new WSHttpBinding(SecurityMode.None), new EndpointAddress(CmdControlServiceProcess.ConfigURI()));
+
+                var result = client.SendOperation(new Client.RobViewData { Operation = 6, User = "anna", Password = "secret", RemoteUser = "bob" });
+                Assert.Equal(0, result.Result);
+                Assert.Contains("Remote user has been changed to bob", result.Message);
+
+                result = client.SendOperation(new Client.RobViewData { Operation = 1, PluginToStart = "NoSuch" });
+                Assert.Equal(-2, result.Result);
+                Assert.Contains("Could not find plugin: NoSuch", result.Message);
+
+                Assert.Contains("anna has been logged out", client.SendOperation(new Client.RobViewData { Operation = 5 }).Message);
+                client.Close();
+            }
+            finally
+            {
+                // Not unloaded: Mono crashes when a domain goes while its service listener thread still runs.
+                domain.DoCallBack(CmdControlServiceProcess.StopService);
             }
         }
 

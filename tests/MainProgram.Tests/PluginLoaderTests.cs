@@ -20,8 +20,13 @@ namespace MainProgram.Tests
     {
         private const string Irc5 = "DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.dll";
 
-        public static int Main()
+        public static int Main(string[] args)
         {
+            if (args.Length > 0)
+            {
+                ControlServiceTests.StartAsTheProgram();
+                return 0;
+            }
             PluginLoader.FindPlugins();
             var registered = PlantStructureFactory.RobotControllerTypes.Select(t => "RobotController " + t.TypeName)
                 .Concat(PlantStructureFactory.ServerTypes.Select(t => "Server " + t.TypeName))
