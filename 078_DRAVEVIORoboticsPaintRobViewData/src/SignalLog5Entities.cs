@@ -1,6 +1,16 @@
 using System.Data.Objects;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using System.Xml.Serialization;
+using System.Data.Metadata.Edm;
+using System.Data.Objects.DataClasses;
+using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
+
+// The entity classes' model and its relationships, as the entities' own attributes name them.
+[assembly: EdmSchema]
+[assembly: EdmRelationship("SignalLog5Model", "FK_AnalogValue_Signal", "Signal", RelationshipMultiplicity.One, typeof(Signal), "AnalogValue", RelationshipMultiplicity.Many, typeof(AnalogValue), true)]
+[assembly: EdmRelationship("SignalLog5Model", "FK_DigitalValue_Signal", "Signal", RelationshipMultiplicity.One, typeof(Signal), "DigitalValue", RelationshipMultiplicity.Many, typeof(DigitalValue), true)]
+[assembly: EdmRelationship("SignalLog5Model", "LogSignal", "Log", RelationshipMultiplicity.Many, typeof(Log), "Signal", RelationshipMultiplicity.Many, typeof(Signal))]
+[assembly: EdmRelationship("SignalLog5Model", "FK_SignalMetaData_Signal", "Signal", RelationshipMultiplicity.One, typeof(Signal), "SignalMetaData", RelationshipMultiplicity.ZeroOrOne, typeof(SignalMetaData), true)]
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
 {
