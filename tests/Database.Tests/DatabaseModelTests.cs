@@ -1,4 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.Data.Entity.Migrations.Infrastructure;
+using System.IO;
+using System.IO.Compression;
+using System.Xml.Linq;
+using Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using Moq;
 using System.Data.Entity.Core.Mapping;
 using System.Data.Entity.Core.Metadata.Edm;
 using System.Linq;
@@ -6,7 +15,9 @@ using System.Reflection;
 using System.Xml;
 using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
 using Xunit;
+using Alarms = Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Migrations;
 using OSpace = System.Data.Metadata.Edm;
+using Rfid = DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid.Migrations;
 
 namespace Database.Tests
 {
@@ -36,6 +47,45 @@ namespace Database.Tests
             var log = new Log();
             log.Signal.Add(new Signal { Name = "Speed@Robot1" });
             Assert.Same(log, log.Signal.Single().Log.Single());
+        }
+
+        // Alarm center and RFID jobs: each migration's target model loads, so the migrator can give
+        // a new database its tables (the migrations' own tables are in it).
+        [Fact]
+        public void Migrations_TargetsLoad()
+        {
+            var migrations = new Dictionary<Type[], string[]>
+            {
+                [new[] { typeof(Alarms.initial), typeof(Alarms.SignalNameToDescription), typeof(Alarms.UserToAlarmEvent), typeof(Alarms.PlantName) }] = new[] { "AlarmDescriptions", "AlarmEvents" },
+                [new[] { typeof(Rfid.initial), typeof(Rfid.raw) }] = new[] { "RfidEntries", "RawEntries", "RfidEntryLastSeens" },
+            };
+            foreach (var migration in migrations)
+            {
+                foreach (Type type in migration.Key)
+                {
+                    using (var zip = new GZipStream(new MemoryStream(Convert.FromBase64String(((IMigrationMetadata)Activator.CreateInstance(type)).Target)), CompressionMode.Decompress))
+                    {
+                        Assert.Equal(migration.Value, XDocument.Load(zip).Descendants().Where(e => e.Name.LocalName == "EntitySet" && e.Attribute("Table") != null).Select(e => (string)e.Attribute("Table")));
+                    }
+                }
+            }
+        }
+
+        // Alarm center job: without a database the alarm manager starts and shows the database
+        // error as an alarm instead of failing.
+        [Fact]
+        public void AlarmManager_StartsWithoutDatabase()
+        {
+            string plant = Path.Combine(Path.GetTempPath(), "Database.Tests.Plant");
+            Directory.CreateDirectory(Path.Combine(plant, "Cell"));
+            var host = new Mock<IRobView>();
+            host.Setup(h => h.Config.GetUserDataSetting("AlarmConnectionString")).Returns("Data Source=127.0.0.1,1;Initial Catalog=AlarmHistory;Connect Timeout=1");
+            host.Setup(h => h.PlantStructure.Path).Returns(plant);
+            host.Setup(h => h.PlantStructure.GetAllElements<IMachine>()).Returns(new IMachine[0]);
+            typeof(RobView).GetProperty("API").SetValue(null, host.Object);
+
+            var alarms = (List<IAlarm>)typeof(AlarmManager).GetProperty("Alarms", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AlarmManager.Instance);
+            Assert.Equal("AlarmCenterDatabaseError", alarms.Single().Name);
         }
     }
 }

@@ -14,6 +14,12 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
         /// </summary>
         public static AlarmContext GetContext()
         {
+            // A new context is returned on every call, so the caller owns it and must dispose it.
+            return new AlarmContext(GetConnectionString());
+        }
+
+        private static string GetConnectionString()
+        {
             // A user setting lets each installation point at its own database.
             string connectionString = API.Config.GetUserDataSetting("AlarmConnectionString");
             // Whitespace counts as unset, not only null or empty.
@@ -23,10 +29,14 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
                 // creating or opening the AlarmHistory database.
                 connectionString = @"Server=.\SQLEXPRESS;Database=AlarmHistory;Integrated Security=True;";
             }
-
-            // A new context is returned on every call, so the caller owns it and must dispose it.
-            return new AlarmContext(connectionString);
+            return connectionString;
         }
+
+        /// <summary>
+        /// Constructs the context on the connection <see cref="GetContext"/> uses, for the
+        /// migrator, which creates the context itself.
+        /// </summary>
+        private AlarmContext() : base(GetConnectionString()) { }
 
         /// <summary>
         /// Constructs a new <see cref="AlarmContext"/> object.

@@ -264,9 +264,18 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model
             catch (InvalidOperationException ex)
             {
                 DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogExceptionAsDebug(ex);
-                var config = new Migrations.Configuration();
-                var migrator = new DbMigrator(config);
-                migrator.Update();
+                try
+                {
+                    var config = new Migrations.Configuration();
+                    var migrator = new DbMigrator(config);
+                    migrator.Update();
+                }
+                catch (Exception migrationEx)
+                {
+                    // A failed migration is a database error like any other, not a failed start.
+                    DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogExceptionAsDebug(migrationEx);
+                    AddDatabaseAlarm(migrationEx);
+                }
             }
             catch (Exception ex)
             {
