@@ -24,6 +24,9 @@ namespace Database.Tests
     /// <summary>The object-context models and the EF migrations' target models of issue 16, without a server.</summary>
     public class DatabaseModelTests
     {
+        // EF's configuration takes the job tests' provider-version hook only before its first use.
+        static DatabaseModelTests() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(DatabaseJobTests).TypeHandle);
+
         // Signal logger job: the model parts GetEntities names are embedded and map onto the create
         // scripts' tables (Mono's System.Data.Entity has no schema files to read them, EF6 reads the
         // same versions), and the entity classes with their relationships match the model.
@@ -84,8 +87,15 @@ namespace Database.Tests
             host.Setup(h => h.PlantStructure.GetAllElements<IMachine>()).Returns(new IMachine[0]);
             typeof(RobView).GetProperty("API").SetValue(null, host.Object);
 
-            var alarms = (List<IAlarm>)typeof(AlarmManager).GetProperty("Alarms", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AlarmManager.Instance);
-            Assert.Equal("AlarmCenterDatabaseError", alarms.Single().Name);
+            try
+            {
+                var alarms = (List<IAlarm>)typeof(AlarmManager).GetProperty("Alarms", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AlarmManager.Instance);
+                Assert.Equal("AlarmCenterDatabaseError", alarms.Single().Name);
+            }
+            finally
+            {
+                typeof(RobView).GetProperty("API").SetValue(null, null);
+            }
         }
     }
 }
