@@ -167,8 +167,56 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
             return null;
         }
 
+        /// <summary>
+        /// Selects the node of the file again, e.g. when the user keeps the open file after choosing
+        /// another. AfterSelect is not raised for it, so the file is not opened anew. Nothing
+        /// changes when the tree holds no node of the file.
+        /// </summary>
         public void SetSelectedNode(IFile undoFile)
-        { }
+        {
+            if (undoFile == null)
+                return;
+            MyInvokeIfNeeded(() =>
+            {
+                TreeNode node = FindFileNode(this.Nodes, undoFile);
+                if (node != null)
+                {
+                    m_reselecting = true;
+                    try
+                    {
+                        this.SelectedNode = node;
+                    }
+                    finally
+                    {
+                        m_reselecting = false;
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// The file node of the same replica and path (ignoring case) as the file, searched depth first.
+        /// </summary>
+        private static TreeNode FindFileNode(TreeNodeCollection nodes, IFileServiceInfo file)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                NodeTagInfo tag = node.Tag as NodeTagInfo;
+                if (tag != null && !tag.FileServiceInfo.IsDirectory && tag.FileServiceInfo.ReplicaId == file.ReplicaId
+                    && string.Equals(tag.FileServiceInfo.Path, file.Path, StringComparison.OrdinalIgnoreCase))
+                    return node;
+                TreeNode found = FindFileNode(node.Nodes, file);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        protected override void OnAfterSelect(TreeViewEventArgs e)
+        {
+            if (!m_reselecting)
+                base.OnAfterSelect(e);
+        }
 
         /// <summary>
         /// True for a folder node of a replica.
@@ -578,6 +626,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         private IContainer components;
 
         private bool m_NeedRefresh = false;
+        private bool m_reselecting = false;
         #endregion
 
         #region Control Methods

@@ -226,9 +226,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin {
 				IPaint paint = m_ActiveMachine.GetProcess<IPaint>();
 				if (paint != null) {
 					foreach (IMapping mapping in paint.AliasMapping) {
-						// The list holds IMapping objects, so comparing them with a Type string
-						// never matches, and every mapping is added.
-						if (!cbMappings.Items.Contains(mapping.Type)) {
+						// One entry per mapping type: the first mapping of a type is kept.
+						if (!cbMappings.Items.Cast<IMapping>().Any(m => m.Type == mapping.Type)) {
 							cbMappings.Items.Add(mapping);
 						}
 					}

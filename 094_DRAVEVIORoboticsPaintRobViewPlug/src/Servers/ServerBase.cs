@@ -8,7 +8,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers
     /// Holds the identity shared by all servers; the node argument is stored as IPAddress and the
     /// name argument as Name.
     /// </summary>
-    public abstract class ServerBase : IServer
+    public abstract class ServerBase : IServer, IMachineElement
     {
         ServerTypes _serverType;
         string _plantStructureLocation;

@@ -96,8 +96,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger
             _control.Click += ClickHandler;
             break;
           case "DOUBLECLICK":
-            // Both names subscribe to Click, so "DOUBLECLICK" fires on every single click.
-            _control.Click += ClickHandler;
+            _control.DoubleClick += ClickHandler;
             break;
           default:
             break;
