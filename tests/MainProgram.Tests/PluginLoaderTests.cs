@@ -26,7 +26,8 @@ namespace MainProgram.Tests
             var registered = PlantStructureFactory.RobotControllerTypes.Select(t => "RobotController " + t.TypeName)
                 .Concat(PlantStructureFactory.ServerTypes.Select(t => "Server " + t.TypeName))
                 .Concat(PlantStructureFactory.ServerScannerTypes.Select(t => "ServerScanner " + t.TypeName))
-                .Concat(PlantStructureFactory.IPSScannerTypes.Select(t => "IPSScanner " + t.Type.FullName));
+                .Concat(PlantStructureFactory.IPSScannerTypes.Select(t => "IPSScanner " + t.Type.FullName))
+                .Concat(PlantStructureFactory.RobotControllerScannerTypes.Select(t => "RobotControllerScanner " + t.Type.FullName));
             foreach (string line in registered)
                 Console.WriteLine("registered: " + line);
             return 0;
@@ -78,6 +79,7 @@ namespace MainProgram.Tests
                 "IPSScanner DRAVEVIO.Robotics.Paint.RobView.IPS.IPSScanner",
                 "RobotController IRC5",
                 "RobotController RW6",
+                "RobotControllerScanner DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.ControllerScanner",
             }, registered.OrderBy(l => l));
         }
 
