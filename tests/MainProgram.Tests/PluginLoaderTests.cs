@@ -35,6 +35,9 @@ namespace MainProgram.Tests
                 .Concat(PlantStructureFactory.RobotControllerScannerTypes.Select(t => "RobotControllerScanner " + t.Type.FullName));
             foreach (string line in registered)
                 Console.WriteLine("registered: " + line);
+            Console.Out.Flush();
+            // Mono sometimes waits for ever at exit on the logging thread the loader starts.
+            Environment.Exit(0);
             return 0;
         }
 
