@@ -53,7 +53,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             _openFileDlg.Multiselect = true;
             _openFileDlg.RestoreDirectory = false;
 
-            txtDestinationFolder.Text = Path.Combine(RobView.API.DataPath, "Content");
+            txtDestinationFolder.Text = Path.Combine(PluginAPI.RobView.API.DataPath, "Content");
             _defaultDestinationFolderName = defaultDestinationFolderName;
 
             if (CheckForInstalledXnaGsDlls())

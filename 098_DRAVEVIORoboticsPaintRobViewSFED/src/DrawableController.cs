@@ -123,5 +123,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 handler(this, new DrawableControllerEventArgs(reason));
             }
         }
+    
+        /// <summary>Whether a click in the scene picks (views turn it off while a dialog of theirs is open).</summary>
+        public bool GraphicalViewClickAllowed { get; set; } = true;
     }
 }

@@ -264,5 +264,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             get { return _scaleFactor; }
             set { _scaleFactor = value; }
         }
+
+        /// <summary>Whether the model's back faces are culled (the mapping dialog's cull mode column).</summary>
+        public bool CullMode { get; set; }
+
+        public ModelMappingData(string module, string assetName, float transXmm, float transYmm, float transZmm, float rotXDegrees, float rotYDegrees, float rotZDegrees, float scaleFactor, bool cullMode)
+            : this(module, assetName, transXmm, transYmm, transZmm, rotXDegrees, rotYDegrees, rotZDegrees, scaleFactor)
+        {
+            CullMode = cullMode;
+        }
     }
 }

@@ -39,7 +39,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             InstructionArgument tool = instruction.GetArgumentType("tooldata");
             if (tool != null && tool.Value != null)
             {
-                ToolData = new ToolData(tool.Value.Value, tool.Value.Inline ? tool.Value : FindValue(tool.Value.Value), rapidProgram._numberFormatInfo, tool.Value.Inline, false);
+                // A tool the module does not declare is global (the robot's system file): read-only here.
+                RapidValue toolValue = tool.Value.Inline ? tool.Value : FindValue(tool.Value.Value);
+                ToolData = new ToolData(tool.Value.Value, toolValue, rapidProgram._numberFormatInfo, toolValue == null, tool.Value.Inline);
             }
             InstructionArgument bead = instruction.GetArgumentType("beaddata");
             if (bead != null && bead.Value != null)

@@ -44,7 +44,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
         }
 
         /// <summary>The bead data record as RAPID text, items in order: "[v1,v2,...]".</summary>
-        public static string BuildBeadDataValueString(List<KeyValuePair<string, string>> recordItems)
+        public static string BuildBeadDataValueString(List<RecordItem> recordItems)
         {
             return "[" + string.Join(",", recordItems.Select(i => i.Value)) + "]";
         }
@@ -80,6 +80,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 document.Load(stream);
             }
             return document.DocumentElement.ChildNodes.OfType<XmlElement>().ToList();
+        }
+
+        /// <summary>The controller's predefined tooldata, offered when a program declares none.</summary>
+        public static IEnumerable<string> GetStandardToolData()
+        {
+            return new[] { "tool0" };
         }
 
         private static string Number(float value, int decimals)

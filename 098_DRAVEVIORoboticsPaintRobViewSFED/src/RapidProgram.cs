@@ -278,7 +278,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             {
                 return null;
             }
-            return BeadData.Create(_document, argument.Value.Value);
+            return SFE_DrawableComponents.BeadData.Create(_document, argument.Value.Value);
         }
 
         #endregion
@@ -293,5 +293,29 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 }
             }
         }
+    
+        #region Data declared in the program
+
+        /// <summary>Numbers in RAPID text: '.' decimal separator (the views format and parse with it).</summary>
+        public static NumberFormatInfo NumberFormatInfo
+        {
+            get { return CultureInfo.InvariantCulture.NumberFormat; }
+        }
+
+        public List<string> SpeedData { get { return DeclaredNames("speeddata"); } }
+        public List<string> ZoneData { get { return DeclaredNames("zonedata"); } }
+        public List<string> ToolData { get { return DeclaredNames("tooldata"); } }
+        public List<string> WobjData { get { return DeclaredNames("wobjdata"); } }
+        public List<string> BeadData { get { return DeclaredNames("beaddata"); } }
+
+        /// <summary>The names of the program's data declarations of the type, in module order.</summary>
+        private List<string> DeclaredNames(string dataType)
+        {
+            return _document.Modules.SelectMany(m => m.Variables)
+                .Where(v => string.Equals(v.DataType, dataType, StringComparison.OrdinalIgnoreCase))
+                .Select(v => v.Name).ToList();
+        }
+
+        #endregion
     }
 }

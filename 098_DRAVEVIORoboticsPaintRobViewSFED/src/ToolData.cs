@@ -13,11 +13,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
     /// </summary>
     public class ToolData
     {
-        public ToolData(string name, RapidValue value, NumberFormatInfo formatInfo, bool inline, bool readOnly)
+        public ToolData(string name, RapidValue value, NumberFormatInfo formatInfo, bool isReadOnly, bool isInlined)
         {
             Name = name;
-            Inline = inline;
-            ReadOnly = readOnly;
+            Inline = isInlined;
+            ReadOnly = isReadOnly;
             if (value != null)
             {
                 RobotHoldValue = value["robhold"].Value;

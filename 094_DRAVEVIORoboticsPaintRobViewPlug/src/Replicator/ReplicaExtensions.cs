@@ -10,6 +10,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator
     /// </summary>
     public static class ReplicaExtensions
     {
+        public static IList<IFileServiceInfo> Dir(this IReplica replica, string directory, bool getCachedVersion)
+        {
+            return replica.Dir(directory);
+        }
+
         public static IList<IFile> GetFiles(this IReplica replica, string directory, bool getCachedVersion)
         {
             return replica.GetFiles(directory);
