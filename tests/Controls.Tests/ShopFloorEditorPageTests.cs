@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
+using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents;
+using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands;
+using Moq;
+using Xunit;
+
+namespace Controls.Tests
+{
+    /// <summary>The Shop Floor Editor plug-in page (091) over a machine whose replica holds a made module.</summary>
+    public class ShopFloorEditorPageTests
+    {
+        const string Module = "MODULE sfe2\r\n   CONST robtarget p1 := [[100,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]];\r\n" +
+            "   PERS beaddata bd1 := [\"b\",10,20];\r\n   PROC path1()\r\n      MoveL p1, v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
+
+        static void WithPage(AccessLevel access, Action<ShopFloorEditorForm, string, Mock<IFile>> test)
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sfe-" + Guid.NewGuid().ToString("N"))).FullName;
+            string temp = Path.Combine(dir, "sfe2.mod");
+            var file = new Mock<IFile>();
+            file.Setup(f => f.Path).Returns("/programs/sfe2.mod");
+            file.Setup(f => f.CreateTempFile()).Returns(() => { File.WriteAllText(temp, Module); return temp; });
+            file.Setup(f => f.GetPathToTempFile()).Returns(temp);
+            var machine = new Mock<IMachine> { DefaultValue = DefaultValue.Mock };
+            var host = new Mock<IRobView> { DefaultValue = DefaultValue.Mock };
+            host.Setup(h => h.DataPath).Returns(dir);
+            host.Setup(h => h.UAS.GetAccessLevel(It.IsAny<IPlugin>(), It.IsAny<string>())).Returns(access);
+            host.Setup(h => h.PlantStructure.Selector.ShowMachineSelector(It.IsAny<object>()).Selected).Returns(machine.Object);
+            IRobView previous = RobView.API;
+            RobView.API = host.Object;
+            try
+            {
+                using (var page = new ShopFloorEditorForm())
+                {
+                    page.Show();
+                    typeof(PluginBase).GetMethod("OnPluginInit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+                    Application.DoEvents();
+                    test(page, temp, file);
+                }
+            }
+            finally
+            {
+                RobView.API = previous;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void LoaderFindsTheEditorAndItsPageEditsAndSavesAModuleOfTheMachine()
+        {
+            Assert.True(typeof(ShopFloorEditorForm).IsSubclassOf(typeof(PluginBase)));
+            Assert.Single(typeof(ShopFloorEditorForm).GetCustomAttributes(typeof(PluginInfo), true));
+            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            {
+                Assert.True(ShopFloorEditorForm.UAS_EditMotionPath && ShopFloorEditorForm.UAS_EditProcessData);
+                Assert.True(page.btnOpen.Enabled);
+                RapidProgram program = page.OpenProgram(file.Object);
+                Assert.Same(program, page.Controller.RapidProgram);
+                Assert.Equal("p1", program.GetRobTargets().Single().Name);
+                Assert.Equal(new[] { "bd1" }, program.BeadData);
+                Assert.True(page.btnSave.Enabled);
+
+                Assert.True(page.Controller.Execute(new EditTargetPositionCommand(program.GetRobTargets().Single(), program, new Microsoft.Xna.Framework.Vector3(400, 50, 0))));
+                Assert.True(page.btnUndo.Enabled);
+                Assert.True(page.SaveProgram(program));
+                file.Verify(f => f.SaveTempFile());
+                Assert.Contains("p1 := [[400,50,0]", File.ReadAllText(temp));
+                page.Controller.Undo();
+                Assert.True(page.btnRedo.Enabled);
+            });
+        }
+
+        [Fact]
+        public void AUserWithoutTheEditorsFunctionsCannotEditOrSave()
+        {
+            WithPage(AccessLevel.READONLY, (page, temp, file) =>
+            {
+                Assert.False(ShopFloorEditorForm.UAS_EditMotionPath || ShopFloorEditorForm.UAS_EditProcessData);
+                page.OpenProgram(file.Object);
+                Assert.False(page.btnSave.Enabled);
+            });
+        }
+
+        [Fact]
+        public void BeadDataRecordItemsAreTypedAndGlobalDataIsReadOnly()
+        {
+            var bead = new BeadData("bd1", "[\"a,b\",10.5,TRUE,[1,2]]", false, true);
+            Assert.Equal(new[] { "string", "num", "bool", "num" }, bead.RecordItems.Select(i => i.Type));
+            Assert.Equal("[\"a,b\",10.5,TRUE,[1,2]]", bead.ToString());
+            Assert.True(BeadData.Create(new DRAVEVIO.Robotics.Paint.Rapid.Document(), "bdGlobal").ReadOnly);
+        }
+    }
+}
