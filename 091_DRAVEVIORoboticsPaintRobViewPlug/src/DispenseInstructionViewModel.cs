@@ -60,7 +60,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         public override void CtrlSelectItem()
         {
-            Controller.SelectionComponent.DispenseInstructionSelectCommand(_dispenseInstruction, SelectionComponent.SelectCommand.ControlSelect);
+            Controller.SelectionComponent.DispenseInstructionSelectCommand(_dispenseInstruction, SelectionComponent.SelectCommand.CtrlSelect);
         }
 
         public override void ShiftSelectItem()

@@ -47,7 +47,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 				if (_rapidProgram.Document.Lines > 0) {
 					editorView.Show();
 					
-					Instruction instruction = null;
+					Rapid.Instruction instruction = null;
 					// Only one instruction is marked. The first selected move instruction wins,
 					// then the first brush event, then the first dispense instruction.
 					if (_rapidProgram.SelectedStatus.SelectedMoveInstructions.Any()) {

@@ -72,7 +72,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         public override void SelectItem()
         {
-            Controller.SelectionComponent.MoveInstructionSelectCommand(_moveInstruction, SelectionComponent.SelectCommand.Single);
+            Controller.SelectionComponent.MoveInstructionSelectCommand(_moveInstruction, SelectionComponent.SelectCommand.Select);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         public override void CtrlSelectItem()
         {
-            Controller.SelectionComponent.MoveInstructionSelectCommand(_moveInstruction, SelectionComponent.SelectCommand.Ctrl);
+            Controller.SelectionComponent.MoveInstructionSelectCommand(_moveInstruction, SelectionComponent.SelectCommand.CtrlSelect);
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         public override void ShiftSelectItem()
         {
-            Controller.SelectionComponent.MoveInstructionSelectCommand(_moveInstruction, SelectionComponent.SelectCommand.Shift);
+            Controller.SelectionComponent.MoveInstructionSelectCommand(_moveInstruction, SelectionComponent.SelectCommand.ShiftSelect);
         }
 
         /// <summary>

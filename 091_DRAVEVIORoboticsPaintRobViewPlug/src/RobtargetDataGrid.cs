@@ -46,7 +46,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         void _controller_ModelUpdated(object sender, DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerEventArgs e) {
             // bring item into view
-            if (e.Reason == DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerReason.SelectRobTargetsUpdated && this.dgRobtargetTable != null) {
+            if (e.Reason == DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerReason.SelectionChanged && this.dgRobtargetTable != null) {
                 // Only the first selected target is scrolled to, even when several are selected.
                 DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.RobTarget lastSelected = _robtargetTableViewModel.Controller.SelectedStatus.SelectedRobTargets.FirstOrDefault();
 

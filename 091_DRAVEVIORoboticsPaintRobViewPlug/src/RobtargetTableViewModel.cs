@@ -24,7 +24,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         }
 
         void _controller_ModelUpdated(object sender, DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerEventArgs e) {
-            if (e.Reason == DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerReason.LoadedProgram || e.Reason == DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerReason.OpenedProgram) {
+            if (e.Reason == DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerReason.ProgramOpen || e.Reason == DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerReason.ProgramSelected) {
                 if (_robtargetTable != null) {
                     // The table is rebuilt on every load or open, so row objects do not persist
                     // between programs.
@@ -40,7 +40,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                     }
                 }
             }
-            else if (e.Reason == DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerReason.SelectRobTargetsUpdated) {
+            else if (e.Reason == DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.DrawableControllerReason.SelectionChanged) {
                 if (_robtargetTable != null) {
                     foreach (var item in _robtargetTable) {
                         item.RefreshSelected();

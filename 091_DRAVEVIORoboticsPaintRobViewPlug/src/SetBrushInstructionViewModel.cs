@@ -46,17 +46,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         {
             // Set replaces the current selection with this event; CtrlSet and ShiftSet below pass
             // the matching modifier mode to the same call.
-            Controller.SelectionComponent.SetBrushSelectCommand(_brushEvent, SelectionComponent.SelectCommand.Set);
+            Controller.SelectionComponent.SetBrushSelectCommand(_brushEvent, SelectionComponent.SelectCommand.Select);
         }
 
         public override void CtrlSelectItem()
         {
-            Controller.SelectionComponent.SetBrushSelectCommand(_brushEvent, SelectionComponent.SelectCommand.CtrlSet);
+            Controller.SelectionComponent.SetBrushSelectCommand(_brushEvent, SelectionComponent.SelectCommand.CtrlSelect);
         }
 
         public override void ShiftSelectItem()
         {
-            Controller.SelectionComponent.SetBrushSelectCommand(_brushEvent, SelectionComponent.SelectCommand.ShiftSet);
+            Controller.SelectionComponent.SetBrushSelectCommand(_brushEvent, SelectionComponent.SelectCommand.ShiftSelect);
         }
 
         #region properties

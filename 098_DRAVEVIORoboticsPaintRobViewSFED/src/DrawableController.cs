@@ -52,13 +52,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             RapidProgram program = new RapidProgram(document, _scene);
             _rapidPrograms.Add(program);
             ActivateRapidProgram(program);
+            FireModelUpdated(DrawableControllerReason.ProgramOpen);
             return program;
         }
 
         public void ActivateRapidProgram(RapidProgram program)
         {
             RapidProgram = program;
-            FireModelUpdated(DrawableControllerReason.ChangeState);
+            FireModelUpdated(DrawableControllerReason.ProgramSelected);
         }
 
         /// <summary>
@@ -126,5 +127,37 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
     
         /// <summary>Whether a click in the scene picks (views turn it off while a dialog of theirs is open).</summary>
         public bool GraphicalViewClickAllowed { get; set; } = true;
+
+        /// <summary>The active program's selection.</summary>
+        public SelectedStatus SelectedStatus
+        {
+            get { return RapidProgram != null ? RapidProgram.SelectedStatus : null; }
+        }
+
+        /// <summary>Nothing selected any more in the active program.</summary>
+        public void ClearSelectedObject()
+        {
+            if (RapidProgram != null)
+            {
+                RapidProgram.ClearSelection();
+            }
+            OnSelectionChanged();
+        }
+
+        /// <summary>Turns the scene's view around the given point.</summary>
+        public void SetCenter(Microsoft.Xna.Framework.Vector3 position)
+        {
+            SFE_Scene.Scene scene = _scene as SFE_Scene.Scene;
+            if (scene != null)
+            {
+                scene.SetBounds(position - scene.SceneDiameter / 2, position + scene.SceneDiameter / 2);
+                scene.Refresh();
+            }
+        }
+
+        internal void OnSelectionChanged()
+        {
+            FireModelUpdated(DrawableControllerReason.SelectionChanged);
+        }
     }
 }

@@ -14,6 +14,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
         /// </summary>
         Execute,
         Undo,
-        ChangeState
+        ChangeState,
+        /// <summary>A program was opened (added to the editor and made active).</summary>
+        ProgramOpen,
+        /// <summary>Another open program was made active.</summary>
+        ProgramSelected,
+        /// <summary>A new, empty program was made.</summary>
+        ProgramNew,
+        /// <summary>What is selected in the active program changed.</summary>
+        SelectionChanged
 	}
 }

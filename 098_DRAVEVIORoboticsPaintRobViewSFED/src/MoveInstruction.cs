@@ -10,7 +10,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
     /// the target it moves to, the circle point of a circular move, its tool and bead data. Inline
     /// targets are read from the argument; named ones from the module's robtarget data.
     /// </summary>
-    public class MoveInstruction
+    public partial class MoveInstruction
     {
         private readonly RapidProgram _rapidProgram;
 

@@ -239,6 +239,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 }
             }
 
+            LinkRobTargets();
             foreach (MoveInstruction move in _moveInstructions)
             {
                 if (move.ToPoint != null && selected.Contains(Tuple.Create(move.ModuleLocation.RoutineName, move.ModuleLocation.MoveInstructionNumber)))
@@ -314,6 +315,49 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             return _document.Modules.SelectMany(m => m.Variables)
                 .Where(v => string.Equals(v.DataType, dataType, StringComparison.OrdinalIgnoreCase))
                 .Select(v => v.Name).ToList();
+        }
+
+        #endregion
+
+        #region Selection
+
+        public SelectedStatus SelectedStatus
+        {
+            get { return new SelectedStatus(this); }
+        }
+
+        /// <summary>Every target of the program once: a named one by its name, inline ones each.</summary>
+        public List<RobTarget> AllRobTargets
+        {
+            get
+            {
+                return _moveInstructions.SelectMany(m => m.GetRobtargets())
+                    .GroupBy(t => t.Inline ? (object)t : t.Name).Select(g => g.First()).ToList();
+            }
+        }
+
+        /// <summary>Each target learns the move instructions that use it (a named one: all of its name).</summary>
+        private void LinkRobTargets()
+        {
+            foreach (RobTarget target in _moveInstructions.SelectMany(m => m.GetRobtargets()))
+            {
+                target.ReadOnly = _document.ReadOnly;
+                target.MoveInstructions = _moveInstructions.Where(m => m.GetRobtargets()
+                    .Any(t => t == target || (!target.Inline && !t.Inline && t.Name == target.Name))).ToList();
+            }
+        }
+
+        internal void ClearSelection()
+        {
+            SelectRobTarget(null);
+            foreach (DrawableComponent component in _brushEvents.Cast<DrawableComponent>())
+            {
+                component.Selected = false;
+            }
+            foreach (DispenseInstruction dispense in _dispenseInstructions)
+            {
+                dispense.Selected = false;
+            }
         }
 
         #endregion

@@ -351,5 +351,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             this.IsModified = false;
         }
 
+        /// <summary>Targets of a read-only document cannot be edited.</summary>
+        public bool ReadOnly { get; internal set; }
+
+        /// <summary>The move instructions that use this target (one per use of a named target).</summary>
+        public List<MoveInstruction> MoveInstructions { get; internal set; } = new List<MoveInstruction>();
     }
 }

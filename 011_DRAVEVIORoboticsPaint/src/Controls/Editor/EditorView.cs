@@ -1416,5 +1416,13 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
                 m_bIsDirty = true;
             }
         }
+
+        /// <summary>Selects the instruction's text and scrolls it into view.</summary>
+        public void SelectInstruction(RapidItem instruction)
+        {
+            Selection = new TextRange(instruction.Range);
+            EnsureVisible(Selection);
+            Fire_SelectionChanged();
+        }
     }
 }
