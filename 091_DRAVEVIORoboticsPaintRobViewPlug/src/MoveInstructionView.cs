@@ -134,8 +134,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
     {
       // Only selection-related reasons rebuild the view. Other model updates leave the shown
       // values alone.
-      if (e.Reason == DrawableControllerReason.RapidProgramInitialized ||
-          e.Reason == DrawableControllerReason.RobotSelected ||
+      if (e.Reason == DrawableControllerReason.ProgramOpen ||
+          e.Reason == DrawableControllerReason.ProgramSelected ||
           e.Reason == DrawableControllerReason.SelectionChanged)
       {
         this.RapidProgram_Update();
@@ -378,7 +378,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         if (_moveInstruction.TcpSpeed != null)
         {
-          this.cbSpeed.Enabled = true;
+          this.cbSpeed.Enabled = ShopFloorEditorForm.UAS_EditMotionPath;
           
           // add all speeds from speeddata
           this.cbSpeed.Items.AddRange(_rapidProgram.SpeedData.ToArray());
@@ -405,7 +405,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         if (_moveInstruction.ZoneData != null)
         {
-          this.cbZone.Enabled = true;
+          this.cbZone.Enabled = ShopFloorEditorForm.UAS_EditMotionPath;
 
           // add all zones from zonedata
           this.cbZone.Items.AddRange(_rapidProgram.ZoneData.ToArray());
@@ -429,7 +429,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         if (_moveInstruction.ToolData != null)
         {
-          this.cbTool.Enabled = true;
+          this.cbTool.Enabled = ShopFloorEditorForm.UAS_EditMotionPath;
 
           // add all tools from tooldata
           this.cbTool.Items.AddRange(_rapidProgram.ToolData.ToArray());

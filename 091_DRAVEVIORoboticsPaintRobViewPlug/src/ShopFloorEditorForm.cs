@@ -44,6 +44,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         internal readonly ToolStripButton btnRedo = new ToolStripButton("Redo");
         internal readonly ToolStripButton btnSettings = new ToolStripButton("Settings...");
         internal readonly Panel pnlInstructionEditor = new Panel { Dock = DockStyle.Right, Width = 360, AutoScroll = true };
+        internal readonly MoveInstructionView MoveInstructionView = new MoveInstructionView { Dock = DockStyle.Top };
 
         public ShopFloorEditorForm()
         {
@@ -51,6 +52,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             Controller.SelectionComponent = new SelectionComponent(Scene, Scene.Input, Controller);
             Scene.AddComponent(Controller.SelectionComponent);
             Controller.ModelUpdated += (s, e) => UpdateButtons();
+            MoveInstructionView.SetController(Controller, this);
+            pnlInstructionEditor.Controls.Add(MoveInstructionView);
             btnOpen.Click += (s, e) => ShowOpenPrograms();
             btnSave.Click += (s, e) => SaveProgram(Controller.RapidProgram);
             btnUndo.Click += (s, e) => Controller.Undo();
@@ -157,6 +160,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         {
             UAS_EditMotionPath = API.UAS.GetAccessLevel(Plugin, "EditMotionPath") == AccessLevel.FullAccess;
             UAS_EditProcessData = API.UAS.GetAccessLevel(Plugin, "EditProcessData") == AccessLevel.FullAccess;
+            MoveInstructionView.UpdateUAS();
         }
 
         internal void SelectMachine(IMachine machine)

@@ -88,5 +88,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
 
             return q;
         }
+
+        /// <summary>The position moved by an offset given in the frame of the orientation (a tool's Z offset along its axis).</summary>
+        public static Vector3 CalculateOffsetPosition(Vector3 position, Quaternion orientation, Vector3 offset)
+        {
+            return position + Vector3.Transform(offset, orientation);
+        }
     }
 }

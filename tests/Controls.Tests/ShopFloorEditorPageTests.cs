@@ -21,7 +21,19 @@ namespace Controls.Tests
     public class ShopFloorEditorPageTests
     {
         const string Module = "MODULE sfe2\r\n   CONST robtarget p1 := [[100,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]];\r\n" +
-            "   PERS beaddata bd1 := [\"b\",10,20];\r\n   PROC path1()\r\n      MoveL p1, v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
+            "   PERS beaddata bd1 := [\"b\",10,20];\r\n   CONST speeddata vFast := [500,500,5000,1000];\r\n   PROC path1()\r\n      MoveL p1, v800, z10, tGun;\r\n" +
+            "      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
+
+        static T Field<T>(object o, string name) =>
+            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        /// <summary>Selects the module's second move instruction (inline target) and returns the move view's speed box.</summary>
+        static ComboBox SelectSecondMove(ShopFloorEditorForm page, RapidProgram program)
+        {
+            page.Controller.SelectionComponent.MoveInstructionSelectCommand(program.GetMoveInstructions().Last(), SelectionComponent.SelectCommand.Select);
+            Application.DoEvents();
+            return Field<ComboBox>(page.MoveInstructionView, "cbSpeed");
+        }
 
         static void WithPage(AccessLevel access, Action<ShopFloorEditorForm, string, Mock<IFile>> test)
         {
@@ -66,17 +78,24 @@ namespace Controls.Tests
                 Assert.True(page.btnOpen.Enabled);
                 RapidProgram program = page.OpenProgram(file.Object);
                 Assert.Same(program, page.Controller.RapidProgram);
-                Assert.Equal("p1", program.GetRobTargets().Single().Name);
+                Assert.Equal("p1", program.GetRobTargets().First().Name);
                 Assert.Equal(new[] { "bd1" }, program.BeadData);
                 Assert.True(page.btnSave.Enabled);
 
-                Assert.True(page.Controller.Execute(new EditTargetPositionCommand(program.GetRobTargets().Single(), program, new Microsoft.Xna.Framework.Vector3(400, 50, 0))));
+                // Selecting a move instruction fills the move view; a speed picked there is an undoable edit.
+                ComboBox speed = SelectSecondMove(page, program);
+                Assert.Equal("v800", speed.SelectedItem);
+                Assert.True(speed.Enabled);
+                speed.SelectedItem = "vFast";
+                page.MoveInstructionView.GetType().GetMethod("cbSpeeds_SelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(page.MoveInstructionView, new object[] { speed, EventArgs.Empty });
                 Assert.True(page.btnUndo.Enabled);
                 Assert.True(page.SaveProgram(program));
                 file.Verify(f => f.SaveTempFile());
-                Assert.Contains("p1 := [[400,50,0]", File.ReadAllText(temp));
+                Assert.Contains("0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], vFast, z10", File.ReadAllText(temp));
                 page.Controller.Undo();
                 Assert.True(page.btnRedo.Enabled);
+                Assert.Contains("]], v800, z10", program.Document.Text);
             });
         }
 
@@ -86,8 +105,9 @@ namespace Controls.Tests
             WithPage(AccessLevel.READONLY, (page, temp, file) =>
             {
                 Assert.False(ShopFloorEditorForm.UAS_EditMotionPath || ShopFloorEditorForm.UAS_EditProcessData);
-                page.OpenProgram(file.Object);
-                Assert.False(page.btnSave.Enabled);
+                ComboBox speed = SelectSecondMove(page, page.OpenProgram(file.Object));
+                Assert.Equal("v800", speed.SelectedItem);
+                Assert.False(speed.Enabled || page.btnSave.Enabled);
             });
         }
 

@@ -66,5 +66,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             this._rapidProgram.Replace(_newRange, _oldSpeed);
             return true;
         }
+
+        /// <summary>Sets the speed of the move instruction (through the target it moves to).</summary>
+        public EditSpeedCommand(MoveInstruction moveInstruction, RapidProgram program, string speed)
+            : this(moveInstruction.GetLastRobTarget(), program, speed)
+        {
+        }
     }
 }

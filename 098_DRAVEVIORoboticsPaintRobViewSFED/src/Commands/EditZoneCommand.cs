@@ -70,5 +70,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             this._rapidProgram.Replace(_newRange, _oldZoneData);
             return true;
         }
+
+        /// <summary>Sets the zone of the move instruction (through the target it moves to).</summary>
+        public EditZoneCommand(MoveInstruction moveInstruction, RapidProgram program, string zone)
+            : this(moveInstruction.GetLastRobTarget(), program, zone)
+        {
+        }
     }
 }

@@ -11,7 +11,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
     {
         #region Member Variables
 
-        DispenseInstruction _dispenseInstruction;
+        Instruction _instruction;
+        Func<bool> _inProgram;
         RapidProgram _rapidProgram;
         string _argType;
         TextRange _oldRange;
@@ -29,8 +30,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         /// <param name="argType">The new argument type.</param>
         /// <param name="newValue">The new value.</param>
         public SetDispenseInstrOptionalArgCommand(DispenseInstruction dispenseInstruction, RapidProgram rapidProgram, string argType, string newValue)
+            : this(dispenseInstruction.Instruction, rapidProgram, argType, newValue, () => rapidProgram.GetDispenseInstructions().Contains(dispenseInstruction))
         {
-            _dispenseInstruction = dispenseInstruction;
+        }
+
+        /// <summary>Sets an optional argument of any instruction of the program (inProgram: it still belongs to it).</summary>
+        protected SetDispenseInstrOptionalArgCommand(Instruction instruction, RapidProgram rapidProgram, string argType, string newValue, Func<bool> inProgram)
+        {
+            _instruction = instruction;
+            _inProgram = inProgram;
             _rapidProgram = rapidProgram;
             _argType = argType;
             _newValue = newValue;
@@ -54,15 +62,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         internal override bool Execute(DrawableController controller)
         {
             // The instruction must still belong to this program; a stale one is rejected.
-            if (_rapidProgram.GetDispenseInstructions().ToList().IndexOf(_dispenseInstruction) == -1) { return false; }
+            if (!_inProgram()) { return false; }
 
-            InstructionArgument argument = _dispenseInstruction.GetInstructionArgument(_argType);
+            InstructionArgument argument = _instruction.Arguments.FirstOrDefault(a => a.ArgumentType.Name.Equals(_argType, StringComparison.OrdinalIgnoreCase));
 
             // Four cases: change an existing value, remove an existing argument (empty value), add
             // a missing one, or nothing when neither exists.
             if (argument != null && !_newValue.Equals(string.Empty))
             {
-                _oldValue = _dispenseInstruction.GetArgumentText(_argType);
+                _oldValue = argument.Value.Value;
                 _oldRange = argument.Value.Range;
                 _newRange = _rapidProgram.Replace(_oldRange, _newValue);
                 return true;
@@ -74,7 +82,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                 _oldRange = argument.Range;
 
                 //Check if the argument is the last and only one.
-                if (_dispenseInstruction.Instruction.Arguments.Count() == 1 && (_oldRange.Start.Column > _dispenseInstruction.Instruction.Statement.Range.End.Column))
+                if (_instruction.Arguments.Count() == 1 && (_oldRange.Start.Column > _instruction.Statement.Range.End.Column))
                 {
                     _oldValue = " " + _oldValue;
                     _oldRange.Start.Column--;
@@ -92,24 +100,24 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
 
                 // Index of the first existing argument that should come after this one in the
                 // declared order; -1 if none does.
-                int currentPosition = GetArgumentIndex(_dispenseInstruction.Instruction, _argType);
+                int currentPosition = GetArgumentIndex(_instruction, _argType);
 
                 TextPosition textPos;
-                if (_dispenseInstruction.Instruction.Arguments.Any())
+                if (_instruction.Arguments.Any())
                 {
                     // Inserting at the start of argument 0 places the new argument before it.
                     if (currentPosition == 0)
                     {
-                        textPos = new TextPosition(_dispenseInstruction.Instruction.Arguments[0].Range.Start);
+                        textPos = new TextPosition(_instruction.Arguments[0].Range.Start);
                     }
                     else if (currentPosition > 0)
                     {
-                        textPos = new TextPosition(_dispenseInstruction.Instruction.Arguments[currentPosition - 1].Range.End);
+                        textPos = new TextPosition(_instruction.Arguments[currentPosition - 1].Range.End);
                     }
                     else
                     {
                         // No later argument exists, so the new one goes after the last argument.
-                        textPos = new TextPosition(_dispenseInstruction.Instruction.Arguments.Last<DRAVEVIO.Robotics.Paint.Rapid.InstructionArgument>().Range.End);
+                        textPos = new TextPosition(_instruction.Arguments.Last<DRAVEVIO.Robotics.Paint.Rapid.InstructionArgument>().Range.End);
                     }
 
                 }
@@ -118,7 +126,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                     // With no arguments at all a space separates the instruction name from the new
                     // argument.
                     _newValue = " " + _newValue;
-                    textPos = new TextPosition(_dispenseInstruction.Instruction.Statement.Range.End.Line, _dispenseInstruction.Instruction.Statement.Range.End.Column);
+                    textPos = new TextPosition(_instruction.Statement.Range.End.Line, _instruction.Statement.Range.End.Column);
                 }
 
                 // An empty range turns Replace into a pure insertion, and Undo later replaces the
