@@ -30,6 +30,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
             this._minValue = this._value = min;
         }
 
+        /// <summary>A channel with the unit its values are given in.</summary>
+        public ChannelData(int id, string heading, Color color, string unit, double min, double max)
+            : this(id, heading, color, min, max)
+        {
+            Unit = unit;
+        }
+
+        public string Unit { get; private set; }
+
         public string Heading
         {
             get { return _heading; }

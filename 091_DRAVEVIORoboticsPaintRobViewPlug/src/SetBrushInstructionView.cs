@@ -41,9 +41,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         public SetBrushInstructionView()
         {
             InitializeComponent();
-            cbAxis.Items.Add(Axis.J1);
-            cbAxis.Items.Add(Axis.J2);
-            cbAxis.Items.Add(Axis.J3);
+            cbAxis.Items.Add(Axis.X);
+            cbAxis.Items.Add(Axis.Y);
+            cbAxis.Items.Add(Axis.Z);
             cbAxis.Items.Add(Axis.ExtAx);
             ctlGraph.ReadOnly = true;
         }
@@ -73,12 +73,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         private void _controller_ModelUpdated(object sender, DrawableControllerEventArgs e)
         {
-            if (e.Reason == DrawableControllerReason.RobinstructionSelected ||
-                e.Reason == DrawableControllerReason.SelectedPathChanged)
+            if (e.Reason == DrawableControllerReason.ProgramOpen ||
+                e.Reason == DrawableControllerReason.ProgramSelected)
             {
                 this.RapidProgram_Update(); 
             }
-            else if (e.Reason == DrawableControllerReason.BrushestablishmentPosepointsSelected)
+            else if (e.Reason == DrawableControllerReason.SelectionChanged)
             {
                 this.RapidProgram_Update();
                 ClearNote();
@@ -868,7 +868,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         {
             if (!String.IsNullOrEmpty(textBox.Text))
             {
-                IEnumerable<ErrorMessage> messages = null;
+                IEnumerable<Dravevio.Robotics.Parsers.ErrorMessage> messages = null;
                 messages = Dravevio.Robotics.Parsers.Rapid.AntlrRapidParser.ParseExpression(textBox.Text, "N/a");
                 if (messages.Any())
                 {

@@ -45,6 +45,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         internal readonly ToolStripButton btnSettings = new ToolStripButton("Settings...");
         internal readonly Panel pnlInstructionEditor = new Panel { Dock = DockStyle.Right, Width = 360, AutoScroll = true };
         internal readonly MoveInstructionView MoveInstructionView = new MoveInstructionView { Dock = DockStyle.Top };
+        internal readonly SetBrushInstructionView SetBrushInstructionView = new SetBrushInstructionView { Dock = DockStyle.Top };
 
         public ShopFloorEditorForm()
         {
@@ -53,6 +54,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             Scene.AddComponent(Controller.SelectionComponent);
             Controller.ModelUpdated += (s, e) => UpdateButtons();
             MoveInstructionView.SetController(Controller, this);
+            SetBrushInstructionView.SetController(Controller, this);
+            pnlInstructionEditor.Controls.Add(SetBrushInstructionView);
             pnlInstructionEditor.Controls.Add(MoveInstructionView);
             btnOpen.Click += (s, e) => ShowOpenPrograms();
             btnSave.Click += (s, e) => SaveProgram(Controller.RapidProgram);
@@ -161,6 +164,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             UAS_EditMotionPath = API.UAS.GetAccessLevel(Plugin, "EditMotionPath") == AccessLevel.FullAccess;
             UAS_EditProcessData = API.UAS.GetAccessLevel(Plugin, "EditProcessData") == AccessLevel.FullAccess;
             MoveInstructionView.UpdateUAS();
+            SetBrushInstructionView.UpdateUAS();
         }
 
         internal void SelectMachine(IMachine machine)

@@ -13,7 +13,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
     /// </summary>
     public class BrushEventComponent : DrawableComponent
     {
-        private static readonly string[] TrigAxes = { "X", "Y", "Z" };
+        private static readonly string[] TrigAxes = { "X", "Y", "Z", "EXTAX" };
 
         internal BrushEventComponent(Instruction brushInstruction, RobTarget from, RobTarget to, IScene scene)
             : base(scene)
@@ -28,7 +28,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             InstructionArgument trig = FindTrigPlaneArgument();
             if (trig != null)
             {
-                TrigAxis = (Axis)Enum.Parse(typeof(Axis), trig.Name.Text.Trim().TrimStart('\\').ToUpperInvariant());
+                TrigAxis = (Axis)Enum.Parse(typeof(Axis), trig.Name.Text.Trim().TrimStart('\\'), true);
                 float value;
                 if (trig.Value != null && float.TryParse(trig.Value.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                 {
@@ -131,5 +131,64 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
         {
             Scene.DrawPoint(Position, 6f, Color.Orange);
         }
+
+        #region Trigger plane limits
+
+        /// <summary>Raised when the event's data changes, when it moves, and when its trigger lies off the path.</summary>
+        public event EventHandler Changed;
+        public event EventHandler ChangedPosition;
+        public event EventHandler DisplayMessage;
+
+        /// <summary>The lowest trigger value on the segment between the two targets, along the trigger axis.</summary>
+        public float MinLimit
+        {
+            get { return Math.Min(Coordinate(FromRobTarget, TrigAxis), Coordinate(ToRobTarget, TrigAxis)); }
+        }
+
+        public float MaxLimit
+        {
+            get { return Math.Max(Coordinate(FromRobTarget, TrigAxis), Coordinate(ToRobTarget, TrigAxis)); }
+        }
+
+        /// <summary>The event's position along its trigger axis.</summary>
+        public float GetTrigValueFromPosition()
+        {
+            return GetTrigValueFromPosition(TrigAxis);
+        }
+
+        /// <summary>The event's position along the given axis (0 for an axis with no direction).</summary>
+        public float GetTrigValueFromPosition(Axis axis)
+        {
+            return Vector3.Dot(Position, AxisVector(axis));
+        }
+
+        /// <summary>An axis can trigger when the path between the targets moves along it.</summary>
+        public bool IsValidTrigAxis(Axis axis)
+        {
+            return FromRobTarget != null && ToRobTarget != null && Math.Abs(Coordinate(ToRobTarget, axis) - Coordinate(FromRobTarget, axis)) > float.Epsilon;
+        }
+
+        public bool TrigValueWithinLimits(float trigValue)
+        {
+            return IsValidTrigAxis(TrigAxis) && trigValue >= MinLimit && trigValue <= MaxLimit;
+        }
+
+        /// <summary>Whether the event sits on one of its targets (a trigger value off the segment is clamped there).</summary>
+        public bool PositionOnLimit()
+        {
+            return (FromRobTarget != null && Position == FromRobTarget.Position) || (ToRobTarget != null && Position == ToRobTarget.Position);
+        }
+
+        private static float Coordinate(RobTarget target, Axis axis)
+        {
+            return target != null ? Vector3.Dot(target.Position, AxisVector(axis)) : 0f;
+        }
+
+        private static Vector3 AxisVector(Axis axis)
+        {
+            return axis == Axis.X ? Vector3.UnitX : axis == Axis.Y ? Vector3.UnitY : axis == Axis.Z ? Vector3.UnitZ : Vector3.Zero;
+        }
+
+        #endregion
     }
 }

@@ -159,5 +159,35 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
         {
             FireModelUpdated(DrawableControllerReason.SelectionChanged);
         }
+
+        /// <summary>The routine of what is selected: the first selected move instruction, brush event or dispense instruction.</summary>
+        public string GetRoutineName()
+        {
+            return SelectedRoutineNames().FirstOrDefault() ?? string.Empty;
+        }
+
+        /// <summary>The routines of everything selected, comma separated.</summary>
+        public string GetRoutineNames()
+        {
+            return string.Join(", ", SelectedRoutineNames().Distinct());
+        }
+
+        /// <summary>The brush table brush paths are drawn with.</summary>
+        public void SetCurrentBrushTable(PluginAPI.IPS.IBrushTable brushTable)
+        {
+            MotionPath.BrushTable = brushTable;
+        }
+
+        private IEnumerable<string> SelectedRoutineNames()
+        {
+            SelectedStatus status = SelectedStatus;
+            if (status == null)
+            {
+                return Enumerable.Empty<string>();
+            }
+            return status.SelectedMoveInstructions.Select(m => m.ModuleLocation.RoutineName)
+                .Concat(status.SelectedBrushEvents.Select(b => RapidProgram.GetMoveInstruction(b.ToRobTarget)).Where(m => m != null).Select(m => m.ModuleLocation.RoutineName))
+                .Concat(status.SelectedDispenseInstructions.Select(d => d.RoutineName));
+        }
     }
 }

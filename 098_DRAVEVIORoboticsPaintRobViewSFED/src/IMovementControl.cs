@@ -13,7 +13,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
         /// </summary>
         freeOnPathBefore,
         freeOnPathAfter,
-        None
+        None,
+        /// <summary>A brush trigger on an external axis (no position in the scene).</summary>
+        ExtAx
     };
 
     /// <summary>

@@ -22,7 +22,7 @@ namespace Controls.Tests
     {
         const string Module = "MODULE sfe2\r\n   CONST robtarget p1 := [[100,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]];\r\n" +
             "   PERS beaddata bd1 := [\"b\",10,20];\r\n   CONST speeddata vFast := [500,500,5000,1000];\r\n   PROC path1()\r\n      MoveL p1, v800, z10, tGun;\r\n" +
-            "      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
+            "      SetBrush 3 \\X:=150;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
 
         static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -96,6 +96,26 @@ namespace Controls.Tests
                 page.Controller.Undo();
                 Assert.True(page.btnRedo.Enabled);
                 Assert.Contains("]], v800, z10", program.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void SelectingABrushEventFillsTheBrushViewWhereItsTriggerIsMovedAndSaved()
+        {
+            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            {
+                RapidProgram program = page.OpenProgram(file.Object);
+                page.Controller.SelectionComponent.SetBrushSelectCommand(program.GetDrawableBrushComponents().Single(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                TextBox position = Field<TextBox>(page.SetBrushInstructionView, "tbPosition");
+                Assert.Equal("150", position.Text);
+                Assert.Equal("3", Field<TextBox>(page.SetBrushInstructionView, "tbBrushNumber").Text);
+                position.Text = "200";
+                page.SetBrushInstructionView.GetType().GetMethod("UpdatePosition", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page.SetBrushInstructionView, null);
+                Assert.True(page.SaveProgram(program));
+                Assert.Contains("SetBrush 3 \\X:=200;", File.ReadAllText(temp));
+                page.Controller.Undo();
+                Assert.Contains("SetBrush 3 \\X:=150;", program.Document.Text);
             });
         }
 

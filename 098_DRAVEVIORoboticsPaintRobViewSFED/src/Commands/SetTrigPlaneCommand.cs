@@ -13,6 +13,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         private TextRange _oldRange;
         private TextRange _newRange;
         private float _trigValue;
+        private Axis? _axis;
+        private string _oldArgument;
 
         public SetTrigPlaneCommand(BrushEventComponent brushEvent, RapidProgram rapidProgram, float trigValue)
         {
@@ -21,9 +23,24 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             _trigValue = trigValue;
         }
 
+        /// <summary>Moves the trigger to another axis at the given value (\\Axis:=value replaces the trigger argument).</summary>
+        public SetTrigPlaneCommand(BrushEventComponent brushEvent, RapidProgram rapidProgram, Axis axis, float trigValue)
+            : this(brushEvent, rapidProgram, trigValue)
+        {
+            _axis = axis;
+        }
+
         internal override bool Execute(DrawableController controller)
         {
             _oldTrigValue = _brushEvent.TrigValue;
+            InstructionArgument trig = _brushEvent.FindTrigPlaneArgument();
+            if (_axis.HasValue && _axis.Value != _brushEvent.TrigAxis && trig != null)
+            {
+                _oldRange = trig.Range;
+                _oldArgument = _rapidProgram.GetText(_oldRange);
+                _newRange = _rapidProgram.Replace(_oldRange, "\\" + _axis.Value + ":=" + Math.Round(_trigValue, 2).ToString(RapidProgram.NumberFormatInfo));
+                return true;
+            }
 
             // Only the second brush argument holds the trigger value, so an instruction with one
             // argument or none leaves the text untouched and the command reports failure.
@@ -36,7 +53,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                 // Keeps the range of the rewritten text so Undo replaces exactly that span. For
                 // example, 12.345f rounds to 12.35 and is written with the program's number
                 // format.
-                _newRange = _rapidProgram.Replace(_oldRange, Math.Round(_trigValue,2).ToString(RapidProgram._numberFormatInfo));
+                _newRange = _rapidProgram.Replace(_oldRange, Math.Round(_trigValue,2).ToString(RapidProgram.NumberFormatInfo));
                 return true;
             }
             return false;
@@ -44,8 +61,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
 
         internal override bool Undo(DrawableController controller)
         {
+            if (_oldArgument != null)
+            {
+                _rapidProgram.Replace(_newRange, _oldArgument);
+                return true;
+            }
             // Undo rounds the old value to two decimals, so 3.14159 comes back as 3.14.
-            _rapidProgram.Replace(_newRange, Math.Round(_oldTrigValue,2).ToString(RapidProgram._numberFormatInfo));
+            _rapidProgram.Replace(_newRange, Math.Round(_oldTrigValue,2).ToString(RapidProgram.NumberFormatInfo));
             return true;
         }
     }
