@@ -53,8 +53,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         private void _controller_ModelUpdated(object sender, DrawableControllerEventArgs e)
         {
             if (e.Reason == DrawableControllerReason.SelectionChanged ||
-                e.Reason == DrawableControllerReason.CommandExecuted ||
-                e.Reason == DrawableControllerReason.CommandUndone)
+                e.Reason == DrawableControllerReason.Execute ||
+                e.Reason == DrawableControllerReason.Undo)
             {
                 RapidProgram_Update();
             }

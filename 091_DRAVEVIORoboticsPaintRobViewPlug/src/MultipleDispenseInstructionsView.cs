@@ -83,9 +83,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         private void _controller_ModelUpdated(object sender, DrawableControllerEventArgs e)
         {
             // Only selection, drag and model changes refresh the view; other reasons are ignored.
-            if (e.Reason == DrawableControllerReason.DrawableSelection ||
-                e.Reason == DrawableControllerReason.DrawableDrag ||
-                e.Reason == DrawableControllerReason.ModelChanged)
+            if (e.Reason == DrawableControllerReason.SelectionChanged ||
+                e.Reason == DrawableControllerReason.Execute ||
+                e.Reason == DrawableControllerReason.Undo)
             {
                 RapidProgram_Update();
             }

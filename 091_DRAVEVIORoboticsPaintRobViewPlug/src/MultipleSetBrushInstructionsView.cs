@@ -97,7 +97,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         {
             // After undo or redo the selected events may hold other values, so the fields are
             // reloaded.
-            if (e.Reason == DrawableControllerReason.Undo || e.Reason == DrawableControllerReason.Redo)
+            if (e.Reason == DrawableControllerReason.Undo || e.Reason == DrawableControllerReason.Execute)
             {
                 RapidProgram_Update();
             }
@@ -986,7 +986,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             // parser error is shown.
             if (!string.IsNullOrEmpty(textBox.Text))
             {
-                IEnumerable<ErrorMessage> errorMessages = null;
+                IEnumerable<Dravevio.Robotics.Parsers.ErrorMessage> errorMessages = null;
                 errorMessages = AntlrRapidParser.ParseExpression(textBox.Text, "N/a");
 
                 if (errorMessages.Any())
@@ -1111,7 +1111,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             if (_brushTable == null)
                 return;
 
-            Plugins.ActivationData data = new Plugins.ActivationData();
+            PluginAPI.Plugins.ActivationData data = new PluginAPI.Plugins.ActivationData();
             object[] args = new object[] { _brushDevice, _brushTable, _firstSelectedBrushEvent.Number };
             data.UserData = args;
             API.Plugins.ActivatePlugin("Brush Editor", data);

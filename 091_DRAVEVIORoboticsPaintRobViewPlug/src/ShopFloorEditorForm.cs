@@ -46,6 +46,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         internal readonly Panel pnlInstructionEditor = new Panel { Dock = DockStyle.Right, Width = 360, AutoScroll = true };
         internal readonly MoveInstructionView MoveInstructionView = new MoveInstructionView { Dock = DockStyle.Top };
         internal readonly SetBrushInstructionView SetBrushInstructionView = new SetBrushInstructionView { Dock = DockStyle.Top };
+        internal readonly DispenseInstructionView DispenseInstructionView = new DispenseInstructionView { Dock = DockStyle.Top };
+        internal readonly MultipleSetBrushInstructionsView MultipleSetBrushInstructionsView = new MultipleSetBrushInstructionsView { Dock = DockStyle.Top };
+        internal readonly MultipleDispenseInstructionsView MultipleDispenseInstructionsView = new MultipleDispenseInstructionsView { Dock = DockStyle.Top };
 
         public ShopFloorEditorForm()
         {
@@ -55,6 +58,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             Controller.ModelUpdated += (s, e) => UpdateButtons();
             MoveInstructionView.SetController(Controller, this);
             SetBrushInstructionView.SetController(Controller, this);
+            DispenseInstructionView.SetController(Controller, this);
+            MultipleSetBrushInstructionsView.SetController(Controller, this);
+            MultipleDispenseInstructionsView.SetController(Controller, this);
+            pnlInstructionEditor.Controls.Add(MultipleSetBrushInstructionsView);
+            pnlInstructionEditor.Controls.Add(MultipleDispenseInstructionsView);
+            pnlInstructionEditor.Controls.Add(DispenseInstructionView);
             pnlInstructionEditor.Controls.Add(SetBrushInstructionView);
             pnlInstructionEditor.Controls.Add(MoveInstructionView);
             btnOpen.Click += (s, e) => ShowOpenPrograms();
@@ -165,6 +174,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             UAS_EditProcessData = API.UAS.GetAccessLevel(Plugin, "EditProcessData") == AccessLevel.FullAccess;
             MoveInstructionView.UpdateUAS();
             SetBrushInstructionView.UpdateUAS();
+            DispenseInstructionView.UpdateUAS();
+            MultipleSetBrushInstructionsView.UpdateUAS();
+            MultipleDispenseInstructionsView.UpdateUAS();
         }
 
         internal void SelectMachine(IMachine machine)
