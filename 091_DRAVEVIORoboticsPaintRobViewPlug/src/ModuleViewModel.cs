@@ -362,7 +362,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             this.Convert2Inline();                             // Start by making all robtargets inline
             // The move instructions are read only after the inline conversion has been executed,
             // so the list reflects the converted program.
-            List<MoveInstruction> moveInstructions = _rapidProgram.GetAllMoveInstructions().ToList();
+            List<MoveInstruction> moveInstructions = _rapidProgram.GetMoveInstructions().ToList();
             RobtargetNameFormat robtargetNameFormat = _shopFloorEditorSettings.LoadRobtargetNameFormat();
             // The saved name format is read again on every click, so changes to the settings apply
             // to the next conversion without rebuilding this node.
@@ -382,7 +382,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             if (namedRobtarget.Any())
             {
                 List<Command> commands = new List<Command>();
-                List<MoveInstruction> moveInstructions = _rapidProgram.GetAllMoveInstructions().ToList();
+                List<MoveInstruction> moveInstructions = _rapidProgram.GetMoveInstructions().ToList();
                 // With no move instructions, only the deletion of the definitions is queued.
                 if (moveInstructions.Any())
                 {

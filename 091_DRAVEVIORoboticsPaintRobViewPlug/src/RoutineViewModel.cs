@@ -476,7 +476,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         private void itemExchangeWorkObject_Click(object sender, RoutedEventArgs e)
         {
-            WobjData wobj = _rapidProgram.WobjData;
+            List<string> wobj = _rapidProgram.WobjData;
             ExchangeWorkObjectDialog exchangeWorkObjectDialog = new ExchangeWorkObjectDialog(wobj);
             exchangeWorkObjectDialog.Translate();
             Controller.GraphicalViewClickAllowed = false;
@@ -579,7 +579,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         {
             // Collects instructions of this routine that have a jointtarget argument. With
             // namedOnly, inline jointtargets are then dropped.
-            List<Instruction> jointTargetList = (from x in RapidFacade.GetRoutine(_rapidProgram.Document, Name).Instructions where x.GetArgumentType("jointtarget") != null 
+            List<Rapid.Instruction> jointTargetList = (from x in RapidFacade.GetRoutine(_rapidProgram.Document, Name).Instructions where x.GetArgumentType("jointtarget") != null 
                                                       select x).ToList();
             if (namedOnly)
             {

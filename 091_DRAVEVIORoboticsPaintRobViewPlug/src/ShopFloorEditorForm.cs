@@ -158,6 +158,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         protected override void OnPluginInit()
         {
+            InitEditor();
+            HostTreeAndText();
+        }
+
+        /// <summary>The settings, the user's functions and the machine whose replica programs open from.</summary>
+        internal void InitEditor()
+        {
             Settings = new ShopFloorEditorSettings(PluginDataPath);
             UpdatePluginUAS();
             if (API.PlantStructure != null)
@@ -166,6 +173,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 _machineSelector.SelectedChangedEvent += (s, e) => SelectMachine(e.Machine);
                 SelectMachine(_machineSelector.Selected);
             }
+        }
+
+        /// <summary>The module tree (WPF) beside the scene and the module's text under it (neither runs under Mono).</summary>
+        private void HostTreeAndText()
+        {
+            ModuleTreeView tree = new ModuleTreeView { DataContext = new ModuleTreeViewViewModel(Controller, Settings) };
+            ModuleTextViewer text = new ModuleTextViewer { Dock = DockStyle.Bottom, Height = 200 };
+            text.SetController(Controller);
+            Controls.Add(text);
+            Controls.Add(new System.Windows.Forms.Integration.ElementHost { Dock = DockStyle.Left, Width = 260, Child = tree });
+            Controls.SetChildIndex(Scene, 0);
         }
 
         protected override void UpdatePluginUAS()

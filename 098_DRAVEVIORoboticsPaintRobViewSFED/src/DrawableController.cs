@@ -12,7 +12,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
     /// the commands run on them. Every command goes through Execute; after it the program's model
     /// is rebuilt from its text and ModelUpdated tells the views.
     /// </summary>
-    public class DrawableController
+    public partial class DrawableController
     {
         private readonly IScene _scene;
         private readonly List<RapidProgram> _rapidPrograms = new List<RapidProgram>();

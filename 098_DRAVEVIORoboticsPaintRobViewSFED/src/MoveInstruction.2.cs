@@ -50,5 +50,24 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             string text = GetArgumentText(argumentName);
             return text.Length > 0 || (symbol != null && symbol.GetArgumentNames().Contains(argumentName)) ? text : null;
         }
+
+        public List<BrushEventComponent> BrushEventComponents
+        {
+            get { return GetBrushEventComponents().ToList(); }
+        }
+
+        /// <summary>The dispense instructions of its routine written after the move before it and before this one.</summary>
+        public List<DispenseInstruction> DispenseInstructions
+        {
+            get
+            {
+                MoveInstruction previous = _rapidProgram.GetMoveInstructions(ModuleLocation.RoutineName)
+                    .LastOrDefault(m => m.ModuleLocation.MoveInstructionNumber < ModuleLocation.MoveInstructionNumber);
+                int from = previous != null ? previous.Instruction.Range.Start.Line : -1;
+                int to = Instruction.Range.Start.Line;
+                return _rapidProgram.GetDispenseInstructions().Where(d => d.RoutineName == ModuleLocation.RoutineName
+                    && d.Instruction.Range.Start.Line > from && d.Instruction.Range.Start.Line < to).ToList();
+            }
+        }
     }
 }

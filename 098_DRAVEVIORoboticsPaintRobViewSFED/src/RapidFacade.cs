@@ -82,6 +82,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             return document.DocumentElement.ChildNodes.OfType<XmlElement>().ToList();
         }
 
+        /// <summary>Every routine of the document's modules, in module order.</summary>
+        public static IEnumerable<Routine> GetRoutines(Document document)
+        {
+            return document.Modules.SelectMany(m => m.Routines);
+        }
+
+        public static Routine GetRoutine(Document document, string name)
+        {
+            return GetRoutines(document).FirstOrDefault(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
         /// <summary>The controller's predefined tooldata, offered when a program declares none.</summary>
         public static IEnumerable<string> GetStandardToolData()
         {

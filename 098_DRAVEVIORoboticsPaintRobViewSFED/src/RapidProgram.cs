@@ -286,7 +286,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
 
         public override void Draw()
         {
-            foreach (MoveInstruction move in _moveInstructions)
+            foreach (MoveInstruction move in _moveInstructions.Where(m => !ModuleDisplayInfo.IsHidden(m.ModuleLocation.RoutineName)))
             {
                 if (move.ToPoint != null)
                 {
@@ -358,6 +358,25 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             {
                 dispense.Selected = false;
             }
+        }
+
+        #endregion
+
+        #region Module tree
+
+        /// <summary>The module tree's display state of the routines (a hidden routine is not drawn).</summary>
+        public ModuleDisplayInfo ModuleDisplayInfo { get; } = new ModuleDisplayInfo();
+
+        /// <summary>The routine's move instructions in order.</summary>
+        public List<MoveInstruction> GetMoveInstructions(string routineName)
+        {
+            return _moveInstructions.Where(m => m.ModuleLocation.RoutineName == routineName).ToList();
+        }
+
+        /// <summary>Reads the model again from the document (after the tree's display state changed).</summary>
+        public void RefreshDoc()
+        {
+            Rebuild();
         }
 
         #endregion

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
 {
     /// <summary>
@@ -32,5 +35,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             set { _isHidden = value; }
         }
 
+        private readonly List<SeamDisplayInfo> _seams = new List<SeamDisplayInfo>();
+
+        /// <summary>The seam's display state by name, made on first use.</summary>
+        public SeamDisplayInfo FindOrCreateSeam(string name)
+        {
+            SeamDisplayInfo seam = _seams.FirstOrDefault(s => s.Name == name);
+            if (seam == null)
+            {
+                seam = new SeamDisplayInfo(name);
+                _seams.Add(seam);
+            }
+            return seam;
+        }
     }
 }

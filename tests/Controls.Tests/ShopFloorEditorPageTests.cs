@@ -55,7 +55,8 @@ namespace Controls.Tests
                 using (var page = new ShopFloorEditorForm())
                 {
                     page.Show();
-                    typeof(PluginBase).GetMethod("OnPluginInit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+                    // OnPluginInit less the module tree and text view, which do not run here.
+                    page.InitEditor();
                     Application.DoEvents();
                     test(page, temp, file);
                 }
