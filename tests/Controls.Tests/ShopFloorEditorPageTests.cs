@@ -133,6 +133,31 @@ namespace Controls.Tests
         }
 
         [Fact]
+        public void ModuleTreeEditsOffsetMirrorAndExchangeTheWholeModuleAsOneUndoableCommand()
+        {
+            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            {
+                RapidProgram program = page.OpenProgram(file.Object);
+                string original = program.Document.Text;
+                page.Controller.OffsetModule(program, 10, 20, 0);
+                Assert.Contains("p1 := [[110,20,0]", program.Document.Text);
+                Assert.Contains("MoveL [[310,20,0]", program.Document.Text);
+                page.Controller.Undo();
+                Assert.Equal(original, program.Document.Text);
+
+                page.Controller.MirrorProgram(program, original, program.Document.Modules.First().Range, MirrorPlane.YZ);
+                Assert.Contains("p1 := [[-100,0,0],[1,0,0,0]", program.Document.Text);
+                Assert.Contains("MoveL [[-300,0,0]", program.Document.Text);
+                page.Controller.Undo();
+
+                page.Controller.ExchangeWorkObjectModule("", "wobjCar");
+                Assert.Equal(2, program.GetMoveInstructions().Count(m => m.WobjData == "wobjCar"));
+                page.Controller.Undo();
+                Assert.Equal(original, program.Document.Text);
+            });
+        }
+
+        [Fact]
         public void BeadDataRecordItemsAreTypedAndGlobalDataIsReadOnly()
         {
             var bead = new BeadData("bd1", "[\"a,b\",10.5,TRUE,[1,2]]", false, true);
