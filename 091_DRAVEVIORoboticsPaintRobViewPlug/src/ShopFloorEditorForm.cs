@@ -38,11 +38,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         private readonly Dictionary<RapidProgram, IFile> _files = new Dictionary<RapidProgram, IFile>();
         internal readonly SFE_Scene.Scene Scene = new SFE_Scene.Scene();
         internal readonly DrawableController Controller;
-        internal readonly ToolStripButton btnOpen = new ToolStripButton("Open...");
-        internal readonly ToolStripButton btnSave = new ToolStripButton("Save");
-        internal readonly ToolStripButton btnUndo = new ToolStripButton("Undo");
-        internal readonly ToolStripButton btnRedo = new ToolStripButton("Redo");
-        internal readonly ToolStripButton btnSettings = new ToolStripButton("Settings...");
+        internal readonly ToolStripButton btnOpen = new ToolStripButton("Open...", Properties.Resources.OpenRobot48);
+        internal readonly ToolStripButton btnSave = new ToolStripButton("Save", Properties.Resources.SaveRobot48);
+        internal readonly ToolStripButton btnUndo = new ToolStripButton("Undo", Properties.Resources.undo);
+        internal readonly ToolStripButton btnRedo = new ToolStripButton("Redo", Properties.Resources.redo);
+        internal readonly ToolStripButton btnSettings = new ToolStripButton("Settings...", Properties.Resources.Preferences48);
         internal readonly Panel pnlInstructionEditor = new Panel { Dock = DockStyle.Right, Width = 360, AutoScroll = true };
         internal readonly MoveInstructionView MoveInstructionView = new MoveInstructionView { Dock = DockStyle.Top };
         internal readonly SetBrushInstructionView SetBrushInstructionView = new SetBrushInstructionView { Dock = DockStyle.Top };
@@ -195,6 +195,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             DispenseInstructionView.UpdateUAS();
             MultipleSetBrushInstructionsView.UpdateUAS();
             MultipleDispenseInstructionsView.UpdateUAS();
+            this.BeginInvokeCheckDisposed(UpdateButtons);
         }
 
         internal void SelectMachine(IMachine machine)
