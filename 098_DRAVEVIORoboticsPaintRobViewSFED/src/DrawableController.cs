@@ -12,7 +12,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
     /// the commands run on them. Every command goes through Execute; after it the program's model
     /// is rebuilt from its text and ModelUpdated tells the views.
     /// </summary>
-    public class DrawableController
+    public partial class DrawableController
     {
         private readonly IScene _scene;
         private readonly List<RapidProgram> _rapidPrograms = new List<RapidProgram>();
@@ -52,13 +52,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             RapidProgram program = new RapidProgram(document, _scene);
             _rapidPrograms.Add(program);
             ActivateRapidProgram(program);
+            FireModelUpdated(DrawableControllerReason.ProgramOpen);
             return program;
         }
 
         public void ActivateRapidProgram(RapidProgram program)
         {
             RapidProgram = program;
-            FireModelUpdated(DrawableControllerReason.ChangeState);
+            FireModelUpdated(DrawableControllerReason.ProgramSelected);
         }
 
         /// <summary>
@@ -125,6 +126,71 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             {
                 handler(this, new DrawableControllerEventArgs(reason));
             }
+        }
+    
+        /// <summary>Whether a click in the scene picks (views turn it off while a dialog of theirs is open).</summary>
+        public bool GraphicalViewClickAllowed { get; set; } = true;
+
+        /// <summary>The active program's selection.</summary>
+        public SelectedStatus SelectedStatus
+        {
+            get { return RapidProgram != null ? RapidProgram.SelectedStatus : null; }
+        }
+
+        /// <summary>Nothing selected any more in the active program.</summary>
+        public void ClearSelectedObject()
+        {
+            if (RapidProgram != null)
+            {
+                RapidProgram.ClearSelection();
+            }
+            OnSelectionChanged();
+        }
+
+        /// <summary>Turns the scene's view around the given point.</summary>
+        public void SetCenter(Microsoft.Xna.Framework.Vector3 position)
+        {
+            SFE_Scene.Scene scene = _scene as SFE_Scene.Scene;
+            if (scene != null)
+            {
+                scene.SetBounds(position - scene.SceneDiameter / 2, position + scene.SceneDiameter / 2);
+                scene.Refresh();
+            }
+        }
+
+        internal void OnSelectionChanged()
+        {
+            FireModelUpdated(DrawableControllerReason.SelectionChanged);
+        }
+
+        /// <summary>The routine of what is selected: the first selected move instruction, brush event or dispense instruction.</summary>
+        public string GetRoutineName()
+        {
+            return SelectedRoutineNames().FirstOrDefault() ?? string.Empty;
+        }
+
+        /// <summary>The routines of everything selected, comma separated.</summary>
+        public string GetRoutineNames()
+        {
+            return string.Join(", ", SelectedRoutineNames().Distinct());
+        }
+
+        /// <summary>The brush table brush paths are drawn with.</summary>
+        public void SetCurrentBrushTable(PluginAPI.IPS.IBrushTable brushTable)
+        {
+            MotionPath.BrushTable = brushTable;
+        }
+
+        private IEnumerable<string> SelectedRoutineNames()
+        {
+            SelectedStatus status = SelectedStatus;
+            if (status == null)
+            {
+                return Enumerable.Empty<string>();
+            }
+            return status.SelectedMoveInstructions.Select(m => m.ModuleLocation.RoutineName)
+                .Concat(status.SelectedBrushEvents.Select(b => RapidProgram.GetMoveInstruction(b.ToRobTarget)).Where(m => m != null).Select(m => m.ModuleLocation.RoutineName))
+                .Concat(status.SelectedDispenseInstructions.Select(d => d.RoutineName));
         }
     }
 }

@@ -44,7 +44,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
         }
 
         /// <summary>The bead data record as RAPID text, items in order: "[v1,v2,...]".</summary>
-        public static string BuildBeadDataValueString(List<KeyValuePair<string, string>> recordItems)
+        public static string BuildBeadDataValueString(List<RecordItem> recordItems)
         {
             return "[" + string.Join(",", recordItems.Select(i => i.Value)) + "]";
         }
@@ -80,6 +80,23 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 document.Load(stream);
             }
             return document.DocumentElement.ChildNodes.OfType<XmlElement>().ToList();
+        }
+
+        /// <summary>Every routine of the document's modules, in module order.</summary>
+        public static IEnumerable<Routine> GetRoutines(Document document)
+        {
+            return document.Modules.SelectMany(m => m.Routines);
+        }
+
+        public static Routine GetRoutine(Document document, string name)
+        {
+            return GetRoutines(document).FirstOrDefault(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The controller's predefined tooldata, offered when a program declares none.</summary>
+        public static IEnumerable<string> GetStandardToolData()
+        {
+            return new[] { "tool0" };
         }
 
         private static string Number(float value, int decimals)

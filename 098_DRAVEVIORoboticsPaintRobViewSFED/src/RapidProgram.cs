@@ -239,6 +239,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 }
             }
 
+            LinkRobTargets();
             foreach (MoveInstruction move in _moveInstructions)
             {
                 if (move.ToPoint != null && selected.Contains(Tuple.Create(move.ModuleLocation.RoutineName, move.ModuleLocation.MoveInstructionNumber)))
@@ -278,14 +279,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             {
                 return null;
             }
-            return BeadData.Create(_document, argument.Value.Value);
+            return SFE_DrawableComponents.BeadData.Create(_document, argument.Value.Value);
         }
 
         #endregion
 
         public override void Draw()
         {
-            foreach (MoveInstruction move in _moveInstructions)
+            foreach (MoveInstruction move in _moveInstructions.Where(m => !ModuleDisplayInfo.IsHidden(m.ModuleLocation.RoutineName)))
             {
                 if (move.ToPoint != null)
                 {
@@ -293,5 +294,91 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 }
             }
         }
+    
+        #region Data declared in the program
+
+        /// <summary>Numbers in RAPID text: '.' decimal separator (the views format and parse with it).</summary>
+        public static NumberFormatInfo NumberFormatInfo
+        {
+            get { return CultureInfo.InvariantCulture.NumberFormat; }
+        }
+
+        public List<string> SpeedData { get { return DeclaredNames("speeddata"); } }
+        public List<string> ZoneData { get { return DeclaredNames("zonedata"); } }
+        public List<string> ToolData { get { return DeclaredNames("tooldata"); } }
+        public List<string> WobjData { get { return DeclaredNames("wobjdata"); } }
+        public List<string> BeadData { get { return DeclaredNames("beaddata"); } }
+
+        /// <summary>The names of the program's data declarations of the type, in module order.</summary>
+        private List<string> DeclaredNames(string dataType)
+        {
+            return _document.Modules.SelectMany(m => m.Variables)
+                .Where(v => string.Equals(v.DataType, dataType, StringComparison.OrdinalIgnoreCase))
+                .Select(v => v.Name).ToList();
+        }
+
+        #endregion
+
+        #region Selection
+
+        public SelectedStatus SelectedStatus
+        {
+            get { return new SelectedStatus(this); }
+        }
+
+        /// <summary>Every target of the program once: a named one by its name, inline ones each.</summary>
+        public List<RobTarget> AllRobTargets
+        {
+            get
+            {
+                return _moveInstructions.SelectMany(m => m.GetRobtargets())
+                    .GroupBy(t => t.Inline ? (object)t : t.Name).Select(g => g.First()).ToList();
+            }
+        }
+
+        /// <summary>Each target learns the move instructions that use it (a named one: all of its name).</summary>
+        private void LinkRobTargets()
+        {
+            foreach (RobTarget target in _moveInstructions.SelectMany(m => m.GetRobtargets()))
+            {
+                target.ReadOnly = _document.ReadOnly;
+                target.MoveInstructions = _moveInstructions.Where(m => m.GetRobtargets()
+                    .Any(t => t == target || (!target.Inline && !t.Inline && t.Name == target.Name))).ToList();
+            }
+        }
+
+        internal void ClearSelection()
+        {
+            SelectRobTarget(null);
+            foreach (DrawableComponent component in _brushEvents.Cast<DrawableComponent>())
+            {
+                component.Selected = false;
+            }
+            foreach (DispenseInstruction dispense in _dispenseInstructions)
+            {
+                dispense.Selected = false;
+            }
+        }
+
+        #endregion
+
+        #region Module tree
+
+        /// <summary>The module tree's display state of the routines (a hidden routine is not drawn).</summary>
+        public ModuleDisplayInfo ModuleDisplayInfo { get; } = new ModuleDisplayInfo();
+
+        /// <summary>The routine's move instructions in order.</summary>
+        public List<MoveInstruction> GetMoveInstructions(string routineName)
+        {
+            return _moveInstructions.Where(m => m.ModuleLocation.RoutineName == routineName).ToList();
+        }
+
+        /// <summary>Reads the model again from the document (after the tree's display state changed).</summary>
+        public void RefreshDoc()
+        {
+            Rebuild();
+        }
+
+        #endregion
     }
 }

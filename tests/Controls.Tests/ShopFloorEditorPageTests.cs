@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
+using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents;
+using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands;
+using Moq;
+using Xunit;
+
+namespace Controls.Tests
+{
+    /// <summary>The Shop Floor Editor plug-in page (091) over a machine whose replica holds a made module.</summary>
+    public class ShopFloorEditorPageTests
+    {
+        const string Module = "MODULE sfe2\r\n   CONST robtarget p1 := [[100,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]];\r\n" +
+            "   PERS beaddata bd1 := [\"b\",10,20];\r\n   CONST speeddata vFast := [500,500,5000,1000];\r\n   PROC path1()\r\n      MoveL p1, v800, z10, tGun;\r\n" +
+            "      SetBrush 3 \\X:=150;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
+
+        static T Field<T>(object o, string name) =>
+            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+
+        /// <summary>Selects the module's second move instruction (inline target) and returns the move view's speed box.</summary>
+        static ComboBox SelectSecondMove(ShopFloorEditorForm page, RapidProgram program)
+        {
+            page.Controller.SelectionComponent.MoveInstructionSelectCommand(program.GetMoveInstructions().Last(), SelectionComponent.SelectCommand.Select);
+            Application.DoEvents();
+            return Field<ComboBox>(page.MoveInstructionView, "cbSpeed");
+        }
+
+        static void WithPage(AccessLevel access, Action<ShopFloorEditorForm, string, Mock<IFile>> test)
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sfe-" + Guid.NewGuid().ToString("N"))).FullName;
+            string temp = Path.Combine(dir, "sfe2.mod");
+            var file = new Mock<IFile>();
+            file.Setup(f => f.Path).Returns("/programs/sfe2.mod");
+            file.Setup(f => f.CreateTempFile()).Returns(() => { File.WriteAllText(temp, Module); return temp; });
+            file.Setup(f => f.GetPathToTempFile()).Returns(temp);
+            var machine = new Mock<IMachine> { DefaultValue = DefaultValue.Mock };
+            var host = new Mock<IRobView> { DefaultValue = DefaultValue.Mock };
+            host.Setup(h => h.DataPath).Returns(dir);
+            host.Setup(h => h.UAS.GetAccessLevel(It.IsAny<IPlugin>(), It.IsAny<string>())).Returns(access);
+            host.Setup(h => h.PlantStructure.Selector.ShowMachineSelector(It.IsAny<object>()).Selected).Returns(machine.Object);
+            IRobView previous = RobView.API;
+            RobView.API = host.Object;
+            try
+            {
+                using (var page = new ShopFloorEditorForm())
+                {
+                    page.Show();
+                    // OnPluginInit less the module tree and text view, which do not run here.
+                    page.InitEditor();
+                    Application.DoEvents();
+                    test(page, temp, file);
+                }
+            }
+            finally
+            {
+                RobView.API = previous;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void LoaderFindsTheEditorAndItsPageEditsAndSavesAModuleOfTheMachine()
+        {
+            Assert.True(typeof(ShopFloorEditorForm).IsSubclassOf(typeof(PluginBase)));
+            Assert.Single(typeof(ShopFloorEditorForm).GetCustomAttributes(typeof(PluginInfo), true));
+            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            {
+                Assert.True(ShopFloorEditorForm.UAS_EditMotionPath && ShopFloorEditorForm.UAS_EditProcessData);
+                Assert.True(page.btnOpen.Enabled);
+                RapidProgram program = page.OpenProgram(file.Object);
+                Assert.Same(program, page.Controller.RapidProgram);
+                Assert.Equal("p1", program.GetRobTargets().First().Name);
+                Assert.Equal(new[] { "bd1" }, program.BeadData);
+                Assert.True(page.btnSave.Enabled);
+
+                // Selecting a move instruction fills the move view; a speed picked there is an undoable edit.
+                ComboBox speed = SelectSecondMove(page, program);
+                Assert.Equal("v800", speed.SelectedItem);
+                Assert.True(speed.Enabled);
+                speed.SelectedItem = "vFast";
+                page.MoveInstructionView.GetType().GetMethod("cbSpeeds_SelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(page.MoveInstructionView, new object[] { speed, EventArgs.Empty });
+                Assert.True(page.btnUndo.Enabled);
+                Assert.True(page.SaveProgram(program));
+                file.Verify(f => f.SaveTempFile());
+                Assert.Contains("0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], vFast, z10", File.ReadAllText(temp));
+                page.Controller.Undo();
+                Assert.True(page.btnRedo.Enabled);
+                Assert.Contains("]], v800, z10", program.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void SelectingABrushEventFillsTheBrushViewWhereItsTriggerIsMovedAndSaved()
+        {
+            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            {
+                RapidProgram program = page.OpenProgram(file.Object);
+                page.Controller.SelectionComponent.SetBrushSelectCommand(program.GetDrawableBrushComponents().Single(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                TextBox position = Field<TextBox>(page.SetBrushInstructionView, "tbPosition");
+                Assert.Equal("150", position.Text);
+                Assert.Equal("3", Field<TextBox>(page.SetBrushInstructionView, "tbBrushNumber").Text);
+                position.Text = "200";
+                page.SetBrushInstructionView.GetType().GetMethod("UpdatePosition", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page.SetBrushInstructionView, null);
+                Assert.True(page.SaveProgram(program));
+                Assert.Contains("SetBrush 3 \\X:=200;", File.ReadAllText(temp));
+                page.Controller.Undo();
+                Assert.Contains("SetBrush 3 \\X:=150;", program.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void AUserWithoutTheEditorsFunctionsCannotEditOrSave()
+        {
+            WithPage(AccessLevel.READONLY, (page, temp, file) =>
+            {
+                Assert.False(ShopFloorEditorForm.UAS_EditMotionPath || ShopFloorEditorForm.UAS_EditProcessData);
+                ComboBox speed = SelectSecondMove(page, page.OpenProgram(file.Object));
+                Assert.Equal("v800", speed.SelectedItem);
+                Assert.False(speed.Enabled || page.btnSave.Enabled);
+            });
+        }
+
+        [Fact]
+        public void ModuleTreeEditsOffsetMirrorAndExchangeTheWholeModuleAsOneUndoableCommand()
+        {
+            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            {
+                RapidProgram program = page.OpenProgram(file.Object);
+                string original = program.Document.Text;
+                page.Controller.OffsetModule(program, 10, 20, 0);
+                Assert.Contains("p1 := [[110,20,0]", program.Document.Text);
+                Assert.Contains("MoveL [[310,20,0]", program.Document.Text);
+                page.Controller.Undo();
+                Assert.Equal(original, program.Document.Text);
+
+                page.Controller.MirrorProgram(program, original, program.Document.Modules.First().Range, MirrorPlane.YZ);
+                Assert.Contains("p1 := [[-100,0,0],[1,0,0,0]", program.Document.Text);
+                Assert.Contains("MoveL [[-300,0,0]", program.Document.Text);
+                page.Controller.Undo();
+
+                page.Controller.ExchangeWorkObjectModule("", "wobjCar");
+                Assert.Equal(2, program.GetMoveInstructions().Count(m => m.WobjData == "wobjCar"));
+                page.Controller.Undo();
+                Assert.Equal(original, program.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void BeadDataRecordItemsAreTypedAndGlobalDataIsReadOnly()
+        {
+            var bead = new BeadData("bd1", "[\"a,b\",10.5,TRUE,[1,2]]", false, true);
+            Assert.Equal(new[] { "string", "num", "bool", "num" }, bead.RecordItems.Select(i => i.Type));
+            Assert.Equal("[\"a,b\",10.5,TRUE,[1,2]]", bead.ToString());
+            Assert.True(BeadData.Create(new DRAVEVIO.Robotics.Paint.Rapid.Document(), "bdGlobal").ReadOnly);
+        }
+    }
+}
