@@ -15,7 +15,9 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue;
 using Moq;
+using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6;
 using Rw5StandIn;
+using Rw6StandIn;
 using Xunit;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
 
@@ -54,21 +56,39 @@ namespace Controller.Tests
             return wpf;
         }
 
-        /// <summary>The machine of a new plant structure folder, once its paint process is initialized.</summary>
-        private (IMachine, IPaint) LoadPaint(string controllerType, string node)
+        /// <summary>
+        /// The plant structure is built once per process (031 keeps its tree in a static field), so
+        /// one folder holds both machines: an RW5 one and an RW6 one on the RWS stand-in.
+        /// </summary>
+        private static PlantStructureModel _plant;
+        private static Rw6Controller _rws;
+
+        /// <summary>The named machine of the plant structure folder, once its paint process is initialized.</summary>
+        private (IMachine, IPaint) LoadPaint(string name)
         {
-            foreach (Type type in new[] { typeof(IRC5Controller).Assembly.GetType("DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5.Rw5Controller") })
-                if (!PlantStructureFactory.RobotControllerTypes.Any(t => t.Type == type))
-                    PlantStructureFactory.RobotControllerTypes.Add(new RobotControllerType(type));
-            string root = Path.Combine(Path.GetTempPath(), "plant-" + Guid.NewGuid().ToString("N"));
-            Write(root, "Cell", "<Element Type=\"Cell\" Name=\"Cell\" Id=\"c\" />");
-            Write(root, "Cell/M1", "<Element Type=\"Machine\" Name=\"" + Guid.NewGuid().ToString("N") + "\" Id=\"m\" />");
-            Write(root, "Cell/M1/Robot1", "<Element Type=\"Controller\" Name=\"Robot1\" Id=\"r\"><Configuration IPAddress=\"" + node
-                + "\" ControllerType=\"" + controllerType + "\" SystemID=\"" + _fixture.StandIn.SystemId + "\" RemotePath=\"\" /></Element>");
-            IMachine machine = new PlantStructureModel(root).Cells.Single().Machines.Single();
+            lock (typeof(MachinePaintTests))
+                if (_plant == null)
+                {
+                    foreach (Type type in new[] { typeof(IRC5Controller).Assembly.GetType("DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5.Rw5Controller"), typeof(RW6Controller) })
+                        if (!PlantStructureFactory.RobotControllerTypes.Any(t => t.Type == type))
+                            PlantStructureFactory.RobotControllerTypes.Add(new RobotControllerType(type));
+                    _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "nJobQueueSize", "0");
+                    _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "JobQueue", "[]", "jobdata");
+                    (_rws = new Rw6Controller("Default User", "robotics")).Start();
+                    string root = Path.Combine(Path.GetTempPath(), "plant-" + Guid.NewGuid().ToString("N"));
+                    Write(root, "Cell", "<Element Type=\"Cell\" Name=\"Cell\" Id=\"c\" />");
+                    foreach (var (machine, type, node) in new[] { ("Rw5", "IRC5", "127.0.0.1"), ("Rw6", "RW6", _rws.Host) })
+                    {
+                        Write(root, "Cell/" + machine, "<Element Type=\"Machine\" Name=\"" + machine + "\" Id=\"" + machine + "\" />");
+                        Write(root, "Cell/" + machine + "/Robot1", "<Element Type=\"Controller\" Name=\"Robot1\" Id=\"r" + machine + "\"><Configuration IPAddress=\"" + node
+                            + "\" ControllerType=\"" + type + "\" SystemID=\"" + _fixture.StandIn.SystemId + "\" RemotePath=\"\" /></Element>");
+                    }
+                    _plant = new PlantStructureModel(root);
+                }
+            IMachine m = _plant.Cells.Single().Machines.Single(x => x.Name == name);
             IPaint paint = null;
-            Assert.True(SpinWait.SpinUntil(() => machine.Processes.Count > 0 && (paint = machine.GetProcess<IPaint>()).Initialized, 30000), machine.Controller.ConnectionStatus);
-            return (machine, paint);
+            Assert.True(SpinWait.SpinUntil(() => m.Processes.Count > 0 && (paint = m.GetProcess<IPaint>()).Initialized, 30000), m.Controller.ConnectionStatus);
+            return (m, paint);
         }
 
         private static void Write(string root, string folder, string element)
@@ -80,9 +100,7 @@ namespace Controller.Tests
         [Fact]
         public void Rw5MachineRunsItsPaintProcessJobQueueAndProcessConfiguration()
         {
-            _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "nJobQueueSize", "0");
-            _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "JobQueue", "[]", "jobdata");
-            var (machine, paint) = LoadPaint("IRC5", "127.0.0.1");
+            var (machine, paint) = LoadPaint("Rw5");
             try
             {
                 using (var server = new PaintCommandServer())
@@ -100,6 +118,23 @@ namespace Controller.Tests
             finally
             {
                 machine.Controller.Dispose();
+            }
+        }
+
+        [Fact]
+        public void Rw6MachineRunsItsPaintProcessJobQueue()
+        {
+            var (machine, paint) = LoadPaint("Rw6");
+            try
+            {
+                IJobQueue queue = paint.JobQueue;
+                Assert.True(queue.Append(queue.CreateJobData(12, 3, 0, 2)));
+                Assert.Equal(12, queue.Queue.Single().Program);
+            }
+            finally
+            {
+                machine.Controller.Dispose();
+                _rws.Dispose();
             }
         }
     }
