@@ -20,9 +20,23 @@ namespace MainProgram.Tests
     {
         private const string Irc5 = "DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.dll";
 
-        public static int Main()
+        public static int Main(string[] args)
         {
             PluginLoader.FindPlugins();
+            if (args.Length > 0)
+            {
+                // A machine's controller as the plant structure creates it: its replica (a git cache) and its start.
+                var machine = new Machine(new DRAVEVIO.Robotics.Paint.PlantStructure.MachineInfo(args[0], "M1", "M1"), null);
+                try
+                {
+                    Console.WriteLine("registered: Controller " + machine.CreateController("Robot1", "127.0.0.1", "sys", "IRC5", "", "").GetType().Name);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex);
+                }
+                Environment.Exit(0);
+            }
             var registered = PlantStructureFactory.RobotControllerTypes.Select(t => "RobotController " + t.TypeName)
                 .Concat(PlantStructureFactory.ServerTypes.Select(t => "Server " + t.TypeName))
                 .Concat(PlantStructureFactory.ServerScannerTypes.Select(t => "ServerScanner " + t.TypeName))
@@ -41,7 +55,9 @@ namespace MainProgram.Tests
             throw new FileNotFoundException("out/Plugins is not built", Irc5);
         }
 
-        private static string[] Load(string pluginsXml, params string[] plugins)
+        private static string[] Load(string pluginsXml, params string[] plugins) => Run(pluginsXml, "", plugins);
+
+        private static string[] Run(string pluginsXml, string args, params string[] plugins)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileName(typeof(PluginLoaderTests).Assembly.Location));
             string pluginsDir = Path.Combine(Path.GetDirectoryName(exe), "Plugins");
@@ -54,7 +70,8 @@ namespace MainProgram.Tests
                     File.Copy(Out(plugin), Path.Combine(pluginsDir, Path.GetFileName(plugin)));
                 if (pluginsXml != null)
                     File.WriteAllText(Path.Combine(pluginsDir, "plugins.xml"), pluginsXml);
-                ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+                ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" " + args) { UseShellExecute = false, RedirectStandardOutput = true };
+                start.EnvironmentVariables.Remove("LD_LIBRARY_PATH");
                 using (Process program = Process.Start(start))
                 {
                     string output = program.StandardOutput.ReadToEnd();
@@ -95,6 +112,14 @@ namespace MainProgram.Tests
         public void ADllNamedLikeOneBesideTheProgramIsNotLoadedAgain()
         {
             Assert.Single(Load(null, "DRAVEVIO.Robotics.Paint.RobView.IPS.dll"), l => l.StartsWith("IPSScanner"));
+        }
+
+        [Fact]
+        public void ControllerIsCreatedWithItsGitReplicaWithoutLdLibraryPath()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "plant-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            Assert.Contains("Controller Rw5Controller", Run(null, root, "Plugins/" + Irc5));
         }
     }
 }
