@@ -61,6 +61,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     protected Image _image;
     private List<IApplicator> _applicators;
     private List<IBrushDevice> _brushDevices;
+    private bool _brushDevicesFromCache;
     private List<IParameterFile> _parameterFiles;
     private IPSCache _cache;
     private string _ipAddress;
@@ -761,8 +762,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     {
       try
       {
-        if (_brushDevices == null && Connected)
+        // Devices made from the cache while offline give way to the IPS's own once it is online.
+        if ((_brushDevices == null || _brushDevicesFromCache) && Connected)
         {
+          _brushDevicesFromCache = false;
           _brushDevices = new List<IBrushDevice>();
           foreach (Device device in GetDevicesOfType("brushdevice"))
           {
@@ -778,6 +781,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
         else if (!Connected && _cache != null)
         {
           // try to load from cache
+          _brushDevicesFromCache = true;
           _brushDevices = new List<IBrushDevice>();
           foreach (BrushDeviceInfo brushDevice in _cache.BrushDeviceInfo)
           {

@@ -300,7 +300,7 @@ namespace Ips.Tests
             using (var analysed = new ManualResetEvent(false))
             {
                 Ips = Create("127.0.0.1");
-                Ips.OnConfigAnalysed += i => analysed.Set();
+                Ips.OnConfigAnalysed += i => { if (i.Connected) analysed.Set(); };
                 analysed.WaitOne(30000);
             }
         }
