@@ -79,11 +79,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         void _controller_ModelUpdated(object sender, DrawableControllerEventArgs e)
 		{
-			// Only undo, redo and executed commands change instruction data, so only these trigger
-			// a refresh.
-			if (e.Reason == DrawableControllerReason.UNDO		||
-				e.Reason == DrawableControllerReason.REDO	 	||
-				e.Reason == DrawableControllerReason.COMMAND)
+			// Undo, redo and executed commands (redo reports Execute) change instruction data; a
+			// selection change picks other instructions.
+			if (e.Reason == DrawableControllerReason.Undo		||
+				e.Reason == DrawableControllerReason.Execute	||
+				e.Reason == DrawableControllerReason.SelectionChanged)
 			{
                 RapidProgram_Update();
             }

@@ -49,18 +49,25 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         internal readonly DispenseInstructionView DispenseInstructionView = new DispenseInstructionView { Dock = DockStyle.Top };
         internal readonly MultipleSetBrushInstructionsView MultipleSetBrushInstructionsView = new MultipleSetBrushInstructionsView { Dock = DockStyle.Top };
         internal readonly MultipleDispenseInstructionsView MultipleDispenseInstructionsView = new MultipleDispenseInstructionsView { Dock = DockStyle.Top };
+        internal readonly MultipleMoveInstructionsView MultipleMoveInstructionsView = new MultipleMoveInstructionsView { Dock = DockStyle.Top };
+        /// <summary>The tool model drawn at the selected target.</summary>
+        internal readonly ToolComponent Tool;
 
         public ShopFloorEditorForm()
         {
             Controller = new DrawableController(Scene);
             Controller.SelectionComponent = new SelectionComponent(Scene, Scene.Input, Controller);
             Scene.AddComponent(Controller.SelectionComponent);
+            Tool = new ToolComponent(Scene, Controller, new ToolModelData());
+            Scene.AddComponent(Tool);
             Controller.ModelUpdated += (s, e) => UpdateButtons();
             MoveInstructionView.SetController(Controller, this);
             SetBrushInstructionView.SetController(Controller, this);
             DispenseInstructionView.SetController(Controller, this);
             MultipleSetBrushInstructionsView.SetController(Controller, this);
             MultipleDispenseInstructionsView.SetController(Controller, this);
+            MultipleMoveInstructionsView.SetController(Controller, this);
+            pnlInstructionEditor.Controls.Add(MultipleMoveInstructionsView);
             pnlInstructionEditor.Controls.Add(MultipleSetBrushInstructionsView);
             pnlInstructionEditor.Controls.Add(MultipleDispenseInstructionsView);
             pnlInstructionEditor.Controls.Add(DispenseInstructionView);
@@ -195,6 +202,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             DispenseInstructionView.UpdateUAS();
             MultipleSetBrushInstructionsView.UpdateUAS();
             MultipleDispenseInstructionsView.UpdateUAS();
+            MultipleMoveInstructionsView.UpdateUAS();
             this.BeginInvokeCheckDisposed(UpdateButtons);
         }
 
