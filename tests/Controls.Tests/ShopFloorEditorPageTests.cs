@@ -101,6 +101,30 @@ namespace Controls.Tests
         }
 
         [Fact]
+        public void SelectingSeveralMovesFillsTheMultipleMoveViewWhoseSpeedIsWrittenToAllOfThem()
+        {
+            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            {
+                RapidProgram program = page.OpenProgram(file.Object);
+                page.Controller.SelectionComponent.MoveInstructionSelectCommand(program.GetMoveInstructions().First(), SelectionComponent.SelectCommand.Select);
+                page.Controller.SelectionComponent.MoveInstructionSelectCommand(program.GetMoveInstructions().Last(), SelectionComponent.SelectCommand.CtrlSelect);
+                Application.DoEvents();
+                MultipleMoveInstructionsView view = page.MultipleMoveInstructionsView;
+                Assert.True(Field<GroupBox>(view, "gbMMoveInstructions").Visible);
+                Assert.Equal("p1, ", Field<TextBox>(view, "tbNames").Text.Substring(0, 4));
+                ComboBox speed = Field<ComboBox>(view, "cbSpeed");
+                Assert.Equal("v800", speed.SelectedItem);
+                Assert.True(page.Tool.Visible);
+                speed.SelectedItem = "vFast";
+                view.GetType().GetMethod("cbSpeeds_SelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { speed, EventArgs.Empty });
+                Assert.True(page.SaveProgram(program));
+                Assert.Equal(2, File.ReadAllText(temp).Split(new[] { "vFast, z10" }, StringSplitOptions.None).Length - 1);
+                page.Controller.Undo();
+                Assert.Equal(2, program.GetMoveInstructions().Count(m => m.TcpSpeed == "v800"));
+            });
+        }
+
+        [Fact]
         public void SelectingABrushEventFillsTheBrushViewWhereItsTriggerIsMovedAndSaved()
         {
             WithPage(AccessLevel.FullAccess, (page, temp, file) =>
