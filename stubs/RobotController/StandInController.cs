@@ -90,6 +90,7 @@ namespace RobotController
             WriteDefault(Path.Combine("SYSTEM", "options.txt"), "PaintWare\n");
             WriteDefault(Path.Combine("SYSTEM", "EIO.cfg"), DefaultEio);
             WriteDefault(Path.Combine("SYSTEM", "MOC.cfg"), DefaultMoc);
+            WriteDefault(Path.Combine("SYSTEM", "PROC.cfg"), DefaultProc);
             _record = new RobNetscanController
             {
                 NetscanId = NetscanId,
@@ -153,6 +154,12 @@ namespace RobotController
 
         private const string DefaultMoc = "MOC:CFG_1.0:6:0::\n#\nMECHANICAL_UNIT:\n\n      -name \"ROB_1\" -use_robot \"ROB_1\" -allow_move_of_user_frame\n"
             + "#\nROBOT_SERIAL_NUMBER:\n\n      -name \"ROB_1\" -robot_serial_number_high_part \"5400\"\\\n      -robot_serial_number_low_part 12345\n";
+
+        private const string DefaultProc = "PROC:CFG_1.0:6:0::\n#\nPW_SERVICES_CONFIG:\n\n"
+            + "      -name \"ProgramDirectory\" -value \"HOME:Programs\"\n      -name \"MaterialAliasFile\" -value \"HOME:alias/material.map\"\n"
+            + "      -name \"ProgramAliasFile\" -value \"HOME:alias/program.map\"\n      -name \"ProgramIndexFile\" -value \"HOME:alias/segments.map\"\n"
+            + "      -name \"OptionAliasFile\" -value \"HOME:alias/option.map\"\n      -name \"BrushMapFormula\" -value \"Material\"\n"
+            + "      -name \"ProdLogSize\" -value \"0\"\n";
 
         public string SystemId => _record.SystemId;
 
@@ -394,6 +401,10 @@ namespace RobotController
                     case "CONFIG":
                         if (get && prop == "Value")
                             return ReadConfiguration(url);
+                        if (get && prop == "Childs")
+                            return ConfigurationChildren(url);
+                        if (get && prop == "SaveAs")
+                            return SaveConfiguration(url, Arguments(args));
                         break;
                     case "MOTIONSYSTEM":
                         if (get && prop == "MechUnitsInfo")
@@ -497,20 +508,79 @@ namespace RobotController
             var parts = url.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length != 5)
                 return Error(E_UnresolvedUrl, url);
-            var instance = ReadConfigurationDomain(parts[1], parts[2]).FirstOrDefault(i => string.Equals(Arg(i, "name"), parts[3], StringComparison.OrdinalIgnoreCase));
+            var instances = ReadConfigurationDomain(parts[1], parts[2]);
+            var instance = instances.FirstOrDefault(i => string.Equals(Arg(i, "name"), parts[3], StringComparison.OrdinalIgnoreCase))
+                ?? (ulong.TryParse(parts[3], out ulong id) && id >= 1 && id <= (ulong)instances.Count ? instances[(int)id - 1] : null);
             if (instance == null || !instance.TryGetValue(parts[4], out string value))
                 return Error(E_UnresolvedUrl, url);
             return Ok(value);
         }
 
         /// <summary>
-        /// The instances of one type in a configuration file as the controller saves it: a header
-        /// line, then "TYPE:" lines each followed by instances of "-attribute value" pairs, one
-        /// instance a line ("\" continues a line), a flag attribute without value being TRUE.
+        /// The children of /CONFIG (the domains, one SYSTEM/domain.cfg each), of a domain (its
+        /// types) or of a type (its instances), as "name;type" rows.
         /// </summary>
-        private List<Dictionary<string, string>> ReadConfigurationDomain(string domain, string type)
+        private RobApiResult ConfigurationChildren(string url)
         {
-            var result = new List<Dictionary<string, string>>();
+            var parts = url.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            List<string> names;
+            if (parts.Length == 1)
+                names = Directory.GetFiles(Path.Combine(Folder, "SYSTEM"), "*.cfg").Select(Path.GetFileNameWithoutExtension).ToList();
+            else if (parts.Length == 2 && File.Exists(Path.Combine(Folder, "SYSTEM", parts[1] + ".cfg")))
+                names = ReadConfigurationTypes(parts[1]).Keys.ToList();
+            else if (parts.Length == 3 && ReadConfigurationTypes(parts[1]).TryGetValue(parts[2], out var instances))
+                names = instances.Select(i => Arg(i, "name")).ToList();
+            else
+                return Error(E_UnresolvedUrl, url);
+            string kind = new[] { "CfgDomain", "CfgType", "CfgInstance" }[parts.Length - 1];
+            return Ok($"-noelts,all,mark,cc {names.Count},1,0,0" + string.Concat(names.Select(n => "\t" + n + ";" + kind)));
+        }
+
+        /// <summary>
+        /// Saves a domain to a controller file (-File, "$TEMP/...", "(TEMP$)/..." or a path): "Types" its types,
+        /// each attribute a string; "NormalEx" its instances, each followed by its id (its place in
+        /// the type); "Internals" none.
+        /// </summary>
+        private RobApiResult SaveConfiguration(string url, Dictionary<string, string> args)
+        {
+            var parts = url.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2 || !File.Exists(Path.Combine(Folder, "SYSTEM", parts[1] + ".cfg")))
+                return Error(E_UnresolvedUrl, url);
+            var sb = new StringBuilder(parts[1] + ":CFG_1.0:6:0::\n");
+            string mode = Arg(args, "Mode");
+            foreach (var type in mode == "Internals" ? new Dictionary<string, List<Dictionary<string, string>>>() : ReadConfigurationTypes(parts[1]))
+            {
+                sb.Append("#\n" + type.Key + ":\n");
+                if (mode == "Types")
+                    foreach (string attribute in type.Value.SelectMany(i => i.Keys).Distinct(StringComparer.OrdinalIgnoreCase))
+                        sb.Append($"      -name \"{attribute}\" -type 1 -number 1\n");
+                else
+                    for (int i = 0; i < type.Value.Count; i++)
+                        sb.Append("      " + string.Join(" ", type.Value[i].Select(a => $"-{a.Key} \"{a.Value}\"")) + $"\n      -_public_id_{i + 1:X}\n");
+            }
+            string file = Arg(args, "File");
+            foreach (var root in new[] { "TEMP", "HOME", "BACKUP" })
+                foreach (var prefix in new[] { "$" + root + "/", "(" + root + "$)/" })
+                    if (file.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                        file = Path.Combine(Folder, root, file.Substring(prefix.Length));
+            File.WriteAllText(file, sb.ToString());
+            return Ok();
+        }
+
+        /// <summary>
+        /// The instances of one type in a configuration file as the controller saves it.
+        /// </summary>
+        private List<Dictionary<string, string>> ReadConfigurationDomain(string domain, string type) =>
+            ReadConfigurationTypes(domain).TryGetValue(type, out var instances) ? instances : new List<Dictionary<string, string>>();
+
+        /// <summary>
+        /// The types of a configuration file as the controller saves it, with their instances: a
+        /// header line, then "TYPE:" lines each followed by instances of "-attribute value" pairs,
+        /// one instance a line ("\" continues a line), a flag attribute without value being TRUE.
+        /// </summary>
+        private Dictionary<string, List<Dictionary<string, string>>> ReadConfigurationTypes(string domain)
+        {
+            var result = new Dictionary<string, List<Dictionary<string, string>>>(StringComparer.OrdinalIgnoreCase);
             string path = Path.Combine(Folder, "SYSTEM", domain + ".cfg");
             if (!File.Exists(path))
                 return result;
@@ -520,13 +590,13 @@ namespace RobotController
                 if (line.Length == 0 || line.StartsWith("#"))
                     continue;
                 if (!line.StartsWith("-") && line.EndsWith(":"))
-                    currentType = line.TrimEnd(':');
-                else if (string.Equals(currentType, type, StringComparison.OrdinalIgnoreCase))
+                    result[currentType = line.TrimEnd(':')] = new List<Dictionary<string, string>>();
+                else if (currentType != null)
                 {
                     var instance = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                     foreach (Match m in Regex.Matches(line, "-(\\w+)(?:\\s+(?:\"([^\"]*)\"|(?!-[A-Za-z_])(\\S+)))?"))
                         instance[m.Groups[1].Value] = m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Success ? m.Groups[3].Value : "TRUE";
-                    result.Add(instance);
+                    result[currentType].Add(instance);
                 }
             }
             return result;

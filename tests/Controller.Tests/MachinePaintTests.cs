@@ -122,7 +122,7 @@ namespace Controller.Tests
         }
 
         [Fact]
-        public void Rw6MachineRunsItsPaintProcessJobQueue()
+        public void Rw6MachineRunsItsPaintProcessJobQueueAndProcessConfiguration()
         {
             var (machine, paint) = LoadPaint("Rw6");
             try
@@ -130,6 +130,9 @@ namespace Controller.Tests
                 IJobQueue queue = paint.JobQueue;
                 Assert.True(queue.Append(queue.CreateJobData(12, 3, 0, 2)));
                 Assert.Equal(12, queue.Queue.Single().Program);
+                // PW_SERVICES_CONFIG of the stand-in's SYSTEM/PROC.cfg.
+                Assert.Equal("Programs", paint.ProcessConfig.ProgramsPath);
+                Assert.Equal("Material", paint.ProcessConfig.BrushMapType);
             }
             finally
             {
