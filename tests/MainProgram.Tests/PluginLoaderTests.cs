@@ -22,7 +22,7 @@ namespace MainProgram.Tests
 
         public static int Main(string[] args)
         {
-            if (args.Length > 0)
+            if (args.Length > 0 && args[0] == "control")
             {
                 ControlServiceTests.StartAsTheProgram();
                 return 0;
