@@ -41,16 +41,10 @@ namespace Controller.Tests
         [Fact]
         public void IoTagIsReadWrittenAndReportsChanges()
         {
-            var states = new BlockingCollection<RobApi2ConnectionState>();
-            _server.Connection.ConnectionChanged += (s, e) => states.Add(e.ConnectionState);
             IDataServerGroup group = _server.AddServerGroup("Paint");
             IDataServerTag ready = group.AddTag("RW.IO.doReady");
             WaitFor(() => "1".Equals(ready.Value));
-            // The change reaches the tag over the controller's subscription socket.
-            RobApi2ConnectionState state;
-            while (states.TryTake(out state, 10000) && state != RobApi2ConnectionState.WebsocketOpen) { }
-            Assert.Equal(RobApi2ConnectionState.WebsocketOpen, state);
-
+            // The first write once the tag shows its value reaches it over the subscription socket.
             var changes = new BlockingCollection<object>();
             ready.OnDataChanged += tag => changes.Add(tag.Value);
             ready.Value = "0";

@@ -230,11 +230,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
             {
                 if (_ioSignal == null)
                 {
-                    _ioSignal = await _server.Connection.IoSystem.GetIoSignalAsync(_signalName);
-                    if (_ioSignal != null)
+                    IoSignal signal = await _server.Connection.IoSystem.GetIoSignalAsync(_signalName);
+                    if (signal != null)
                     {
-                        _value = _ioSignal.Value;
-                        _ioSignal.Changed += _ioSignal_Changed;
+                        // Awaited: the tag shows its value and takes writes only once the controller
+                        // sends the signal's changes, else a first write's change event is lost.
+                        await signal.AddHandlerToChangedEvent(_ioSignal_Changed);
+                        _value = signal.Value;
+                        _ioSignal = signal;
                     }
                 }
             }
@@ -253,7 +256,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
         {
             try
             {
-                _value = _ioSignal.Value;
+                _value = e.Value;
                 FireDataChanged();
             }
             catch (Exception exc)
