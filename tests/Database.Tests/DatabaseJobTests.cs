@@ -7,6 +7,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -15,14 +16,20 @@ using DRAVEVIO.Robotics.Paint.RobView.Database.ChangeLog;
 using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Histogram;
 using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLog;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using Moq;
 using ProductionLogControl;
 using Xunit;
 using ZedGraph;
+using Severity = DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Severity;
 
 namespace Database.Tests
 {
@@ -38,6 +45,14 @@ namespace Database.Tests
         {
             // No server answers for the provider version here: the model is built for SQL Server 2008.
             DbConfiguration.Loaded += (s, e) => e.ReplaceService<IManifestTokenResolver>((r, k) => new Resolver());
+            // The host's screen service (IGUI) names WPF's BitmapImage, which Mono lacks: an empty one stands in.
+            var wpf = new Lazy<Assembly>(() =>
+            {
+                var a = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("PresentationCore"), AssemblyBuilderAccess.Run);
+                a.DefineDynamicModule("PresentationCore").DefineType("System.Windows.Media.Imaging.BitmapImage", TypeAttributes.Public).CreateType();
+                return a;
+            });
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) => e.Name.StartsWith("PresentationCore,") ? wpf.Value : null;
         }
 
         private static T Field<T>(object owner, string name)
@@ -69,6 +84,47 @@ namespace Database.Tests
 
             document.CleanOldDataForAllSignals(now.AddSeconds(1));
             Assert.Single(signal.GetPointsForSignalGraph(now, now.AddSeconds(-10), 10, new Rectangle(0, 0, 100, 100)));
+        }
+
+        // Event view job: without a database the view still binds and shows the live events a
+        // controller delivers through the event logger plug-in.
+        [Fact]
+        public void EventView_ShowsLiveControllerEventsWithoutDatabase()
+        {
+            var eventLog = new Mock<IEventLog>();
+            var controller = new Mock<IController>();
+            controller.Setup(c => c.EventLog).Returns(eventLog.Object);
+            var machine = new Mock<IMachine>();
+            machine.Setup(m => m.Controller).Returns(controller.Object);
+            var host = new Mock<IRobView> { DefaultValue = DefaultValue.Mock };
+            host.Setup(h => h.PlantStructure.GetAllElements<IMachine>()).Returns(new[] { machine.Object });
+            typeof(RobView).GetProperty("API").SetValue(null, host.Object);
+            try
+            {
+                using (var logger = new EventLogPlugin())
+                using (var view = new EventLogGridViewForm())
+                {
+                    view.Show();
+                    foreach (PluginBase plugin in new PluginBase[] { logger, view })
+                    {
+                        plugin.Plugin = new Mock<IPlugin>().Object;
+                        typeof(PluginBase).GetMethod("InitPlugin", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(plugin, null);
+                    }
+                    var rows = Field<System.Data.DataSet>(view, "eventLogTDS").Tables[0].Rows;
+                    // Until both have subscribed; the message's repeats are one row (one id).
+                    for (int i = 0; i < 50 && rows.Count == 0; i++)
+                    {
+                        eventLog.Raise(e => e.ElogMessage += null, controller.Object, DatabaseTests.Message(DateTime.Now));
+                        Pump(200);
+                    }
+                    Assert.Equal("Motor on lost", rows[0]["Title"]);
+                    Assert.Same(Field<BindingSource>(view, "eventLogMessageBindingSource"), Field<DataGridView>(view, "dgvEventLog").DataSource);
+                }
+            }
+            finally
+            {
+                typeof(RobView).GetProperty("API").SetValue(null, null);
+            }
         }
 
         private class Histograms : IHistogramDataBroker

@@ -21,7 +21,7 @@ namespace Database.Tests
     /// </summary>
     public class DatabaseTests
     {
-        private class ControllerMessage : IElogMessage
+        internal class ControllerMessage : IElogMessage
         {
             public string Source { get; set; }
             public ApiSeverity Severity { get; set; }
@@ -36,7 +36,7 @@ namespace Database.Tests
             public string Causes { get; set; }
         }
 
-        private static ControllerMessage Message(DateTime timeStamp)
+        internal static ControllerMessage Message(DateTime timeStamp)
         {
             return new ControllerMessage
             {
