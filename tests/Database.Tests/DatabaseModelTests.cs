@@ -75,14 +75,17 @@ namespace Database.Tests
         }
 
         // Alarm center job: without a database the alarm manager starts and shows the database
-        // error as an alarm instead of failing.
+        // error as an alarm instead of failing, also when the migrator fails. The probe's
+        // InvalidOperationException that sends a database to the migrator (EF's "model has
+        // changed") needs a server: the host's first read of the setting raises it here.
         [Fact]
         public void AlarmManager_StartsWithoutDatabase()
         {
             string plant = Path.Combine(Path.GetTempPath(), "Database.Tests.Plant");
             Directory.CreateDirectory(Path.Combine(plant, "Cell"));
             var host = new Mock<IRobView>();
-            host.Setup(h => h.Config.GetUserDataSetting("AlarmConnectionString")).Returns("Data Source=127.0.0.1,1;Initial Catalog=AlarmHistory;Connect Timeout=1");
+            int reads = 0;
+            host.Setup(h => h.Config.GetUserDataSetting("AlarmConnectionString")).Returns(() => reads++ == 0 ? throw new InvalidOperationException() : "Data Source=127.0.0.1,1;Initial Catalog=AlarmHistory;Connect Timeout=1");
             host.Setup(h => h.PlantStructure.Path).Returns(plant);
             host.Setup(h => h.PlantStructure.GetAllElements<IMachine>()).Returns(new IMachine[0]);
             typeof(RobView).GetProperty("API").SetValue(null, host.Object);
