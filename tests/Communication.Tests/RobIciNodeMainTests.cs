@@ -16,7 +16,7 @@ namespace Communication.Tests
         public void RobIciServerScan_FindsANodeStartedInTheBackground()
         {
             UdpConnection.EnableInterface(IPAddress.Loopback);
-            var start = new ProcessStartInfo("mono", Path.Combine(Path.GetDirectoryName(typeof(RobIciNodeMainTests).Assembly.Location), "RobIciNode.exe"))
+            var start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RobIciNode.exe"))
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
