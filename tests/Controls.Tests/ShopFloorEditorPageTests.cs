@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using DRAVEVIO.Robotics.Paint.IO.FileSystem.Local;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
@@ -10,6 +12,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
+using DRAVEVIO.Robotics.Paint.RobView.Replica;
 using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents;
 using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands;
 using Moq;
@@ -35,14 +38,15 @@ namespace Controls.Tests
             return Field<ComboBox>(page.MoveInstructionView, "cbSpeed");
         }
 
-        static void WithPage(AccessLevel access, Action<ShopFloorEditorForm, string, Mock<IFile>> test)
+        /// <summary>
+        /// The page over the selected machine, whose replica (096) caches a local folder holding
+        /// programs/sfe2.mod; the test gets the page, that module's path on disk and its replica file.
+        /// </summary>
+        static void WithPage(AccessLevel access, Action<ShopFloorEditorForm, string, IFile> test)
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sfe-" + Guid.NewGuid().ToString("N"))).FullName;
-            string temp = Path.Combine(dir, "sfe2.mod");
-            var file = new Mock<IFile>();
-            file.Setup(f => f.Path).Returns("/programs/sfe2.mod");
-            file.Setup(f => f.CreateTempFile()).Returns(() => { File.WriteAllText(temp, Module); return temp; });
-            file.Setup(f => f.GetPathToTempFile()).Returns(temp);
+            string module = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "remote", "programs")).FullName, "sfe2.mod");
+            File.WriteAllText(module, Module);
             var machine = new Mock<IMachine> { DefaultValue = DefaultValue.Mock };
             var host = new Mock<IRobView> { DefaultValue = DefaultValue.Mock };
             host.Setup(h => h.DataPath).Returns(dir);
@@ -50,19 +54,29 @@ namespace Controls.Tests
             host.Setup(h => h.PlantStructure.Selector.ShowMachineSelector(It.IsAny<object>()).Selected).Returns(machine.Object);
             IRobView previous = RobView.API;
             RobView.API = host.Object;
+            IReplica replica = RobViewReplicaFactory.CreateReplica(new LocalFileService(Path.Combine(dir, "remote")), machine.Object,
+                "sfe@" + Guid.NewGuid().ToString("N"), ReplicatorElement.Controller, Path.Combine(dir, "replica"));
+            machine.Setup(m => m.Controller.Replica).Returns(replica);
             try
             {
+                using (var online = new ManualResetEvent(false))
+                {
+                    replica.CacheUpdateComplete += (s, e) => online.Set();
+                    replica.SetFileServiceState(FileServiceState.Online);
+                    Assert.True(online.WaitOne(30000));
+                }
                 using (var page = new ShopFloorEditorForm())
                 {
                     page.Show();
                     // OnPluginInit less the module tree and text view, which do not run here.
                     page.InitEditor();
                     Application.DoEvents();
-                    test(page, temp, file);
+                    test(page, module, machine.Object.Controller.Replica.GetFile("/programs/sfe2.mod"));
                 }
             }
             finally
             {
+                RobViewReplicaFactory.DeleteReplica(replica);
                 RobView.API = previous;
                 Directory.Delete(dir, true);
             }
@@ -73,11 +87,11 @@ namespace Controls.Tests
         {
             Assert.True(typeof(ShopFloorEditorForm).IsSubclassOf(typeof(PluginBase)));
             Assert.Single(typeof(ShopFloorEditorForm).GetCustomAttributes(typeof(PluginInfo), true));
-            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
             {
                 Assert.True(ShopFloorEditorForm.UAS_EditMotionPath && ShopFloorEditorForm.UAS_EditProcessData);
                 Assert.True(page.btnOpen.Enabled);
-                RapidProgram program = page.OpenProgram(file.Object);
+                RapidProgram program = page.OpenProgram(file);
                 Assert.Same(program, page.Controller.RapidProgram);
                 Assert.Equal("p1", program.GetRobTargets().First().Name);
                 Assert.Equal(new[] { "bd1" }, program.BeadData);
@@ -92,8 +106,7 @@ namespace Controls.Tests
                     .Invoke(page.MoveInstructionView, new object[] { speed, EventArgs.Empty });
                 Assert.True(page.btnUndo.Enabled);
                 Assert.True(page.SaveProgram(program));
-                file.Verify(f => f.SaveTempFile());
-                Assert.Contains("0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], vFast, z10", File.ReadAllText(temp));
+                Assert.Contains("0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], vFast, z10", File.ReadAllText(module));
                 page.Controller.Undo();
                 Assert.True(page.btnRedo.Enabled);
                 Assert.Contains("]], v800, z10", program.Document.Text);
@@ -103,9 +116,9 @@ namespace Controls.Tests
         [Fact]
         public void SelectingSeveralMovesFillsTheMultipleMoveViewWhoseSpeedIsWrittenToAllOfThem()
         {
-            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
             {
-                RapidProgram program = page.OpenProgram(file.Object);
+                RapidProgram program = page.OpenProgram(file);
                 page.Controller.SelectionComponent.MoveInstructionSelectCommand(program.GetMoveInstructions().First(), SelectionComponent.SelectCommand.Select);
                 page.Controller.SelectionComponent.MoveInstructionSelectCommand(program.GetMoveInstructions().Last(), SelectionComponent.SelectCommand.CtrlSelect);
                 Application.DoEvents();
@@ -118,7 +131,7 @@ namespace Controls.Tests
                 speed.SelectedItem = "vFast";
                 view.GetType().GetMethod("cbSpeeds_SelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { speed, EventArgs.Empty });
                 Assert.True(page.SaveProgram(program));
-                Assert.Equal(2, File.ReadAllText(temp).Split(new[] { "vFast, z10" }, StringSplitOptions.None).Length - 1);
+                Assert.Equal(2, File.ReadAllText(module).Split(new[] { "vFast, z10" }, StringSplitOptions.None).Length - 1);
                 page.Controller.Undo();
                 Assert.Equal(2, program.GetMoveInstructions().Count(m => m.TcpSpeed == "v800"));
             });
@@ -127,9 +140,9 @@ namespace Controls.Tests
         [Fact]
         public void SelectingABrushEventFillsTheBrushViewWhereItsTriggerIsMovedAndSaved()
         {
-            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
             {
-                RapidProgram program = page.OpenProgram(file.Object);
+                RapidProgram program = page.OpenProgram(file);
                 page.Controller.SelectionComponent.SetBrushSelectCommand(program.GetDrawableBrushComponents().Single(), SelectionComponent.SelectCommand.Select);
                 Application.DoEvents();
                 TextBox position = Field<TextBox>(page.SetBrushInstructionView, "tbPosition");
@@ -138,7 +151,7 @@ namespace Controls.Tests
                 position.Text = "200";
                 page.SetBrushInstructionView.GetType().GetMethod("UpdatePosition", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page.SetBrushInstructionView, null);
                 Assert.True(page.SaveProgram(program));
-                Assert.Contains("SetBrush 3 \\X:=200;", File.ReadAllText(temp));
+                Assert.Contains("SetBrush 3 \\X:=200;", File.ReadAllText(module));
                 page.Controller.Undo();
                 Assert.Contains("SetBrush 3 \\X:=150;", program.Document.Text);
             });
@@ -147,10 +160,10 @@ namespace Controls.Tests
         [Fact]
         public void AUserWithoutTheEditorsFunctionsCannotEditOrSave()
         {
-            WithPage(AccessLevel.READONLY, (page, temp, file) =>
+            WithPage(AccessLevel.READONLY, (page, module, file) =>
             {
                 Assert.False(ShopFloorEditorForm.UAS_EditMotionPath || ShopFloorEditorForm.UAS_EditProcessData);
-                ComboBox speed = SelectSecondMove(page, page.OpenProgram(file.Object));
+                ComboBox speed = SelectSecondMove(page, page.OpenProgram(file));
                 Assert.Equal("v800", speed.SelectedItem);
                 Assert.False(speed.Enabled || page.btnSave.Enabled);
             });
@@ -159,9 +172,9 @@ namespace Controls.Tests
         [Fact]
         public void ModuleTreeEditsOffsetMirrorAndExchangeTheWholeModuleAsOneUndoableCommand()
         {
-            WithPage(AccessLevel.FullAccess, (page, temp, file) =>
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
             {
-                RapidProgram program = page.OpenProgram(file.Object);
+                RapidProgram program = page.OpenProgram(file);
                 string original = program.Document.Text;
                 page.Controller.OffsetModule(program, 10, 20, 0);
                 Assert.Contains("p1 := [[110,20,0]", program.Document.Text);
