@@ -11,6 +11,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.Types;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue;
@@ -19,6 +20,9 @@ using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6;
 using Rw5StandIn;
 using Rw6StandIn;
 using Xunit;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Paint.RobView.Controls;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
 
 namespace Controller.Tests
@@ -30,8 +34,19 @@ namespace Controller.Tests
     /// program's controls do.
     /// </summary>
     [Collection("StandIn")]
-    public class MachinePaintTests
+    public class MachinePaintTests : IClassFixture<MachinePaintTests.Plant>
     {
+        /// <summary>Stops the machines' controllers and the RWS stand-in once the class's tests are done.</summary>
+        public sealed class Plant : IDisposable
+        {
+            public void Dispose()
+            {
+                foreach (IMachine m in _plant?.Cells.Single().Machines ?? Enumerable.Empty<IMachine>())
+                    m.Controller.Dispose();
+                _rws?.Dispose();
+            }
+        }
+
         private readonly Rw5Fixture _fixture;
 
         public MachinePaintTests(Rw5Fixture fixture)
@@ -74,7 +89,9 @@ namespace Controller.Tests
                             PlantStructureFactory.RobotControllerTypes.Add(new RobotControllerType(type));
                     _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "nJobQueueSize", "0");
                     _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "JobQueue", "[]", "jobdata");
-                    (_rws = new Rw6Controller("Default User", "robotics")).Start();
+                    _rws = new Rw6Controller("Default User", "robotics");
+                    _rws.AddCavity(1, 7);
+                    _rws.Start();
                     string root = Path.Combine(Path.GetTempPath(), "plant-" + Guid.NewGuid().ToString("N"));
                     Write(root, "Cell", "<Element Type=\"Cell\" Name=\"Cell\" Id=\"c\" />");
                     foreach (var (machine, type, node) in new[] { ("Rw5", "IRC5", "127.0.0.1"), ("Rw6", "RW6", _rws.Host) })
@@ -101,44 +118,93 @@ namespace Controller.Tests
         public void Rw5MachineRunsItsPaintProcessJobQueueAndProcessConfiguration()
         {
             var (machine, paint) = LoadPaint("Rw5");
-            try
+            using (var server = new PaintCommandServer())
             {
-                using (var server = new PaintCommandServer())
-                {
-                    server.Start();
-                    IJobQueue queue = paint.JobQueue;
-                    Assert.True(queue.Erase());
-                    Assert.True(queue.Append(queue.CreateJobData(12, 3, 0, 2)));
-                    Assert.Equal(12, queue.GetJob(1).Program);
-                }
-                // The controller's config.xml is not reachable here: the process keeps its defaults.
-                Assert.Equal("Programs", paint.ProcessConfig.ProgramsPath);
-                Assert.Equal("alias/material.map", paint.ProcessConfig.MaterialMappingFile);
+                server.Start();
+                IJobQueue queue = paint.JobQueue;
+                Assert.True(queue.Erase());
+                Assert.True(queue.Append(queue.CreateJobData(12, 3, 0, 2)));
+                Assert.Equal(12, queue.GetJob(1).Program);
             }
-            finally
-            {
-                machine.Controller.Dispose();
-            }
+            // The controller's config.xml is not reachable here: the process keeps its defaults.
+            Assert.Equal("Programs", paint.ProcessConfig.ProgramsPath);
+            Assert.Equal("alias/material.map", paint.ProcessConfig.MaterialMappingFile);
         }
 
         [Fact]
         public void Rw6MachineRunsItsPaintProcessJobQueueAndProcessConfiguration()
         {
             var (machine, paint) = LoadPaint("Rw6");
-            try
+            IJobQueue queue = paint.JobQueue;
+            Assert.True(queue.Append(queue.CreateJobData(12, 3, 0, 2)));
+            Assert.Contains(queue.Queue, j => j.Program == 12);
+            // PW_SERVICES_CONFIG of the stand-in's SYSTEM/PROC.cfg.
+            Assert.Equal("Programs", paint.ProcessConfig.ProgramsPath);
+            Assert.Equal("Material", paint.ProcessConfig.BrushMapType);
+        }
+
+        /// <summary>Shows the control on a form and waits (pumping its messages) until the condition holds.</summary>
+        private static void Until(Control control, Func<bool> condition)
+        {
+            if (control.FindForm() == null)
+                new Form { Controls = { control } }.Show();
+            for (int i = 0; i < 300 && !condition(); i++)
             {
-                IJobQueue queue = paint.JobQueue;
-                Assert.True(queue.Append(queue.CreateJobData(12, 3, 0, 2)));
-                Assert.Equal(12, queue.Queue.Single().Program);
-                // PW_SERVICES_CONFIG of the stand-in's SYSTEM/PROC.cfg.
-                Assert.Equal("Programs", paint.ProcessConfig.ProgramsPath);
-                Assert.Equal("Material", paint.ProcessConfig.BrushMapType);
+                Application.DoEvents();
+                Thread.Sleep(50);
             }
-            finally
+            Assert.True(condition());
+        }
+
+        private static T Find<T>(Control control, string name) => (T)(object)control.Controls.Find(name, true)[0];
+
+        /// <summary>015: the command panel on the machine starts its program on the stand-in.</summary>
+        [Fact]
+        public void CommandPanelStartsTheRw5MachinesProgram()
+        {
+            var (machine, _) = LoadPaint("Rw5");
+            using (var server = new PaintCommandServer())
             {
-                machine.Controller.Dispose();
-                _rws.Dispose();
+                server.Start();
+                var panel = new CommandPanelControl();
+                Until(panel, () => true);
+                panel.Machine = machine;
+                var start = Find<Button>(panel, "btnStart");
+                Until(panel, () => start.Enabled);
+                start.PerformClick();
+                Until(panel, () => server.Execution == "running");
             }
+        }
+
+        /// <summary>022: the job queue view of the selected machine lists a job the queue gets.</summary>
+        [Fact]
+        public void JobQueueViewListsTheRw6MachinesQueue()
+        {
+            var (machine, paint) = LoadPaint("Rw6");
+            var selector = new Mock<IMachineSelector>();
+            selector.Setup(s => s.Selected).Returns(machine);
+            var view = new JobQueueQueueViewControl();
+            Until(view, () => true);
+            view.MachineSelector = selector.Object;
+            var list = Find<ListView>(view, "lstJobQueue");
+            Thread.Sleep(1000);
+            Assert.True(paint.JobQueue.Append(paint.JobQueue.CreateJobData(21, 4, 0, 1)));
+            Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count);
+        }
+
+        /// <summary>024: the colour change control lists the machine's cavities and Clean loads material 0 on the stand-in.</summary>
+        [Fact]
+        public void ColorChangeCleansTheRw6MachinesCavity()
+        {
+            var (machine, paint) = LoadPaint("Rw6");
+            var control = new ColorChangeControl();
+            Until(control, () => true);
+            control.Machine = machine;
+            var grid = Find<DataGridView>(control, "grvCavities");
+            Until(control, () => grid.Rows.Count == 1);
+            grid.Rows[0].Selected = true;
+            Find<Button>(control, "btnClean").PerformClick();
+            Until(control, () => paint.MaterialChange.Cavities.Single().MtrlIndex == 0);
         }
     }
 }

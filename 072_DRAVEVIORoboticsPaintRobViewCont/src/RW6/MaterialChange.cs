@@ -155,7 +155,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                         if (!_errorState || _errorCount > 10)
                         {
                             _errorCount = 0;
-                            var task = GetCavities();
+                            var task = Task.Run(GetCavities);
                                 task.Wait(10000);
                         }
                         else _errorCount++;

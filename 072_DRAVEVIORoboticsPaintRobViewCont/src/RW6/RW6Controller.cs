@@ -111,6 +111,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 object processControlStatus = new ProcessStatus(paint, this, machine);
                 return (T)processControlStatus;
             }
+            else if (typeof(T) == typeof(IMaterialChange))
+            {
+                return (T)(object)new MaterialChange(paint, this);
+            }
             else
             {
                 // Any service type not listed returns null for reference types, so callers must
