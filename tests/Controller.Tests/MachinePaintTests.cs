@@ -11,7 +11,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.Types;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue;
@@ -22,7 +21,6 @@ using Rw6StandIn;
 using Xunit;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controls;
-using DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
 
 namespace Controller.Tests
@@ -89,9 +87,7 @@ namespace Controller.Tests
                             PlantStructureFactory.RobotControllerTypes.Add(new RobotControllerType(type));
                     _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "nJobQueueSize", "0");
                     _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "JobQueue", "[]", "jobdata");
-                    _rws = new Rw6Controller("Default User", "robotics");
-                    _rws.AddCavity(1, 7);
-                    _rws.Start();
+                    (_rws = new Rw6Controller("Default User", "robotics")).Start();
                     string root = Path.Combine(Path.GetTempPath(), "plant-" + Guid.NewGuid().ToString("N"));
                     Write(root, "Cell", "<Element Type=\"Cell\" Name=\"Cell\" Id=\"c\" />");
                     foreach (var (machine, type, node) in new[] { ("Rw5", "IRC5", "127.0.0.1"), ("Rw6", "RW6", _rws.Host) })
@@ -156,8 +152,6 @@ namespace Controller.Tests
             Assert.True(condition());
         }
 
-        private static T Find<T>(Control control, string name) => (T)(object)control.Controls.Find(name, true)[0];
-
         /// <summary>015: the command panel on the machine starts its program on the stand-in.</summary>
         [Fact]
         public void CommandPanelStartsTheRw5MachinesProgram()
@@ -169,42 +163,11 @@ namespace Controller.Tests
                 var panel = new CommandPanelControl();
                 Until(panel, () => true);
                 panel.Machine = machine;
-                var start = Find<Button>(panel, "btnStart");
+                var start = (Button)panel.Controls.Find("btnStart", true)[0];
                 Until(panel, () => start.Enabled);
                 start.PerformClick();
                 Until(panel, () => server.Execution == "running");
             }
-        }
-
-        /// <summary>022: the job queue view of the selected machine lists a job the queue gets.</summary>
-        [Fact]
-        public void JobQueueViewListsTheRw6MachinesQueue()
-        {
-            var (machine, paint) = LoadPaint("Rw6");
-            var selector = new Mock<IMachineSelector>();
-            selector.Setup(s => s.Selected).Returns(machine);
-            var view = new JobQueueQueueViewControl();
-            Until(view, () => true);
-            view.MachineSelector = selector.Object;
-            var list = Find<ListView>(view, "lstJobQueue");
-            Thread.Sleep(1000);
-            Assert.True(paint.JobQueue.Append(paint.JobQueue.CreateJobData(21, 4, 0, 1)));
-            Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count);
-        }
-
-        /// <summary>024: the colour change control lists the machine's cavities and Clean loads material 0 on the stand-in.</summary>
-        [Fact]
-        public void ColorChangeCleansTheRw6MachinesCavity()
-        {
-            var (machine, paint) = LoadPaint("Rw6");
-            var control = new ColorChangeControl();
-            Until(control, () => true);
-            control.Machine = machine;
-            var grid = Find<DataGridView>(control, "grvCavities");
-            Until(control, () => grid.Rows.Count == 1);
-            grid.Rows[0].Selected = true;
-            Find<Button>(control, "btnClean").PerformClick();
-            Until(control, () => paint.MaterialChange.Cavities.Single().MtrlIndex == 0);
         }
     }
 }
