@@ -21,6 +21,8 @@ using Rw6StandIn;
 using Xunit;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controls;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
 
 namespace Controller.Tests
@@ -87,7 +89,9 @@ namespace Controller.Tests
                             PlantStructureFactory.RobotControllerTypes.Add(new RobotControllerType(type));
                     _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "nJobQueueSize", "0");
                     _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "JobQueue", "[]", "jobdata");
-                    (_rws = new Rw6Controller("Default User", "robotics")).Start();
+                    _rws = new Rw6Controller("Default User", "robotics");
+                    _rws.AddCavity(1, 7);
+                    _rws.Start();
                     string root = Path.Combine(Path.GetTempPath(), "plant-" + Guid.NewGuid().ToString("N"));
                     Write(root, "Cell", "<Element Type=\"Cell\" Name=\"Cell\" Id=\"c\" />");
                     foreach (var (machine, type, node) in new[] { ("Rw5", "IRC5", "127.0.0.1"), ("Rw6", "RW6", _rws.Host) })
@@ -168,6 +172,38 @@ namespace Controller.Tests
                 start.PerformClick();
                 Until(panel, () => server.Execution == "running");
             }
+        }
+
+        /// <summary>022: the job queue view of the selected machine lists a job the queue gets.</summary>
+        [Fact]
+        public void JobQueueViewListsTheRw6MachinesQueue()
+        {
+            var (machine, paint) = LoadPaint("Rw6");
+            var selector = new Mock<IMachineSelector>();
+            selector.Setup(s => s.Selected).Returns(machine);
+            var view = new JobQueueQueueViewControl();
+            Until(view, () => true);
+            view.MachineSelector = selector.Object;
+            var list = (ListView)view.Controls.Find("lstJobQueue", true)[0];
+            var editor = view.Controls.OfType<JobQueueEditorControl>().Single();
+            Until(view, () => editor.Machine != null); // the view has subscribed to the machine's queue
+            Assert.True(paint.JobQueue.Append(paint.JobQueue.CreateJobData(21, 4, 0, 1)));
+            Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count);
+        }
+
+        /// <summary>024: the colour change control lists the machine's cavity and Clean loads material 0 on the stand-in.</summary>
+        [Fact]
+        public void ColorChangeCleansTheRw6MachinesCavity()
+        {
+            var (machine, paint) = LoadPaint("Rw6");
+            var control = new ColorChangeControl();
+            Until(control, () => true);
+            control.Machine = machine;
+            var grid = (DataGridView)control.Controls.Find("grvCavities", true)[0];
+            Until(control, () => grid.Rows.Count == 1);
+            grid.Rows[0].Selected = true;
+            ((Button)control.Controls.Find("btnClean", true)[0]).PerformClick();
+            Until(control, () => paint.MaterialChange.Cavities.Single().MtrlIndex == 0);
         }
     }
 }

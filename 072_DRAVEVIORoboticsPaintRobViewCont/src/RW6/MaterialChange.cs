@@ -23,8 +23,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
 
         string _sequence = string.Empty;
 
-        public event ChangedEventHandler<ICavity, int> MtrlIndexChanged;
-        public event ChangedEventHandler<ICavity, string> SequenceChanged;
+        private event ChangedEventHandler<ICavity, int> _mtrlIndexChanged;
+        private event ChangedEventHandler<ICavity, string> _sequenceChanged;
+
+        // A listener of a cavity keeps the controller's cavity subscription, which updates it.
+        public event ChangedEventHandler<ICavity, int> MtrlIndexChanged
+        {
+            add { _parent.SetupCavityEvents(); _mtrlIndexChanged += value; }
+            remove { _mtrlIndexChanged -= value; _parent.RemoveCavityEvents(); }
+        }
+
+        public event ChangedEventHandler<ICavity, string> SequenceChanged
+        {
+            add { _parent.SetupCavityEvents(); _sequenceChanged += value; }
+            remove { _sequenceChanged -= value; _parent.RemoveCavityEvents(); }
+        }
 
         public Cavity(MaterialChange parent, int cavityNum, CavityItem cavityItem)
         {
@@ -106,13 +119,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 if (!_cavityItem.Sequence.Equals(_sequence))
                 {
                     _sequence = _cavityItem.Sequence;
-                    SequenceChanged?.Invoke(this, _sequence);
+                    _sequenceChanged?.Invoke(this, _sequence);
                 }
 
                 if (!_cavityItem.Material.Equals(_mtrlIndex))
                 {
                     _mtrlIndex = _cavityItem.Material;
-                    MtrlIndexChanged?.Invoke(this, _mtrlIndex);
+                    _mtrlIndexChanged?.Invoke(this, _mtrlIndex);
                 }
             });
         }
