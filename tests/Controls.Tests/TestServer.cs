@@ -48,6 +48,7 @@ namespace Controls.Tests
         {
             var server = new Mock<IDataServer>();
             server.Setup(s => s.Name).Returns("Srv");
+            server.As<IMachineElement>().Setup(s => s.Name).Returns("Srv"); // the global tag list finds it by name
             server.Setup(s => s.AddServerGroup(It.IsAny<string>())).Returns((string n) =>
             {
                 var g = new TestGroup(n, Tag);
@@ -56,6 +57,8 @@ namespace Controls.Tests
             });
             var plant = new Mock<IPlantStructure>();
             plant.Setup(p => p.GetAllElements<IDataServer>()).Returns(() => new List<IDataServer> { server.Object });
+            plant.Setup(p => p.GetAllElements<IMachine>()).Returns(new List<IMachine>());
+            plant.Setup(p => p.Path).Returns("");
             var host = new Mock<IRobView>();
             host.Setup(h => h.PlantStructure).Returns(plant.Object);
             host.Setup(h => h.UAS).Returns(new Mock<IUAS>().Object);

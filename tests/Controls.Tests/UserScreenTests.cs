@@ -18,6 +18,9 @@ using DRAVEVIO.Robotics.Paint.Controls.CalreLin;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.CalreLin;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.SignalSetter;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens;
+using DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.GlobalServerGroup;
 using Xunit;
 
 namespace Controls.Tests
@@ -47,14 +50,15 @@ namespace Controls.Tests
         }
 
         /// <summary>A screen as the designer saves it: a data server group and two controls bound to it.</summary>
-        static string WriteScreen()
+        static string WriteScreen(string objects = null)
         {
-            string xml = "<UserScreens><Screen><Property Name=\"Screen1\" /><Objects>" +
+            string xml = "<UserScreens><Screen><Property Name=\"Screen1\" /><Objects>" + objects +
+                (objects != null ? "" :
                 Obj(typeof(DataServerGroup), "<Property Name=\"Signals\" /><Property GroupDescriptor=\"50|Speed@Srv;Pump.Running@Srv;Pump.Start@Srv|\" />") +
                 Obj(typeof(SignalSetter), "<Property Name=\"Speed\" /><Reference DataSource=\"Signals\" /><Property Signal=\"Speed@Srv\" /><Property ValueDecimals=\"1\" />" +
                     $"<Property Triggers=\"{SpeedAlarmRule()}\" />") +
                 Obj(typeof(CalreLin), "<Property Name=\"Pump\" /><Reference DataSource=\"Signals\" /><Property LampSignal=\"Pump.Running@Srv\" />" +
-                    "<Property ButtonSignal=\"Pump.Start@Srv\" />") +
+                    "<Property ButtonSignal=\"Pump.Start@Srv\" />")) +
                 "</Objects></Screen></UserScreens>";
             string dir = Path.Combine(Path.GetDirectoryName(typeof(UserScreens).Assembly.Location), "Projects");
             Directory.CreateDirectory(dir);
@@ -121,6 +125,31 @@ namespace Controls.Tests
                 WaitFor(() => { plant.Publish(); return setter.BackColor == Color.Red; }, "the trigger");
                 plant.Tag("Speed").Value = 20.0;
                 WaitFor(() => { plant.Publish(); return setter.BackColor == before; }, "the trigger to restore");
+            }
+        }
+
+        /// <summary>
+        /// A screen whose control is bound to the global tag list (081) through GlobalServerGroup,
+        /// which the designer's toolbox offers by its [ControlInfo]: it shows a tag of a plant's server.
+        /// </summary>
+        [Fact]
+        public void ScreenOnTheGlobalServerGroupShowsATagOfThePlantsServer()
+        {
+            var plant = new TestPlant();
+            Assert.Equal("GlobalServerGroup", typeof(GlobalServerGroup).GetCustomAttribute<ControlInfo>().ControlName);
+            plant.Tag("Flow").Value = 42.5;
+            var mapping = new GlobalMapping();
+            mapping.ServerInfos.Add(new ServerInfo("s", "Srv"));
+            mapping.MappingTagInfos.Add(new MappingTagInfo("GFlow", "Flow", "s", "Fast"));
+            GlobalTaglist.Instance.Save(mapping);
+            using (var form = new UserScreenRunForm())
+            {
+                var handle = form.Handle;
+                form.SetFile(WriteScreen(Obj(typeof(GlobalServerGroup), "<Property Name=\"GlobalServerGroup\" />") +
+                    Obj(typeof(SignalSetter), "<Property Name=\"Flow\" /><Reference DataSource=\"GlobalServerGroup\" /><Property Signal=\"GFlow\" />")));
+                WaitFor(() => form.Controls.OfType<ScreenRootControl>().Any(), "the screen");
+                TextBox text = form.Controls.OfType<ScreenRootControl>().Single().Controls.OfType<SignalSetter>().Single().Controls.OfType<TextBox>().Single();
+                WaitFor(() => { plant.Publish(); return text.Text.StartsWith("42"); }, "the value");
             }
         }
     }
