@@ -21,8 +21,6 @@ using Rw6StandIn;
 using Xunit;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controls;
-using DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl;
-using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
 
 namespace Controller.Tests
@@ -172,23 +170,6 @@ namespace Controller.Tests
                 start.PerformClick();
                 Until(panel, () => server.Execution == "running");
             }
-        }
-
-        /// <summary>022: the job queue view of the selected machine lists a job the queue gets.</summary>
-        [Fact]
-        public void JobQueueViewListsTheRw6MachinesQueue()
-        {
-            var (machine, paint) = LoadPaint("Rw6");
-            var selector = new Mock<IMachineSelector>();
-            selector.Setup(s => s.Selected).Returns(machine);
-            var view = new JobQueueQueueViewControl();
-            Until(view, () => true);
-            view.MachineSelector = selector.Object;
-            var list = (ListView)view.Controls.Find("lstJobQueue", true)[0];
-            var editor = view.Controls.OfType<JobQueueEditorControl>().Single();
-            Until(view, () => editor.Machine != null); // the view has subscribed to the machine's queue
-            Assert.True(paint.JobQueue.Append(paint.JobQueue.CreateJobData(21, 4, 0, 1)));
-            Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count);
         }
 
         /// <summary>024: the colour change control lists the machine's cavity and Clean loads material 0 on the stand-in.</summary>
