@@ -337,8 +337,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         /// <summary>
         /// Reloads just the selected replica at the current location.  More efficient to use than
         /// forcing an update the entire file tree structure all at once.
+        /// reloaded, if given, runs on the UI thread once the nodes are rebuilt.
         /// </summary>
-        public void ReloadSelected()
+        public void ReloadSelected(Action reloaded = null)
         {
             //Make sure a replica selected in the first place
             if (GetSelectedNode() != null)
@@ -352,13 +353,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
                     {
                         IFileServiceInfo info = GetSelectedIFileServiceInfo();
                         // A file node always sits under a folder or source node, so Parent is not
-                        // null here.
+                        // null here. Rebuilding the folder removes the file's node, and with it the
+                        // selection, so the file's folder alone is reloaded.
                         if (info != null && info.IsDirectory == false)
                             BuildDirNode(GetSelectedNode().Parent, GetSelectedReplica());
-                        BuildDirNode(GetSelectedNode(), GetSelectedReplica());
+                        else
+                            BuildDirNode(GetSelectedNode(), GetSelectedReplica());
 
                         //This is necessary, otherwise a crash with the event handler may occur
                         MyBeginInvoke(delegate () { this.Cursor = Cursors.Default; });
+                        if (reloaded != null)
+                            MyBeginInvoke(reloaded);
                     });
             }
         }

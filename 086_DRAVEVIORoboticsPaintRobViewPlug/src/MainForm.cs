@@ -825,8 +825,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                         {
                             if (m_fileCopy == null)
                                 EnablePaste(false);
-                            fileExplorerControl.SetSelectedNode(m_currentFile);
-                            fileExplorerControl.ReloadSelected();
+                            // The renamed file has a node only once its folder is reloaded.
+                            fileExplorerControl.ReloadSelected(() => fileExplorerControl.SetSelectedNode(m_currentFile));
                             EnableAllRobotButtons(false);
                             SetBusyCursor(false); 
                         });

@@ -18,17 +18,16 @@ namespace Plugins.Tests
     public partial class PluginTests
     {
         /// <summary>
-        /// The generic editor's file tree over a controller's replica: when the user picks another
-        /// file but keeps the open one (unsaved changes, Cancel), the editor selects the open file again.
+        /// The generic editor's file tree over a controller's replica, as the editor renames the open
+        /// file: once the folder is reloaded the renamed file is selected, and not opened anew.
         /// </summary>
         [Fact]
-        public void GenericEditorTreeSelectsTheOpenFileAgainWithoutOpeningIt()
+        public void GenericEditorTreeSelectsTheRenamedFileWithoutOpeningIt()
         {
             IRobView previous = UseWindowHost(false);
             string remote = Path.Combine(Path.GetTempPath(), "gfetree-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(remote, "PROG"));
             File.WriteAllText(Path.Combine(remote, "PROG", "A.MOD"), "A");
-            File.WriteAllText(Path.Combine(remote, "PROG", "B.MOD"), "B");
             var machine = new Mock<IMachine>();
             machine.Setup(m => m.Name).Returns("Machine3");
             machine.Setup(m => m.Servers).Returns(new List<IServer>());
@@ -49,16 +48,14 @@ namespace Plugins.Tests
                 using (var tree = new FileExplorerControl())
                 {
                     tree.SetMachine(machine.Object);
-                    Pump(() => tree.Nodes.Count == 1 && tree.Nodes[0].Nodes.Count == 1 && tree.Nodes[0].Nodes[0].Nodes.Count == 2);
-                    TreeNode a = tree.Nodes[0].Nodes[0].Nodes[0], b = tree.Nodes[0].Nodes[0].Nodes[1];
-                    tree.SelectedNode = a;
-                    IFile open = tree.GetSelectedFile();
-                    tree.SelectedNode = b;
+                    Pump(() => tree.Nodes.Count == 1 && tree.Nodes[0].Nodes.Count == 1 && tree.Nodes[0].Nodes[0].Nodes.Count == 1);
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0];
+                    replica.Rename(tree.GetSelectedFile(), "/PROG/C.MOD");
 
                     int selected = 0;
                     tree.AfterSelect += (s, e) => selected++;
-                    tree.SetSelectedNode(open);
-                    Assert.Same(a, tree.SelectedNode);
+                    tree.ReloadSelected(() => tree.SetSelectedNode(replica.CreateFileObject("/PROG/C.MOD")));
+                    Pump(() => tree.SelectedNode != null && tree.SelectedNode.Text == "C.MOD");
                     Assert.Equal(0, selected);
                 }
             }
