@@ -82,15 +82,12 @@ static int allow_dataloss;
 static uint32_t subscription_rate = 100;
 static struct { misc_mcast_cb cb; void *buf; int size; void *cookie; } mcast[8];
 static const char node_path[] = { NODE_ID, 0 };
-static char stub_address[64];
 
+/* Read at each call, so a test can place the node elsewhere for a while. */
 static const char *address(void)
 {
-    if (!stub_address[0]) {
-        const char *a = getenv("ICI_STUB_ADDRESS");
-        strncpy(stub_address, a && *a ? a : "127.0.0.1", sizeof(stub_address) - 1);
-    }
-    return stub_address;
+    const char *a = getenv("ICI_STUB_ADDRESS");
+    return a && *a ? a : "127.0.0.1";
 }
 
 static int64_t filetime_now(void)

@@ -2,11 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using DRAVEVIO.Robotics.Paint.IPS.Base;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using FileSystem.Tests;
+using Moq;
 using Xunit;
 using IPS = DRAVEVIO.Robotics.Paint.RobView.IPS.IPS;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
@@ -139,22 +140,42 @@ namespace Ips.Tests
         }
     }
 
+    /// <summary>
+    /// The IPS element for an IPS below 4.50 with no ICI node at its address (the ICI stand-in
+    /// answers at another address meanwhile) goes through the collection's console stand-in
+    /// (ConsoleFixture, IPS_CONSOLE_PORT).
+    /// </summary>
     [Collection("ips")]
     public class ConsoleRouteTests
     {
-        private readonly ConsoleFixture _console;
-
-        public ConsoleRouteTests(ConsoleFixture console)
-        {
-            _console = console;
-        }
-
         [Fact]
-        public void SignalWriteTakesTheDoubleThatTheIpsElementPasses()
+        public void ScreenWritesASignalThroughItsTagOnTheConsoleRoute()
         {
-            Signal setPoint = _console.Ips.Devices["Pump1"].Signals["SetPoint"];
-            setPoint.Value = 125.0;
-            Assert.True(SpinWait.SpinUntil(() => 125f.Equals(setPoint.Value), 5000));
+            RobViewIpsFixture.StartHost();
+            var machine = new Mock<IMachine>();
+            using (var dir = new TempDir())
+            {
+                machine.Setup(m => m.PlantStructurePath).Returns(dir.Path);
+                Environment.SetEnvironmentVariable("ICI_STUB_ADDRESS", "127.0.0.9");
+                var ips = new IPS("127.0.0.1") { ParentMachine = machine.Object, Replica = new Mock<IReplica>().Object };
+                try
+                {
+                    using (var analysed = new ManualResetEvent(false))
+                    {
+                        ips.OnConfigAnalysed += i => analysed.Set();
+                        Assert.True(analysed.WaitOne(30000) && ips.Connected);
+                    }
+                    Assert.Equal(new Version(4, 40, 0, 12), ips.Version);
+                    ips.DataServer.AddServerGroup("screen").AddTag("ObjectModel.Pump1.Signal.SetPoint").Value = 125.0;
+                    ISignal setPoint = ips.FindDeviceByName("Pump1").FindSignalByName("SetPoint");
+                    Assert.True(SpinWait.SpinUntil(() => 125f.Equals(setPoint.Value), 5000));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("ICI_STUB_ADDRESS", null);
+                    ips.Dispose();
+                }
+            }
         }
     }
 }
