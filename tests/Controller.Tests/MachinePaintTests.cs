@@ -21,6 +21,9 @@ using Rw6StandIn;
 using Xunit;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controls;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
+using FileSystem.Tests;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
 
 namespace Controller.Tests
@@ -42,6 +45,9 @@ namespace Controller.Tests
                 foreach (IMachine m in _plant?.Cells.Single().Machines ?? Enumerable.Empty<IMachine>())
                     m.Controller.Dispose();
                 _rws?.Dispose();
+                Environment.SetEnvironmentVariable("CONTROLLER_FTP", null);
+                _ftp?.Dispose();
+                _files?.Dispose();
             }
         }
 
@@ -75,6 +81,9 @@ namespace Controller.Tests
         /// </summary>
         private static PlantStructureModel _plant;
         private static Rw6Controller _rws;
+        /// <summary>The controllers' files: vsftpd on 127.0.0.1 over a folder of made mapping files (CONTROLLER_FTP).</summary>
+        private static TestServer _ftp;
+        private static TempDir _files;
 
         /// <summary>The named machine of the plant structure folder, once its paint process is initialized.</summary>
         private (IMachine, IPaint) LoadPaint(string name)
@@ -90,6 +99,15 @@ namespace Controller.Tests
                     _rws = new Rw6Controller("Default User", "robotics");
                     _rws.AddCavity(1, 7);
                     _rws.Start();
+                    _ftp = TestServer.Ftp();
+                    _files = TestServer.SharedDir();
+                    Directory.CreateDirectory(_files["alias"]);
+                    Directory.CreateDirectory(_files["Mcdata"]);
+                    File.WriteAllText(_files["alias/material.map"], "1,Red\n2,Blue\n");
+                    File.WriteAllText(_files["alias/program.map"], "12,Door\n21,Hood\n");
+                    File.WriteAllText(_files["alias/option.map"], "");
+                    File.WriteAllText(_files["Mcdata/c1valve.ndx"], "1,3\n2,4\n");
+                    Environment.SetEnvironmentVariable("CONTROLLER_FTP", "ftp://" + TestServer.User + ":" + TestServer.Password + "@" + _ftp.Host + _files.Path);
                     string root = Path.Combine(Path.GetTempPath(), "plant-" + Guid.NewGuid().ToString("N"));
                     Write(root, "Cell", "<Element Type=\"Cell\" Name=\"Cell\" Id=\"c\" />");
                     foreach (var (machine, type, node) in new[] { ("Rw5", "IRC5", "127.0.0.1"), ("Rw6", "RW6", _rws.Host) })
@@ -170,6 +188,20 @@ namespace Controller.Tests
                 start.PerformClick();
                 Until(panel, () => server.Execution == "running");
             }
+        }
+
+        /// <summary>022: the job queue view of the selected machine lists its queue and follows an append.</summary>
+        [Fact]
+        public void JobQueueViewListsAndFollowsTheRw6MachinesQueue()
+        {
+            var (machine, paint) = LoadPaint("Rw6");
+            var view = new JobQueueQueueViewControl();
+            Until(view, () => true);
+            view.MachineSelector = Mock.Of<IMachineSelector>(s => s.Selected == machine);
+            var list = (ListView)view.Controls.Find("lstJobQueue", true)[0];
+            Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count);
+            Assert.True(paint.JobQueue.Append(paint.JobQueue.CreateJobData(21, 4, 0, 1)));
+            Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count && list.Items[list.Items.Count - 1].SubItems[2].Text == "21 - Hood");
         }
 
         /// <summary>024: the colour change control lists the machine's cavity and Clean loads material 0 on the stand-in.</summary>
