@@ -24,6 +24,10 @@ using DRAVEVIO.Robotics.Paint.RobView.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using FileSystem.Tests;
+using System.Data;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Navigation;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
 
 namespace Controller.Tests
@@ -202,6 +206,23 @@ namespace Controller.Tests
             Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count);
             Assert.True(paint.JobQueue.Append(paint.JobQueue.CreateJobData(21, 4, 0, 1)));
             Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count && list.Items[list.Items.Count - 1].SubItems[2].Text == "21 - Hood");
+        }
+
+        /// <summary>084: the add-a-colour editor lists the RW6 machine's materials with cavity 1's valve mapping from the controller's files.</summary>
+        [Fact]
+        public void AddAColorEditorShowsTheRw6MachinesValveMapping()
+        {
+            var (machine, _) = LoadPaint("Rw6");
+            var host = Mock.Get(RobView.API);
+            host.Setup(h => h.UAS).Returns(Mock.Of<IUAS>());
+            host.Setup(h => h.PlantStructure.Selector.ShowMachineSelector(It.IsAny<object>())).Returns(Mock.Of<IMachineSelector>(s => s.Selected == machine));
+            var editor = new AddAColorForm { Plugin = Mock.Of<IPlugin>() };
+            typeof(PluginBase).GetMethod("InitPlugin", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
+            new Form { Controls = { editor } }.Show();
+            editor.Show();
+            var grid = (DataGridView)editor.Controls.Find("dgvAddAColor", true)[0];
+            Until(editor, () => grid.Rows.Count >= 2);
+            Assert.Equal(new[] { "1 Red 3", "2 Blue 4" }, ((DataTable)grid.DataSource).Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + " " + r["gun1 Valve mapping"]));
         }
 
         /// <summary>024: the colour change control lists the machine's cavity and Clean loads material 0 on the stand-in.</summary>

@@ -362,11 +362,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                 if (_queueChanged == null || _queueChanged.GetInvocationList().Count() == 0)
                 {
                     _queueChanged += value;
-                    // Registration runs in the background and is not awaited, so a change that
-                    // happens right after subscribing may not be reported.
+                    // Registration runs in the background and is not awaited; once it is in place
+                    // the queue is read again and reported, so a change made meanwhile is not lost.
                     Task.Run(async () =>
                     {
-                        await RobApi2Connection.Paint.JobQueue.AddHandlerToChangedEvent(JobQueueChanged);                        
+                        await RobApi2Connection.Paint.JobQueue.AddHandlerToChangedEvent(JobQueueChanged);
+                        await GetQueue();
+                        FireJobQueueChanged();
                     });
                 }
                 else
