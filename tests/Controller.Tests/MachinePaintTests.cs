@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.Types;
@@ -199,13 +200,15 @@ namespace Controller.Tests
         public void JobQueueViewListsAndFollowsTheRw6MachinesQueue()
         {
             var (machine, paint) = LoadPaint("Rw6");
+            // Read off the GUI thread, as the view reads it: a first read waits on the controller.
+            int jobs = Task.Run(() => paint.JobQueue.Queue.Count).Result;
             var view = new JobQueueQueueViewControl();
             Until(view, () => true);
             view.MachineSelector = Mock.Of<IMachineSelector>(s => s.Selected == machine);
             var list = (ListView)view.Controls.Find("lstJobQueue", true)[0];
-            Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count);
+            Until(view, () => list.Items.Count == jobs);
             Assert.True(paint.JobQueue.Append(paint.JobQueue.CreateJobData(21, 4, 0, 1)));
-            Until(view, () => list.Items.Count == paint.JobQueue.Queue.Count && list.Items[list.Items.Count - 1].SubItems[2].Text == "21 - Hood");
+            Until(view, () => list.Items.Count == jobs + 1 && list.Items[jobs].SubItems[2].Text == "21 - Hood");
         }
 
         /// <summary>084: the add-a-colour editor lists the RW6 machine's materials with cavity 1's valve mapping from the controller's files.</summary>
