@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.Types;
@@ -21,6 +22,13 @@ using Rw6StandIn;
 using Xunit;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controls;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
+using FileSystem.Tests;
+using System.Data;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Navigation;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
 
 namespace Controller.Tests
@@ -42,6 +50,9 @@ namespace Controller.Tests
                 foreach (IMachine m in _plant?.Cells.Single().Machines ?? Enumerable.Empty<IMachine>())
                     m.Controller.Dispose();
                 _rws?.Dispose();
+                Environment.SetEnvironmentVariable("CONTROLLER_FTP", null);
+                _ftp?.Dispose();
+                _files?.Dispose();
             }
         }
 
@@ -75,6 +86,9 @@ namespace Controller.Tests
         /// </summary>
         private static PlantStructureModel _plant;
         private static Rw6Controller _rws;
+        /// <summary>The controllers' files: vsftpd on 127.0.0.1 over a folder of made mapping files (CONTROLLER_FTP).</summary>
+        private static TestServer _ftp;
+        private static TempDir _files;
 
         /// <summary>The named machine of the plant structure folder, once its paint process is initialized.</summary>
         private (IMachine, IPaint) LoadPaint(string name)
@@ -90,6 +104,15 @@ namespace Controller.Tests
                     _rws = new Rw6Controller("Default User", "robotics");
                     _rws.AddCavity(1, 7);
                     _rws.Start();
+                    _ftp = TestServer.Ftp();
+                    _files = TestServer.SharedDir();
+                    Directory.CreateDirectory(_files["alias"]);
+                    Directory.CreateDirectory(_files["Mcdata"]);
+                    File.WriteAllText(_files["alias/material.map"], "1,Red\n2,Blue\n");
+                    File.WriteAllText(_files["alias/program.map"], "12,Door\n21,Hood\n");
+                    File.WriteAllText(_files["alias/option.map"], "");
+                    File.WriteAllText(_files["Mcdata/c1valve.ndx"], "1,3\n2,4\n");
+                    Environment.SetEnvironmentVariable("CONTROLLER_FTP", "ftp://" + TestServer.User + ":" + TestServer.Password + "@" + _ftp.Host + _files.Path);
                     string root = Path.Combine(Path.GetTempPath(), "plant-" + Guid.NewGuid().ToString("N"));
                     Write(root, "Cell", "<Element Type=\"Cell\" Name=\"Cell\" Id=\"c\" />");
                     foreach (var (machine, type, node) in new[] { ("Rw5", "IRC5", "127.0.0.1"), ("Rw6", "RW6", _rws.Host) })
@@ -170,6 +193,39 @@ namespace Controller.Tests
                 start.PerformClick();
                 Until(panel, () => server.Execution == "running");
             }
+        }
+
+        /// <summary>022: the job queue view of the selected machine lists its queue and follows an append.</summary>
+        [Fact]
+        public void JobQueueViewListsAndFollowsTheRw6MachinesQueue()
+        {
+            var (machine, paint) = LoadPaint("Rw6");
+            // Read off the GUI thread, as the view reads it: a first read waits on the controller.
+            int jobs = Task.Run(() => paint.JobQueue.Queue.Count).Result;
+            var view = new JobQueueQueueViewControl();
+            Until(view, () => true);
+            view.MachineSelector = Mock.Of<IMachineSelector>(s => s.Selected == machine);
+            var list = (ListView)view.Controls.Find("lstJobQueue", true)[0];
+            Until(view, () => list.Items.Count == jobs);
+            Assert.True(paint.JobQueue.Append(paint.JobQueue.CreateJobData(21, 4, 0, 1)));
+            Until(view, () => list.Items.Count == jobs + 1 && list.Items[jobs].SubItems[2].Text == "21 - Hood");
+        }
+
+        /// <summary>084: the add-a-colour editor lists the RW6 machine's materials with cavity 1's valve mapping from the controller's files.</summary>
+        [Fact]
+        public void AddAColorEditorShowsTheRw6MachinesValveMapping()
+        {
+            var (machine, _) = LoadPaint("Rw6");
+            var host = Mock.Get(RobView.API);
+            host.Setup(h => h.UAS).Returns(Mock.Of<IUAS>());
+            host.Setup(h => h.PlantStructure.Selector.ShowMachineSelector(It.IsAny<object>())).Returns(Mock.Of<IMachineSelector>(s => s.Selected == machine));
+            var editor = new AddAColorForm { Plugin = Mock.Of<IPlugin>() };
+            typeof(PluginBase).GetMethod("InitPlugin", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
+            new Form { Controls = { editor } }.Show();
+            editor.Show();
+            var grid = (DataGridView)editor.Controls.Find("dgvAddAColor", true)[0];
+            Until(editor, () => grid.Rows.Count >= 2);
+            Assert.Equal(new[] { "1 Red 3", "2 Blue 4" }, ((DataTable)grid.DataSource).Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + " " + r["gun1 Valve mapping"]));
         }
 
         /// <summary>024: the colour change control lists the machine's cavity and Clean loads material 0 on the stand-in.</summary>
