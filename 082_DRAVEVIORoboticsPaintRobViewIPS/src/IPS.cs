@@ -156,7 +156,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
         {
           SetupGlobalIciEvents();
           _ips = new ici.ips.IPS(System.Net.IPAddress.Parse(ipAddress));
+          // Created from here on, so an analysis on the node's state change sees Connected as it is.
+          _isCreated = true;
           _ips.OnStateChange += _ips_OnStateChange;
+          // The node may have gone online before the handler was attached; a repeated state
+          // changes nothing.
+          StateChanged(_ips.MainNode.State == ici.NodeState.Online, true);
           _ips.OnDeviceCreate += _ips_OnDeviceCreate;
           // The machine sets ParentMachine before the Replica, so waiting for the Replica lets
           // this queued work find ParentMachine set.
