@@ -1,6 +1,6 @@
 // Stand-in for a robot controller (RobotWare 6, reached over RobApi1). A real controller is a
 // device that cannot be had here; this one lives in the process, answers the RobApi1 commands the
-// controller API sends (log on, state and mode, RAPID data, IO signals, event log, mastership,
+// controller API sends (log on, state and mode, RAPID execution and data, IO signals, event log, mastership,
 // configuration, motion system), delivers events to subscriptions and keeps its file system in a
 // local folder. Its users, options, configuration domains and event-log texts are plain files in
 // that folder (SYSTEM/users.txt, SYSTEM/options.txt, SYSTEM/<domain>.cfg,
@@ -42,6 +42,7 @@ namespace RobotController
         private uint _nextSeqNo = 1;
         private string _state = "stand_by";
         private string _mode = "auto";
+        private string _cycleOn = "off";
 
         private class Signal
         {
@@ -239,6 +240,18 @@ namespace RobotController
                 sessions = _sessions.ToList();
             foreach (var session in sessions)
                 session.SetConnected(up);
+        }
+
+        /// <summary>
+        /// Whether RAPID runs: "on" once started, "off" once stopped.
+        /// </summary>
+        public string CycleOn
+        {
+            get
+            {
+                lock (_lock)
+                    return _cycleOn;
+            }
         }
 
         /// <summary>
@@ -646,6 +659,17 @@ namespace RobotController
             {
                 var tasks = _rapidData.Keys.Select(k => k.Split('/')[2]).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
                 return Ok($"-noelts,all,mark,cc {tasks.Count},1,0,0" + string.Concat(tasks.Select(t => "\t" + t + ";RapidTaskNM")));
+            }
+            if (get && prop == "CycleOn" && string.Equals(url, "/RAPID", StringComparison.OrdinalIgnoreCase))
+                return Ok("-CycleOn " + _cycleOn);
+            if (set && (prop == "Start" || prop == "Stop") && string.Equals(url, "/RAPID", StringComparison.OrdinalIgnoreCase))
+            {
+                // A program start from remote needs automatic mode; a stop is always taken.
+                if (prop == "Start" && _mode != "auto")
+                    return Error(unchecked((int)RobHResult.SYS_CTRL_E_MODE_REJECT), "Program start from remote needs automatic mode");
+                _cycleOn = prop == "Start" ? "on" : "off";
+                Raise("/RAPID", "CycleOnSub", null, "-CycleOn " + _cycleOn);
+                return Ok();
             }
             if (get && prop == "SymbolProperties" && string.Equals(url, "/RAPID", StringComparison.OrdinalIgnoreCase))
             {
