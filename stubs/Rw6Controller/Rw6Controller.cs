@@ -1,6 +1,6 @@
 // Stand-in for an RW6 robot controller's web service (a device, not rebuilt). It keeps a plain
 // device model - IO signals, RAPID data and program execution, the paint command, job queue,
-// cavities, cycle state and material change engine state - and serves it the way the RobApi2 clients (065/100) read it: XHTML
+// cavities and cycle state - and serves it the way the RobApi2 clients (065/100) read it: XHTML
 // replies, log-in by Basic credentials answered with a session cookie, subscription groups, and a
 // /poll websocket that carries the change events. It listens on 127.0.0.1 only.
 using System;
@@ -213,10 +213,6 @@ namespace Rw6StandIn
                     return Execution(method, action);
                 case "paint/cyclestate":
                     return Show(action, "rw/paint/cyclestate", "/rw/paint/cyclestate;state", () => Ok(Doc("cyclestate", Self("rw/paint/cyclestate"), Ul(CyclestateLi()))));
-                case "paint/mcenginestate":
-                    // A material change here completes within its command: the engine is idle whenever asked.
-                    return Show(action, "rw/paint/mcenginestate", "/rw/paint/mcenginestate;state", () => Ok(Doc("mcenginestate", Self("rw/paint/mcenginestate"),
-                        Ul(Li("mcenginestate", "mcenginestate", "rw/paint/mcenginestate", Span("state", "idle"))))));
                 case "paint/cavity":
                     return Show(action, "rw/paint/cavity", "/rw/paint/cavity", () => Ok(Doc("cavity", Self("rw/paint/cavity"), Ul(CavityLis()))));
                 case "paint/queue":

@@ -195,6 +195,23 @@ namespace Controller.Tests
             }
         }
 
+        /// <summary>015: on the RW6 machine the command panel starts RAPID on the stand-in controller; the process's Stop stops it.</summary>
+        [Fact]
+        public void CommandPanelStartsTheRw6MachinesProgram()
+        {
+            var (machine, paint) = LoadPaint("Rw6");
+            var panel = new CommandPanelControl();
+            Until(panel, () => true);
+            panel.Machine = machine;
+            var start = (Button)panel.Controls.Find("btnStart", true)[0];
+            Until(panel, () => start.Enabled);
+            start.PerformClick();
+            Until(panel, () => _fixture.StandIn.CycleOn == "on");
+            // The panel's Stop stays disabled while the robot state (RobApi2 side) is unknown.
+            Assert.True(paint.PaintCommands.Stop());
+            Assert.Equal("off", _fixture.StandIn.CycleOn);
+        }
+
         /// <summary>022: the job queue view of the selected machine lists its queue and follows an append.</summary>
         [Fact]
         public void JobQueueViewListsAndFollowsTheRw6MachinesQueue()
