@@ -588,7 +588,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         {
             // Unlike Start, Stop has no non-throwing mode: bad arguments always throw, and
             // controller failures propagate.
-            if (mode < StopMode.Instruction || mode > StopMode.Immediate)
+            if (mode < StopMode.Cycle || mode > StopMode.Immediate)
             {
                 throw new ArgumentOutOfRangeException("mode");
             }
