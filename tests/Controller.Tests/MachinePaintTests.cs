@@ -159,6 +159,7 @@ namespace Controller.Tests
             IJobQueue queue = paint.JobQueue;
             Assert.True(queue.Append(queue.CreateJobData(12, 3, 0, 2)));
             Assert.Contains(queue.Queue, j => j.Program == 12);
+            Assert.True(paint.PaintCommands.ExecuteProgram(12, ProgramPriority.Normal));
             // PW_SERVICES_CONFIG of the stand-in's SYSTEM/PROC.cfg.
             Assert.Equal("Programs", paint.ProcessConfig.ProgramsPath);
             Assert.Equal("Material", paint.ProcessConfig.BrushMapType);

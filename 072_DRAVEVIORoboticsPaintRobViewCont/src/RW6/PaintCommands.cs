@@ -219,10 +219,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         {
             try
             {
-                // Maps the plugin's command id to the library's CommandId by enum member name, so
-                // both enums must keep matching names. A name missing on the library side makes
-                // Enum.Parse throw, and the catch below turns that into a null response.
-                DRAVEVIO.Robotics.RobApi2.Paint.CommandId commandId = (DRAVEVIO.Robotics.RobApi2.Paint.CommandId)(Enum.Parse(typeof(DRAVEVIO.Robotics.RobApi2.Paint.CommandId), paintCommandId.ToString()));
+                // Maps the plugin's command id to the library's CommandId by enum member name (the
+                // plugin's ExecuteProgramByIndex is the library's ExecuteProgram). A name missing on the
+                // library side makes Enum.Parse throw, and the catch below turns that into a null response.
+                string name = paintCommandId == PaintCommandIds.ExecuteProgramByIndex ? "ExecuteProgram" : paintCommandId.ToString();
+                DRAVEVIO.Robotics.RobApi2.Paint.CommandId commandId = (DRAVEVIO.Robotics.RobApi2.Paint.CommandId)(Enum.Parse(typeof(DRAVEVIO.Robotics.RobApi2.Paint.CommandId), name));
                 CommandResult cmd_result = ExecuteCommand(commandId, args);
                 return new PCPResponse(cmd_result);
             }
