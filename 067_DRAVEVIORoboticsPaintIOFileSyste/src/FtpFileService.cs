@@ -60,6 +60,19 @@ private const int IDLEDISCONNECT_TIMEOUT = 5000;
         m_Timer = new System.Threading.Timer(new System.Threading.TimerCallback(IdleCheckTimer), null, IDLECHECK_INTERVALL, -1);
     }
 
+    /// <summary>
+    /// The FTP server a setting names as ftp://user:password@host:port/folder, or null where the
+    /// setting is not such an address.
+    /// </summary>
+    public static FtpFileService FromSetting(string setting)
+    {
+        Uri ftp;
+        if (!Uri.TryCreate(setting, UriKind.Absolute, out ftp))
+            return null;
+        string[] user = ftp.UserInfo.Split(':');
+        return new FtpFileService(ftp.Authority, Uri.UnescapeDataString(user[0]), Uri.UnescapeDataString(user.Length > 1 ? user[1] : ""), ftp.AbsolutePath);
+    }
+
     private void IdleCheckTimer(object state)
     {
         // Lock order is m_Timer, then ftpClient, then m_ConnectionLock; Connect and Dispose take

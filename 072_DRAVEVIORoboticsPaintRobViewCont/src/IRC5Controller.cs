@@ -90,12 +90,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
                 {
                     // The CONTROLLER_FTP setting (environment, ftp://user:password@host:port/folder), where it is
                     // set, points the controller's file copy at that FTP server instead of the controller itself.
-                    Uri ftp;
-                    if (m_FileService == null && Uri.TryCreate(Environment.GetEnvironmentVariable("CONTROLLER_FTP"), UriKind.Absolute, out ftp))
-                    {
-                        string[] user = ftp.UserInfo.Split(':');
-                        m_FileService = new FtpFileService(ftp.Authority, Uri.UnescapeDataString(user[0]), Uri.UnescapeDataString(user.Length > 1 ? user[1] : ""), ftp.AbsolutePath);
-                    }
+                    if (m_FileService == null)
+                        m_FileService = FtpFileService.FromSetting(Environment.GetEnvironmentVariable("CONTROLLER_FTP"));
                     if (m_FileService == null)
                     {
                         bool hasUser = !string.IsNullOrWhiteSpace(UserName);

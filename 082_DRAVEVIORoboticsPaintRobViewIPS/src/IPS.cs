@@ -86,16 +86,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       _ipsServer = new IPSServer(this);
       // The IPS_FTP setting (environment, ftp://user:password@host:port/folder), where it is set,
       // points the IPS's file transfer at that FTP server instead of the IPS itself.
-      Uri ftp;
-      if (Uri.TryCreate(Environment.GetEnvironmentVariable("IPS_FTP"), UriKind.Absolute, out ftp))
-      {
-        string[] user = ftp.UserInfo.Split(':');
-        _fileService = new FtpFileService(ftp.Authority, Uri.UnescapeDataString(user[0]), Uri.UnescapeDataString(user.Length > 1 ? user[1] : ""), ftp.AbsolutePath);
-      }
-      else
-      {
-        _fileService = new FtpFileService(IPAddress, IPS_USER_AND_PASSWORD, IPS_USER_AND_PASSWORD, HomeFolder);
-      }
+      _fileService = FtpFileService.FromSetting(Environment.GetEnvironmentVariable("IPS_FTP"))
+        ?? new FtpFileService(IPAddress, IPS_USER_AND_PASSWORD, IPS_USER_AND_PASSWORD, HomeFolder);
     }
 
     public PluginAPI.IPS.INode Node
