@@ -45,10 +45,13 @@ namespace Rapid.Tests
                 editor.Press(Keys.X, 'x');
                 Assert.Equal("        xMoveL p1, v800, z10, tGun;", doc.GetLine(4));
 
-                // Typing after a selection puts the character at its start and keeps the text.
-                editor.Selection = new TextRange(4, 8, 4, 9);
-                editor.Press(Keys.Y, 'y');
-                Assert.Equal("        yxMoveL p1, v800, z10, tGun;", doc.GetLine(4));
+                // Typing over a selection replaces it; an arrow key collapses a selection to its caret.
+                editor.Selection = new TextRange(4, 19, 4, 23);
+                editor.Press(Keys.Q, 'q');
+                Assert.Equal("        xMoveL p1, q, z10, tGun;", doc.GetLine(4));
+                editor.Selection = new TextRange(4, 8, 4, 10);
+                editor.Press(Keys.Right);
+                Assert.Equal(new TextRange(4, 9, 4, 9), editor.Selection);
 
                 // Ctrl+] and Alt+Down go from the routine header to its footer, Alt+Up from the footer back.
                 editor.Selection = new TextRange(3, 5, 3, 5);

@@ -396,13 +396,12 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
 
                 switch (e.KeyCode)
                 {
-                    // The new caret goes to the end of the inserted range, so Start and End are
-                    // swapped relative to the changed range.
+                    // The new caret goes to the end of the inserted range.
                     case Keys.Tab:     // insert two spaces if there is no selection
                         if (Selection.Start == Selection.End)
                         {
                             _document.Insert(Selection.Start, "  ", out rchanged);
-                            Selection = new TextRange(rchanged.End, rchanged.Start);
+                            Selection = new TextRange(rchanged.End, rchanged.End);
                             m_bIsDirty = true;
                             Fire_SelectionChanged();
                         }
@@ -660,10 +659,6 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
                         break;
                 }
 
-                // Without Shift or Ctrl held, the selection collapses to the caret after every
-                // key, so only Shift-navigation or Ctrl commands leave a range selected.
-                if (!m_bShift && !this.m_bCtrl)
-                    Selection = new TextRange(Selection.Start, Selection.Start);
                 this.Fire_SelectionChanged();
                 if (this.CursorPositionChanged != null)
                     this.CursorPositionChanged(this, this.Selection.Start);
