@@ -35,8 +35,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         string _motionDataFileRobot = "/robdata/robdata.sys";
         /// <summary>
-        /// This field and the four below have no initializer, so a settings file that lacks these
-        /// elements leaves them null.
+        /// Check buttons have no initializer, so a settings file that lacks them leaves them null.
         /// </summary>
         CheckButtons _checkButtons;
         BeadDataDefinition _beadDataDef;
@@ -47,15 +46,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         #endregion
         #region Constructor
         /// <summary>
-        /// A new configuration has tool data, target name format and editor options objects, but
-        /// check buttons, bead data, brush colours, user motion data and user move instructions
-        /// stay null until a caller saves them. Readers of those five must handle null.
+        /// A new configuration, and one read from a file that lacks a section, has tool data,
+        /// target name format, editor options, the default bead data and brush colours and empty
+        /// user motion data and move instructions; only check buttons stay null until saved.
         /// </summary>
         public ShopFloorEditorCfg()
         {
             _toolData = new RobotToolData();
             _robtargetNameFormat = new RobtargetNameFormat();
             _textEditorOptions = new TextEditorOptions();
+            _beadDataDef = new BeadDataDefinition(true);
+            _brushColorDef = new BrushColorDefinition(true);
+            _userMotionData = new UserMotionData();
+            _userMoveInstructions = new UserMoveInstructions();
         }
         #endregion
         #region Properties

@@ -163,10 +163,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             get { return _machine != null && _machine.Controller != null ? _machine.Controller.Replica : null; }
         }
 
+        /// <summary>Runs on a pool thread (PluginBase.InitPlugin): the tree and text view are made on the page's UI thread.</summary>
         protected override void OnPluginInit()
         {
             InitEditor();
-            HostTreeAndText();
+            this.BeginInvokeCheckDisposed(HostTreeAndText);
         }
 
         /// <summary>The settings, the user's functions and the machine whose replica programs open from.</summary>
@@ -182,13 +183,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             }
         }
 
-        /// <summary>The module tree (WPF) beside the scene and the module's text under it (neither runs under Mono).</summary>
+        /// <summary>The module's text under the scene, then the module tree beside it.</summary>
         private void HostTreeAndText()
         {
-            ModuleTreeView tree = new ModuleTreeView { DataContext = new ModuleTreeViewViewModel(Controller, Settings) };
             ModuleTextViewer text = new ModuleTextViewer { Dock = DockStyle.Bottom, Height = 200 };
             text.SetController(Controller);
             Controls.Add(text);
+            Controls.SetChildIndex(Scene, 0);
+            HostTree();
+        }
+
+        /// <summary>The module tree (WPF, which needs the UI thread; it does not run under Mono).</summary>
+        private void HostTree()
+        {
+            ModuleTreeView tree = new ModuleTreeView { DataContext = new ModuleTreeViewViewModel(Controller, Settings) };
             Controls.Add(new System.Windows.Forms.Integration.ElementHost { Dock = DockStyle.Left, Width = 260, Child = tree });
             Controls.SetChildIndex(Scene, 0);
         }
@@ -197,13 +205,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         {
             UAS_EditMotionPath = API.UAS.GetAccessLevel(Plugin, "EditMotionPath") == AccessLevel.FullAccess;
             UAS_EditProcessData = API.UAS.GetAccessLevel(Plugin, "EditProcessData") == AccessLevel.FullAccess;
-            MoveInstructionView.UpdateUAS();
-            SetBrushInstructionView.UpdateUAS();
-            DispenseInstructionView.UpdateUAS();
-            MultipleSetBrushInstructionsView.UpdateUAS();
-            MultipleDispenseInstructionsView.UpdateUAS();
-            MultipleMoveInstructionsView.UpdateUAS();
-            this.BeginInvokeCheckDisposed(UpdateButtons);
+            this.BeginInvokeCheckDisposed(() =>
+            {
+                MoveInstructionView.UpdateUAS();
+                SetBrushInstructionView.UpdateUAS();
+                DispenseInstructionView.UpdateUAS();
+                MultipleSetBrushInstructionsView.UpdateUAS();
+                MultipleDispenseInstructionsView.UpdateUAS();
+                MultipleMoveInstructionsView.UpdateUAS();
+                UpdateButtons();
+            });
         }
 
         internal void SelectMachine(IMachine machine)

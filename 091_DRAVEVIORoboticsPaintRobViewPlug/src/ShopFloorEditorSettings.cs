@@ -200,8 +200,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         public BrushColorDefinition LoadBrushColorDef()
         {
-            // This can be null when no brush colours have ever been saved, because the constructor
-            // does not create a default.
             return _configuration.BrushColorDef;
         }
 
@@ -210,7 +208,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         public UserMotionData LoadUserMotionData()
         {
-            // This can be null for the same reason; user motion data has no default.
             return _configuration.UserMotionData;
         }
 
@@ -219,7 +216,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         public UserMoveInstructions LoadUserMoveInstructions()
         {
-            // This can be null; user move instructions have no default either.
             return _configuration.UserMoveInstructions;
         }
 

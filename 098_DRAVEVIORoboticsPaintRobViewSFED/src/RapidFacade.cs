@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using DRAVEVIO.Robotics.Paint.Rapid;
+using Dravevio.Robotics.Parsers.Rapid.RobApi2;
 using Microsoft.Xna.Framework;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
@@ -13,7 +14,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
     /// <summary>
     /// The RAPID look-ups and value texts the editor's commands use: a module's data declaration
     /// by name, numbers and records written back as RAPID text, positions and orientations read
-    /// from record values, and the controller's standard zone data.
+    /// from record values, and the controller's standard zone and speed data.
     /// </summary>
     public static class RapidFacade
     {
@@ -81,6 +82,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             }
             return document.DocumentElement.ChildNodes.OfType<XmlElement>().ToList();
         }
+
+        /// <summary>The controller's predefined speeddata (v100, v500 ...): those of the parser's RAPID symbols (099 robapi2Data.xml).</summary>
+        public static IEnumerable<string> GetStandardSpeedData()
+        {
+            return StandardSpeedData.Value;
+        }
+
+        private static readonly Lazy<List<string>> StandardSpeedData = new Lazy<List<string>>(() => RobApi2Data.LoadDefault().Result.Variables
+            .Where(v => string.Equals(v.TypeName, "speeddata", StringComparison.OrdinalIgnoreCase)).Select(v => v.Name).ToList());
 
         /// <summary>Every routine of the document's modules, in module order.</summary>
         public static IEnumerable<Routine> GetRoutines(Document document)

@@ -19,7 +19,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
     /// </summary>
     public class RapidProgram : DrawableComponent
     {
-        private static readonly string[] MoveInstructionNames = { "MoveL", "MoveJ", "MoveC", "PaintL", "PaintC", "PaintLDO", "PaintLSig", "DispL", "DispC" };
+        private static readonly string[] MoveInstructionNames = { "MoveL", "MoveJ", "MoveC", "PaintL", "PaintC", "PaintLDO", "PaintLSig", "DispL", "DispC",
+            "MoveLPrepareBeadD1", "MoveLPrepareBeadD2", "MoveJPrepareBeadD1", "MoveJPrepareBeadD2" };
         private static readonly string[] DispenseInstructionNames = { "PrepareBeadD1", "PrepareBeadD2" };
 
         private readonly Document _document;
@@ -303,8 +304,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             get { return CultureInfo.InvariantCulture.NumberFormat; }
         }
 
-        public List<string> SpeedData { get { return DeclaredNames("speeddata"); } }
-        public List<string> ZoneData { get { return DeclaredNames("zonedata"); } }
+        /// <summary>The program's speeds, then the controller's predefined ones it does not declare.</summary>
+        public List<string> SpeedData { get { return DeclaredNames("speeddata").Union(RapidFacade.GetStandardSpeedData(), StringComparer.OrdinalIgnoreCase).ToList(); } }
+        /// <summary>The program's zones, then the controller's standard ones (fine, z0 ... z200) it does not declare.</summary>
+        public List<string> ZoneData
+        {
+            get
+            {
+                return DeclaredNames("zonedata").Union(RapidFacade.GetStandardZoneData().Select(z => z.GetAttribute("Name")), StringComparer.OrdinalIgnoreCase).ToList();
+            }
+        }
         public List<string> ToolData { get { return DeclaredNames("tooldata"); } }
         public List<string> WobjData { get { return DeclaredNames("wobjdata"); } }
         public List<string> BeadData { get { return DeclaredNames("beaddata"); } }

@@ -85,6 +85,23 @@ namespace Controls.Tests
         }
 
         [Fact]
+        public void TargetInsertedWithNothingOrAnotherTargetSelectedIsTheGivenOnesCopy()
+        {
+            string original = document.Text;
+            Assert.True(controller.Execute(new InsertRobTargetCommand(Target(1), program, new Vector3(200, 50, 0), false)));
+            Assert.Equal(new[] { "p1", "p2", "p2_1", "p2" }, program.GetRobTargets().Select(t => t.Name));
+            Assert.True(controller.Undo());
+            Assert.Equal(original, document.Text);
+
+            // p1 selected, p2 copied: the command renames its own target, not the selected one.
+            RobTarget selected = Target(0), given = Target(1);
+            program.SelectRobTarget(selected);
+            Assert.True(controller.Execute(new InsertRobTargetCommand(given, program, new Vector3(200, 50, 0), true)));
+            Assert.Equal("p1", selected.Name);
+            Assert.Equal("p2_1", given.Name);
+        }
+
+        [Fact]
         public void RenameChangesTheGivenTargetEverywhereAndRedoRenamesItAgain()
         {
             // p1 is selected, p2 is renamed; the routine also moves to an undeclared target.

@@ -25,7 +25,7 @@ namespace Controls.Tests
     {
         const string Module = "MODULE sfe2\r\n   CONST robtarget p1 := [[100,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]];\r\n" +
             "   PERS beaddata bd1 := [\"b\",10,20];\r\n   CONST speeddata vFast := [500,500,5000,1000];\r\n   PROC path1()\r\n      MoveL p1, v800, z10, tGun;\r\n" +
-            "      SetBrush 3 \\X:=150;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
+            "      PrepareBeadD1 bd1 \\PrePressure:=2 \\NeedleNo:=1;\r\n      SetBrush 3 \\X:=150;\r\n      PrepareBeadD2 bd1 \\PrePressure:=2;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
 
         static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -67,10 +67,14 @@ namespace Controls.Tests
                 }
                 using (var page = new ShopFloorEditorForm())
                 {
+                    // Inited as the host inits it: OnPluginInit on a pool thread, then shown.
+                    page.InitPlugin();
                     page.Show();
-                    // OnPluginInit less the module tree and text view, which do not run here.
-                    page.InitEditor();
-                    Application.DoEvents();
+                    for (int i = 0; i < 500 && (page.IsInitializing || !page.Controls.OfType<ModuleTextViewer>().Any()); i++)
+                    {
+                        Thread.Sleep(10);
+                        Application.DoEvents();
+                    }
                     test(page, module, machine.Object.Controller.Replica.GetFile("/programs/sfe2.mod"));
                 }
             }
@@ -110,6 +114,95 @@ namespace Controls.Tests
                 page.Controller.Undo();
                 Assert.True(page.btnRedo.Enabled);
                 Assert.Contains("]], v800, z10", program.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void PageInitedAsTheHostDoesMakesItsTextViewOnItsUiThreadAndShowsTheOpenedModule()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                // The module tree (WPF) is made after the text view on the same thread; WPF does not run here.
+                Assert.False(page.IsInitializing);
+                ModuleTextViewer text = page.Controls.OfType<ModuleTextViewer>().Single();
+                Assert.False(text.InvokeRequired);
+                RapidProgram program = page.OpenProgram(file);
+                Application.DoEvents();
+                Assert.Same(program.Document, Field<DRAVEVIO.Robotics.Paint.Controls.Editor.EditorView>(text, "editorView").Document);
+            });
+        }
+
+        [Fact]
+        public void SettingsOpenOnAFreshDataFolderAndWhatTheySaveIsReadBack()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                // What Settings... binds (the dialog itself is WPF) and what its OK saves.
+                var settings = new SettingsDialogViewModel(page.Settings, page.RobotMotionData);
+                Assert.Equal(20, settings.BrushColorVmList.Count);
+                Assert.Empty(settings.UserMotionDataVm.SpeedData);
+                Assert.Empty(settings.UserMoveInstructionVmList);
+                settings.UserMotionDataVm.SpeedData.Add("vUser");
+                page.Settings.SaveUserMotionData(settings.UserMotionDataVm.GetMotionData());
+                var again = new SettingsDialogViewModel(new ShopFloorEditorSettings(page.PluginDataPath), page.RobotMotionData);
+                Assert.Equal("Maroon", again.BrushColorVmList.First().Color);
+                Assert.Equal(20, again.BrushColorVmList.Count);
+                Assert.Equal(new[] { "vUser" }, again.UserMotionDataVm.SpeedData);
+            });
+        }
+
+        [Fact]
+        public void AMovesZoneAndSpeedArePickedFromThePredefinedOnesAndSaved()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram program = page.OpenProgram(file);
+                SelectSecondMove(page, program);
+                ComboBox zone = Field<ComboBox>(page.MoveInstructionView, "cbZone");
+                Assert.Equal("z10", zone.SelectedItem);
+                Assert.Contains("z50", zone.Items.Cast<string>());
+                zone.SelectedItem = "fine";
+                page.MoveInstructionView.GetType().GetMethod("cbZone_SelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(page.MoveInstructionView, new object[] { zone, EventArgs.Empty });
+                ComboBox speed = SelectSecondMove(page, program);
+                Assert.Equal(new[] { "vFast", "v100", "v500", "v1000", "v800" }, speed.Items.Cast<string>());
+                speed.SelectedItem = "v100";
+                page.MoveInstructionView.GetType().GetMethod("cbSpeeds_SelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(page.MoveInstructionView, new object[] { speed, EventArgs.Empty });
+                Assert.True(page.SaveProgram(program));
+                Assert.Contains("]], v100, fine, tGun;", File.ReadAllText(module));
+            });
+        }
+
+        [Fact]
+        public void ADispenseInstructionFillsTheDispenseViewWhoseEditIsSavedUndoneAndRedone()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram program = page.OpenProgram(file);
+                Assert.Equal(new[] { "PrepareBeadD1", "PrepareBeadD2" }, program.GetDispenseInstructions().Select(d => d.Instruction.Name));
+                page.Controller.SelectionComponent.DispenseInstructionSelectCommand(program.GetDispenseInstructions().First(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                DispenseInstructionView view = page.DispenseInstructionView;
+                Assert.Equal("bd1", Field<ComboBox>(view, "cbBead").SelectedItem);
+                Assert.Equal("2", Field<TextBox>(view, "tbPrePressure").Text);
+                TextBox needle = Field<TextBox>(view, "tbNeedleNo");
+                Assert.Equal("1", needle.Text);
+                needle.Text = "3";
+                view.GetType().GetMethod("UpdateAdditionalArg", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { needle });
+                Assert.True(page.SaveProgram(program));
+                Assert.Contains("PrepareBeadD1 bd1 \\PrePressure:=2 \\NeedleNo:=3;", File.ReadAllText(module));
+                page.Controller.Undo();
+                Assert.Contains("PrepareBeadD1 bd1 \\PrePressure:=2 \\NeedleNo:=1;", program.Document.Text);
+                page.Controller.Redo();
+                Assert.Contains("PrepareBeadD1 bd1 \\PrePressure:=2 \\NeedleNo:=3;", program.Document.Text);
+
+                // Both selected: the multiple dispense view shows their common bead and pre-pressure.
+                page.Controller.SelectionComponent.DispenseInstructionSelectCommand(program.GetDispenseInstructions().First(), SelectionComponent.SelectCommand.Select);
+                page.Controller.SelectionComponent.DispenseInstructionSelectCommand(program.GetDispenseInstructions().Last(), SelectionComponent.SelectCommand.CtrlSelect);
+                Application.DoEvents();
+                Assert.Equal("bd1", Field<ComboBox>(page.MultipleDispenseInstructionsView, "cbBead").SelectedItem);
+                Assert.Equal("2", Field<TextBox>(page.MultipleDispenseInstructionsView, "tbPrePressure").Text);
             });
         }
 

@@ -24,10 +24,10 @@ namespace Controls.Tests
             "   ENDPROC\r\n" +
             "ENDMODULE";
 
-        static string WriteModule(string name)
+        static string WriteModule(string name, string text = Module)
         {
             string file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sfe-tests")).FullName, name);
-            File.WriteAllText(file, Module);
+            File.WriteAllText(file, text);
             return file;
         }
 
@@ -72,6 +72,22 @@ namespace Controls.Tests
                 Assert.Contains("p2 := [[400,50,0]", document.Text);
                 Assert.False(controller.CanRedo);
                 Assert.True(updates >= 4);
+            }
+        }
+
+        [Fact]
+        public void AMoveThatPreparesABeadIsAMoveWithItsBeadAndDispenseArguments()
+        {
+            string file = WriteModule("sfe3.mod", "MODULE sfe3\r\n   PERS beaddata bd1 := [\"b\",10,20];\r\n   PROC a()\r\n" +
+                "      MoveLPrepareBeadD1 [[100,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v100, z10, tGun \\Bead:=bd1 \\PrePressure:=2;\r\n   ENDPROC\r\nENDMODULE");
+            var document = new Document();
+            Assert.True(document.Load(file));
+            using (var scene = new SfeScene())
+            {
+                MoveInstruction move = new DrawableController(scene).AddRapidProgram(document).GetMoveInstructions().Single();
+                Assert.Equal("bd1", move.BeadData.Name);
+                Assert.Equal("2", move.PrePressure);
+                Assert.Equal("v100", move.TcpSpeed);
             }
         }
 

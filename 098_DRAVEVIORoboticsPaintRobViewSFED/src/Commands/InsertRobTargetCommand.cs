@@ -69,10 +69,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                         // instruction is replaced.
                         string newLine = this._robTarget.Instructions.FirstOrDefault().ToString().Replace(pos, positionString);
                         this._rapidProgram.InsertLine(this._instructionLineInserted, this._instructionText = newLine);
-                        // The selected target's first instruction is moved to the inserted line.
-                        // This assumes the selection holds at least one target with an
-                        // instruction.
-                        this._rapidProgram.SelectedRobTargets.First().Instructions.FirstOrDefault().Range.Start.Line = this._instructionLineInserted;
+                        // The target's first instruction is moved to the inserted line.
+                        this._robTarget.Instructions.FirstOrDefault().Range.Start.Line = this._instructionLineInserted;
                         return true;
                     }
                     else
@@ -105,9 +103,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                             // assumed not to shift each other.
                             this._rapidProgram.InsertLine(this._instructionLineInserted, this._instructionText = newInstruction);
                             this._rapidProgram.InsertLine(this._variableLineInserted, this._variableText = newModuleVariable);
-                            // The selected target is renamed to the copy's name, which assumes the
-                            // selection holds at least one target.
-                            this._rapidProgram.SelectedRobTargets.First().Name = newVariable;
+                            // The target is renamed to the copy's name.
+                            this._robTarget.Name = newVariable;
                             return true;
                         }
                     }
