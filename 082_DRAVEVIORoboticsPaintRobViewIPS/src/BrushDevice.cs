@@ -102,22 +102,25 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
             if (e.FileServiceInfo.Path.ToLower().Contains(Path.ToLower()) && e.FileServiceInfo.Name.EndsWith(".bt"))
             {
                 IBrushTable table = this.FindBrushTable(e.FileServiceInfo.Name);
-                // Only Removed and Added change the list. Any other change type passes along the
-                // existing table, if there is one, without reloading it.
+                FileChangedType changeType = e.FileChangeType;
+                // Only Removed, Added and a change of a file with no table yet change the list. The
+                // replica reports every file it fetches as Changed, so a table fetched after the
+                // list was read is added here and reported as Added. Any other change passes along
+                // the existing table, if there is one, without reloading it.
                 if (e.FileChangeType == FileChangedType.Deleted)
                 {
                     this.RemoveBrushTable(table as BrushTable);
                 }
-                else if (e.FileChangeType == FileChangedType.Added)
+                else if (table == null && (e.FileChangeType == FileChangedType.Added || e.FileChangeType == FileChangedType.Changed))
                 {
-                    if (table == null)
-                        table = this.CreateBrushTable(e.FileServiceInfo);
+                    table = this.CreateBrushTable(e.FileServiceInfo);
+                    changeType = FileChangedType.Added;
                 }
                 // Listeners hear only about tables that could be resolved. A removal of an unknown
                 // file, or an add whose file could not be fetched, is silent.
                 if (OnBrushTableChanged != null && table != null)
                 {
-                    OnBrushTableChanged(this, table, e.FileChangeType);
+                    OnBrushTableChanged(this, table, changeType);
                     Logger.Operator.LogInformationMessage(m_IPS.Name, "BrushTable named '{0}' has been changed", table.Name);
                 }
             }

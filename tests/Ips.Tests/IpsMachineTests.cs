@@ -1,11 +1,19 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
+using DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor;
 using FileSystem.Tests;
 using Moq;
 using Xunit;
@@ -22,10 +30,12 @@ namespace Ips.Tests
     [Collection("ips-machine")]
     public class IpsMachineTests
     {
+        private readonly IpsMachineFixture _f;
         private readonly IIPS _ips;
 
         public IpsMachineTests(IpsMachineFixture f)
         {
+            _f = f;
             _ips = f.Ips;
         }
 
@@ -61,32 +71,101 @@ namespace Ips.Tests
                 minVal.Value = 0.0;
             }
         }
+
+        /// <summary>A parameter file changed on the IPS reaches the machine's replica (a git cache, as shipped) and is read again.</summary>
+        [Fact]
+        public void ParameterFileChangedOnTheIpsReachesTheReplicaAndIsReadAgain()
+        {
+            IParameterFile file = _ips.ParameterFiles.Single();
+            var changes = new ConcurrentQueue<string>();
+            EventHandler<FileChangedEventArgs> onChanged = (s, e) => changes.Enqueue(e.FileChangeType + " " + e.FileServiceInfo.Name);
+            _ips.Replica.FileChanged += onChanged;
+            try
+            {
+                _f.Write("param/spray.par", "# spray\nnode 1 ips Pump1 wp MaxVal 900\nips Pump1 ws MinVal 40\n");
+                Assert.Contains("Changed spray.par", changes);
+                Assert.Equal("900", file.Parameters[0].Value);
+            }
+            finally
+            {
+                _ips.Replica.FileChanged -= onChanged;
+                _f.Write("param/spray.par", IpsMachineFixture.Spray);
+            }
+        }
+
+        /// <summary>
+        /// The IPS's brush device and 085's Brush editor, created as the loader inits it, list the
+        /// brush table the replica fetched on the first connection, and one written on the IPS
+        /// while the editor is open.
+        /// </summary>
+        [Fact]
+        public void BrushDeviceAndBrushEditorListTheIpsBrushTables()
+        {
+            IBrushDevice device = _ips.BrushDevices.Single();
+            Assert.True(SpinWait.SpinUntil(() => device.GetBrushTable(1) != null, 30000));
+            var host = RobViewIpsFixture.StartHost();
+            host.Setup(h => h.PlantStructure).Returns(_f.Plant);
+            host.Setup(h => h.UAS).Returns(new Mock<IUAS>().Object);
+            var editor = new BrushEditor { Plugin = new Mock<IPlugin>().Object };
+            typeof(PluginBase).GetMethod("InitPlugin", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
+            var form = new Form { Controls = { editor } };
+            form.Show();
+            editor.Show();
+            var tables = (ComboBox)editor.Controls.Find("cbBrushTable", true)[0];
+            Func<string> listed = () => string.Join(",", tables.Items.Cast<IBrushTable>().Select(t => t.Name).OrderBy(n => n));
+            try
+            {
+                _f.Plant.Selector.GetMachineSelector().SetSelected(_f.Machine);
+                Until(() => listed() == "Table1");
+                _f.Write(RobViewIpsFixture.BrushPath + "/Table2.bt", "10,20\n");
+                Until(() => listed() == "Table1,Table2");
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        private static void Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Assert.True(condition());
+        }
     }
 
     public class IpsMachineFixture : IDisposable
     {
         private readonly TestServer _ftp = TestServer.Ftp();
+        internal const string Spray = "# spray\nnode 1 ips Pump1 wp MaxVal 1500\nips Pump1 ws MinVal 40\n";
         private readonly TempDir _files = TestServer.SharedDir(), _plant = new TempDir();
-        private readonly Machine _machine;
+        internal readonly PlantStructureModel Plant;
+        internal readonly Machine Machine;
         public readonly IIPS Ips;
+        private int _writes;
 
         public IpsMachineFixture()
         {
             var host = RobViewIpsFixture.StartHost();
             Directory.CreateDirectory(_files["param"]);
-            File.WriteAllText(_files["param/spray.par"], "# spray\nnode 1 ips Pump1 wp MaxVal 1500\nips Pump1 ws MinVal 40\n");
+            Directory.CreateDirectory(_files[RobViewIpsFixture.BrushPath]);
+            File.WriteAllText(_files["param/spray.par"], Spray);
             File.WriteAllText(_files["refused.par"], "ips Pump1 wp MinVal 40\nips Pump1 wp Serial 1\n");
+            File.WriteAllText(_files[RobViewIpsFixture.BrushPath + "/Table1.bt"], "100,200\n");
             Environment.SetEnvironmentVariable("IPS_FTP", "ftp://" + TestServer.User + ":" + TestServer.Password + "@" + _ftp.Host + _files.Path);
             Environment.SetEnvironmentVariable("ICI_STUB_HOME", _files.Path);
             Directory.CreateDirectory(_plant["Cell1/M1"]);
             File.WriteAllText(_plant["Cell1/Element.xml"], "<Element Type=\"Cell\" Name=\"Cell1\" Id=\"c1\" />");
             File.WriteAllText(_plant["Cell1/M1/Element.xml"], "<Element Type=\"Machine\" Name=\"M1\" Id=\"m1\" />");
-            var plant = new PlantStructureModel(_plant.Path);
-            host.Setup(h => h.PlantStructure).Returns(plant);
-            _machine = (Machine)plant.Cells.Single().Machines.Single();
+            Plant = new PlantStructureModel(_plant.Path);
+            host.Setup(h => h.PlantStructure).Returns(Plant);
+            Machine = (Machine)Plant.Cells.Single().Machines.Single();
             using (var analysed = new ManualResetEvent(false))
             {
-                Ips = _machine.CreateIPS("127.0.0.1");
+                Ips = Machine.CreateIPS("127.0.0.1");
                 Ips.OnConfigAnalysed += i => analysed.Set();
                 analysed.WaitOne(60000);
             }
@@ -94,9 +173,17 @@ namespace Ips.Tests
             SpinWait.SpinUntil(() => Ips.ParameterFiles != null, 30000);
         }
 
+        /// <summary>Writes a file on the IPS's FTP server, newer than before, and runs a pass of the machine's replica.</summary>
+        internal void Write(string path, string text)
+        {
+            File.WriteAllText(_files[path], text);
+            File.SetLastWriteTime(_files[path], DateTime.Now.AddMinutes(++_writes));
+            CacheFactory.Current.GetCacheFileService(Ips.Replica.Name).UpdateCache();
+        }
+
         public void Dispose()
         {
-            _machine.DeleteIPS();
+            Machine.DeleteIPS();
             Environment.SetEnvironmentVariable("IPS_FTP", null);
             _ftp.Dispose();
             _files.Dispose();

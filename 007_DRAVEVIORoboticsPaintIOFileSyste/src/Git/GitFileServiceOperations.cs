@@ -130,7 +130,9 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
         internal GitFileServiceOperations(string repoPath, string replicaID, GitFileService gitFileService)
         {
             _replicaID = replicaID;
-            _repoPath = repoPath;
+            // The git library takes the path as it stands, so a folder written with backslashes
+            // is made the same folder the cache's files go to.
+            _repoPath = repoPath.Replace('\\', Path.DirectorySeparatorChar);
             _gitFileService = gitFileService;
             InitializeRepository();
 
