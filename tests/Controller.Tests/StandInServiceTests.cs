@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
@@ -7,6 +8,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using Moq;
 using Obreria;
 using Rw5StandIn;
@@ -54,6 +56,54 @@ namespace Controller.Tests
         public void ReportsTheRobotSerialNumber()
         {
             Assert.Equal("5400-12345", _fixture.Controller.GetProperty("RobotSerial"));
+        }
+
+        /// <summary>
+        /// Server groups removed while their timer's refresh is under way, several times, and the
+        /// program goes on: run as a program of its own (this assembly, "removegroups"), since an
+        /// exception that nothing handles on a timer's thread ends a program, and the test host
+        /// passes over it.
+        /// </summary>
+        [Fact]
+        public void ServerGroupsRemovedWhileTheyRefreshLeaveTheProgramRunning()
+        {
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileName(typeof(Rw5ServiceTests).Assembly.Location));
+            var start = new ProcessStartInfo("mono", "\"" + exe + "\" removegroups") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process program = Process.Start(start))
+            {
+                string output = program.StandardOutput.ReadToEnd();
+                Assert.True(program.WaitForExit(60000));
+                Assert.Contains("goes on", output);
+            }
+        }
+
+        public static int Main(string[] args)
+        {
+            if (args.Length == 1 && args[0] == "removegroups")
+            {
+                using (var fixture = new Rw5Fixture())
+                {
+                    IDataServer server = fixture.Controller.DataServer;
+                    for (int i = 0; i < 3; i++)
+                    {
+                        IDataServerGroup group = server.AddServerGroup("removed" + i);
+                        var refreshing = new ManualResetEventSlim();
+                        var removed = new ManualResetEventSlim();
+                        group.OnGroupUpdate += g => { refreshing.Set(); removed.Wait(10000); };
+                        group.Active = true;
+                        if (!refreshing.Wait(10000))
+                            Environment.Exit(1);
+                        server.RemoveServerGroup(group);
+                        removed.Set();
+                    }
+                    // The removed groups' refreshes end meanwhile.
+                    Thread.Sleep(1000);
+                    Console.WriteLine("goes on");
+                }
+            }
+            // The controller connection's threads would keep the process.
+            Environment.Exit(0);
+            return 0;
         }
 
         [Fact]

@@ -53,8 +53,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
           this._active = false;
           DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Operator.LogWarningMessage("IRC5 server", string.Format("Signal group: {0} was set to inactive after a exception. See internal log for more details", (object) this.Name));
         }
-        // The timer is re-armed only here. A new UpdateRate takes effect from the next cycle.
-        this._updateTimer.Change((long) this.GetUpdateRate(), -1L);
+        // The timer is re-armed only here. A new UpdateRate takes effect from the next cycle. Dispose
+        // takes the same lock, so a group removed during this run is not re-armed.
+        lock (this._tags)
+          this._updateTimer?.Change((long) this.GetUpdateRate(), -1L);
       }
     }
 
@@ -199,9 +201,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         // removed.
         this._active = false;
         this.RemoveAllTags();
-        if (this._updateTimer != null)
+        lock (this._tags)
         {
-          this._updateTimer.Dispose();
+          this._updateTimer?.Dispose();
           this._updateTimer = (System.Threading.Timer) null;
         }
       }
