@@ -465,6 +465,9 @@ namespace RobotController
                     return Ok();
                 case "Mode" when get:
                     return Ok(_mode);
+                case "SystemClock" when get:
+                    // The controller's clock is this machine's, in seconds since 1970.
+                    return Ok("-time_t " + (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds);
                 case "CtrlName" when get:
                     return Ok("-Name " + _record.ControllerName);
                 case "CtrlID" when get:

@@ -58,6 +58,13 @@ namespace Controller.Tests
             Assert.Equal("5400-12345", _fixture.Controller.GetProperty("RobotSerial"));
         }
 
+        [Fact]
+        public void ReadsTheControllersClock()
+        {
+            DateTime before = DateTime.Now.AddSeconds(-1);
+            Assert.InRange(_fixture.Controller.DateTime, before, DateTime.Now);
+        }
+
         /// <summary>
         /// Server groups removed while their timer's refresh is under way, several times, and the
         /// program goes on: run as a program of its own (this assembly, "removegroups"), since an
