@@ -255,6 +255,12 @@ namespace RobotController
         }
 
         /// <summary>
+        /// Raised with CycleOn's new value once RAPID has started or stopped: the controller's other
+        /// interface (RWS, stubs/Rw6Controller) follows it.
+        /// </summary>
+        public event Action<string> CycleOnChanged;
+
+        /// <summary>
         /// The number of connections that are open.
         /// </summary>
         public int ConnectionCount
@@ -672,6 +678,7 @@ namespace RobotController
                     return Error(unchecked((int)RobHResult.SYS_CTRL_E_MODE_REJECT), "Program start from remote needs automatic mode");
                 _cycleOn = prop == "Start" ? "on" : "off";
                 Raise("/RAPID", "CycleOnSub", null, "-CycleOn " + _cycleOn);
+                CycleOnChanged?.Invoke(_cycleOn);
                 return Ok();
             }
             if (get && prop == "SymbolProperties" && string.Equals(url, "/RAPID", StringComparison.OrdinalIgnoreCase))

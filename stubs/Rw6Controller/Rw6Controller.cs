@@ -1,8 +1,9 @@
 // Stand-in for an RW6 robot controller's web service (a device, not rebuilt). It keeps a plain
 // device model - IO signals, RAPID data and program execution, the paint command, job queue,
-// cavities and cycle state - and serves it the way the RobApi2 clients (065/100) read it: XHTML
-// replies, log-in by Basic credentials answered with a session cookie, subscription groups, and a
-// /poll websocket that carries the change events. It listens on 127.0.0.1 only.
+// cavities, cycle state and material change engine state - and serves it the way the RobApi2
+// clients (065/100) read it: XHTML replies, log-in by Basic credentials answered with a session
+// cookie, subscription groups, and a /poll websocket that carries the change events. It listens on
+// 127.0.0.1 only.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -70,6 +71,20 @@ namespace Rw6StandIn
         public void AddCavity(int no, int material)
         {
             lock (_lock) _cavities.Add(new[] { no, material, 0 });
+        }
+
+        /// <summary>
+        /// RAPID execution, "running" or "stopped". The controller's RobApi1 side (stubs/RobotController)
+        /// sets it where it starts and stops the program: one controller runs one program.
+        /// </summary>
+        public string ExecutionState
+        {
+            get { lock (_lock) return _execution; }
+            set
+            {
+                lock (_lock) SetExecution(value);
+                Flush();
+            }
         }
 
         public void Start(int port = 0)
@@ -213,6 +228,10 @@ namespace Rw6StandIn
                     return Execution(method, action);
                 case "paint/cyclestate":
                     return Show(action, "rw/paint/cyclestate", "/rw/paint/cyclestate;state", () => Ok(Doc("cyclestate", Self("rw/paint/cyclestate"), Ul(CyclestateLi()))));
+                case "paint/mcenginestate":
+                    // A material change here completes within its command: the engine is idle whenever asked.
+                    return Show(action, "rw/paint/mcenginestate", "/rw/paint/mcenginestate;state", () => Ok(Doc("mcenginestate", Self("rw/paint/mcenginestate"),
+                        Ul(Li("mcenginestate", "mcenginestate", "rw/paint/mcenginestate", Span("state", "idle"))))));
                 case "paint/cavity":
                     return Show(action, "rw/paint/cavity", "/rw/paint/cavity", () => Ok(Doc("cavity", Self("rw/paint/cavity"), Ul(CavityLis()))));
                 case "paint/queue":
@@ -340,7 +359,8 @@ namespace Rw6StandIn
                         SetExecution("stopped");
                         return new Reply(204, null);
                     case "resetpp":
-                        return new Reply(204, null);
+                        // The program pointer moves only while the program is stopped.
+                        return _execution == "running" ? Error(409, "the program is running") : new Reply(204, null);
                 }
                 return Error(400, "unknown action");
             }
@@ -441,6 +461,8 @@ namespace Rw6StandIn
         {
             _execution = state;
             Publish("rw/rapid/execution;ctrlexecstate", Li("rap-ctrlexecstate-ev", "execution", "rw/rapid/execution;ctrlexecstate", Span("ctrlexecstate", state)));
+            // The paint loop reports its cycle state as RAPID starts or stops it.
+            Publish("rw/paint/cyclestate;state", CyclestateLi());
         }
 
         private void SetCyclestate(string state)

@@ -104,6 +104,10 @@ namespace Controller.Tests
                     _rws = new Rw6Controller("Default User", "robotics");
                     _rws.AddCavity(1, 7);
                     _rws.Start();
+                    // One RW6 controller: its RWS side runs the program that its RobApi1 side starts and stops.
+                    Action<string> follow = on => _rws.ExecutionState = on == "on" ? "running" : "stopped";
+                    follow(_fixture.StandIn.CycleOn);
+                    _fixture.StandIn.CycleOnChanged += follow;
                     _ftp = TestServer.Ftp();
                     _files = TestServer.SharedDir();
                     Directory.CreateDirectory(_files["alias"]);
@@ -196,21 +200,48 @@ namespace Controller.Tests
             }
         }
 
-        /// <summary>015: on the RW6 machine the command panel starts RAPID on the stand-in controller; the process's Stop stops it.</summary>
+        /// <summary>015: on the RW6 machine the command panel starts RAPID on the stand-in controller; the robot state follows, and the panel's Stop stops it.</summary>
         [Fact]
-        public void CommandPanelStartsTheRw6MachinesProgram()
+        public void CommandPanelStartsAndStopsTheRw6MachinesProgram()
         {
             var (machine, paint) = LoadPaint("Rw6");
             var panel = new CommandPanelControl();
             Until(panel, () => true);
+            // The process status subscribes to the robot state as it is made, and knows it from the
+            // next change of RAPID's execution on.
+            Until(panel, () => paint.PaintCommands.Stop() && paint.ProcessStatus.RobotState != Status.Unknown);
             panel.Machine = machine;
             var start = (Button)panel.Controls.Find("btnStart", true)[0];
+            var stop = (Button)panel.Controls.Find("btnStop", true)[0];
             Until(panel, () => start.Enabled);
             start.PerformClick();
-            Until(panel, () => _fixture.StandIn.CycleOn == "on");
-            // The panel's Stop stays disabled while the robot state (RobApi2 side) is unknown.
-            Assert.True(paint.PaintCommands.Stop());
-            Assert.Equal("off", _fixture.StandIn.CycleOn);
+            Until(panel, () => _fixture.StandIn.CycleOn == "on" && stop.Enabled
+                && new[] { Status.ExecutingIdle, Status.ExecutingJob }.Contains(paint.ProcessStatus.RobotState));
+            stop.PerformClick();
+            Until(panel, () => _fixture.StandIn.CycleOn == "off" && new[] { Status.Stopped, Status.StoppedInJob }.Contains(paint.ProcessStatus.RobotState));
+        }
+
+        /// <summary>The RW6 machine's controller refuses to reset the program pointer while its program runs.</summary>
+        [Fact]
+        public void Rw6MachineRefusesResetPPWhileItsProgramRuns()
+        {
+            var (machine, paint) = LoadPaint("Rw6");
+            using (var rws = new DRAVEVIO.Robotics.RobApi2.RobApi2Connection(machine.Controller.IPAddress, "Default User", "robotics"))
+            {
+                // A refusal reaches 100's failure branch, which logs the reply body it does not read
+                // (null) and so throws instead of answering false.
+                Func<bool> resetPP = () => { try { return rws.Rapid.Execution.ResetPPAsync().Result; } catch (AggregateException) { return false; } };
+                Assert.True(paint.PaintCommands.Start(StartupMode.Continue));
+                try
+                {
+                    Assert.False(resetPP());
+                }
+                finally
+                {
+                    paint.PaintCommands.Stop();
+                }
+                Assert.True(resetPP());
+            }
         }
 
         /// <summary>022: the job queue view of the selected machine lists its queue and follows an append.</summary>
