@@ -255,6 +255,12 @@ namespace RobotController
         }
 
         /// <summary>
+        /// Raised with CycleOn's new value once RAPID has started or stopped: the controller's other
+        /// interface (RWS, stubs/Rw6Controller) follows it.
+        /// </summary>
+        public event Action<string> CycleOnChanged;
+
+        /// <summary>
         /// The number of connections that are open.
         /// </summary>
         public int ConnectionCount
@@ -465,6 +471,9 @@ namespace RobotController
                     return Ok();
                 case "Mode" when get:
                     return Ok(_mode);
+                case "SystemClock" when get:
+                    // The controller's clock is this machine's, in seconds since 1970.
+                    return Ok("-time_t " + (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds);
                 case "CtrlName" when get:
                     return Ok("-Name " + _record.ControllerName);
                 case "CtrlID" when get:
@@ -669,6 +678,7 @@ namespace RobotController
                     return Error(unchecked((int)RobHResult.SYS_CTRL_E_MODE_REJECT), "Program start from remote needs automatic mode");
                 _cycleOn = prop == "Start" ? "on" : "off";
                 Raise("/RAPID", "CycleOnSub", null, "-CycleOn " + _cycleOn);
+                CycleOnChanged?.Invoke(_cycleOn);
                 return Ok();
             }
             if (get && prop == "SymbolProperties" && string.Equals(url, "/RAPID", StringComparison.OrdinalIgnoreCase))
