@@ -228,9 +228,7 @@ namespace Controller.Tests
             var (machine, paint) = LoadPaint("Rw6");
             using (var rws = new DRAVEVIO.Robotics.RobApi2.RobApi2Connection(machine.Controller.IPAddress, "Default User", "robotics"))
             {
-                // A refusal reaches 100's failure branch, which logs the reply body it does not read
-                // (null) and so throws instead of answering false.
-                Func<bool> resetPP = () => { try { return rws.Rapid.Execution.ResetPPAsync().Result; } catch (AggregateException) { return false; } };
+                Func<bool> resetPP = () => rws.Rapid.Execution.ResetPPAsync().Result;
                 Assert.True(paint.PaintCommands.Start(StartupMode.Continue));
                 try
                 {
