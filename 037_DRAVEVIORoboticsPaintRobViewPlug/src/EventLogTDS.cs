@@ -8,7 +8,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon
 {
     /// <summary>
     /// Typed data set behind the event grids: one table, EventLogMessage, with the columns of the
-    /// event database's table, keyed by EventLogMessageId.
+    /// event database's table, keyed by EventLogMessageId. A live message has no id yet (0): the
+    /// table gives it its own, counting down from -1, so it never meets a database id.
     /// </summary>
     public class EventLogTDS : DataSet
     {
@@ -27,6 +28,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon
             {
                 TableName = "EventLogMessage";
                 DataColumn id = Columns.Add("EventLogMessageId", typeof(int));
+                id.AutoIncrement = true;
+                id.AutoIncrementSeed = -1;
+                id.AutoIncrementStep = -1;
                 Columns.Add("TimeStamp", typeof(DateTime));
                 Columns.Add("Source", typeof(string));
                 Columns.Add("Title", typeof(string));
@@ -64,7 +68,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon
 
             public EventLogMessageRow ConvertToRowAndAddToTDS(IEventLogMessage message)
             {
-                return (EventLogMessageRow)Rows.Add(message.EventLogMessageId, message.TimeStamp, message.Source, message.Title,
+                return (EventLogMessageRow)Rows.Add(message.EventLogMessageId == 0 ? null : (object)message.EventLogMessageId, message.TimeStamp, message.Source, message.Title,
                     message.Number, message.Category, message.Severity, message.Body, message.Status);
             }
 

@@ -138,8 +138,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView
             // 
             // eventLogMessageBindingSource
             // 
-            this.eventLogMessageBindingSource.DataMember = "EventLogMessage";
             this.eventLogMessageBindingSource.DataSource = this.eventLogTDSBindingSource;
+            this.eventLogMessageBindingSource.DataMember = "EventLogMessage";
             // 
             // eventLogTDSBindingSource
             // 

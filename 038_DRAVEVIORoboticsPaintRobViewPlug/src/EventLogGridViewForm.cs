@@ -131,16 +131,27 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView
         private void SetDataSource()
         {
             // The data source is bound on the UI thread, after the table has been filled on the
-            // pool thread.
-            dgvEventLog.BeginInvoke(new MethodInvoker(delegate
+            // pool thread. The host inits a plug-in before it places its page, so the grid may have
+            // no handle yet to post through: then the binding waits for the handle.
+            EventHandler bind = null;
+            bind = delegate
             {
-                dgvEventLog.DataSource = eventLogMessageBindingSource;
-                dgvEventLog.SetSortOnTimestamp();
-                if (dgvEventLog.Rows.Count > 0)
+                dgvEventLog.HandleCreated -= bind;
+                dgvEventLog.BeginInvoke(new MethodInvoker(delegate
                 {
-                    dgvEventLog.FirstDisplayedScrollingRowIndex = 0;
-                }
-            }));
+                    dgvEventLog.DataSource = eventLogMessageBindingSource;
+                    dgvEventLog.SetSortOnTimestamp();
+                    if (dgvEventLog.Rows.Count > 0)
+                    {
+                        dgvEventLog.FirstDisplayedScrollingRowIndex = 0;
+                    }
+                }));
+            };
+            dgvEventLog.HandleCreated += bind;
+            if (dgvEventLog.IsHandleCreated)
+            {
+                bind(dgvEventLog, EventArgs.Empty);
+            }
         }
 
 		/// <summary>

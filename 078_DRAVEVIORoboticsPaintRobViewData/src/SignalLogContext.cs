@@ -1,4 +1,5 @@
 using System.Data.Entity;
+using System.Data.Entity.ModelConfiguration.Conventions;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
 {
@@ -16,10 +17,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
         }
 
         /// <summary>
-        /// Constructor using the connection named "SignalLog".
+        /// Constructor using the connection the database settings' SignalLogConnectionString names.
         /// </summary>
-        private SignalLogContext()
-            : base("SignalLog")
+        public SignalLogContext()
+            : base(Settings.GlobalSettings.Current[typeof(DatabaseSettings)]["SignalLogConnectionString"])
         {
            
         }
@@ -32,8 +33,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
         public virtual DbSet<TriggerEvent> TriggerEvent { get; set; }
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            // Keys and column names as the tables' create scripts give them; the entity base's key
-            // and the enum view of Signal.Type are no columns.
+            // Table, key and column names as the tables' create scripts give them; the entity
+            // base's key and the enum view of Signal.Type are no columns.
+            modelBuilder.Conventions.Remove<PluralizingTableNameConvention>();
             modelBuilder.Ignore<System.Data.EntityKey>();
             modelBuilder.Entity<Signal>().Ignore(e => e.SignalType);
             modelBuilder.Entity<AnalogValue>().HasKey(e => new { e.SignalId, e.Timestamp });

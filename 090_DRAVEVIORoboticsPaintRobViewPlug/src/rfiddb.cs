@@ -12,12 +12,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
         /// </summary>
         public static RfidContext GetContext()
         {
+            return new RfidContext(GetConnectionString());
+        }
+
+        private static string GetConnectionString()
+        {
             string connString = API.Config.GetUserDataSetting("RfidConnectionString");
             if (string.IsNullOrWhiteSpace(connString))
             {
                 connString = @"Server=.\SQLEXPRESS;Database=Rfid.RfidContext;Integrated Security=True;";
             }
-            return new RfidContext(connString);
+            return connString;
         }
         private RfidContext(string connString)
             : base(connString)
@@ -26,10 +31,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
         }
 
         /// <summary>
-        /// Parameterless constructor naming the connection by name, for tools that create the
-        /// context themselves.
+        /// Constructs the context on the connection <see cref="GetContext"/> uses, for the
+        /// migrator, which creates the context itself (through a public parameterless constructor).
         /// </summary>
-        private RfidContext() : base("Rfid.RfidContext") { }
+        public RfidContext() : base(GetConnectionString()) { }
         public DbSet<RfidEntry> RfId { get; set; }
         public DbSet<RawEntry> RawData { get; set; }
         public DbSet<RfidEntryLastSeen> LastRfIdEntry { get; set; }

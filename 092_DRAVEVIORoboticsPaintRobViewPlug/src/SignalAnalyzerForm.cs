@@ -74,7 +74,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
             {
                 try
                 {
-                    using (SignalLogContext context = new SignalLogContext("SignalLog"))
+                    using (SignalLogContext context = new SignalLogContext())
                     {
                         Log log = context.Log.OrderByDescending(x => x.LogId).FirstOrDefault();
                         if (log == null)

@@ -30,7 +30,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
             this.BeginInvokeCheckDisposed(() =>
             {
                 this.chkHighlight.Checked = false;
-                using (var entities = new SignalLogContext("SignalLog"))
+                using (var entities = new SignalLogContext())
                 {
                     var log = this.GetCurrentLog(entities);
                     var oldCol = this.cmbColor.SelectedItem as Item;
@@ -118,7 +118,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
 
         private void GetDataFromDb(int idX, int idY, int idCol, bool retry)
         {
-            using (var entities = new SignalLogContext("SignalLog"))
+            using (var entities = new SignalLogContext())
             {
                 var log = this.GetCurrentLog(entities);
                 var end = (log.End != null && log.End.Value < this._end.Ticks) ? DateTime.FromBinary(log.End.Value) : this._end;

@@ -6,12 +6,15 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using DRAVEVIO.Robotics.Paint.Controls.Trend;
+using DRAVEVIO.Robotics.Paint.RobView.Database;
 using DRAVEVIO.Robotics.Paint.RobView.Database.ChangeLog;
 using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Histogram;
@@ -19,6 +22,7 @@ using DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog;
@@ -86,10 +90,11 @@ namespace Database.Tests
             Assert.Single(signal.GetPointsForSignalGraph(now, now.AddSeconds(-10), 10, new Rectangle(0, 0, 100, 100)));
         }
 
-        // Event view job: without a database the view still binds and shows the live events a
-        // controller delivers through the event logger plug-in.
+        // Event view job: without a database, with the page inited before the host places it (as
+        // the host does), the view binds its grid once the page is placed and lists each live
+        // event a controller delivers through the event logger plug-in, one row each.
         [Fact]
-        public void EventView_ShowsLiveControllerEventsWithoutDatabase()
+        public void EventView_ListsEachLiveControllerEventWithoutDatabase()
         {
             var eventLog = new Mock<IEventLog>();
             var controller = new Mock<IController>();
@@ -98,27 +103,40 @@ namespace Database.Tests
             machine.Setup(m => m.Controller).Returns(controller.Object);
             var host = new Mock<IRobView> { DefaultValue = DefaultValue.Mock };
             host.Setup(h => h.PlantStructure.GetAllElements<IMachine>()).Returns(new[] { machine.Object });
+            // The view's load ends while the host places the page, which has no handle then
+            // (placing it drops the one InitPlugin made, until the window shows it).
+            var placing = new ManualResetEventSlim();
+            var loaded = new ManualResetEventSlim();
+            host.Setup(h => h.GUI.ShowProgress(It.IsAny<string>(), It.IsAny<IPlugin>(), It.IsAny<Control>(), It.IsAny<int>())).Callback(() => placing.Wait(10000));
+            host.Setup(h => h.GUI.HideProgress(It.IsAny<IPlugin>())).Callback(() => loaded.Set());
             typeof(RobView).GetProperty("API").SetValue(null, host.Object);
             try
             {
+                using (var window = new Form())
                 using (var logger = new EventLogPlugin())
                 using (var view = new EventLogGridViewForm())
                 {
-                    view.Show();
                     foreach (PluginBase plugin in new PluginBase[] { logger, view })
                     {
                         plugin.Plugin = new Mock<IPlugin>().Object;
                         typeof(PluginBase).GetMethod("InitPlugin", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(plugin, null);
                     }
-                    var rows = Field<System.Data.DataSet>(view, "eventLogTDS").Tables[0].Rows;
-                    // Until both have subscribed; the message's repeats are one row (one id).
-                    for (int i = 0; i < 50 && rows.Count == 0; i++)
+                    for (int i = 0; i < 50 && !eventLog.Invocations.Any(c => c.Method.Name == "add_ElogMessage"); i++) Thread.Sleep(100);
+                    window.Controls.Add(view);
+                    placing.Set();
+                    Assert.True(loaded.Wait(10000));
+                    view.Show();
+                    window.Show();
+
+                    DateTime now = DateTime.Now;
+                    foreach (int second in new[] { 0, 1, 2 })
                     {
-                        eventLog.Raise(e => e.ElogMessage += null, controller.Object, DatabaseTests.Message(DateTime.Now));
-                        Pump(200);
+                        eventLog.Raise(e => e.ElogMessage += null, controller.Object, DatabaseTests.Message(now.AddSeconds(second)));
                     }
-                    Assert.Equal("Motor on lost", rows[0]["Title"]);
-                    Assert.Same(Field<BindingSource>(view, "eventLogMessageBindingSource"), Field<DataGridView>(view, "dgvEventLog").DataSource);
+                    var grid = Field<DataGridView>(view, "dgvEventLog");
+                    for (int i = 0; i < 25 && grid.Rows.Count < 3; i++) Pump(200);
+                    Assert.Same(Field<BindingSource>(view, "eventLogMessageBindingSource"), grid.DataSource);
+                    Assert.Equal(new[] { now, now.AddSeconds(1), now.AddSeconds(2) }, grid.Rows.Cast<DataGridViewRow>().Select(r => (DateTime)((System.Data.DataRowView)r.DataBoundItem)["TimeStamp"]).OrderBy(t => t));
                 }
             }
             finally
@@ -219,6 +237,30 @@ namespace Database.Tests
             Assert.Equal(0, SignalLogBrokerFactory.Current.GetBroker().GetSampleCount());
         }
 
+        // Signal analyzer job: the analyzer reads the database the database settings'
+        // SignalLogConnectionString names: loading a log's triggers connects there.
+        [Fact]
+        public void SignalAnalyzer_ReadsTheDatabaseTheSettingNames()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            var settings = DRAVEVIO.Robotics.Paint.RobView.Settings.GlobalSettings.Current[typeof(DatabaseSettings)];
+            string saved = settings["SignalLogConnectionString"];
+            settings["SignalLogConnectionString"] = "Data Source=127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port + ";Initial Catalog=SignalLog;Connect Timeout=2";
+            try
+            {
+                var connected = server.AcceptTcpClientAsync();
+                typeof(TriggerEngineVm).GetMethod("Refresh", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new TriggerEngineVm(), null);
+                Assert.True(connected.Wait(5000));
+                connected.Result.Close();
+            }
+            finally
+            {
+                settings["SignalLogConnectionString"] = saved;
+                server.Stop();
+            }
+        }
+
         private static XDocument Edmx(Action<System.Xml.XmlWriter> write)
         {
             var doc = new XDocument();
@@ -226,8 +268,9 @@ namespace Database.Tests
             return doc;
         }
 
-        // Signal log job: the code-first model validates with the tables' keys and column names,
-        // and each migration's target model loads; the last one is the current model.
+        // Signal log job: the code-first model validates with the tables' names (those the create
+        // scripts make), keys and column names, and each migration's target model loads; the last
+        // one is the current model.
         [Fact]
         public void SignalLog_ModelValidatesAndMigrationTargetsLoad()
         {
@@ -242,6 +285,9 @@ namespace Database.Tests
             Assert.Contains("Name=SignalName", columns);
             Assert.Contains("TriggerName=TriggerName", columns);
             Assert.DoesNotContain(columns, c => c.Contains("EntityKey"));
+            var scripts = DRAVEVIO.Robotics.Paint.RobView.Settings.GlobalSettings.Current[typeof(SignalLogContext)].Settings.SettingsList;
+            Assert.Equal(scripts.Where(t => t.Key.EndsWith("TableName")).Select(t => (string)t.Value).OrderBy(t => t),
+                model.Descendants().Where(e => e.Name.LocalName == "EntitySet" && e.Attribute("Table") != null).Select(e => (string)e.Attribute("Table")).OrderBy(t => t));
 
             string[] targets = typeof(SignalLogContext).Assembly.GetTypes().Where(t => typeof(IMigrationMetadata).IsAssignableFrom(t))
                 .OrderBy(t => ((IMigrationMetadata)Activator.CreateInstance(t)).Id).Select(t => ((IMigrationMetadata)Activator.CreateInstance(t)).Target).ToArray();

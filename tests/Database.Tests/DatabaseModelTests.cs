@@ -1,10 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Data.Entity.Migrations;
 using System.Data.Entity.Migrations.Infrastructure;
+using System.Data.Entity.Migrations.Model;
 using System.IO;
 using System.IO.Compression;
 using System.Xml.Linq;
+using Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data;
 using Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using Moq;
@@ -52,25 +59,70 @@ namespace Database.Tests
             Assert.Same(log, log.Signal.Single().Log.Single());
         }
 
-        // Alarm center and RFID jobs: each migration's target model loads, so the migrator can give
-        // a new database its tables (the migrations' own tables are in it).
+        private static string Column(string name, string type, bool nullable) => name + ":" + type + (nullable ? "?" : "");
+
+        // Alarm center and RFID jobs: a new database, taken through the migrations in the
+        // migrator's order, ends with the tables and columns of the entities, and the last
+        // migration's target (the model the migrator holds the context's against) has the
+        // entities' properties too.
         [Fact]
-        public void Migrations_TargetsLoad()
+        public void Migrations_EndWithTheEntitiesColumns()
         {
-            var migrations = new Dictionary<Type[], string[]>
+            var migrations = new Dictionary<Type, Type[]>
             {
-                [new[] { typeof(Alarms.initial), typeof(Alarms.SignalNameToDescription), typeof(Alarms.UserToAlarmEvent), typeof(Alarms.PlantName) }] = new[] { "AlarmDescriptions", "AlarmEvents" },
-                [new[] { typeof(Rfid.initial), typeof(Rfid.raw) }] = new[] { "RfidEntries", "RawEntries", "RfidEntryLastSeens" },
+                [typeof(AlarmContext)] = new[] { typeof(Alarms.initial), typeof(Alarms.SignalNameToDescription), typeof(Alarms.UserToAlarmEvent), typeof(Alarms.PlantName), typeof(Alarms.EntityColumns) },
+                [typeof(RfidContext)] = new[] { typeof(Rfid.initial), typeof(Rfid.raw), typeof(Rfid.EntityColumns) },
             };
-            foreach (var migration in migrations)
+            PropertyInfo operations = typeof(DbMigration).GetProperty("Operations", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (var context in migrations)
             {
-                foreach (Type type in migration.Key)
+                var tables = new Dictionary<string, Dictionary<string, string>>();
+                XDocument target = null;
+                foreach (DbMigration migration in context.Value.Select(t => (DbMigration)Activator.CreateInstance(t)).OrderBy(m => ((IMigrationMetadata)m).Id))
                 {
-                    using (var zip = new GZipStream(new MemoryStream(Convert.FromBase64String(((IMigrationMetadata)Activator.CreateInstance(type)).Target)), CompressionMode.Decompress))
+                    migration.Up();
+                    foreach (MigrationOperation operation in (IEnumerable<MigrationOperation>)operations.GetValue(migration))
                     {
-                        Assert.Equal(migration.Value, XDocument.Load(zip).Descendants().Where(e => e.Name.LocalName == "EntitySet" && e.Attribute("Table") != null).Select(e => (string)e.Attribute("Table")));
+                        if (operation is CreateTableOperation create) tables[create.Name] = create.Columns.ToDictionary(c => c.Name, c => Column(c.Name, c.Type.ToString(), c.IsNullable != false));
+                        if (operation is AddColumnOperation add) tables[add.Table].Add(add.Column.Name, Column(add.Column.Name, add.Column.Type.ToString(), add.Column.IsNullable != false));
+                        if (operation is DropColumnOperation drop) Assert.True(tables[drop.Table].Remove(drop.Name));
+                    }
+                    using (var zip = new GZipStream(new MemoryStream(Convert.FromBase64String(((IMigrationMetadata)migration).Target)), CompressionMode.Decompress))
+                    {
+                        target = XDocument.Load(zip);
                     }
                 }
+                foreach (Type entity in context.Key.GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)).Select(p => p.PropertyType.GetGenericArguments()[0]))
+                {
+                    var expected = entity.GetProperties().Where(p => p.CanWrite && !p.IsDefined(typeof(NotMappedAttribute)))
+                        .Select(p => Column(p.Name, (Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType).Name, !p.PropertyType.IsValueType || Nullable.GetUnderlyingType(p.PropertyType) != null)).OrderBy(c => c);
+                    XElement type = target.Descendants().Single(e => e.Name.LocalName == "EntityType" && e.Name.NamespaceName.EndsWith("/edm") && (string)e.Attribute("Name") == entity.Name);
+                    string table = "dbo." + (string)target.Descendants().Single(e => e.Name.LocalName == "EntitySet" && (string)e.Attribute("Name") == entity.Name && e.Attribute("Table") != null).Attribute("Table");
+                    Assert.Equal(expected, tables[table].Values.OrderBy(c => c));
+                    Assert.Equal(expected, type.Elements().Where(e => e.Name.LocalName == "Property").Select(e => Column((string)e.Attribute("Name"), (string)e.Attribute("Type"), (string)e.Attribute("Nullable") != "false")).OrderBy(c => c));
+                    tables.Remove(table);
+                }
+                Assert.Empty(tables);
+            }
+        }
+
+        // Alarm center and RFID jobs: the migrators can make their contexts themselves, and these
+        // open the databases the user settings AlarmConnectionString and RfidConnectionString
+        // name, as the plug-ins' own contexts do.
+        [Fact]
+        public void Migrators_UseTheConnectionsTheSettingsName()
+        {
+            var host = new Mock<IRobView>();
+            host.Setup(h => h.Config.GetUserDataSetting(It.IsAny<string>())).Returns((string key) => "Data Source=127.0.0.1,1;Initial Catalog=" + key);
+            typeof(RobView).GetProperty("API").SetValue(null, host.Object);
+            try
+            {
+                Assert.Equal("Data Source=127.0.0.1,1;Initial Catalog=AlarmConnectionString", new DbContextInfo(typeof(AlarmContext)).ConnectionString);
+                Assert.Equal("Data Source=127.0.0.1,1;Initial Catalog=RfidConnectionString", new DbContextInfo(typeof(RfidContext)).ConnectionString);
+            }
+            finally
+            {
+                typeof(RobView).GetProperty("API").SetValue(null, null);
             }
         }
 

@@ -34,9 +34,9 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 
         /// <summary>
         /// Constructs the context on the connection <see cref="GetContext"/> uses, for the
-        /// migrator, which creates the context itself.
+        /// migrator, which creates the context itself (through a public parameterless constructor).
         /// </summary>
-        private AlarmContext() : base(GetConnectionString()) { }
+        public AlarmContext() : base(GetConnectionString()) { }
 
         /// <summary>
         /// Constructs a new <see cref="AlarmContext"/> object.

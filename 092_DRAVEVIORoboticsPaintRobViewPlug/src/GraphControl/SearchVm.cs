@@ -86,7 +86,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                     tcs.SetResult(null);
                     return;
                 }
-                using (SignalLogContext context = new SignalLogContext("SignalLog"))
+                using (SignalLogContext context = new SignalLogContext())
                 {
                     var searchValue = SearchValue;
                     var signalId = _selectedSignal.SignalId;
@@ -204,7 +204,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                 {
                     try
                     {
-                        using (SignalLogContext context = new SignalLogContext("SignalLog"))
+                        using (SignalLogContext context = new SignalLogContext())
                         {
                             var log = context.Log.FirstOrDefault(x => x.LogId == _logId);
                             if (log == null)
@@ -353,7 +353,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
             _logId = logId;
             BeginInvoke(() => { OnPropertyChanged("HaveLog"); });
 
-            using (SignalLogContext context = new SignalLogContext("SignalLog"))
+            using (SignalLogContext context = new SignalLogContext())
             {
                 var log = context.Log.FirstOrDefault(x => x.LogId == _logId);
                 if (log == null)

@@ -64,7 +64,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                 // On an exception the list stays partially filled. The failure is logged and the
                 // operator is warned.
                 TriggerEvents.Clear();
-                using (SignalLogContext context = new SignalLogContext("SignalLog"))
+                using (SignalLogContext context = new SignalLogContext())
                 {
 
                     // Where never returns null, so the null check below always passes. The query

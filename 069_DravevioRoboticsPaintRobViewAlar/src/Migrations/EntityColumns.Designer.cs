@@ -1,0 +1,25 @@
+namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Migrations
+{
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+
+    public sealed partial class EntityColumns : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(EntityColumns));
+
+        string IMigrationMetadata.Id
+        {
+            get { return "202612140150260_EntityColumns"; }
+        }
+
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}
