@@ -108,6 +108,10 @@ namespace Ips.Tests
             host.Setup(h => h.UAS).Returns(new Mock<IUAS>().Object);
             var editor = new BrushEditor { Plugin = new Mock<IPlugin>().Object };
             typeof(PluginBase).GetMethod("InitPlugin", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
+            // As the host does, the editor goes on its page only once it has initialised and what it queued
+            // has run: on Mono the page remakes its window, and initialising still under way meets it without one.
+            Until(() => !editor.IsInitializing);
+            Application.DoEvents();
             var form = new Form { Controls = { editor } };
             form.Show();
             editor.Show();
