@@ -80,8 +80,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
 
         /// <summary>
         /// Blocks the calling thread, polling every 500 ms with no timeout, until the replica
-        /// exists. Tables are loaded before the handler is attached, so a file change made during
-        /// the load is not reported.
+        /// exists. The handler is attached before the tables are loaded, so a file the replica
+        /// fetches during the load is still added.
         /// </summary>
         private void Initialize()
         {
@@ -91,8 +91,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 System.Threading.Thread.Sleep(500);
             }
 
-            LoadBrushFiles();
             m_IPS.Replica.FileChanged += Replica_FileChanged;
+            LoadBrushFiles();
         }
 
         private void Replica_FileChanged(object sender, FileChangedEventArgs e)
