@@ -1,3 +1,4 @@
+extern alias paint065;
 using System;
 using System.Drawing;
 using System.IO;
@@ -30,6 +31,7 @@ using DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Navigation;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using PlantStructureModel = DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess.PlantStructure;
+using Paint065 = paint065::DRAVEVIO.Robotics.RobApi2.Paint;
 
 namespace Controller.Tests
 {
@@ -221,24 +223,26 @@ namespace Controller.Tests
             Until(panel, () => _fixture.StandIn.CycleOn == "off" && new[] { Status.Stopped, Status.StoppedInJob }.Contains(paint.ProcessStatus.RobotState));
         }
 
-        /// <summary>The RW6 machine's controller refuses to reset the program pointer while its program runs.</summary>
+        /// <summary>The RW6 machine's controller refuses to reset the program pointer while its program runs (100's and 065's RWS clients).</summary>
         [Fact]
         public void Rw6MachineRefusesResetPPWhileItsProgramRuns()
         {
             var (machine, paint) = LoadPaint("Rw6");
+            new Paint065.TransportFactory().Configure();
             using (var rws = new DRAVEVIO.Robotics.RobApi2.RobApi2Connection(machine.Controller.IPAddress, "Default User", "robotics"))
+            using (var older = new Paint065.RobApi2Connection("127.0.0.1", "Default User", "robotics", _rws.Port))
             {
-                Func<bool> resetPP = () => rws.Rapid.Execution.ResetPPAsync().Result;
+                Func<bool[]> resetPP = () => new[] { rws.Rapid.Execution.ResetPPAsync().Result, older.Rapid.Execution.ResetPPAsync().Result };
                 Assert.True(paint.PaintCommands.Start(StartupMode.Continue));
                 try
                 {
-                    Assert.False(resetPP());
+                    Assert.Equal(new[] { false, false }, resetPP());
                 }
                 finally
                 {
                     paint.PaintCommands.Stop();
                 }
-                Assert.True(resetPP());
+                Assert.Equal(new[] { true, true }, resetPP());
             }
         }
 

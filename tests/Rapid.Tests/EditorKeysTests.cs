@@ -18,10 +18,16 @@ namespace Rapid.Tests
                 if (typed != '\0') OnKeyPress(new KeyPressEventArgs(typed));
                 OnKeyUp(new KeyEventArgs(Keys.None));
             }
+
+            public void Click(int line, int column)
+            {
+                Cursor.Position = PointToScreen(new Point(IndicatorWidth + GetLineNumbersOffset() + column * SizeCharacter.Width, line * SizeCharacter.Height + 1));
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+            }
         }
 
         [Fact]
-        public void DockedEditorMovesTheCaretWithTabBracketAndAltArrows()
+        public void DockedEditorMovesTheCaretWithTabBracketAltArrowsAndClicks()
         {
             using (Form form = new Form { ClientSize = new Size(700, 300) })
             using (KeyEditor editor = new KeyEditor { Dock = DockStyle.Fill })
@@ -45,13 +51,24 @@ namespace Rapid.Tests
                 editor.Press(Keys.X, 'x');
                 Assert.Equal("        xMoveL p1, v800, z10, tGun;", doc.GetLine(4));
 
-                // Typing over a selection replaces it; an arrow key collapses a selection to its caret.
+                // Typing over a selection, made rightwards or leftwards, replaces it and leaves the caret after
+                // the letter; an arrow key collapses a selection to its caret.
                 editor.Selection = new TextRange(4, 19, 4, 23);
                 editor.Press(Keys.Q, 'q');
                 Assert.Equal("        xMoveL p1, q, z10, tGun;", doc.GetLine(4));
+                Assert.Equal(new TextRange(4, 20, 4, 20), editor.Selection);
+                editor.Selection = new TextRange(4, 25, 4, 22);
+                editor.Press(Keys.F, 'f');
+                Assert.Equal("        xMoveL p1, q, f, tGun;", doc.GetLine(4));
+                Assert.Equal(new TextRange(4, 23, 4, 23), editor.Selection);
                 editor.Selection = new TextRange(4, 8, 4, 10);
                 editor.Press(Keys.Right);
                 Assert.Equal(new TextRange(4, 9, 4, 9), editor.Selection);
+
+                // A click on a line longer than the caret's puts the caret at the clicked column.
+                editor.Selection = new TextRange(3, 5, 3, 5);
+                editor.Click(4, 16);
+                Assert.Equal(new TextRange(4, 16, 4, 16), editor.Selection);
 
                 // Ctrl+] and Alt+Down go from the routine header to its footer, Alt+Up from the footer back.
                 editor.Selection = new TextRange(3, 5, 3, 5);

@@ -1042,7 +1042,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid.Storage
 				{
 					this.Delete(range);
 				}
-				this.Insert(range.Start, text, out result);
+				this.Insert(TextRange.StartOf(range), text, out result);
 			}
 			catch (Exception exception)
 			{

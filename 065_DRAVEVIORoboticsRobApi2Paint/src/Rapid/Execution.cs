@@ -148,7 +148,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Rapid
                 else
                 {
                     var appResult = await res.ResultToAppState();
-                    Logger.LogMessage(Severity.Debug, nameof(Execution), appResult.ToString());
+                    Logger.LogMessage(Severity.Debug, nameof(Execution), Convert.ToString(appResult));
                     return false;
                 }
             }
@@ -168,7 +168,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Rapid
                 else
                 {
                     var appResult = await res.ResultToAppState();
-                    Logger.LogMessage(Severity.Debug, nameof(Execution), appResult.ToString());
+                    Logger.LogMessage(Severity.Debug, nameof(Execution), Convert.ToString(appResult));
                     return false;
                 }
             }
@@ -198,7 +198,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Rapid
                 else
                 {
                     var appResult = await res.ResultToAppState();
-                    Logger.LogMessage(Severity.Debug, nameof(Execution), appResult.ToString());
+                    Logger.LogMessage(Severity.Debug, nameof(Execution), Convert.ToString(appResult));
                     return false;
                 }
             }

@@ -821,9 +821,8 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
                 sNew.Start.Line = cursor.Y / m_sizeCharacter.Height + _scrollbarV.Value;
                 sNew.Start.Column = (int)Math.Round((double)(cursor.X - m_nIndicatorWidth - this.GetLineNumbersOffset()) /
                     this.m_sizeCharacter.Width) + _scrollbarH.Value;
-                // The column is clamped using the line of the old selection, read before the new
-                // selection is assigned.
-                string line = this.Document.GetLine(Selection.Start.Line);
+                // The column is clamped to the length of the clicked line.
+                string line = this.Document.GetLine(sNew.Start.Line);
                 if (sNew.Start.Column > line.Length)
                     sNew.Start.Column = line.Length;
                 sNew.End.SetFrom(sNew.Start);
