@@ -66,10 +66,10 @@ namespace Controller.Tests
         }
 
         /// <summary>
-        /// Server groups removed while their timer's refresh is under way, several times, and the
-        /// program goes on: run as a program of its own (this assembly, "removegroups"), since an
-        /// exception that nothing handles on a timer's thread ends a program, and the test host
-        /// passes over it.
+        /// Server groups of the RW5, RW6 and RWS data servers removed while their timer's refresh is
+        /// under way, several times, and the program goes on: run as a program of its own (this
+        /// assembly, "removegroups"), since an exception that nothing handles on a timer's thread
+        /// ends a program, and the test host passes over it.
         /// </summary>
         [Fact]
         public void ServerGroupsRemovedWhileTheyRefreshLeaveTheProgramRunning()
@@ -89,10 +89,16 @@ namespace Controller.Tests
             if (args.Length == 1 && args[0] == "removegroups")
             {
                 using (var fixture = new Rw5Fixture())
+                using (var rws = new Rw6StandIn.Rw6Controller("Default User", "robotics"))
                 {
-                    IDataServer server = fixture.Controller.DataServer;
-                    for (int i = 0; i < 3; i++)
+                    rws.Start();
+                    // The RW5 machine's data server, an RW6 machine's, and an RWS one as the latter makes it.
+                    var rw6 = Rw5Fixture.CreateController("RW6", rws.Host, fixture.StandIn.SystemId);
+                    var servers = new[] { fixture.Controller.DataServer, rw6.DataServer,
+                        new DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws.RwsServer(new DRAVEVIO.Robotics.RobApi2.RobApi2Connection(rws.Host, "Default User", "robotics"), "127.0.0.1") };
+                    for (int i = 0; i < 9; i++)
                     {
+                        IDataServer server = servers[i / 3];
                         IDataServerGroup group = server.AddServerGroup("removed" + i);
                         var refreshing = new ManualResetEventSlim();
                         var removed = new ManualResetEventSlim();

@@ -180,9 +180,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6.Data
         // Tags are disposed before the timer, with the group already inactive, so a tick arriving
         // meanwhile skips the refresh.
         RemoveAllTags();
-        if (_updateTimer != null)
+        lock (_tags)
         {
-          _updateTimer.Dispose();
+          _updateTimer?.Dispose();
           _updateTimer = null;
         }
       }
@@ -228,8 +228,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6.Data
         _active = false;
         Logger.Operator.LogWarningMessage("IRC5 server", string.Format("Signal group: {0} was set to inactive after a exception. See internal log for more details", this.Name));
       }
-      // Rearming happens even after an exception so the group can resume once reactivated.
-      _updateTimer.Change(GetUpdateRate(), System.Threading.Timeout.Infinite);
+      // Rearming happens even after an exception so the group can resume once reactivated. Dispose
+      // takes the same lock, so a group removed during this run is not rearmed.
+      lock (_tags)
+        _updateTimer?.Change(GetUpdateRate(), System.Threading.Timeout.Infinite);
     }
 
     /// <summary>

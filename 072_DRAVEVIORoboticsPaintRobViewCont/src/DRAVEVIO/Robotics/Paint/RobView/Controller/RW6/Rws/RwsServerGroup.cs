@@ -57,8 +57,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
                 Operator.LogWarningMessage(this.GetType().Name, String.Format("Signal group: {0} was set to inactive after a exception. See internal log for more details", this.Name));
             }
             // Re-armed even when inactive, so the group keeps ticking at the update rate and
-            // simply skips refreshing.
-            _updateTimer.Change(GetUpdateRate(), Timeout.Infinite);
+            // simply skips refreshing. Dispose takes the same lock, so a group removed during this
+            // run is not re-armed.
+            lock (_tags)
+                _updateTimer?.Change(GetUpdateRate(), Timeout.Infinite);
         }
 
         private void RefreshTags()
@@ -183,9 +185,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
                 // Stops refreshing before the tags are disposed.
                 _active = false;                
                 RemoveAllTags();
-                if (_updateTimer != null)
+                lock (_tags)
                 {
-                    _updateTimer.Dispose();
+                    _updateTimer?.Dispose();
                     _updateTimer = null;
                 }
             }
