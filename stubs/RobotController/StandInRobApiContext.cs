@@ -1,7 +1,9 @@
 // Stand-in for a robot controller: the IRobApiContext that reaches the stand-in controller. The
 // application setting RobApiContext = "RobotController.StandInRobApiContext, RobotController"
 // makes RobApiDesktopInit.Initialize install it as RobApiSetup.LocalContext; the setting
-// StandInControllerFolder names the folder that holds the controller's file system.
+// StandInControllerFolder names the folder that holds the controller's file system;
+// StandInRwsAddress (host:port) the controller's web service (stubs/Rw6Controller), which runs the
+// program this side starts and stops: one controller, one execution.
 using System;
 using System.Configuration;
 using System.IO;
@@ -21,6 +23,14 @@ namespace RobotController
         public StandInRobApiContext()
             : this(new StandInController(ConfigurationManager.AppSettings["StandInControllerFolder"] ?? Path.Combine(Path.GetTempPath(), "RobotController")))
         {
+            string rws = ConfigurationManager.AppSettings["StandInRwsAddress"];
+            if (!string.IsNullOrEmpty(rws))
+                Controller.CycleOnChanged += on =>
+                {
+                    // As the controller's default user, whom its web service knows too.
+                    using (var client = new WebClient { Credentials = new NetworkCredential("Default User", "robotics") })
+                        client.UploadString("http://" + rws + "/rw/rapid/execution?action=" + (on == "on" ? "start" : "stop"), "");
+                };
         }
 
         public StandInRobApiContext(StandInController controller)

@@ -73,20 +73,6 @@ namespace Rw6StandIn
             lock (_lock) _cavities.Add(new[] { no, material, 0 });
         }
 
-        /// <summary>
-        /// RAPID execution, "running" or "stopped". The controller's RobApi1 side (stubs/RobotController)
-        /// sets it where it starts and stops the program: one controller runs one program.
-        /// </summary>
-        public string ExecutionState
-        {
-            get { lock (_lock) return _execution; }
-            set
-            {
-                lock (_lock) SetExecution(value);
-                Flush();
-            }
-        }
-
         public void Start(int port = 0)
         {
             if (port == 0)
@@ -350,6 +336,8 @@ namespace Rw6StandIn
         {
             if (method == "POST")
             {
+                // The controller's RobApi1 side (stubs/RobotController) posts start and stop too, as it
+                // starts and stops the program: one controller runs one program.
                 switch (action)
                 {
                     case "start":

@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -18,7 +20,6 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.JobQueue;
 using Moq;
 using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6;
 using Rw5StandIn;
-using Rw6StandIn;
 using Xunit;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controls;
@@ -49,7 +50,8 @@ namespace Controller.Tests
             {
                 foreach (IMachine m in _plant?.Cells.Single().Machines ?? Enumerable.Empty<IMachine>())
                     m.Controller.Dispose();
-                _rws?.Dispose();
+                _rws?.StandardInput.WriteLine();
+                _rws?.WaitForExit(10000);
                 Environment.SetEnvironmentVariable("CONTROLLER_FTP", null);
                 _ftp?.Dispose();
                 _files?.Dispose();
@@ -85,7 +87,9 @@ namespace Controller.Tests
         /// one folder holds both machines: an RW5 one and an RW6 one on the RWS stand-in.
         /// </summary>
         private static PlantStructureModel _plant;
-        private static Rw6Controller _rws;
+        /// <summary>The RW6 machine's web service: Rw6Controller.exe at the address StandInRwsAddress names.</summary>
+        private static Process _rws;
+        private static string _rwsHost = ConfigurationManager.AppSettings["StandInRwsAddress"];
         /// <summary>The controllers' files: vsftpd on 127.0.0.1 over a folder of made mapping files (CONTROLLER_FTP).</summary>
         private static TestServer _ftp;
         private static TempDir _files;
@@ -101,13 +105,10 @@ namespace Controller.Tests
                             PlantStructureFactory.RobotControllerTypes.Add(new RobotControllerType(type));
                     _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "nJobQueueSize", "0");
                     _fixture.StandIn.DeclareRapidData("pnttask", "qdata", "JobQueue", "[]", "jobdata");
-                    _rws = new Rw6Controller("Default User", "robotics");
-                    _rws.AddCavity(1, 7);
-                    _rws.Start();
-                    // One RW6 controller: its RWS side runs the program that its RobApi1 side starts and stops.
-                    Action<string> follow = on => _rws.ExecutionState = on == "on" ? "running" : "stopped";
-                    follow(_fixture.StandIn.CycleOn);
-                    _fixture.StandIn.CycleOnChanged += follow;
+                    // Started as the README starts it; Enter stops it, and it says when it listens.
+                    _rws = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Rw6Controller.exe") + "\" " + _rwsHost.Split(':')[1])
+                        { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+                    _rws.StandardOutput.ReadLine();
                     _ftp = TestServer.Ftp();
                     _files = TestServer.SharedDir();
                     Directory.CreateDirectory(_files["alias"]);
@@ -119,7 +120,7 @@ namespace Controller.Tests
                     Environment.SetEnvironmentVariable("CONTROLLER_FTP", "ftp://" + TestServer.User + ":" + TestServer.Password + "@" + _ftp.Host + _files.Path);
                     string root = Path.Combine(Path.GetTempPath(), "plant-" + Guid.NewGuid().ToString("N"));
                     Write(root, "Cell", "<Element Type=\"Cell\" Name=\"Cell\" Id=\"c\" />");
-                    foreach (var (machine, type, node) in new[] { ("Rw5", "IRC5", "127.0.0.1"), ("Rw6", "RW6", _rws.Host) })
+                    foreach (var (machine, type, node) in new[] { ("Rw5", "IRC5", "127.0.0.1"), ("Rw6", "RW6", _rwsHost) })
                     {
                         Write(root, "Cell/" + machine, "<Element Type=\"Machine\" Name=\"" + machine + "\" Id=\"" + machine + "\" />");
                         Write(root, "Cell/" + machine + "/Robot1", "<Element Type=\"Controller\" Name=\"Robot1\" Id=\"r" + machine + "\"><Configuration IPAddress=\"" + node
@@ -200,7 +201,7 @@ namespace Controller.Tests
             }
         }
 
-        /// <summary>015: on the RW6 machine the command panel starts RAPID on the stand-in controller; the robot state follows, and the panel's Stop stops it.</summary>
+        /// <summary>015: on the RW6 machine the command panel starts RAPID on the stand-in controller; the robot state (its web service) follows, and the panel's Stop stops it, twice.</summary>
         [Fact]
         public void CommandPanelStartsAndStopsTheRw6MachinesProgram()
         {
@@ -213,12 +214,15 @@ namespace Controller.Tests
             panel.Machine = machine;
             var start = (Button)panel.Controls.Find("btnStart", true)[0];
             var stop = (Button)panel.Controls.Find("btnStop", true)[0];
-            Until(panel, () => start.Enabled);
-            start.PerformClick();
-            Until(panel, () => _fixture.StandIn.CycleOn == "on" && stop.Enabled
-                && new[] { Status.ExecutingIdle, Status.ExecutingJob }.Contains(paint.ProcessStatus.RobotState));
-            stop.PerformClick();
-            Until(panel, () => _fixture.StandIn.CycleOn == "off" && new[] { Status.Stopped, Status.StoppedInJob }.Contains(paint.ProcessStatus.RobotState));
+            for (int i = 0; i < 2; i++)
+            {
+                Until(panel, () => start.Enabled);
+                start.PerformClick();
+                Until(panel, () => _fixture.StandIn.CycleOn == "on" && stop.Enabled
+                    && new[] { Status.ExecutingIdle, Status.ExecutingJob }.Contains(paint.ProcessStatus.RobotState));
+                stop.PerformClick();
+                Until(panel, () => _fixture.StandIn.CycleOn == "off" && new[] { Status.Stopped, Status.StoppedInJob }.Contains(paint.ProcessStatus.RobotState));
+            }
         }
 
         /// <summary>The RW6 machine's controller refuses to reset the program pointer while its program runs.</summary>
@@ -285,6 +289,9 @@ namespace Controller.Tests
             control.Machine = machine;
             var grid = (DataGridView)control.Controls.Find("grvCavities", true)[0];
             Until(control, () => grid.Rows.Count == 1);
+            // Rw6Controller.exe starts with material 0 in cavity 1.
+            Assert.Equal(PaintCommandResult.Success, paint.PaintCommands.ExecutePCPCommand(PaintCommandIds.MaterialLoad, 7, 0, 1).Result);
+            Until(control, () => paint.MaterialChange.Cavities.Single().MtrlIndex == 7);
             grid.Rows[0].Selected = true;
             ((Button)control.Controls.Find("btnClean", true)[0]).PerformClick();
             Until(control, () => paint.MaterialChange.Cavities.Single().MtrlIndex == 0);
