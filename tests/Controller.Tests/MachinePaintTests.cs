@@ -234,7 +234,7 @@ namespace Controller.Tests
             var (machine, paint) = LoadPaint("Rw6");
             new Paint065.TransportFactory().Configure();
             using (var rws = new DRAVEVIO.Robotics.RobApi2.RobApi2Connection(machine.Controller.IPAddress, "Default User", "robotics"))
-            using (var older = new Paint065.RobApi2Connection("127.0.0.1", "Default User", "robotics", _rws.Port))
+            using (var older = new Paint065.RobApi2Connection(_rwsHost.Split(':')[0], "Default User", "robotics", int.Parse(_rwsHost.Split(':')[1])))
             {
                 Func<bool[]> resetPP = () => new[] { rws.Rapid.Execution.ResetPPAsync().Result, older.Rapid.Execution.ResetPPAsync().Result };
                 Assert.True(paint.PaintCommands.Start(StartupMode.Continue));
