@@ -112,7 +112,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             {
                 OnTranslation();
 
-                gbDispenseInstruction.Visible = true;
+                Visible = true;
                 errorProvider.Clear();
 
                 tbRoutine.Text = _controller.GetRoutineName();
@@ -187,7 +187,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 _toolTip.RemoveAll();
                 tbRoutine.Text = string.Empty;
                 tbRoutine.ReadOnly = true;
-                gbDispenseInstruction.Visible = false;
+                Visible = false;
             });
         }
 

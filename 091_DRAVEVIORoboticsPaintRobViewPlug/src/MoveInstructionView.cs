@@ -258,7 +258,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         this.OnTranslation();
 
         // This is made visible again after Clear has hidden it.
-        this.gbMoveInstruction.Visible = true; // page (tab control) content box
+        this.Visible = true;
 
         // module location
         this.cbModuleLocation.Items.Clear(); // contains a dropdown list to indicate multiple module locations
@@ -659,7 +659,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         this.SetTextBoxOrientation(this.tbOrientationZ, string.Empty);
         this.tbOrientationX.Enabled = this.tbOrientationY.Enabled = this.tbOrientationZ.Enabled = true;
 
-        this.gbMoveInstruction.Visible = false;
+        this.Visible = false;
         this.gbParameters.Visible = false;
 
         // A zero minimum size removes the extra scroll area added for the parameter rows.

@@ -154,7 +154,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             this.BeginInvokeCheckDisposed(() =>
             {
                 OnTranslation();
-                this.gbMDispenseInstructions.Visible = true;
+                this.Visible = true;
                 this.errorProvider.Clear();
                 this.tbRoutines.Text = _controller.GetRoutineName();
                 this.ttMDispenseInstructions.SetToolTip(this.lblRoutines, this.tbRoutines.Text);
@@ -355,7 +355,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 this._toolTip.RemoveAll();
                 this.tbRoutines.Text = String.Empty;
                 this.tbRoutines.ReadOnly = true;
-                this.gbMDispenseInstructions.Visible = false;
+                this.Visible = false;
             });
         }
 

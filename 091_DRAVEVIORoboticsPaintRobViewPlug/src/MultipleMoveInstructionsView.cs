@@ -133,7 +133,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 			{
                 OnTranslation();
 
-                this.gbMMoveInstructions.Visible = true;
+                this.Visible = true;
 
 				this.tbRoutines.Text = _controller.GetRoutineNames();
 				ttMMoveInstructions.SetToolTip(this.lblRoutines, tbRoutines.Text);				
@@ -522,7 +522,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 				
 				this.tbNames.Text = string.Empty;
 				
-				this.gbMMoveInstructions.Visible = false;
+				this.Visible = false;
                 this.gbParameters.Visible = false;
 				
 				// Setting the scroll minimum to zero removes the scroll range left by the hidden

@@ -293,7 +293,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             {
                 OnTranslation();
 
-                gbMInstructionsInformation.Visible = true;
+                Visible = true;
                 ClearNote();
                 errorProvider1.Clear();
 
@@ -518,7 +518,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 this.tbRoutines.ReadOnly = true;
                 this.tbPosition.ReadOnly = true;
 
-                gbMInstructionsInformation.Visible = false;
+                Visible = false;
 
                 this.ctlGraph.Channels.Clear();
                 this.ctlGraph.Invalidate();

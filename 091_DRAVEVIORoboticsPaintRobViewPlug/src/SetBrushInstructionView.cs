@@ -69,12 +69,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         }
 
         /// <summary>
-        /// Selecting pose points refreshes the panel and also drops the outside-path note.
+        /// Selecting pose points refreshes the panel and also drops the outside-path note. After an
+        /// edit, undo or redo the rebuilt event is read again.
         /// </summary>
         private void _controller_ModelUpdated(object sender, DrawableControllerEventArgs e)
         {
             if (e.Reason == DrawableControllerReason.ProgramOpen ||
-                e.Reason == DrawableControllerReason.ProgramSelected)
+                e.Reason == DrawableControllerReason.ProgramSelected ||
+                e.Reason == DrawableControllerReason.Execute ||
+                e.Reason == DrawableControllerReason.Undo)
             {
                 this.RapidProgram_Update(); 
             }
@@ -287,7 +290,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             Extensions.BeginInvokeCheckDisposed(this, () =>
              {
                  OnTranslation();
-                 gbInstructionInformation.Visible = true;
+                 Visible = true;
                  ClearNote();
                  errorProvider1.Clear();
                  tbRoutine.Text = _controller.GetRoutineName();
@@ -425,7 +428,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                   SetTextBoxCond(String.Empty);
                   tbRoutine.ReadOnly = true;
                   tbPosition.ReadOnly = true;
-                  gbInstructionInformation.Visible = false;
+                  Visible = false;
                   ctlGraph.Channels.Clear();
                   ctlGraph.Invalidate();
               });

@@ -186,8 +186,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
         /// <summary>
         /// Builds the model again from the document's text: per routine, each move instruction
         /// with its targets (named targets from the module's robtarget data), the SetBrush events
-        /// between two targets and the dispense instructions. Selected targets stay selected
-        /// where a target of the same routine and number is found again.
+        /// between two targets and the dispense instructions. Selected targets, brush events and
+        /// dispense instructions stay selected where one of the same routine and number is found again.
         /// </summary>
         public void Rebuild()
         {
@@ -195,6 +195,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 .Select(t => GetMoveInstruction(t))
                 .Where(m => m != null)
                 .Select(m => Tuple.Create(m.ModuleLocation.RoutineName, m.ModuleLocation.MoveInstructionNumber)).ToList();
+            List<Tuple<string, int>> selectedBrushEvents = Places(_brushEvents.Select(BrushEventRoutine)).Where((place, i) => _brushEvents[i].Selected).ToList();
+            List<Tuple<string, int>> selectedDispenses = Places(_dispenseInstructions.Select(d => d.RoutineName)).Where((place, i) => _dispenseInstructions[i].Selected).ToList();
             _moveInstructions.Clear();
             _brushEvents.Clear();
             _dispenseInstructions.Clear();
@@ -249,6 +251,30 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                     _selectedRobTargets.Add(move.ToPoint);
                 }
             }
+            List<Tuple<string, int>> brushEventPlaces = Places(_brushEvents.Select(BrushEventRoutine));
+            for (int i = 0; i < _brushEvents.Count; i++)
+            {
+                _brushEvents[i].Selected = selectedBrushEvents.Contains(brushEventPlaces[i]);
+            }
+            List<Tuple<string, int>> dispensePlaces = Places(_dispenseInstructions.Select(d => d.RoutineName));
+            for (int i = 0; i < _dispenseInstructions.Count; i++)
+            {
+                _dispenseInstructions[i].Selected = selectedDispenses.Contains(dispensePlaces[i]);
+            }
+        }
+
+        /// <summary>Routine and number of each of a list's items, given their routines in program order (the number counts the routine's items before it).</summary>
+        private static List<Tuple<string, int>> Places(IEnumerable<string> routines)
+        {
+            List<string> list = routines.ToList();
+            return list.Select((routine, i) => Tuple.Create(routine, list.Take(i).Count(r => r == routine))).ToList();
+        }
+
+        /// <summary>A brush event's routine: that of the move to its end target.</summary>
+        private string BrushEventRoutine(BrushEventComponent brushEvent)
+        {
+            MoveInstruction move = GetMoveInstruction(brushEvent.ToRobTarget);
+            return move != null ? move.ModuleLocation.RoutineName : null;
         }
 
         /// <summary>Selects only the given target (null clears the selection).</summary>

@@ -30,6 +30,9 @@ namespace Controls.Tests
         static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
+        static void Call(object o, string name, params object[] args) =>
+            o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+
         /// <summary>Selects the module's second move instruction (inline target) and returns the move view's speed box.</summary>
         static ComboBox SelectSecondMove(ShopFloorEditorForm page, RapidProgram program)
         {
@@ -247,6 +250,59 @@ namespace Controls.Tests
                 Assert.Contains("SetBrush 3 \\X:=200;", File.ReadAllText(module));
                 page.Controller.Undo();
                 Assert.Contains("SetBrush 3 \\X:=150;", program.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void TheDispenseAndSetBrushViewsShowAtThePanelsTopAndWriteTwoEditsInARow()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram program = page.OpenProgram(file);
+                page.Controller.SelectionComponent.DispenseInstructionSelectCommand(program.GetDispenseInstructions().First(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                Assert.Equal(0, page.DispenseInstructionView.Top);
+                foreach (var edit in new[] { Tuple.Create("tbNeedleNo", "3"), Tuple.Create("tbFilterNo", "5") })
+                {
+                    TextBox box = Field<TextBox>(page.DispenseInstructionView, edit.Item1);
+                    box.Text = edit.Item2;
+                    Call(page.DispenseInstructionView, "UpdateAdditionalArg", box);
+                    Application.DoEvents();
+                }
+                Assert.Contains("PrepareBeadD1 bd1 \\PrePressure:=2 \\NeedleNo:=3\\FilterNo:=5;", program.Document.Text);
+
+                page.Controller.SelectionComponent.SetBrushSelectCommand(program.GetDrawableBrushComponents().Single(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                Assert.Equal(0, page.SetBrushInstructionView.Top);
+                foreach (string x in new[] { "200", "250" })
+                {
+                    Field<TextBox>(page.SetBrushInstructionView, "tbPosition").Text = x;
+                    Call(page.SetBrushInstructionView, "UpdatePosition");
+                    Application.DoEvents();
+                }
+                Assert.Contains("SetBrush 3 \\X:=250;", program.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void UndoOfAllEditsThenRedoOfAllGivesTheEditedTextAgain()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram program = page.OpenProgram(file);
+                string original = program.Document.Text;
+                page.Controller.Execute(new SetTrigPlaneCommand(program.GetDrawableBrushComponents().Single(), program, 200));
+                page.Controller.Execute(new SetBrushNumberCommand(program.GetDrawableBrushComponents().Single(), program, 4));
+                page.Controller.Execute(new CompoundCommand(program.GetDispenseInstructions().Select(d => (Command)new SetDispenseInstrOptionalArgCommand(d, program, "PrePressure", "4")).ToList()));
+                page.Controller.Execute(new CompoundCommand(program.GetMoveInstructions().Select(m => (Command)new EditSpeedCommand(m, program, "vFast")).ToList()));
+                string edited = program.Document.Text;
+                Assert.Contains("SetBrush 4 \\X:=200;", edited);
+                Assert.Contains("PrepareBeadD2 bd1 \\PrePressure:=4;", edited);
+                while (page.Controller.Undo()) { }
+                Assert.Equal(original, program.Document.Text);
+                while (page.Controller.Redo()) { }
+                Assert.Equal(edited, program.Document.Text);
+                Assert.False(page.btnRedo.Enabled);
             });
         }
 

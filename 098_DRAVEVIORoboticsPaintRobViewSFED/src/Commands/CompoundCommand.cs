@@ -38,5 +38,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             }
             return true;
         }
+
+        internal override bool Redo(DrawableController drawableController)
+        {
+            bool result = true;
+            // Redoes the commands in the order Execute runs them.
+            foreach (Command command in _commands.Reverse<Command>())
+            {
+                result &= command.Redo(drawableController);
+            }
+            return result;
+        }
     }
 }

@@ -63,5 +63,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
 
             return true;
         }
+
+        internal override bool Redo(DrawableController controller)
+        {
+            _rapidProgram.Replace(_oldRange, _brushNumber.ToString());
+            return true;
+        }
     }
 }

@@ -15,6 +15,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         private float _trigValue;
         private Axis? _axis;
         private string _oldArgument;
+        private string _newText;
 
         public SetTrigPlaneCommand(BrushEventComponent brushEvent, RapidProgram rapidProgram, float trigValue)
         {
@@ -38,7 +39,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             {
                 _oldRange = trig.Range;
                 _oldArgument = _rapidProgram.GetText(_oldRange);
-                _newRange = _rapidProgram.Replace(_oldRange, "\\" + _axis.Value + ":=" + Math.Round(_trigValue, 2).ToString(RapidProgram.NumberFormatInfo));
+                _newText = "\\" + _axis.Value + ":=" + Math.Round(_trigValue, 2).ToString(RapidProgram.NumberFormatInfo);
+                _newRange = _rapidProgram.Replace(_oldRange, _newText);
                 return true;
             }
 
@@ -53,7 +55,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                 // Keeps the range of the rewritten text so Undo replaces exactly that span. For
                 // example, 12.345f rounds to 12.35 and is written with the program's number
                 // format.
-                _newRange = _rapidProgram.Replace(_oldRange, Math.Round(_trigValue,2).ToString(RapidProgram.NumberFormatInfo));
+                _newText = Math.Round(_trigValue,2).ToString(RapidProgram.NumberFormatInfo);
+                _newRange = _rapidProgram.Replace(_oldRange, _newText);
                 return true;
             }
             return false;
@@ -68,6 +71,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             }
             // Undo rounds the old value to two decimals, so 3.14159 comes back as 3.14.
             _rapidProgram.Replace(_newRange, Math.Round(_oldTrigValue,2).ToString(RapidProgram.NumberFormatInfo));
+            return true;
+        }
+
+        internal override bool Redo(DrawableController controller)
+        {
+            _rapidProgram.Replace(_oldRange, _newText);
             return true;
         }
     }
