@@ -132,7 +132,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 Logger.Internal.LogWarningMessage(m_IPS.Name, "Parameter file parsing error: '{0}' in '{1}'. Check the file syntax.", line, Name);
               }
               // Reloading matches entries by position, so only values update; a changed line order
-              // or device goes unnoticed.
+              // or device goes unnoticed. Entries past the last line read are dropped below.
               if (m_Parameters.Count > i)
               {
                 m_Parameters[i].Value = parameterValue;
@@ -152,6 +152,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
           }
           
         }
+        if (m_Parameters.Count > i)
+          m_Parameters.RemoveRange(i, m_Parameters.Count - i);
       }
       catch (Exception exc)
       {

@@ -117,8 +117,14 @@ namespace FileSystem.Tests
         public static TempDir SharedDir()
         {
             var dir = new TempDir();
-            using (var chmod = Process.Start(Info("/bin/chmod", "0777 " + dir.Path))) chmod.WaitForExit();
+            Share(dir.Path);
             return dir;
+        }
+
+        /// <summary>Lets the server's user write in the folder.</summary>
+        public static void Share(string path)
+        {
+            using (var chmod = Process.Start(Info("/bin/chmod", "0777 " + path))) chmod.WaitForExit();
         }
 
         public void Dispose()

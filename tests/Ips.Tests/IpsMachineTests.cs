@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache;
+using DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
@@ -14,6 +15,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor;
+using DRAVEVIO.Robotics.Paint.RobView.Replica;
 using FileSystem.Tests;
 using Moq;
 using Xunit;
@@ -72,7 +74,10 @@ namespace Ips.Tests
             }
         }
 
-        /// <summary>A parameter file changed on the IPS reaches the machine's replica (a git cache, as shipped) and is read again.</summary>
+        /// <summary>
+        /// A parameter file changed on the IPS reaches the machine's replica (a git cache, as shipped) and is
+        /// read again: with a line removed, it lists only the lines left, and Save writes only those.
+        /// </summary>
         [Fact]
         public void ParameterFileChangedOnTheIpsReachesTheReplicaAndIsReadAgain()
         {
@@ -82,13 +87,40 @@ namespace Ips.Tests
             _ips.Replica.FileChanged += onChanged;
             try
             {
-                _f.Write("param/spray.par", "# spray\nnode 1 ips Pump1 wp MaxVal 900\nips Pump1 ws MinVal 40\n");
+                _f.Write("param/spray.par", "# spray\nnode 1 ips Pump1 wp MaxVal 900\n");
                 Assert.Contains("Changed spray.par", changes);
-                Assert.Equal("900", file.Parameters[0].Value);
+                Assert.Equal(new object[] { "900" }, file.Parameters.Select(p => p.Value));
+                Assert.True(file.Save());
+                Assert.Equal("node 1 ips Pump1 wp MaxVal 900\n", _f.Read("param/spray.par"));
             }
             finally
             {
                 _ips.Replica.FileChanged -= onChanged;
+                _f.Write("param/spray.par", IpsMachineFixture.Spray);
+            }
+        }
+
+        /// <summary>
+        /// A parameter file saved through the machine's replica, whose folder the machine builds with
+        /// backslashes, is saved without a failure and listed in the GIT version log.
+        /// </summary>
+        [Fact]
+        public void ParameterFileSavedThroughTheReplicaIsListedInTheGitVersionLog()
+        {
+            IVersionLogHistory log = VersionLogFactory.Current.GetVersionLogHistory(CacheFactory.Current.GetCacheFileService(_ips.Replica.Name));
+            Func<int> logged = () => log.GetCommitChanges().Count(c => c.Files.ContainsKey("param/spray.par"));
+            int before = logged(), failed = 0;
+            EventHandler<OperationFailedEventArgs> onFailed = (s, e) => failed++;
+            ((RobViewReplica)_ips.Replica).OperationFailed += onFailed;
+            try
+            {
+                Assert.True(_ips.ParameterFiles.Single().Save());
+                Assert.Equal(0, failed);
+                Assert.Equal(before + 1, logged());
+            }
+            finally
+            {
+                ((RobViewReplica)_ips.Replica).OperationFailed -= onFailed;
                 _f.Write("param/spray.par", IpsMachineFixture.Spray);
             }
         }
@@ -155,6 +187,7 @@ namespace Ips.Tests
         {
             var host = RobViewIpsFixture.StartHost();
             Directory.CreateDirectory(_files["param"]);
+            TestServer.Share(_files["param"]);
             Directory.CreateDirectory(_files[RobViewIpsFixture.BrushPath]);
             File.WriteAllText(_files["param/spray.par"], Spray);
             File.WriteAllText(_files["refused.par"], "ips Pump1 wp MinVal 40\nips Pump1 wp Serial 1\n");
@@ -167,14 +200,23 @@ namespace Ips.Tests
             Plant = new PlantStructureModel(_plant.Path);
             host.Setup(h => h.PlantStructure).Returns(Plant);
             Machine = (Machine)Plant.Cells.Single().Machines.Single();
+            // The program's VersionLogType=GIT: the replica's cache takes its version log when it is made.
+            VersionLogFactory.Current.Configure(new VersionLogSettings { Type = "GIT" });
             using (var analysed = new ManualResetEvent(false))
             {
                 Ips = Machine.CreateIPS("127.0.0.1");
                 Ips.OnConfigAnalysed += i => analysed.Set();
                 analysed.WaitOne(60000);
             }
+            VersionLogFactory.Current.Configure(new VersionLogSettings());
             // The replica lists the IPS's files a little after it goes online.
             SpinWait.SpinUntil(() => Ips.ParameterFiles != null, 30000);
+        }
+
+        /// <summary>Reads a file on the IPS's FTP server.</summary>
+        internal string Read(string path)
+        {
+            return File.ReadAllText(_files[path]);
         }
 
         /// <summary>Writes a file on the IPS's FTP server, newer than before, and runs a pass of the machine's replica.</summary>

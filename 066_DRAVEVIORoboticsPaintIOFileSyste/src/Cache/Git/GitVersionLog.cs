@@ -130,7 +130,9 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             // Uses the cache's own lock so commits never interleave with a cache run writing the
             // same files.
             _lockObject = cacheFileService.GetCacheLockObject();
-            _repoPath = cacheFileService.Root;
+            // The git library takes the path as it stands, so a folder written with backslashes
+            // is made the same folder the cache's files go to.
+            _repoPath = cacheFileService.Root.Replace('\\', Path.DirectorySeparatorChar);
             if (!Repository.IsValid(_repoPath))
             {
                 // Creates the repository only when the folder is not one already; an existing
