@@ -131,24 +131,26 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
               {
                 Logger.Internal.LogWarningMessage(m_IPS.Name, "Parameter file parsing error: '{0}' in '{1}'. Check the file syntax.", line, Name);
               }
-              // Reloading matches entries by position, so only values update; a changed line order
-              // or device goes unnoticed. Entries past the last line read are dropped below.
-              if (m_Parameters.Count > i)
+              // Reloading matches entries by position: the entry there keeps its place and takes the
+              // new value when it is for the line's node, device and parameter, and is replaced by the
+              // line's entry otherwise. Entries past the last line read are dropped below.
+              if (m_Parameters.Count > i && m_Parameters[i].MacID == macid && m_Parameters[i].DeviceName == deviceName && m_Parameters[i].Name == wpOrWs)
               {
                 m_Parameters[i].Value = parameterValue;
               }
               else
               {
-                m_Parameters.Add(new ConfigParameter(m_IPS, macid, deviceName, wpOrWs, parameterValue));
+                if (m_Parameters.Count > i)
+                  m_Parameters.RemoveAt(i);
+                m_Parameters.Insert(i, new ConfigParameter(m_IPS, macid, deviceName, wpOrWs, parameterValue));
               }
+              // Counts only the lines that give an entry, so a rejected line takes no position.
+              i++;
             }
             else
             {
               Logger.Internal.LogWarningMessage(m_IPS.Name, "Unable to parse entry '{0}' in '{1}'. Check the file syntax.", line, Name);
             }
-            // Counts every non-comment line, including rejected ones, so positions stay aligned
-            // with the existing list.
-            i++;
           }
           
         }

@@ -101,6 +101,38 @@ namespace Ips.Tests
         }
 
         /// <summary>
+        /// A parameter file read again after its first line was removed on the IPS lists the line left under its
+        /// own name; one with a malformed line lists each valid line once, and after its last valid line was
+        /// removed only the rest. Save writes only what is listed.
+        /// </summary>
+        [Fact]
+        public void ParameterFileReadAgainListsOnlyTheLinesItHoldsUnderTheirOwnNames()
+        {
+            IParameterFile file = _ips.ParameterFiles.Single();
+            Func<string> listed = () => string.Join(",", file.Parameters.Select(p => p.MacID + " " + p.DeviceName + "." + p.Name + "=" + p.Value));
+            try
+            {
+                _f.Write("param/spray.par", "# spray\nips Pump1 ws MinVal 40\n");
+                Assert.Equal("-1 Pump1.MinVal=40", listed());
+                Assert.True(file.Save());
+                Assert.Equal("ips Pump1 wp MinVal 40\n", _f.Read("param/spray.par"));
+                for (int n = 0; n < 2; n++)
+                {
+                    _f.Write("param/spray.par", "ips Pump1\nips Pump1 wp MinVal 20\nnode 1 ips Pump1 wp MaxVal 900\n");
+                    Assert.Equal("-1 Pump1.MinVal=20,1 Pump1.MaxVal=900", listed());
+                }
+                _f.Write("param/spray.par", "ips Pump1\nips Pump1 wp MinVal 20\n");
+                Assert.Equal("-1 Pump1.MinVal=20", listed());
+                Assert.True(file.Save());
+                Assert.Equal("ips Pump1 wp MinVal 20\n", _f.Read("param/spray.par"));
+            }
+            finally
+            {
+                _f.Write("param/spray.par", IpsMachineFixture.Spray);
+            }
+        }
+
+        /// <summary>
         /// A parameter file saved through the machine's replica, whose folder the machine builds with
         /// backslashes, is saved without a failure and listed in the GIT version log.
         /// </summary>
