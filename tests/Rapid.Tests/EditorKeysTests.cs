@@ -19,10 +19,11 @@ namespace Rapid.Tests
                 OnKeyUp(new KeyEventArgs(Keys.None));
             }
 
-            public void Click(int line, int column)
+            public void Click(int line, int column, bool drag = false)
             {
                 Cursor.Position = PointToScreen(new Point(IndicatorWidth + GetLineNumbersOffset() + column * SizeCharacter.Width, line * SizeCharacter.Height + 1));
-                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                if (drag) OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, 0, 0, 0));
+                else OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
             }
         }
 
@@ -80,6 +81,19 @@ namespace Rapid.Tests
                 Assert.Equal(new TextRange(routine.Header.Start, routine.Header.Start), editor.Selection);
                 editor.Press(Keys.Alt | Keys.Down);
                 Assert.Equal(new TextRange(routine.Footer.End, routine.Footer.End), editor.Selection);
+
+                // Letters typed over a drag across lines, made upwards or ending past a line's end, replace
+                // the selected text and follow each other.
+                editor.Click(6, 12);
+                editor.Click(5, 9, drag: true);
+                editor.Press(Keys.X, 'X');
+                editor.Press(Keys.Y, 'Y');
+                Assert.Equal("      SetXY p1, v500, fine, tGun \\WObj:=wobj0;", doc.GetLine(5));
+                editor.Click(5, 11);
+                editor.Click(6, 30, drag: true);
+                editor.Press(Keys.W, 'w');
+                editor.Press(Keys.Z, 'z');
+                Assert.Equal(new[] { "      SetXYwz", "ENDMODULE" }, new[] { doc.GetLine(5), doc.GetLine(6) });
             }
         }
     }

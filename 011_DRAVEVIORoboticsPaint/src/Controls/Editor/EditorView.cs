@@ -720,11 +720,14 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
             }
             else if (!ReadOnly && Characters.IndexOf(e.KeyChar) != -1)
             {
+                // A dragged selection may end past its line, so it is clamped first (as for Backspace),
+                // and the caret goes after the letter at its lower end.
+                if (Selection.Start != Selection.End)
+                    CheckCursor();
+                TextPosition caret = TextRange.StartOf(Selection);
                 _document.Replace(Selection, e.KeyChar.ToString());
-                TextRange s = Selection;
-                s.Start.Column++;
-                s.End = s.Start;
-                this.Selection = s;
+                caret.Column++;
+                this.Selection = new TextRange(caret, caret);
             }
             else
                 return;
