@@ -53,6 +53,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         private void _controller_ModelUpdated(object sender, DrawableControllerEventArgs e)
         {
             if (e.Reason == DrawableControllerReason.SelectionChanged ||
+                e.Reason == DrawableControllerReason.ProgramSelected ||
                 e.Reason == DrawableControllerReason.Execute ||
                 e.Reason == DrawableControllerReason.Undo)
             {
@@ -67,10 +68,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             // write the text into the newly selected instruction.
             UpdatePendingChanges();
 
+            // An instruction of another program than the active one is dropped, as if none was shown.
+            if (_rapidProgram != _controller.RapidProgram) _dispenseInstruction = null;
+
             _rapidProgram = _controller.RapidProgram;
 
             // Unless exactly one dispense instruction is selected, the panel keeps showing the
-            // last one. It is cleared only if nothing has been shown yet.
+            // last one of the active program. It is cleared only if none is shown.
             if (_rapidProgram.SelectedStatus.SelectedDispenseInstructions.Count != 1)
             {
                 if (_dispenseInstruction == null)

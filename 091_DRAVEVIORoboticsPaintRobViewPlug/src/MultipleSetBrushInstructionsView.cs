@@ -95,9 +95,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         private void _controller_ModelUpdated(object sender, DrawableControllerEventArgs e)
         {
-            // After undo or redo the selected events may hold other values, so the fields are
-            // reloaded.
-            if (e.Reason == DrawableControllerReason.Undo || e.Reason == DrawableControllerReason.Execute)
+            // After undo or redo the selected events may hold other values, and another program
+            // may be made active, so the fields are reloaded.
+            if (e.Reason == DrawableControllerReason.Undo || e.Reason == DrawableControllerReason.Execute || e.Reason == DrawableControllerReason.ProgramSelected)
             {
                 RapidProgram_Update();
             }
@@ -112,13 +112,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         /// <summary>
         /// Handles only multi-selection. With one event selected, the fields are cleared only when
-        /// no first event was ever tracked, otherwise they are left as they are.
+        /// no first event is tracked (one of another program than the active one is dropped),
+        /// otherwise they are left as they are.
         /// </summary>
         private void RapidProgram_Update()
         {
             // Pending edits must be committed first. They apply to the selection the user was
             // editing, before _rapidProgram is re-read.
             this.UpdatePendingChanges();//Update pending changes in Set Brush Instructions
+            if (_firstSelectedBrushEvent != null && _rapidProgram != _controller.RapidProgram)
+            {
+                _firstSelectedBrushEvent.Changed -= this._brushEvent_Changed;
+                _firstSelectedBrushEvent.ChangedPosition -= this._brushEvent_ChangedPosition;
+                _firstSelectedBrushEvent = null;
+            }
             _rapidProgram = _controller.RapidProgram;
 
             if (_rapidProgram.SelectedStatus.SelectedBrushEvents.Count > 1)

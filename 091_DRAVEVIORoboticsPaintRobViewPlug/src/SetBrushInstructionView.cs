@@ -95,6 +95,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         private void RapidProgram_Update()
         {
             UpdatePendingChanges();
+            // An event of another program than the active one is dropped, as if none was shown.
+            if (_brushEvent != null && _rapidProgram != _controller.RapidProgram)
+            {
+                _brushEvent.Changed -= new EventHandler(_brushEvent_Changed);
+                _brushEvent.ChangedPosition -= new EventHandler(_brushEvent_ChangedPosition);
+                _brushEvent.DisplayMessage -= new EventHandler(_brushEvent_DisplayMessage);
+                _brushEvent = null;
+            }
             _rapidProgram = _controller.RapidProgram;
             // Unless exactly one brush event is selected, the event already shown stays on
             // display; the panel is cleared only when none was shown.

@@ -27,6 +27,10 @@ namespace Controls.Tests
             "   PERS beaddata bd1 := [\"b\",10,20];\r\n   CONST speeddata vFast := [500,500,5000,1000];\r\n   PROC path1()\r\n      MoveL p1, v800, z10, tGun;\r\n" +
             "      PrepareBeadD1 bd1 \\PrePressure:=2 \\NeedleNo:=1;\r\n      SetBrush 3 \\X:=150;\r\n      PrepareBeadD2 bd1 \\PrePressure:=2;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
 
+        /// <summary>A second module beside sfe2.mod: two brush events, the first with a trigger value of three decimals.</summary>
+        const string Trig = "MODULE trig\r\n   PROC path2()\r\n      MoveL [[0,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n" +
+            "      SetBrush 2 \\X:=12.345;\r\n      SetBrush 4 \\X:=50;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
+
         static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
@@ -41,6 +45,10 @@ namespace Controls.Tests
             return Field<ComboBox>(page.MoveInstructionView, "cbSpeed");
         }
 
+        /// <summary>Opens trig.mod of the machine's replica, which makes it the active program.</summary>
+        static RapidProgram OpenTrig(ShopFloorEditorForm page) =>
+            page.OpenProgram(RobView.API.PlantStructure.Selector.ShowMachineSelector(null).Selected.Controller.Replica.GetFile("/programs/trig.mod"));
+
         /// <summary>
         /// The page over the selected machine, whose replica (096) caches a local folder holding
         /// programs/sfe2.mod; the test gets the page, that module's path on disk and its replica file.
@@ -50,6 +58,7 @@ namespace Controls.Tests
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sfe-" + Guid.NewGuid().ToString("N"))).FullName;
             string module = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "remote", "programs")).FullName, "sfe2.mod");
             File.WriteAllText(module, Module);
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(module), "trig.mod"), Trig);
             var machine = new Mock<IMachine> { DefaultValue = DefaultValue.Mock };
             var host = new Mock<IRobView> { DefaultValue = DefaultValue.Mock };
             host.Setup(h => h.DataPath).Returns(dir);
@@ -303,6 +312,84 @@ namespace Controls.Tests
                 while (page.Controller.Redo()) { }
                 Assert.Equal(edited, program.Document.Text);
                 Assert.False(page.btnRedo.Enabled);
+            });
+        }
+
+        [Fact]
+        public void RedoOfATriggerValueWithThreeDecimalsGivesTheEditedLine()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram program = OpenTrig(page);
+                page.Controller.Execute(new SetTrigPlaneCommand(program.GetDrawableBrushComponents().First(), program, 100));
+                string edited = program.Document.Text;
+                page.Controller.Undo();
+                Assert.Contains("SetBrush 2 \\X:=12.35;", program.Document.Text);
+                page.Controller.Redo();
+                Assert.Equal(edited, program.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void BrushViewsDropTheEventsOfAModuleNoLongerActiveAndShowThemAgainBackOnIt()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram first = page.OpenProgram(file);
+                page.Controller.SelectionComponent.SetBrushSelectCommand(first.GetDrawableBrushComponents().Single(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                Assert.True(page.SetBrushInstructionView.Visible);
+
+                // trig.mod made active: the view is cleared, so an axis picked there edits nothing.
+                RapidProgram trig = OpenTrig(page);
+                Application.DoEvents();
+                Assert.False(page.SetBrushInstructionView.Visible);
+                string trigText = trig.Document.Text;
+                ComboBox axis = Field<ComboBox>(page.SetBrushInstructionView, "cbAxis");
+                axis.SelectedItem = Axis.ExtAx;
+                Call(page.SetBrushInstructionView, "cbAxis_SelectionChangeCommitted", axis, EventArgs.Empty);
+                Assert.Equal(trigText, trig.Document.Text);
+
+                // Both of trig.mod's events in the multiple view, then sfe2 active again.
+                page.Controller.SelectionComponent.SetBrushSelectCommand(trig.GetDrawableBrushComponents().First(), SelectionComponent.SelectCommand.Select);
+                page.Controller.SelectionComponent.SetBrushSelectCommand(trig.GetDrawableBrushComponents().Last(), SelectionComponent.SelectCommand.CtrlSelect);
+                Application.DoEvents();
+                Assert.True(page.MultipleSetBrushInstructionsView.Visible);
+                page.Controller.ActivateRapidProgram(first);
+                Application.DoEvents();
+                Assert.False(page.MultipleSetBrushInstructionsView.Visible);
+
+                page.Controller.SelectionComponent.SetBrushSelectCommand(first.GetDrawableBrushComponents().Single(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                Assert.Equal("150", Field<TextBox>(page.SetBrushInstructionView, "tbPosition").Text);
+                Field<TextBox>(page.SetBrushInstructionView, "tbPosition").Text = "200";
+                Call(page.SetBrushInstructionView, "UpdatePosition");
+                Assert.Contains("SetBrush 3 \\X:=200;", first.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void TheDispenseViewDropsTheInstructionOfAModuleNoLongerActiveAndShowsItAgainBackOnIt()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram first = page.OpenProgram(file);
+                page.Controller.SelectionComponent.DispenseInstructionSelectCommand(first.GetDispenseInstructions().First(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                Assert.True(page.DispenseInstructionView.Visible);
+
+                OpenTrig(page);
+                Application.DoEvents();
+                Assert.False(page.DispenseInstructionView.Visible);
+
+                page.Controller.ActivateRapidProgram(first);
+                page.Controller.SelectionComponent.DispenseInstructionSelectCommand(first.GetDispenseInstructions().First(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                TextBox needle = Field<TextBox>(page.DispenseInstructionView, "tbNeedleNo");
+                Assert.Equal("1", needle.Text);
+                needle.Text = "3";
+                Call(page.DispenseInstructionView, "UpdateAdditionalArg", needle);
+                Assert.Contains("PrepareBeadD1 bd1 \\PrePressure:=2 \\NeedleNo:=3;", first.Document.Text);
             });
         }
 

@@ -66,11 +66,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         {
             if (_oldArgument != null)
             {
-                _rapidProgram.Replace(_newRange, _oldArgument);
+                _oldRange = _rapidProgram.Replace(_newRange, _oldArgument);
                 return true;
             }
             // Undo rounds the old value to two decimals, so 3.14159 comes back as 3.14.
-            _rapidProgram.Replace(_newRange, Math.Round(_oldTrigValue,2).ToString(RapidProgram.NumberFormatInfo));
+            _oldRange = _rapidProgram.Replace(_newRange, Math.Round(_oldTrigValue,2).ToString(RapidProgram.NumberFormatInfo));
             return true;
         }
 
