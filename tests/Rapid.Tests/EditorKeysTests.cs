@@ -94,6 +94,30 @@ namespace Rapid.Tests
                 editor.Press(Keys.W, 'w');
                 editor.Press(Keys.Z, 'z');
                 Assert.Equal(new[] { "      SetXYwz", "ENDMODULE" }, new[] { doc.GetLine(5), doc.GetLine(6) });
+
+                // Shift+Insert over a drag ending past a line's end replaces the selection and selects the
+                // pasted text.
+                System.Windows.Forms.Clipboard.SetText("pp");
+                editor.Click(3, 8);
+                editor.Click(4, 40, drag: true);
+                editor.Press(Keys.Shift | Keys.Insert);
+                Assert.Equal(new[] { "   PROC pp", "      SetXYwz" }, new[] { doc.GetLine(3), doc.GetLine(4) });
+                Assert.Equal(new TextRange(3, 8, 3, 10), editor.Selection);
+
+                // A letter typed over a drag ending below the last line replaces the text to the end.
+                editor.Click(4, 8);
+                editor.Click(8, 20, drag: true);
+                editor.Press(Keys.E, 'e');
+                Assert.Equal(new[] { "      See", "" }, new[] { doc.GetLine(4), doc.GetLine(5) });
+
+                // Letters typed after a drag in an empty editor stay on its first line.
+                editor.Document = doc = new Document();
+                editor.Click(0, 0);
+                editor.Click(0, 2, drag: true);
+                editor.Press(Keys.A, 'a');
+                editor.Press(Keys.B, 'b');
+                editor.Press(Keys.C, 'c');
+                Assert.Equal(new[] { "abc", "" }, new[] { doc.GetLine(0), doc.GetLine(1) });
             }
         }
     }

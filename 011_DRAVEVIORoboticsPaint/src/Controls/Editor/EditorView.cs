@@ -1301,18 +1301,18 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
             // Ensure cursor is still inside available range
             TextRange range = Selection;
             
-            // ensure that line and column is within valid range
+            // ensure that line and column is within valid range (line 0 in an empty document)
             if (range.Start.Line >= this.Document.Lines)
-                range.Start.Line = this.Document.Lines - 1;
+                range.Start.Line = Math.Max(0, this.Document.Lines - 1);
             if (range.End.Line >= this.Document.Lines)
-                range.End.Line = this.Document.Lines - 1;
+                range.End.Line = Math.Max(0, this.Document.Lines - 1);
             string strLine;
-            // Line lengths are read for the unclamped selection lines, so a selection past the end
-            // is checked against its old line numbers.
-            strLine = this._document.GetLine(Selection.Start.Line);
+            // Line lengths are read for the clamped lines, so a selection past the last line ends
+            // at that line's end.
+            strLine = this._document.GetLine(range.Start.Line);
             if (range.Start.Column > strLine.Length)
                 range.Start.Column = strLine.Length;
-            strLine = this._document.GetLine(Selection.End.Line);
+            strLine = this._document.GetLine(range.End.Line);
             if (range.End.Column > strLine.Length)
                 range.End.Column = strLine.Length;
             Selection = range;
@@ -1397,13 +1397,14 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
         /// </summary>
         public void Paste()
         {
-            // Pasted text replaces the selection; an empty clipboard changes nothing.
+            // Pasted text replaces the selection, clamped first as for typing, and is selected; an
+            // empty clipboard changes nothing.
             string s = Clipboard.GetText();
             if (s.Length > 0)
             {
-                TextRange range = Selection;
-                _document.Replace(range, s);
-                Selection = range;
+                if (Selection.Start != Selection.End)
+                    CheckCursor();
+                Selection = _document.Replace(Selection, s);
                 Fire_SelectionChanged();
                 m_bIsDirty = true;
             }
