@@ -1307,8 +1307,8 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
             if (range.End.Line >= this.Document.Lines)
                 range.End.Line = Math.Max(0, this.Document.Lines - 1);
             string strLine;
-            // Line lengths are read for the clamped lines, so a selection past the last line ends
-            // at that line's end.
+            // Line lengths are read for the clamped lines, so a selection past the last line keeps
+            // its column within that line.
             strLine = this._document.GetLine(range.Start.Line);
             if (range.Start.Column > strLine.Length)
                 range.Start.Column = strLine.Length;
