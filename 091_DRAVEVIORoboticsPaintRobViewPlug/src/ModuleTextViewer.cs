@@ -61,6 +61,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 					if (instruction != null) {
 						DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Extensions.BeginInvokeCheckDisposed(this, () =>
 						{
+							editorView.Document = instruction.Document; // The instruction's own module, not always the one shown.
 							//For some reason this 2-way traversal is necessary the first time.
 							editorView.SelectInstruction(instruction);
 							editorView.SelectInstruction(instruction);

@@ -27,9 +27,9 @@ namespace Controls.Tests
             "   PERS beaddata bd1 := [\"b\",10,20];\r\n   CONST speeddata vFast := [500,500,5000,1000];\r\n   PROC path1()\r\n      MoveL p1, v800, z10, tGun;\r\n" +
             "      PrepareBeadD1 bd1 \\PrePressure:=2 \\NeedleNo:=1;\r\n      SetBrush 3 \\X:=150;\r\n      PrepareBeadD2 bd1 \\PrePressure:=2;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
 
-        /// <summary>A second module beside sfe2.mod: two brush events, the first with a trigger value of three decimals.</summary>
-        const string Trig = "MODULE trig\r\n   PROC path2()\r\n      MoveL [[0,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n" +
-            "      SetBrush 2 \\X:=12.345;\r\n      SetBrush 4 \\X:=50;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
+        /// <summary>A second module beside sfe2.mod: three brush events, the first with a trigger value of three decimals, the last with a constant's name.</summary>
+        const string Trig = "MODULE trig\r\n   CONST num xOff := 100;\r\n   PROC path2()\r\n      MoveL [[0,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n" +
+            "      SetBrush 2 \\X:=12.345;\r\n      SetBrush 4 \\X:=50;\r\n      SetBrush 6 \\X:=xOff;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
 
         static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -324,9 +324,72 @@ namespace Controls.Tests
                 page.Controller.Execute(new SetTrigPlaneCommand(program.GetDrawableBrushComponents().First(), program, 100));
                 string edited = program.Document.Text;
                 page.Controller.Undo();
-                Assert.Contains("SetBrush 2 \\X:=12.35;", program.Document.Text);
+                Assert.Contains("SetBrush 2 \\X:=12.345;", program.Document.Text);
                 page.Controller.Redo();
                 Assert.Equal(edited, program.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void MakingAnotherOpenModuleActiveShowsItsTextWithItsSelectionMarked()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram first = page.OpenProgram(file);
+                page.Controller.SelectionComponent.SetBrushSelectCommand(first.GetDrawableBrushComponents().Single(), SelectionComponent.SelectCommand.Select);
+                RapidProgram trig = OpenTrig(page);
+                Application.DoEvents();
+                var text = Field<DRAVEVIO.Robotics.Paint.Controls.Editor.EditorView>(page.Controls.OfType<ModuleTextViewer>().Single(), "editorView");
+                Assert.Same(trig.Document, text.Document);
+                page.Controller.ActivateRapidProgram(first);
+                Application.DoEvents();
+                Assert.Same(first.Document, text.Document);
+                Assert.Equal("SetBrush 3 \\X:=150;", first.Document.GetText(text.Selection));
+            });
+        }
+
+        [Fact]
+        public void AValuePendingWhenAnotherModuleIsMadeActiveIsWrittenToItsOwnModuleAndShownBackOnIt()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram first = page.OpenProgram(file);
+                RapidProgram trig = OpenTrig(page);
+                page.Controller.ActivateRapidProgram(first);
+                page.Controller.SelectionComponent.SetBrushSelectCommand(first.GetDrawableBrushComponents().Single(), SelectionComponent.SelectCommand.Select);
+                Application.DoEvents();
+                TextBox position = Field<TextBox>(page.SetBrushInstructionView, "tbPosition");
+                position.Text = "175"; // typed without Return
+                page.Controller.ActivateRapidProgram(trig);
+                Application.DoEvents();
+                Assert.Contains("SetBrush 3 \\X:=175;", first.Document.Text);
+
+                // A number pending in the multiple view over two of trig.mod's events, then sfe2 active again.
+                page.Controller.SelectionComponent.SetBrushSelectCommand(trig.GetDrawableBrushComponents().First(), SelectionComponent.SelectCommand.Select);
+                page.Controller.SelectionComponent.SetBrushSelectCommand(trig.GetDrawableBrushComponents().Last(), SelectionComponent.SelectCommand.CtrlSelect);
+                Application.DoEvents();
+                TextBox number = Field<TextBox>(page.MultipleSetBrushInstructionsView, "tbBrushNumber");
+                number.Text = "5";
+                page.Controller.ActivateRapidProgram(first);
+                Application.DoEvents();
+                Assert.Equal("175", position.Text);
+                Assert.Contains("SetBrush 5 \\X:=xOff;", trig.Document.Text);
+                page.Controller.ActivateRapidProgram(trig);
+                Application.DoEvents();
+                Assert.Equal("5", number.Text);
+            });
+        }
+
+        [Fact]
+        public void UndoAfterEditingATriggerGivenAsANameGivesTheNameBack()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram program = OpenTrig(page);
+                page.Controller.Execute(new SetTrigPlaneCommand(program.GetDrawableBrushComponents().Last(), program, 400));
+                Assert.Contains("SetBrush 6 \\X:=400;", program.Document.Text);
+                page.Controller.Undo();
+                Assert.Contains("SetBrush 6 \\X:=xOff;", program.Document.Text);
             });
         }
 

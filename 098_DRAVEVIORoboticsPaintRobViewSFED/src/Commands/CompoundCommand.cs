@@ -16,6 +16,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             this._commands = commands;
         }
 
+        /// <summary>The program of its commands (the first that edits one).</summary>
+        internal override RapidProgram RapidProgram
+        {
+            get { return _commands.Select(c => c.RapidProgram).FirstOrDefault(p => p != null); }
+        }
+
         internal override bool Execute(DrawableController drawableController)
         {
             bool result = true;

@@ -26,6 +26,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             _brushNumber = brushNumber;
         }
 
+        internal override RapidProgram RapidProgram
+        {
+            get { return _rapidProgram; }
+        }
+
         /// <summary>
         /// Executes this command where the brush number argument of the brush event 
         /// is replaced with the new brush number in the program

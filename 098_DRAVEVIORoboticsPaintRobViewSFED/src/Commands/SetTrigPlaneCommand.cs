@@ -9,7 +9,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
     {
         private BrushEventComponent _brushEvent;
         private RapidProgram _rapidProgram;
-        private float _oldTrigValue;
         private TextRange _oldRange;
         private TextRange _newRange;
         private float _trigValue;
@@ -31,9 +30,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             _axis = axis;
         }
 
+        internal override RapidProgram RapidProgram
+        {
+            get { return _rapidProgram; }
+        }
+
         internal override bool Execute(DrawableController controller)
         {
-            _oldTrigValue = _brushEvent.TrigValue;
             InstructionArgument trig = _brushEvent.FindTrigPlaneArgument();
             if (_axis.HasValue && _axis.Value != _brushEvent.TrigAxis && trig != null)
             {
@@ -52,6 +55,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                 if (index == -1) return false;
 
                 _oldRange = ((RapidItem)_brushEvent.BrushInstruction.Arguments[1].Value).Range;
+                _oldArgument = _rapidProgram.GetText(_oldRange);
                 // Keeps the range of the rewritten text so Undo replaces exactly that span. For
                 // example, 12.345f rounds to 12.35 and is written with the program's number
                 // format.
@@ -64,13 +68,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
 
         internal override bool Undo(DrawableController controller)
         {
-            if (_oldArgument != null)
-            {
-                _oldRange = _rapidProgram.Replace(_newRange, _oldArgument);
-                return true;
-            }
-            // Undo rounds the old value to two decimals, so 3.14159 comes back as 3.14.
-            _oldRange = _rapidProgram.Replace(_newRange, Math.Round(_oldTrigValue,2).ToString(RapidProgram.NumberFormatInfo));
+            // Undo writes back the text Execute replaced as it was, a name (xOff) or a value with
+            // all its decimals (3.14159).
+            _oldRange = _rapidProgram.Replace(_newRange, _oldArgument);
             return true;
         }
 
