@@ -59,14 +59,22 @@ namespace PlantStructure.Tests
             host.Setup(h => h.DataPath).Returns(f.Root);
         }
 
-        /// <summary>Runs the test on a new machine of Cell 2, removed afterwards with what it holds.</summary>
+        /// <summary>
+        /// Runs the test on a new machine of Cell 2, removed afterwards with what it holds: an IPS once it
+        /// has analysed its configuration, as one a user adds is.
+        /// </summary>
         private void OnNewMachine(Action<Machine> test)
         {
             Cell cell = (Cell)_f.Plant.GetAllElements<ICell>().Single(c => c.Name == "Cell 2");
             Machine machine = cell.CreateMachine("Content");
+            bool analysed = false;
+            machine.IPSCreated += (m, ips) => ips.OnConfigAnalysed += i => analysed = true;
             try
             {
                 test(machine);
+                // The analysis reads the signals of every device (the devices stay for the next IPS at
+                // this address) and writes the IPS's cache into its folder.
+                Pump(() => machine.IPS == null || analysed);
             }
             finally
             {
