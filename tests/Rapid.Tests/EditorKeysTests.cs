@@ -103,10 +103,27 @@ namespace Rapid.Tests
                 editor.Press(Keys.Shift | Keys.Insert);
                 Assert.Equal(new[] { "   PROC pp", "      SetXYwz" }, new[] { doc.GetLine(3), doc.GetLine(4) });
                 Assert.Equal(new TextRange(3, 8, 3, 10), editor.Selection);
+                // After Up onto a shorter line the pasted text goes to that line's end and is selected.
+                editor.Click(4, 12);
+                editor.Press(Keys.Up);
+                editor.Press(Keys.Shift | Keys.Insert);
+                Assert.Equal(new TextRange(3, 10, 3, 12), editor.Selection);
 
-                // A letter typed over a drag ending below the last line replaces the text to the end.
+                // Delete at the end of the text deletes nothing and keeps the caret; the next letter is appended.
+                editor.Press(Keys.Control | Keys.End);
+                editor.Press(Keys.Delete);
+                Assert.Equal(new TextRange(5, 9, 5, 9), editor.Selection);
+                editor.Press(Keys.K, 'k');
+                Assert.Equal("ENDMODULEk", doc.GetLine(5));
+
+                // A letter typed over a drag from or to below the last line replaces the text to the end,
+                // whatever the mouse column.
+                editor.Click(8, 3);
+                editor.Click(5, 3, drag: true);
+                editor.Press(Keys.X, 'x');
+                Assert.Equal("ENDx", doc.GetLine(5));
                 editor.Click(4, 8);
-                editor.Click(8, 20, drag: true);
+                editor.Click(8, 3, drag: true);
                 editor.Press(Keys.E, 'e');
                 Assert.Equal(new[] { "      See", "" }, new[] { doc.GetLine(4), doc.GetLine(5) });
 
@@ -118,6 +135,13 @@ namespace Rapid.Tests
                 editor.Press(Keys.B, 'b');
                 editor.Press(Keys.C, 'c');
                 Assert.Equal(new[] { "abc", "" }, new[] { doc.GetLine(0), doc.GetLine(1) });
+
+                // Shift+Insert into an empty editor selects the pasted text; a letter typed next replaces it.
+                editor.Document = doc = new Document();
+                editor.Press(Keys.Shift | Keys.Insert);
+                Assert.Equal(new TextRange(0, 0, 0, 2), editor.Selection);
+                editor.Press(Keys.Q, 'q');
+                Assert.Equal(new[] { "q", "" }, new[] { doc.GetLine(0), doc.GetLine(1) });
             }
         }
     }

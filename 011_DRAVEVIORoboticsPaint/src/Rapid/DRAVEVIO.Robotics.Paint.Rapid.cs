@@ -948,13 +948,13 @@ namespace DRAVEVIO.Robotics.Paint.Rapid.Storage
 			else
 			{
 				// A position outside the existing lines appends each fragment as a new line. The
-				// end column is 0 and the end line advances once per fragment.
+				// range ends at the end of the last fragment's line.
 				for (int j = 0; j < array.Length; j++)
 				{
 					this.m_lstLines.Add(array[j]);
-					range.End.Line++;
 				}
-				range.End.Column = 0;
+				range.End.Line = this.m_lstLines.Count - 1;
+				range.End.Column = array[array.Length - 1].Length;
 			}
 			this.Fire_TextInserted(range);
 		}

@@ -423,7 +423,7 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
                             {
                                 if (snew.Start.Column < _document.GetLine(snew.Start.Line).Length)
                                     snew.Start.Column++;
-                                else if (snew.Start.Line < _document.Lines)
+                                else if (snew.Start.Line < _document.Lines - 1)
                                 {
                                     snew.Start.Line++;
                                     snew.Start.Column = 0;
@@ -1301,14 +1301,14 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
             // Ensure cursor is still inside available range
             TextRange range = Selection;
             
-            // ensure that line and column is within valid range (line 0 in an empty document)
+            // ensure that line and column is within valid range (line 0 in an empty document); a
+            // line past the last one becomes the end of the last line
             if (range.Start.Line >= this.Document.Lines)
-                range.Start.Line = Math.Max(0, this.Document.Lines - 1);
+                range.Start = new TextPosition(Math.Max(0, this.Document.Lines - 1), int.MaxValue);
             if (range.End.Line >= this.Document.Lines)
-                range.End.Line = Math.Max(0, this.Document.Lines - 1);
+                range.End = new TextPosition(Math.Max(0, this.Document.Lines - 1), int.MaxValue);
             string strLine;
-            // Line lengths are read for the clamped lines, so a selection past the last line keeps
-            // its column within that line.
+            // Line lengths are read for the clamped lines.
             strLine = this._document.GetLine(range.Start.Line);
             if (range.Start.Column > strLine.Length)
                 range.Start.Column = strLine.Length;
@@ -1397,13 +1397,12 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
         /// </summary>
         public void Paste()
         {
-            // Pasted text replaces the selection, clamped first as for typing, and is selected; an
-            // empty clipboard changes nothing.
+            // Pasted text replaces the selection, clamped first to the text (a caret too), and is
+            // selected; an empty clipboard changes nothing.
             string s = Clipboard.GetText();
             if (s.Length > 0)
             {
-                if (Selection.Start != Selection.End)
-                    CheckCursor();
+                CheckCursor();
                 Selection = _document.Replace(Selection, s);
                 Fire_SelectionChanged();
                 m_bIsDirty = true;
