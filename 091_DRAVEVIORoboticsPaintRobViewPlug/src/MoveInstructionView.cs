@@ -318,6 +318,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             nameEntrySelection.Append(nameEntrySelection.Length != 0 ? ", " : "").Append(robTarget.Name);
           }
        
+          this.cbName.TextChanged -= this.cbName_TextChanged; // filled from code, not a rename; SetComboBoxName attaches it again
           this.cbName.SelectedIndex = this.cbName.Items.IndexOf(nameEntrySelection);
 
           // The box text shows the current selection even when it matches no list entry.
@@ -326,6 +327,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         else
         {
           this.cbName.Items.Add(_robTarget.Name);
+          this.cbName.TextChanged -= this.cbName_TextChanged; // filled from code, not a rename; SetComboBoxName attaches it again
           this.cbName.SelectedIndex = 0;
 
           this.SetComboBoxName(_robTarget.Name);

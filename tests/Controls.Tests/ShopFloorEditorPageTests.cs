@@ -394,6 +394,66 @@ namespace Controls.Tests
         }
 
         [Fact]
+        public void TargetEditsUndoneAndRedoneWhileAnotherModuleIsActiveRebuildTheirOwnModuleAndShowBackOnIt()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram first = page.OpenProgram(file);
+                RapidProgram trig = OpenTrig(page);
+                page.Controller.ActivateRapidProgram(first);
+                string original = first.Document.Text;
+                SelectSecondMove(page, first);
+                TextBox x = Field<TextBox>(page.MoveInstructionView, "tbX");
+                x.Text = "350";
+                Call(page.MoveInstructionView, "tbPosition_KeyDown", x, new KeyEventArgs(Keys.Enter));
+                page.Controller.Execute(new EditSpeedCommand(first.GetMoveInstructions().Last(), first, "vFast"));
+                page.Controller.Execute(new EditZoneCommand(first.GetMoveInstructions().Last(), first, "fine"));
+                page.Controller.Execute(new RenameRobTargetCommand(first.GetRobTargets().First(), first, "p9"));
+                string edited = first.Document.Text;
+
+                page.Controller.ActivateRapidProgram(trig);
+                while (page.Controller.Undo()) { }
+                Assert.Equal(original, first.Document.Text);
+                MoveInstruction move = first.GetMoveInstructions().Last();
+                Assert.Equal(new[] { "p1", "v800", "z10" }, new[] { first.GetRobTargets().First().Name, move.TcpSpeed, move.ZoneData });
+                Assert.Equal(300, move.ToPoint.Position.X);
+                page.Controller.ActivateRapidProgram(first);
+                Application.DoEvents();
+                Assert.Equal("300", x.Text);
+
+                page.Controller.ActivateRapidProgram(trig);
+                while (page.Controller.Redo()) { }
+                Assert.Equal(edited, first.Document.Text);
+                Assert.Equal("p9", first.GetRobTargets().First().Name);
+                page.Controller.ActivateRapidProgram(first);
+                Application.DoEvents();
+                Assert.Equal("350", x.Text);
+            });
+        }
+
+        [Fact]
+        public void ACoordinateOrNameTypedWithoutReturnIsWrittenToItsOwnModuleWhenAnotherIsMadeActive()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram first = page.OpenProgram(file);
+                RapidProgram trig = OpenTrig(page);
+                string trigText = trig.Document.Text;
+                foreach (var typed in new[] { Tuple.Create("tbX", "150"), Tuple.Create("cbName", "p9") })
+                {
+                    page.Controller.ActivateRapidProgram(first);
+                    page.Controller.SelectionComponent.MoveInstructionSelectCommand(first.GetMoveInstructions().First(), SelectionComponent.SelectCommand.Select);
+                    Application.DoEvents();
+                    Field<Control>(page.MoveInstructionView, typed.Item1).Text = typed.Item2; // typed without Return
+                    page.Controller.ActivateRapidProgram(trig);
+                }
+                Assert.Contains("p9 := [[150,0,0]", first.Document.Text);
+                Assert.Contains("MoveL p9, v800", first.Document.Text);
+                Assert.Equal(trigText, trig.Document.Text);
+            });
+        }
+
+        [Fact]
         public void BrushViewsDropTheEventsOfAModuleNoLongerActiveAndShowThemAgainBackOnIt()
         {
             WithPage(AccessLevel.FullAccess, (page, module, file) =>

@@ -31,6 +31,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             this._rapidProgram = rapidProgram;
         }
 
+        internal override RapidProgram RapidProgram
+        {
+            get { return _rapidProgram; }
+        }
+
         /// <summary>
         /// Executes the command to delete the robTarget in the program
         /// <see cref="Command.Execute"/>

@@ -27,6 +27,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             this._speed = speed;
         }
 
+        internal override RapidProgram RapidProgram
+        {
+            get { return _rapidProgram; }
+        }
+
         /// <summary>
         /// Executes the command
         /// <see cref="Command.Execute"/>

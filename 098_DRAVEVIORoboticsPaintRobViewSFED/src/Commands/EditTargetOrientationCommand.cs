@@ -32,6 +32,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             this._newOrientation = newOrientation;
         }
 
+        internal override RapidProgram RapidProgram
+        {
+            get { return _rapidProgram; }
+        }
+
         /// <summary>
         /// Gets the <see cref="RobTarget"/> to edit
         /// </summary>

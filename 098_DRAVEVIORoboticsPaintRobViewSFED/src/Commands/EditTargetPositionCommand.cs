@@ -34,6 +34,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             this._newPosition = newPosition;
         }
 
+        internal override RapidProgram RapidProgram
+        {
+            get { return _rapidProgram; }
+        }
+
         /// <summary>
         /// Gets the <see cref="RobTarget"/> to edit
         /// </summary>

@@ -31,6 +31,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             this._zoneData = zoneData;
         }
 
+        internal override RapidProgram RapidProgram
+        {
+            get { return _rapidProgram; }
+        }
+
         /// <summary>
         /// Executes the command
         /// </summary>

@@ -43,6 +43,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             this._before = before;
         }
 
+        internal override RapidProgram RapidProgram
+        {
+            get { return _rapidProgram; }
+        }
+
         /// <summary>
         /// Executes the command to insert the robTarget in the program
         /// <see cref="Command.Execute"/>

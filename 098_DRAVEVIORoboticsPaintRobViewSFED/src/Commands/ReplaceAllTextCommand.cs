@@ -19,6 +19,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             _rapidProgram = program;
         }
 
+        internal override RapidProgram RapidProgram {
+            get { return _rapidProgram; }
+        }
+
         internal override bool Execute(DrawableController drawableController) {
             // The old text is captured here at execute time, not in the constructor, so Undo
             // restores whatever the document held just before this replace.
