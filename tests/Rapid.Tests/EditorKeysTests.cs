@@ -116,6 +116,16 @@ namespace Rapid.Tests
                 editor.Press(Keys.K, 'k');
                 Assert.Equal("ENDMODULEk", doc.GetLine(5));
 
+                // A click below the last line puts the caret at the end of the text; letters and Tab type there.
+                editor.Click(8, 3);
+                editor.Press(Keys.A, 'a');
+                editor.Press(Keys.B, 'b');
+                Assert.Equal("ENDMODULEkab", doc.GetLine(5));
+                Assert.Equal(new TextRange(5, 12, 5, 12), editor.Selection);
+                editor.Click(7, 3);
+                editor.Press(Keys.Tab);
+                Assert.Equal(new[] { "ENDMODULEkab  ", "" }, new[] { doc.GetLine(5), doc.GetLine(6) });
+
                 // A letter typed over a drag from or to below the last line replaces the text to the end,
                 // whatever the mouse column.
                 editor.Click(8, 3);

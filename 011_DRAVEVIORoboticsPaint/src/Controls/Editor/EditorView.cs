@@ -824,12 +824,14 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
                 sNew.Start.Line = cursor.Y / m_sizeCharacter.Height + _scrollbarV.Value;
                 sNew.Start.Column = (int)Math.Round((double)(cursor.X - m_nIndicatorWidth - this.GetLineNumbersOffset()) /
                     this.m_sizeCharacter.Width) + _scrollbarH.Value;
-                // The column is clamped to the length of the clicked line.
+                // The column is clamped to the length of the clicked line; a click below the last
+                // line is the end of the text.
                 string line = this.Document.GetLine(sNew.Start.Line);
                 if (sNew.Start.Column > line.Length)
                     sNew.Start.Column = line.Length;
                 sNew.End.SetFrom(sNew.Start);
                 Selection = sNew;
+                CheckCursor();
                 m_bCursorOn = true;
                 m_bIsDirty = true;
                 Fire_SelectionChanged();
