@@ -27,9 +27,9 @@ namespace Controls.Tests
             "   PERS beaddata bd1 := [\"b\",10,20];\r\n   CONST speeddata vFast := [500,500,5000,1000];\r\n   PROC path1()\r\n      MoveL p1, v800, z10, tGun;\r\n" +
             "      PrepareBeadD1 bd1 \\PrePressure:=2 \\NeedleNo:=1;\r\n      SetBrush 3 \\X:=150;\r\n      PrepareBeadD2 bd1 \\PrePressure:=2;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
 
-        /// <summary>A second module beside sfe2.mod: three brush events, the first with a trigger value of three decimals, the last with a constant's name.</summary>
+        /// <summary>A second module beside sfe2.mod: four brush events, the first with a trigger value of three decimals, one without a trigger, the last with a constant's name.</summary>
         const string Trig = "MODULE trig\r\n   CONST num xOff := 100;\r\n   PROC path2()\r\n      MoveL [[0,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n" +
-            "      SetBrush 2 \\X:=12.345;\r\n      SetBrush 4 \\X:=50;\r\n      SetBrush 6 \\X:=xOff;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
+            "      SetBrush 2 \\X:=12.345;\r\n      SetBrush 4 \\X:=50;\r\n      SetBrush 5;\r\n      SetBrush 6 \\X:=xOff;\r\n      MoveL [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], v800, z10, tGun;\r\n   ENDPROC\r\nENDMODULE";
 
         static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -406,10 +406,14 @@ namespace Controls.Tests
                 TextBox x = Field<TextBox>(page.MoveInstructionView, "tbX");
                 x.Text = "350";
                 Call(page.MoveInstructionView, "tbPosition_KeyDown", x, new KeyEventArgs(Keys.Enter));
+                TextBox z = Field<TextBox>(page.MoveInstructionView, "tbOrientationZ");
+                z.Text = "45";
+                Call(page.MoveInstructionView, "tbOrientation_KeyDown", z, new KeyEventArgs(Keys.Enter));
                 page.Controller.Execute(new EditSpeedCommand(first.GetMoveInstructions().Last(), first, "vFast"));
                 page.Controller.Execute(new EditZoneCommand(first.GetMoveInstructions().Last(), first, "fine"));
                 page.Controller.Execute(new RenameRobTargetCommand(first.GetRobTargets().First(), first, "p9"));
                 string edited = first.Document.Text;
+                Assert.Contains("MoveL [[350,0,0],[0.92388,0,0,0.382683],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]], vFast, fine", edited);
 
                 page.Controller.ActivateRapidProgram(trig);
                 while (page.Controller.Undo()) { }
@@ -450,6 +454,31 @@ namespace Controls.Tests
                 Assert.Contains("p9 := [[150,0,0]", first.Document.Text);
                 Assert.Contains("MoveL p9, v800", first.Document.Text);
                 Assert.Equal(trigText, trig.Document.Text);
+            });
+        }
+
+        [Fact]
+        public void DeletingABrushEventRemovesItsLineAndUndoGivesTheLineBackAsWritten()
+        {
+            WithPage(AccessLevel.FullAccess, (page, module, file) =>
+            {
+                RapidProgram first = page.OpenProgram(file);
+                RapidProgram trig = OpenTrig(page);
+                foreach (var brush in new[] { Tuple.Create(first, 3, "      SetBrush 3 \\X:=150;\r\n"), Tuple.Create(trig, 5, "      SetBrush 5;\r\n") })
+                {
+                    RapidProgram program = brush.Item1;
+                    string original = program.Document.Text, deleted = original.Replace(brush.Item3, "");
+                    page.Controller.ActivateRapidProgram(program);
+                    page.Controller.SelectionComponent.SetBrushSelectCommand(program.GetDrawableBrushComponents().Single(b => b.Number == brush.Item2), SelectionComponent.SelectCommand.Select);
+                    page.Controller.DeleteBrushEvents();
+                    Assert.Equal(deleted, program.Document.Text);
+                    page.Controller.Undo();
+                    Assert.Equal(original, program.Document.Text);
+                    page.Controller.Redo();
+                    Assert.Equal(deleted, program.Document.Text);
+                    page.Controller.Undo();
+                    Assert.Equal(original, program.Document.Text);
+                }
             });
         }
 

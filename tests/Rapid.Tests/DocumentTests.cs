@@ -56,5 +56,17 @@ namespace Rapid.Tests
             Assert.Equal(new[] { "MoveL", "PaintL" }, routine.Instructions.ConvertAll(i => i.Name));
             Assert.Equal(7, routine.Instructions[1].Range.Start.Line);
         }
+
+        [Fact]
+        public void AfterTheFirstChildOfAValueIsReplacedTheNextChildsRangeCoversItsOwnText()
+        {
+            Document doc = new Document();
+            doc.Text = Module.Replace("[100,200,300]", "[800,0,0]");
+            RapidValue target = Assert.Single(doc.Modules).Variables[1].Value;
+            doc.Replace(target["trans"].Range, "[700,0,0]");
+            doc.Replace(target["rot"].Range, "[0.92388,0,0,0.382683]");
+            Assert.Equal("[0.92388,0,0,0.382683]", doc.GetText(target["rot"].Range));
+            Assert.Contains("p1 := [[700,0,0],[0.92388,0,0,0.382683],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]];", doc.Text);
+        }
     }
 }

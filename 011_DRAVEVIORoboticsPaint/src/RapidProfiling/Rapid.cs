@@ -813,12 +813,12 @@ public class RapidValue : RapidItem
 					first = false;
 					Range.Start = range.Start;
 					m_Value.Range.Start = range.Start;
+					++range.Start.Column;
 				}
 
 				//
 				//	update child reference
 				//
-				++range.Start.Column;
 				range.End = range.Start;
 				m_lstChildren[index].UpdateReferences( parser, ref(range) );
 				continue;

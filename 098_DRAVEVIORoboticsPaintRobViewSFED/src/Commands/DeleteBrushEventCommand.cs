@@ -45,7 +45,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         internal override bool Execute(DrawableController controller)
         {
             // Store instructionString for undo
-            _brushString = _brushEvent.BrushInstruction.ToString();
+            _brushString = _rapidProgram.GetText(_brushEvent.BrushInstruction.Range);
             // The range is kept because Undo reinserts the text at its start position.
             _range = _brushEvent.BrushInstruction.Range; // Store the range for the undo-operation. (make it persistent)
 
@@ -77,7 +77,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             {
                 // Undo uses whichever path Execute took and reinserts at the stored start. This
                 // assumes the earlier lines have not been shifted since.
-                return _rapidProgram.InsertLine(_range.Start.Line, _brushString);
+                return _rapidProgram.InsertLine(_range.Start.Line, _brushString, _range.Start.Column);
             }
             else
             {
