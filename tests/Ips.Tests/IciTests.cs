@@ -223,6 +223,16 @@ namespace Ips.Tests
         public void Dispose()
         {
             Ips.Dispose();
+            WaitUntilNodesDropped();
+        }
+
+        /// <summary>
+        /// The client node drops a disconnected node on a pool thread; a collection that connects to
+        /// 127.0.0.1 before that gets the same node back and loses it when the drop runs.
+        /// </summary>
+        internal static void WaitUntilNodesDropped()
+        {
+            SpinWait.SpinUntil(() => IciClientNode.Instance.Nodes.All(n => n == IciClientNode.Instance), 5000);
         }
     }
 

@@ -262,6 +262,7 @@ namespace Ips.Tests
         public void Dispose()
         {
             Machine.DeleteIPS();
+            IciFixture.WaitUntilNodesDropped();
             Environment.SetEnvironmentVariable("IPS_FTP", null);
             _ftp.Dispose();
             _files.Dispose();

@@ -340,6 +340,7 @@ namespace Ips.Tests
         public void Dispose()
         {
             Ips.Dispose();
+            IciFixture.WaitUntilNodesDropped();
             RobView.API = null;
             Directory.Delete(Root, true);
         }
