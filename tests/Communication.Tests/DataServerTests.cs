@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Runtime.InteropServices;
 using DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
@@ -61,7 +62,9 @@ namespace Communication.Tests
                     Assert.Equal(SearchResult.Cached, result.Single());
                 }
             }
-            Assert.Empty(new OPCServerScan().Scan(IPAddress.Loopback));
+            // On x86 and x86-64, Mono ends the process when a COM activation fails, so the scan runs only elsewhere.
+            if (RuntimeInformation.ProcessArchitecture != Architecture.X64 && RuntimeInformation.ProcessArchitecture != Architecture.X86)
+                Assert.Empty(new OPCServerScan().Scan(IPAddress.Loopback));
         }
     }
 }
