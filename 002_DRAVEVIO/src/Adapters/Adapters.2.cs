@@ -297,7 +297,7 @@ namespace Adapters
             }
             catch (Exception ex)
             {
-                throw ExceptionManager.Create(ex.InnerException.HResult);
+                throw ExceptionManager.Create((ex.InnerException ?? ex).HResult);
             }
         }
 
@@ -371,10 +371,10 @@ namespace Adapters
             {
                 // The two trailing false arguments are passed unchanged on every call. Any nonzero
                 // value of pre turns pre-execution on.
-                ret = (uint) _robControllerConnection.Rapid.StartExecution(_url.LastPartAsName, (RobRegainMode) regain,
+                ret = (uint) _robControllerConnection.Rapid.TryStartExecution(_url.LastPartAsName, (RobRegainMode) regain,
                                                                            (RobExecutionMode) execution,
                                                                            cycle,
-                                                                           pre == 0 ? false : true, false, false).Status;
+                                                                           pre == 0 ? false : true, false, false).Result.Status;
             }
             catch (Exception ex)
             {
@@ -537,7 +537,7 @@ namespace Adapters
 
                     default:
                         // An unknown task type is raised inside the try block, so it is caught by
-                        // the handler below and passes through the InnerException path as well.
+                        // the handler below, which keeps its own code when it has no inner exception.
                         throw ExceptionManager.Create(0xC004FFFF);
 
                 }
@@ -545,7 +545,7 @@ namespace Adapters
             catch (Exception ex)
             {
                 
-                throw ExceptionManager.Create(ex.InnerException.HResult);
+                throw ExceptionManager.Create((ex.InnerException ?? ex).HResult);
             }
         }
 
