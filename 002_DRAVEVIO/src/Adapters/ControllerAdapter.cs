@@ -428,7 +428,7 @@ namespace Adapters
         {
             try
             {
-                Connection.Controller.SetLANAdaptorIP(ipMethod, ipAddress, subnetMask, gateway);
+                Connection.Controller.SetLANAdaptorIP(ipMethod, ipAddress, subnetMask, gateway).Wait();
             }
             catch (Exception ex)
             {
