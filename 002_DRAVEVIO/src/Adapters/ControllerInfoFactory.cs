@@ -44,9 +44,9 @@ namespace Adapters
 		public ControllerInfo CreateInfo(RobControllerInfo objRobControllerInfo)
 		{
 			ControllerInfo objControllerInfo;
-			// Virtual controllers get the overload with a virtual flag and a parsed IP address;
-			// real controllers get the one with a system directory.
-			if (objRobControllerInfo.Type == RobCtrlType.VirtualIRC5) 
+			// Real controllers get the overload with a virtual flag and a parsed IP address;
+			// virtual controllers get the one with a system directory.
+			if (objRobControllerInfo.Type != RobCtrlType.VirtualIRC5) 
             {
                 // Null CtrlId and MacAddress become empty strings. SystemId must be in Guid form,
                 // or the Guid constructor throws.
