@@ -41,9 +41,9 @@ namespace Adapters
             try
             {
                 // The symbol path is the URL with "/<controller segment>" removed, e.g.
-                // "x/ctrl1/T_ROB1/mod/var" becomes "x/T_ROB1/mod/var". Replace removes every
-                // occurrence, including later ones.
-                sVal = _robControllerConnection.RobData.GetValue(_url.ToString().Replace("/" + _url.ToString().Split('/')[1], "")).Result;
+                // "x/ctrl1/T_ROB1/mod/var" becomes "x/T_ROB1/mod/var". Only the first
+                // occurrence is removed.
+                sVal = _robControllerConnection.RobData.GetValue(SymbolPath(_url.ToString())).Result;
                 return sVal;
             }
             catch (System.Exception e)
@@ -63,7 +63,7 @@ namespace Adapters
             try
             {
                 // Wait blocks the calling thread until the controller has accepted the write.
-                _robControllerConnection.RobData.SetValue(_url.ToString().Replace("/" + _url.ToString().Split('/')[1], ""), value).Wait();
+                _robControllerConnection.RobData.SetValue(SymbolPath(_url.ToString()), value).Wait();
             }
             catch (System.Exception e)
             {
@@ -84,7 +84,7 @@ namespace Adapters
             {
                 // The symbol path comes from the given URL, not from this adapter's URL, and the
                 // controller segment is removed the same way as in Get.
-                return _robControllerConnection.RobData.SubscribeOnValueChange(fullSymbolUrl.ToString().Replace("/" + fullSymbolUrl.ToString().Split('/')[1], ""), priority, new Action<string>(delegate(string value)
+                return _robControllerConnection.RobData.SubscribeOnValueChange(SymbolPath(fullSymbolUrl.ToString()), priority, new Action<string>(delegate(string value)
                     {
                         // The new value is dropped, so handlers must call Get to read it.
                         handler(sender, new EventArgs());
@@ -95,6 +95,13 @@ namespace Adapters
                 throw ExceptionManager.Create(e.InnerException.HResult);
             }
 
+        }
+
+        private static string SymbolPath(string url)
+        {
+            string segment = "/" + url.Split('/')[1];
+            int index = url.IndexOf(segment, StringComparison.Ordinal);
+            return url.Remove(index, segment.Length);
         }
 	}
 }
