@@ -74,8 +74,8 @@ namespace Adapters
         {
             try
             {
-                // Sends the whole buffer; offset and count are not applied.
-                uint val = Connection.DeviceStream.Write(_fd, buffer).Result;
+                // Sends count bytes of buffer, starting at offset.
+                uint val = Connection.DeviceStream.Write(_fd, buffer.Skip(offset).Take(count).ToArray()).Result;
                 return (int)val;
             }
             catch (Exception ex)
