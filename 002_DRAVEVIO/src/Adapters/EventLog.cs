@@ -117,7 +117,7 @@ namespace Adapters
             }
             catch (System.Exception e)
             {
-                throw ExceptionManager.Create(e.InnerException.HResult);
+                throw ExceptionManager.Create((e.InnerException ?? e).HResult);
             }
 		}
 
