@@ -30,23 +30,21 @@ namespace Adapters
 		/// <returns>The IO bus state</returns>
 		public IOBusStateInfo GetState()
         {
-            // Both states are passed by value to RobGetProperties and to TranslateState, so
-            // neither method changes these locals. The result is therefore always Unknown for
-            // both.
+            // Both states are passed by ref to RobGetProperties and to TranslateState, so
+            // each method writes its results into these locals.
             RobIOBusLogicalState logicalState = 0;
             RobIOBusPhysicalState physicalState = 0;
-            RobGetProperties(logicalState, physicalState);
+            RobGetProperties(ref logicalState, ref physicalState);
             IOBusLogState LogicalValue = IOBusLogState.Unknown;
             IOBusPhysState PhysicalValue = IOBusPhysState.Unknown;
-            TranslateState(logicalState, physicalState, LogicalValue, PhysicalValue);
+            TranslateState(logicalState, physicalState, ref LogicalValue, ref PhysicalValue);
             return new IOBusStateInfo(LogicalValue, PhysicalValue);
 		}
 
         /// <summary>
-        /// The parameters are not passed by ref, so the values assigned to them here never reach
-        /// the caller.
+        /// The parameters are passed by ref, so the values assigned to them here reach the caller.
         /// </summary>
-        public void RobGetProperties(RobotStudio.Services.RobApi.RobIOBusLogicalState logical, RobotStudio.Services.RobApi.RobIOBusPhysicalState physical)
+        public void RobGetProperties(ref RobotStudio.Services.RobApi.RobIOBusLogicalState logical, ref RobotStudio.Services.RobApi.RobIOBusPhysicalState physical)
         {
             try
             {
@@ -65,9 +63,9 @@ namespace Adapters
         /// Maps RobApi bus states onto this library's enums. Undefined and any value not listed
         /// become Unknown.
         /// </summary>
-        public void TranslateState(RobotStudio.Services.RobApi.RobIOBusLogicalState logicalState, RobotStudio.Services.RobApi.RobIOBusPhysicalState physicalState, IOBusLogState LogicalValue, IOBusPhysState PhysicalValue)
+        public void TranslateState(RobotStudio.Services.RobApi.RobIOBusLogicalState logicalState, RobotStudio.Services.RobApi.RobIOBusPhysicalState physicalState, ref IOBusLogState LogicalValue, ref IOBusPhysState PhysicalValue)
         {
-            // The assignments in this switch change only the parameter copies.
+            // The assignments in this switch reach the caller through ref.
             switch (logicalState)
             {
                 case RobotStudio.Services.RobApi.RobIOBusLogicalState.Undefined:
