@@ -19,13 +19,13 @@ namespace Adapters
         {
             RAPI.RobIOBusLogicalState state = RAPI.RobIOBusLogicalState.Unknown;
             RAPI.RobIOBusPhysicalState phys = RAPI.RobIOBusPhysicalState.Unknown;
-            RobGetProperties(state, phys);
+            RobGetProperties(ref state, ref phys);
             IOBusLogState LogicalValue = IOBusLogState.Unknown;
             IOBusPhysState PhysicalValue = IOBusPhysState.Unknown;
            
             // Translation runs only after the controller read, so a failed read throws before any
             // mapping happens.
-            TranslateState(state, phys, LogicalValue, PhysicalValue);
+            TranslateState(state, phys, ref LogicalValue, ref PhysicalValue);
             return new IOBusStateInfo(LogicalValue, PhysicalValue);
         }
 
@@ -33,7 +33,7 @@ namespace Adapters
         /// The bus is looked up by the last URL part. Lookup failures are wrapped by
         /// ExceptionManager.
         /// </summary>
-        public void RobGetProperties(RAPI.RobIOBusLogicalState logical, RAPI.RobIOBusPhysicalState physical)
+        public void RobGetProperties(ref RAPI.RobIOBusLogicalState logical, ref RAPI.RobIOBusPhysicalState physical)
         {
             try
             {
@@ -53,8 +53,8 @@ namespace Adapters
         /// </summary>
         public void TranslateState(RAPI.RobIOBusLogicalState logicalState,
                                    RAPI.RobIOBusPhysicalState physicalState,
-                                   IOBusLogState LogicalValue,
-                                   IOBusPhysState PhysicalValue
+                                   ref IOBusLogState LogicalValue,
+                                   ref IOBusPhysState PhysicalValue
                                   )
 
         {
