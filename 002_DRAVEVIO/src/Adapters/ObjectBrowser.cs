@@ -30,8 +30,9 @@ namespace Adapters
         {
             try
             {
-                //we need to remove also the controller from url
-                var children = _robControllerConnection.GetChildren(_url.ToString().Replace("/" + _url.ToString().Split('/')[1], "")).Result;
+                //we need to remove also the controller from url, only its first occurrence
+                string url = _url.ToString();
+                var children = _robControllerConnection.GetChildren(url.Remove(url.IndexOf('/'), url.Split('/')[1].Length + 1)).Result;
                 RobObjectInfoFactory factory = new RobObjectInfoFactory();
                 for (int i = 0; i < children.Length; i++)
                     factory.AddRobObjectInfo(children[i]);
@@ -40,7 +41,7 @@ namespace Adapters
             }
             catch (Exception e)
             {
-                throw ExceptionManager.Create(e.InnerException.HResult);
+                throw ExceptionManager.Create((e.InnerException ?? e).HResult);
             }
         }
 
