@@ -312,8 +312,8 @@ namespace Adapters
             {
                 // Raw ints are cast straight to RobApi enums without range checks. The values must
                 // match the modes listed in the summary above.
-                return (uint)Connection.Rapid.StartExecution(_url.LastPartAsName, (RobotStudio.Services.RobApi.RobRegainMode)regain
-                    , (RobotStudio.Services.RobApi.RobExecutionMode)execution, cycle, pre != 0).Status;
+                return (uint)Connection.Rapid.TryStartExecution(_url.LastPartAsName, (RobotStudio.Services.RobApi.RobRegainMode)regain
+                    , (RobotStudio.Services.RobApi.RobExecutionMode)execution, cycle, pre != 0).Result.Status;
             }
             catch (Exception e)
             {
