@@ -104,6 +104,10 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 						child.ClearCache();
 					}
 				}
+				lock (this._cacheSync)
+				{
+					this._childrens = null;
+				}
 			}
 		}
 
