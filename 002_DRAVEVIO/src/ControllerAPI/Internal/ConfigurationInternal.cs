@@ -127,9 +127,9 @@ namespace DRAVEVIO.Robotics.Controllers.Internal {
 				// found there throws InvalidOperationException.
 				using (var file = new TemporaryFile(GetDevicesXml()))
 				{
-					var fs = file.File.OpenRead();
 					var settings = new XmlReaderSettings();
 					settings.IgnoreWhitespace = true;
+					using (var fs = file.File.OpenRead())
 					using (var reader = XmlReader.Create(fs, settings))
 					{
 						var id = property ? TryFindPropertyId(name, reader) : TryFindDeviceId(name, reader);
