@@ -83,6 +83,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 				connection.LoggedInUserChanged += rsConnection_LoggedInUserChanged;
 				connection.ConnectionStateChanged += robotStudioConnection_ConnectionStateChanged;
 				this._connection = connection;
+				this._sharedConnection = true;
 				this._connection.Disposed += rsConnectionDisposed;
 			}
 			else
@@ -701,7 +702,10 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 			_controllerCounter--;
 			if (_connection != null)
 			{
-				if (this.ConnectionType != ConnectionType.RobotStudio)
+				_connection.LoggedInUserChanged -= rsConnection_LoggedInUserChanged;
+				_connection.ConnectionStateChanged -= robotStudioConnection_ConnectionStateChanged;
+				_connection.Disposed -= rsConnectionDisposed;
+				if (this.ConnectionType != ConnectionType.RobotStudio && !_sharedConnection)
 				{
 					// Only a connection this object opened itself is disposed here. A RobotStudio
 					// shared connection is just dropped, because the host still uses it.
@@ -1211,6 +1215,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 		ControllerType _type;
 		bool _connected;
 		bool _rapidMasterChange;
+		bool _sharedConnection;
 		bool _disposed;
 		IControllerBoundObject[] _subsystems;
 
