@@ -113,8 +113,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         }
 
         /// <summary>
-        /// With checkUsage false, nothing passes the test and nothing is disposed, so the "all"
-        /// variant returns an empty stack.
+        /// With checkUsage false, every entry is disposed, so the "all"
+        /// variant returns every key.
         /// </summary>
         Stack<ValueTuple<Url, DRAVEVIO.Robotics.Controllers.ConnectionType>> DisposeUnusedControllerWeakRefLists(bool checkUsage)
         {
@@ -124,7 +124,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             foreach (KeyValuePair<ValueTuple<Url, DRAVEVIO.Robotics.Controllers.ConnectionType>, ControllerWeakRefList> current in this._map)
             {
                 ControllerWeakRefList usage = current.Value;
-                if (checkUsage && !usage.InUse())
+                if (!checkUsage || !usage.InUse())
                 {
                     usage.Dispose();
                     stack.Push(current.Key);
