@@ -62,6 +62,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 {
                     // The handle list is emptied before the connection is disposed, so it is
                     // cleared even if that Dispose throws.
+                    _disposed = true;
                     _weakRefs.Clear();  // Clear the list
                     _ctrlInternal.Dispose();
                 }

@@ -34,6 +34,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 			{
 				if (!_disposed)
 				{
+					_disposed = true;
 					_list.Clear();
 					_ctrl.Dispose();
 				}
