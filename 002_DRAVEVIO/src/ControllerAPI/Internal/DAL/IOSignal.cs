@@ -61,7 +61,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
                 : "UnitMap";
             string unitstring = GetStringValue(instance, propname);
             // The lower bound is the number before the first '-' or ','. For example, "4-7" gives
-            // 4. A map with no separator, such as "5", leaves lowerIndex at 0.
+            // 4. A map with no separator, such as "5", gives that number.
             int separatorIndex = unitstring.IndexOfAny(new[] { '-' , ','});
             int lowerIndex = 0;
             if (separatorIndex > 0)
@@ -69,6 +69,10 @@ namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
                 // int.Parse throws FormatException if the text before the separator is not a plain
                 // integer.
                 lowerIndex = int.Parse(unitstring.Substring(0, separatorIndex));
+            }
+            else if (separatorIndex < 0 && !string.IsNullOrEmpty(unitstring))
+            {
+                lowerIndex = int.Parse(unitstring);
             }
             // From RW 6.11 an empty device map falls back to the default size of the signal.
             int bits;           
