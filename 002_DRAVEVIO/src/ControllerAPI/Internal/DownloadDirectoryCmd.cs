@@ -46,9 +46,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 			{
 				if (_overwrite)
 				{
-					// Directory.Delete without recursion throws if the destination is not empty,
-					// so overwrite only replaces an empty directory.
-					Directory.Delete(_destination);
+					// Overwrite removes the existing destination directory and its contents.
+					Directory.Delete(_destination, true);
 				}
 				else
 				{
