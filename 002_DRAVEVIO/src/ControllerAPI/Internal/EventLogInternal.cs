@@ -159,7 +159,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 {
                     // We need the categories to clear the system log as
                     // a side effect (yes, sick).
-                    if (_categories == null)
+                    if (_domains == null)
                     {
                         // Loading the categories makes sure the domain list exists, so
                         // GetAdapter(0) can find domain 0.
