@@ -102,8 +102,9 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 catch (Exception ex)
                 {
                     // Failures from the blocking .Result call, including AggregateException, are
-                    // converted into this library's exception type. The listener added above stays
-                    // registered when this happens.
+                    // converted into this library's exception type. The listener added above is
+                    // removed again when this happens.
+                    _masterCfgChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -141,6 +142,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _operatingModeChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -237,6 +239,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _stateChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -267,6 +270,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _backupEvent.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -303,6 +307,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _autoConditionChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -332,6 +337,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _masterRapidChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -366,6 +372,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _messageWritten.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -393,6 +400,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _executionStatusChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -420,6 +428,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _executionChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -457,6 +466,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _taskEnabledChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -492,6 +502,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _programPointerChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -525,6 +536,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _motionPointerChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -574,6 +586,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    subscription.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -609,6 +622,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _uiInstructionChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -636,6 +650,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _mechUnitModeChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -675,6 +690,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _ioUnitBitChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -704,6 +720,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _ioUnitStateChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -769,7 +786,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             }
 
             // If the controller call below throws, the dictionary keeps an entry with no cookie,
-            // and the listener stays registered.
+            // and the listener is removed again.
             if (subscription.WeakEvent.Subscribe(sender, handler, true) == 1)
             {
                 try
@@ -782,6 +799,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    subscription.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
@@ -819,6 +837,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 }
                 catch (Exception ex)
                 {
+                    _executionCycleChanged.WeakEvent.Unsubscribe(handler);
                     throw DRAVEVIO.Robotics.ExceptionManager.Create(ex);
                 }
             }
