@@ -98,9 +98,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
         public void SetActiveMech(MechUnitInternal mech)
         {
-            // This fails if no active unit has been set yet, because _active is read before being
-            // checked for null.
-            if (_active.Name != mech.Name)
+            // When no active unit has been set yet, any unit is treated as a change.
+            if (_active == null || _active.Name != mech.Name)
             {
                 // The controller's jogging unit is changed first, then the cached reference is
                 // updated to match.
@@ -117,6 +116,12 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             {
                 // The adapters are created only when connected, so they must exist before
                 // LoadUnits and UpdateActive are used.
+                IDisposable oldResource = _jogging;
+                if (oldResource != null)
+                    oldResource.Dispose();
+                oldResource = _motion;
+                if (oldResource != null)
+                    oldResource.Dispose();
                 _jogging = new Adapters.JoggingAdapter(ControllerInternal, _motionSystemUrl);
                 _motion = new Adapters.MotionSystemAdapter(ControllerInternal, _motionSystemUrl);
             }
