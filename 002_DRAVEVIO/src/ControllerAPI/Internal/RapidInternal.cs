@@ -211,12 +211,12 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             List<TaskPanelItem> liTaskPanelItemCurrentState = RapidAdapter.GetTaskSelectionState();
             // changing the enabled states of all the tasks at the same time is not supported,
             // that's why we may loop like this
-            for (int index1 = 0; index1 < liTaskPanelItemCurrentState.Count; index1++)
+            for (int index1 = 0; index1 < _liTaskPanelItemInitialState.Count; index1++)
             {
                 for (int index2 = 0; index2 < liTaskPanelItemCurrentState.Count; index2++)
                 {
-                    // Indexing the snapshot by index1 assumes it holds at least as many entries as
-                    // the current list.
+                    // The snapshot is indexed by index1, which stays within the snapshot's own
+                    // count.
                     if (liTaskPanelItemCurrentState[index2].TskName == _liTaskPanelItemInitialState[index1].TskName
                         && liTaskPanelItemCurrentState[index2].state != _liTaskPanelItemInitialState[index1].state)
                     {
