@@ -202,9 +202,9 @@ namespace Internal
             int bits = map.Upper - map.Lower + 1;
 
             // Get decimal values
-            uint maxValue = (uint)Math.Pow(2, bits);
+            ulong maxValue = 1UL << bits;
 
-            return maxValue - 1;
+            return (uint)(maxValue - 1);
         }
 
         /// <summary>

@@ -247,9 +247,9 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             // The bit range is inclusive; e.g. Lower 0 and Upper 7 gives 8 bits and a result of
             // 255.
             int size = unitMap.Upper - unitMap.Lower + 1;
-            // For 32 bits, 2^32 does not fit in uint, so the cast result is unspecified; sizes up
-            // to 31 are exact.
-            return (uint)Math.Pow(2.0, size) - 1;
+            // For 32 bits, 2^32 does not fit in uint, so the mask is computed in ulong; sizes up
+            // to 32 are exact.
+            return (uint)((1UL << size) - 1);
         }
 
         /// <summary>

@@ -169,12 +169,12 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             }
             {
                 // The bit range is inclusive. For example, Lower 0 and Upper 7 give 8 bits, 2^8 =
-                // 256, so the maximum is 255. For 32 bits or more the result no longer fits in
-                // uint.
+                // 256, so the maximum is 255. 2^32 does not fit in uint, so it is computed in
+                // ulong.
                 int datasize = map.Upper - map.Lower + 1;
                 {
-                    uint groupMax = (uint)Math.Pow(2, datasize);
-                    return groupMax - 1;
+                    ulong groupMax = 1UL << datasize;
+                    return (uint)(groupMax - 1);
                 }
             }
         }
