@@ -72,11 +72,14 @@ namespace DRAVEVIO.Robotics.Controllers.Configuration
             T oldItem = this[index];
             base.SetItem(index, item);
 
-            // The replacement item is not indexed by its text, so after a SetItem the string
-            // indexer cannot find it.
+            // The replacement item is indexed by its text in place of the old item.
             if (oldItem != null && oldItem.Text.Length > 0)
             {
                 _map.Remove(oldItem.Text);
+            }
+            if (item != null && item.Text.Length > 0)
+            {
+                _map[item.Text] = item;
             }
         }
 
