@@ -9,10 +9,10 @@ namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain
     public int Compare(object x, object y)
     {
       int result = 0;
-      // Compares the string's length with y, not its text.
+      // Compares the string's text with y's text.
       if (x is string)
       {
-        result = ((string)x).Length.CompareTo(y);
+        result = ((string)x).CompareTo(Convert.ToString(y));
       }
       else if (x is IComparable)
       {
