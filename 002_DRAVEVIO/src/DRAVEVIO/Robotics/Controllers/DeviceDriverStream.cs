@@ -148,9 +148,8 @@ namespace DRAVEVIO.Robotics.Controllers
 
                     if ((access & DeviceAccess.Read) == DeviceAccess.Read)
                     {
-                        // The byte count from the device is not kept, and the method returns 0
-                        // after every successful read.
-                        stream.Read(buffer, offset, count);
+                        // The byte count from the device is returned to the caller.
+                        returnValue = stream.Read(buffer, offset, count);
                     }
                     else
                     {
