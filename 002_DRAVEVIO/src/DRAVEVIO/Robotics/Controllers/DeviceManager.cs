@@ -350,7 +350,7 @@ namespace DRAVEVIO.Robotics.Controllers
                     translated = pos.Value;
                 }
             }
-            else
+            else if (nav != null)
             {
                 // This overwrites the raw name, even with null, when no single text matches.
                 translated = this.GetResource(nav, "/txt:Resources/txt:Text[@resourceID=\"{0}\"]");
@@ -387,7 +387,7 @@ namespace DRAVEVIO.Robotics.Controllers
                 XPathNavigator nav = GetPropertyNav(text);
                 // On the new schema a property without children, or without QuantityData, gets a
                 // single space as its unit instead of the raw name.
-                if(nav.HasChildren)
+                if(nav != null && nav.HasChildren)
                 {
                     XPathNavigator node = SelectNode(nav, "dev:QuantityData");
                     if (node != null)
