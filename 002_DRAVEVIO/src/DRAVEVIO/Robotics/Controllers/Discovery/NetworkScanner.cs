@@ -146,9 +146,7 @@ namespace DRAVEVIO.Robotics.Controllers.Discovery
 
         public ControllerInfo Find(Guid systemId, TimeSpan waitTime, int retries)
         {
-            // TimeSpan.Milliseconds is only the millisecond component (0-999), not the total. For
-            // example, 2.5 s gives 500.
-            return Find(systemId, waitTime.Milliseconds, retries);
+            return Find(systemId, (int)waitTime.TotalMilliseconds, retries);
         }
 
         public ControllerInfo Find(Guid systemId, int waitTime, int retries)
@@ -227,7 +225,7 @@ namespace DRAVEVIO.Robotics.Controllers.Discovery
 
         public bool TryFind(Guid systemId, TimeSpan waitTime, int retries, out ControllerInfo info)
         {
-            return TryFind(systemId, waitTime.Milliseconds, retries, out info);
+            return TryFind(systemId, (int)waitTime.TotalMilliseconds, retries, out info);
         }
 
         public bool TryFind(Guid systemId, int waitTime, int retries, out ControllerInfo info)
