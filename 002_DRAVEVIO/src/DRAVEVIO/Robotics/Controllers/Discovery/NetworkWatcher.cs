@@ -311,8 +311,8 @@ namespace DRAVEVIO.Robotics.Controllers.Discovery
 
         public override bool WaitOne()
         {
-            // A zero timeout makes this a non-blocking poll, not an indefinite wait.
-            return this.WaitOne(0, false);
+            // An infinite timeout blocks until the system is reported as started.
+            return this.WaitOne(Timeout.Infinite, false);
         }
 
         public override bool WaitOne(int millisecondsTimeout, bool exitContext)
@@ -327,8 +327,8 @@ namespace DRAVEVIO.Robotics.Controllers.Discovery
 
         public override bool WaitOne(TimeSpan timeout, bool exitContext)
         {
-            // Only the millisecond component of the TimeSpan is used (0-999).
-            return this.WaitOne(timeout.Milliseconds, exitContext);
+            // The whole TimeSpan is converted to milliseconds.
+            return this.WaitOne((int)timeout.TotalMilliseconds, exitContext);
         }
     }
 }
