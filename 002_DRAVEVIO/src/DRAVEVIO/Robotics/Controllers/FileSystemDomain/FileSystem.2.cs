@@ -165,9 +165,8 @@ namespace DRAVEVIO.Robotics.Controllers.FileSystemDomain
         {
             get
             {
-                // This call passes the entry's Name, while CreationTime and LastAccessTime pass
-                // its Path.
-                return this._fileSystem.GetWriteTime(this._entry.Name, this._entry.IsDirectory);
+                // This call passes the entry's Path, as CreationTime and LastAccessTime do.
+                return this._fileSystem.GetWriteTime(this._entry.Path, this._entry.IsDirectory);
             }
         }
 
