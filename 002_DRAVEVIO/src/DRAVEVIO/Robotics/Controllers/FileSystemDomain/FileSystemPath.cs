@@ -89,6 +89,10 @@ namespace DRAVEVIO.Robotics.Controllers.FileSystemDomain
             }
             // The result includes the '.', so "x.cfg" gives ".cfg". A name without '.' is returned
             // whole, not as an empty string.
+            if (path.LastIndexOf(ExtensionSeparator) < path.LastIndexOf(Separator))
+            {
+                return path;
+            }
             return SubstringFromLast(path, ExtensionSeparator);
         }
 
