@@ -76,6 +76,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 MatchLoggedOnUserTo(rsConnection);
                 rsConnection.LoggedInUserChanged += rsConnection_LoggedInUserChanged;
                 rsConnection.ConnectionStateChanged += robotStudioConnection_ConnectionStateChanged;
+                _rsConnection = rsConnection;
             }
             else
             {
@@ -482,6 +483,12 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                 // reported time covers just that one Dispose call.
                 DateTime start = DateTime.Now;
                 DisconnectRuntimeEvents();
+                if (_rsConnection != null)
+                {
+                    _rsConnection.LoggedInUserChanged -= rsConnection_LoggedInUserChanged;
+                    _rsConnection.ConnectionStateChanged -= robotStudioConnection_ConnectionStateChanged;
+                    _rsConnection = null;
+                }
 
 
                 foreach (IControllerBoundObject o in _subsystems)
@@ -896,6 +903,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         private RobotWareManager _robotWare;
         private Uas _uas;
         private uint _cookieMastershipChanged;
+        private RobotStudio.Services.RobApi.RobControllerConnection _rsConnection;
         private CultureInfo _systemCulture = new CultureInfo("en-US");
         private int _netScanId = -1;
         private object _sync = new object();
