@@ -32,15 +32,13 @@ namespace DRAVEVIO.Robotics.Controllers.Internal {
 		}
 		
 		/// <summary>
-		/// A second Dispose throws ObjectDisposedException instead of being ignored.
+		/// A second Dispose does nothing.
 		/// </summary>
 		public virtual void Dispose() {
 			if (!_disposed) {
 				Dispose(true);
 				GC.SuppressFinalize(this);
 				_disposed = true;
-			} else {
-				throw new ObjectDisposedException(GetType().Name);
 			}
 		}
 		

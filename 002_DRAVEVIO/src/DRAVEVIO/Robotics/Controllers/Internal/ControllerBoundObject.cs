@@ -47,9 +47,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             }
             else
             {
-                // Unlike the usual dispose pattern, a second call to Dispose throws instead of
-                // doing nothing.
-                throw new ObjectDisposedException(this.GetType().Name);
+                // As in the usual dispose pattern, a second call to Dispose does nothing.
+                return;
             }
         }
         /// <summary>
