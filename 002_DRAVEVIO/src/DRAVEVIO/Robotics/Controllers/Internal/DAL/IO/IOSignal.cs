@@ -44,11 +44,13 @@ namespace DRAVEVIO.Robotics.Controllers.Internal.DAL.IO
             Int32 index = map.IndexOfAny(new Char[] { '-', ',' });
             Int32 lower = 0;
 
-            // Index must be greater than 0, so a map with no separator, or one that starts with a
-            // separator, leaves lower at 0.
+            // A map with no separator is a single number and is the lower bound; one that starts
+            // with a separator leaves lower at 0.
             if (index > 0) {
                 String lowerStr = map.Substring(0, index);
                 lower = Int32.Parse(lowerStr);
+            } else if (index < 0) {
+                lower = Int32.Parse(map);
             }
 
             Int32 bits = this.GetNumberOfBits(map);
