@@ -64,7 +64,10 @@ namespace DRAVEVIO.Robotics.Controllers.Internal.DAL
         {
             var sizeS = GetStringValue(Ram, RamSize);
             int i = sizeS.IndexOf(' ');
-            sizeS = sizeS.Substring(0, i + 1);
+            if (i > 0)
+            {
+                sizeS = sizeS.Substring(0, i + 1);
+            }
             return int.Parse(sizeS, CultureInfo.InvariantCulture);
         }
     }
