@@ -675,6 +675,10 @@ namespace Internal
         /// <returns>New list in a flat list.</returns>
         private Stack<EventLogMessage> RefreshInternalLog(int domainId)
         {
+            if (null == _domains)
+            {
+                GetCategories();
+            }
             Domain domain = GetDomain(domainId);
             Adapters.EventLog adapter = domain.GetAdapter();
             // Asks only for messages after the newest queued one; an empty queue gives 0, which

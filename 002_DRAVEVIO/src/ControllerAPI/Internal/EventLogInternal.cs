@@ -759,6 +759,11 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
         private Stack<EventLogMessageInternal> RefreshInternalLog(int domainId)
         {
+            if (_domains == null)
+            {
+                GetCategories();
+            }
+
             EventLogDomain domain = GetDomain(domainId);
             // Fetches from the newest queued sequence number, or from 0 when the queue is empty.
             // The existing check skips the message already held.

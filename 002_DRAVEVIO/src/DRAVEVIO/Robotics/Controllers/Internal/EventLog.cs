@@ -590,6 +590,11 @@ namespace DRAVEVIO.Robotics.Controllers.Internal {
     }
 
     Stack<EventLogMessage> RefreshInternalLog(int domainId) {
+      // _domains are loaded lazilly...
+      if (_domains == null) {
+        GetCategories();
+      }
+
       Domain domain = this.GetDomain(domainId);
       Adapters.EventLog adapDomain = domain.GetAdapter();
       // An empty queue gives 0, which fetches everything. A message returned again with the
