@@ -105,8 +105,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
         static FileInfo CopyToTemp(string path)
         {
-            // FileShare.None keeps others from opening the cached file while it is being copied.
-            FileStream source = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None, DefaultFileBufferSize);
+            // FileShare.Read lets other readers keep the cached file open while it is being copied.
+            FileStream source = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read, DefaultFileBufferSize);
             FileInfo info = null;
 
             using (source)
@@ -152,7 +152,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         {
             FileStream stream = null;
 
-            // Retries with new GUID names until a file can be created. CreateNew fails if the name
+            // Retries with new GUID names while the chosen name is taken. CreateNew fails if the name
             // already exists, which covers a file appearing between the check and the open.
             while (stream == null)
             {
@@ -167,6 +167,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
                     catch (Exception e)
                     {
                         CapiDebug.TraceException(e, "[FileCache.GetUniqueStream]");
+                        if (!File.Exists(path))
+                            throw;
                         stream = null;
                     }
                 }
