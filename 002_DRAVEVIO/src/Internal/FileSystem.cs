@@ -509,7 +509,6 @@ namespace Internal
             }
             finally
             {
-                cmd.IsCompleted = true;
                 cmd.RaiseCallback(cmdException);
             }
         }

@@ -17,7 +17,7 @@ namespace Internal
 
 		private AsyncCallback _callback;
 		private Exception _exception;
-		private bool _completed;
+		private volatile bool _completed;
 		private object _state;
 		private CmdWaitHandle _waitHandle;
 		private DRAVEVIO.Robotics.Controllers.ControllerContext _callerContext;
@@ -71,12 +71,13 @@ namespace Internal
 		}
 
 		/// <summary>
-		/// This sets the exception and wakes waiters but never sets IsCompleted; callers must set
-		/// it before calling, or a later WaitOne will block.
+		/// This sets the exception, then IsCompleted, before the callback runs and waiters are
+		/// woken, so a caller that sees IsCompleted also sees the outcome.
 		/// </summary>
 		public void RaiseCallback(Exception ex)
 		{
 			_exception = ex;
+			_completed = true;
 
 			if (_callback != null)
 			{

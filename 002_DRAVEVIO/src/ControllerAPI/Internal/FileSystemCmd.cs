@@ -45,12 +45,14 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         }
 
         /// <summary>
-        /// The callback runs before waiters are woken. IsCompleted must already be true at this
-        /// point, or a waiter that checks it could block until its timeout.
+        /// The callback runs before waiters are woken. The exception is stored before IsCompleted
+        /// is set, and both before the callback, so a caller that sees IsCompleted also sees the
+        /// outcome, and a waiter that checks it does not block until its timeout.
         /// </summary>
         public void RaiseCallback(Exception ex)
         {
             _exception = ex;
+            _completed = true;
             if (_callback != null)
             {
                 _callback(this);
@@ -156,7 +158,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
         private AsyncCallback _callback;
         private Exception _exception;
-        private bool _completed;
+        private volatile bool _completed;
         private Object _state;
         private CmdWaitHandle _waitHandle;
         private ControllerContext _callerContext;

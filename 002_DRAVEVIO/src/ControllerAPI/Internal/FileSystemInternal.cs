@@ -461,8 +461,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             }
             finally
             {
-                // Set before RaiseCallback so waiters woken by the pulse see completion.
-                cmd.IsCompleted = true;
+                // RaiseCallback stores the outcome and sets IsCompleted before the callback runs,
+                // so waiters woken by the pulse see completion.
                 cmd.RaiseCallback(execEx);
             }
         }

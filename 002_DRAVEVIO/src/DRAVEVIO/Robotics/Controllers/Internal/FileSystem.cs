@@ -472,10 +472,9 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             }
             finally
             {
-                // IsCompleted is set before the callback runs, so a callback that calls the End
-                // method does not block. Failures are stored, not thrown, so one bad command never
-                // stops the worker.
-                cmd.IsCompleted = true;
+                // RaiseCallback sets IsCompleted before the callback runs, so a callback that calls
+                // the End method does not block. Failures are stored, not thrown, so one bad command
+                // never stops the worker.
                 cmd.RaiseCallback(exception);
             }
         }

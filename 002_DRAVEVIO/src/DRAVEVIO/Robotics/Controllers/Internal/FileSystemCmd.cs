@@ -58,11 +58,12 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         public void RaiseCallback(System.Exception ex)
         {
             _exception = ex;
+            // Set after the exception is stored, so a caller that sees IsCompleted also sees the
+            // outcome.
+            _completed = true;
             if (_callback != null)
             {
-                // The callback runs before waiters are woken. IsCompleted is not set here, so the
-                // code that completes the command has to set it, or a later WaitOne will block
-                // again.
+                // The callback runs before waiters are woken.
                 _callback(this);
             }
             lock (this)
@@ -242,7 +243,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         // Member variables.
         private AsyncCallback _callback;
         private Exception _exception;
-        private bool _completed;
+        private volatile bool _completed;
         private object _state;
         private CmdWaitHandle _waitHandle;
         private ControllerContext _callerContext;
