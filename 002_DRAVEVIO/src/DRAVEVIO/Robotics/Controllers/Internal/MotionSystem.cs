@@ -106,8 +106,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
 		public void SetActiveMech(MechUnit mech)
 		{
-			// Only the name is compared; it throws if no active unit has been loaded yet.
-			if (_active.Name != mech.Name)
+			// Only the name is compared; with no active unit loaded yet, the given unit becomes active.
+			if (_active == null || _active.Name != mech.Name)
 			{
 				_jogging.ActiveMechUnit = mech.Name;
 				_active = mech;
