@@ -73,8 +73,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 		}
 
 		/// <summary>
-		/// Clears nothing itself. It only passes the call to children that are still alive in the
-		/// weak cache; the array may be collected at any time anyway.
+		/// Passes the call to children that are still alive in the weak cache, then drops this
+		/// node's cached children; the array may be collected at any time anyway.
 		/// </summary>
 		public virtual void ClearCache()
 		{
@@ -91,6 +91,11 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 							node.ClearCache();
 						}
 					}
+				}
+
+				lock (_cacheSync)
+				{
+					_childrens = null;
 				}
 			}
 		}
