@@ -98,10 +98,15 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         {
             lock (_lock)
             {
-                // Unlike CheckGrant, this does not load the grants first. It returns an empty
-                // string when nobody is logged on.
+                // Like CheckGrant, this loads the grants first. It returns an empty string when
+                // nobody is logged on.
                 if (_currentUser != null)
                 {
+                    if (_currentUser.Grants == null)
+                    {
+                        LoadGrants();
+                    }
+
                     return _currentUser.GetGrantValue(grant);
                 }
             }

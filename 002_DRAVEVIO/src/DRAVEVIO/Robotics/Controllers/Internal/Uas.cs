@@ -106,6 +106,11 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             {
                 if (_currentUser != null)
                 {
+                    if (_currentUser.Grants == null)
+                    {
+                        LoadGrants();
+                    }
+
                     return _currentUser.GetGrantValue(grant);
                 }
             }
