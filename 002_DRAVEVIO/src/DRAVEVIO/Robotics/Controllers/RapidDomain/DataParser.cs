@@ -164,6 +164,9 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                 case '[':
                 case ']':
                     return new DataParser.Token((DataParser.TokenType) c);
+
+                case '\0':
+                    return new DataParser.Token(DataParser.TokenType.EndOfString);
             }
             string text = null;
             while (true)
