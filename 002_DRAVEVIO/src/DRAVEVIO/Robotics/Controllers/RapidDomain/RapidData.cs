@@ -181,14 +181,16 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                                     strValue += "]";
                                     return strValue;
 
-                                // The two- and three-dimensional cases join elements with no
-                                // separator, so their output differs from the one-dimensional
-                                // case.
+                                // The two- and three-dimensional cases nest each row in its own
+                                // brackets, with rows and elements separated by commas.
                                 case 2:
                                     for (int j = 0; j < arrayDimensions[0]; j++)
                                         for (int k = 0; k < arrayDimensions[1]; k++)
                                         {
+                                            strValue += (k == 0 ? (j == 0 ? "[" : ",[") : ",");
                                             strValue += ProcessLargeDataWithArray(-1, j, k);
+                                            if ((k + 1) == arrayDimensions[1])
+                                                strValue += "]";
                                         }
                                     strValue += "]";
                                     return strValue;
@@ -198,7 +200,14 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                                         for (int j = 0; j < arrayDimensions[1]; j++)
                                             for (int k = 0; k < arrayDimensions[2]; k++)
                                             {
+                                                if (k == 0 && j == 0)
+                                                    strValue += (i == 0 ? "[" : ",[");
+                                                strValue += (k == 0 ? (j == 0 ? "[" : ",[") : ",");
                                                 strValue += ProcessLargeDataWithArray(i, j, k);
+                                                if ((k + 1) == arrayDimensions[2])
+                                                    strValue += "]";
+                                                if ((k + 1) == arrayDimensions[2] && (j + 1) == arrayDimensions[1])
+                                                    strValue += "]";
                                             }
                                     strValue += "]";
                                     return strValue;
@@ -236,7 +245,11 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                     // Sets _col, which ProcessLargeRapidDataWrite needs; the returned size is not
                     // used.
                     var result = this.GetRapidDataSize(_symbol.TypeBlockUrl.ToString());
-                    ProcessLargeRapidDataWrite(value);
+                    var arrayDimensions = _symbol.GetArrayDimensions();
+                    if (arrayDimensions != null && arrayDimensions.Length != 0)
+                        ProcessLargeArrayWrite(value, arrayDimensions);
+                    else
+                        ProcessLargeRapidDataWrite(value);
                 }
             }
         }
@@ -302,9 +315,8 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                         case 1:
                             for (int i = 0; i < arrayDimensions[0]; i++)
                             {
-                                // Every element is written from the same full value string, not
-                                // from that element's own slice.
-                                ProcessLargeRapidDataWrite(value.ToString(), GetRowInfo(-1, -1, i));
+                                // Each element is written from its own slice of the value string.
+                                ProcessLargeRapidDataWrite(GetElementText(value.ToString(), -1, -1, i), GetRowInfo(-1, -1, i));
                             }
                             break;
                         case 2:
@@ -312,7 +324,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                                 for (int j = 0; j < arrayDimensions[1]; j++)
                                 {
 
-                                    ProcessLargeRapidDataWrite(value.ToString(), GetRowInfo(-1, i, j));
+                                    ProcessLargeRapidDataWrite(GetElementText(value.ToString(), -1, i, j), GetRowInfo(-1, i, j));
                                 }
                             break;
                         case 3:
@@ -320,7 +332,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                                 for (int j = 0; j < arrayDimensions[1]; j++)
                                     for (int k = 0; k < arrayDimensions[2]; k++)
                                     {
-                                        var value1 = value.ToString();
+                                        var value1 = GetElementText(value.ToString(), i, j, k);
                                         ProcessLargeRapidDataWrite(value1, GetRowInfo(i, j, k));
                                     }
                             break;
@@ -690,6 +702,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                 //CONST int8 stInt8[3][3]:=[[0, 0, 0], [0, 0, 0], [0, 0, 0]]
                 //Reading data
                 string strGetValue = "";
+                this.TransformIndicies(ref z, ref y, ref x);
                 var strBaseURL = (string)this.FormatItemUrl(z, y, x);
 
                 string strColPath = this.GetRowInfo(z, y, x);
@@ -766,6 +779,13 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         private void ProcessLargeRapidDataWrite(string data, string row = null)
         {
             Url url = null;
+            // An array element of an atomic type has no components, so it is written whole.
+            if (_col == 0 && row != null)
+            {
+                using (CurrentContext)
+                    GetDataAdapter(Url.Create(this._fullSymbolUrl.ToString() + "{" + row + "}")).Set(data, Log);
+                return;
+            }
             //write data
             var finalStr = data.Remove(data.LastIndexOf("]"), 1);
             finalStr = finalStr.Remove(finalStr.IndexOf("["), 1);
@@ -823,6 +843,52 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             }
         }
 
+        /// <summary>
+        /// Returns the text of one element of a "[...]" array value. Unused indices are -1.
+        /// </summary>
+        private static string GetElementText(string data, int z, int y, int x)
+        {
+            foreach (int index in new[] { z, y, x })
+            {
+                if (index < 0)
+                    continue;
+                int open = data.IndexOf('[');
+                string inner = data.Substring(open + 1, data.LastIndexOf(']') - open - 1);
+                int level = 0, start = 0, count = 0;
+                data = null;
+                for (int n = 0; n <= inner.Length && data == null; n++)
+                {
+                    char c = n < inner.Length ? inner[n] : ',';
+                    if (c == '[')
+                        level++;
+                    else if (c == ']')
+                        level--;
+                    else if (c == ',' && level == 0)
+                    {
+                        if (count++ == index)
+                            data = inner.Substring(start, n - start);
+                        start = n + 1;
+                    }
+                }
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// Writes a large array value element by element.
+        /// </summary>
+        private void ProcessLargeArrayWrite(string data, int[] dims)
+        {
+            int rank = dims.Length;
+            for (int i = 0; i < (rank == 3 ? dims[0] : 1); i++)
+                for (int j = 0; j < (rank >= 2 ? dims[rank - 2] : 1); j++)
+                    for (int k = 0; k < dims[rank - 1]; k++)
+                    {
+                        int z = rank == 3 ? i : -1, y = rank >= 2 ? j : -1;
+                        ProcessLargeRapidDataWrite(GetElementText(data, z, y, k), GetRowInfo(z, y, k));
+                    }
+        }
+
         public void WriteItem(IRapidData newValue, int z, int y, int x)
         {
             int length = GetRapidDataSize(_symbol.TypeBlockUrl.ToString());
@@ -843,6 +909,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             else
             {
                 //Write data row by row
+                this.TransformIndicies(ref z, ref y, ref x);
                 ProcessLargeRapidDataWrite(newValue.ToString(), GetRowInfo(z, y, x));
             }
         }
