@@ -715,9 +715,9 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 
                         GetComponentsAndAppendDefaultValue(objComponent, ref fillDataValue);
 
-                        // The nested closing bracket has no comma appended, so a following sibling
-                        // would be joined to it without a separator.
-                        fillDataValue += "]";
+                        // The nested closing bracket is followed by a comma, like every other
+                        // component.
+                        fillDataValue += "],";
                         break;
                 }
             }
@@ -1288,7 +1288,10 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 				get
 				{
 					this.CheckArrayState();
-					return _array.Data.ReadItem(_z, _y, _x);
+					return _array.Data.ReadItem(
+						_z < 0 ? -1 : _array.TransformIndex(_z),
+						_y < 0 ? -1 : _array.TransformIndex(_y),
+						_array.TransformIndex(_x));
 				}
 			}
 
