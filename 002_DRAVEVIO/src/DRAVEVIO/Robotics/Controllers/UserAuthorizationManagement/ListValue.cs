@@ -147,15 +147,14 @@ namespace DRAVEVIO.Robotics.Controllers.UserAuthorizationManagement
         {
             Argument.CheckString(element, "element");
 
-            // Sized for exactly one removal; if the value occurs more than once, the copy overruns
-            // and throws.
+            // Sized for exactly one removal; only the first occurrence of the value is removed.
             var tmp = new string[_value.Length - 1];
             var found = false;
             var i = 0;
 
             foreach (var s in _value)
             {
-                if (s != element)
+                if (found || s != element)
                 {
                     tmp[i++] = s;
                 }
