@@ -130,6 +130,8 @@ namespace DRAVEVIO.Robotics.Controllers
             {
                 throw new TimeoutException();
             }
+
+            EndChangeOperatingMode(result);
         }
 
         public void ChangeMode(ControllerOperatingMode newMode, TimeSpan timeout)
@@ -145,7 +147,7 @@ namespace DRAVEVIO.Robotics.Controllers
 
         /// <summary>
         /// Accepts only results from BeginChangeOperatingMode, which are tasks; anything else
-        /// throws ArgumentException. It does not wait for completion.
+        /// throws ArgumentException. It waits for completion and rethrows any failure of the task.
         /// </summary>
         public void EndChangeOperatingMode(IAsyncResult result)
         {
@@ -154,6 +156,8 @@ namespace DRAVEVIO.Robotics.Controllers
             {
                 throw new ArgumentException(Resources.InvalidIAsyncObject, "result");
             }
+
+            task.GetAwaiter().GetResult();
         }
 
         #endregion
