@@ -97,6 +97,7 @@ namespace Internal
                     foreach (BrowserNode node in childrens)
                         node.ClearCache();
                 }
+                _childrens = null;
             }
         }
 
