@@ -52,7 +52,7 @@ namespace Internal
 			{
 				case XmlNodeType.Text:
 				case XmlNodeType.Whitespace:
-					builder.Append(reader.Value);
+					builder.Append(reader.Value.Replace("{", "{{").Replace("}", "}}"));
 					break;
 
 				case XmlNodeType.Element:

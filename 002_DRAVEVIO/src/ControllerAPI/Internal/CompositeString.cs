@@ -43,7 +43,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal {
 			switch (reader.NodeType) {
 				case XmlNodeType.Text:
 				case XmlNodeType.Whitespace:
-					builder.Append(reader.Value);
+					builder.Append(reader.Value.Replace("{", "{{").Replace("}", "}}"));
 					break;
 				case XmlNodeType.Element:
 					if (String.Equals(reader.Name, "arg", StringComparison.OrdinalIgnoreCase))

@@ -94,7 +94,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
                 case XmlNodeType.Text:
                 case XmlNodeType.Whitespace:
-                    builder.Append(reader.Value);
+                    builder.Append(reader.Value.Replace("{", "{{").Replace("}", "}}"));
                     break;
             }
         }
