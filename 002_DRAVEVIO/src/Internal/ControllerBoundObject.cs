@@ -57,8 +57,8 @@ namespace Internal
 			}
 			else
 			{
-				// A second Dispose throws instead of doing nothing.
-				throw new ObjectDisposedException(GetType().Name);
+				// A second Dispose does nothing.
+				return;
 			}
 		}
 
