@@ -68,6 +68,7 @@ namespace Internal
         private RobotWareManager _robotWare;
         private Uas _uas;
         private uint _cookieMastershipChanged;
+        private RobControllerConnection _hostConnection;
         /// <summary>
         /// Read once at construction, so later changes to the trace switch do not affect Dispose
         /// timing output.
@@ -144,6 +145,7 @@ namespace Internal
                     connection.LoggedInUserChanged += rsConnection_LoggedInUserChanged;
 
                     connection.ConnectionStateChanged += robotStudioConnection_ConnectionStateChanged;
+                    _hostConnection = connection;
 
                 }
             }
@@ -473,7 +475,7 @@ namespace Internal
 		public void Backup(string path)
 		{
             // Only the backup path is expanded. Restore and CheckRestore expand theirs too, and
-            // CheckRestore also makes its path absolute first.
+            // CheckRestore also makes its path absolute.
             string expandedPath =Environment.ExpandEnvironmentVariables(path);
 		    AdapterCache.ControllerAdapter.StartBackup( expandedPath);
 		}
@@ -650,10 +652,10 @@ namespace Internal
 		public bool CheckRestore(string path, RestoreIncludes includes, RestoreIgnores ignores,
 			RestoreIncludeControllerSettings includeControllerSettings)
 		{
-			// The path is made absolute before expansion, so a variable that expands to a rooted
+			// The path is expanded before it is made absolute, so a variable that expands to a rooted
 			// path is not combined with the current folder.
-			path = FileSystemPath.GetFullPath(path);
 			path = Environment.ExpandEnvironmentVariables(path);
+			path = FileSystemPath.GetFullPath(path);
 			return AdapterCache.ControllerAdapter.CheckRestore(
 				path,
 				(int)includes,
@@ -690,6 +692,11 @@ namespace Internal
 				// Events are detached first, so no connection callback reaches a subsystem that is
 				// half disposed.
 				DisconnectRuntimeEvents();
+				if (_hostConnection != null)
+				{
+					_hostConnection.LoggedInUserChanged -= rsConnection_LoggedInUserChanged;
+					_hostConnection.ConnectionStateChanged -= robotStudioConnection_ConnectionStateChanged;
+				}
 
 				foreach (IControllerBoundObject subsystem in _subsystems)
 				{

@@ -448,10 +448,11 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
         public bool CheckRestore(string path, RestoreIncludes includes, RestoreIgnores ignores)
         {
-            // The path is made absolute before expansion; Restore expands it but does not make it
-            // absolute.
-            path = FileSystemPath.GetFullPath(path);
+            // The path is expanded before it is made absolute, so a variable that expands to a
+            // rooted path is not combined with the current folder; Restore expands it but does not
+            // make it absolute.
             path = Environment.ExpandEnvironmentVariables(path);
+            path = FileSystemPath.GetFullPath(path);
             return (AdapterCache.ControllerAdapter.CheckRestore(path, (int)includes, (int)ignores).Success);
         }
 
