@@ -77,11 +77,12 @@ namespace Internal.DAL
             string ret = GetStringValue(instance, mapName);
 
             int idx = ret.IndexOfAny(new[] { '-', ',' });
+            if (idx < 0) idx = ret.Length;
 
             int lower = 0, upper = 0;
             
-            // With no separator, or one at index 0, lower stays 0; for a single bit such as 5 the
-            // map is 0 to 0.
+            // With a separator at index 0, or an empty string, lower stays 0; a single bit such as
+            // 5 gives the map 5 to 5.
             if (idx > 0)
             {
                 string lowerDec = ret.Substring(0, idx);
@@ -207,8 +208,8 @@ namespace Internal.DAL
                 idx = idx + 1;			// increase position with 1 if neither digit nor separator is found
             }
 
-            // Always true after the loop, so the error result below is never returned.
-            if (idx >= indata.Length)
+            // At the end of the text; the error result below is returned when no digits were found.
+            if (idx >= indata.Length && retnum.Length > 0)
             {
                 // last digit detected
                 separator = NUM_EXIT;
