@@ -165,9 +165,9 @@ namespace Internal
             LinkedList<DRAVEVIO.Robotics.Controllers.EventLogDomain.EventLogMessage> dest)
         {
             Stack<EventLogMessage> local = null;
-            // Locks on the SmartLock object itself with the C# lock keyword, which is a different
-            // lock from the one SmartLock.Lock takes.
-            lock (_lock)
+            // Takes the same lock through SmartLock.Lock as the other members that touch the
+            // domain queues.
+            _lock.Lock(delegate()
             {
                 // With a list: full resync, then changes are computed against the caller's list.
                 // Without one: only messages newer than the queue head are fetched and returned.
@@ -180,7 +180,7 @@ namespace Internal
                 {
                     local = RefreshInternalLog(category);
                 }
-            }
+            });
             return local;
         }
 
