@@ -130,8 +130,8 @@ namespace Internal
 		private static FileInfo CopyToTemp( string path )
 		{
 			FileInfo info;
-			// Exclusive share mode makes this throw if another reader holds the file open.
-			using ( FileStream source = new FileStream( path, FileMode.Open, FileAccess.Read, FileShare.None, DefaultFileBufferSize ) )
+			// Read share mode lets other readers hold the file open at the same time.
+			using ( FileStream source = new FileStream( path, FileMode.Open, FileAccess.Read, FileShare.Read, DefaultFileBufferSize ) )
 			{
 				info = CopyStreamToTemp( source );
 			}
