@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 using Adapters;
@@ -43,12 +44,12 @@ namespace Internal
 			_found = browser.ListDirectory(expandedFilter);
 
 			string dirPath = string.Empty;
-			// A filter ending in "*", or one that matched exactly one entry, is taken as a file
+			// A filter ending in "*", or one that names the single entry it matched, is taken as a file
 			// pattern or path, so its parent folder is used. Otherwise the filter itself is taken
 			// as the folder.
 			if(WildcardSearch())
 				dirPath = FileSystemPath.GetDirectoryPath(_filter);
-			else if(_found.Count == 1)
+			else if(_found.Count == 1 && string.Equals(FileSystemPath.Combine(FileSystemPath.GetDirectoryPath(_filter), _found[0].Name), _filter, StringComparison.OrdinalIgnoreCase))
 				dirPath = FileSystemPath.GetDirectoryPath(_filter);
 			else
                 dirPath = _filter;

@@ -23,7 +23,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             string str = "";
             if (WildcardSearch())
                 str = FileSystemPath.GetDirectoryPath(_filter);
-            else if (_found.Count == 1)
+            else if (_found.Count == 1 && string.Equals(FileSystemPath.Combine(FileSystemPath.GetDirectoryPath(_filter), _found[0].Name), _filter, System.StringComparison.OrdinalIgnoreCase))
             {
                 str = FileSystemPath.GetDirectoryPath(_filter);
             }

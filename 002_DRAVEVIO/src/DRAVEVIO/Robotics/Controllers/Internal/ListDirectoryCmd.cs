@@ -28,7 +28,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             {
                 path = FileSystemPath.GetDirectoryPath(this._filter);
             }
-            else if (this._found.Count == 1)
+            else if (this._found.Count == 1 && string.Equals(FileSystemPath.Combine(FileSystemPath.GetDirectoryPath(this._filter), this._found[0].Name), this._filter, System.StringComparison.OrdinalIgnoreCase))
             {
                 path = FileSystemPath.GetDirectoryPath(this._filter);
             }
