@@ -354,6 +354,6 @@ namespace Internal
 		private Int32 _numberOfAxes = 0;
 		private volatile MechanicalUnitType _type;
 		private readonly Object _lock = new Object();
-		private Int32 _driveModule;
+		private Int32 _driveModule = -1;
 	}
 }

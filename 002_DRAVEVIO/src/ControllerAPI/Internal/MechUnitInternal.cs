@@ -26,10 +26,9 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         private int _numberOfAxes = 0;
         private volatile MechanicalUnitType _type;
         /// <summary>
-        /// When the shorter constructor is used, this stays 0, which DriveModule treats as a valid
-        /// module.
+        /// When the shorter constructor is used, this stays -1: the controller gave no drive module.
         /// </summary>
-        private int _driveModule;
+        private int _driveModule = -1;
 
         private object _lock = new object();
 

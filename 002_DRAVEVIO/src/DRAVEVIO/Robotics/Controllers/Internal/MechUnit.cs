@@ -25,7 +25,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 		private volatile Adapters.MechUnit _mechUnit;
 		private int _numberOfAxes;
 		private volatile MechanicalUnitType _type;
-		private int _driveModule;
+		private int _driveModule = -1;
 		#endregion
 
 		#region Construction
