@@ -94,9 +94,8 @@ namespace Internal
 
 		public void SetActiveMech(MechUnit mech)
 		{
-			// Throws NullReferenceException if no active unit is loaded yet; jogging is switched
-			// only when the name differs.
-			if(_active.Name != mech.Name)
+			// Jogging is switched when no active unit is loaded yet or when the name differs.
+			if(_active == null || _active.Name != mech.Name)
 			{
 				_jogging.ActiveMechUnit = mech.Name;
 				_active = mech;
