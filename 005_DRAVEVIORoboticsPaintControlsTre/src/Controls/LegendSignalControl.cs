@@ -81,14 +81,20 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Trend.Controls
         /// <param name="document">Model document</param>
         internal void DataBind(AnalogDocument document)
         {
+            // Detach from any previously bound document
+            if (m_document != null)
+            {
+                m_document.OnAxesCollectionChanged -= new EventHandler<AxisChangedEventArgs>(document_OnAxesCollectionChanged);
+            }
+
             // Store document
             m_document = document;
 
             // Register to event in document to get information when the Axes collection changes
             if (document != null)
             {
-                // The document holds this handler until DeleteEvent detaches it. Each call here
-                // with a non-null document adds one more subscription.
+                // The document holds this handler until DeleteEvent or a later DataBind detaches
+                // it. Only the currently bound document is subscribed.
                 document.OnAxesCollectionChanged += new EventHandler<AxisChangedEventArgs>(document_OnAxesCollectionChanged);
                 // Update combo with axes
                 AddAxisToComboBox();
