@@ -26,8 +26,8 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
         }
         public static void AfterGitCacheConverter()
         {
-            // Only the services converted since BeforeGitCacheConverter are kept; any that were
-            // not converted drop out of the factory list.
+            // The services passed to Convert since BeforeGitCacheConverter, converted or not,
+            // form the factory list.
             CacheFactory.Current.m_cachefileServices =  _list;
         }
 
@@ -50,6 +50,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                     {
                         // The same filter list instance is handed over, not a copy.
                         var list = cacheFileService.GetExclusionFilter;
+                        cacheFileService.Dispose();
                         // The new service is started straight away and reuses the old cache id,
                         // root and test mode.
                         cacheFileService = new GitFileService(cacheFileService.FileService, cacheFileService.CacheId,
@@ -73,9 +74,11 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                         return cacheFileService;
                     }
 
+                    _list.Add(cacheFileService);
                     return null;
 
                 }
+                _list.Add(cacheFileService);
                 return null;
             }
         }
