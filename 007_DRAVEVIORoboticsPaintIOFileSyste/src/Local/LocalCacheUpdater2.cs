@@ -116,8 +116,13 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Local
                         // The buffer is sized from the stream length, so the source stream has to
                         // report its length.
                         byte[] buffer = new byte[fileStream.Length];
-                        fileStream.Read(buffer, 0, buffer.Length);
-                        fileStreamLocal.Write(buffer, 0, buffer.Length);
+                        int total = 0;
+                        int read;
+                        while (total < buffer.Length && (read = fileStream.Read(buffer, total, buffer.Length - total)) > 0)
+                        {
+                            total += read;
+                        }
+                        fileStreamLocal.Write(buffer, 0, total);
                     }
                 }
                 // The local timestamp is set to the remote modification time, so both sides keep

@@ -192,8 +192,13 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Local
                         // The whole remote file is held in memory at once, sized from the stream's
                         // Length, so the stream must support Length.
                         byte[] buffer = new byte[remoteStream.Length];
-                        remoteStream.Read(buffer, 0, buffer.Length);
-                        stream.Write(buffer, 0, buffer.Length);
+                        int total = 0;
+                        int read;
+                        while (total < buffer.Length && (read = remoteStream.Read(buffer, total, buffer.Length - total)) > 0)
+                        {
+                            total += read;
+                        }
+                        stream.Write(buffer, 0, total);
                     }
                     finally
                     {
