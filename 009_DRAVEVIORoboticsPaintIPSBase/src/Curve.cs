@@ -59,8 +59,8 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
           if (items.Length > 0)
           {
             int curveno = int.Parse(items[0]);
-            // Casting Signal.Value to int throws if it is null or not a boxed int.
-            if (curveno == (int)m_Signal.Value)
+            // A null Signal.Value counts as curve 0; a value that is not a boxed int makes the cast throw.
+            if (curveno == ((m_Signal.Value != null) ? (int)m_Signal.Value : 0))
             {
               m_CurveNo = curveno;
               m_MinX = UnitTranslater.FromCodedString(items[2]);
