@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using DRAVEVIO.Robotics.Paint.IPS.Base;
 namespace DRAVEVIO.Robotics.Paint.IPS.Base
 {
@@ -108,15 +109,15 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
                CommandString.Append(' ');
                 if (factor == source)
                 {
-                    // Formatted with the current culture, so decimal separators follow the local
+                    // Formatted with the invariant culture, so decimal separators do not follow the local
                     // settings.
-                    CommandString.Append(value.ToString());
+                    CommandString.Append(value.ToString(CultureInfo.InvariantCulture));
                     //When the value has been replaced we can quit
                     break;
                 }
                 else
                 {
-                    CommandString.Append(factor.Value).ToString();
+                    CommandString.Append(Convert.ToString(factor.Value, CultureInfo.InvariantCulture));
                 }
             }
             return CommandString.ToString();
