@@ -180,11 +180,18 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
         public static bool IsHostIPS(IPAddress host, ref int protocolVersion, ref System.Version ipsVersion)
         {
             UserCommandClient client = new UserCommandClient(host, false);
-            client.Connect();
-            if (!client.Connected) return false;
-            bool t = get_version(client, ref protocolVersion, ref ipsVersion);
-            if (client.Connected) client.Disconnect();
-            return t;
+            try
+            {
+                client.Connect();
+                if (!client.Connected) return false;
+                bool t = get_version(client, ref protocolVersion, ref ipsVersion);
+                return t;
+            }
+            finally
+            {
+                if (client.Connected) client.Disconnect();
+                client.Dispose();
+            }
             
         }
 
