@@ -76,9 +76,9 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
 
     public bool Settable
     {
-      // Compares references of boxed objects, so two separately boxed equal numbers still count as
-      // different and the parameter reads as settable.
-      get { return m_Minimum != m_Maximum; }
+      // Compares the boxed values, so a parameter whose minimum equals its maximum
+      // reads as not settable.
+      get { return !Equals(m_Minimum, m_Maximum); }
     }
 
     public override string ToString()
