@@ -169,7 +169,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
                 else
                 {
                     float f;
-                    if (float.TryParse(s, out f))
+                    if (float.TryParse(s, NumberStyles.Float, format_info(), out f))
                     {
                         value = f;
                     }
