@@ -87,7 +87,7 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
 			if (local_host)
 			{
 				string prog_it = Location.ServerProgId;
-				Type type = Type.GetTypeFromProgID(prog_it);
+				Type type = String.IsNullOrEmpty(prog_it) ? null : Type.GetTypeFromProgID(prog_it);
 				if (type == null && Location.ClassId != Guid.Empty)
 					type = Type.GetTypeFromCLSID(Location.ClassId);
 				// Falls back to parsing the ProgId as a GUID; a ProgId that is neither registered
