@@ -245,6 +245,10 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
 
         private bool NamesLookalike(string s1, string s2)
         {
+            if (s1 == null || s2 == null)
+            {
+                return false;
+            }
             string sa = this.strip(s1);
             string sb = this.strip(s2);
             return (sa == sb);
@@ -260,6 +264,10 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
         {
             // Identical class ids mean one COM class registered in both categories. Name matching
             // is only tried when autoMerge is set, which the Start overloads default to true.
+            if (da.DataLocation.ClassId == Guid.Empty || ae.AlarmLocation.ClassId == Guid.Empty)
+            {
+                return;
+            }
             if (da.DataLocation.ClassId == ae.AlarmLocation.ClassId)
             {
                 this.MergeServers(da, ae);
