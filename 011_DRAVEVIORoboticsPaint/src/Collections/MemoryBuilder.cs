@@ -13,6 +13,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
         private int m_InitialSize;
         private volatile byte[] m_Memory;
         private volatile int m_Index;
+        private readonly object m_Lock = new object();
 
         public MemoryBuilder(int initialSize)
         {
@@ -23,9 +24,9 @@ namespace DRAVEVIO.Robotics.Paint.Collections
 
         public void Append(byte[] bytes)
         {
-            // The lock is taken on the array object, which is replaced on growth, so callers
-            // holding the old array do not exclude those locking the new one.
-            lock (m_Memory)
+            // The lock is taken on a dedicated object that is never replaced, so growth of the
+            // array does not let callers bypass each other.
+            lock (m_Lock)
             {
                 if (m_Index + bytes.Length > m_Memory.Length)
                 {
@@ -46,7 +47,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
         {
             // Never copies more than the array holds, even if length is larger.
             int count = Math.Min(bytes.Length, length);
-            lock (m_Memory)
+            lock (m_Lock)
             {
                 if (m_Index + count > m_Memory.Length)
                 {
@@ -93,7 +94,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
 
         public void Append(byte value)
         {
-            lock (m_Memory)
+            lock (m_Lock)
             {
                 if (m_Index + 1 > m_Memory.Length)
                 {
@@ -120,11 +121,10 @@ namespace DRAVEVIO.Robotics.Paint.Collections
         /// </summary>
         public void TruncBeforeSignature(byte[] signature)
         {
-            lock (m_Memory)
+            lock (m_Lock)
             {
-                // The search runs over the whole array, not just up to m_Index, so spare capacity
-                // can match.
-                for (int i = 0; i < m_Memory.Length - signature.Length; i++)
+                // Only valid bytes are searched; a match must end at or before m_Index.
+                for (int i = 0; i < m_Index - signature.Length + 1; i++)
                 {
                     int j = 0;
                     for (; j < signature.Length; j++)
@@ -182,7 +182,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
             get 
             {
                 byte[] result;
-                lock (m_Memory)
+                lock (m_Lock)
                 {
                     result = new byte[m_Index];
                     Copy(m_Memory, 0, result, 0, m_Index);
@@ -193,7 +193,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
 
         public int IndexOf(byte[] signature)
         {
-            lock (m_Memory)
+            lock (m_Lock)
             {
                 // Only valid bytes are searched; a match must end at or before m_Index.
                 for (int i = 0; i < m_Index - signature.Length + 1; i++)
@@ -219,7 +219,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
         {
             get
             {
-                lock (m_Memory)
+                lock (m_Lock)
                 {
                     if (index < m_Index)
                         return m_Memory[index];
@@ -236,7 +236,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
 
         public void Remove(int index, int count)
         {
-            lock (m_Memory)
+            lock (m_Lock)
             {
                 // The count is clamped so removal never goes past the valid end.
                 if (index + count > m_Index)
@@ -250,7 +250,7 @@ namespace DRAVEVIO.Robotics.Paint.Collections
         public override string ToString()
         {
             string result;
-            lock (m_Memory)
+            lock (m_Lock)
             {
                 // Bytes are decoded with code page 1252, one char per byte.
                 result = Encoding.GetEncoding(1252).GetString(m_Memory, 0, m_Index);
