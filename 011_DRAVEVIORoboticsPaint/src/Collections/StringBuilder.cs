@@ -116,11 +116,11 @@ namespace DRAVEVIO.Robotics.Paint.Collections
         {
             int i = index;
             int lastIndex = Math.Min(index + length, m_Length);
-            for (i = index; i < lastIndex; i++)
+            for (i = index; i < m_Length; i++)
             {
-                if (index + length + i >= m_Length)
+                if (i + length >= m_Length)
                     break;
-                m_Buffer[index + i] = m_Buffer[index + length + i];
+                m_Buffer[i] = m_Buffer[i + length];
             }
             m_Length = i;
         }
