@@ -248,6 +248,10 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 			{
 				return false;
 			}
+			if (!this.ParseRoutineParameters(parser, ref rangeFunction))
+			{
+				return false;
+			}
 			this.m_rangeHeader.End = rangeFunction.End;
 			if (!this.ParseRoutineBody(parser, ref rangeFunction, "endfunc"))
 			{
@@ -1007,7 +1011,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid.Storage
 			string text2;
 			if (textPosition2.Column < 0)
 			{
-				text2 = this.m_lstLines[num];
+				text2 = string.Empty;
 			}
 			else
 			{
