@@ -199,8 +199,8 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
             string def = m_strName;
             if (m_strDataType != null)
                 def += " : " + m_strDataType;
-            // Uses the field directly, so a type built from a name only (null items) throws here.
-            if (m_Items.Length == 0)
+            // Uses the field directly; a type built from a name only (null items) returns the name.
+            if (m_Items == null || m_Items.Length == 0)
                 return def;
 
             bool first = true;
