@@ -532,8 +532,19 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
         return false;
       }
 
-      using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read,
-                       1024, false))
+      FileStream opened;
+      try
+      {
+        opened = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read,
+                       1024, false);
+      }
+      catch (Exception)
+      {
+        BlockParsing = false;
+        throw;
+      }
+
+      using (var fs = opened)
       {
         if (fs == null)
         {
@@ -882,8 +893,8 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 
       if (!string.IsNullOrEmpty(firstLine))
       {
-        // A start column beyond the line is clamped to its last character.
-        strBuilder.Append(firstLine.Substring(Math.Min(firstLine.Length - 1, start.Column)));
+        // A start column beyond the line is clamped to the end of the line.
+        strBuilder.Append(firstLine.Substring(Math.Min(firstLine.Length, start.Column)));
       }
 
       for (int i = start.Line + 1; i < end.Line; i++)
@@ -1023,8 +1034,8 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
       }
 
       range.End = range.Start;
-      // Stops at the first non-word character or at the line's last column.
-      for (; range.End.Column < line.Length - 1 && "01234567890.abcdefghijklmnopqrstuvwxyz+-<>ABCDEFGHIJKLMNOPQRSTUVWXYZ".IndexOf(line[range.End.Column]) != -1; range.End.Column++)
+      // Stops at the first non-word character or at the end of the line.
+      for (; range.End.Column < line.Length && "01234567890.abcdefghijklmnopqrstuvwxyz+-<>ABCDEFGHIJKLMNOPQRSTUVWXYZ".IndexOf(line[range.End.Column]) != -1; range.End.Column++)
       {
         // Find last column of word.
       }
