@@ -77,6 +77,11 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 
       // Get name of instruction type
       m_strName = xmlNode.Attributes["name"].Value;
+      XmlAttribute xmlReturn = xmlNode.Attributes["return"];
+      if (xmlReturn != null)
+      {
+        m_strReturnType = xmlReturn.Value;
+      }
 
       try
       {
