@@ -359,10 +359,10 @@ internal sealed class Parser
 			//
 			ch = line[range.End.Column];
 			if ( Whitespaces.IndexOf( ch ) != -1 ) { return(sb.ToString()); }
-			// The check precedes the append, so a delimiter met after word characters is left for
-			// the next backwards call.
-			if ( (sb.Length > 0) && (Delimitors.IndexOf( ch ) != -1) ) { return(sb.ToString()); }
-			sb.Append( ch );
+			// The check precedes the append, so outside a group a delimiter met after word characters
+			// is left for the next backwards call.
+			if ( (sb.Length > 0) && (Delimitors.IndexOf( ch ) != -1) && (groupdeep < 1) ) { return(sb.ToString()); }
+			sb.Insert( 0, ch );
 			--range.End.Column;
 
 			//
@@ -372,7 +372,7 @@ internal sealed class Parser
 			{
 				--range.End.Line;
 				range.End.Column = -1;
-				if ( range.End.Line < 0 ) { return(""); }
+				if ( range.End.Line < 0 ) { return(sb.ToString()); }
 				line = document.GetLine( range.End.Line );
 				length = line.Length - 1;
 				range.End.Column = length;
@@ -384,10 +384,9 @@ internal sealed class Parser
 			//
 			switch ( ch )
 			{
-			// Going backwards, ']' is met before '['. The counter tracks the open/close pairs as
-			// written.
-			case OpenGroup:						{ ++groupdeep; break; }
-			case CloseGroup:					{ --groupdeep; break; }
+			// Going backwards, ']' is met before '[', so ']' opens a group and '[' closes it.
+			case OpenGroup:						{ --groupdeep; break; }
+			case CloseGroup:					{ ++groupdeep; break; }
 			}
 
 			if ( sb.Length == 1 )
@@ -406,17 +405,17 @@ internal sealed class Parser
 								{
 									break;
 								}
-								if ( range.End.Column >= length ) { break; }
+								if ( range.End.Column < 0 ) { break; }
 							}
 							return(line.Substring( range.End.Column + 1, range.Start.Column - range.End.Column ));
 						}
-					// Backwards, the '=' of ":=" is read first, so this is reached when ':' is
-					// preceded by '='.
-					case Assignment1:								// assignment	:=
+					// Backwards, the '=' of ":=" is read first, so this is reached on '=' and
+					// merges a preceding ':'.
+					case Assignment2:								// assignment	:=
 						{
-							if ( (range.End.Column >= 0) && (line[range.End.Column] == Assignment2) )
+							if ( (range.End.Column >= 0) && (line[range.End.Column] == Assignment1) )
 							{
-								sb.Append( Assignment2 );
+								sb.Insert( 0, Assignment1 );
 								--range.End.Column;
 								if ( range.End.Column < 0 )
 								{
