@@ -164,6 +164,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
             if (end.Line < rangeToUpdate.Start.Line) // changes occurred on a line before this one
             {
                 rangeToUpdate.Start.Line -= (end.Line - start.Line);
+                rangeToUpdate.End.Line -= (end.Line - start.Line);
             }
             else
             {
@@ -175,9 +176,9 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                     // Deletion ending earlier on Start's line. For a deletion within one line,
                     // Start also moves left by its width: removing columns 4 to 7 moves Start from
                     // column 10 to 7.
-                    rangeToUpdate.Start.Line -= (end.Line - start.Line);
                     if (end.Line == rangeToUpdate.Start.Line) // same line
                         rangeToUpdate.Start.Column -= (end.Column - start.Column);
+                    rangeToUpdate.Start.Line -= (end.Line - start.Line);
                 }
 
 
@@ -187,10 +188,10 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                     rangeToUpdate.End = start;
                 else if (end < rangeToUpdate.End) // change occurs before start
                 {
-                    if (end.Line != start.Line)
-                        rangeToUpdate.End.Line -= (end.Line - start.Line);
                     if (end.Line == rangeToUpdate.End.Line) // same line
                         rangeToUpdate.End.Column -= (end.Column - start.Column);
+                    if (end.Line != start.Line)
+                        rangeToUpdate.End.Line -= (end.Line - start.Line);
                 }
             }
 
@@ -399,10 +400,13 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
             if (item is InstructionArgument)
                 return (item as InstructionArgument);
 
-            // Climbs out of nested values to the outermost one, whose parent is the argument if
+            // Climbs out of nested values to the item enclosing them, which is the argument if
             // there is one. Any other item yields its parent when that parent is an argument.
             while (item is RapidValue)
                 item = item.Parent;
+
+            if (item is InstructionArgument)
+                return (item as InstructionArgument);
 
             return (item.Parent as InstructionArgument);
         }
@@ -422,6 +426,9 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 			// Same climb as GetInstructionArgument, ending at a Variable instead.
 			while (item is RapidValue)
 				item = item.Parent;
+
+			if (item is Variable)
+				return (item as Variable);
 
 			return (item.Parent as Variable);
 		}
