@@ -78,8 +78,15 @@ namespace DRAVEVIO.Robotics.Paint.Rapid.Storage
                     {
                         // Text should be deleted: the range in `storage1` will
                         // span the text to be deleted, but `range` will be empty.
-                        range.Start.Line = storage1.Lines;
+                        // It runs from the end of storage2's last line through storage1's last
+                        // line, so no empty line is left; an empty storage2 clears all.
+                        range.Start.Line = 0;
                         range.End = TextPosition.End;
+                        if (storage2.Lines > 0)
+                        {
+                            range.Start = new TextPosition(storage2.Lines - 1, storage2.GetText(storage2.Lines - 1).Length);
+                            range.End = new TextPosition(storage1.Lines - 1, -1);
+                        }
                         text = "";
                     }
                     return true;
