@@ -103,6 +103,10 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                 {
                     return pos1.Column >= 0;
                 }
+                else if (pos1.Column < 0)
+                {
+                    return false;
+                }
                 return (pos1.Column < pos2.Column);
             }
             else if ((pos1.Line < 0) && (pos2.Line >= 0))
@@ -136,7 +140,15 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                 {
                     return true;
                 }
+                else if (pos2.Column < 0)
+                {
+                    return false;
+                }
                 return (pos1.Column >= pos2.Column);
+            }
+            else if ((pos1.Line >= 0) && (pos2.Line < 0))
+            {
+                return false;
             }
             else
             {
@@ -169,6 +181,10 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                     return false; // pos.column is ok, pos2 is not
                 }
                 return (pos1.Column <= pos2.Column);
+            }
+            else if ((pos1.Line < 0) && (pos2.Line >= 0))
+            {
+                return false;
             }
             return (pos1.Line < pos2.Line);
         }
