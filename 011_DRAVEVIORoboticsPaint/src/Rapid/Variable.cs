@@ -147,6 +147,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 
             if (parser.TokenEquals(_ArrayStart))
             {
+                Array = true;
                 parser.NextToken(this.Document, ref range);
                 // Only the single token between the braces is kept as the length. A longer length
                 // makes the closing brace test fail.
@@ -162,7 +163,6 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
             // With no ':=', the parse succeeds only if the next token is ';'.
             if (!parser.TokenEquals(_Assignment))
             {
-                parser.NextToken(this.Document, ref range);
                 return parser.TokenEquals(_VariableTerminator);
             }
 
@@ -213,6 +213,11 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                 return false;
             }
             m_DefinitionType.OnDeleted(range);
+            m_DataType.OnDeleted(range);
+            if (m_arrayLength != null)
+            {
+                m_arrayLength.OnDeleted(range);
+            }
             m_Name.OnDeleted(range);
             if (m_Value != null)
             {
@@ -228,6 +233,11 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                 return false;
             }
             m_DefinitionType.OnInserted(range);
+            m_DataType.OnInserted(range);
+            if (m_arrayLength != null)
+            {
+                m_arrayLength.OnInserted(range);
+            }
             m_Name.OnInserted(range);
             if (m_Value != null)
             {
@@ -253,13 +263,13 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 
         public override int GetHashCode()
         {
-            return Name.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(Name);
         }
 
         public override string ToString()
         {
             return (m_bLocal ? _Local : "") + ' ' + m_DefinitionType.ToString() + ' ' + DataType + ' ' + Name +
-                _Assignment + m_Value.ToString() + ';';
+                (m_Value != null ? _Assignment + m_Value.ToString() : "") + ';';
         }
     }
 }
