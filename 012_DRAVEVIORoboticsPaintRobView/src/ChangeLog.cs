@@ -22,7 +22,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView
         private static Task Delay(int milliseconds)
         {
             var tcs = new TaskCompletionSource<object>();
-            new Timer(_ => tcs.SetResult(null)).Change(milliseconds, -1);
+            Timer timer = null;
+            timer = new Timer(_ => { tcs.SetResult(null); timer.Dispose(); });
+            timer.Change(milliseconds, -1);
             return tcs.Task;
         }
 
