@@ -35,7 +35,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             catch (Exception e)
             {
                 Logger.Internal.LogException(e);
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                    System.Diagnostics.Debugger.Break();
             }
         }
 
