@@ -50,14 +50,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins.DatabaseAdmin
     private bool m_validationFailed;
 
     /// <summary>
-    /// Runs when focus leaves the Delete button; the result is kept until the next run.
+    /// Runs when focus leaves the Delete button and when the dialog closes with OK.
     /// </summary>
     private void btnDelete_Validated(object sender, EventArgs e)
     {
       // Equal times also count as invalid, so From must be strictly earlier than To.
       if (From > To || From == To)
       {
-        errorProvider.SetError(dtpFrom, "From needs to be before To");
+        errorProvider.SetError(dtpTo, "From needs to be before To");
         m_validationFailed = true;
       }
       else
@@ -68,12 +68,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins.DatabaseAdmin
     }
 
     /// <summary>
-    /// While the flag is set, every close is blocked, including Cancel.
+    /// Closing with OK is blocked while the range is invalid; Cancel always closes.
     /// </summary>
     private void DeleteDataDialog_FormClosing(object sender, FormClosingEventArgs e)
     {
+      if (DialogResult == DialogResult.OK)
+      {
+        btnDelete_Validated(this, EventArgs.Empty);
+      }
       // Prevent closing of the dialog if validation failed
-      e.Cancel = m_validationFailed;
+      e.Cancel = DialogResult == DialogResult.OK && m_validationFailed;
     }
 
     protected override void Dispose(bool disposing)
