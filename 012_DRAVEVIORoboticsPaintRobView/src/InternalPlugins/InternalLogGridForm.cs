@@ -108,6 +108,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.InternalPlugins
         /// <param name="messages">Data to display.</param>
         public void LogMessages(List<MsgType> messages)
         {
+            if (this.InvokeRequired)
+            {
+                List<MsgType> pending = new List<MsgType>(messages);
+                this.BeginInvokeCheckDisposed(() => LogMessages(pending));
+                return;
+            }
+
             DataRow[] oldestRows = null;
             int rowIndex = 0;
 
