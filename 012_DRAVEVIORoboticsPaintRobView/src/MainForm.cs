@@ -203,10 +203,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             }
             catch (Exception e)
             {
-                // The popup is posted only when InvokeRequired is true. Otherwise the exception is
-                // just logged, and construction continues with whatever was set up before the
-                // throw.
-                if (InvokeRequired)
+                // The popup is posted to the UI thread, using the handle forced above. The
+                // exception is also logged, and construction continues with whatever was set up
+                // before the throw.
+                if (IsHandleCreated)
                 {
                     this.BeginInvoke((Action) (() =>
                     {
