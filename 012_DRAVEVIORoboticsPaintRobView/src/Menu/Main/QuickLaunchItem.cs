@@ -326,7 +326,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
         {
             // Returns null if the tooltip holds anything other than a string. Right after a set
             // from another thread it may still return the old text.
-            get { return _image.ToolTip as string; }
+            get { return _image.Dispatcher.CheckAccess() ? _image.ToolTip as string : _image.Dispatcher.Invoke(new Func<string>(() => _image.ToolTip as string)) as string; }
             set { SetToolTipText(value); }
         }
 
