@@ -136,9 +136,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                   if (p.TypeName.Equals("ignore", StringComparison.OrdinalIgnoreCase)) continue;
 
                   if (File.Exists(p.File))
+                  try
                   {
                      // Listed files skip the .NET and native checks that LoadFile applies. A load
-                     // failure throws and ends discovery through the outer catch.
+                     // failure is logged and skips only this entry.
                      Assembly assembly = Assembly.LoadFrom(p.File);
                      if (assembly == null)
                      {
@@ -187,6 +188,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                      {
                         AddIPSScannerType(type);
                      }
+                  }
+                  catch (Exception ex)
+                  {
+                     DRAVEVIO.Robotics.Paint.Logging.Log.Msg(DRAVEVIO.Robotics.Paint.Logging.Log.Severity.Error, "RobView5", "Exception when loading {0} - {1}", p.File, ex.Message);
                   }
                }
                
