@@ -57,7 +57,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
             // Items are filled from a strip-sized gradient, so together they show one continuous
             // diagonal gradient.
+            GraphicsState state = e.Graphics.Save();
+            e.Graphics.TranslateTransform(-e.Item.Bounds.X, -e.Item.Bounds.Y);
             e.Graphics.FillRectangle(this.m_BackgroundMenuBrush, e.Item.Bounds);
+            e.Graphics.Restore(state);
         }
 
         protected override void OnRenderItemText(ToolStripItemTextRenderEventArgs e)
