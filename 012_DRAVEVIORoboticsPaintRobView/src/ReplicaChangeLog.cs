@@ -52,7 +52,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                     {
                         // Takes a snapshot of the cached content before the put, keyed by path and
                         // cache. WriteToChangeLog diffs it against the content after the put.
-                        beforePutStreams.Add(CreateKey(e), GetStream(e));
+                        MemoryStream snapshot = GetStream(e);
+                        lock (beforePutStreams)
+                        {
+                            beforePutStreams[CreateKey(e)] = snapshot;
+                        }
 
                     }
                     catch (ReplicaException ex)
@@ -165,7 +169,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView
 
             // No snapshot exists when BeforePut skipped or failed to read the file. The change is
             // then logged without a diff.
-            if (!beforePutStreams.ContainsKey(CreateKey(e)))
+            bool hasSnapshot;
+            lock (beforePutStreams)
+            {
+                hasSnapshot = beforePutStreams.ContainsKey(CreateKey(e));
+            }
+            if (!hasSnapshot)
             {
                 Logger.Internal.LogWarningMessage("ReplicaChangeLog", String.Format("could not find {0} in dictonary diff not possible", CreateKey(e)));
                 Change.LogFileChange(e.CacheId,e.Path, "The file has been changed by the current user, but there was no diff");
@@ -177,10 +186,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView
             string afterText = null;
             try
             {
-                beforeStream = beforePutStreams[CreateKey(e)];
-                // The entry is removed once it is used, so the next save of the same file takes a
-                // fresh snapshot.
-                beforePutStreams.Remove(CreateKey(e));
+                lock (beforePutStreams)
+                {
+                    beforeStream = beforePutStreams[CreateKey(e)];
+                    // The entry is removed once it is used, so the next save of the same file takes a
+                    // fresh snapshot.
+                    beforePutStreams.Remove(CreateKey(e));
+                }
                 afterStream = GetStream(e);
                 beforeText = GetText(beforeStream);
                 afterText = GetText(afterStream);
