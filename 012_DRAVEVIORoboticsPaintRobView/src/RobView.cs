@@ -439,9 +439,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView
                     {
                         foreach (FileInfo file in PluginLoader.FileInfo)
                         {
-                            // This is a substring test on the file name, so the first listed
-                            // plugin file that contains the simple name is the one loaded.
-                            if (file.Name.Contains(assemParts[0]))
+                            // The file name without its extension must equal the simple name, so
+                            // the first listed plugin file with that name is the one loaded.
+                            if (Path.GetFileNameWithoutExtension(file.Name).Equals(assemParts[0], StringComparison.OrdinalIgnoreCase))
                             {
                                 Log.Msg(Log.Severity.Debug, PROD_ROBVIEW, "Loaded assembly {0} from CurrentDomain_AssemblyResolve", assemParts[0]);
                                 return System.Reflection.Assembly.LoadFile(file.FullName);
