@@ -206,6 +206,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.CalreLin
 				if (m_DataSource != null && m_DataSource.Tags != null)
 					if (m_ButtonSignalIndex >= 0)
 						m_ButtonServerTag = m_DataSource.Tags[m_ButtonSignalIndex];
+					else
+						m_ButtonServerTag = null;
 			}
 			catch (Exception ex)
 			{
