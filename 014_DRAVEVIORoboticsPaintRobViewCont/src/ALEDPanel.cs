@@ -64,10 +64,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ALEDPanel
     private const double BottomDistanzRatio = 0.990909090909091;
     private const double TopDistanzRatio = 0.005681818181818182;
     /// <summary>
-    /// Starts at 1, rises when any panel adds a server group and falls when it removes one. Each
-    /// panel reads it once, here, to name its group.
+    /// Starts at 1, rises when any panel adds a server group and falls when it removes one.
     /// </summary>
     private static int m_AledPanelCount = 1;
+    /// <summary>
+    /// Rises once per constructed panel and never falls. Each panel reads it once, in the
+    /// constructor, to name its group.
+    /// </summary>
+    private static int m_AledPanelNameCount = 0;
     private List<ALEDPanelText> m_aledTexts = new List<ALEDPanelText>();
     private List<ALEDPanelTextCh> m_aledTextsCh = new List<ALEDPanelTextCh>();
     private List<ALEDPanelSignal> m_aledSignal = new List<ALEDPanelSignal>();
@@ -95,7 +99,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ALEDPanel
       Size = new Size((int)OriginWidth, (int)OriginHeight);
 
       // The group name is fixed at construction, and later machine changes reuse it.
-      GROUPNAME = GROUPNAME + m_AledPanelCount.ToString();
+      GROUPNAME = GROUPNAME + (++ALEDPanel.m_AledPanelNameCount).ToString();
 
       timer.Interval = TimerRefreshInMs;
       timer.Tick += new EventHandler(timer_Tick);
@@ -243,6 +247,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ALEDPanel
       if (disposing && this.components != null)
       {
         this.components.Dispose();
+      }
+
+      if (disposing)
+      {
+        timer.Tick -= new EventHandler(timer_Tick);
+        timer.Dispose();
       }
 
       // Status words are disposed before the server group is removed.
@@ -502,11 +512,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ALEDPanel
         this.BeginInvoke(new MethodInvoker(this.DrawBackground));
         return;
       }
+      Image oldImage = this.m_image;
       this.m_image = new Bitmap(Width, Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+      if (oldImage != null)
+      {
+        oldImage.Dispose();
+      }
       using (Graphics graphics = Graphics.FromImage(this.m_image))
       {
-        Bitmap bitmap = this.GetBackgroundImage();
-        graphics.DrawImage(bitmap, this.ClientRectangle);
+        using (Bitmap bitmap = this.GetBackgroundImage())
+        {
+          graphics.DrawImage(bitmap, this.ClientRectangle);
+        }
 
         foreach (ALEDPanelText aledPanelText in this.m_aledTexts)
         {
@@ -543,7 +560,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ALEDPanel
       graphicsPath.AddArc(xRightLineOfPath - diameterOfCircle, yBottomLineOfPath - diameterOfCircle, diameterOfCircle, diameterOfCircle, 0, 90);
       graphicsPath.CloseFigure();
       // The region clips painting and mouse hits outside the rounded board.
+      Region oldRegion = this.Region;
       this.Region = new Region(graphicsPath);
+      graphicsPath.Dispose();
+      if (oldRegion != null)
+      {
+        oldRegion.Dispose();
+      }
       this.Invalidate();
       #endregion
     }
