@@ -127,11 +127,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ALEDPanel
     internal void DrawString(Graphics graphics)
     {
 
-      Font font = new Font(this.m_aledPanel.Font.FontFamily, (float)this.CalculateFontSize());
-
-      SizeF textSize = graphics.MeasureString(this.Text, font);
-      RectangleF rectangle = new RectangleF(this.SignalTextX, this.TopY, textSize.Width, textSize.Height);
-      graphics.DrawString(this.Text, font, System.Drawing.Brushes.Black, rectangle);
+      using (Font font = new Font(this.m_aledPanel.Font.FontFamily, (float)this.CalculateFontSize()))
+      {
+        SizeF textSize = graphics.MeasureString(this.Text, font);
+        RectangleF rectangle = new RectangleF(this.SignalTextX, this.TopY, textSize.Width, textSize.Height);
+        graphics.DrawString(this.Text, font, System.Drawing.Brushes.Black, rectangle);
+      }
     }
 
     private void SetLEDImages()
