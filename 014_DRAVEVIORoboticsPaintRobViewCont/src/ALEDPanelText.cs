@@ -96,6 +96,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ALEDPanel
       graphics.DrawString(this.m_text, font, System.Drawing.Brushes.Black, new System.Drawing.RectangleF(0, 0, rectangle.Width, rectangle.Height));
       // Resets so later elements draw unrotated.
       graphics.ResetTransform();
+      font.Dispose();
     }
 
     private float CalculateYPositionText(ref SizeF textSize)
