@@ -91,6 +91,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ALEDPanel
       SizeF textSize = graphics.MeasureString(this.Text, font);
       RectangleF rectangle = new RectangleF(this.Ch1X, this.TopY, textSize.Width, textSize.Height);
       graphics.DrawString(this.Text, font, System.Drawing.Brushes.Black, rectangle);
+      font.Dispose();
     }
 
     private int CalculateFontSize()
