@@ -144,6 +144,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
                     m_machine.ProcessCreated -= this.m_machine_ProcessCreated;
                 }
 
+                if (paintProcess != null)
+                {
+                    paintProcess.PaintProcessInitialized -= paintProcess_PaintProcessInitialized;
+                }
+
+                if (m_processStatus != null)
+                {
+                    m_processStatus.OperationModeChanged -= this.m_processStatus_OperationModeChanged;
+                    m_processStatus = null;
+                }
+
                 m_machine = value;
                 paintProcess = null;
                 if (m_machine != null)
@@ -454,7 +465,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
         {
             // One-shot subscription: unhook before setting up, so a later initialization does not
             // bind the status handler a second time.
-            paintProcess.PaintProcessInitialized -= paintProcess_PaintProcessInitialized;
+            paint.PaintProcessInitialized -= paintProcess_PaintProcessInitialized;
+            if (paint != this.paintProcess)
+            {
+                return;
+            }
+
             SetupProcessStatus(paint);
         }
 
@@ -1136,12 +1152,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
                     {
                         // The restart runs on the thread pool so the UI stays responsive. The
                         // panel's controls are not disabled during it.
+                        IMachine machine = m_machine;
                         ThreadPool.QueueUserWorkItem(
                             (object obj) =>
                             {
-                                if (!m_machine.Controller.Restart())
+                                try
                                 {
-                                    Operator.LogWarningMessage(true, this.Name, "Failed to warmstart the controller. See internal log for details.");
+                                    if (!machine.Controller.Restart())
+                                    {
+                                        Operator.LogWarningMessage(true, this.Name, "Failed to warmstart the controller. See internal log for details.");
+                                    }
+                                }
+                                catch (Exception ex)
+                                {
+                                    Internal.LogException(ex);
                                 }
                             });
                     }
