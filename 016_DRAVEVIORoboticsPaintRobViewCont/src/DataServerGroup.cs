@@ -136,7 +136,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup
             var tcs = new TaskCompletionSource<object>();
             // The timer is kept alive only by its own callback; it fires once and completes the
             // task.
-            new Timer(_ => tcs.SetResult(null)).Change(milliseconds, Timeout.Infinite);
+            Timer timer = null;
+            timer = new Timer(_ => { tcs.SetResult(null); timer.Dispose(); });
+            timer.Change(milliseconds, Timeout.Infinite);
             return tcs.Task;
         }
 
@@ -148,6 +150,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup
         {
             container.Add(this);
             InitializeComponent();
+            _guiQueue = new GUIQueue();
         }
 
         /// <summary>
@@ -242,26 +245,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup
 
                 lock (_serverGroupPairs)
                 {
+                    bool retry = false;
                     foreach(ServerGroupPair pair in _serverGroupPairs)
                     {
                         // server is null
                         if ((pair.Server == null) || (Name == null))
                         {
                             // Set up a reinitialize
-                            _timer = new Timer(SetActiveGroupPairs);
-                            _timer.Change(500, Timeout.Infinite);
-                            
+                            retry = true;
                         }
                         else
                         {
-                            // Once a pair has a server, the pending retry timer is dropped, even
-                            // if a later pair is still missing its server.
-                            if (_timer != null)
-                            {
-                                _timer.Dispose();
-                                _timer = null;
-                            }
-
                             // Created once per instance. Example: Name "Grp1" gives a group name
                             // such as "Grp1(48213)".
                             if (String.IsNullOrEmpty(_serverGroupName))
@@ -271,6 +265,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup
 
                             AddServerGroup(pair);
                         }
+                    }
+
+                    // The pending retry timer is dropped, and a single new one is set up only
+                    // if any pair is still missing its server.
+                    if (_timer != null)
+                    {
+                        _timer.Dispose();
+                        _timer = null;
+                    }
+
+                    if (retry)
+                    {
+                        _timer = new Timer(SetActiveGroupPairs);
+                        _timer.Change(500, Timeout.Infinite);
                     }
                 }
             }
@@ -288,6 +296,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup
         {
             try
             {
+                bool newGroup = true;
                 // Already added
                 if (pair.Group != null)
                 {
@@ -296,10 +305,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup
                     if (pair.Group.Name != _serverGroupName)
                         RemoveServerGroup(pair);
                     else
-                        return;
+                        newGroup = false;
                 }
 
-                pair.Group = pair.Server.AddServerGroup(_serverGroupName);
+                if (newGroup)
+                    pair.Group = pair.Server.AddServerGroup(_serverGroupName);
 
                 bool fireTagListChanged = false;
 
@@ -331,7 +341,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup
                     FireTagListChanged();
 
                 pair.Group.UpdateRate = (uint)GroupDescriptor.GroupUpdateRate;
-                pair.Group.OnGroupUpdate += new GroupUpdateCallback(m_iServerGroup_OnDataUpdate);
+                if (newGroup)
+                    pair.Group.OnGroupUpdate += new GroupUpdateCallback(m_iServerGroup_OnDataUpdate);
 
                 // Force an update.
                 pair.Group.Active = _alwaysActive || m_ParentVisible;
@@ -414,11 +425,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup
             if (_alwaysActive)
                 return;
 
-            // Runs without the list lock, unlike the other code that walks _serverGroupPairs.
-            foreach (ServerGroupPair pair in _serverGroupPairs)
+            // Runs with the list lock, like the other code that walks _serverGroupPairs.
+            lock (_serverGroupPairs)
             {
-                if (pair.Group != null)
-                    pair.Group.Active = visible;
+                foreach (ServerGroupPair pair in _serverGroupPairs)
+                {
+                    if (pair.Group != null)
+                        pair.Group.Active = visible;
+                }
             }
         }
 
