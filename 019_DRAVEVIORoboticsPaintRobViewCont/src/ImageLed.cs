@@ -140,7 +140,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ImageLed
                     // Subscribed here and not in the DataSource setter, so a data source assigned
                     // later is only bound on the next init call. Dispose removes this same
                     // handler.
+                    DataSource.OnDataUpdate -= new DataUpdateEventHandler(DataSource_ValueChanged);
                     DataSource.OnDataUpdate += new DataUpdateEventHandler(DataSource_ValueChanged);
+
+                    // The meta data may have changed, so the cached signal index is resolved again.
+                    SetLedIndex();
 
                     // After the event binding, the DataSource_ValueChanged will be excuted to return the
                     // current value of the tags used by the data binding.
