@@ -38,9 +38,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
     {
       m_DataSource = dataSource;
       m_DataSourceIndex = dataSourceIndex;
-      // Names the signal after its tag; an index outside the tag array throws here.
+      // Names the signal after its tag; an index outside the tag array leaves the name unset.
       Array tags = dataSource.Tags;
-      if (tags != null)
+      if (tags != null && m_DataSourceIndex >= 0 && m_DataSourceIndex < tags.Length)
       {
         IDataServerTag tag = tags.GetValue(m_DataSourceIndex) as IDataServerTag;
         if (tag != null)
