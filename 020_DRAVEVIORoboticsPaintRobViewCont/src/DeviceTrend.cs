@@ -130,20 +130,24 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
             {
                 components.Dispose();
             }
+            if (disposing && m_timer != null)
+            {
+                m_timer.Dispose();
+            }
             base.Dispose(disposing);
-            if (legendIps != null)
+            if (disposing && legendIps != null)
             {
                 this.legendIps.Dispose();
             }
 
-            if (analogGraph != null)
+            if (disposing && analogGraph != null)
             {
                 this.analogGraph.Dispose();
             }
 
             // The trend group is removed only when a server is set. m_server stays assigned after
             // this, so a second Dispose call reaches the same code again.
-            if (m_server != null)
+            if (disposing && m_server != null)
             {
                 m_trendSignalGroup.RemoveAllTags();
                 m_server.RemoveServerGroup(m_trendSignalGroup);
@@ -466,13 +470,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
         {
             // This enumerates the legend's signal collection from the timer thread. A rebuild on
             // the UI thread during the loop can change the collection while it is being read.
-            foreach (Signal analogSignal in legendIps.AnalogDocument.Signals)
+            try
             {
-                IServerTagSignal signal = analogSignal as IServerTagSignal;
-                if (signal != null)
+                foreach (Signal analogSignal in legendIps.AnalogDocument.Signals)
                 {
-                    signal.UpdateSignalFromTimer();
+                    IServerTagSignal signal = analogSignal as IServerTagSignal;
+                    if (signal != null)
+                    {
+                        signal.UpdateSignalFromTimer();
+                    }
                 }
+            }
+            catch (InvalidOperationException)
+            {
+                // The collection changed during this tick; the next tick reads it again.
             }
         }
 
@@ -532,9 +543,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
                             legendIps.AnalogDocument.AddSignalToFilter(sig); //Add Load Filter
                         }
                         // The existing setup object is updated rather than replaced, so later
-                        // saves write to the same instance. m_signalSetup is dereferenced here
-                        // without a null check.
-                        m_signalSetup.Update(setup.GraphSignalSetup); //Call update instead of create new Signal Setup to avoid loading
+                        // saves write to the same instance. Without one yet, the loaded setup is
+                        // taken as it is.
+                        if (m_signalSetup == null)
+                        {
+                            m_signalSetup = setup.GraphSignalSetup;
+                        }
+                        else
+                        {
+                            m_signalSetup.Update(setup.GraphSignalSetup); //Call update instead of create new Signal Setup to avoid loading
+                        }
                         LoadSignalSetupAxis(); // Setup Axis, now it will be updated since its referensing the same object
                         AddSignals(); // Setup Signals, now it will be updated since its referensing the same object
                         legendIps.UpdateBackground();
