@@ -52,6 +52,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
             }
             set
             {
+                if (m_serverTag != null && !m_missingEvent)
+                {
+                    m_serverTag.OnDataChanged -= new DataChangeCallback(m_serverTag_OnDataUpdate);
+                    m_missingEvent = true;
+                }
                 m_serverTag = value;
                 UpdateEventsOnServerTag();
             }
