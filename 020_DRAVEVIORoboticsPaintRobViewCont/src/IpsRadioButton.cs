@@ -307,9 +307,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
 					IDataServerTag t = m_activeSignalGroup.AddTag(highVoltagePath);
 					t.OnDataChanged += new DataChangeCallback(UpdateTagData);
 					// AddSignals can run off the UI thread, so showing the indicator is posted to
-					// the UI thread instead of set directly.
+					// the UI thread when needed, and set directly otherwise.
 					UpdateGUIDelegate call = delegate() { m_picHiVolt.Visible = true; };
-					BeginInvoke(call);
+					if (InvokeRequired)
+						BeginInvoke(call);
+					else
+						call();
 				}
 			}
 		}
