@@ -16,7 +16,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.UserScreen
         {
             m_fullName = showFullName;
             m_serverTag = serverTag;
-            // Takes the device from names shaped "ObjectModel.<path>/<device>.<param>", e.g.
+            m_deviceName = deviceName;
+            // With no device name passed, takes the device from names shaped "ObjectModel.<path>/<device>.<param>", e.g.
             // "ObjectModel.Booth/R1.Speed" gives "R1". Other names leave Device null.
             if (string.IsNullOrEmpty(m_deviceName))
             {
