@@ -146,6 +146,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl
     /// <param name="content">The controller element</param>
     void machine_ControllerRemoved(IMachine element, IController content)
     {
+      if (this.InvokeRequired)
+      {
+        this.Invoke(new MethodInvoker(delegate { machine_ControllerRemoved(element, content); }));
+        return;
+      }
+
       if (content != null)
       {
         int index = Exist(content);
