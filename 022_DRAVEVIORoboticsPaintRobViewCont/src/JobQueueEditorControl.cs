@@ -461,8 +461,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl
 
         private bool MaterialEquals()
         {
-            // Only IMaterial items are checked for membership. Other items count toward the total
-            // but are skipped in the loop.
+            // Every item must be an IMaterial of the process. Any other item, such as the
+            // placeholder, means the list does not match.
             if (m_Paint.Materials.Count != cmbMaterial.Items.Count)
             {
                 return false;
@@ -470,12 +470,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl
             for (int i = 0; i < cmbMaterial.Items.Count; i++)
             {
                 IMaterial mat = cmbMaterial.Items[i] as IMaterial;
-                if (mat != null)
+                if (mat == null || !m_Paint.Materials.Contains(mat))
                 {
-                    if (!m_Paint.Materials.Contains(mat))
-                    {
-                        return false;
-                    }
+                    return false;
                 }
             }
             return true;
