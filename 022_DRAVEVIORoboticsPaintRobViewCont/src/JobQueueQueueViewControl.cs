@@ -386,6 +386,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl
                 m_Paint = m_Machine.GetProcess<IPaint>();
                 // This is subscribed on every Initialize pass, including the re-runs triggered by
                 // the initialized and process-created events.
+                m_Machine.ConnectionChanged -= m_Machine_ConnectionChanged;
                 m_Machine.ConnectionChanged += m_Machine_ConnectionChanged;
                 if (m_Paint != null)
                 {
@@ -664,6 +665,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl
             catch (Exception e)
             {
                 LogError(Severity.Error, "JobQueueEditorControl", string.Concat("::JobQueueInhibit{...} ", e.ToString()));
+                EnableButtons(true);
             }
         }
 
@@ -686,6 +688,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl
             catch (Exception e)
             {
                 LogError(Severity.Error, "JobQueueEditorControl",string.Concat("::JobQueueStart{...} ", e.ToString()));
+                EnableButtons(true);
             }
         }
 
