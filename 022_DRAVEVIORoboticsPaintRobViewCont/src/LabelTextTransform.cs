@@ -65,15 +65,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl
     public Color GetColor()
     {
       // Nothing changes until past the midpoint; with 10 steps, steps 0 to 5 return the start
-      // colour and step 8 is 3/5 of the way to the goal. Steps of 0 or 1 make m_steps/2 zero and
-      // the division throws.
+      // colour and step 8 is 3/5 of the way to the goal. The divisor is the number of steps in the
+      // second half, so the last step lands exactly on the goal.
       if ( m_currentStep > m_steps/2 ) //second half of transform, start to goal
       {
         // Integer division truncates each channel toward the start; with start R 0, goal R 255, 10
         // steps and step 7, R is 0 + 2*255/5 = 102.
-        int r = m_start.R + ( m_currentStep - m_steps/2 ) * ( m_goal.R - m_start.R ) / (m_steps / 2);
-        int g = m_start.G + ( m_currentStep - m_steps/2 ) * ( m_goal.G - m_start.G ) / (m_steps / 2);
-        int b = m_start.B + ( m_currentStep - m_steps/2 ) * ( m_goal.B - m_start.B ) / (m_steps / 2);
+        int r = m_start.R + ( m_currentStep - m_steps/2 ) * ( m_goal.R - m_start.R ) / (m_steps - m_steps / 2);
+        int g = m_start.G + ( m_currentStep - m_steps/2 ) * ( m_goal.G - m_start.G ) / (m_steps - m_steps / 2);
+        int b = m_start.B + ( m_currentStep - m_steps/2 ) * ( m_goal.B - m_start.B ) / (m_steps - m_steps / 2);
 
         return Color.FromArgb( r, g, b );
 
