@@ -20,6 +20,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
         GroupDescriptor _groupDescriptor;
         string _activeServerName;
         IDataServer _currentServer;
+        int _browseGeneration;
+        Timer _blinkTimer;
         public GroupDescriptor GroupDescriptor => _groupDescriptor;
         ITypeDescriptorContext _context;
         public GroupDescriptorEditorGUI(ITypeDescriptorContext context)
@@ -153,21 +155,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
             {
                 node.Tag = root;
             }
-        }
-
-        /// <summary>
-        /// The server can report tags from a non-UI thread, so the call is marshalled to the UI
-        /// thread before touching the tree.
-        /// </summary>
-        private void m_currentServer_OnTagFound(IDataServer server, TagMetadata tag)
-        {
-            if (InvokeRequired)
-            {
-                Invoke(new TagFound(m_currentServer_OnTagFound), new object[] { server, tag });
-                return;
-            }
-
-            AddNode(tag.TagName);
         }
 
         private Button btnOK;
@@ -492,6 +479,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
                 // The timer's Tag records whether the search did not succeed, which decides at the
                 // end of blinking whether the text box is reset for typing.
                 blink_timer.Tag = result != SearchResult.Success;
+                _blinkTimer = blink_timer;
                 blink_timer.Start();
             
         }
@@ -541,32 +529,61 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
             tbTagNameManually.Text = string.Empty;
             tbTagNameManually.TextAlign = HorizontalAlignment.Center;
             tbTagNameManually.Text = "Searching ...";
-            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(BrowseTags));
+            if (_blinkTimer != null)
+            {
+                _blinkTimer.Tick -= new EventHandler(blink_timer_Tick);
+                _blinkTimer.Stop();
+                _blinkTimer = null;
+            }
+            int generation = ++_browseGeneration;
+            System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(BrowseTags), generation);
         }
 
         void BrowseTags(object obj)
         {
+            int generation = (int)obj;
             try
             {
                 if (_currentServer != null)
                 {
-                    _currentServer.BrowseTags(new TagFound(m_currentServer_OnTagFound), new TagSearchComplete(m_currentServer_OnSearchComplete));
+                    _currentServer.BrowseTags(new TagFound((s, t) => AddNodeIfCurrent(generation, t.TagName)), new TagSearchComplete((s, tags, r) => EndBrowseTagsIfCurrent(generation, r)));
                 }
                 else
                 {
-                    EndBrowseTags(SearchResult.Failure);
+                    EndBrowseTagsIfCurrent(generation, SearchResult.Failure);
                 }
             }
             catch (Exception e)
             {
-                EndBrowseTags(SearchResult.Failure);
+                EndBrowseTagsIfCurrent(generation, SearchResult.Failure);
                 Logger.Internal.LogException(e);
             }
         }
 
-        private void m_currentServer_OnSearchComplete(IDataServer server, IEnumerable<TagMetadata> tags, SearchResult result)
+        /// <summary>
+        /// The server can report tags from a non-UI thread, so the call is marshalled to the UI
+        /// thread before touching the tree. Tags of an older browse are dropped.
+        /// </summary>
+        private void AddNodeIfCurrent(int generation, string tagName)
         {
-            EndBrowseTags(result);
+            if (InvokeRequired)
+            {
+                Invoke(new Action<int, string>(AddNodeIfCurrent), new object[] { generation, tagName });
+                return;
+            }
+            if (generation == _browseGeneration)
+                AddNode(tagName);
+        }
+
+        private void EndBrowseTagsIfCurrent(int generation, SearchResult result)
+        {
+            if (InvokeRequired)
+            {
+                Invoke(new Action<int, SearchResult>(EndBrowseTagsIfCurrent), new object[] { generation, result });
+                return;
+            }
+            if (generation == _browseGeneration)
+                EndBrowseTags(result);
         }
 
         private void btnOK_Click(object sender, EventArgs e)
