@@ -307,6 +307,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
           try
           {
             Monitor.Enter((object) this._serverGroupPairs, ref lockTaken);
+            // The pending retry is dropped once per pass; a pair still missing its server below
+            // sets up a new one, whatever the order of the pairs.
+            if (this._timer != null)
+            {
+              this._timer.Dispose();
+              this._timer = (System.Threading.Timer) null;
+            }
             foreach (ServerGroupPair serverGroupPair in this._serverGroupPairs)
             {
               if (serverGroupPair.Server == null || this.Name == null)
@@ -325,11 +332,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
               }
               else
               {
-                if (this._timer != null)
-                {
-                  this._timer.Dispose();
-                  this._timer = (System.Threading.Timer) null;
-                }
                 // One name is made per instance and reused for every server, e.g. "Group1(4217)",
                 // so AddServerGroup can tell its own group from a stale one.
                 if (string.IsNullOrEmpty(this._serverGroupName))
@@ -529,17 +531,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       }
       else
       {
-        // Leaving the visible state wakes a parked retry after 200 ms; this test uses the old
-        // visibility, before it is updated.
-        if (!this._alwaysActive && this._parentVisible && this._timer != null)
+        // Entering the visible state wakes a parked retry after 200 ms; this test uses the new
+        // visibility, before the stored one is updated.
+        if (!this._alwaysActive && visible && this._timer != null)
           this._timer.Change(200, -1);
         this._parentVisible = visible;
         if (this._alwaysActive)
           return;
-        foreach (ServerGroupPair serverGroupPair in this._serverGroupPairs)
+        lock (this._serverGroupPairs)
         {
-          if (serverGroupPair.Group != null)
-            serverGroupPair.Group.Active = visible;
+          foreach (ServerGroupPair serverGroupPair in this._serverGroupPairs)
+          {
+            if (serverGroupPair.Group != null)
+              serverGroupPair.Group.Active = visible;
+          }
         }
       }
     }
@@ -646,17 +651,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
     }
 
     /// <summary>
-    /// Timer-based delay for .NET 4.5 code; the timer is kept alive only by the running callback
-    /// and is never disposed.
+    /// Timer-based delay for .NET 4.5 code; the callback holds the timer and disposes it when it
+    /// fires.
     /// </summary>
     private static Task Delay(int milliseconds)
     {
       TaskCompletionSource<object> tcs = new TaskCompletionSource<object>();
-      new System.Threading.Timer((TimerCallback) (_ =>
+      System.Threading.Timer timer = (System.Threading.Timer) null;
+      timer = new System.Threading.Timer((TimerCallback) (_ =>
                                                   {
+                                                    timer.Dispose();
                                                     tcs.SetResult((object) null);
                                                     return;
-                                                  })).Change(milliseconds, -1);
+                                                  }));
+      timer.Change(milliseconds, -1);
       return tcs.Task;
     }
 
