@@ -192,6 +192,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
                 }
                 else
                 {
+                    this.RemoveOldEvents();
+                    this.m_paint = null;
                     // This setter can run on a thread-pool thread (from the selector handler or
                     // the name lookup), so the grid is cleared through BeginInvoke, and only once
                     // a handle exists to invoke on.
@@ -499,11 +501,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls
             if (this.grvCavities.SelectedRows.Count == 1)
             {
                 ICavity cavity = this.grvCavities.SelectedRows[0].DataBoundItem as ICavity;
-                if (cavity != null)
+                // The machine may have been cleared since Clean was pressed.
+                IPaint paint = this.m_paint;
+                if (cavity != null && paint != null)
                 {
                     // A false result is logged as an operator warning that mentions material
                     // supply.
-                    if (this.m_paint.PaintCommands.LoadMaterial(0, true, cavity.Index))
+                    if (paint.PaintCommands.LoadMaterial(0, true, cavity.Index))
                     {
                         Logger.Operator.LogInformationMessage(false, Translation.GetString("Color change"), Translation.GetString("Clean was forced on cavity ") + cavity.Name);
                     }
