@@ -42,8 +42,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
                 return;
             }
 
-            // m_processStatus is non-null here, because UpdateGUI is only reached after the null
-            // check in Databind or from its own event.
+            // A queued update may run after Databind( null ) has cleared the status.
+            if ( m_processStatus == null )
+            {
+                return;
+            }
             lblBrushNumber.Text = m_processStatus.BrushNumber.ToString();
             lblBrushTable.Text = m_processStatus.BrushTable.ToString();
             SetImageOverlay();            
@@ -81,7 +84,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
                         break;
                 }
                 picIPS.OverlayImage = overlay;
-                Invalidate();
+                Invalidate( true );
             }
         }
 
