@@ -17,6 +17,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
             {
                 components.Dispose();
             }
+            if ( disposing )
+            {
+                RemoveEvent();
+            }
             base.Dispose( disposing );
         }
 

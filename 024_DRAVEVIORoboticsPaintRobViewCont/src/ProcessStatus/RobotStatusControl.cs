@@ -73,8 +73,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
         /// </summary>
         private delegate void UpdateGUIDelegate();
         /// <summary>
-        /// Rebuilds the 48x48 overlay from the current status and expects m_processStatus to be
-        /// set.
+        /// Rebuilds the 48x48 overlay from the current status; with no status bound it does
+        /// nothing.
         /// </summary>
         private void UpdateGUI()
         {
@@ -87,6 +87,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
             }
             else
             {
+                if (m_processStatus == null)
+                {
+                    return;
+                }
                 // Make a transparent image
                 Image result = new Bitmap(48, 48);
                 // Each overlay is drawn at the top-left corner, unscaled, and clipped to the
@@ -185,6 +189,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                Databind(null);
+                toolTip.Dispose();
+            }
             base.Dispose(disposing);
         }
 
