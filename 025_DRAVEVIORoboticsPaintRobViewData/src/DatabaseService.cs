@@ -28,9 +28,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database
                 try
                 {
                     service.Start();
-                    // Polls every 10 ms with no upper limit until the service reports Running. A
+                    // Polls every 10 ms until the service reports Running or Stopped. A
                     // further 2 s pause follows before returning.
-                    while (GetService().Status != ServiceControllerStatus.Running) // kan bli hppsanning for allt som heter Ms... safe is sorry...
+                    ServiceControllerStatus status;
+                    while ((status = GetService().Status) != ServiceControllerStatus.Running && status != ServiceControllerStatus.Stopped) // kan bli hppsanning for allt som heter Ms... safe is sorry...
                     {
                         Thread.Sleep(10);
                     }
