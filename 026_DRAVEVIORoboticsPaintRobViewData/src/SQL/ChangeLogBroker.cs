@@ -53,20 +53,29 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ChangeLog.SQL
 			m_runningCleanUP = true;
 			ThreadPool.QueueUserWorkItem(obj =>
 			{
-				int count = m_changeLogTable.GetChangeLogStatus().RowCount;
+				ChangeLogStatus initialStatus = m_changeLogTable.GetChangeLogStatus();
+				int count = initialStatus == null ? 0 : initialStatus.RowCount;
 				Internal.LogInformationMessage("ChangeLog", "Found {0} number of ChangeLog rows", count);
 				if (count > MAX_ROWS + MAX_ROWS_BUFFER)
 				{
 					if (count > MAX_ROWS*3)
 					{
 						Internal.LogInformationMessage("ChangeLog", "Started to delete oldChangeLog rows");
-						while (count > MAX_ROWS*2)
+						try
 						{
-							m_changeLogTable.Delete10KOldest();
-							ChangeLogStatus status = m_changeLogTable.GetChangeLogStatus();
-							// A missing status counts as zero rows so the delete loop ends instead
-							// of repeating.
-							count = status == null ? 0 : status.RowCount;
+							while (count > MAX_ROWS*2)
+							{
+								m_changeLogTable.Delete10KOldest();
+								ChangeLogStatus status = m_changeLogTable.GetChangeLogStatus();
+								// A missing status counts as zero rows so the delete loop ends instead
+								// of repeating.
+								count = status == null ? 0 : status.RowCount;
+							}
+						}
+						catch (Exception exception)
+						{
+							Internal.LogWarningMessage("ChangeLog", "Error while deleting oldChangeLog rows");
+							Internal.LogException(exception);
 						}
 					}
 					else
