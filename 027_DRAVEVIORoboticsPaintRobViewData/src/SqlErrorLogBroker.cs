@@ -308,6 +308,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ErrorLog
             m_runningCleanUP = true;
             ThreadPool.QueueUserWorkItem((object obj) =>
             {
+              try
+              {
                 // Start cleaning up ErrorLog table
                 int rowCount = GetErrorLogRowCount();
 
@@ -338,9 +340,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ErrorLog
                         Log.Exception(sqle);
                     }
                 }
-                // Not reached if a non-Sql exception escapes, which would leave cleanup disabled
-                // for good.
+              }
+              catch (Exception e)
+              {
+                  Log.Exception(e);
+              }
+              finally
+              {
+                // Reset even when an exception escapes, so cleanup can run again later.
                 m_runningCleanUP = false;
+              }
             });
         }
 
