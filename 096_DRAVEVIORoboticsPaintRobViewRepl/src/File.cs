@@ -138,9 +138,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
                 // Length.
                 byte[] buffer = new byte[sr.Length];
 
-                sr.Read(buffer, 0, buffer.Length);
+                int total = 0, read;
+                while (total < buffer.Length && (read = sr.Read(buffer, total, buffer.Length - total)) > 0)
+                {
+                    total += read;
+                }
 
-                fs.Write(buffer, 0, buffer.Length);
+                fs.Write(buffer, 0, total);
 
                 fs.Flush();
             }

@@ -163,8 +163,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree.Common
                         targetStream = System.IO.File.Create(fileName, (int)sourceStream.Length);
 
                         byte[] buff = new byte[sourceStream.Length];
-                        sourceStream.Read(buff, 0, buff.Length);
-                        targetStream.Write(buff, 0, buff.Length);
+                        int total = 0, read;
+                        while (total < buff.Length && (read = sourceStream.Read(buff, total, buff.Length - total)) > 0)
+                        {
+                            total += read;
+                        }
+                        targetStream.Write(buff, 0, total);
                     }
                     else
                     {
