@@ -24,6 +24,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree
         private SetRootCommand _setRootCommand;
 
         /// <summary>
+        /// Serializes the background tree builds
+        /// </summary>
+        private readonly object _buildLock = new object();
+
+        /// <summary>
+        /// Incremented for every queued build; only the latest build applies its result
+        /// </summary>
+        private int _buildVersion;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="MachineTreeModelView" /> class
         /// </summary>
         /// <param name="machine">The machine to base this view on</param>
@@ -95,9 +105,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree
         {
             // The full file listing happens inside MachineFileItem construction, so it is done off
             // the calling thread. The view stays disabled until the rebuild completes.
+            int version = Interlocked.Increment(ref this._buildVersion);
             ThreadPool.QueueUserWorkItem(
                 state =>
                 {
+                    lock (this._buildLock)
+                    {
+                    if (version != Thread.VolatileRead(ref this._buildVersion))
+                    {
+                        return;
+                    }
+
                     this.Enabled = false;
                     // Tree state is stored before Root is replaced and reloaded afterwards, so
                     // expansion and selection can be reapplied to the new items.
@@ -106,12 +124,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree
                     var root = new ObservableCollection<TreeItemModelView>();
                     root.Add(new MachineTreeItemModelView(MachineFileItem.CreateMachineFileItem(this._machine)));
 
+                    // A newer build has been queued; it will replace the tree and enable the view.
+                    if (version != Thread.VolatileRead(ref this._buildVersion))
+                    {
+                        return;
+                    }
+
                     this.Root = root;
                     this.LoadTreeState();
                     // New items carry no connection state, so the current controller and IPS
                     // status and the machine image are pushed once here.
                     this.UpdateMachineConnections();
                     this.Enabled = true;
+                    }
                 }
             );
         }
