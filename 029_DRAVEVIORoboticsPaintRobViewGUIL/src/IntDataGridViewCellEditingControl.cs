@@ -6,13 +6,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
     public class IntDataGridViewCellEditingControl : DataGridViewTextBoxEditingControl
     {
         /// <summary>
-        /// Swallows every non-digit key press, so signs and decimal points cannot be typed.
+        /// Swallows every key press other than digits and Backspace, so signs and decimal points cannot be typed.
         /// </summary>
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
             base.OnKeyPress(e);
 
-            if (Char.IsDigit(e.KeyChar))
+            if (Char.IsDigit(e.KeyChar) || e.KeyChar == '\b')
                 return;
 
             e.Handled = true;
