@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
             base.OnKeyPress(e);
-            if (Char.IsDigit(e.KeyChar))
+            if (Char.IsDigit(e.KeyChar) || e.KeyChar == '\b')
                 return;
             
             e.Handled = true;
