@@ -33,8 +33,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
     public static MessageBox.Result Show(string title, string message, string details, MessageBox.Button buttonOption, MessageBox.Image image, string helpLinkUrl = "")
     {
       // The field is ThreadStatic, so each thread keeps its own popup, and Result is read back
-      // through this field after the dialog closes.
+      // through a local reference after the dialog closes.
       _messageBox = new MessageBoxPopup();
+      MessageBoxPopup popup = _messageBox;
       MessageBox msgBox = new MessageBox(_messageBox, title, message, details, buttonOption, image, helpLinkUrl);
       _messageBox.DataContext = msgBox;
       if (PluginAPI.RobView.Internals != null && PluginAPI.RobView.Internals.GUIInternal != null
@@ -49,7 +50,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
       _messageBox.Activate();
       // Blocks until the dialog closes.
       _messageBox.ShowDialog();
-      return _messageBox.Result;
+      return popup.Result;
     }
 
     /// <summary>
