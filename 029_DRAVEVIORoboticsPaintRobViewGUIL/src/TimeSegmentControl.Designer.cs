@@ -250,6 +250,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
                 LeftMarker.Transform(leftMatrix);
                 RightMarker.Transform(rightMatrix);
                 this.m_selectedObject = SegmentSelected.Right;
+                this.m_clickPosition = e.X;
 
                 Invalidate();
             }
