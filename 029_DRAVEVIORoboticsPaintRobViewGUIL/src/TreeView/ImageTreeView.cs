@@ -79,6 +79,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary.TreeView
         protected override void OnMouseDown(System.Windows.Forms.MouseEventArgs e)
         {
             //Overload of MouseDown to enable selection of ImageTreeNode's only when click is inside a specific zone.
+            base.OnMouseDown(e);
             TreeNode nodeAt = GetNodeAt(e.X, e.Y);
             if (nodeAt != null)
             {
