@@ -107,8 +107,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
                 {
                     BuildDirNode(GetSelectedNode().Parent, GetSelectedReplica());
                 }
-
-                BuildDirNode(GetSelectedNode(), GetSelectedReplica());
+                else
+                {
+                    BuildDirNode(GetSelectedNode(), GetSelectedReplica());
+                }
 
                 MyBeginInvoke(() =>
                 {
@@ -189,7 +191,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
                 // This lock is shared with UpdateTreeNodes, so swapping machines and re-wiring
                 // events never overlaps a rebuild. The rebuild is queued only after the lock is
                 // released.
-                Monitor.Enter(_lockMachineActions, ref lockTaken);
+                while (!lockTaken)
+                {
+                    Monitor.TryEnter(_lockMachineActions, 10, ref lockTaken);
+                    if (!lockTaken && !InvokeRequired)
+                    {
+                        // Lets a rebuild holding the lock complete its synchronous calls to this thread.
+                        Application.DoEvents();
+                    }
+                }
                 RemoveMachineEvents();
                 m_machine = machine;
                 SetupMachineEvents();
