@@ -11,6 +11,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructure.GUI
     public partial class IPSBrowserControl : UserControl
     {
         private Machine m_machine = null;
+        private volatile int m_scanId = 0;
         
         public IPSBrowserControl()
         {
@@ -28,6 +29,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructure.GUI
 
         private void ShowIPS()
         {
+            int scanId = ++m_scanId;
             System.Threading.ThreadPool.QueueUserWorkItem((obj) =>
             {
                 // Without a machine or a controller the scan is skipped and the list keeps its
@@ -36,10 +38,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructure.GUI
                 {
                     // The controller's IPAddress must be a literal address; Parse throws
                     // otherwise.
-                    IPAddress ip = IPAddress.Parse(m_machine.Controller.IPAddress);
+                    try
+                    {
+                        IPAddress ip = IPAddress.Parse(m_machine.Controller.IPAddress);
 
-                    List<IPSData> ipcDatas = ControllerBrowserController.ScanIPS(ip);
-                    ShowIPS(ipcDatas);
+                        List<IPSData> ipcDatas = ControllerBrowserController.ScanIPS(ip);
+                        if (scanId == m_scanId)
+                            ShowIPS(ipcDatas);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             });
         }
