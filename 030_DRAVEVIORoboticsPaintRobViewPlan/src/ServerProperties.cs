@@ -131,7 +131,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructure.GUI
 
             txtIPStart.Text = txtIPEnd.Text = RobView.PluginAPI.Helpers.Net.LocalHost.ToString();
 
-            txtConnName.Text = GetUniqueServerName();
+            if (string.IsNullOrEmpty(ConnectionName))
+                txtConnName.Text = GetUniqueServerName();
         }
         #endregion
 
@@ -408,7 +409,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructure.GUI
         private void AddServer()
         {
             // Check if user has selected a server
-            m_ValidSelection = DataOrAlarmOk() && !string.IsNullOrEmpty(Node) && !string.IsNullOrEmpty(ConnectionName);
+            m_ValidSelection = (DataOrAlarmOk() || ServerType == ServerTypes.FileServer) && !string.IsNullOrEmpty(Node) && !string.IsNullOrEmpty(ConnectionName);
 
             if (m_ValidSelection == true)
             {
