@@ -37,12 +37,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
             this.lblPleaseWait.Text = Translation.GetString("textid1");
             this._backGroundWorker.DoWork += new DoWorkEventHandler(this.bW_DoWork);
             this._backGroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.bW_RunWorkerCompleted);
-            // The static event would keep this form reachable, so the handler is removed again
-            // when the worker completes.
-            LocalCache.LocalCacheDeletionPath += new EventHandler<LocalCacheDeletionPathEventArgs>(this.LocalCache_LocalCacheDeletionPath);
-            // The worker starts before the machine is assigned. The wait in bW_DoWork depends on
-            // this order.
-            this._backGroundWorker.RunWorkerAsync();
         }
         #endregion
 
@@ -54,6 +48,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
         public void ShowFormAndDeleteMachine(Machine machine)
         {
             this._machine = machine;
+            // The static event would keep this form reachable, so the handler is removed again
+            // when the worker completes.
+            LocalCache.LocalCacheDeletionPath += new EventHandler<LocalCacheDeletionPathEventArgs>(this.LocalCache_LocalCacheDeletionPath);
+            // The worker starts after the machine is assigned.
+            this._backGroundWorker.RunWorkerAsync();
             this.StartPosition = FormStartPosition.CenterScreen;
             // This blocks until bW_RunWorkerCompleted sets DialogResult.
             this.ShowDialog();
@@ -105,8 +104,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
         private void bW_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             LocalCache.LocalCacheDeletionPath -= new EventHandler<LocalCacheDeletionPathEventArgs>(this.LocalCache_LocalCacheDeletionPath);
-            // Setting DialogResult on the modal form closes it, and ShowDialog then returns OK.
-            DialogResult = System.Windows.Forms.DialogResult.OK;
+            // Setting DialogResult on the modal form closes it, and ShowDialog then returns OK,
+            // or Abort if the deletion failed.
+            DialogResult = e.Error != null ? System.Windows.Forms.DialogResult.Abort : System.Windows.Forms.DialogResult.OK;
         }
 
         /// <summary>
@@ -116,8 +116,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
         /// <param name="e">The <see cref="DoWorkEventArgs"/> instance containing the event data.</param>
         private void bW_DoWork(object sender, DoWorkEventArgs e)
         {
-            // The worker is started in the constructor, before ShowFormAndDeleteMachine sets the
-            // machine. It waits 100 ms once; if the machine is still unset it returns without
+            // The worker is started in ShowFormAndDeleteMachine after it sets the machine. If
+            // unset, it waits 100 ms once; if the machine is still unset it returns without
             // deleting, and the completed handler still closes the dialog with OK.
             if (this._machine == null)
             {

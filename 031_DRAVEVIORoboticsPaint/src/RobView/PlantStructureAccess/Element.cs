@@ -186,6 +186,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 				// the list.
 				var f = new DeleteProgressForm();
 				f.ShowFormAndDeleteMachine(machine);
+				// A failed deletion leaves the machine in place.
+				if (f.DialogResult != DialogResult.OK)
+				{
+					return;
+				}
 
 				m_Machines.Remove(machine);
 				// Here Dispose runs before the info is removed, the reverse of RemoveCell.
