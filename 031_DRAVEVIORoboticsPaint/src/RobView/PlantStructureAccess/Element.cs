@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using DRAVEVIO.Robotics.Paint.PlantStructure;
@@ -138,14 +139,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 		public void RemoveElement(Element element)
 		{
 			// Children are removed before the element itself.
-			foreach (Machine child in element.Machines)
+			foreach (Machine child in new List<IMachine>(element.Machines))
 			{
-				RemoveElement(child);
+				element.RemoveElement(child);
 			}
 
-			foreach (Cell child in element.Cells)
+			foreach (Cell child in new List<ICell>(element.Cells))
 			{
-				RemoveElement(child);
+				element.RemoveElement(child);
 			}
 
 			// Only Machine and Cell are removed; any other element type is left in place.
@@ -274,17 +275,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 			var returnList = new List<T>();
 			if (typeof(IMachine).IsAssignableFrom(typeof(T)))
 			{
-				// This cast succeeds only when T is exactly IMachine, because List<IMachine>
-				// implements no other IList<T>.
-				returnList.AddRange((IList<T>)m_Machines);
+				// Each machine is cast to T one by one, so T may be IMachine or a type that the
+				// machines implement.
+				returnList.AddRange(m_Machines.Cast<T>());
 				foreach (var cell in m_Cells)
 				{
-					returnList.AddRange((IList<T>)cell.GetAllElements<IMachine>());
+					returnList.AddRange(cell.GetAllElements<IMachine>().Cast<T>());
 				}
 			}
 			else if (typeof(ICell).IsAssignableFrom(typeof(T)))
 			{
-				// Likewise, T must be exactly ICell for this cast.
+				// T must be exactly ICell for this cast.
 				returnList.AddRange((IList<T>)m_Cells);
 				foreach (ICell cell in m_Cells)
 				{
@@ -292,7 +293,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 				}
 			}
 
-			else if (typeof(T).IsAssignableFrom(typeof(IDataServer)))
+			else if (typeof(T).IsAssignableFrom(typeof(IDataServer)) && !typeof(T).IsAssignableFrom(typeof(IServer)))
 			{
 				// Also adds each machine's controller and IPS data servers, since they are not in
 				// machine.Servers.
@@ -320,7 +321,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
 
 				}
 			}
-			else if (typeof(T).IsAssignableFrom(typeof(IFileServer)))
+			else if (typeof(T).IsAssignableFrom(typeof(IFileServer)) && !typeof(T).IsAssignableFrom(typeof(IServer)))
 			{
 				var machines = GetAllElements<IMachine>();
 				foreach (IMachine machine in machines)
