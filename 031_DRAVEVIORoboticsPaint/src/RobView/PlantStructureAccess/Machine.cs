@@ -439,8 +439,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
 		/// <returns></returns>
 		public IReplica GetReplica(string replicaId) {
 			// Searched in the order controller, IPS, servers, and the first replica with a
-			// matching name wins. Every server is cast to IFileServer, so a server that is not one
-			// throws here.
+			// matching name wins. Servers that are not file servers are skipped.
 			if(this.Controller != null) {
 				if(this.Controller.Replica.Name == replicaId) {
 					return this.Controller.Replica;
@@ -452,8 +451,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
 				}
 			}
 			foreach(IServer s in this._servers) {
-				IFileServer fs = (IFileServer) s;
-				if(fs.Replica.Name == replicaId) {
+				IFileServer fs = s as IFileServer;
+				if(fs != null && fs.Replica.Name == replicaId) {
 					return fs.Replica;
 				}
 			}
