@@ -74,7 +74,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin {
 			switch (keyData) {
 				case (Keys.S | Keys.Control):
 					if (tsbSave.Enabled) {
-						Save();
+						tsbSave_Click(this, EventArgs.Empty);
 					}
 					break;
 			}
@@ -404,11 +404,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin {
 					}
 				}
 
-				// Both flags are set before the Save calls so that the MappingChanged events
+				// The flags are set before the Save calls so that the MappingChanged events
 				// raised by this plug-in's own write are swallowed, not offered back to the user
-				// as an outside change.
+				// as an outside change. The segments flag is set only when that file is written.
 				m_ChangedByMe = true;
-				m_ChangedByMeSegments = true;
+				m_ChangedByMeSegments = saveProgramSegmentsMapping;
 
 				// The segments file and the mapping file are written inside one version-control
 				// transaction, which is committed only after both Save calls return.
@@ -498,10 +498,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin {
 
 		void m_ProgramSegmentsMapping_MappingChanged(object sender, EventArgs e) {
 			if (m_ActiveMappingFile.Type.Equals("Program", StringComparison.InvariantCultureIgnoreCase)) {
-				// One flag serves both change events. The first event after a save clears it, and
-				// m_ChangedByMeSegments keeps ReloadChangedMappingFile quiet for the second.
-				if (m_ChangedByMe == true) {
-					m_ChangedByMe = false;
+				// The segments event after this plug-in's own save clears m_ChangedByMeSegments.
+				if (m_ChangedByMeSegments == true) {
+					m_ChangedByMeSegments = false;
 					return;
 				} else {
 					m_LastChangedMappingFile = m_ActiveMappingFile;
