@@ -162,7 +162,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS.BasePlate
 				panel1.BeginInvoke(new MethodInvoker(ClearControls));
 				return;
 			}
-			foreach(Control control in panel1.Controls)
+			Control[] controls = new Control[panel1.Controls.Count];
+			panel1.Controls.CopyTo(controls, 0);
+			foreach(Control control in controls)
 			{
 				control.Dispose();
 			}
