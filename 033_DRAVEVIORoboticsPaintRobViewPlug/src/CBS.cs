@@ -510,6 +510,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     // Unregisted events
                     if (m_ActiveMachine != null)
                     {
+                        m_ActiveMachine.ProcessCreated -= m_ActiveMachine_ProcessCreated;
                         m_ActiveMachine.ConnectionChanged -= m_ActiveMachine_ConnectionChanged;
                     }
 
@@ -1091,6 +1092,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
             }
 
             // Do operation
+            try
+            {
             Operation op = (Operation)operation;
             // Keeps this value when a selection check fails. In that case nothing is sent and
             // nothing is logged here.
@@ -1274,11 +1277,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                     break;
             }
 
+            }
+            catch (Exception ex)
+            {
+                Logger.Internal.LogException(ex);
+            }
+            finally
+            {
             // Reset state
             lock (this)
             {
                 // Cleared under the same lock so the next press is accepted.
                 m_ExecutingOperation = false;
+            }
             }
         }
 
