@@ -213,6 +213,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS.Handler
 				BeginInvoke(new MethodInvoker(SetCalibratedStatus));
 				return;
 			}
+			if (m_CBS == null)
+				return;
 			// The image is replaced only when the calibration state changes.
 			if (m_LastCalibStatus != m_CBS.Calibrated)	// save updates of items...
 			{
