@@ -345,9 +345,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CcEditor
                     file = Machine.Controller.Replica.CreateFileObject(dlg.FilenameFullPath);
                 }
 
+                var moduleBeforeSave = ModuleVm;
                 SaveFileToRobot(file);
 
-                if (file != null)
+                if (file != null && ModuleVm != moduleBeforeSave)
                 {
                     OpenFileFromRobot(file);
                 }
@@ -759,8 +760,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CcEditor
             {
                 SaveFileToRobot(_file);
             }
-
-            if (_fileName != null)
+            else if (_fileName != null)
             {
                 SaveFileToLocalDisk(_fileName);
             }
