@@ -182,9 +182,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus
       foreach (var keyValue in currentConnectionProblems)
       {
         // A machine counts as fully disconnected only when its list holds at least one entry per
-        // server plus two more, for the controller and the IPS. For example, a machine with 3
-        // servers needs 5 distinct names in its list.
-        if (keyValue.Value.Count < keyValue.Key.Servers.Count + 2)
+        // data server plus two more, for the controller and the IPS. For example, a machine with 3
+        // data servers needs 5 distinct names in its list.
+        int dataServerCount = 0;
+        foreach (IServer server in keyValue.Key.Servers)
+        {
+          if (!(server is IFileServer))
+          {
+            dataServerCount++;
+          }
+        }
+        if (keyValue.Value.Count < dataServerCount + 2)
         {
           return false;
         }
