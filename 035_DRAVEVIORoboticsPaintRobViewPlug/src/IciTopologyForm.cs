@@ -99,12 +99,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology
 				if (Machine != null)
 				{
 					// No node on the IPS: show the label, clear the graph and drop the model, and
-					// return before the version panel is rebound.
+					// rebind the version panel before returning.
 					if (Machine.IPS.Node == null)
 					{
 						ShowMissingICI();
 						m_IpsExplorerControl1.SetDotCreator(null);
 						_mainViewModel = null;
+						this.BeginInvokeCheckDisposed(() =>
+						{
+							_versionInfoControl.DataContext = _mainViewModel;
+							m_IpsExplorerControl1.Enabled = Machine != null;
+						});
 						return;
 					}
 
