@@ -107,14 +107,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
 
             // The semaphore lets only one worker run at a time. If it cannot be taken within 100
             // ms, the timer is restarted so the render is tried again on the next tick.
-            if (_createNewUpdateThreadSemaphore.WaitOne(100))
+            lock (_runLock)
             {
-                StartUpdateThread();
-            }
-            else
-            {
-                // Start timer again
-                StartUpdateTimer();
+                if (_createNewUpdateThreadSemaphore.WaitOne(100))
+                {
+                    StartUpdateThread();
+                }
+                else
+                {
+                    // Start timer again
+                    StartUpdateTimer();
+                }
             }
         }
 
@@ -132,6 +135,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
             if (_updateThread != null)
             {
                 _updateThread.Abort();
+                // Once the worker has ended, make sure its slot is free even if it was stopped
+                // before reaching the code that releases it. A worker still blocked in the tool's
+                // output frees the slot itself when the abort reaches it. The lock keeps a timer
+                // tick from taking the slot for a new worker in between.
+                lock (_runLock)
+                {
+                    if (_updateThread.Join(1000))
+                    {
+                        _createNewUpdateThreadSemaphore.WaitOne(0);
+                        _createNewUpdateThreadSemaphore.Release();
+                    }
+                }
             }
         }
 
@@ -152,6 +167,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
                     DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(Severity.Info,
                                                           "DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer",
                                                           _updateThread.Name + ": " + e.Message);
+                }
+                catch (Exception e)
+                {
+                    DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogException(e);
                 }
                 finally
                 {
@@ -255,9 +274,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
                 // The previous image is disposed before it is replaced, so a caller that kept the
                 // old TreeImage is left holding a disposed object.
                 DisposeImage();
-                // The process output stream has to stay open while the image is in use, because
-                // GDI+ may read from the stream lazily.
-                _treeImage = Image.FromStream(_dotProcess.StandardOutput.BaseStream);
+                // The image is copied, so it no longer depends on the process output stream,
+                // which GDI+ may read from lazily.
+                using (var image = Image.FromStream(_dotProcess.StandardOutput.BaseStream))
+                {
+                    _treeImage = new Bitmap(image);
+                }
             }
         }
 
@@ -499,6 +521,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
         /// Each path through DotUpdateOnUpdateThread releases it exactly once.
         /// </summary>
         private readonly Semaphore _createNewUpdateThreadSemaphore = new Semaphore(1, 1);
+        private readonly object _runLock = new object();
 
         private bool _active = true;
 
