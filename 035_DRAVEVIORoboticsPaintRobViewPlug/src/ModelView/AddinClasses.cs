@@ -382,9 +382,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.ModelVie
 
 		internal PortViewModel GetPortByName(string name)
 		{
-			// The port key is the host node's Address, not its FullAddressPath, joined to the port
-			// name with "/".
-			if (HostNode.Address + "/" + this.Name == name)
+			// The port key is the host node's FullAddressPath joined to the port name with "/".
+			if (_port.HostNode.FullAddressPath + "/" + this.Name == name)
 			{
 				return this;
 			}

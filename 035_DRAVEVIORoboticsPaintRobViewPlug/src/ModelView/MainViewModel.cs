@@ -82,7 +82,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.ModelVie
 		/// <returns>the found port or null if not found</returns>
 		internal PortViewModel FindPort(string name)
 		{
-			// Ports match on "host address/port name"; the first match in tree order wins.
+			// Ports match on "host address path/port name"; the first match in tree order wins.
 			foreach (var node in _nodeModelView)
 			{
 				var foundPort = node.GetPortByName(name);

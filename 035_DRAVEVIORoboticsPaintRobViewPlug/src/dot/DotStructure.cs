@@ -62,7 +62,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
                 if (port.Nodes != null && port.Nodes.Count() > 0)
                 {
                     // Nodes are keyed by FullAddressPath while ports are keyed by
-                    // "HostNode.Address/Name", so the two kinds of record cannot share an id.
+                    // "HostNode.FullAddressPath/Name", so the two kinds of record cannot share an id.
                     sb.Append("\"" + mainNode.FullAddressPath + "\"->");
                     sb.AppendLine(CreatePortLink(port));
                     AddPort(port, sb);
@@ -77,7 +77,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
             {
                 // This id must match the one written by CreatePort, or Graphviz creates a second,
                 // unstyled node for the port.
-                sb.Append("\"" + port.HostNode.Address + "/" + port.Name + "\"->");
+                sb.Append("\"" + port.HostNode.FullAddressPath + "/" + port.Name + "\"->");
                 sb.AppendLine(CreateNodeLink(node));
                 AddNode(node, sb);
             }
@@ -144,13 +144,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.IciTopology.dot
 
         private static string CreatePort(IPort port)
         {
-            return "\"" + port.HostNode.Address + "/" + port.Name + "\"[" + CreateLabel(port)
+            return "\"" + port.HostNode.FullAddressPath + "/" + port.Name + "\"[" + CreateLabel(port)
                 + "," + CreateStyle(port) + "]";
         }
 
         private static string CreatePortLink(IPort port)
         {
-            return "\"" + port.HostNode.Address + "/" + port.Name + "\"" + "[label=\""
+            return "\"" + port.HostNode.FullAddressPath + "/" + port.Name + "\"" + "[label=\""
                 + port.Name + "\",dir=forward]";
         }
         #endregion
