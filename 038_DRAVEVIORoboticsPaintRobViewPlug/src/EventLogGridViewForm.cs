@@ -97,18 +97,34 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView
                     Logger.Internal.LogDebugMessage("EventLogGridView", "Time to getBroker " + DateTime.Now.Subtract(now).TotalMilliseconds + "ms");
                     now = DateTime.Now;
 
+                    // The subscription is made before the query, so messages raised during the load
+                    // are buffered. The timer adds only ids not yet in the table.
+                    EventLogBrokerFactory.Current.NewEventLogMessageEvent += new NewEventLogMessage(Current_NewEventLogMessageEvent);
+
                     IList<IEventLogMessage> eventLogMessages = GetTopMessages();
                     Logger.Internal.LogDebugMessage("EventLogGridView", "Time to GetTopMessages " + DateTime.Now.Subtract(now).TotalMilliseconds + "ms");
                     now = DateTime.Now;
 
                     // Convert the messages and add them to the TDS
-                    eventLogTDS.EventLogMessage.AddToTable(eventLogMessages);
+                    lock (eventLogTDS)
+                    {
+                        if (eventLogMessages != null)
+                        {
+                            List<IEventLogMessage> notInTable = new List<IEventLogMessage>();
+                            foreach (IEventLogMessage message in eventLogMessages)
+                            {
+                                if (eventLogTDS.EventLogMessage.FindByEventLogMessageId(message.EventLogMessageId) == null)
+                                {
+                                    notInTable.Add(message);
+                                }
+                            }
+                            eventLogMessages = notInTable;
+                        }
+                        eventLogTDS.EventLogMessage.AddToTable(eventLogMessages);
+                    }
                     Logger.Internal.LogDebugMessage("EventLogGridView", "Time to ConvertToTable " + DateTime.Now.Subtract(now).TotalMilliseconds + "ms");
                     now = DateTime.Now;
 
-                    // The subscription is made only after the initial rows are in the table.
-                    // Messages delivered later go through the buffer and the timer.
-                    EventLogBrokerFactory.Current.NewEventLogMessageEvent += new NewEventLogMessage(Current_NewEventLogMessageEvent);
                     Logger.Internal.LogDebugMessage("EventLogGridView", "Time to attatch to event " + DateTime.Now.Subtract(now).TotalMilliseconds + "ms");
                     now = DateTime.Now;
 
@@ -374,13 +390,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView
 		/// </summary>
 		private void tsbtnRead_Click(object sender, EventArgs e)
 		{
+            lock (eventLogTDS)
+            {
+                eventLogTDS.EventLogMessage.MarkAsRead();
+            }
+
             ThreadPool.QueueUserWorkItem(delegate
             {
-                lock (eventLogTDS)
-                {
-                    eventLogTDS.EventLogMessage.MarkAsRead();
-                }
-
                 // The refresh is posted to the UI thread because this code runs on a pool thread.
                 this.BeginInvoke(new MethodInvoker(delegate
                 {
