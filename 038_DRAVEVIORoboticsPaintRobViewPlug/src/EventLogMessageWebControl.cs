@@ -38,7 +38,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogGridView
                 if (customError != null)
                 {
                     StringBuilder customResultText = new StringBuilder("<Custom>");
-                    if (!customError.CustomBody.Contains(">") || customError.CustomBody.Contains("<"))
+                    if (!customError.CustomBody.Contains(">") && !customError.CustomBody.Contains("<"))
                     {
                         customResultText.Append(customError.CustomBody);
                     }
