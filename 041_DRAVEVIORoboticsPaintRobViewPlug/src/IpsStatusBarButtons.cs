@@ -50,6 +50,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsMonitor
          // Server must be set before SignalGroup, because AddSignals adds tags to the active group
          // that the Server setter creates.
          Server = server;
+         if (m_server != null)
+         {
+            // The new active group is empty, so the signals are added to it even for the same group.
+            m_signalGroup = null;
+         }
          SignalGroup = serverGroup;
       }
 
