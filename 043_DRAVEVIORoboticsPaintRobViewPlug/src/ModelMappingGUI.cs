@@ -121,7 +121,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProgramVisualizer {
 
                 // Skips the grid's empty placeholder row for new entries.
                 if (!row.IsNewRow) {
-                    data = new ModelMappingData(row.Cells["colModule"].Value.ToString(),
+                    data = new ModelMappingData(Convert.ToString(row.Cells["colModule"].Value),
                         row.Cells["colModel"].Value != null ? row.Cells["colModel"].Value.ToString() : null,
                         (float) Convert.ToDouble(row.Cells["colTransXmm"].Value),
                         (float) Convert.ToDouble(row.Cells["colTransYmm"].Value),
