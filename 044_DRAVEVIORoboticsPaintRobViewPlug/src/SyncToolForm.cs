@@ -132,8 +132,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
 
             // Stored after the comparison so the next notice is measured against this one.
             _previousConnectedElementsCount = connectedObjects.Count;
-            plantStructureTree.Refresh();
-            this.BeginInvokeCheckDisposed(() => plantStructureTree.Notify(e.RobViewTempStorageInfo));
+            this.BeginInvokeCheckDisposed(() => { plantStructureTree.Refresh(); plantStructureTree.Notify(e.RobViewTempStorageInfo); });
         }
 
         private void HideIcon()
