@@ -54,8 +54,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.S4pConverter.Converters
 
         /// <summary>
         /// Returns the text between the type keyword and the opening brace. For example, "PERS
-        /// brushdata5 tab1{...}" gives "tab1". The keyword match is case-insensitive, but the
-        /// IndexOf calls are case-sensitive.
+        /// brushdata5 tab1{...}" gives "tab1". The keyword match and the keyword IndexOf calls are
+        /// case-insensitive.
         /// </summary>
         private string FindBrushVariableName(string brushDataText)
         {
@@ -67,7 +67,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.S4pConverter.Converters
                 brushVariableName = "brushdata"; //Cup (RB1)
             
             brushDataText = brushDataText.Trim();
-            return brushDataText.Substring(brushDataText.IndexOf(brushVariableName) + brushVariableName.Length, brushDataText.IndexOf("{") - (brushDataText.IndexOf(brushVariableName) + brushVariableName.Length)).Trim();
+            return brushDataText.Substring(brushDataText.IndexOf(brushVariableName, StringComparison.OrdinalIgnoreCase) + brushVariableName.Length, brushDataText.IndexOf("{") - (brushDataText.IndexOf(brushVariableName, StringComparison.OrdinalIgnoreCase) + brushVariableName.Length)).Trim();
         }
 
         /// <summary>
