@@ -84,6 +84,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Settings
         {
 
             var setts = new List<PluginSettings>();
+            if (m_globalSettings == null)
+                SetupGlobalSettings();
             // Each file's name loses its last four characters to form the settings name, so
             // "Foo.xml" gives "Foo" and "Foo.userConfig.xml" gives "Foo.userConfig".
             var files = Directory.GetFiles(FILE_PATH);
