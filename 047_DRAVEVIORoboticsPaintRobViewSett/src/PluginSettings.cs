@@ -231,7 +231,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Settings
             {
                 Type t = typeof(Settings);
                 XmlSerializer x = XmlSerializer.FromTypes(new Type[] { t })[0];
-                FileStream fs = new FileStream(fullPath, FileMode.Open);
+                FileStream fs = new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                 // If reading or parsing fails, the exception is logged and m_settings keeps its
                 // earlier, empty content.
