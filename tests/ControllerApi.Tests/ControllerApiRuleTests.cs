@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using DRAVEVIO.Robotics;
@@ -92,6 +93,36 @@ namespace ControllerApi.Tests
             Assert.Throws<InvalidOperationException>(() => Mastership.Request(_controller.Rapid));
             mastership.Dispose();
             Assert.Throws<ObjectDisposedException>(() => mastership.Dispose());
+        }
+
+        [Fact]
+        public void AllLogsAreClearedAfterOnlyTheCategoryIdsWereRead()
+        {
+            Assert.NotEmpty(_controller.EventLog.GetCategoryIds());
+
+            _controller.EventLog.ClearAll();
+        }
+
+        [Fact]
+        public void ADirectoryIsFetchedAgainOverItsEarlierCopy()
+        {
+            string remote = Path.Combine(_standIn.Folder, "HOME", "Fetched");
+            string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(remote);
+            File.WriteAllText(Path.Combine(remote, "Paint.mod"), "MODULE Paint\nENDMODULE\n");
+            try
+            {
+                _controller.FileSystem.GetDirectory("Fetched", local, true);
+                _controller.FileSystem.GetDirectory("Fetched", local, true);
+
+                Assert.Equal(File.ReadAllText(Path.Combine(remote, "Paint.mod")), File.ReadAllText(Path.Combine(local, "Paint.mod")));
+            }
+            finally
+            {
+                Directory.Delete(remote, true);
+                if (Directory.Exists(local))
+                    Directory.Delete(local, true);
+            }
         }
 
         [Fact]

@@ -43,20 +43,13 @@ namespace Controls.Tests
     {
         public readonly Dictionary<string, TestTag> Tags = new Dictionary<string, TestTag>();
         public readonly List<TestGroup> Groups = new List<TestGroup>();
+        private readonly List<IDataServer> _servers = new List<IDataServer>();
 
         public TestPlant()
         {
-            var server = new Mock<IDataServer>();
-            server.Setup(s => s.Name).Returns("Srv");
-            server.As<IMachineElement>().Setup(s => s.Name).Returns("Srv"); // the global tag list finds it by name
-            server.Setup(s => s.AddServerGroup(It.IsAny<string>())).Returns((string n) =>
-            {
-                var g = new TestGroup(n, Tag);
-                lock (Groups) Groups.Add(g);
-                return g;
-            });
+            AddServer("Srv");
             var plant = new Mock<IPlantStructure>();
-            plant.Setup(p => p.GetAllElements<IDataServer>()).Returns(() => new List<IDataServer> { server.Object });
+            plant.Setup(p => p.GetAllElements<IDataServer>()).Returns(() => { lock (_servers) return new List<IDataServer>(_servers); });
             plant.Setup(p => p.GetAllElements<IMachine>()).Returns(new List<IMachine>());
             plant.Setup(p => p.Path).Returns("");
             var host = new Mock<IRobView>();
@@ -65,6 +58,21 @@ namespace Controls.Tests
             host.Setup(h => h.UserPlugins).Returns(new Mock<IUserPlugins>().Object);
             host.Setup(h => h.DataPath).Returns(AppDomain.CurrentDomain.BaseDirectory);
             RobView.API = host.Object;
+        }
+
+        /// <summary>Adds a data server, e.g. one that comes up after the screen was set up.</summary>
+        public void AddServer(string name)
+        {
+            var server = new Mock<IDataServer>();
+            server.Setup(s => s.Name).Returns(name);
+            server.As<IMachineElement>().Setup(s => s.Name).Returns(name); // the global tag list finds it by name
+            server.Setup(s => s.AddServerGroup(It.IsAny<string>())).Returns((string n) =>
+            {
+                var g = new TestGroup(n, Tag);
+                lock (Groups) Groups.Add(g);
+                return g;
+            });
+            lock (_servers) _servers.Add(server.Object);
         }
 
         public TestTag Tag(string name)

@@ -129,6 +129,24 @@ namespace Controls.Tests
         }
 
         /// <summary>
+        /// A group over two servers, where the server of its first tag comes up only after the
+        /// second server's tags were subscribed: the group keeps looking and subscribes it then.
+        /// </summary>
+        [Fact]
+        public void AGroupSubscribesTheTagsOfAServerThatComesUpLater()
+        {
+            var plant = new TestPlant();
+            using (var group = new DataServerGroup { Name = "Signals" })
+            {
+                group.GroupDescriptor = new GroupDescriptor(50, new List<string> { "Flow@Late", "Speed@Srv" });
+                WaitFor(() => group.Tags[1] != null, "the tag of the server that is up");
+                plant.AddServer("Late");
+                WaitFor(() => group.Tags[0] != null, "the tag of the server that came up later");
+                Assert.Equal("Flow", group.Tags[0].Name);
+            }
+        }
+
+        /// <summary>
         /// A screen whose control is bound to the global tag list (081) through GlobalServerGroup,
         /// which the designer's toolbox offers by its [ControlInfo]: it shows a tag of a plant's server.
         /// </summary>

@@ -202,5 +202,27 @@ namespace FileSystem.Tests
                 }
             }
         }
+
+        [Fact]
+        public void GitCacheConverter_KeepsAServiceThatNeedsNoSwitch_InTheFactoryList()
+        {
+            using (var remote = new TempDir())
+            using (var local = new TempDir())
+            {
+                string id = "cache-" + Guid.NewGuid().ToString("N");
+                CacheFileService cache = CacheFactory.Current.CreateLocalCache(new LocalFileService(remote.Path), id, local.Path, true);
+                try
+                {
+                    GitCacheConverter.BeforeGitCacheConverter();
+                    Assert.Null(GitCacheConverter.Convert(false, cache));
+                    GitCacheConverter.AfterGitCacheConverter();
+                    Assert.Same(cache, CacheFactory.Current.GetCacheFileService(id));
+                }
+                finally
+                {
+                    CacheFactory.Current.DeleteCache(id);
+                }
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -92,6 +93,24 @@ namespace Ips.Tests
             Device brush = ips.Devices["Brush1"];
             Assert.Same(setPoint, brush.Children["Paint"].Signal);
             Assert.Same(brush, pump.Parent);
+        }
+
+        [Fact]
+        public void SignalSetFromADecimalStringUnderACommaCulture()
+        {
+            Signal setPoint = _console.Ips.Devices["Pump1"].Signals["SetPoint"];
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                setPoint.Value = "120.5";
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Thread.Sleep(30);
+            Assert.Equal(120.5f, setPoint.Value);
         }
 
         [Fact]

@@ -119,6 +119,17 @@ namespace MainProgram.Tests
         }
 
         [Fact]
+        public void AListedFileThatFailsToLoadSkipsOnlyItsOwnEntry()
+        {
+            // The list file itself is listed first: it is no assembly, so loading it fails.
+            string[] registered = Load("<Plugins><Plugin File=\"plugins.xml\" Type=\"plugin\">Broken</Plugin>" +
+                "<Plugin File=\"" + Irc5 + "\" Type=\"RobotController\">DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6.RW6Controller</Plugin></Plugins>", "Plugins/" + Irc5);
+
+            Assert.Contains("RobotController RW6", registered);
+            Assert.Contains("IPSScanner DRAVEVIO.Robotics.Paint.RobView.IPS.IPSScanner", registered);
+        }
+
+        [Fact]
         public void ADllNamedLikeOneBesideTheProgramIsNotLoadedAgain()
         {
             Assert.Single(Load(null, "DRAVEVIO.Robotics.Paint.RobView.IPS.dll"), l => l.StartsWith("IPSScanner"));

@@ -129,6 +129,16 @@ namespace PlantStructure.Tests
         }
 
         [Fact]
+        public void ServerDialogOpenedToEditAServerKeepsItsName()
+        {
+            IMachine m1 = Cell("Cell 1").Machines.Single();
+            using (var dialog = new ServerProperties(m1, m1.Servers.Single()))
+            {
+                Assert.Equal("Data1", dialog.ConnectionName);
+            }
+        }
+
+        [Fact]
         public void MachineSelectorSelectsTheOnlyMachineOfTheActiveCellAndTellsTheMainWindow()
         {
             var plugin = new Mock<IPlugin>();

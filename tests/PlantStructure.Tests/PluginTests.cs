@@ -8,11 +8,14 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.GUILibrary;
+using DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree;
 using DRAVEVIO.Robotics.Paint.RobView.GUILibrary.FileTree.Common;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Replicator;
 using Moq;
 using Rss;
 using Xunit;
@@ -96,6 +99,40 @@ namespace PlantStructure.Tests
             // The copy never replaces a file that is there already.
             Assert.False(FileTransfer.Copy(file, target));
             Assert.False(new FileItem(Path.Combine(root, "missing")).LoadedSuccessfully);
+        }
+
+        /// <summary>
+        /// A read stream that hands out at most three bytes a call, as a network stream may.
+        /// </summary>
+        private class TrickleStream : MemoryStream
+        {
+            public TrickleStream(byte[] data) : base(data) { }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 3));
+            }
+        }
+
+        [Fact]
+        public void FileManagerCopiesAControllerFileWholeWhenItsStreamReadsInParts()
+        {
+            string root = TestHost.NewFolder("machinefiles");
+            var file = new Mock<IFile>();
+            file.Setup(f => f.Name).Returns("a.prg");
+            file.Setup(f => f.Path).Returns("/a.prg");
+            file.Setup(f => f.GetReadStream()).Returns(() => new TrickleStream(Encoding.ASCII.GetBytes("program")));
+            var replica = new Mock<IReplica>();
+            replica.Setup(r => r.Dir("/", "*.*")).Returns(new List<IFileServiceInfo> { file.Object });
+            replica.Setup(r => r.GetFile("/a.prg")).Returns(file.Object);
+            var controller = new Mock<IController>();
+            controller.Setup(c => c.Replica).Returns(replica.Object);
+            var machine = new Mock<IMachine>();
+            machine.Setup(m => m.Controller).Returns(controller.Object);
+
+            IFileItem source = MachineFileItem.CreateMachineFileItem(machine.Object).Children[0].Children[0];
+            Assert.True(FileTransfer.Copy(source, new FileItem(root)));
+            Assert.Equal("program", File.ReadAllText(Path.Combine(root, "a.prg")));
         }
 
         private class Program : IProgram

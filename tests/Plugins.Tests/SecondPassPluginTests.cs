@@ -173,7 +173,7 @@ namespace Plugins.Tests
             string graph = dot.MakeDot();
 
             Assert.Contains("\"/main\"[label=\"main \",shape=box, color=green]", graph);
-            Assert.Contains("\"/main\"->\"main/p1\"[label=\"p1\",dir=forward]", graph);
+            Assert.Contains("\"/main\"->\"/main/p1\"[label=\"p1\",dir=forward]", graph);
             Assert.Contains("\"/pump\"[label=\"pump \",shape=box, color=red]", graph);
             Assert.Contains("\"/valve\"[label=\"valve \",shape=box, color=yellow]", graph);
             Assert.False(new DotStructure(new Mock<IMachine>().Object).CanRun());

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using DRAVEVIO.Robotics.Paint.Rapid;
 using Xunit;
 
@@ -67,6 +68,31 @@ namespace Rapid.Tests
             doc.Replace(target["rot"].Range, "[0.92388,0,0,0.382683]");
             Assert.Equal("[0.92388,0,0,0.382683]", doc.GetText(target["rot"].Range));
             Assert.Contains("p1 := [[700,0,0],[0.92388,0,0,0.382683],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]];", doc.Text);
+        }
+
+        [Fact]
+        public void AFunctionWithParametersKeepsThemAndItsFirstStatement()
+        {
+            Document doc = new Document();
+            doc.Text = Module.Replace("   ENDPROC\r\n", "   ENDPROC\r\n" +
+                "   FUNC num f1(num a, num b)\r\n" +
+                "      MoveL p1, v800, z10, tGun;\r\n" +
+                "      PaintL p1, v500, fine, tGun;\r\n" +
+                "   ENDFUNC\r\n");
+
+            Routine function = Assert.Single(doc.Modules).GetRoutine("f1");
+            Assert.Equal(2, function.Parameters.Count);
+            Assert.Equal(new[] { "MoveL", "PaintL" }, function.Instructions.ConvertAll(i => i.Name));
+        }
+
+        [Fact]
+        public void ADeclarationWithoutAValueIsParsed()
+        {
+            Document doc = new Document();
+            doc.Text = Module.Replace("   PROC m10()", "   VAR num count;\r\n   PROC m10()");
+
+            Module module = Assert.Single(doc.Modules);
+            Assert.Equal(new[] { "tGun", "p1", "count" }, module.Variables.Select(v => v.Name));
         }
     }
 }
