@@ -902,7 +902,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
             XmlNode robotUserNode;
             foreach (RobotUser robotUser in this._robotUsers)
             {
-                robotUserNode = doc.SetNode("/UAS/RobotUsers/RobotUser", "");
+                robotUserNode = doc.SetNode("/UAS/RobotUsers/RobotUser[" + this._robotUsers.IndexOf(robotUser).ToString() + "]", "");
                 doc.SetAttribute(robotUserNode, "SystemId", robotUser.SystemId);
                 doc.SetAttribute(robotUserNode, "IpAddress", robotUser.IpAddress);
                 doc.SetAttribute(robotUserNode, "User", robotUser.User);
