@@ -218,7 +218,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
 			catch (Exception ex)
 			{
 				Logger.Internal.LogException(ex);
-				return "";
+				return null;
 			}
 		}
 
@@ -402,7 +402,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS
 
 		public bool CheckPassword(string password)
 		{
-			return _password == password;
+			return _password != null && _password == password;
 		}
 
 	}
