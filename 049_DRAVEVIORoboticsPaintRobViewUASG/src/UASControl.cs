@@ -487,8 +487,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 
 		private void lvUsers_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			// Remove works on the row under the last mouse press, while Properties works on
-			// SelectedItems. Pressing on empty space clears this and disables both buttons.
+			// Pressing on empty space clears this and disables both buttons.
 			mSelectedUserItem = lvUsers.GetItemAt (e.X,e.Y);
 			if (mSelectedUserItem == null) {
 				btnPropertyUser.Enabled = false;
@@ -539,14 +538,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 
 		private void OnRemoveUser(object sender, System.EventArgs e)
 		{
-			if (mSelectedUserItem == null) {
+			if (mSelectedUserItem == null || lvUsers.SelectedItems.Count == 0) {
 				return;
 			}
 			// The user is found by the text of the first column. If no user has that name, nothing
 			// happens.
-			User user = theUASBase.Users.FindUserByName (mSelectedUserItem.Text);
+			string userName = lvUsers.SelectedItems [0].Text;
+			User user = theUASBase.Users.FindUserByName (userName);
 			if (user != null) {
-				string message = string.Format (Translation.GetString ("Are you sure you want to delete the user named: {0} ?", "Are you sure you want to delete the user named: {0} ?"), mSelectedUserItem.Text);
+				string message = string.Format (Translation.GetString ("Are you sure you want to delete the user named: {0} ?", "Are you sure you want to delete the user named: {0} ?"), userName);
 				string question = Translation.GetString ("Delete Users...", "Delete Users...");
 				if (MessageBox.Show (message, question, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes) {
 					theUASBase.RemoveUser (ref user);
@@ -560,14 +560,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.UAS.GUI
 
 		private void OnRemoveGroup(object sender, System.EventArgs e)
 		{
-			if (mSelectedGroupItem == null) {
+			if (mSelectedGroupItem == null || lvGroups.SelectedItems.Count == 0) {
 				return;
 			}
-			Group group = theUASBase.Groups.FindGroupByName (mSelectedGroupItem.Text);
+			string groupName = lvGroups.SelectedItems [0].Text;
+			Group group = theUASBase.Groups.FindGroupByName (groupName);
 			if (group != null) {
-				theUASBase.RemoveGroup (ref group);
-				theUASBase.SaveConfig ();
-				UpdateGUI ();
+				string message = string.Format (Translation.GetString ("Are you sure you want to delete the group named: {0} ?", "Are you sure you want to delete the group named: {0} ?"), groupName);
+				string question = Translation.GetString ("Delete Groups...", "Delete Groups...");
+				if (MessageBox.Show (message, question, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes) {
+					theUASBase.RemoveGroup (ref group);
+					theUASBase.SaveConfig ();
+					UpdateGUI ();
+				}
 			}
 		}
 
