@@ -16,7 +16,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.WebServices.CmdControl
         {
             try 
 	        {
-                if (_service == null)
+                if (_service == null || _service.State == CommunicationState.Closed || _service.State == CommunicationState.Faulted)
                 {
                     _service = new ServiceHost(typeof(CmdControlService));
                 }
