@@ -67,7 +67,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.WebServices
                 {
                     if (wex.Message == "The server committed a protocol violation. Section=ResponseStatusLine")
                     {
-                        return LatestRobViewVersion;
+                        try
+                        {
+                            return BuildVersion(GetVersionName());
+                        }
+                        catch (Exception retryEx)
+                        {
+                            Logger.Internal.LogException(retryEx);
+                        }
                     }
                 }
                 catch  (Exception ex)
