@@ -178,7 +178,7 @@ namespace DRAVEVIO.Robotics.RobotStudio
 		public DataRecorderSourceBase this[string id]
 		{
 			// Returns null when no match exists, which Contains and Remove rely on.
-			get { return _list.FirstOrDefault(s => s.Equals(id)); }
+			get { return _list.FirstOrDefault(s => s.Id == id); }
 		}
 		public bool Contains(string id)
 		{
