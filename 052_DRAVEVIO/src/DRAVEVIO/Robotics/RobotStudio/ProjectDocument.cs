@@ -125,7 +125,7 @@ namespace DRAVEVIO.Robotics.RobotStudio
       if (!Available)
       {
         // Try to resolve relative path
-        Uri baseUri = new Uri(doc.FileName);
+        Uri baseUri = new Uri(Path.GetFullPath(doc.FileName));
         Uri fullUri = new Uri(baseUri, _relativeUrl);
         // LocalPath keeps percent escapes such as %20 for a space, so they are unescaped to get a
         // plain file system path.
@@ -331,8 +331,8 @@ namespace DRAVEVIO.Robotics.RobotStudio
         return;
       }
       // create path relative to project
-      Uri projUri = new Uri(projectUrl);
-      Uri docUri = new Uri(_url);
+      Uri projUri = new Uri(Path.GetFullPath(projectUrl));
+      Uri docUri = new Uri(Path.GetFullPath(_url));
       // MakeRelativeUri resolves against the project file's folder, so a document beside the
       // project gives just its file name, and one in a sibling folder gives "../Other/x.dat".
       Uri relUri = projUri.MakeRelativeUri(docUri);
