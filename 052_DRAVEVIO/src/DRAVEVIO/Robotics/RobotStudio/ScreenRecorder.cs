@@ -219,7 +219,9 @@ namespace DRAVEVIO.Robotics.RobotStudio
 		/// </summary>
 		static async void StopRecordingOnError(IEnumerable<Task> tasks) {
             try {
-                await Task.WhenAny(tasks);
+                var first = await Task.WhenAny(tasks);
+                if (first.IsFaulted)
+                    Stop();
             }
             catch {
                 Stop();
