@@ -458,6 +458,7 @@ namespace RobotStudio.API.Core
             }
 
             _currentDeltaState.AddChange( change );
+            _hasAppendedChanges = true;
 
             if( autoEvaluate )
             {
