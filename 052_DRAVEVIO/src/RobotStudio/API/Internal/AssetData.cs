@@ -51,11 +51,21 @@ namespace RobotStudio.API.Internal
                 // Length of data, 4 bytes in little endian.
                 byte[] len = new byte[4];
                 stream.Read(len, 0, 4);
+                length = len[0] | (len[1] << 8) | (len[2] << 16) | (len[3] << 24);
             }
 
             _data = new byte[length];
             if (length > 0)
-                stream.Read(_data, 0, (int)length); // Read data
+            {
+                int offset = 0;
+                while (offset < length)
+                {
+                    int n = stream.Read(_data, offset, (int)length - offset); // Read data
+                    if (n <= 0)
+                        break;
+                    offset += n;
+                }
+            }
             _isDirty = false;
         }
 
