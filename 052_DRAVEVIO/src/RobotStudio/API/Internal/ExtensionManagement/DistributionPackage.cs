@@ -263,8 +263,9 @@ namespace RobotStudio.API.Internal.ExtensionManagement
         internal string ExtractandVerifyDocumentPath(string path)
         {
             // Check if path is an absolute web URL 
-            if (Uri.TryCreate(path, UriKind.Absolute, out Uri webpath) && webpath.Scheme == Uri.UriSchemeHttp
-                && numberOfBits(path.ToLower(), "http://") == 1)
+            if (Uri.TryCreate(path, UriKind.Absolute, out Uri webpath)
+                && (webpath.Scheme == Uri.UriSchemeHttp || webpath.Scheme == Uri.UriSchemeHttps)
+                && numberOfBits(path.ToLower(), webpath.Scheme + "://") == 1)
             {
                 return path;
             }
