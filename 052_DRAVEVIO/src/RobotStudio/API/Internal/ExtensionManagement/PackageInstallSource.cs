@@ -33,9 +33,10 @@ namespace RobotStudio.API.Internal.ExtensionManagement
                         foreach (var file in Directory.GetFiles(_rootPath, "*.zip"))
                         {
                             var split = Path.GetFileNameWithoutExtension(file).Split('-');
-                            if (split.Length == 2)
+                            Version version;
+                            if (split.Length == 2 && Version.TryParse(split[1], out version))
                             {
-                                var info = new PackageInstallInfo() { Title = split[0], PackageId = split[0], Version = Version.Parse(split[1]), Url = "file:\\" + file };
+                                var info = new PackageInstallInfo() { Title = split[0], PackageId = split[0], Version = version, Url = "file:\\" + file };
                                 res.Add(info);
                             }
                         }
