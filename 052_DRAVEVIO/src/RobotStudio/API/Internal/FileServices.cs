@@ -82,10 +82,10 @@ namespace RobotStudio.API.Internal
                 // Sub directories
                 if (Directory.Exists(ele))
                 {
-                    // The recursive call drops the filter, so it applies only to entries of the
-                    // top folder, while recursion continues into every level.
+                    // The recursive call passes the filter on, so it applies to entries at every
+                    // level.
                     if (recursive)
-                        CopyDirectory(ele, destPath, overwrite);
+                        CopyDirectory(ele, destPath, overwrite, recursive, filter);
                 }
                 // File
                 else if (overwrite || !File.Exists(destPath))
