@@ -61,6 +61,10 @@ namespace RobotStudio.API.Internal
             if (ft == null)
                 throw new ArgumentException("Unknown extension");
 
+            // Missing build and revision parts count as 0, as in the parsed template versions.
+            if (version != null)
+                version = new Version(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0));
+
             // A new object is returned on each call so templates are reloaded from disk and
             // filtered per version.
             FileTemplateType result = new FileTemplateType
