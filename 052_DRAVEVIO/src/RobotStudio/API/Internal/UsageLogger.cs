@@ -181,10 +181,6 @@ namespace RobotStudio.API.Internal
                 if (logItem == null)
                     break;
 
-                // If _pendingLogItems was completed when we consumed, break out.
-                if (_pendingLogItems.IsAddingCompleted)
-                    break;
-
                 _logWriter.WriteLine(logItem);
 
                 // If the number of pending items just became zero due to this item, flush the log.
@@ -193,6 +189,10 @@ namespace RobotStudio.API.Internal
                     _logWriter.Flush();
                     _logFlushedEvent.Set();
                 }
+
+                // If _pendingLogItems was completed and drained, break out.
+                if (_pendingLogItems.IsCompleted)
+                    break;
             }
 
             // The end marker is written once the loop ends. Files without it count as incomplete
