@@ -117,12 +117,15 @@ namespace RobotStudio.API.Persistence
                 return fileName;
             }
 
-            relFileName = System.IO.Path.GetFullPath(System.IO.Path.Combine(parentPath, relFileName));
+            if (!string.IsNullOrEmpty(parentPath) && !string.IsNullOrEmpty(relFileName))
+            {
+                relFileName = System.IO.Path.GetFullPath(System.IO.Path.Combine(parentPath, relFileName));
 
-            // A mapped absolute path that exists beats the relative path, because mapping marks
-            // the absolute name as the intended location.
-            if (File.Exists(relFileName) && (!pathMapped || !File.Exists(fileName)))
-                return relFileName;
+                // A mapped absolute path that exists beats the relative path, because mapping marks
+                // the absolute name as the intended location.
+                if (File.Exists(relFileName) && (!pathMapped || !File.Exists(fileName)))
+                    return relFileName;
+            }
             if (LibraryLoadPolicy != LibraryLoadPolicy.PreferAbsolutePath && File.Exists(fileName))
             {
                 return fileName;
@@ -135,7 +138,7 @@ namespace RobotStudio.API.Persistence
                     return mapFile;
             }
 
-            if (docType == "ComponentLibrary")
+            if (docType == "ComponentLibrary" && !string.IsNullOrEmpty(parentPath))
             {
                 var mapFile = System.IO.Path.Combine(parentPath, System.IO.Path.GetFileName(fileName));
                 if (File.Exists(mapFile))
