@@ -1234,6 +1234,12 @@ namespace RobotStudio.API.Persistence
                 }
                 throw;
             }
+            catch
+            {
+                _fileHandle.Dispose();
+                _fileHandle = null;
+                throw;
+            }
             finally
             {
                 if (suspendUndo)
@@ -1557,6 +1563,8 @@ namespace RobotStudio.API.Persistence
                 _forceFullSave = true;
             }
 
+            try
+            {
             using (_zipFile = new Ionic.Zip.ZipFile())
             {
                 _zipFile.CodecBufferSize = 1024 * 1024;
@@ -1591,6 +1599,16 @@ namespace RobotStudio.API.Persistence
                 fileStream.SetLength(0);
                 _zipFile.Save(fileStream);
                 fileStream.Flush();
+            }
+            }
+            catch
+            {
+                fileStream.Dispose();
+                _zipFile = null;
+                _fileName = prevFileName;
+                IsSavingCopy = false;
+                _saveMode = PimSaveMode.None;
+                throw;
             }
 
             _zipFile = null;
@@ -2523,6 +2541,7 @@ namespace RobotStudio.API.Persistence
                     _parallelProgress.Report();
                     await Task.Delay(10);
                 }
+                await streamLoadTask;
             }
 
             if (PimTypeManager.OnThreadRegionEnd != null)
