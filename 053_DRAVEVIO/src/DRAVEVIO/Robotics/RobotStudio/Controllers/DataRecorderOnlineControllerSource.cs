@@ -1027,7 +1027,8 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
                         });
                     }
 
-                    var maxAccSignal = mocInfos.FirstOrDefault(mi => mi.Type == BuiltInOnlineDataRecorderMotionSignal.MaximumLinearAccelerationInWorld);
+                    var maxAccSignal = mocInfos.FirstOrDefault(mi => mi.Type == BuiltInOnlineDataRecorderMotionSignal.MaximumLinearAccelerationInWorld
+                        && GetMechanicalUnitName(mi.Signal.Id) == mechUnit.Name);
                     // Max acceleration is computed locally, so its two input signals are
                     // subscribed under the max-acceleration signal, and a fresh tracker entry is
                     // started.
