@@ -118,7 +118,8 @@ namespace DRAVEVIO.Robotics.RobotStudio.Controllers
     {
       // ProcessTime is divided by 1000 before it becomes the recorder clock; for example 12500
       // gives 12, because the division is integral.
-      _currentTime = _conn.InfoStream.GetInfoStreamHelper().ProcessTime / 1000;
+      if (_conn != null)
+        _currentTime = _conn.InfoStream.GetInfoStreamHelper().ProcessTime / 1000;
 
       // Skips a tick that overlaps one still running, and any tick after a stop has been
       // requested.
