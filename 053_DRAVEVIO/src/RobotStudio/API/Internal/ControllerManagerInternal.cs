@@ -225,11 +225,11 @@ namespace RobotStudio.API.Internal
 
         /// <summary>
         /// Also counts controllers whose add is still pending, matched by the braced "B" form of
-        /// the id. This lookup is case-sensitive, while AddController passes the id in upper case.
+        /// the id. This lookup is case-sensitive, so the id is upper-cased as AddController passes it.
         /// </summary>
         public static bool IsControllerAdded(Guid systemId)
         {
-            string id = systemId.ToString("B");
+            string id = systemId.ToString("B").ToUpperInvariant();
             return ControllerManager.ControllerReferences[systemId] != null || ControllerManager.PendingControllerIds.Contains(id);
         }
 
