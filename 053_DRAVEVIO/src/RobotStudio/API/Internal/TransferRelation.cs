@@ -168,11 +168,11 @@ namespace RobotStudio.API.Internal
                 new XElement("Master",
                     new XAttribute("id", FirstEndPoint.Id),
                     new XAttribute("type", FirstEndPoint.Type),
-                    new XAttribute("name", FirstEndPoint.DisplayName)),
+                    FirstEndPoint.DisplayName != null ? new XAttribute("name", FirstEndPoint.DisplayName) : null),
                 new XElement("Slave",
                     new XAttribute("id", SecondEndPoint.Id),
                     new XAttribute("type", SecondEndPoint.Type),
-                    new XAttribute("name", SecondEndPoint.DisplayName)),
+                    SecondEndPoint.DisplayName != null ? new XAttribute("name", SecondEndPoint.DisplayName) : null),
                 new XElement("ExcludedUrls",
                     from url in ExcludedUrls 
                     select new XElement("ExcludedUrl",url)),
