@@ -66,9 +66,17 @@ namespace CcControl.ViewModel.Commands
                         return new InsertSetTmSignalCommand(signal, 0, dragSegment.StartTime);
                     }
                     List<Command> baseCommand = new List<Command>();
-                    // The segment's start moves to the drag end, and a zero is inserted at the
-                    // drag start, which leaves a gap.
-                    baseCommand.Add(new ChangeSetTmCommand(toSplit.StartSetTmSignal, Double.NaN, dragSegment.EndTime));
+                    // If the drag starts inside the segment, the old value is inserted again at the
+                    // drag end. Otherwise the segment's start moves to the drag end. A zero is
+                    // inserted at the drag start, which leaves a gap.
+                    if (toSplit.StartTime < dragSegment.StartTime)
+                    {
+                        baseCommand.Add(new InsertSetTmSignalCommand(signal, toSplit.Value, dragSegment.EndTime));
+                    }
+                    else
+                    {
+                        baseCommand.Add(new ChangeSetTmCommand(toSplit.StartSetTmSignal, Double.NaN, dragSegment.EndTime));
+                    }
                     baseCommand.Add(new InsertSetTmSignalCommand(signal, 0, dragSegment.StartTime));
                     return new CompoundCommand(baseCommand);
                 }
