@@ -211,6 +211,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.SignalSetter
             {
                 // The index is recomputed on every name change, so it always matches the current
                 // name when metadata is available.
+                if (value != m_SignalName) m_serverTag = null;
                 m_SignalName = value;
                 SetSignalIndex();
             }
