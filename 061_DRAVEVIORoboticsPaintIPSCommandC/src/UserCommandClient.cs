@@ -148,7 +148,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.CommandClient
 					// config checks run only while not ready.
 					if (Version.CompareTo(_iciVersion) >= 0)
 					{
-						_isIPSReady = true;
+						IsIPSReady = true;
 					}
 					else if (DateTime.Now.Subtract(m_LastChekForReadyState).TotalMilliseconds >= 30000)
 					{
