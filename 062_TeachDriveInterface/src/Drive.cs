@@ -29,6 +29,7 @@ namespace TeachDriveInterface
         private DirectX.Device joystickDevice;
         private System.Windows.Forms.Control hwwnd;
         private System.Timers.Timer timer;
+        private readonly object pollLock = new object();
         private bool DeviceInitialized;
 
         private bool TriggerButtonMemo;
@@ -396,7 +397,19 @@ namespace TeachDriveInterface
         /// </summary>
         private void timer_Tick(object sender, System.EventArgs e)
         {
-            joystickPolling();
+            // A tick that arrives while the previous one is still running is skipped.
+            if (!Monitor.TryEnter(pollLock))
+            {
+                return;
+            }
+            try
+            {
+                joystickPolling();
+            }
+            finally
+            {
+                Monitor.Exit(pollLock);
+            }
         }
 
         private void joystickPolling()
