@@ -237,8 +237,10 @@ namespace MenuForm
       // Check for updates in different thread / taks
       ThreadPool.QueueUserWorkItem(obj =>
       {
+        try
+        {
         // This runs on a pool thread, so the version lookup does not block the page. The try in
-        // checkForUpdatesButton_Click covers only the queuing, not this work.
+        // checkForUpdatesButton_Click covers only the queuing; this work has its own.
         Version version = RobViewVersionChecker.Current.GetLatestRobViewVersion();
 
         // Only a version strictly greater than the running one counts as an update. A null result
@@ -258,6 +260,12 @@ namespace MenuForm
           UpdateInfo = " - No new version found";
           NewVersion = "";
         }
+        }
+        catch (Exception ex)
+        {
+          UpdateInfo = "Update check failed";
+          Logger.Internal.LogException(ex);
+        }
       });
     }
     #endregion
@@ -276,6 +284,11 @@ namespace MenuForm
 
       worker.RunWorkerCompleted += ((s, args) =>
       {
+        if (args.Error != null)
+        {
+          Logger.Internal.LogWarningMessage("HomePlugin", "Exception in GetRSSFeed: " + args.Error.Message);
+          return;
+        }
         ShowNews(args.Result as List<Rss.Item>);
       });
       worker.RunWorkerAsync();
