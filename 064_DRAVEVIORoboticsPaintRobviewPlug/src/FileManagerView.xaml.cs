@@ -163,7 +163,7 @@ namespace DRAVEVIO.Robotics.Paint.Robview.Plugin.FileManager
       {
         // A drop is refused on the item itself, on a file beside it, on its own folder, and on a
         // machine node, because each of these would copy the file onto itself or onto no folder.
-        if ((treeItemModelView == _draggedFile) || 
+        if ((_draggedFile == null) || (treeItemModelView == _draggedFile) || 
           ((!treeItemModelView.IsDirectory) && (treeItemModelView.Parent == _draggedFile.Parent)) ||
           (((treeItemModelView.IsDirectory) && (treeItemModelView == _draggedFile.Parent)) || (treeItemModelView.Element == ElementType.Machine))
           )
@@ -199,7 +199,7 @@ namespace DRAVEVIO.Robotics.Paint.Robview.Plugin.FileManager
           newParent = treeItemModelView.Parent;
         }
 
-        if ((_draggedFile != null) && (_draggedFile != treeItemModelView) && (_draggedFile.Parent != newParent))
+        if ((_draggedFile != null) && (newParent != null) && (_draggedFile != treeItemModelView) && (_draggedFile.Parent != newParent))
         {
           // Asks before an existing file of the same name is overwritten.
           if (newParent.File.HasChild(_draggedFile.Name))
