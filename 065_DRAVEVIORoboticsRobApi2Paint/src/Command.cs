@@ -175,13 +175,18 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                         }
                     }
 
-                    transportResult = await Transport.PutAsync("/rw/paint/command?action=send", parameters);
-
-                    // Mastership is released only if this call took it. Mastership that was
-                    // already held is left in place.
-                    if(releaseMaster)
+                    try
                     {
-                        await ReleaseMaster();
+                        transportResult = await Transport.PutAsync("/rw/paint/command?action=send", parameters);
+                    }
+                    finally
+                    {
+                        // Mastership is released only if this call took it. Mastership that was
+                        // already held is left in place.
+                        if(releaseMaster)
+                        {
+                            await ReleaseMaster();
+                        }
                     }
                 }
                 finally
