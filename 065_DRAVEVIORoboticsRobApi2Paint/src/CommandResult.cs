@@ -75,7 +75,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 
         public override string ToString()
         {
-            return string.Format("result:[ serial:{0}, result:{1}, data:{2} ]", this.Serial, this.Result, this.Data);
+            return string.Format("result:[ serial:{0}, result:{1}, data:{2} ]", _resource != null ? this.Serial : string.Empty, this.Result, _resource != null ? this.Data : string.Empty);
         }
         
         public bool Success
