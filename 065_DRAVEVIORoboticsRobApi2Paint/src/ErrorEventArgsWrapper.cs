@@ -19,7 +19,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 		/// Only valid when built from a websocket-sharp event; the message-only constructor leaves
 		/// it unset.
 		/// </summary>
-		public Exception Exception { get { return e.Exception; } }
+		public Exception Exception { get { if (e == null) return null; return e.Exception; } }
 
 		public string Message { get { if (e == null) return _message; return e.Message; } }
 	}
