@@ -190,22 +190,21 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.FileServices
                     // check next
                     if (rs.HasNext())
                     {
-                        // Further pages are fetched recursively and added to the shared
-                        // _fileInfoList. Their return value is not needed.
-                        await this.GetDirectoryListAsync(rs.Next, content);
+                        // Further pages are fetched recursively and added to this listing.
+                        fileInfoList.AddRange(await this.GetDirectoryListAsync(rs.Next, content));
                     }
 
-                    // _fileInfoList is never cleared, so entries from earlier listings pile up
-                    // across calls and can repeat.
+                    // _fileInfoList holds the entries of the most recent listing.
                     lock (_fileInfoList)
                     {
+                        _fileInfoList.Clear();
                         _fileInfoList.AddRange(fileInfoList);
                     }
                 }
             }
 
-            // Returns a read-only view of the live shared list, not a snapshot.
-            return _fileInfoList.AsReadOnly();
+            // Returns a read-only view of this listing.
+            return fileInfoList.AsReadOnly();
         }
         private List<FileInfo> _fileInfoList = new List<FileInfo>();
 
