@@ -119,8 +119,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.IoSystem
             {
 
                 // When subscribed, the cached value is left for the event to update. When not, it
-                // is set even if the post failed.
-                if (!IsSubscribed())
+                // is set only if the post succeeded.
+                if (!IsSubscribed() && res.IsSuccessStatusCode)
                 {
                     _value = value;
                 }

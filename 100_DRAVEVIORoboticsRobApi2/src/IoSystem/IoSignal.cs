@@ -157,10 +157,11 @@ namespace DRAVEVIO.Robotics.RobApi2.IoSystem
             // Each write also sends the state "unblock" along with the value.
             dictionary.Add("lstate", "unblock");
 
-            await Transport.PostAsync(form.Action, dictionary);
+            var res = await Transport.PostAsync(form.Action, dictionary);
 
-            // Force the cached_value to be updated even if event hasn't been received.
-            if (!IsSubscribed())
+            // Force the cached_value to be updated even if event hasn't been received, but only
+            // when the write was accepted.
+            if (!IsSubscribed() && res.IsSuccessStatusCode)
                 _value = value;
         }
 
