@@ -13,6 +13,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.IoSystem
     {
         private RwsTransport _transport;
         private List<IoSignal> _signals = new List<IoSignal>();
+        private bool _fullListLoaded;
 
         internal IoSystemDomain(RwsTransport _transport)
         {
@@ -20,14 +21,19 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.IoSystem
         }
 
         /// <summary>
-        /// Loads the full list only while the cache is empty, so signals added later on the
-        /// controller are not picked up once anything is cached.
+        /// Loads the full list only once, so signals added later on the
+        /// controller are not picked up after that load.
         /// </summary>
         public async Task<IEnumerable<IoSignal>> GetSignalsAsync()
         {
-            if (_signals.Count() == 0)
+            if (!_fullListLoaded)
             {
+                lock (_signals)
+                {
+                    _signals.Clear();
+                }
                 await GetSignalList("rw/iosystem/signals");
+                _fullListLoaded = true;
             }
 
             return _signals;
