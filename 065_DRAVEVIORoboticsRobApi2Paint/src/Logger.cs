@@ -39,7 +39,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 
 		internal static void LogException(Exception ex)
 		{
-			Logger.LogMessage(Severity.Warning, "Exception", ex.Message + " " + ex.StackTrace);
+			Logger.LogMessage(Severity.Warning, "Exception", ex.Message + " " + ex.StackTrace, null);
 		}
 
 		/// <summary>
@@ -63,7 +63,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 		{
 			Logger.LogMessage(Severity.Debug,
 				"Exception",
-				ex.Message + " " + ex.StackTrace);
+				ex.Message + " " + ex.StackTrace, null);
 		}
 
 
