@@ -13,8 +13,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Mastership
     public class MastershipDomain
     {
         /// <summary>
-        /// Filled once on first access and reused afterwards, even if the first load came back
-        /// empty.
+        /// Filled on the first successful load and reused afterwards. A failed or timed-out load is
+        /// not kept, so the next access tries again.
         /// </summary>
         private IEnumerable<MastershipResource> _mastershipResources;
         private RwsTransport _transport;
@@ -50,7 +50,12 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Mastership
                 {
                     if (_mastershipResources == null)
                     {
-                        _mastershipResources = SetupMastershipResource();
+                        var loaded = SetupMastershipResource();
+                        if (loaded == null)
+                        {
+                            return Enumerable.Empty<MastershipResource>();
+                        }
+                        _mastershipResources = loaded;
                     }
 
                     return _mastershipResources;
@@ -59,8 +64,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Mastership
         }
 
         /// <summary>
-        /// Waits at most 5000 ms for the list. On timeout or failure the caller gets a list that
-        /// may be empty or partly filled, and that result is cached.
+        /// Waits at most 5000 ms for the list. On timeout or failure null is returned, and the
+        /// list still being filled is never handed out.
         /// </summary>
         private IEnumerable<MastershipResource> SetupMastershipResource()
         {
@@ -105,10 +110,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Mastership
                     throw;
                 }
             });
-            // The return value of WaitOne is ignored, so a timeout cannot be told apart from an
-            // empty list.
-            getResourcesHandle.WaitOne(5000);
-            return resources;
+            // The return value of WaitOne tells a complete list apart from a timeout.
+            return getResourcesHandle.WaitOne(5000) ? resources : null;
         }
     }
 
