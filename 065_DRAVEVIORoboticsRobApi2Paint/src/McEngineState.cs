@@ -25,7 +25,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                 if(_mcEngineStateItem == null)
                 {
                     // .Result blocks the caller and wraps a failure in AggregateException.
-                    return GetStateAsync().Result;
+                    return System.Threading.Tasks.Task.Run(() => GetStateAsync()).Result;
                 }
 
                 return _mcEngineStateItem.State;

@@ -35,7 +35,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                 if (null == _mcEngineStateItem)
                 {
                     // Result blocks and wraps failures in AggregateException.
-                    return GetStateAsync().Result;
+                    return Task.Run(() => GetStateAsync()).Result;
                 }
                 else
                 {
