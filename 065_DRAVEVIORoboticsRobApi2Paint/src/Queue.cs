@@ -90,7 +90,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 
             // Only notifications that carry a "queue" resource refresh the list. The name
             // comparison here is case-sensitive, unlike the one for "queue-entry".
-            if (resourceState.Resources.Where(x => x.TypeName == "queue").Count() > 0)
+            if (resourceState != null && resourceState.Resources.Where(x => x.TypeName == "queue").Count() > 0)
             {
                 List<QueueEntry> list = ResourceStateToQueueEntries(resourceState);
                 // The list is cleared and refilled in place, so event args already given to

@@ -86,7 +86,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
             var state = data.State as ResourceState;
             // Only notifications that carry a "queue" resource update the cached entries; other
             // notifications are ignored and raise no event.
-            IEnumerable<Resource> queueResource = state.Resources.Where(x => x.TypeName == "queue");
+            IEnumerable<Resource> queueResource = state != null ? state.Resources.Where(x => x.TypeName == "queue") : Enumerable.Empty<Resource>();
             if (queueResource.Count() > 0)
             {
                 List<QueueEntry> queueEntries = ResourceStateToQueueEntries(state);
