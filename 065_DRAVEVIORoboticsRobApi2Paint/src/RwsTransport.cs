@@ -418,15 +418,15 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 			return await PutAsync(path, request);
 		}
 		/// <summary>
-		/// Returns null for a non-success status; the response is disposed when the using block
-		/// ends, including the one wrapped in the returned result.
+		/// Returns null for a non-success status; a non-success response is disposed here, while a
+		/// successful one is handed to the returned result.
 		/// </summary>
 		internal async Task<TransportResult> DeleteAsync(string url)
 		{
 
 			try
 			{
-				using (var res = await HttpClient.DoDelete(url))
+				var res = await HttpClient.DoDelete(url);
 				{
 
 					if (res.IsSuccessStatusCode)
@@ -436,6 +436,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 					}
 				}
 
+				res.Dispose();
 				return null;
 
 			}
@@ -634,6 +635,11 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 
 			if (disposing)
 			{
+				var cancellationTokenSource = _cancellationTokenSource;
+				if (cancellationTokenSource != null)
+				{
+					cancellationTokenSource.Cancel();
+				}
 				if (_keepAliveTimer != null)
 				{
 					_keepAliveTimer.Dispose();
