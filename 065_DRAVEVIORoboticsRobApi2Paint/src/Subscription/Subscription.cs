@@ -413,9 +413,9 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Subscription
         /// </summary>
         internal async Task AddSubscription(HttpEventSubscription httpEventSubscription, CancellationToken token)
         {
+            token.ThrowIfCancellationRequested();
             try
             {
-                token.ThrowIfCancellationRequested();
                 await _semaphore.WaitAsync();
                 // Checked again after the wait, because cancellation may have happened while
                 // queued.
@@ -482,9 +482,9 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Subscription
         }
         internal async Task RemoveSubscription(HttpEventSubscription httpEventSubscription, CancellationToken token)
         {
+            token.ThrowIfCancellationRequested();
             try
             {
-                token.ThrowIfCancellationRequested();
                 await _semaphore.WaitAsync();
                 token.ThrowIfCancellationRequested();
                 await DeleteFromSubscriptionGroup(httpEventSubscription);
@@ -502,7 +502,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Subscription
 
         /// <summary>
         /// Adds the subscription through a PUT to the group URL. The subscription is registered
-        /// locally before the reply is checked for an invalid URI.
+        /// locally before the reply is checked for an invalid URI, and removed again if it is one.
         /// </summary>
         private async Task AddToSubscriptionGroup(HttpEventSubscription httpEventSubscription)
         {
@@ -527,6 +527,10 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Subscription
                     {
                         if(appstate.Status!=null &&appstate.Status.Message.Contains("Invalid resource URI in Update Subscription request"))
                         {
+                            lock (_httpEventSubscriptions)
+                            {
+                                _httpEventSubscriptions.Remove(httpEventSubscription);
+                            }
                             throw new RobApi2NotWorkingCorrectlyException("Not possible to setup subscription:Invalid resource URI");
                         }
                         
@@ -548,6 +552,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Subscription
                     Logger.LogDebugMessage("AddToSubscriptionGroup",
                         string.Format("timeout when setting up subscription on:{0}", httpEventSubscription.Url), Severity.Debug);
                 }
+                throw;
             }
         }
 

@@ -336,9 +336,9 @@ namespace DRAVEVIO.Robotics.RobApi2.Subscription
 
         internal async Task AddSubscription(HttpEventSubscription httpEventSubscription, CancellationToken token)
         {
+            token.ThrowIfCancellationRequested();
             try
             {
-                token.ThrowIfCancellationRequested();
                 // The semaphore serializes adds and removes. Without it, two callers could both
                 // see an empty group and each create a separate group.
                 await _semaphore.WaitAsync();
@@ -389,9 +389,9 @@ namespace DRAVEVIO.Robotics.RobApi2.Subscription
 
         internal async Task RemoveSubscription(HttpEventSubscription httpEventSubscription, CancellationToken token)
         {
+            token.ThrowIfCancellationRequested();
             try
             {
-                token.ThrowIfCancellationRequested();
                 await _semaphore.WaitAsync();
                 token.ThrowIfCancellationRequested();
                 await DeleteFromSubscriptionGroup(httpEventSubscription);
