@@ -186,7 +186,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
                                     // UpdateCompleted is called only when every action succeeded.
                                     // Otherwise the next pass compares again against the old state
                                     // and retries the failed files.
-                                    if (_cacheActionExceptionCount == 0)
+                                    if (_cacheActionExceptionCount == 0 && _cacheUpdaterThreadRunning)
                                         this.UpdateCompleted(fileServiceInfo);   
                                     stopWatch.Stop();
                                     this._timeToRun = stopWatch.Elapsed;
