@@ -147,6 +147,10 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
                 Process p = System.Diagnostics.Process.Start(psi);
 
                 bool waitSuccess = p.WaitForExit(5000);
+                if (!waitSuccess)
+                {
+                    try { p.Kill(); } catch (InvalidOperationException) { }
+                }
 
                 string res = p.StandardOutput.ReadToEnd();
                 
@@ -227,7 +231,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
             {
                 for(int i = 0; i < parts.Length -1 ; i++)
                 {
-                    Directory.CreateDirectory(Path.Combine(changeSetPath, parts[i]));
+                    Directory.CreateDirectory(Path.Combine(changeSetPath, string.Join(Path.DirectorySeparatorChar.ToString(), parts, 0, i + 1)));
                 }
             }
 
