@@ -36,7 +36,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
         {
             if (m_test)
             {
-                Console.WriteLine(string.Format(message, args));
+                Console.WriteLine(args == null ? message : string.Format(message, args));
             }
             else
             {
