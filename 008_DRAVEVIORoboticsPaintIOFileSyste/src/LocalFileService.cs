@@ -201,7 +201,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Local
 
                 try
                 {
-                    fileStream = File.Open(GetFullPath(path), FileMode.Open, FileAccess.Read);
+                    fileStream = File.Open(GetFullPath(path), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                     byte[] buffer = new byte[255];
 

@@ -167,7 +167,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Local
 					FileStream localFile = null;
 					try
 					{
-						localFile = File.Open( GetFullPath( path ), FileMode.Open );
+						localFile = File.Open( GetFullPath( path ), FileMode.Open, FileAccess.Read, FileShare.ReadWrite );
 						byte[] buffer = new byte[255];
 
 						int   bytesRead = 0;
