@@ -137,6 +137,14 @@ private const int IDLEDISCONNECT_TIMEOUT = 5000;
                 }
                 catch (EnterpriseDT.Net.Ftp.FTPAuthenticationException ex)
                 {
+                    lock (m_ConnectionLock)
+                    {
+                        try
+                        {
+                            ftpClient.Quit();
+                        }
+                        catch (Exception) { }
+                    }
                     // Only authentication failures are wrapped; connection errors from Connect
                     // propagate unchanged.
                     throw new FtpException("Could not login", ex);
@@ -571,9 +579,10 @@ private const int IDLEDISCONNECT_TIMEOUT = 5000;
 
             if (m_root != "/")
             {
-                // Strips every occurrence of the root text from the path, making it relative to
+                // Strips the leading root text from the path, making it relative to
                 // the root as GetFTPFullPath expects.
-                path = file.Path.Replace(m_root, "");
+                if (path.StartsWith(m_root, StringComparison.Ordinal))
+                    path = path.Substring(m_root.Length);
             }
             results.Add(new FileSystemInfo(file.Size,
                 file.Name,
