@@ -876,9 +876,9 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.FTP
         }
 
         // get a path relative to m_root
-        if (m_root != "/")
+        if (m_root != "/" && m_root.Length > 0 && _path.StartsWith(m_root, StringComparison.Ordinal))
         {
-          _path = _path.Replace(m_root, "");
+          _path = _path.Substring(m_root.Length);
         }
 
         retval.Add(new FileSystemInfo(file.Size, file.Name, _path, file.LastModified, file.Dir));
