@@ -137,12 +137,11 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 		public virtual IEnumerable<AlarmEvent> GetHistory(int maxRows)
 		{
 			IQueryable<AlarmEvent> queryable = null;
-			// Unlike the other methods, this clears the error flag without counting down or
-			// clearing the database alarm, and returns null.
+			// Like the other methods, a skipped call counts down and returns an empty history.
 			if (this._dbError && this._retryDbInCount > 0)
 			{
-				this._dbError = false;
-				return queryable;
+				this._retryDbInCount--;
+				return Enumerable.Empty<AlarmEvent>();
 			}
 			try
 			{
@@ -165,9 +164,8 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 				this.SetDbError(data);
 				Internal.LogExceptionAsDebug(data);
 			}
-			// Reached only on failure; returns the unexecuted query, which is bound to the
-			// disposed context.
-			return queryable;
+			// Reached only on failure; returns an empty history.
+			return Enumerable.Empty<AlarmEvent>();
 		}
 		/// <summary>
 		/// Runs at most every 2 hours, and never twice at once, in a background task. A failure
