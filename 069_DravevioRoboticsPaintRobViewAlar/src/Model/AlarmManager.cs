@@ -102,6 +102,7 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model
             lock (_alarms)
             {
                 _alarms.Clear();
+                _databaseAlarmAdded = false;
                 LoadAlarmsFromPlantStructure();
                 FireAlarmsChangedEvent();
             }
@@ -170,9 +171,12 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model
 
         private IEnumerable<IAlarm> GetActiveAlarms()
         {
-            // The sequence is lazy and reads _alarms only when the handler enumerates it, so
-            // handlers see the list as it is then.
-            return _alarms.Where(x=>x.State != AlarmState.Normal);
+            // The sequence is copied under the lock, so handlers see the list as it was when
+            // the event was raised.
+            lock (_alarms)
+            {
+                return _alarms.Where(x=>x.State != AlarmState.Normal).ToList();
+            }
         }
 
         private void LoadAlarmsFromPlantStructure()
@@ -288,11 +292,14 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model
         {
             _globalTagList = DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.GlobalTaglist.Instance;
             // The subscription is made before loading. Updates that arrive early wait on the
-            // _alarms lock in the callback, while the loading itself does not take that lock.
+            // _alarms lock in the callback until the loading, which holds that lock, is done.
             _globalTagList.OnDataUpdateCallback += new DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.DataUpdateCallback(_globalTagList_OnDataUpdateCallback);
 
-            RunMigrationsIfNeeded();
-            LoadAlarmsFromPlantStructure();
+            lock (_alarms)
+            {
+                RunMigrationsIfNeeded();
+                LoadAlarmsFromPlantStructure();
+            }
         }
     }
 }
