@@ -57,6 +57,10 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm
                         }
                         signals.Add(NoSignalText);
                     }
+                    else if (signals == null)
+                    {
+                        return new List<string>() { MissingSignalText };
+                    }
                     else if (!signals.Contains(_alarm.AlarmDescription.SignalName))
                     {
                         signals.Add(MissingSignalText);
