@@ -46,7 +46,7 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm
                 }
                 var start = _event.TimeStamp; 
                 var end = GetAlarmClearedEvent().TimeStamp; 
-                return (end-start).ToString(@"hh\:mm\:ss");
+                return string.Format(@"{0:00}:{1:mm\:ss}", (int)(end-start).TotalHours, end-start);
             }
         }
         public string Description
