@@ -250,7 +250,7 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm
         /// </summary>
         private static void WriteAlarm(StreamWriter fileStream, AlarmHistoryVm alarmHistoryVm)
         {
-            fileStream.Write(alarmHistoryVm.Name);
+            fileStream.Write(CsvField(alarmHistoryVm.Name));
             fileStream.Write(",");
             fileStream.Write(alarmHistoryVm.ReceivedTime);
             fileStream.Write(",");
@@ -260,10 +260,21 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm
             fileStream.Write(",");
             fileStream.Write(alarmHistoryVm.AlarmDuration);
             fileStream.Write(",");
-            fileStream.Write(alarmHistoryVm.Title);
+            fileStream.Write(CsvField(alarmHistoryVm.Title));
             fileStream.Write(",");
-            fileStream.Write(alarmHistoryVm.Source);
+            fileStream.Write(CsvField(alarmHistoryVm.Source));
             fileStream.WriteLine();
+        }
+
+        private static string CsvField(object value)
+        {
+            string text = Convert.ToString(value);
+            if (text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+            {
+                return text;
+            }
+
+            return "\"" + text.Replace("\"", "\"\"") + "\"";
         }
 
         #endregion
