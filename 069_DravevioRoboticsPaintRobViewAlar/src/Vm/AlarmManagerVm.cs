@@ -71,7 +71,10 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm
                             // The placeholder row is shown only while the manager holds no alarms.
                             if (_alarmManager.Alarms.Count == 0)
                             {
-                                Alarms.Add(_noAlarms);
+                                if (!Alarms.Contains(_noAlarms))
+                                {
+                                    Alarms.Add(_noAlarms);
+                                }
                             }
                             else
                             {
@@ -104,7 +107,7 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm
                             // visited.
                             for (int i = Alarms.Count - 1; i >= 0; i--)
                             {
-                                if (!_alarmManager.Alarms.Any(x => x == Alarms[i].Alarm))
+                                if (Alarms[i] != _noAlarms && !_alarmManager.Alarms.Any(x => x == Alarms[i].Alarm))
                                 {
                                     Alarms.Remove(Alarms[i]);
                                 }
