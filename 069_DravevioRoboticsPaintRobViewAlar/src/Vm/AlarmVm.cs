@@ -317,6 +317,8 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Vm
             OnPropertyChanged("SignalValue");
             OnPropertyChanged("ReceivedTime");
             OnPropertyChanged("ClearedTime");
+            OnPropertyChanged("BackgroundColor");
+            OnPropertyChanged("ShowState");
         }
 
         #endregion
