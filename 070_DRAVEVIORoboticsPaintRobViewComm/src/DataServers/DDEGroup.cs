@@ -92,6 +92,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
          // Caller must hold the _channels lock; the new channel is kept so later tags with the
          // same topic reuse it.
          DDEClientChannel retVal = _server.Connection.Channels.Add(name);
+         retVal.Advise = Active;
          _channels.Add(retVal);
          return retVal;
       }
