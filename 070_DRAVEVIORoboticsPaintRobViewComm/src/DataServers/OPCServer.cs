@@ -223,7 +223,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
 
         /// <summary>
         /// When disconnected with a cache, cached tags are reported with SearchResult.Cached, and
-        /// execution then goes on to start a live browse as well. When disconnected without a cache
+        /// no live browse is started. When disconnected without a cache
         /// it returns without calling either callback.
         /// </summary>
         public override void BrowseTags(TagFound OnTagFound, TagSearchComplete OnTagSearchComplete)
@@ -246,7 +246,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
                         OnTagSearchComplete(this, tags, SearchResult.Cached);
 
                     }
-
+                    return;
                 }
                 else
                 {
