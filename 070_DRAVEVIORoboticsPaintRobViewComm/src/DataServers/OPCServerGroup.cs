@@ -97,7 +97,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
                 }
 
                 //restart timer
-                _updateTimer.Change(GetUpdateRate(), Timeout.Infinite);
+                Timer timer = _updateTimer;
+                if (timer != null && !_disposed)
+                {
+                    try
+                    {
+                        timer.Change(GetUpdateRate(), Timeout.Infinite);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                }
             }
         }
 
