@@ -163,7 +163,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.ContentCompiler
                             rotationX = 90f;
                             break;
                         case FbxAxis.Z:
-                            rotationX = 90f;
+                            rotationX = 0f;
                             break;
                         case FbxAxis.X:
                             break;
