@@ -77,8 +77,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
         #endregion
 
         /// <summary>
-        /// Only as many options as the other job has are compared; if this job has fewer, the loop
-        /// throws.
+        /// Options are compared element by element; jobs with different option counts are not equal.
         /// </summary>
         public bool Equals(IJobData job)
         {
@@ -86,6 +85,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
             if (Program != job.Program) return false;
             if (Material != job.Material) return false;
 
+            if (Options.Length != job.Options.Length) return false;
             for (int i = 0; i < job.Options.Length; i++)
                 if (Options[i] != job.Options[i]) return false;
 
