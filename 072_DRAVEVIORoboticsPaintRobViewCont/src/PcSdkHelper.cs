@@ -66,7 +66,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
             string tempPath = Path.GetTempPath();
             // Searches the temp folder and every folder below it, so the count can include files
             // not left behind by the scanner.
-            string[] files = Directory.GetFiles(tempPath,"tmp*.tmp",SearchOption.AllDirectories);
+            string[] files;
+            try
+            {
+                files = Directory.GetFiles(tempPath,"tmp*.tmp",SearchOption.AllDirectories);
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
             // The limit is a file count: 65001 or more matching files triggers a cleanup.
             if (files.Count() > 65000)
             {
