@@ -101,9 +101,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5 {
 
             PCPCommandExecuteResult result = ExecutePCPCommandInternal(pcpCommand);
 
-            // The master is released only when this call acquired it. On failure it stays held,
-            // and the next RequestPCPMasterInternal then returns true without asking again.
-            if (_holdsPCPMaster && !_holdsPCPMasterExternal && result.Success) { // If the request doesnt fail, release the PCP master.
+            // The master is released only when this call acquired it. It is released whether or
+            // not the command succeeded.
+            if (_holdsPCPMaster && !_holdsPCPMasterExternal) { // Release the PCP master after the request.
                 ReleasePCPMasterInternal();
             }
             
