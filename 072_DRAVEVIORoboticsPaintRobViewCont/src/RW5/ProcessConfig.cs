@@ -264,6 +264,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         {
             // The document is read and written back while the read stream is still open; a new key
             // is created with a Value attribute, so the write always happens.
+            if (KernelFile == null)
+                return;
             using (var stream = KernelFile.GetReadStream())
             {
                 var document = XDocument.Load(stream);
