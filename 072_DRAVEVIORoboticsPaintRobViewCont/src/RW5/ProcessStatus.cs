@@ -179,6 +179,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
 
         private void SetupSignalsOnIpsAndController()
         {
+            if (_paint != null && _machine != null && _machine.IPS != null)
+            {
+                _machine.IPS.ConnectionChanged += IPS_ConnectionChanged;
+            }
             SetupIPSSignals();
             SetupControllerSignals();
         }
@@ -861,6 +865,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 _runing = true;
             }
 
+            try
+            {
             // On the first tick the cached fields still hold their default values. An event is
             // raised only for properties whose current value differs from that default.
             if (_applicatorConnected != ApplicatorConnected)
@@ -909,11 +915,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                 FireStateChangedEvent("CavityState", _cavityState);
             }
 
-            // Clears the flag so the next tick can run. This line is reached only if nothing above
-            // throws.
-            lock (_lockObject)
+            }
+            catch (Exception ex)
             {
-                _runing = false;
+                Logger.Internal.LogException(ex);
+            }
+            finally
+            {
+                // Clears the flag so the next tick can run, also when a step above throws.
+                lock (_lockObject)
+                {
+                    _runing = false;
+                }
             }
         }
 
