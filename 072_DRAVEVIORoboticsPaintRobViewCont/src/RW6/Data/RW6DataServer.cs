@@ -28,6 +28,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6.Data
         private RwsServer _rwsServer;
         private RABServer _rabServer;
         private TagSearchComplete _OnTagSearchComplete;
+        private int _searchesCompleted;
 
         public Rw6DataServer(RW6Controller controller)
             : base("RW6/RWS", "RW6_" + controller.IPAddress, controller.IPAddress, controller.IPAddress, controller.IPAddress)
@@ -67,27 +68,27 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6.Data
         public override void BrowseTags(TagFound OnTagFound, TagSearchComplete OnTagSearchComplete)
         {
             _tags.Clear(); //clear tags from last search
+            _searchesCompleted = 0;
+
+            // Stored before both browses start, so a server that completes at once finds the
+            // callback.
+            _OnTagSearchComplete = OnTagSearchComplete;
 
             //start tag search in rabServer and rwsServer
             _rabServer.BrowseTags(OnTagFound, SearchComplete);
             _rwsServer.BrowseTags(OnTagFound, SearchComplete);
-
-            // Stored after both browses have started; a server that completes before this line
-            // finds no callback to call.
-            _OnTagSearchComplete = OnTagSearchComplete;
         }
 
         /// <summary>
         /// Called once by each child server. The first call only stores its tags; the second adds
         /// its own and reports the combined list. With 5 RAB tags and 3 RWS tags, the caller gets
-        /// 8. If the first server returns no tags, _tags stays empty, the second call is taken as
-        /// the first, and the caller gets no completion.
+        /// 8. The calls are counted, so an empty first result still leads to a completion.
         /// </summary>
         private void SearchComplete(IDataServer server, IEnumerable<TagMetadata> tags, SearchResult result)
         {
             lock (_tags)
             {
-                if (_tags.Count() > 0) //if some server already returned, just add the remaining tags
+                if (++_searchesCompleted > 1) //if some server already returned, just add the remaining tags
                 {
                     _tags.AddRange(tags);
 
