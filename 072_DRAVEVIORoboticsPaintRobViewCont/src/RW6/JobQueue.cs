@@ -160,10 +160,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
             {
                 if (_queue == null)
                 {
-                    // The wait is capped at 3000 ms, so on a slow connection this can return a
-                    // list that is still being filled; GetQueue assigns the new empty list before
-                    // its first await.
-                    GetQueue().Wait(3000);
+                    // The wait is capped at 3000 ms, so on a slow connection this can return an
+                    // empty list; GetQueue assigns an empty list before its first await when none
+                    // exists yet.
+                    Task.Run(() => GetQueue()).Wait(3000);
                 }                
                 return _queue;
             }
@@ -171,17 +171,22 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
 
         private async Task<List<IJobData>> GetQueue()
         {                
-            // The field is replaced before the fetch completes, so readers of Queue during a
-            // refresh see a new, partly filled list rather than the previous one.
-            _queue = new List<IJobData>();
+            // The field is replaced only after the fetch completes, so readers of Queue during a
+            // refresh see the previous list rather than a partly filled one.
+            var queue = new List<IJobData>();
+            if (_queue == null)
+            {
+                _queue = new List<IJobData>();
+            }
             var queueEntries = await RobApi2Connection.Paint.JobQueue.GetQueueAsync();            
             foreach (var item in queueEntries)
             {
                 // Option is always 0 and the queue entry Id becomes the fifth JobData argument, so
                 // option is not carried over from the controller queue.
-                _queue.Add(new RW5.JobData(_paint, item.ProgramIndex, item.MaterialIndex, 0, item.Quantity, item.Id));   
+                queue.Add(new RW5.JobData(_paint, item.ProgramIndex, item.MaterialIndex, 0, item.Quantity, item.Id));   
             }
-            return _queue;
+            _queue = queue;
+            return queue;
         }     
    
         public IModule Module
