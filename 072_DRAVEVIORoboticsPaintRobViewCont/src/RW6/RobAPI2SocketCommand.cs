@@ -96,7 +96,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
                                             //call directly into process object to do start continue
                                             paint.PaintCommands.Start(StartupMode.Continue);
                                         }
-
+                                        return;
                                     }
 
 
