@@ -178,8 +178,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         {
             get
             {
-                // This is called with _ioSignal as it is, so reading Type before the signal is
-                // resolved calls GetSignalType with null.
+                // Reading Type before the signal is resolved reports Unknown.
+                if (_ioSignal == null)
+                {
+                    return TagType.Unknown;
+                }
                 return GetSignalType( _ioSignal );
             }
         }
