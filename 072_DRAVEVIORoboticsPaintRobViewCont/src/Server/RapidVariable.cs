@@ -364,7 +364,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
                         }
                         else
                         {
-                            Logger.Internal.LogInformationMessage(_server._IRC5Controller.Name, "RAPID mastership was not release because controller is not in Auto (Mode=={0])", _server._IRC5Controller.Mode);
+                            Logger.Internal.LogInformationMessage(_server._IRC5Controller.Name, "RAPID mastership was not release because controller is not in Auto (Mode=={0})", _server._IRC5Controller.Mode);
                         }
                     }
 
@@ -411,7 +411,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
                         }
                         else
                         {
-                            Logger.Internal.LogInformationMessage(_server._IRC5Controller.Name, "RAPID mastership was not release because controller is not in Auto (Mode=={0])", _server._IRC5Controller.Mode);
+                            Logger.Internal.LogInformationMessage(_server._IRC5Controller.Name, "RAPID mastership was not release because controller is not in Auto (Mode=={0})", _server._IRC5Controller.Mode);
                         }
                     }
 
