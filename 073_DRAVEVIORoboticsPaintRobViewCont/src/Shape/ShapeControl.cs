@@ -116,17 +116,22 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Shape
             {
                 lock (_lockObject)
                 {
+                    bool wasFilled = _filled;
                     _filled = value;
                     // The real colour is kept in _backupColor while the shape is hollow, and
                     // base.BackColor stays transparent until Filled is true again.
                     if (!_filled)
                     {
-                        _backupColor = base.BackColor;
+                        if (wasFilled)
+                        {
+                            _backupColor = base.BackColor;
+                        }
                         base.BackColor = Color.Transparent;
                     }
                     else
                     {
                         base.BackColor = _backupColor;
+                        CreateBrush();
                     }
                     Invalidate();
                 }
@@ -575,11 +580,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Shape
                 _brush.Dispose();
             }
 
-            if (_useGradientFill)
+            if (_useGradientFill && ClientRectangle.Width > 0 && ClientRectangle.Height > 0)
             {
                 // The gradient runs from WhiteSmoke at the top left to BackColor at the bottom
-                // right over the current client size. A zero width or height makes this
-                // constructor throw.
+                // right over the current client size. At a zero width or height a solid brush
+                // stands in until the next resize.
                 _brush = new LinearGradientBrush(ClientRectangle, Color.WhiteSmoke, ((Control)this).BackColor, LinearGradientMode.ForwardDiagonal);
             }
             else
