@@ -59,6 +59,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Gauge {
 		}
 		private void FindMinMaxValuesInRingBuffer() {
 			if (_numberOfElements == 0) {
+				_minIndex = -1;
+				_maxIndex = -1;
 				return;
 			}
 			// Walks back from the newest slot, just before _startIndex, over all stored readings.
