@@ -166,6 +166,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
             // The handler is subscribed before it is called once by hand with the current
             // selection. This way the channels exist at start-up, and later selection changes are
             // also followed.
+            if (this._machineSelector != null) {
+                this._machineSelector.SelectedChangedEvent -= this._machineSelector_SelectedChangedEvent;
+            }
             this._machineSelector = this.API.PlantStructure.Selector.ShowMachineSelector(this);
             this._machineSelector.SelectedChangedEvent += this._machineSelector_SelectedChangedEvent;
             this._machineSelector_SelectedChangedEvent(
@@ -318,6 +321,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
         protected override void Dispose(bool disposing) {
             // Signals are unhooked first, while both views and the element host still exist.
             this.RemoveSignals();
+            if (this._machineSelector != null) {
+                this._machineSelector.SelectedChangedEvent -= this._machineSelector_SelectedChangedEvent;
+                this._machineSelector = null;
+            }
 
             // Clean up any resources being used.
             if (disposing && this.components != null) {
