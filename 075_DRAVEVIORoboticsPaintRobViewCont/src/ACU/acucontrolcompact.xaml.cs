@@ -121,9 +121,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
                             this.label.SetValue(Grid.RowProperty, 0);
                             this.topRow.Height = new GridLength(this.label.ActualHeight);
                             break;
-                        // Middle sets no row and leaves the label's visibility as it was.
+                        // Middle gives the label no row height of its own: it is shown over the
+                        // middle row.
                         case PAPControlBase.LabelLocation.middle:
                             // no label row
+                            this.label.Visibility = Visibility.Visible;
+                            this.label.SetValue(Grid.RowProperty, 1);
                             break;
                         case PAPControlBase.LabelLocation.Bottom:
                             this.label.Visibility = Visibility.Visible;
