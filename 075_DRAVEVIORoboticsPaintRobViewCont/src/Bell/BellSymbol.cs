@@ -86,11 +86,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Bell
         /// <param name="newValue">Signal(s)</param>
         private void _dataSource_OnDataUpdate(IDataSource sender, IDataServerTag[] newValue)
         {
-            // Matching is by substring: a tag is taken when its name occurs anywhere inside
-            // _statusSignalName, so a short tag name such as a prefix of the configured name also
-            // matches. Only the first match in this update is used.
+            // Matching is by exact name: a tag is taken only when its name equals the tag part of
+            // _statusSignalName (before '@', the server the data server group adds). Only the
+            // first match in this update is used.
             var status =
-                newValue.Where(x => _statusSignalName.Contains(x.Name)).
+                newValue.Where(x => _statusSignalName != null && x.Name == _statusSignalName.Split('@')[0]).
                     FirstOrDefault();
             // Updates with no matching tag, or with a null value, are ignored, so the bell keeps
             // its last colour (initially the Gray fill from the XAML) rather than turning to

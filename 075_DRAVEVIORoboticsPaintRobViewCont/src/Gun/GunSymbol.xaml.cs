@@ -57,9 +57,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Gun
 
 		private void _dataSource_OnDataUpdate(IDataSource sender, IDataServerTag[] newValue)
 		{
-			// A tag matches when its name is contained in the configured signal name; the first
-			// match is used.
-			IDataServerTag tag = newValue.Where(x => _statusSignalName.Contains(x.Name)).FirstOrDefault();
+			// A tag matches when its name equals the configured signal name without its '@' server
+			// part; the first match is used.
+			IDataServerTag tag = newValue.Where(x => _statusSignalName != null && x.Name == _statusSignalName.Split('@')[0]).FirstOrDefault();
 			// Updates with no matching tag or a null value leave the current colour unchanged.
 			if (tag != null && tag.Value != null)
 			{

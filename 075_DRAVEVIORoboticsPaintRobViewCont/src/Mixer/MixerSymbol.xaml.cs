@@ -54,14 +54,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Mixer
         }
 
         /// <summary>
-        /// A tag matches when its name occurs anywhere inside the configured signal name, not only
-        /// on an exact match, and the first such tag in the array wins. Tags with a null value are
+        /// A tag matches when its name equals the configured signal name without its '@' server
+        /// part, and the first such tag in the array wins. Tags with a null value are
         /// ignored, so the colour stays as it was.
         /// </summary>
         private void _dataSource_OnDataUpdate(IDataSource sender, IDataServerTag[] newValue)
         {
             // Find the status signal
-            IDataServerTag tag = newValue.Where(x => _statusSignalName.Contains(x.Name)).FirstOrDefault();
+            IDataServerTag tag = newValue.Where(x => _statusSignalName != null && x.Name == _statusSignalName.Split('@')[0]).FirstOrDefault();
             // Update the symbol
             if (tag != null && tag.Value != null)
             {

@@ -247,7 +247,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Transducer
             {
                 return null;
             }
-            return tags.Where(x => signalName.Contains(x.Name)).FirstOrDefault();
+            return tags.Where(x => x.Name == signalName.Split('@')[0]).FirstOrDefault();
         }
 
         private void UpdateState(IDataServerTag tag)
