@@ -248,10 +248,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls
             // Clearing here starts a new update cycle; this handler must run before the others
             // claim segments.
             _usedIndexes.Clear();
-            // FirstOrDefault returns 0 when no edge reaches the value; IndexOf then gives -1
-            // unless 0 is itself an edge, and ElementAtOrDefault yields null, so nothing is drawn.
-            // Example: min 0, max 10, resolution 100, value 2.345 gives edge 2.4 at index 24.
-            var value = _valueMapping.FirstOrDefault(x => x >= actualValue);
+            // A value below the first edge falls back to the first edge; one above the last edge
+            // maps to the last segment.
+            // Example: min 0, max 10, resolution 100, value 2.345 gives edge 2.3 at index 23.
+            var value = _valueMapping.Where(x => x <= actualValue).DefaultIfEmpty(_valueMapping[0]).Last();
             var index = _valueMapping.IndexOf(value);
             var rectangle = _valueIndicatorRectangles.ElementAtOrDefault(index);
             if (rectangle != null)
@@ -289,7 +289,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls
           _setpointValueTextblock.Text = "Setpoint: " + setPointValue.ToString("N3");
           if (_valueMapping.Count > 0)
           {
-            var value = _valueMapping.FirstOrDefault(x => x >= setPointValue);
+            var value = _valueMapping.Where(x => x <= setPointValue).DefaultIfEmpty(_valueMapping[0]).Last();
             var index = _valueMapping.IndexOf(value);
             if (!_usedIndexes.Contains(index))
             {
@@ -351,15 +351,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls
         {
           _actualValueIndexHistory.RemoveAt(0);
         }
-        var value = _valueMapping.FirstOrDefault(x => x >= newValue);
+        var value = _valueMapping.Where(x => x <= newValue).DefaultIfEmpty(_valueMapping[0]).Last();
         var index = _valueMapping.IndexOf(value);
         _actualValueIndexHistory.Add(index);
         var sortedList = new List<int>();
         sortedList.AddRange(_actualValueIndexHistory);
         sortedList.Sort();
 
-        // Lowest and highest indexes seen in the window; index -1 from an out-of-range value sorts
-        // first.
+        // Lowest and highest indexes seen in the window; out-of-range values count as the end
+        // segments.
         var lowestIndex = sortedList[0];
         var highestIndex = sortedList[sortedList.Count - 1];
 
@@ -399,7 +399,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls
         {
           _setpointValueIndexHistory.RemoveAt(0);
         }
-        var value = _valueMapping.FirstOrDefault(x => x >= newValue);
+        var value = _valueMapping.Where(x => x <= newValue).DefaultIfEmpty(_valueMapping[0]).Last();
         var index = _valueMapping.IndexOf(value);
         _setpointValueIndexHistory.Add(index);
         var sortedList = new List<int>();
@@ -467,7 +467,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls
           !float.IsNaN(_maximumValue) && !float.IsNaN(_maximumValue))
       {
         // Example: minimum 10, maximum 20, resolution 100 gives a step of 0.1 and edges 10.0 to
-        // 19.9; the maximum itself has no edge, so values above 19.9 match nothing.
+        // 19.9; the maximum itself has no edge, so values above 19.9 fall in the last segment.
         double diff = _maximumValue - _minimumValue;
         double mapping = diff / _indicatorResolution;
 
