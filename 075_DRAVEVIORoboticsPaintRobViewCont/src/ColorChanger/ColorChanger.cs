@@ -83,6 +83,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ColorChanger
         {
             // This call is required by the Windows.Forms Designer.
             InitializeComponent();
+            this.ForeColorChanged += Motor_ForeColorChanged;
+            this.FontChanged += Motor_FontChanged;
 
             // Registers the symbol as the Engineering display so the base class can show it for
             // that display option.

@@ -16,6 +16,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Gun
         public Gun()
         {
             InitializeComponent();
+            this.ForeColorChanged += Motor_ForeColorChanged;
+            this.FontChanged += Motor_FontChanged;
             _displayOptions.Add(Display.Compact,this.gunSymbol1);
         }
 

@@ -16,6 +16,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Mixer
         public Mixer()
         {
             InitializeComponent();
+            this.ForeColorChanged += Motor_ForeColorChanged;
+            this.FontChanged += Motor_FontChanged;
             _displayOptions.Add(Display.Compact, this.mixerSymbol1);
         }
 
