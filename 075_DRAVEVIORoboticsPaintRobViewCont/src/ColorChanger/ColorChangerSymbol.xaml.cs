@@ -61,9 +61,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ColorChanger
 
 		private void _dataSource_OnDataUpdate(IDataSource sender, IDataServerTag[] newValue)
 		{
-			// Matches when the configured signal name contains the tag name, not on equality, so a
-			// shorter tag name that is part of it also matches; the first such tag wins.
-			IDataServerTag tag = newValue.Where(x => _statusSignalName.Contains(x.Name)).FirstOrDefault();
+			// Matches when the tag name equals the configured signal name without its '@' server
+			// part; the first such tag wins.
+			IDataServerTag tag = newValue.Where(x => _statusSignalName != null && x.Name == _statusSignalName.Split('@')[0]).FirstOrDefault();
 			// Tags without a value are ignored and the last colour stays shown.
 			if (tag != null && tag.Value != null)
 			{
