@@ -109,7 +109,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls
                         // Values that are neither bool nor float are parsed from the tag's string
                         // form; text that does not parse as an integer counts as false and shows
                         // the error colour.
-                        if (Int32.TryParse(tag.ToString(), out intValue))
+                        if (Int32.TryParse(tag.Value.ToString(), out intValue))
                         {
                             boolValue = intValue != 0;
                         }
@@ -160,7 +160,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls
 
         public void Dispose()
         {
-
+            if (_signalGroup != null)
+            {
+                _signalGroup.OnGroupUpdate -= new GroupUpdateCallback(_signalGroup_OnGroupUpdate);
+                _signalGroup.Active = false;
+                if (_machine != null && _machine.IPS != null && _machine.IPS.DataServer != null)
+                {
+                    _machine.IPS.DataServer.RemoveServerGroup(_signalGroup);
+                }
+                _signalGroup = null;
+            }
         }
     }
 }
