@@ -141,7 +141,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Bell
             this.elementHost1.TabIndex = 0;
             this.elementHost1.Text = "elementHost1";
 
-            this.AutoScaleDimensions = new SizeF(46F, 91F);
+            this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
             this.Controls.Add(this.elementHost1);
             this.Size = this.elementHost1.Size;

@@ -240,7 +240,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Ims
             // 
             // Ims
             // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(46F, 91F);
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.Controls.Add(this.elementHost1);
             this.Size = elementHost1.Size;
