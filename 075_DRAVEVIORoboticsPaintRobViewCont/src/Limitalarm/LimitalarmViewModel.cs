@@ -1187,12 +1187,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Limitalarm
                 // kept. A single point is kept even if it is older than the window.
                 if (_items.Count > 1)
                 {
-                    // The list is replaced rather than edited in place, so any earlier snapshot
-                    // taken from it is unaffected.
-                    _items = _items.Where(
-                                          item => item.Timestamp.Value.Ticks >= 
-                                              DateTime.Now.AddSeconds(-TrendSeconds).Ticks)
-                                        .OrderBy(x => x.Timestamp.Value.Ticks).ToList();
+                    // The list is edited in place, so every thread keeps locking the same
+                    // object.
+                    _items.RemoveAll(
+                                          item => item.Timestamp.Value.Ticks < 
+                                              DateTime.Now.AddSeconds(-TrendSeconds).Ticks);
+                    _items.Sort((a, b) => a.Timestamp.Value.Ticks.CompareTo(b.Timestamp.Value.Ticks));
 
                 }
             }
@@ -1207,17 +1207,29 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Limitalarm
         {
             var model = NewPlotModel();
 
+            List<Item> points;
+            lock (_items)
+            {
+                points = _items.ToList();
+            }
+
             var dataseries = new LineSeries
             {
-                ItemsSource = _items.ToList(),
+                ItemsSource = points,
                 StrokeThickness = 1,
                 DataFieldX = "Timestamp",
                 DataFieldY = "Value"
             };
             
+            var current = PlotModel;
+            if (current == null && !ShowTrend)
+            {
+                return;
+            }
             // The lock is taken on the old model's SyncRoot, which OxyPlot uses while rendering,
-            // so the swap does not happen in the middle of a draw.
-            lock (PlotModel.SyncRoot)
+            // so the swap does not happen in the middle of a draw. Without an old model the new
+            // one is locked.
+            lock ((current ?? model).SyncRoot)
             {
                 model.Series.Add(dataseries);
                 
