@@ -330,7 +330,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
             if (disposing && this.components != null) {
                 this.components.Dispose();
             }
-            this.elementHost1.Dispose();
+            if (disposing) {
+                this.elementHost1.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -117,8 +117,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Bell
             }
             base.Dispose(disposing);
 
-            // The element host is disposed after base disposal, whether or not disposing is true.
-            this.elementHost1.Dispose();
+            // The element host is disposed after base disposal, only when disposing is true.
+            if (disposing)
+            {
+                this.elementHost1.Dispose();
+            }
         }
         #endregion
 

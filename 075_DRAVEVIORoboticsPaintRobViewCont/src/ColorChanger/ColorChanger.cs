@@ -114,9 +114,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ColorChanger
                 }
             }
             base.Dispose(disposing);
-            // The element host is disposed after base disposal, whether or not disposing is true,
-            // so the hosted WPF symbol is released too.
-            this.elementHost1.Dispose();
+            // The element host is disposed after base disposal, only when disposing is true, so
+            // the hosted WPF symbol is released too.
+            if (disposing)
+            {
+                this.elementHost1.Dispose();
+            }
 
         }
         #endregion

@@ -33,7 +33,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Gun
                 components.Dispose();
             }
             base.Dispose(disposing);
-            elementHost1.Dispose();
+            if (disposing)
+            {
+                elementHost1.Dispose();
+            }
         }
 
         #region Component Designer generated code
