@@ -172,14 +172,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Motor
         private void _dataSource_OnDataUpdate(IDataSource sender, IDataServerTag[] newValue)
         {
             //Find the signal that was changed
-            var changedSignal = newValue.Where(x => _statusSignalName.Contains(x.Name)).FirstOrDefault();
+            var changedSignal = newValue.Where(x => _statusSignalName != null && x.Name == _statusSignalName.Split('@')[0]).FirstOrDefault();
             if (changedSignal != null && changedSignal.Value != null) UpdateState(changedSignal);
 
             // Value tags are only looked for when the value is shown, so a hidden value field is
             // never updated.
             if (_valueFieldLocation != PAPControlBase.LabelLocation.None)
             {
-                changedSignal = newValue.Where(x => _valueSignalName.Contains(x.Name)).FirstOrDefault();
+                changedSignal = newValue.Where(x => _valueSignalName != null && x.Name == _valueSignalName.Split('@')[0]).FirstOrDefault();
                 if (changedSignal != null && changedSignal.Value != null) UpdateValue(changedSignal);
             }
         }
