@@ -156,7 +156,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Pump
         private void _dataSource_OnDataUpdate(IDataSource sender, IDataServerTag[] newValue)
         {
             // Update state
-            IDataServerTag signalStateTag = newValue.Where(x => this._statusSignalName.Contains(x.Name)).FirstOrDefault();
+            IDataServerTag signalStateTag = this._statusSignalName == null ? null : newValue.Where(x => x.Name == this._statusSignalName.Split('@')[0]).FirstOrDefault();
 
             // A missing tag or a tag without a value leaves the ellipse colour unchanged rather
             // than marking it unknown.
@@ -168,9 +168,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Pump
             // Update Value
             if (this._valueFieldLocation != PAPControlBase.LabelLocation.None)
             {
-                // Same substring rule as for the state tag; tags are only looked up while the
+                // Same name rule as for the state tag; tags are only looked up while the
                 // value field is shown, so a hidden field keeps its last text.
-                IDataServerTag signalValTag = newValue.Where(x => this._valueSignalName.Contains(x.Name)).FirstOrDefault();
+                IDataServerTag signalValTag = this._valueSignalName == null ? null : newValue.Where(x => x.Name == this._valueSignalName.Split('@')[0]).FirstOrDefault();
 
                 if (signalValTag != null && signalValTag.Value != null)
                 {
