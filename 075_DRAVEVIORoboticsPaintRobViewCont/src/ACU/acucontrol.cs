@@ -356,7 +356,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ACU {
             // 
             // ACUcontrol
             // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.Controls.Add(this.elementHost1);
             this.Name = "ACUcontrol";

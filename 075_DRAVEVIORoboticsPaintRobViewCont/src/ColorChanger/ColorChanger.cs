@@ -147,7 +147,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ColorChanger
             // 
             // ColorChanger
             // 
-            this.AutoScaleDimensions = new SizeF(6F, 13F);
+            this.AutoScaleDimensions = new SizeF(96F, 96F);
             this.AutoScaleMode = AutoScaleMode.Dpi;
             this.Controls.Add(this.elementHost1);
             this.Size = this.elementHost1.Size;

@@ -63,7 +63,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Gun
             // 
             // Gun
             // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(3F, 7F);
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.Controls.Add(this.elementHost1);
             this.Size = this.elementHost1.Size;

@@ -474,7 +474,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Limitalarm
             this.elementHost1.TabIndex = 0;
             this.elementHost1.Text = "elementHost1";
             this.elementHost1.Child = this.limitalarmsymbol;
-            base.AutoScaleDimensions = new SizeF(6f, 13f);
+            base.AutoScaleDimensions = new SizeF(96f, 96f);
             this.BackgroundColor = Color.Transparent;
             this.BackColor = Color.Transparent;
             base.AutoScaleMode = AutoScaleMode.Dpi;

@@ -167,7 +167,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Motor
             // 
             // Motor
             // 
-			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
 			this.Controls.Add(this.elementHost1);
 			this.Size = elementHost1.Size;

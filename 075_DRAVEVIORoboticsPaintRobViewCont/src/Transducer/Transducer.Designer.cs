@@ -198,7 +198,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Transducer
             this.elementHost1.TabIndex = 0;
             this.elementHost1.Text = "elementHost1";
             this.elementHost1.Child = this.transducerSymbol;
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.Controls.Add(this.elementHost1);
             this.Name = "PAPControl";
