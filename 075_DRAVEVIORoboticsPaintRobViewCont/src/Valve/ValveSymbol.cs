@@ -72,6 +72,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Valve
 			this.RemoveSignals();
 			this._dataSource = dataSource;
 			this._statusSignalName = signalName;
+			this._statusSignalIndex = -1;
+			this._statusSignalTag = null;
 			if (this._dataSource != null)
 			{
 				this._dataSource.OnDataUpdate += this._dataSource_OnDataUpdate;
