@@ -107,10 +107,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor
       {
         return _pos;
       }
-      // Only a real change recomputes Left. Size changes go through RefreshSize instead.
+      // Only a real change, or a hidden item, recomputes Left. Size changes go through RefreshSize instead.
       private set
       {
-        if (value != _pos)
+        if (value != _pos || _show != Visibility.Visible)
         {
           _pos = value;
           UpdateLeft();
