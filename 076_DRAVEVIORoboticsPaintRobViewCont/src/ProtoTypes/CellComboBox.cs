@@ -159,9 +159,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
                     var val = _cellTag.InternalValue;
                     // Comparing against previousValue stops a change this control just wrote from
                     // being applied to the list again when the tag echoes it back.
-                    if(previousValue != val)
+                    if(!hasPreviousValue || previousValue != val)
                     {
                         previousValue = val;
+                        hasPreviousValue = true;
                         foreach(CellComboBoxItem item in _items)
                         {
                             if(item.Value == val) {
@@ -187,6 +188,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
         }
 
         private int previousValue; 
+        private bool hasPreviousValue;
 
         private void comboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -196,9 +198,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
             {
                 // Skipping equal values keeps an incoming update, once selected, from being
                 // written back to the tag as a new command value.
-                if(previousValue != item.Value)
+                if(!hasPreviousValue || previousValue != item.Value)
                 {
                     previousValue = item.Value;
+                    hasPreviousValue = true;
                     _cellTag.InternalValue = item.Value;
                 }
             }

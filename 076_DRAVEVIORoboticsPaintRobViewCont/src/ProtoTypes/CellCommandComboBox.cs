@@ -39,10 +39,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
         private bool _updateComboBox;
 
         /// <summary>
-        /// Last command value seen from the tag; starts at 0, so an initial tag value of 0 is not
-        /// treated as a change.
+        /// Last command value seen from the tag; until one is seen (_hasPreviousValue), any value,
+        /// 0 included, counts as a change.
         /// </summary>
         private int _previousValue;
+        private bool _hasPreviousValue;
 
         [DesignerVisible(true)]
         [Category("Command")]
@@ -196,9 +197,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
                     var newValue = _cellCommandTag.InternalValue;
 
                     // Only a changed value updates the selection; an unmatched value clears it.
-                    if (_previousValue != newValue)
+                    if (!_hasPreviousValue || _previousValue != newValue)
                     {
                         _previousValue = newValue;
+                        _hasPreviousValue = true;
                         foreach (var item in _items)
                         {
                             if(item.Value == newValue)
@@ -241,7 +243,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
                     // tag.
                     if (selectedValue.PaintEnum != PaintCommandIds.Unknown)
                         _cellCommandTag.SetPaintEnum(selectedValue.PaintEnum);
-                    else if (_previousValue != selectedValue.Value)
+                    else if (!_hasPreviousValue || _previousValue != selectedValue.Value)
                         _cellCommandTag.InternalValue = selectedValue.Value;
                 }
             }

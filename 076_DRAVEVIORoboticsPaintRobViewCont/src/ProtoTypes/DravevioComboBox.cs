@@ -234,6 +234,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
         }
 
         private int _previousValue;
+        private bool _hasPreviousValue;
         private int _selectedValue;
 
         private void UpdateValue()
@@ -247,9 +248,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
                     var val = (int)Convert.ToDouble(_serverTag.Value);
                     // The last value sent or received is compared so the write done on selection
                     // is not repeated, and an echo of it does not reselect.
-                    if (_previousValue != val)
+                    if (!_hasPreviousValue || _previousValue != val)
                     {
                         _previousValue = val;
+                        _hasPreviousValue = true;
                         foreach (CellComboBoxItem item in _items)
                         {
                             if (item.Value == val)
@@ -282,9 +284,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
                 {
                     // Same guard as in UpdateValue: a selection caused by a signal update already
                     // matches _previousValue and is not written back.
-                    if (_previousValue != item.Value)
+                    if (!_hasPreviousValue || _previousValue != item.Value)
                     {
                         _previousValue = item.Value;
+                        _hasPreviousValue = true;
                         _serverTag.Value = item.Value;
                     }
                 }
