@@ -190,10 +190,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
             {
                 try
                 {
-                    // The selection handler is detached so that mirroring the tag into the combo
-                    // box does not send the same value back. The actual selection runs later
-                    // through BeginInvoke, after the handler is reattached in finally.
-                    comboBox.SelectedIndexChanged -= ComboBox_SelectedIndexChanged;
+                    // The selection handler is detached around the deferred selection so that
+                    // mirroring the tag into the combo box does not send the same value back.
                     var newValue = _cellCommandTag.InternalValue;
 
                     // Only a changed value updates the selection; an unmatched value clears it.
@@ -207,7 +205,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
                             {
                                 this.BeginInvokeCheckDisposed(() =>
                                 {
-                                    comboBox.SelectedItem = item;
+                                    comboBox.SelectedIndexChanged -= ComboBox_SelectedIndexChanged;
+                                    try
+                                    {
+                                        comboBox.SelectedItem = item;
+                                    }
+                                    finally
+                                    {
+                                        comboBox.SelectedIndexChanged += ComboBox_SelectedIndexChanged;
+                                    }
                                 });
                                 // The first item with a matching value wins when values repeat.
                                 return;
@@ -223,10 +229,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
                 catch (Exception ex)
                 {
                     Logger.Internal.LogExceptionAsDebug(ex);
-                }
-                finally
-                {
-                    comboBox.SelectedIndexChanged += ComboBox_SelectedIndexChanged;
                 }
             }
         }
