@@ -39,13 +39,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
         }
 
         /// <summary>
-        /// This constructor does not create the queue, descriptor or timer, so those fields stay
-        /// null when it is used.
+        /// This constructor also adds the group to the given container.
         /// </summary>
         public CellGroup(IContainer container)
         {
             container.Add(this);
             InitializeComponent();
+            _guiQueue = new GUIQueue();
+            _metaData = new CellGroupDescriptor(this);
+            StartUpdateTimer();
         }
 
         [
@@ -118,10 +120,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
 
                     foreach (string tag in _metaData.Tags)
                     {
-                        // The first machine whose name is a prefix of the tag wins, so with
-                        // machines "R1" and "R10" the tag "R10.bypass" can bind to "R1" depending
-                        // on list order. Tags matching no machine become local tags.
-                        IMachine machine = _machines.Where(r => tag.StartsWith(r.Name)).FirstOrDefault();
+                        // A tag binds to the machine whose bypass tag name it equals exactly.
+                        // Tags matching no machine become local tags.
+                        IMachine machine = _machines.Where(r => tag.Equals(r.Name + ".bypass")).FirstOrDefault();
 
                         if (machine != null)
                             _tags.Add(new CellTag(tag, machine, this));
@@ -175,7 +176,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
             // The timer is one-shot and re-armed only at the end of each tick, so a slow handler
             // delays the next update instead of overlapping it. If the handler throws, the timer
             // is not re-armed.
-            _dataUpateTimer.Change(UpdateRate, Timeout.Infinite);
+            try
+            {
+                _dataUpateTimer.Change(UpdateRate, Timeout.Infinite);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         internal IEnumerable<IMachine> GetMachinesNotOnBypass()
@@ -323,8 +330,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
 
         protected override void Dispose(bool disposing)
         {
-            // Disposed regardless of the disposing flag; a tick already running checks IsDisposed
-            // but may still call Change on the disposed timer.
+            // Disposed regardless of the disposing flag; a tick already running checks IsDisposed,
+            // and a Change on the disposed timer is caught there.
             if (_dataUpateTimer != null)
                 _dataUpateTimer.Dispose();
             if (disposing && (components != null))
