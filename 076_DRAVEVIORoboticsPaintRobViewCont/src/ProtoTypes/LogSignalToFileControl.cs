@@ -31,6 +31,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
     {
         private bool m_logging;
         private int m_sampleCounter;
+        private int m_logGeneration;
         private string m_currentLogFileName;
         private List<MutableTuple<DateTime, object>> m_samples = new List<MutableTuple<DateTime, object>>();
         private string m_startLogOn;
@@ -203,7 +204,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
 
             // Cleared before subscribing so samples left from an earlier run are not written into
             // the new file.
-            m_samples.Clear();
+            lock (m_samples)
+            {
+                m_logGeneration++;
+                m_samples.Clear();
+            }
             m_logSignalTag.OnDataChanged += m_logSignalTag_OnDataChanged;
 
             // The writer thread keeps running until logging stops and every queued sample is
@@ -328,7 +333,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
             // Copied so a later StartLogging that renames the file does not redirect this thread's
             // output.
             string currentFile = m_currentLogFileName;
-            while (m_logging || m_samples.Count > 0)
+            int generation = m_logGeneration;
+            while (generation == m_logGeneration && (m_logging || m_samples.Count > 0))
             {
 
                 // Samples are batched and written about every half second.
@@ -338,6 +344,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
 
                 lock (m_samples)
                 {
+                    if (generation != m_logGeneration)
+                    {
+                        break;
+                    }
                     foreach (var sample in m_samples)
                     {
                         // Each row is the local timestamp in default DateTime text, a comma, then
