@@ -194,7 +194,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes
                     System.Threading.Tasks.Parallel.ForEach(machines, machine =>
                     {
                         IPaint iPaint = machine.GetProcess<IPaint>();
-                        if (iPaint != null)
+                        if (iPaint != null && iPaint.PaintCommands != null)
                         {
                             this.CellGroup.AddLogMessage(String.Format("Machine:{0} sending command {1}: {2}", machine.Name, Command.ToString(), (int)Command));
                             bool success = iPaint.PaintCommands.Execute(GetCommand(), GetArgs());
