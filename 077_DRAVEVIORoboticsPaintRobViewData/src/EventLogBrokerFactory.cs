@@ -197,13 +197,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog
 
         internal void FireNewEventLogMessage(object sender, IEventLogMessage message)
         {
-            // The event is read again inside the queued work item, so a handler removed in between
-            // can leave it null when it runs.
-            if (NewEventLogMessageEvent != null)
+            // The event is read once here, and the queued work item invokes that copy, so a
+            // handler removed in between cannot leave it null when it runs.
+            NewEventLogMessage handler = NewEventLogMessageEvent;
+            if (handler != null)
             {
                 // Handlers run on a thread pool thread, so the caller is never blocked and
                 // listeners must marshal to the UI thread themselves.
-                ThreadPool.QueueUserWorkItem(obj => NewEventLogMessageEvent(sender, message));
+                ThreadPool.QueueUserWorkItem(obj => handler(sender, message));
             }
         }
 
