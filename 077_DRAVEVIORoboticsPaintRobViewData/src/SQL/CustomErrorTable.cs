@@ -65,8 +65,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL
             SqlConnection connection = null;
             try
             {
-                // This command is not locked, unlike delete and save, so concurrent callers share
-                // the parameter value.
+                // The lock serialises use of the shared command and its parameter values.
+                lock (m_selectCustomErrorByErrorNumberCommand)
+                {
                 m_selectCustomErrorByErrorNumberCommand.Parameters[
                     "@ErrorNumber"].Value = errorNumber;
                 using (connection = ConnectionBrokerFactory.Current.RobView.GetConnection())
@@ -84,6 +85,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL
                         int type = reader.GetInt32(3);
                         customError = new CustomError(id, er, s, type);
                     }
+                }
                 }
             }
             finally
