@@ -121,6 +121,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL
                     catch(SqlException exc)
                     {
                         Logger.Internal.LogException(exc);
+                        break;
                     }
                     finally
                     {
@@ -491,6 +492,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL
             SqlDataReader dataReader   = null;
             SqlTransaction m_transaction = null;
 
+            lock(m_getCountCommand)
+            {
             string start = m_getCountCommand.CommandText;
             try
             {
@@ -542,6 +545,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.SQL
                     m_getCountCommand.Parameters.RemoveAt(2);
                 if(connection != null)
                     connection.Close();
+            }
             }
             return -1;
         }
