@@ -17,8 +17,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
     [global::System.Serializable()]
 	public class Log : global::System.Data.Objects.DataClasses.EntityObject {
         /// <summary>
-        /// This lock is per instance while _timeOfFirstSample is static, so two Log instances can
-        /// still touch the cache at the same time.
+        /// This lock is per instance, as is _timeOfFirstSample, so each Log guards its own cache.
         /// </summary>
         private object lockObject = new object();
 		
@@ -177,10 +176,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
         }
 
         /// <summary>
-        /// Cache of the earliest sample time, shared by all instances and cleared by
+        /// Cache of the earliest sample time, held per instance and cleared by
         /// UpdateBufferCount.
         /// </summary>
-        private static long? _timeOfFirstSample;
+        private long? _timeOfFirstSample;
 
         /// <summary>
         /// Returns the earliest retained sample time. Once a rolling buffer is full, older rows may
