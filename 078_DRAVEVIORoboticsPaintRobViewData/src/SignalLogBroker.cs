@@ -370,7 +370,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
         {
             ThreadPool.QueueUserWorkItem(obj =>
             {
-                Thread.CurrentThread.Name = "Circular Buffer Thread";
+                if (Thread.CurrentThread.Name == null)
+                {
+                    Thread.CurrentThread.Name = "Circular Buffer Thread";
+                }
                 // The whole buffer loop holds lockObject until CircularBufferRunning goes false.
                 // Until then, DoDeleteOldData, CloseLastLogIfOpen and DeleteDataOlderThan block on
                 // the same lock.
@@ -407,6 +410,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
                                 //Delete more than necessary so we don't run the method too frequently
                                 while (hardCount > maxSize - maxSize / 100)
                                 {
+                                    var hardCountBefore = hardCount;
                                     foreach (int id in signalIds)
                                     {
                                         // The analog and digital command variables are set only
@@ -419,7 +423,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
                                             // across the signals, e.g. 4 signals give top(2500)
                                             // per signal. With more than 10000 signals the integer
                                             // division gives top(0), so no rows are deleted and
-                                            // hardCount never drops.
+                                            // the pass ends without a trim.
                                             sqlCommandAnalog = new SqlCommand(String.Format("delete AnalogValue from (select top({0}) * from AnalogValue where SignalId = {1} order by Timestamp asc) AnalogValue", (int)(10000 / signalIds.Count), id));
                                             sqlCommandAnalog.Connection = conn;
                                         }
@@ -438,7 +442,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
                                                 // tries again.
                                                 hardCount -= numberOfRows;
                                             }
-                                            catch (TimeoutException)
+                                            catch (SqlException)
                                             {
                                             }
                                         }
@@ -450,10 +454,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
                                                 var numberOfRows = sqlCommandDigital.ExecuteNonQuery();
                                                 hardCount -= numberOfRows;
                                             }
-                                            catch (TimeoutException)
+                                            catch (SqlException)
                                             {
                                             }
                                         }
+                                    }
+                                    if (hardCount == hardCountBefore)
+                                    {
+                                        Thread.Sleep(1500);
+                                        break;
                                     }
                                 }
 
