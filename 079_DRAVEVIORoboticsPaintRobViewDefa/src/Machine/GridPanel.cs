@@ -96,9 +96,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors.Machine
             // Tiles are children of this control, so they are rebuilt on its UI thread.
             this.InvokeIfNeeded((Action)delegate
             {
-                // Disposing a child removes it from Controls, which changes the collection while
-                // it is being walked.
-                foreach (Control c in this.Controls)
+                // Disposing a child removes it from Controls, so the children are walked from a
+                // copy.
+                foreach (Control c in this.Controls.Cast<Control>().ToList())
                 {
                     c.Dispose();
                 }
@@ -458,9 +458,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors.Machine
                 // bounds.
                 if (m_ActiveCell.Layout.GetMachineAtLocation(col, row) == null)
                 {
-                    // The dictionary indexer throws if the machine has no stored location, so the
-                    // null check only catches an entry stored as null.
-                    IMachineLocation ml = m_ActiveCell.Layout.MachineLocations[control.Machine];
+                    // A machine with no stored location gives null, as does an entry stored as
+                    // null, and the drop is then ignored.
+                    IMachineLocation ml = m_ActiveCell.Layout.MachineLocations.ContainsKey(control.Machine) ? m_ActiveCell.Layout.MachineLocations[control.Machine] : null;
                     if (ml != null)
                     {
                         // The tile is moved first, then the layout is updated and OnRelocated is
