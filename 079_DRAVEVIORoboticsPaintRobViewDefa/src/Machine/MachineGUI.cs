@@ -12,8 +12,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors.Machine
 {
 	/// <summary>
 	/// One machine tile: an image, a name label, a tooltip and a gradient background while
-	/// selected. Clicking toggles the selection, and pressing the mouse starts a drag when the
-	/// parent grid allows relocation.
+	/// selected. Clicking toggles the selection, and pressing and moving the mouse starts a drag
+	/// when the parent grid allows relocation.
 	/// </summary>
 	public class MachineGUI : UserControl, ICustomTranslation
 	{
@@ -29,6 +29,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors.Machine
         private System.ComponentModel.IContainer components;
 
         bool m_DrawSelected = true;
+
+        private Rectangle m_dragBox = Rectangle.Empty;
 
         internal event MachineSelectedChangeDelegate MachineSelectedChange;
 
@@ -246,6 +248,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors.Machine
             this.pictureBox1.TabStop = false;
             this.pictureBox1.Click += new System.EventHandler(this.MachineGUI_Click);
             this.pictureBox1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.MachineGUI_MouseDown);
+            this.pictureBox1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.MachineGUI_MouseMove);
             // 
             // label1
             // 
@@ -261,6 +264,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors.Machine
             this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.label1.Click += new System.EventHandler(this.MachineGUI_Click);
             this.label1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.MachineGUI_MouseDown);
+            this.label1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.MachineGUI_MouseMove);
             // 
             // MachineGUI
             // 
@@ -274,21 +278,33 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors.Machine
             this.Load += new System.EventHandler(this.MachineGUI_Load);
             this.Click += new System.EventHandler(this.MachineGUI_Click);
             this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.MachineGUI_MouseDown);
+            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.MachineGUI_MouseMove);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
             this.ResumeLayout(false);
 
         }
 
         /// <summary>
-        /// Starts a drag on any mouse button, even when the parent grid is not selectable.
+        /// Prepares a drag on any mouse button, even when the parent grid is not selectable.
+        /// The drag starts once the mouse moves beyond the system drag size.
         /// </summary>
         private void MachineGUI_MouseDown(object sender, MouseEventArgs e)
         {
             GridPanel parent = Parent as GridPanel;
+            m_dragBox = Rectangle.Empty;
             if(parent != null)
             {
                 if (parent.AllowRelocate)
-                    DoDragDrop(this, DragDropEffects.Move);
+                    m_dragBox = new Rectangle(new Point(MousePosition.X - SystemInformation.DragSize.Width / 2, MousePosition.Y - SystemInformation.DragSize.Height / 2), SystemInformation.DragSize);
+            }
+        }
+
+        private void MachineGUI_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.None && m_dragBox != Rectangle.Empty && !m_dragBox.Contains(MousePosition))
+            {
+                m_dragBox = Rectangle.Empty;
+                DoDragDrop(this, DragDropEffects.Move);
             }
         }
 
