@@ -70,7 +70,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents
                 // Picks the two cross-section directions from the axis. For the Y axis they are X
                 // and Z, and for the X axis they are Z and Y.
                 if (_axisVector == Vector3.UnitZ)
-                    _yComp = Vector3.UnitX;
+                    _yComp = Vector3.UnitY;
                 else
                   if (_axisVector == Vector3.UnitY)
                     _yComp = Vector3.UnitZ;
