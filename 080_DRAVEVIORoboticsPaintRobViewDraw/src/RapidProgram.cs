@@ -1296,8 +1296,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents
 					{
 						PaintProcessData data = h.ProcessData as PaintProcessData;
 						String position = String.Format("(X = {0:0.00}, Y = {1:0.00}, Z = {2:0.00}, Material = {3}, Module = {4})", 
-							data.Position.X, data.Position.Y, data.Position.Z, 
-							data.Material, data.Module);
+							h.ProcessData.Position.X, h.ProcessData.Position.Y, h.ProcessData.Position.Z, 
+							data != null ? data.Material : null, data != null ? data.Module : null);
 						toolTip = toolTip + h.Timestamp.ToString() + ": " + h.Number + " - " + h.Title + " " + position + "\n";
 					}
 				}
