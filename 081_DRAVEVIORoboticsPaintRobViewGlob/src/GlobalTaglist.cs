@@ -167,6 +167,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup
         /// </summary>
         private void plantStructure_ElementCreated(IElement element)
         {
+            if (!(element is IMachine)) { return; }
             (element as IMachine).ControllerCreated += machine_ControllerCreated;
             (element as IMachine).IPSCreated += machine_IPSCreated;
             (element as IMachine).ServerCreated += machine_ServerCreated;
@@ -177,6 +178,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup
 
         private void plantStructure_ElementRemoved(IElement element)
         {
+            if (!(element is IMachine)) { return; }
             (element as IMachine).ControllerCreated -= machine_ControllerCreated;
             (element as IMachine).IPSCreated -= machine_IPSCreated;
             (element as IMachine).ServerCreated -= machine_ServerCreated;
@@ -384,11 +386,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup
                     {
                         foreach (var dataServer in PluginAPI.RobView.API.PlantStructure.GetAllElements<IDataServer>())
                         {
-                            // The server is matched by prefix of the pair key, so a data server
-                            // whose name is a prefix of another (e.g. "R1" and "R1MC") can be
-                            // bound to the wrong pair; the first match in plant-structure order
-                            // wins.
-                            if (serverName.StartsWith(((IMachineElement)dataServer).Name))
+                            // The server is matched by its exact name against the mapping's
+                            // server name; the first match in plant-structure order wins.
+                            if (globalMapping.ServerName == ((IMachineElement)dataServer).Name)
                             {
                                 serverGroupPair.Server = dataServer;
 
@@ -604,7 +604,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup
             }
 
             //check if servers are not running
-            foreach (var pair in _serverGroupPairs)
+            List<ServerGroupPair> pairs;
+            lock (_serverGroupPairs)
+            {
+                pairs = _serverGroupPairs.ToList();
+            }
+            foreach (var pair in pairs)
             {
                 if (pair != null && pair.Server != null)
                 {
@@ -1093,6 +1098,24 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup
         {
             // Set before teardown so background passes still running stop adding pairs and groups.
             _disposed = true;
+            PluginAPI.RobView.API.PlantStructure.ElementCreated -= plantStructure_ElementCreated;
+            PluginAPI.RobView.API.PlantStructure.ElementRemoved -= plantStructure_ElementRemoved;
+            foreach (var machine in PluginAPI.RobView.API.PlantStructure.GetAllElements<IMachine>())
+            {
+                machine.ControllerCreated -= machine_ControllerCreated;
+                machine.IPSCreated -= machine_IPSCreated;
+                machine.ServerCreated -= machine_ServerCreated;
+                machine.ControllerRemoved -= machine_ControllerRemoved;
+                machine.IPSRemoved -= machine_IPSRemoved;
+                machine.ServerRemoved -= machine_ServerRemoved;
+            }
+            lock (_lockInstance)
+            {
+                if (_instance == this)
+                {
+                    _instance = null;
+                }
+            }
             RemoveTaglist();
         }
 
