@@ -64,8 +64,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.Model
             if (machine != null)
             {
                 TreeViewItemViewModel machineViewModel = (from x in _machines where ((MachineViewModel)x).Machine.Name == machine.Name select x).FirstOrDefault();
-                machineViewModel.Dispose();
-                Machines.Remove(machineViewModel);
+                if (machineViewModel != null)
+                {
+                    machineViewModel.Dispose();
+                    Machines.Remove(machineViewModel);
+                }
             }
         }
 
@@ -371,8 +374,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.Model
             {
                 if (_loading)
                 {
-                    // Shown while a browse is in progress; AddServer uses Name, so calling it
-                    // during loading passes this prefixed text.
+                    // Shown while a browse is in progress.
                     return "Loading tags from " + _server.Name;
                 }
                 return _server.Name;
@@ -499,13 +501,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.Model
         }
         private void AddServer()
         {
-            _signalTreeViewVM.AddServer(Name);
+            _signalTreeViewVM.AddServer(_server.Name);
             
         }
 
         /// <summary>
-        /// Children are added only for Complete or TagLimitReached; any other result leaves
-        /// _loading set and the name still showing the loading text.
+        /// Children are added only for Complete or TagLimitReached; any other result only clears
+        /// _loading and restores the name.
         /// </summary>
         void currentServer_OnSearchComplete(IDataServer server, IEnumerable<TagMetadata> tags, SearchResult result)
         {
@@ -528,6 +530,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.Model
                 IsExpanded = true;
                 OnPropertyChanged("Name");
 
+            }
+            else
+            {
+                _loading = false;
+                OnPropertyChanged("Name");
             }
             
         }
