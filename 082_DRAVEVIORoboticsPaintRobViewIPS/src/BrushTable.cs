@@ -203,9 +203,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                     //more brushes in our list than in the file, remove the brushes left
                     _brushes.RemoveRange(numberOfBrushesRead, _brushes.Count - numberOfBrushesRead);
                 }
-                // An empty file leaves no brushes, so this throws and Load returns false, even
-                // though the list was already trimmed.
-                _channels = _brushes[0].Values.Length;
+                // An empty file leaves no brushes, so the channel count keeps its previous value.
+                if (_brushes.Count > 0)
+                {
+                    _channels = _brushes[0].Values.Length;
+                }
 
                 // Marked dirty here. The parameterless Load clears the flag again straight after
                 // this call.
