@@ -108,6 +108,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       ActionQueueHelper.QueueWork(
         () =>
           {
+            if (_isDisposed)
+            {
+              return;
+            }
+
             if (!CreateIPS(_ipAddress))
             {
               if (_isDisposed)
@@ -562,7 +567,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 }
 
                 WaitForReplica();
-                if (_connected && ready)
+                if (_connected && ready && Replica != null)
                 {
                   Replica.SetFileServiceState(FileServiceState.Online);
                   // Subscribed on each transition to online and removed on each transition to
@@ -571,7 +576,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                   Replica.FileChanged += Replica_FileChanged;
                   Logger.Internal.LogInformationMessage(Name, "IPS is online and ready");
                 }
-                else if (!_connected)
+                else if (!_connected && Replica != null)
                 {
                   Replica.SetFileServiceState(FileServiceState.Reset);
                   Replica.FileChanged -= Replica_FileChanged;
@@ -805,6 +810,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     {
       // Set first so that a pending connection retry stops rescheduling itself.
       _isDisposed = true;
+      if (_timer != null)
+      {
+        _timer.Dispose();
+      }
 
       if (_ipsServer != null)
       {
