@@ -79,11 +79,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
       foundAtIndex = -1;
       for (int i = 0; i < tokens.Length; i++)
       {
-        if (searchFor.Select(x => x.ToLower()).Contains(tokens[i].ToLower()) && i < tokens.Length)
+        if (searchFor.Select(x => x.ToLower()).Contains(tokens[i].ToLower()) && i + 1 < tokens.Length)
         {
           foundAtIndex = i + 1;
-          // A keyword in the last position makes this index past the end, which throws; Load
-          // catches it and stops reading the rest of the file.
+          // A keyword in the last position is not matched, since no token follows it.
           return tokens[foundAtIndex];
         }
       }
@@ -125,7 +124,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
               string deviceName = FindNextToken(tokens, out whereAreWe, "ips");
               string wpOrWs = FindNextToken(tokens, out whereAreWe, "wp", "ws", "cff");
               //next token!!!!
-              string parameterValue = tokens[whereAreWe + 1];
+              string parameterValue = whereAreWe + 1 < tokens.Length ? tokens[whereAreWe + 1] : null;
 
               if (deviceName == null || wpOrWs == null)
               {
