@@ -192,7 +192,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
                 // Disposal may happen during the refresh; re-arming a disposed timer would throw.
                 if (!disposed)
                 {
-                    _updateTimer.Change(GetUpdateRate(), -1);
+                    try
+                    {
+                        _updateTimer.Change(GetUpdateRate(), -1);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
                 }
             }
 
@@ -643,13 +649,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
                 }
             }
 
-            // Two threads can resolve the same name between the two locks; Dictionary.Add then
-            // throws on the second one.
+            // Two threads can resolve the same name between the two locks; the later one
+            // overwrites the cached entry.
             lock (_signals)
             {
                 if (signal != null)
                 {
-                    _signals.Add(tagName, signal);
+                    _signals[tagName] = signal;
                 }
             }
 
@@ -750,7 +756,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
         {
             get
             {
-                return _signal.Timestamp;
+                var signal = _signal;
+                return signal != null ? signal.Timestamp : (DateTime?)null;
             }
         }
 
@@ -758,7 +765,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS.Servers
         {
             get
             {
-                return _signal.Age;
+                var signal = _signal;
+                return signal != null ? signal.Age : (TimeSpan?)null;
             }
         }
         #endregion
