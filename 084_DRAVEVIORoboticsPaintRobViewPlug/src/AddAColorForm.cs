@@ -236,7 +236,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                 // Invoke blocks until the grid is unbound and its columns are cleared on the GUI
                 // thread, so the reload queued by UpdateForm cannot bind before this reset
                 // finishes.
-                Invoke(gui);
+                if (e.Machine != _machine)
+                    Invoke(gui);
 
                 //only create screen if we have a new machine,ignore if the same
                 if (e.Machine != null)
@@ -290,6 +291,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                 {
                     //If we dont have a column for the deposit mapping s, now it
                     //has been updated so we will add it.
+                    if (_addAColorTable == null)
+                        return;
                     if (!_addAColorTable.Columns.Contains(columnName))
                     {
                         DataColumn column = AddAColorTableFactory.CreateColumn(e.Cavity, e.Map);
