@@ -292,12 +292,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
                     var brushTableFileCount = 1;
                     foreach (var file in mappingFiles.GetBrushTableMappingFiles())
                     {
-                        // The counter only goes up when the file has the material. If an earlier
-                        // brush file lacks it, later values land in a lower-numbered column.
+                        // The counter goes up for every file, so each value lands in the column
+                        // of the file it came from.
+                        var index = brushTableFileCount++;
                         if (file.HaveMaterialIndex(aliasKeyValue.Index))
                         {
                             var brushTableValue = file[aliasKeyValue.Index];
-                            newRow[BRUSH_TABLE_MAPPING + brushTableFileCount++] = brushTableValue;
+                            newRow[BRUSH_TABLE_MAPPING + index] = brushTableValue;
                         }
                     }
                 }
