@@ -85,6 +85,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor
 			string fullPathToFile = MappingFiles.GetFullPathToFile(cavity, map);
 			// A new file has no backing IFile.
 			MappingFile mappingFile = new MappingFile(null, fullPathToFile);
+			this._storage.RemoveAll((MappingFilesStorage x) => x.cavity == cavity && x.materialMapType == map);
 			this._storage.Add(new MappingFilesStorage(cavity, map, mappingFile));
 			this.FireChanged(cavity, map, mappingFile);
 		}
