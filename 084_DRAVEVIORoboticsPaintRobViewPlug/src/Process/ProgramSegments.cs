@@ -88,8 +88,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process
                 string fileName = Path.GetFileNameWithoutExtension(file.Name);
                 int value;
                 // The first character is dropped and the rest must parse as an int, e.g. "M12"
-                // gives 12. A file name that repeats a number causes Add to throw.
-                if (int.TryParse(fileName.Remove(0, 1), out value)) //removes the 'M'
+                // gives 12. A file name that repeats a number is skipped; the first one is kept.
+                if (int.TryParse(fileName.Remove(0, 1), out value) && !_data.ContainsKey(value)) //removes the 'M'
                 {
                     _data.Add(value, fileName);
                 }
