@@ -183,8 +183,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process.Rw6
         }
 
         /// <summary>
-        /// An unknown material returns null. For ValveMapping on a row without a valve, .Value
-        /// throws InvalidOperationException.
+        /// An unknown material returns null. For ValveMapping on a row without a valve, null is
+        /// returned.
         /// </summary>
         internal object GetValue(CavityMaterialMapType type, int materialIndex)
         {
@@ -193,7 +193,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process.Rw6
             switch (type)
             {
                 case CavityMaterialMapType.ValveMapping:
-                    return mappingRow.ValveNumber.Value;                    
+                    return mappingRow.ValveNumber;                    
                 case CavityMaterialMapType.CleanByColor:
                     return mappingRow.CleanSequence;
                 case CavityMaterialMapType.FillByColor:
@@ -203,7 +203,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process.Rw6
         }
 
         /// <summary>
-        /// Returns -1 for every map type except ValveMapping.
+        /// Returns -1 for every map type except ValveMapping, and for an unknown material or a row without a valve.
         /// </summary>
         internal int GetIntValue(CavityMaterialMapType cavityMaterialMapType, int materialIndex)
         {
@@ -211,7 +211,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process.Rw6
             switch (cavityMaterialMapType)
             {
                 case CavityMaterialMapType.ValveMapping:
-                    return mappingRow.ValveNumber.Value;                    
+                    return (mappingRow != null && mappingRow.ValveNumber.HasValue) ? mappingRow.ValveNumber.Value : -1;                    
             }
             return -1;
         }
