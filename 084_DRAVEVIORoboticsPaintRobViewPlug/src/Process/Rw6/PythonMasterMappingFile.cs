@@ -123,12 +123,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.AddAColorEditor.Process.Rw6
 
         private MasterMappingRow GetEntry(int materialToRemove)
         {
-            return _data.Where(x => x.MaterialIndex == materialToRemove).FirstOrDefault();
+            return _data.Where(x => x.comment == null && x.MaterialIndex == materialToRemove).FirstOrDefault();
         }
 
         private bool ContainsKey(int materialToRemove)
         {
-            return (from d in _data where d.MaterialIndex == materialToRemove select d).Any();
+            return (from d in _data where d.comment == null && d.MaterialIndex == materialToRemove select d).Any();
         }
 
         public string FullPath
