@@ -2129,6 +2129,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                     {
                         Task.Factory.StartNew(() =>
                         {
+                            try
+                            {
                             using (var stream = new MemoryStream())
                             {
                                 m_ActiveBrushTable.SaveAs(stream);
@@ -2145,6 +2147,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                                     // file appears in the dropdown.
                                     LoadBrushTables(m_ActiveBrushDevice);
                                 }
+                            }
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger.Internal.LogException(ex);
+                                Logger.Operator.LogWarningMessage("Brush Editor", "Could not save file, " + ex.Message);
                             }
                         });
                     }
@@ -2182,7 +2190,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                         m_ActiveBrushTable.SaveAs(fs);
                     }
                 }
-                catch (IOException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     Logger.Internal.LogException(ex);
                     Logger.Operator.LogWarningMessage("Brush Editor", "Could not save file, " + ex.Message);
