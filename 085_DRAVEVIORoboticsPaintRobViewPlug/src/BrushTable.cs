@@ -219,6 +219,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
             StreamWriter sw = null;
             try
             {
+                LoadIfNotLoadedOnce();
                 var stream = GetWriteStream();
                 sw = new StreamWriter(stream);
                 foreach (IBrush brush in this.Brushes)
