@@ -102,6 +102,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                         if (strValues.Length > 0)
                         {
                             double[] convertedValues = ConvertValues(strValues);
+                            if (convertedValues == null)
+                            {
+                                return false;
+                            }
 
                             string comment = string.Empty;
                             if (_brushTableCfg != null)
@@ -137,6 +141,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                             Logger.Internal.LogMessage(Severity.Error, "BrushTableS4p::Load()", "Values on brush {0} has zero length", brushNumber.ToString());
                             return false;
                         }
+                    }
+
+                    if (_brushes.Count > brushNumber)
+                    {
+                        _brushes.RemoveRange(brushNumber, _brushes.Count - brushNumber);
                     }
 
                     // The channel count is taken from the first brush only.
@@ -281,8 +290,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
         }
         
         /// <summary>
-        /// Blank entries stay 0. A parse failure is logged instead of thrown, and the failing entry
-        /// and all entries after it stay 0.
+        /// Blank entries stay 0. A parse failure is logged instead of thrown, and null is returned.
         /// </summary>
         private double[] ConvertValues(string[] values) 
         {
@@ -302,6 +310,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
             catch(Exception ex)
             {
                 Logger.Internal.LogException(ex);
+                return null;
             }
             return convertedValues;
         }
