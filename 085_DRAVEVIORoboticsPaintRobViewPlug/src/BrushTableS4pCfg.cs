@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.Collections.Generic;
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
 {
@@ -22,7 +23,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
       {
         string channelMax = FindArgumentValueText(brushTableCfgLine, ChannelMax + i);
         if (channelMax != null)
-          _channelsMax.Add(Double.Parse(channelMax));
+          _channelsMax.Add(Double.Parse(channelMax, CultureInfo.InvariantCulture));
         else
           break;
       }
@@ -104,7 +105,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
         sb.Append(ChannelMax);
         sb.Append(j++);
         sb.Append("=[");
-        sb.Append(channelMax.ToString());
+        sb.Append(channelMax.ToString(CultureInfo.InvariantCulture));
         sb.Append("]");
       }
       j = 0;
