@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
+using System.Globalization;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
@@ -107,9 +108,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
       for (int i = 0; i < numberOfChannels; i++)
       {        
         double _channelMax;
-        // The key filter allows '.', but parsing follows the current culture, so a culture with a
-        // comma decimal may read it differently or reject it.
-        if (Double.TryParse(_channelMaxTextBoxArray[i].Text, out _channelMax) && _channelMax >= 0d)
+        // The key filter allows '.', so parsing uses the invariant culture, where '.' is always
+        // the decimal point.
+        if (Double.TryParse(_channelMaxTextBoxArray[i].Text, NumberStyles.Float, CultureInfo.InvariantCulture, out _channelMax) && _channelMax >= 0d)
           _channelsMax.Add(_channelMax);
         else
         {
