@@ -256,6 +256,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                         bool isSingleChange = true;
 
                         string strValue = "";
+                        // A line break at the very end closes the last row and starts no new field.
+                        if (str.EndsWith("\r\n", StringComparison.Ordinal))
+                        {
+                            str = str.Substring(0, str.Length - 2);
+                        }
                         while (moreText)
                         {
                             // search the str for \t and \r\n chars
