@@ -256,6 +256,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                                 if (startIndex > 0)
                                 {
                                     int stopIndex = line.IndexOf("]", startIndex);
+                                    if (stopIndex < 0) continue;
                                     // The span keeps the closing bracket on its last part, which
                                     // does not change the count. Example: "{[600,16,[1,1,1,1],..."
                                     // gives "1,1,1,1]", which splits into 4.
@@ -350,6 +351,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
             
                 // LineNumber is 1-based; the list index is 0-based.
                 int indexBrushData = brushDataVariable.LineNumber - 1;
+                // A declaration spread over several lines is replaced as a whole; its other lines are
+                // left empty, so the line numbers of the declarations below stay valid.
+                int lastBrushData = indexBrushData;
+                while (lastBrushData < _listLines.Count - 1 && !_listLines[lastBrushData].Contains(";")) lastBrushData++;
+                for (int i = indexBrushData + 1; i <= lastBrushData; i++) _listLines[i] = string.Empty;
                 _listLines[indexBrushData] = brushDataVariable.ToString();
 
                 if (brushTableCfg != null)
@@ -445,6 +451,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                         //Overwrite
                         BrushDataS4pVariable previousBrushDataVariable = BrushDataVariable(dlg.TableName);
                         indexBrushData = previousBrushDataVariable.LineNumber - 1;
+                        int lastBrushData = indexBrushData;
+                        while (lastBrushData < _listLines.Count - 1 && !_listLines[lastBrushData].Contains(";")) lastBrushData++;
+                        for (int i = indexBrushData + 1; i <= lastBrushData; i++) _listLines[i] = string.Empty;
                         _listLines[indexBrushData] = brushDataVariable.ToString();
 
                         if (dlg.BrushTableS4pCfg != null)
@@ -473,7 +482,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                         string previousDataVariable = BrushDataVariableNames.LastOrDefault();
                         if (previousDataVariable != null)
                         {
-                            indexBrushData = BrushDataVariable(previousDataVariable).LineNumber;
+                            indexBrushData = BrushDataVariable(previousDataVariable).LineNumber - 1;
+                            while (indexBrushData < _listLines.Count - 1 && !_listLines[indexBrushData].Contains(";")) indexBrushData++;
+                            indexBrushData++;
                         }
                         else
                         {
