@@ -279,6 +279,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                 
                 case DialogResult.Yes:
                     SaveFile();
+                    // The save did not complete, so the current file is kept.
+                    if (m_scintillaTextEditor.Modified)
+                        return false;
                     break;
             }
             return true;
@@ -491,9 +494,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
             }
             catch (Exception)
             {
-                // If the save fails the wait cursor is not reset here; only the error is logged to
-                // the operator.
+                // If the save fails the wait cursor is reset and the error is logged to the
+                // operator.
                 Logger.Operator.LogErrorMessage(true, Plugin.Name, "Failed to save file - {0}", CurrentFile != null ? CurrentFile.Name : "null");
+                SetBusyCursor(false);
             }
         }
 
@@ -684,7 +688,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
         {
             // The message names the file open in the editor, while the delete acts on the node
             // selected in the tree.
-            string msg = string.Format("{0}: {1}\r\n{2}", Translation.GetString("panel1.btnDelete"), m_currentFile.Name, Translation.GetString("Are you sure?"));
+            string msg = string.Format("{0}: {1}\r\n{2}", Translation.GetString("panel1.btnDelete"), m_currentFile != null ? m_currentFile.Name : "", Translation.GetString("Are you sure?"));
             string caption = Translation.GetString("You are about to delete a file/folder");
 
             if (MessageBox.Show(msg, caption, MessageBoxButtons.YesNo) == DialogResult.No)
@@ -793,6 +797,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                 // When the path is unchanged there is nothing to rename.
                 if (dialog.GetFullPath() != oldFile.Path)
                 {
+                    if (AllowToCloseFile() == false)
+                        return;
                     ThreadPool.QueueUserWorkItem(obj =>
                     {
                         SetBusyCursor(true); 
@@ -804,6 +810,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                         {
                             Logger.Operator.LogErrorMessage(Translation.GetString("PluginName.Generic Editor"), Translation.GetString("RenameFail"));
                             Logger.Internal.LogException(ex);
+                            SetBusyCursor(false);
+                            return;
                         }
 
                         // A renamed copy source no longer exists at its old path, so the clipboard
@@ -1409,22 +1417,23 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
             switch (keyData)
             {
                 case Keys.Control | Keys.O:
-                    tsbTextEditorOpenFileLocal_Click(this, null);
+                    if (toolStrip1.Enabled)
+                        tsbTextEditorOpenFileLocal_Click(this, null);
                     return true;
 
                 case Keys.Control | Keys.Alt | Keys.O:
-                    if (tsbTextEditorOpenFileLocalNewWindow.Visible)
+                    if (toolStrip1.Enabled && tsbTextEditorOpenFileLocalNewWindow.Visible)
                         tsbTextEditorOpenFileLocalNewWindow_Click(this, null);
                     return true;
 
                 // Ctrl+S saves according to where the file came from. For a new file or no file it
                 // does nothing but still consumes the key.
                 case Keys.Control | Keys.S:
-                    if (_fileLoadedState == FileLoadedState.RobotFile)
+                    if (toolStrip1.Enabled && _fileLoadedState == FileLoadedState.RobotFile)
                     {
                         tsbTextEditorSave_Click(this, null);
                     }
-                    else if( _fileLoadedState == FileLoadedState.LocalFile)
+                    else if (toolStrip1.Enabled && _fileLoadedState == FileLoadedState.LocalFile)
                     {
                         tsbTextEditorSaveLocal_Click(this, null);
                     }
