@@ -74,7 +74,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
 
         public string GetFullPath()
         {
-            return Path.Combine(this.m_folderPath, txtFilename.Text);
+            return Path.Combine(this.m_folderPath ?? string.Empty, txtFilename.Text);
         }
 
         private void txtFileName_TextChanged(object sender, EventArgs e)
@@ -83,6 +83,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
             ThreadPool.QueueUserWorkItem(delegate(object obj)
             {
                 var fileName = "";
+                try
+                {
                 // Invoke is synchronous: the name is read and old errors cleared before any check
                 // runs, and later results can disable OK again.
                 btnOK.Invoke((MethodInvoker) delegate
@@ -91,8 +93,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                     errorProvider.Clear();
                     btnOK.Enabled = true;
                 });
-                try
-                {
                     // A name that differs only in letter case from the current one is accepted
                     // without further checks.
                     if (fileName.ToLower() != this.m_fileName.ToLower())
@@ -115,7 +115,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                         }
                         else
                         {
-                            m_valid = !m_replica.FileExists(Path.Combine(m_folderPath, fileName));
+                            m_valid = !m_replica.FileExists(Path.Combine(m_folderPath ?? string.Empty, fileName));
                             if (!m_valid)
                             {
                                 btnOK.BeginInvokeCheckDisposed(delegate
