@@ -200,13 +200,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
                         }
                         previousC = c;
                     }
-                    // A line holding '\n' goes into the first counter, and one holding only '\r'
-                    // goes into the second.
+                    // A line holding '\n' goes into the first counter, and one holding '\r' goes
+                    // into the second, so a "\r\n" line counts in both and ties them.
                     if (line.Text.Contains('\n'))
                     {
                         indentLineEndCRLF++;
                     }
-                    else if (line.Text.Contains('\r'))
+                    if (line.Text.Contains('\r'))
                     {
                         indentLineEndLF++;
                     }
