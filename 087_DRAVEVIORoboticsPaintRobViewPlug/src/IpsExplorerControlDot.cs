@@ -500,6 +500,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 
         private void saveButton_Click(object sender, EventArgs e)
         {
+            if (_machine == null)
+                return;
             imageControl1.SaveVisibleToFile(_machine.Name + "_" + IpsExplorerControlDot.SAVEFILENAME);
         }
 
@@ -916,6 +918,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
                 {
                     Logger.Internal.LogException(ex);
                     Logger.Operator.LogMessage(true, Severity.Error, Localization.Translation.GetString("PluginName.IPS Explorer"), Localization.Translation.GetString("FailedToConnect", "Failed to set Connect/Disconnect on {0}"), _currentDeviceRightClickDev);
+                    SetBusyUpdating(false);
+                    ToggleToolstripEnabled(true);
                 }
             }
         }
@@ -936,6 +940,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
                 {
                     Logger.Internal.LogException(ex);
                     Logger.Operator.LogMessage(true, Severity.Error, Localization.Translation.GetString("PluginName.IPS Explorer"), Localization.Translation.GetString("FailedToEnable", "Failed to set Enable/Disable on {0}"), _currentDeviceRightClickDev);
+                    SetBusyUpdating(false);
+                    ToggleToolstripEnabled(true);
                 }
             }
         }
