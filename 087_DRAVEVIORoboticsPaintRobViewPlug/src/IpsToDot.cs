@@ -231,6 +231,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 				{
 					Logger.Internal.LogMessage(Severity.Debug, "DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer", $"{_updateThread.Name}: {ex.Message}");
 				}
+				catch (Exception ex)
+				{
+					Logger.Internal.LogException(ex);
+				}
 				finally
 				{
 					// An aborted thread must not rearm the timer, because DrawImage has already
@@ -360,10 +364,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 			try
 			{
 				_dotProcess.StandardInput.Write(command);
-				// The previous image is disposed only after the new graph text has been written,
-				// just before the replacement is read.
+				// The previous image is disposed only after the replacement has been read
+				// successfully.
+				Image newImage = Image.FromStream(_dotProcess.StandardOutput.BaseStream);
 				DisposeImage();
-				_treeImage = Image.FromStream(_dotProcess.StandardOutput.BaseStream);
+				_treeImage = newImage;
 			}
 			catch (ArgumentException ae)
 			{
@@ -862,7 +867,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 			string s = string.Empty;
 
 			s += "\"" + parent.Name + "\"" + "->" + "\"" + child.Name + "\"";
-			s += "[label=" + link_name;
+			s += "[label=\"" + link_name + "\"";
 			bool connected = true;
 			// value of the Connect attribute
 			ISignal signal = parent.FindSignalByName("Connect");
