@@ -61,6 +61,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
         public GViewer Viewer = new GViewer();
 
         System.Threading.Timer _updateTimer = null;
+        volatile int _generation = 0;
         public bool Active
         {
             get { return _updateTimer != null; }
@@ -73,7 +74,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
                         Viewer.Graph = null;
                         // Due time 0 fires the first tick at once; period Infinite makes it
                         // one-shot, re-armed by the tick itself.
-                        _updateTimer = new System.Threading.Timer(_updateTimer_Elapsed, null, 0, Timeout.Infinite);
+                        _updateTimer = new System.Threading.Timer(_updateTimer_Elapsed, ++_generation, 0, Timeout.Infinite);
                     }
                     else
                     {
@@ -113,6 +114,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 
         void _updateTimer_Elapsed(object state)
         {
+            int generation = (int)state;
             try
             {
                 // A null Graph means a full rescan is needed; Active = true clears it, so setting
@@ -124,6 +126,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
                     // thread, as WinForms controls require.
                     Viewer.BeginInvoke(new System.Windows.Forms.MethodInvoker(() =>
                     {
+                        if (generation != _generation)
+                            return;
                         g.Attr.OptimizeLabelPositions = true;
                         Viewer.Graph = g;
                         Viewer.CurrentLayoutMethod = LayoutMethod.UseSettingsOfTheGraph;
@@ -134,19 +138,29 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
                     if (OnProgressUpdate != null)
                         OnProgressUpdate("initial scan done", true);
                 }
-                // Later ticks only repaint the existing graph; node labels and styles are not
-                // recomputed here, so values shown reflect the initial scan.
+                // Every tick refreshes node labels, styles and edge styles from the current
+                // signal values, then repaints the existing graph.
                 Viewer.BeginInvoke(new System.Windows.Forms.MethodInvoker(() =>
                 {
                     var g = Viewer.Graph;
+                    if (g != null)
+                        UpdateImage();
                     Viewer.Invalidate();
                 }));
+            }
+            catch (Exception ex)
+            {
+                FireDotProgress(ex.Message);
+            }
+            finally
+            {
                 // Re-arming a one-shot timer (period Infinite) only after a tick finishes means
                 // ticks never overlap; the next starts 200 ms after this one ends, however long
                 // the scan took.
-                _updateTimer.Change(200 /*ms*/, Timeout.Infinite);
+                var timer = _updateTimer;
+                if (timer != null && generation == _generation)
+                    timer.Change(200 /*ms*/, Timeout.Infinite);
             }
-            catch (Exception) { }
         }
 
         Graph MakeNewImage()
@@ -252,7 +266,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.IpsExplorer
 
             var graph = make_graph(list);
             if (start != null)
-                graph.FindNode(start.Name).Attr.FillColor = Microsoft.Msagl.Drawing.Color.LightBlue;
+            {
+                var startNode = graph.FindNode(start.Name);
+                if (startNode != null)
+                    startNode.Attr.FillColor = Microsoft.Msagl.Drawing.Color.LightBlue;
+            }
 
             return graph;
         }
