@@ -248,7 +248,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm.GUI
                     var vms = itemMetadata.Where(x => x.Robot.Visible).Select(x => new LcmDeviceVm(x));
 
                     // Clear and refill run as queued actions after this method returns, so Items
-                    // is not yet updated when EmptyList is raised below.
+                    // is not yet updated when EmptyList is raised below; the refill raises it again.
                     BeginInvoke(new Action(() => _items.Clear()));
                     // vms is a lazy query, so the view models are built when this action
                     // enumerates it, on the invoking thread.
@@ -278,6 +278,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm.GUI
                             {
                                 SelectedItem = null;
                             }
+
+                            OnPropertyChanged("EmptyList");
                         }));
                 }
 
@@ -318,10 +320,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm.GUI
                 LcmController.Current.DataBaseUpdated -= Current_DataBaseUpdated;
             }
 
-            if (_timer != null)
+            lock (_timerLock)
             {
-                _timer.Dispose();
-                _timer = null;
+                if (_timer != null)
+                {
+                    _timer.Dispose();
+                    _timer = null;
+                }
             }
         }
 
