@@ -448,8 +448,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm
         private static object _lockObject = new object();
 
         /// <summary>
-        /// Sets the baseline for a newly seen item. Only mean needs one, estimated from the stored
-        /// Value over the time since startup.
+        /// Sets the baseline for a newly seen item. Only mean needs one; it starts with no earlier
+        /// runs, since the current run is counted from startup on each update.
         /// </summary>
         private static void SetStartupValue(LcmItemMetadata dbItem, double value)
         {
@@ -462,10 +462,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm
                     //All IPS values are zero after power cycle
                     break;
                 case "mean":
-                    //IPS value is mean value since startup, need to estimate total value
+                    //IPS value is mean value since startup, the current run covers all of it
                     dbItem.Current.TotalRunTime = (DateTime.Now - dbItem.Current.StartupTime.Value).TotalSeconds;
-                    dbItem.Current.ValueSinceStartupTime = dbItem.Current.Value * dbItem.Current.TotalRunTime;
-                    dbItem.Current.PrevTotalRunTime = dbItem.Current.TotalRunTime;
+                    dbItem.Current.ValueSinceStartupTime = 0;
+                    dbItem.Current.PrevTotalRunTime = 0;
                     break;
                 default:
                     Internal.LogDebugMessage("LcmLogger", "unknown lcm mode");
