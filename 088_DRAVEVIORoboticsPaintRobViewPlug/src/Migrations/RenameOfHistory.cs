@@ -7,13 +7,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm.Migrations
     {
         public override void Up()
         {
-            // The new columns are added before the old ones are dropped, and no data is copied
-            // across, so old history values are lost on upgrade.
+            // The new columns are added and filled from the old ones before the old ones are
+            // dropped, so old history values are kept on upgrade.
             AddColumn("dbo.LcmItemHistories", "StartupTime", c => c.DateTime());
             // A non-nullable double added to existing rows gets a zero default from the SQL
             // generator.
             AddColumn("dbo.LcmItemHistories", "ValueSinceStartupTime", c => c.Double(nullable: false));
             AddColumn("dbo.LcmItemHistories", "Value", c => c.Double(nullable: false));
+            Sql("UPDATE dbo.LcmItemHistories SET [StartupTime] = [PowerOnTime], [ValueSinceStartupTime] = [CountSincePowerOn], [Value] = [TotalCount]");
             DropColumn("dbo.LcmItemHistories", "PowerOnTime");
             DropColumn("dbo.LcmItemHistories", "CountSincePowerOn");
             DropColumn("dbo.LcmItemHistories", "TotalCount");
