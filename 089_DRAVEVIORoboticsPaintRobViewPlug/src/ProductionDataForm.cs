@@ -111,6 +111,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 
         void _machineSelector_SelectedChangedEvent(object sender, MachineSelectorEventArgs e)
         {
+            RemoveMachineEvents();
             _machine = e.Machine;
 
             // The old job queue is dropped before the new machine is examined. If the new machine
@@ -420,8 +421,23 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
             // BeginInvokeCheckDisposed.
             ThreadPool.QueueUserWorkItem(x =>
             {
-                GetProductionLogFiles();
-                BuildProductionDataFromFile();                
+                try
+                {
+                    GetProductionLogFiles();
+                }
+                catch (Exception ex)
+                {
+                    Internal.LogException(ex);
+                }
+
+                try
+                {
+                    BuildProductionDataFromFile();
+                }
+                catch (Exception ex)
+                {
+                    Internal.LogException(ex);
+                }
             });
         }
 
