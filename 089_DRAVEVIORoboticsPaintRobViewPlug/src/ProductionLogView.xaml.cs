@@ -1,6 +1,7 @@
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
 {
     using System;
+    using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
     using System.Threading;
@@ -44,6 +45,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
         private Visibility _detailsVisibility;
         private SortingDirection _sortDirection;
         private ProductionData _productionData;
+        private List<ProductionDataEntry> _sortedData;
 
         private string _labelText = "";
         private string _currentSortText = "";
@@ -506,11 +508,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
             {
                 case SortingDirection.None:
                 case SortingDirection.Descending:
-                    this._productionData.OrderBy(fieldSelector);
+                    this._sortedData = Enumerable.OrderBy(this._productionData, fieldSelector).ToList();
                     this._sortDirection = SortingDirection.Ascending;
                     break;
                 case SortingDirection.Ascending:
-                    this._productionData.OrderByDescending(fieldSelector);
+                    this._sortedData = Enumerable.OrderByDescending(this._productionData, fieldSelector).ToList();
                     this._sortDirection = SortingDirection.Descending;
                     break;
             }
@@ -577,9 +579,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
             }
 
             CollectionViewSource cvsData = this.Resources["cvsData"] as CollectionViewSource;
-            // Setting Source rebuilds the view from the current _productionData, which also
+            // Setting Source rebuilds the view from the sorted copy of _productionData, which also
             // re-runs CollectionViewSource_Filter.
-            cvsData.Source = this._productionData;
+            cvsData.Source = this._sortedData;
 
             string headerText = "";
 
