@@ -142,13 +142,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl.Rw6
       {
         if (_machine != null && _machine.Controller != null)
         {
-          // Reads only files matching prodlog* in the logs folder; a failure in any file stops the
-          // loop and returns the entries parsed so far.
+          // Reads only files matching prodlog* in the logs folder; a file that fails to read or parse
+          // is logged and skipped, and the remaining files are still read.
           var logFiles = _machine.Controller.Replica.GetFiles("logs", "prodlog*", false);
           foreach (var logFile in logFiles)
           {
-            var content = logFile.ReadToEnd();
-            productionData.AddRange(_parser.Parse(content));
+            try
+            {
+              var content = logFile.ReadToEnd();
+              productionData.AddRange(_parser.Parse(content));
+            }
+            catch (Exception ex)
+            {
+              Logger.Internal.LogException(ex);
+            }
           }
         }
       }
