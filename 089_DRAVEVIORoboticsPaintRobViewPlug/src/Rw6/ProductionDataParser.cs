@@ -40,10 +40,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl.Rw6
                             var column = this._config.GetColumnTypeFromIndex(i);
                             var next = this._config.GetColumnTypeFromIndex(i+1);
 
-                            // Searches for the next column's Remove text. If it is missing,
-                            // IndexOf returns -1 and Substring throws outside the try, which
-                            // aborts the whole Parse call rather than just this line.
-                            int index = l.IndexOf(next.Remove);
+                            // Searches for the next column's Remove text, past this column's own
+                            // leading delimiter. If it is missing, this column takes the rest of
+                            // the line and the following columns get empty data.
+                            int start = (!string.IsNullOrEmpty(column.Remove) && l.StartsWith(column.Remove)) ? column.Remove.Length : 0;
+                            int index = l.IndexOf(next.Remove, start);
+                            if (index < 0)
+                            {
+                                index = l.Length;
+                            }
                             string data = l.Substring(0, index);
                             // Only the text before the next delimiter is cut off. The delimiter
                             // itself stays at the start of the remaining line, and SetData later
