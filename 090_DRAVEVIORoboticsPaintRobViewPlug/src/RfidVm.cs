@@ -32,8 +32,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
         }
 
         /// <summary>
-        /// Prefers LastSeen when it is present. A last-seen wrapper without LastSeen falls through
-        /// to _entry, which is null for that constructor.
+        /// Prefers LastSeen when it is present. A last-seen wrapper without LastSeen uses its own
+        /// Timestamp instead.
         /// </summary>
         public string Timestamp
         {
@@ -45,6 +45,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
                     {
                         return _lastEntry.LastSeen.Value.ToString("dd.MM.yy HH:mm:ss");
                     }
+                    return _lastEntry.Timestamp.ToString("dd.MM.yy HH:mm:ss");
                 }
                 return _entry.Timestamp.ToString("dd.MM.yy HH:mm:ss");
             }
@@ -164,8 +165,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
 
             var tcs = new TaskCompletionSource<List<RfidEntryVm>>();
 
-            // Not awaited directly; the result arrives through tcs. An exception inside skips
-            // SetResult, so the await never completes and loading stays on.
+            // Not awaited directly; the result arrives through tcs. An exception inside is passed
+            // on to tcs, and loading is turned off either way.
             Task.Run(() =>
             {
                 List<RfidEntryVm> vmComponents = null;
@@ -178,10 +179,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
                         .Select(x => new RfidEntryVm(x)).ToList();
                 }
                 tcs.SetResult(vmComponents);
+            }).ContinueWith(t =>
+            {
+                if (t.IsFaulted)
+                    tcs.TrySetException(t.Exception.InnerExceptions);
             });
             Data = _rfidEntryListVm;
-            _rfidEntryListVm.UpdateData(await tcs.Task);
-            IsLoading = false;
+            try
+            {
+                _rfidEntryListVm.UpdateData(await tcs.Task);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         /// <summary>
@@ -287,10 +298,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
                     }
                 }
                 tcs.SetResult(vmComponents);
+            }).ContinueWith(t =>
+            {
+                if (t.IsFaulted)
+                    tcs.TrySetException(t.Exception.InnerExceptions);
             });
             Data = _rfidEntryListVm;
-            _rfidEntryListVm.UpdateData(await tcs.Task);
-            IsLoading = false;
+            try
+            {
+                _rfidEntryListVm.UpdateData(await tcs.Task);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         internal async Task TrackPartUsage()
@@ -312,13 +333,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
                     foreach (var item in reference)
                     {
                         // The end of a period is the first reading of another tag for the same
-                        // robot and module. With no OrderBy, FirstOrDefault need not return the
-                        // earliest such reading.
+                        // robot and module, taken in time order.
                         var next = db.RfId.Where(x =>
                                     x.RfidTag != item.RfidTag &&
                                     x.RobotSerialNumber == item.RobotSerialNumber &&
                                     x.ModuleArticle == item.ModuleArticle &&
-                                    x.Timestamp > item.Timestamp).FirstOrDefault();
+                                    x.Timestamp > item.Timestamp).OrderBy(x => x.Timestamp).FirstOrDefault();
                         // With no later tag, the period ends at the last-seen row for this tag and
                         // robot, which may also be missing.
                         if (next == null)
@@ -333,10 +353,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
                     }
                 }
                 tcs.SetResult(vmComponents);
+            }).ContinueWith(t =>
+            {
+                if (t.IsFaulted)
+                    tcs.TrySetException(t.Exception.InnerExceptions);
             });
             Data = _rfidUsageListVm;
-            _rfidUsageListVm.UpdateData(await tcs.Task);
-            IsLoading = false;
+            try
+            {
+                _rfidUsageListVm.UpdateData(await tcs.Task);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         /// <summary>
@@ -347,8 +377,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
             IsLoading = true;
             Data = null;
             Data = _rawEntryListVm;
-            _rawEntryListVm.UpdateData(await GetRawData());
-            IsLoading = false;
+            try
+            {
+                _rawEntryListVm.UpdateData(await GetRawData());
+            }
+            finally
+            {
+                IsLoading = false;
+            }
         }
 
         internal async Task<List<RawEntryVm>> GetRawData()
@@ -365,6 +401,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid
                         .Select(x => new RawEntryVm(x)).ToList();
                 }
                 tcs.SetResult(vmComponents);
+            }).ContinueWith(t =>
+            {
+                if (t.IsFaulted)
+                    tcs.TrySetException(t.Exception.InnerExceptions);
             });
             return (await tcs.Task);
         }
