@@ -58,7 +58,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             try
             {
                 var indexRow = Items.IndexOf(CurrentItem);
-                var indexColumn = SelectionUnit == DataGridSelectionUnit.FullRow ? 0 : Columns.IndexOf(CurrentColumn);
+                var indexColumn = SelectionUnit == DataGridSelectionUnit.FullRow ? 0 : CurrentColumn.DisplayIndex;
                 var column = ColumnFromDisplayIndex(indexColumn);
 
                 // Try to copy
