@@ -20,7 +20,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 if (cell == null)
                 {
                     //now try to bring into view and retreive the cell
-                    dg.ScrollIntoView(rowContainer, dg.Columns[column]);
+                    dg.ScrollIntoView(dg.Items[row], dg.Columns[column]);
                     cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
                 }
                 return cell;
