@@ -53,10 +53,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
-            // SelectedItem is null when the list is empty, in which case ToString throws.
-            _oldWorkObject = this.lbOldWorkObject.SelectedItem.ToString();
-            _newWorkObject = this.lbNewWorkObject.SelectedItem.ToString();
-            this.DialogResult = true;
+            // SelectedItem is null when the list is empty; the dialog then closes as cancelled.
+            _oldWorkObject = this.lbOldWorkObject.SelectedItem?.ToString();
+            _newWorkObject = this.lbNewWorkObject.SelectedItem?.ToString();
+            this.DialogResult = _oldWorkObject != null && _newWorkObject != null;
         }
     }
 }
