@@ -337,7 +337,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 proxy.DownloadFile(@"https://download.microsoft.com/download/E/C/6/EC68782D-872A-4D58-A8D3-87881995CDD4/XNAGS40_setup.exe", Path.Combine(currentPath, executable));
 
                 // Extract the .dll files
-                Process.Start(new ProcessStartInfo
+                Process extraction = Process.Start(new ProcessStartInfo
                 {
                     WorkingDirectory = currentPath,
                     Arguments = "/extract:" + extractionPath,
@@ -355,12 +355,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                     Thread.Sleep(1000);
                     hWnd = FindWindowByCaption(IntPtr.Zero, "Extraction Complete");
                     n--;
-                } while ((n > 0) && (hWnd == IntPtr.Zero));
+                } while (((n > 0) || !extraction.HasExited) && (hWnd == IntPtr.Zero));
 
                 if (hWnd != IntPtr.Zero)
                 {
                     SendMessage(hWnd, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
                 }
+
+                extraction.WaitForExit();
 
                 // Lets Install the .dll files
                 currentPath = Path.Combine(currentPath, extractionPath);
