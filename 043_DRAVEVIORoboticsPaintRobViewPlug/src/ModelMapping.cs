@@ -48,9 +48,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProgramVisualizer
       try
       {
         XmlSerializer xs = new XmlSerializer(typeof(ModelMapping));
-        FileStream reader = new FileStream(mappingPath, FileMode.Open);
-        mapping = (ModelMapping)xs.Deserialize(reader);
-        reader.Close();
+        using (FileStream reader = new FileStream(mappingPath, FileMode.Open))
+        {
+          mapping = (ModelMapping)xs.Deserialize(reader);
+        }
       }
       catch (System.Exception ex)
       {

@@ -95,9 +95,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 			try
 			{
 				XmlSerializer serializer = new XmlSerializer(typeof (ModelMapping));
-				FileStream fileStream = new FileStream(mappingPath, FileMode.Open);
-				modelMapping = (ModelMapping) serializer.Deserialize(fileStream);
-				fileStream.Close();
+				using (FileStream fileStream = new FileStream(mappingPath, FileMode.Open))
+				{
+					modelMapping = (ModelMapping) serializer.Deserialize(fileStream);
+				}
 			}
 			catch (Exception exception)
 			{
