@@ -291,7 +291,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 // A local bead changes through an undoable controller command. A global bead is
                 // written to the robot system file, which has no undo, so the user must confirm
                 // first.
-                if (!beadData.ReadOnly)
+                if (variable == null)
                 {
                     _controller.Execute(new EditBeadDataRecordItemCommand(_rapidProgram, beadData));
                 }

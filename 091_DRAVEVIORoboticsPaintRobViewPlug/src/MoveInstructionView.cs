@@ -849,7 +849,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         // Local tool data goes through an undoable command. Global tool data is written to the
         // system file instead.
-        if (!toolData.ReadOnly)
+        if (varGlobal == null)
         {
           _controller.Execute(new EditToolDataCommand(varName, _rapidProgram, tooldataString));
         }
@@ -992,7 +992,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         // Local bead data is changed through an undoable command, and global bead data is written
         // to the system file.
-        if (!beadData.ReadOnly)
+        if (varGlobal == null)
         {
           _controller.Execute(new EditBeadDataRecordItemCommand(_rapidProgram, beadData));
         }

@@ -456,7 +456,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 // Local bead data changes through an undoable command. Global data is first
                 // changed in memory and written to the robot system file only after the user
                 // confirms, without undo.
-                if (!beadData.ReadOnly)
+                if (pv == null)
                 {
                     _controller.Execute(new EditBeadDataRecordItemCommand(_rapidProgram, beadData));
                 }

@@ -606,8 +606,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 				if (globalTooldata != null)
 				{
 					headerString = Translation.GetString("GlobalToolDataHeader", "Global tooldata: {0}");
-                    // A writable copy is built from the file's value, so the dialog can edit it
-                    // and the branch below can still tell that it came from the system file.
+                    // A writable copy is built from the file's value, so the dialog can edit it;
+                    // the branch below tells by globalTooldata that it came from the system file.
                     currentTool = new ToolData(toolName, globalTooldata.Value, RapidProgram.NumberFormatInfo, false, true);
 				}
 				else
@@ -630,7 +630,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             if (result == true)
             {
                 string newToolDef = vm.ToString();
-				if (!currentTool.ReadOnly)
+				if (globalTooldata == null)
 				{
 					_controller.Execute(new EditToolDataCommand(toolName, _rapidProgram, newToolDef));						
 				}
@@ -752,7 +752,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                     currentBead.RecordItems[i].Value = recordItemVm.Value;
 				}
 				
-				if (!currentBead.ReadOnly)
+				if (globalBeaddata == null)
 				{
 					_controller.Execute(new EditBeadDataRecordItemCommand(_rapidProgram, currentBead));						
 				}
