@@ -24,6 +24,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         private ShopFloorEditorForm _shopFloorEditorForm;
         private RapidProgram _rapidProgram;
         private TextBox _textBoxAdditionalArgEdited;
+        private List<DispenseInstruction> _shownDispenseInstructions = new List<DispenseInstruction>();
         private ToolTip _toolTip = new ToolTip();
 
         #endregion
@@ -107,6 +108,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             UpdatePendingChanges();
 
             _rapidProgram = _controller.RapidProgram;
+            _shownDispenseInstructions = new List<DispenseInstruction>(_rapidProgram.SelectedStatus.SelectedDispenseInstructions);
 
             // The view is only for two or more selected dispense instructions; zero or one
             // selected hides the panel.
@@ -567,7 +569,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 }
             }
 
-            foreach (DispenseInstruction di in _rapidProgram.SelectedStatus.SelectedDispenseInstructions)
+            foreach (DispenseInstruction di in _shownDispenseInstructions)
             {
                 // Only instructions whose current text differs get a command, so pressing Return
                 // on an unchanged value adds nothing to the undo history.

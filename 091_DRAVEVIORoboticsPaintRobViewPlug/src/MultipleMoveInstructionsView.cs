@@ -25,6 +25,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 		DrawableController _controller;
 		ShopFloorEditorForm _shopFloorEditorForm;
 		RapidProgram _rapidProgram = null;
+		List<MoveInstruction> _shownMoveInstructions = new List<MoveInstruction>();
 
 		public MultipleMoveInstructionsView()
 		{
@@ -96,6 +97,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             UpdatePendingChanges();
 
             _rapidProgram = _controller.RapidProgram;
+            _shownMoveInstructions = _rapidProgram.SelectedStatus.SelectedMoveInstructions;
             // The panel only serves two or more instructions. With zero or one selected it is
             // hidden and the scroll size is reset.
             if (_rapidProgram.SelectedStatus.SelectedMoveInstructions.Count <= 1)
@@ -1033,7 +1035,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 				}
 			}
 			#endregion
-            foreach (var moveInstruction in this._rapidProgram.SelectedStatus.SelectedMoveInstructions)
+            foreach (var moveInstruction in _shownMoveInstructions)
             {
 			    // Only instructions whose current text differs get a command, so an unchanged box
 			    // adds nothing to the undo history.

@@ -39,6 +39,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         private DrawableController _controller;
         private ShopFloorEditorForm _shopFloorEditorForm;
         private RapidProgram _rapidProgram;
+        private List<BrushEventComponent> _shownBrushEvents = new List<BrushEventComponent>();
         
         /// <summary>
         /// Edit flags are set by the TextChanged handlers and cleared when the value is committed
@@ -127,6 +128,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 _firstSelectedBrushEvent = null;
             }
             _rapidProgram = _controller.RapidProgram;
+            _shownBrushEvents = _rapidProgram.SelectedStatus.SelectedBrushEvents;
 
             if (_rapidProgram.SelectedStatus.SelectedBrushEvents.Count > 1)
             {
@@ -568,7 +570,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             _numberEdited = false;
             List<Command> _commandList = new List<Command>();
 
-            foreach (BrushEventComponent _brushEvent in _rapidProgram.SelectedStatus.SelectedBrushEvents)
+            foreach (BrushEventComponent _brushEvent in _shownBrushEvents)
             {
                 int newValue;
                 // The comparison is done on text, so leading zeros such as "03" differ from "3"
@@ -743,7 +745,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             errorProvider1.Clear();
             List<Command> _commandList = new List<Command>();
 
-            foreach (BrushEventComponent _brushEvent in _rapidProgram.SelectedStatus.SelectedBrushEvents)
+            foreach (BrushEventComponent _brushEvent in _shownBrushEvents)
             {
                 if (tbPosition.Text != _brushEvent.GetTrigValueFromPosition().ToString())
                 {
@@ -877,7 +879,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         {
             _appEdited = false;
             List<Command> _commandList = new List<Command>();
-            foreach (BrushEventComponent _brushEvent in _rapidProgram.SelectedStatus.SelectedBrushEvents)
+            foreach (BrushEventComponent _brushEvent in _shownBrushEvents)
             {
                 int appNumber;
                 if (tbApp.Text != _brushEvent.GetAppText())
@@ -955,7 +957,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             {
                 errorProvider1.Clear();
                 List<Command> _commandList = new List<Command>();
-                foreach (BrushEventComponent _brushEvent in _rapidProgram.SelectedStatus.SelectedBrushEvents)
+                foreach (BrushEventComponent _brushEvent in _shownBrushEvents)
                 {
                     if (tbCond.Text != _brushEvent.GetCondText())
                     {
