@@ -673,8 +673,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             if (float.TryParse(tbPosition.Text, out number) && IsBrushEventWithinLimits(_firstSelectedBrushEvent, number))
             {
                 errorProvider1.Clear();
-                // A valid value also shows the outside-path note panel.
-                this.pnlNoteSetBrush.Visible = true;
                 e.Cancel = false;
             }
             else
