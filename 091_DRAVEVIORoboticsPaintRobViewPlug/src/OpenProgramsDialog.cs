@@ -94,7 +94,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
                     this.BeginInvokeCheckDisposed(() =>
                     {
+                        this.cmbFolder.SelectedIndexChanged -= this.cmbFolder_SelectedIndexChanged;
                         this._folderHelper.GetFolders(folders);
+                        this.cmbFolder.SelectedIndexChanged += this.cmbFolder_SelectedIndexChanged;
                     });
                 }
                 catch (ReplicaException)
@@ -292,6 +294,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                     }
                 }
             }
+
+            this._comboBox.SelectedItem = this.ActiveFolder.Equals(_folderDelimiter) ? _rootFolder : this.ActiveFolder;
         }
     }
 }
