@@ -105,6 +105,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         }
 
         void dgRobtargetTable_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e) {
+            if (e.EditAction == DataGridEditAction.Cancel) { return; }
             var editingTextBox = e.EditingElement as TextBox;
 
             var selectedCells = this.dgRobtargetTable.SelectedCells;
