@@ -103,6 +103,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                         Children.Add(new MoveInstructionViewModel(this, Controller, moveInst));
                     }
                 }
+                if (seam.Any())
+                {
+                    EndSeam(seam, ref seamNumber, oldBead);
+                }
             }
         }
 
@@ -403,10 +407,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 // PROC keyword.
                 int startIndex = pasteRoutine.IndexOf("PROC", StringComparison.OrdinalIgnoreCase) + 5;
                 int length = pasteRoutine.IndexOf("(") - startIndex;
-                string oldRoutineName = pasteRoutine.Substring(startIndex, length);
-                // Replace renames every occurrence of the old name in the text, not only the
-                // header.
-                pasteRoutine = pasteRoutine.Replace(oldRoutineName, routineNameDialog.RoutineName);
+                // Only the routine name in the PROC header is replaced.
+                pasteRoutine = pasteRoutine.Remove(startIndex, length).Insert(startIndex, routineNameDialog.RoutineName);
 
                 Controller.Execute(new InsertRoutineCommand(_rapidProgram, pasteRoutine, range.End));
             }
@@ -423,8 +425,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 Routine routine = RapidFacade.GetRoutine(_rapidProgram.Document, Name);
                 TextRange range = routine.Range;
                 string routineString = _rapidProgram.GetText(range);
-                // This too replaces every occurrence of the routine name in the copied text.
-                routineString = routineString.Replace(Name, routineNameDialog.RoutineName);
+                // Only the routine name in the PROC header is replaced in the copied text.
+                int nameIndex = routineString.IndexOf(Name, routineString.IndexOf("PROC", StringComparison.OrdinalIgnoreCase) + 5, StringComparison.Ordinal);
+                routineString = routineString.Remove(nameIndex, Name.Length).Insert(nameIndex, routineNameDialog.RoutineName);
 
                 Controller.Execute(new InsertRoutineCommand(_rapidProgram, routineString, range.End));
             }
