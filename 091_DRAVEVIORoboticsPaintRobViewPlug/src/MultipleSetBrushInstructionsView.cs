@@ -1115,7 +1115,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         private void ctlGraph_Click(object sender, EventArgs e)
         {
-            if (_brushTable == null)
+            if (_brushTable == null || _firstSelectedBrushEvent == null)
                 return;
 
             PluginAPI.Plugins.ActivationData data = new PluginAPI.Plugins.ActivationData();

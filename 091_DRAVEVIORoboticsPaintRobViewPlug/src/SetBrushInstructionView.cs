@@ -996,7 +996,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         /// </summary>
         private void ctlGraph_Click(object sender, EventArgs e)
         {
-            if (_brushTable == null)
+            if (_brushTable == null || _brushEvent == null)
             {
                 return;
             }
