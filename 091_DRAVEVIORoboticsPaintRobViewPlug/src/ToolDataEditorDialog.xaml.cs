@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -133,10 +134,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 			_valueErrorDictionary.TryGetValue(textBox.Name, out image);
 
 			float temp;
-			// float.TryParse uses the current culture, whereas saving parses with
-			// RapidProgram.NumberFormatInfo. Under a comma-decimal culture, text can pass this
-			// check yet be read differently when saved.
-			if (!textBoxText.Equals(String.Empty) && float.TryParse(textBoxText, out temp))
+			// Parses with RapidProgram.NumberFormatInfo, the same format used when saving.
+			if (!textBoxText.Equals(String.Empty) && float.TryParse(textBoxText, NumberStyles.Float, RapidProgram.NumberFormatInfo, out temp))
 			{
 				image.Visibility = Visibility.Hidden;
 			}
@@ -209,6 +208,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 		{
 			// Reads the boxes directly rather than the view model, so the current text is used
 			// even if a binding has not yet pushed it to the view model.
+			if (!IsValidNumber(this.tbTranslationX.Text) || !IsValidNumber(this.tbTranslationY.Text) || !IsValidNumber(this.tbTranslationZ.Text)
+				|| !IsValidNumber(this.tbOrientationX.Text) || !IsValidNumber(this.tbOrientationY.Text) || !IsValidNumber(this.tbOrientationZ.Text))
+			{
+				return;
+			}
 			Vector3 originalPos = new Vector3(
 				(float)Convert.ToDouble(this.tbTranslationX.Text, RapidProgram.NumberFormatInfo),
 				(float)Convert.ToDouble(this.tbTranslationY.Text, RapidProgram.NumberFormatInfo),
@@ -229,6 +233,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 			viewModel.TranslationX = Math.Round(positionWithOffsetVector.X, 3).ToString(RapidProgram.NumberFormatInfo);
 			viewModel.TranslationY = Math.Round(positionWithOffsetVector.Y, 3).ToString(RapidProgram.NumberFormatInfo);
 			viewModel.TranslationZ = Math.Round(positionWithOffsetVector.Z, 3).ToString(RapidProgram.NumberFormatInfo);
+		}
+
+		private static bool IsValidNumber(string text)
+		{
+			double temp;
+			return double.TryParse(text, NumberStyles.Float, RapidProgram.NumberFormatInfo, out temp);
 		}
 	}
 }
