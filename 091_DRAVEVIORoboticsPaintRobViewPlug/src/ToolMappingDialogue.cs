@@ -232,7 +232,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 }
                 modelNameCell.Value = assetName;
 
-                imageCell.Value = _shopFloorEditorForm.FindImage(assetName, (bool)userDataCell.Value);
+                imageCell.Value = _shopFloorEditorForm.FindImage(assetName, Convert.ToBoolean(userDataCell.Value));
                 // Marks the cell dirty so the grid treats the programmatic change as an edit.
                 dataGridView1.NotifyCurrentCellDirty(true);
             }
@@ -250,7 +250,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             {
                 string assetName = modelNameCell.Value.ToString();
 
-                if (!string.IsNullOrEmpty(assetName) && (bool)userDataCell.Value)
+                if (!string.IsNullOrEmpty(assetName) && Convert.ToBoolean(userDataCell.Value))
                 {
                     _openImageDlg.InitialDirectory = _shopFloorEditorForm.ImageInitialDirectory;
                     if (_openImageDlg.ShowDialog(this) == DialogResult.OK)
@@ -289,7 +289,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
                 {
                     Image oldImage = row.Cells["colLoadImage"].Value as Image;
                     row.Cells["colLoadImage"].Value = null;
-                    oldImage.Dispose();
+                    if (oldImage != null)
+                        oldImage.Dispose();
                 }
 
                 File.Copy(_openImageDlg.FileName, copyFileName, true);
