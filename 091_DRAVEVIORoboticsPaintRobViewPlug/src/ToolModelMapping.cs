@@ -83,10 +83,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             {
                 XmlSerializer MyXML = new XmlSerializer(typeof(ToolModelMapping));
 
-                FileStream fsToRead = new FileStream(mappingPath, FileMode.Open);
-                XmlReader reader = XmlReader.Create(fsToRead, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
-                returnValue = (ToolModelMapping)MyXML.Deserialize(reader);
-                fsToRead.Close();
+                using (FileStream fsToRead = new FileStream(mappingPath, FileMode.Open, FileAccess.Read))
+                {
+                    XmlReader reader = XmlReader.Create(fsToRead, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
+                    returnValue = (ToolModelMapping)MyXML.Deserialize(reader);
+                }
             }
             catch (Exception e)
             {
