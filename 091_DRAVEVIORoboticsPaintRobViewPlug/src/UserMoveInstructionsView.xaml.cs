@@ -184,6 +184,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
         private void BtnModifyInstr_Click(object sender, RoutedEventArgs e)
         {
             this._oldInstructionVM = this.lvInstructions.SelectedItem as UserMoveInstructionViewModel;
+            if (this._oldInstructionVM == null)
+            {
+                return;
+            }
             // The edit works on a fresh instruction with copied Argument objects, so changes are
             // made on the copies and the listed instruction stays untouched until Apply or Cancel.
             this._editInstructionVM = new UserMoveInstructionViewModel(new Instruction());
@@ -208,7 +212,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
             ObservableCollection<UserMoveInstructionViewModel> instructionsVM =
                 this.lvInstructions.DataContext as ObservableCollection<UserMoveInstructionViewModel>;
 
-            if (instructionsVM != null)
+            if (instructionsVM != null && this.lvInstructions.SelectedIndex > -1)
             {
                 instructionsVM.RemoveAt(this.lvInstructions.SelectedIndex);
             }
