@@ -212,5 +212,20 @@ namespace Controller.Tests
             Assert.False(status.MotorsOn);
             Assert.Equal(ControllerMode.Auto, status.OperationMode);
         }
+
+        [Fact]
+        public void ProcessStatusReportsTheIpsConnection()
+        {
+            var machine = new Mock<IMachine>();
+            machine.Setup(m => m.Controller).Returns(_controller);
+            var ips = new Mock<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS.IIPS>();
+            machine.Setup(m => m.IPS).Returns(ips.Object);
+            var paint = new Mock<IPaint>();
+            IProcessStatus status = _controller.GetService<IProcessStatus>(machine.Object, paint.Object);
+            var reported = new ConcurrentQueue<ProcessStatusEventArgs>();
+            status.ConnectionModeChanged += (s, e) => reported.Enqueue(e);
+            ips.Raise(i => i.ConnectionChanged += null, ips.Object, true);
+            Assert.Contains(reported, e => e.PropertyChanged == "IPSConnected" && Equals(e.NewValue, true));
+        }
     }
 }

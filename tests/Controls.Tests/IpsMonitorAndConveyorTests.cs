@@ -1,9 +1,12 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using Moq;
 using Xunit;
@@ -74,6 +77,37 @@ namespace Controls.Tests
                          new object[] { back.Header, back.PositionSignal, back.Signal1, back.SignalHeader1, back.Width, back.Background.ToArgb(), back.Style });
             // A record with fewer than the eight leading fields is refused.
             Assert.Throws<System.IndexOutOfRangeException>(() => converter.ConvertFrom(null, null, "Car;Pos|"));
+        }
+
+        [Fact]
+        public void CellComboBoxWritesAFirstChoiceOfZeroToItsArgument()
+        {
+            IRobView previous = RobView.API;
+            RobView.API = new Mock<IRobView> { DefaultValue = DefaultValue.Mock }.Object;
+            try
+            {
+                using (var group = new CellGroup())
+                using (var box = new CellComboBox { CellGroup = group, ArgumentNumber = PaintCommandsArgs.Arg2 })
+                {
+                    box.Items = new List<CellComboBoxItem> { new CellComboBoxItem("Off", 0), new CellComboBoxItem("On", 1) };
+                    var arg = group.GetArg(2);
+                    arg.InternalValue = 5;
+                    box.InitPlugin();
+                    for (int i = 0; i < 500 && box.IsInitializing; i++)
+                    {
+                        Thread.Sleep(10);
+                        Application.DoEvents();
+                    }
+
+                    // The operator picks "Off": the argument follows the list.
+                    box.Controls.OfType<ComboBox>().Single().SelectedIndex = 0;
+                    Assert.Equal(0, arg.InternalValue);
+                }
+            }
+            finally
+            {
+                RobView.API = previous;
+            }
         }
     }
 }

@@ -237,6 +237,28 @@ namespace Database.Tests
             Assert.Equal(0, SignalLogBrokerFactory.Current.GetBroker().GetSampleCount());
         }
 
+        // RFID job: without a database the table's load ends with the error and the page stops
+        // showing that it is loading.
+        [Fact]
+        public void Rfid_TableLoadEndsWithoutDatabase()
+        {
+            var host = new Mock<IRobView>();
+            host.Setup(h => h.Config.GetUserDataSetting("RfidConnectionString")).Returns("Data Source=127.0.0.1,1;Initial Catalog=Rfid;Connect Timeout=1");
+            typeof(RobView).GetProperty("API").SetValue(null, host.Object);
+            try
+            {
+                var table = new DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid.RfidTableVm();
+                System.Threading.Tasks.Task load = System.Threading.Tasks.Task.Run(() => table.GetData());
+                Assert.True(((IAsyncResult)load).AsyncWaitHandle.WaitOne(60000));
+                Assert.True(load.IsFaulted);
+                Assert.False(table.IsLoading);
+            }
+            finally
+            {
+                typeof(RobView).GetProperty("API").SetValue(null, null);
+            }
+        }
+
         // Signal analyzer job: the analyzer reads the database the database settings'
         // SignalLogConnectionString names: loading a log's triggers connects there.
         [Fact]

@@ -152,5 +152,36 @@ namespace Database.Tests
                 typeof(RobView).GetProperty("API").SetValue(null, null);
             }
         }
+
+        // Alarm center job: a saved alarm configuration reloads the alarms, and without a
+        // database the database error shows again beside them.
+        [Fact]
+        public void AlarmManager_ShowsTheDatabaseErrorAgainAfterTheConfigurationIsSaved()
+        {
+            string plant = Path.Combine(Path.GetTempPath(), "Database.Tests.AlarmConfig");
+            Directory.CreateDirectory(Path.Combine(plant, "Cell"));
+            var host = new Mock<IRobView>();
+            host.Setup(h => h.Config.GetUserDataSetting("AlarmConnectionString")).Returns("Data Source=127.0.0.1,1;Initial Catalog=AlarmHistory;Connect Timeout=1");
+            host.Setup(h => h.PlantStructure.Path).Returns(plant);
+            host.Setup(h => h.PlantStructure.GetAllElements<IMachine>()).Returns(new IMachine[0]);
+            typeof(RobView).GetProperty("API").SetValue(null, host.Object);
+            FieldInfo instance = typeof(AlarmManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic);
+            object before = instance.GetValue(null);
+
+            try
+            {
+                AlarmManager manager = AlarmManager.Instance;
+                var config = new List<AlarmDescription> { new AlarmDescription { Name = "PaintPressureLow", Title = "Paint pressure low", Description = "", Source = "Robot1", Severity = 300, SignalName = "Pressure" } };
+                typeof(AlarmManager).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manager, new object[] { config });
+                var alarms = (List<IAlarm>)typeof(AlarmManager).GetProperty("Alarms", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+                Assert.Equal(new[] { "AlarmCenterDatabaseError", "PaintPressureLow" }, alarms.Select(a => a.Name).OrderBy(n => n));
+            }
+            finally
+            {
+                instance.SetValue(null, before);
+                typeof(RobView).GetProperty("API").SetValue(null, null);
+                Directory.Delete(plant, true);
+            }
+        }
     }
 }

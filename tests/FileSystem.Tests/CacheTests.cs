@@ -164,6 +164,35 @@ namespace FileSystem.Tests
         }
 
         [Fact]
+        public void Cache_HandsAWriteInASubfolderToTheConfiguredVersionLogScript()
+        {
+            using (var remote = new TempDir())
+            using (var local = new TempDir())
+            using (var logs = new TempDir())
+            {
+                File.WriteAllText(logs["log.sh"], "echo \"$@\" >> '" + logs["calls.txt"] + "'\n");
+                VersionLogFactory.Current.Configure(new VersionLogSettings { Type = "CMD", CmdProcessPath = "/bin/sh", CmdScriptPath = logs["log.sh"] });
+                string id = "script-" + Guid.NewGuid().ToString("N");
+                try
+                {
+                    var source = new LocalFileService(remote.Path);
+                    source.CreateDirectory("/prog");
+                    source.CreateDirectory("/prog/sub");
+                    CacheFileService cache = CacheFactory.Current.CreateLocalCache(source, id, local.Path, true);
+                    cache.Put("/prog/sub/a.mod", Text.Of("A"), "alice", "tuned the brush");
+
+                    Assert.Equal("A", File.ReadAllText(remote["prog/sub/a.mod"]));
+                    Assert.Contains(File.ReadAllLines(logs["calls.txt"]), l => l.Contains("PUT") && l.Contains("/prog/sub/a.mod") && l.Contains("alice"));
+                }
+                finally
+                {
+                    VersionLogFactory.Current.Configure(new VersionLogSettings());
+                    CacheFactory.Current.DeleteCache(id);
+                }
+            }
+        }
+
+        [Fact]
         public void GitFileService_CommitsVersions_ListsTheHistory_ReadsAnOlderVersion()
         {
             using (var remote = new TempDir())

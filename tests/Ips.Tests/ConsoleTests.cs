@@ -45,6 +45,39 @@ namespace Ips.Tests
             }
         }
 
+        /// <summary>
+        /// A console of version 4.50 or later counts as ready once connected: the IPS model raises
+        /// its ready event, which the machine view (079) follows.
+        /// </summary>
+        [Fact]
+        public void NewerConsoleRaisesTheReadyEvent()
+        {
+            string port = Environment.GetEnvironmentVariable("IPS_CONSOLE_PORT");
+            using (var console = new IpsConsole("4.50"))
+            using (var connected = new ManualResetEvent(false))
+            using (var ready = new ManualResetEvent(false))
+            {
+                console.Start();
+                Environment.SetEnvironmentVariable("IPS_CONSOLE_PORT", console.Port.ToString());
+                IPS ips = null;
+                try
+                {
+                    ips = new IPS(IPAddress.Loopback);
+                    ips.OnConnectionChanged += c => { if (c.Connected) connected.Set(); };
+                    ips.OnIPSReadyStateChanged += c => { if (c.IsIPSReady) ready.Set(); };
+                    Assert.True(connected.WaitOne(10000));
+                    Assert.True(ips.IsIPSReady);
+                    Assert.True(ready.WaitOne(10000));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("IPS_CONSOLE_PORT", port);
+                    if (ips != null)
+                        ips.Dispose();
+                }
+            }
+        }
+
         [Fact]
         public void UserCommandClientWithoutConsoleIsOffline()
         {

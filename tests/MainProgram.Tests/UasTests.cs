@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.UAS;
 using DRAVEVIO.Robotics.Paint.RobView.UAS;
@@ -50,6 +52,28 @@ namespace MainProgram.Tests
             Assert.True(uas.Login("bob", "pw"));
             Assert.False(uas.Login("admin", "admin", null, out message));
             Assert.Contains("already logged in", message);
+        }
+
+        [Fact]
+        public void EveryRobotUserIsSavedAndLoadedAgain()
+        {
+            string xmlFile = Path.Combine(Path.GetDirectoryName(typeof(UASBase).Assembly.Location), "UAS.xml");
+            try
+            {
+                UASBase uas = new UASBase();
+                uas.AddRobotUser("sys1", "127.0.0.1", "Default User", "robotics");
+                uas.AddRobotUser("sys2", "127.0.0.2", "Painter", "paint");
+
+                UASBase loaded = new UASBase();
+                loaded.LoadConfig();
+                Assert.Equal(new[] { "sys1", "sys2" }, loaded.RobotUsers.Select(u => u.SystemId).ToArray());
+                Assert.Equal("robotics", loaded.GetRobotUserBySystemId("sys1").Password);
+                Assert.Equal("Painter", loaded.GetRobotUserByIpAddress("127.0.0.2").User);
+            }
+            finally
+            {
+                File.Delete(xmlFile);
+            }
         }
 
         [Fact]

@@ -170,6 +170,33 @@ namespace PlantStructure.Tests
             });
         }
 
+        [Fact]
+        public void GlobalMappingBindsTheServerOfItsOwnNameWhenAnotherServerNameBeginsIt()
+        {
+            OnNewMachine(machine =>
+            {
+                IIPS ips = machine.CreateIPS("127.0.0.1");
+                Assert.True(SpinWait.SpinUntil(() => ips.IsReady, 30000), ips.ConnectionStatus);
+                // A data server met first in the plant, named as the start of the IPS server's name.
+                string name = ((IServer)ips.DataServer).Name;
+                Assert.StartsWith("IPS", name);
+                IServer other = machine.CreateServer(ServerTypes.DataServer, "IPS", "TestData", "P", "A", "127.0.0.1", "");
+                var mapping = new GlobalMapping();
+                mapping.ServerInfos.Add(new MappingServer("ips", name));
+                mapping.MappingTagInfos.Add(new MappingTagInfo("Flow", "ObjectModel.Pump1.Signal.Value", "ips", "Fast"));
+                try
+                {
+                    GlobalTaglist.Instance.Save(mapping);
+                    Assert.True(SpinWait.SpinUntil(() => GlobalTaglist.Instance.GetTag("Flow") != null, 10000));
+                }
+                finally
+                {
+                    GlobalTaglist.Instance.Save(new GlobalMapping());
+                    machine.DeleteServer((ServerBase)other);
+                }
+            });
+        }
+
         private static IMapping Mapping(string type)
         {
             var mapping = new Mock<IMapping>();

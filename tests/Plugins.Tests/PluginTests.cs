@@ -121,6 +121,27 @@ namespace Plugins.Tests
         }
 
         [Fact]
+        public void BrushGridPastesACopiedRowOverThatRowOnly()
+        {
+            using (var form = new System.Windows.Forms.Form())
+            {
+                var grid = new GridView { AllowUserToAddRows = false };
+                form.Controls.Add(grid);
+                grid.Columns.Add("Ch1", "Ch1");
+                grid.Columns.Add("Ch2", "Ch2");
+                grid.Rows.Add("1", "2");
+                grid.Rows.Add("3", "4");
+                form.Show();
+                grid.CurrentCell = grid[0, 0];
+
+                // A row copied from a spreadsheet ends with a line break; the row below keeps its values.
+                System.Windows.Forms.Clipboard.SetText("7\t8\r\n");
+                grid.ContextMenuStrip.Items.OfType<System.Windows.Forms.ToolStripMenuItem>().Single(i => i.Text.StartsWith("Paste")).PerformClick();
+                Assert.Equal(new object[] { "7", "8", "3", "4" }, new[] { grid[0, 0].Value, grid[1, 0].Value, grid[0, 1].Value, grid[1, 1].Value });
+            }
+        }
+
+        [Fact]
         public void BrushTableWithoutBrushLinesFailsToLoad()
         {
             var table = new BrushTable(MemoryFile("A1Brush/Table1.bt", "\n").Object);

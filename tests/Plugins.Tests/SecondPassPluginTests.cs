@@ -199,5 +199,20 @@ namespace Plugins.Tests
             Assert.False(pvm.IsAlarm);
             Assert.Equal("0", new LcmDeviceVm(new LcmItemMetadata { Robot = robot }).Total);
         }
+
+        [Fact]
+        public void LcmMeanOfANewItemIsTheControllersMean()
+        {
+            // The logger's first sample of a new "mean" item: the IPS has averaged 20 since its
+            // start an hour ago, so the stored mean is 20.
+            DateTime startup = DateTime.Now.AddHours(-1);
+            var item = new LcmItemMetadata { Mode = "mean", Current = new LcmItemHistory { Created = startup, StartupTime = startup } };
+            foreach (string step in new[] { "SetStartupValue", "UpdateTotalValue" })
+            {
+                typeof(DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm.LcmLoggerPlugin).GetMethod(step, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .Invoke(null, new object[] { item, 20.0 });
+            }
+            Assert.Equal(20, item.Current.Value, 3);
+        }
     }
 }
