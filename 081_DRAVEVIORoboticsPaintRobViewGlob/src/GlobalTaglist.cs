@@ -1102,12 +1102,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup
             PluginAPI.RobView.API.PlantStructure.ElementRemoved -= plantStructure_ElementRemoved;
             foreach (var machine in PluginAPI.RobView.API.PlantStructure.GetAllElements<IMachine>())
             {
-                machine.ControllerCreated -= machine_ControllerCreated;
-                machine.IPSCreated -= machine_IPSCreated;
-                machine.ServerCreated -= machine_ServerCreated;
-                machine.ControllerRemoved -= machine_ControllerRemoved;
-                machine.IPSRemoved -= machine_IPSRemoved;
-                machine.ServerRemoved -= machine_ServerRemoved;
+                plantStructure_ElementRemoved(machine);
             }
             lock (_lockInstance)
             {
