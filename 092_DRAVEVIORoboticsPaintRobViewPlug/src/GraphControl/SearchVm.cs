@@ -105,7 +105,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
             }
             catch (Exception ex)
             {
-                tcs.SetException(ex);
+                PluginAPI.Logger.Internal.LogException(ex);
+                tcs.SetResult(null);
                 return;
             }
             tcs.SetResult(null);
@@ -260,13 +261,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                             switch (_selectedOp)
                             {
                                 case ">":
-                                    av = context.AnalogValue.FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value > searchValue);
+                                    av = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value > searchValue);
                                     break;
                                 case "<":
-                                    av = context.AnalogValue.FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value < searchValue);
+                                    av = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value < searchValue);
                                     break;
                                 default:
-                                    av = context.AnalogValue.FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value == searchValue);
+                                    av = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value == searchValue);
                                     break;
                             }
 
@@ -288,13 +289,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                             switch (_selectedOp)
                             {
                                 case ">":
-                                    av2 = context.AnalogValue.FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value < searchValue);
+                                    av2 = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value < searchValue);
                                     break;
                                 case "<":
-                                    av2 = context.AnalogValue.FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value > searchValue);
+                                    av2 = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value > searchValue);
                                     break;
                                 default:
-                                    av2 = context.AnalogValue.FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value != searchValue);
+                                    av2 = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value != searchValue);
                                     break;
                             }
 
@@ -321,7 +322,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
             while (searchlimit > 0)
             {
                 searchlimit--;
-                var av = context.DigitalValue.FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value == searchValue);
+                var av = context.DigitalValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value == searchValue);
 
                 if (av == null)
                 {
@@ -331,7 +332,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
 
                 LastSearchFrom = av.Timestamp.Value;
 
-                var av2 = context.DigitalValue.FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value != searchValue);
+                var av2 = context.DigitalValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value != searchValue);
 
                 if (av2 == null)
                 {
