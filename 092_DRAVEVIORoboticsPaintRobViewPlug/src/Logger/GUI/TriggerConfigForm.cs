@@ -244,7 +244,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger.GUI
             _originalName = triggerToEdit.Name;
             textBoxTriggerName.Text = triggerToEdit.Name;
             // FindStringExact returns -1 if the signal is not in the list. That clears the
-            // selection, and later casts of SelectedItem would fail.
+            // selection, so OK stays disabled until a signal is chosen.
             comboBoxAvailableSignals.SelectedIndex =
                 comboBoxAvailableSignals.FindStringExact(triggerToEdit.Signal.Name);
 
@@ -349,7 +349,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger.GUI
             // Changing the DataSource below fires comboBoxConditions_SelectedIndexChanged, so
             // validation runs before the value box is enabled or disabled. It runs again at the
             // end.
-            switch (GetSelectedSignal().SignalType)
+            switch (((SignalViewModel)this.comboBoxAvailableSignals.SelectedItem)?.Signal.SignalType)
             {
                 case SignalType.Analog:
                     this.comboBoxConditions.DataSource = Enum.GetNames(typeof(SimpleTriggerOperators));
