@@ -77,6 +77,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger
             SignalLogBrokerFactory.Current.StartLog();
 
             // The log is kept within MaxBufferSize by its circular buffer.
+            if (_log == null) CreateLog();
             _log.CircularBuffer(MaxBufferSize);
             UpdateStatus();
         }
@@ -239,11 +240,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger
 
         private void serverTag_OnDataBulkChanged(IDataServerTag tag, IList<DataChange> changes)
         {
-            // An empty batch is ignored. Only the first change is tested before the whole batch is
-            // passed on.
+            // An empty batch is ignored; otherwise the whole batch is passed on.
             DataChange lastChange = changes.FirstOrDefault();
             if (lastChange == null) return;
-            if (lastChange != null && (lastChange.Timestamp.ToFileTime() & 1) != 1) return;
             lock (_lockObject)
             {
                 LoggerObject signal = FindLoggerObject(tag);
@@ -391,15 +390,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger
                     double analogValue = Convert.ToDouble(newValue);
 
                     _tds.AnalogValue.AddAnalogValueRow(signal.SignalId, timestamp, analogValue);
-                    // Because of the else-if, a value that raises the max is never also checked
-                    // against the min. The first value therefore sets only MaxValue, and MinValue
-                    // is set by a later, lower value.
+                    // Each value is checked against both the max and the min, so the first value
+                    // sets both MaxValue and MinValue.
                     if (signal.SignalMetaData.MaxValue == null || signal.SignalMetaData.MaxValue < analogValue)
                     {
                         signal.SignalMetaData.MaxValue = analogValue;
                         _needMaxMinUpdate = true;
                     }
-                    else if (signal.SignalMetaData.MinValue == null || signal.SignalMetaData.MinValue > analogValue)
+                    if (signal.SignalMetaData.MinValue == null || signal.SignalMetaData.MinValue > analogValue)
                     {
 
                         signal.SignalMetaData.MinValue = analogValue;
