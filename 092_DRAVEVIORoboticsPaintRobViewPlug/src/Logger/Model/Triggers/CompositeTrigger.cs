@@ -74,12 +74,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger.Model.Tri
             // Starts at true, so a composite with no children evaluates true and fires on its
             // first sample.
             bool retVal = true;
+            bool isFirst = true;
             foreach (Trigger t in _triggers)
             {              
                 // The child's own edge result is ignored. Only its level from IsTriggered counts,
                 // so each child's state is still updated.
                 t.CheckTrigger(name, sampleValueObject);
                 bool temp = t.IsTriggered();
+                if (isFirst)
+                {
+                    retVal = temp;
+                    isFirst = false;
+                    continue;
+                }
                 switch (t.CompositeOperator)
                 {
                     case CompositeTriggerOperators.And:
