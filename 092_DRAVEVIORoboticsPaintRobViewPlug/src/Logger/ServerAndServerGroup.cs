@@ -62,7 +62,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger
         }
 
         /// <summary>
-        /// Only the server's group is detached; an unknown name does nothing.
+        /// The server's group is detached and dropped from the cache; an unknown name does nothing.
         /// </summary>
         internal void Remove(string serverName)
         {
@@ -71,6 +71,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger
             {
                 var pair = res.FirstOrDefault();
                 pair.Key.RemoveServerGroup(pair.Value);
+                _serverAndGroups.Remove(pair.Key);
             }
         }
 
