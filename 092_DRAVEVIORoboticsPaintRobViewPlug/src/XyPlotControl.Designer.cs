@@ -180,6 +180,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer
         /// <param name="end">The end.</param>
         private void DrawGraph(List<TimeAndValue> valuesx, List<TimeAndValue> valuesy, List<TimeAndValue> valuesColor, DateTime start, DateTime end)
         {
+            if (valuesx.Count == 0 || valuesy.Count == 0)
+            {
+                this.plotView.Model = null;
+                return;
+            }
+
             this.plotView.SuspendLayout();
             var pm = new PlotModel
             {
