@@ -65,12 +65,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host
 
         /// <summary>
         /// Looks up the member's interfaces and stops at the first IList&lt;&gt;, but the search
-        /// changes nothing; the CodeDom call below always runs. GetMember(...).First() throws when
+        /// changes nothing; the CodeDom call below always runs. The search is empty when
         /// the owning type has no public member of that name.
         /// </summary>
         public override void SerializeMemberAbsolute(SerializationStore store, object owningObject, MemberDescriptor member)
         {
-            var type = owningObject.GetType().GetMember(member.Name).First().GetType().GetInterfaces();
+            var type = owningObject.GetType().GetMember(member.Name).Take(1).SelectMany(m => m.GetType().GetInterfaces());
             foreach (var t in type)
             {
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IList<>))
