@@ -87,10 +87,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
                     if (string.IsNullOrEmpty(this.m_ProjectName) && IO.File.Exists(this.m_fileName))
                     {
                         // Load the Xml doc
-                        m_xmlDoc.Load(this.m_fileName);
+                        PaintXmlDocument nameDoc = new PaintXmlDocument();
+                        nameDoc.Load(this.m_fileName);
 
                         // Get the project node
-                        XmlNode node = this.m_xmlDoc.SelectSingleNode("/UserScreens/Project");
+                        XmlNode node = nameDoc.SelectSingleNode("/UserScreens/Project");
                         if (node != null)
                         {
                             XmlAttribute atri = node.Attributes["Name"];
@@ -100,7 +101,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
                             }
                         }
                         // Remove all nodes to save memory!
-                        this.m_xmlDoc.RemoveAll();
+                        nameDoc.RemoveAll();
                     }
                 }
                 catch (Exception err)
@@ -176,7 +177,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
         {
             XmlNode node = this.m_xmlDoc.SetNode("/UserScreens/Project", "");
             // Name never returns null, so the Name attribute is always written; reading Name may
-            // load and then clear m_xmlDoc when m_ProjectName is empty and the file exists.
+            // load the file into a separate document when m_ProjectName is empty and the file exists.
             if (this.Name != null)
             {
                 this.m_xmlDoc.SetAttribute(node, "Name", this.m_ProjectName);
@@ -303,7 +304,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
             catch (Exception err)
             {
                 Logger.Internal.LogException(err);
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                {
+                    System.Diagnostics.Debugger.Break();
+                }
             }
         }
 

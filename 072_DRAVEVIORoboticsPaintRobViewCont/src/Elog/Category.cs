@@ -17,7 +17,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Elog
         {
             // A null category only breaks into an attached debugger; otherwise Name and Messages
             // will throw.
-            if (category == null)
+            if (category == null && System.Diagnostics.Debugger.IsAttached)
                 System.Diagnostics.Debugger.Break();
             m_Controller = controller;
             m_Category = category;

@@ -901,7 +901,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host
                 {
                     // An InstanceDescriptor-only conversion writes no node, so such a property is
                     // not saved.
-                    Debugger.Break();
+                    if (Debugger.IsAttached)
+                    {
+                        Debugger.Break();
+                    }
                     InstanceDescriptor instanceDescriptor = (InstanceDescriptor)converter.ConvertTo(null, System.Globalization.CultureInfo.InvariantCulture, data, typeof(InstanceDescriptor));
                 }
                 else if (data is IComponent && ((IComponent)data).Site != null && ((IComponent)data).Site.Container == LoaderHost.Container)
