@@ -714,7 +714,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
                 Logger.Internal.LogException(ex);
                 // Stops in an attached debugger. Without one, the error is only logged and false
                 // is returned.
-                Debugger.Break();
+                if (Debugger.IsAttached)
+                {
+                    Debugger.Break();
+                }
             }
             return bRet;
         }
@@ -1598,11 +1601,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
 
         private void UserScreens_KeyDown(object sender, KeyEventArgs e)
         {
-			// Ctrl+M toggles the mode in both run and edit mode.
+			// Ctrl+M toggles the mode in both run and edit mode. Entering edit mode needs the edit right.
 			if (e.Control && e.KeyCode == Keys.M)
 			{
 				//	Along with the run menu and edit menu, handle Run Mode/Edit Mode toggle
-				SetMode();
+				if (this.EditMode || this.API.UAS.GetAccessLevel(this.Plugin, "Edit User Screens") != AccessLevel.NoAccess)
+				{
+					SetMode();
+				}
 			}
             else
             {
