@@ -343,21 +343,25 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.BaseClasses
         void m_machine_ControllerRemoved(IMachine element, Controllers.IController content)
         {
             content.ConnectionChanged -= new Controllers.ConnectionChangedEventHandler(content_ConnectionChanged);
+            SetStatus();
         }
 
         void m_machine_ControllerCreated(IMachine element, Controllers.IController content)
         {
             content.ConnectionChanged += new Controllers.ConnectionChangedEventHandler(content_ConnectionChanged);
+            SetStatus();
         }
 
         void m_machine_IPSRemoved(IMachine element, IPS.IIPS content)
         {
             content.ConnectionChanged -= new IPS.ConnectionChangedEventHandler(content_ConnectionChanged);
+            SetStatus();
         }
 
         void m_machine_IPSCreated(IMachine element, IPS.IIPS content)
         {
             content.ConnectionChanged += new IPS.ConnectionChangedEventHandler(content_ConnectionChanged);
+            SetStatus();
         }
 
         /// <summary>
