@@ -277,7 +277,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.FileServices
 
         /// <summary>
         /// Compares size first, then each cell ordinally with CompareTo, stopping at the first
-        /// difference. A null cell in this table throws.
+        /// difference.
         /// </summary>
         public bool Equals(CSV other)
         {
@@ -294,7 +294,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.FileServices
                 var to = (string[])other.Lines[rowIndex];
                 for (int columnIndex = 0; equal && columnIndex < ti.Length; columnIndex++)
                 {
-                    equal = ti[columnIndex].CompareTo(to[columnIndex]) == 0;
+                    equal = string.Compare(ti[columnIndex], to[columnIndex]) == 0;
                 }
             }
 

@@ -238,7 +238,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.File {
 				string[] rowThis = (string[])Lines[rIndex];
 				string[] rowOther = (string[])other.Lines[rIndex];
 				for (int cIndex = 0; equal && cIndex < rowThis.Length; cIndex++) {
-					equal = rowThis[cIndex].CompareTo(rowOther[cIndex]) == 0;
+					equal = string.Compare(rowThis[cIndex], rowOther[cIndex]) == 0;
 				}
 			}
 			return equal;
