@@ -14,15 +14,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.GUI
         {
             lock (_work)
             {
-                // The lock is held only while the task is scheduled; inside the task, Count and
-                // Dequeue run without the lock, at the same time as QueueGuiWork.
+                // The lock is held while the task is scheduled; inside the task, Count and
+                // Dequeue take the lock again, and each action runs outside it.
                 Task.Factory.StartNew(() =>
                 {
-                    while (_work.Count > 0)
+                    while (true)
                     {
                         try
                         {
-                            var action = _work.Dequeue();
+                            Action action;
+                            lock (_work)
+                            {
+                                if (_work.Count == 0)
+                                    break;
+                                action = _work.Dequeue();
+                            }
                             action();
                         }
                         catch (Exception ex)
