@@ -63,8 +63,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Navigation
                 // browser does.
                 ClearHistoryAboveCurrent();
                 m_current = value;
-                // Inserting an item that is already in the history creates a duplicate. IndexOf
-                // later finds the first match, which can move the index unexpectedly.
+                // Inserting an item that is already in the history creates a duplicate; the
+                // position is kept by index, so duplicates do not move it.
                 m_History.Insert(0, m_current);
 
                 m_currentIdx = 0;
@@ -117,10 +117,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Navigation
             {
                 m_bIsNavigating = true;
 
-                m_current = m_History[m_currentIdx - 1];
-                // Re-finding the index by value means a duplicate nearer index 0 moves the
-                // position there.
-                m_currentIdx = m_History.IndexOf(m_current);
+                m_currentIdx = m_currentIdx - 1;
+                m_current = m_History[m_currentIdx];
 
                 FireNavigationPerformed();
 
@@ -138,8 +136,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Navigation
             {
                 m_bIsNavigating = true;
 
-                m_current = m_History[m_currentIdx + 1];
-                m_currentIdx = m_History.IndexOf(m_current);
+                m_currentIdx = m_currentIdx + 1;
+                m_current = m_History[m_currentIdx];
                 if (fireEvent)
                 {
                     FireNavigationPerformed();
@@ -154,9 +152,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Navigation
         {
             if (m_current != null)
             {
-                // Removes items 0 to index-1. If m_current is no longer in the list, IndexOf
-                // returns -1 and RemoveRange throws.
-                m_History.RemoveRange(0, m_History.IndexOf(m_current));
+                // Removes items 0 to index-1, the newer items in front of the current one.
+                m_History.RemoveRange(0, m_currentIdx);
             }
         }
         private void CheckCapacity()
