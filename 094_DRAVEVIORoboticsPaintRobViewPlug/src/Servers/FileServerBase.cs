@@ -45,6 +45,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers
         /// </summary>
         public virtual void Dispose()
         {
+            base.Dispose();
         }
     }
 }
