@@ -83,7 +83,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger.Action
 			byte[] imageBytes = Convert.FromBase64String(actionString);
 			// An empty string gives zero bytes; the conversion result is cast with 'as', so a
 			// result that is not an Image becomes null.
-			Image = converter.ConvertFrom(null, CultureInfo.InvariantCulture, imageBytes) as Image;
+			Image = imageBytes.Length == 0 ? null : converter.ConvertFrom(null, CultureInfo.InvariantCulture, imageBytes) as Image;
     }
 
     /// <summary>
