@@ -15,6 +15,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger.Action
 	{
 		object _actionValue;
     object _defaultValue;
+    bool _defaultCaptured;
 
 
     /// <summary>
@@ -44,6 +45,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger.Action
         {
             if (PropertyInfo != null)
             {
+                if (!_defaultCaptured)
+                {
+                    _defaultValue = PropertyInfo.GetValue(Control, null);
+                    _defaultCaptured = true;
+                }
                 // The value is set through reflection on the UI thread, so its type must match the
                 // property type.
                 PropertyInfo.SetValue(Control, ActionValue, null);
@@ -60,8 +66,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger.Action
         {
             if (PropertyInfo != null)
             {
-                // Restores the value captured in Databind; if Databind never ran it sets null.
-                PropertyInfo.SetValue(Control, _defaultValue, null);
+                // Restores the value captured before the first change; does nothing if none was captured.
+                if (_defaultCaptured)
+                    PropertyInfo.SetValue(Control, _defaultValue, null);
             }
         });
     }
@@ -80,6 +87,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger.Action
         if (PropertyInfo != null)
         {
           _defaultValue = PropertyInfo.GetValue(Control, null);
+          _defaultCaptured = true;
         }
       });
     }
@@ -92,8 +100,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger.Action
     {
       ChangePropertyAction emptyAction = new ChangePropertyAction();
       
-      // The clone gets no default value until it is data-bound.
+      // The clone keeps the captured default value.
       emptyAction.ActionValue = ActionValue;
+      emptyAction._defaultValue = _defaultValue;
+      emptyAction._defaultCaptured = _defaultCaptured;
       return emptyAction;
     }
 
