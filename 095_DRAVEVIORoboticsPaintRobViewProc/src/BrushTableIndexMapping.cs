@@ -120,8 +120,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
 
 
         /// <summary>
-        /// Replaces _csv only when a file is present. After a failed Load, _csv can hold a partly
-        /// filled CSV rather than null.
+        /// Replaces _csv only when a file is present. After a failed Load, _csv is set to null
+        /// rather than holding a partly filled CSV.
         /// </summary>
         private CSV LoadCSVFile()
         {
@@ -138,6 +138,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             }
             catch (Exception ex)
             {
+                _csv = null;
                 Internal.LogException(ex);
             }
             finally
