@@ -132,7 +132,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Collection
                 {
                     // Every item with this key is marked, not just the first one found. The items
                     // stay in the list until Save or Update.
-                    if (item.StateObjectKey == value.StateObjectKey)
+                    if (object.Equals(item.StateObjectKey, value.StateObjectKey))
                         item.SetState(ListWithStateObjectStates.Removed);
                 } 
                 m_count = -1;
@@ -191,12 +191,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Collection
                     }
                 }
 
-                // Fresh items whose key has no visible match here are appended with the state they
-                // came with.
+                // Fresh items whose key has no match here, Removed items included, are appended
+                // with the state they came with.
                 foreach (T item in newList)
                 {
                     IListWithStateObject newItem = item;
-                    IListWithStateObject oldItem = GetObjectByKey(newItem.StateObjectKey);
+                    IListWithStateObject oldItem = FindAnyByKey(newItem.StateObjectKey);
 
                     if (oldItem == null)
                         m_list.Add(item);
@@ -211,6 +211,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Collection
                 foreach (T item in this)
                 {
                     if (item.StateObjectKey.Equals(key))
+                        return item;
+                }
+                return default(T);
+            }
+
+            private T FindAnyByKey(object key)
+            {
+                foreach (T item in m_list)
+                {
+                    if (object.Equals(item.StateObjectKey, key))
                         return item;
                 }
                 return default(T);
