@@ -65,8 +65,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
                 _signalErrorCount.Add(CT_WAITWOBJ, 0);
                 _signalErrorCount.Add(CT_STARTWINDOW, 0);
 
-                // This handler is attached here and again by AddServerTagEvents for the first
-                // subscriber, so updates can reach the handler more than once per group update.
+                // This handler is attached here; AddServerTagEvents re-attaches it for the first
+                // subscriber without adding a second copy, so it runs once per group update.
                 _serverGroup.OnGroupUpdate += new GroupUpdateCallback(_serverGroup_OnGroupUpdate);
                 _serverGroup.Active = true;
             }
@@ -278,6 +278,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         {
             if (_serverGroup != null)
             {
+                _serverGroup.OnGroupUpdate -= new GroupUpdateCallback(_serverGroup_OnGroupUpdate);
                 _serverGroup.OnGroupUpdate += new GroupUpdateCallback(_serverGroup_OnGroupUpdate);
             }
         }
