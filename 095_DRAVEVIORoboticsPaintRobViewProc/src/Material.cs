@@ -101,7 +101,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
     /// <returns></returns>
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return _index.GetHashCode();
     }
 
     /// <summary>

@@ -80,7 +80,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return _index.GetHashCode();
     }
 
     public int CompareTo(object obj)
