@@ -210,6 +210,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
     /// </summary>
     void matMapping_MappingChanged(IMapping sender)
     {
+      if (_file != null) _file.FileChanged -= new EventHandler<FileChangedEventArgs>(m_file_FileChanged);
+      Mapping matMapping = sender as Mapping;
+      _file = matMapping != null ? _paint.GetFile(matMapping.FilePath) : null;
+      if (_file != null) _file.FileChanged += new EventHandler<FileChangedEventArgs>(m_file_FileChanged);
       List<Material> list = CreateMaterialList();
       lock (_materials)
       {
