@@ -56,8 +56,6 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         //State machine 
         if (_state == ListWithStateObjectStates.Unchanged)
           _state = ListWithStateObjectStates.Changed;
-        else
-          _state = _state & (ListWithStateObjectStates.Changed);
         _alias = value;
       }
     }
@@ -103,11 +101,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
 
     #region IListWithState
     /// <summary>
-    /// Only Material values can match; passing another OptionCode always gives false.
+    /// Only OptionCode values can match; passing any other type always gives false.
     /// </summary>
     public bool CompareValues(IListWithStateObject value)
     {
-      Material o = value as Material;
+      OptionCode o = value as OptionCode;
       return (o != null && o.Alias.Equals(Alias));
     }
 
@@ -128,11 +126,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
     }
 
     /// <summary>
-    /// Values that are not Material are ignored, and the state is left as it is.
+    /// Values that are not OptionCode are ignored, and the state is left as it is.
     /// </summary>
     public void SetValue(IListWithStateObject value)
     {
-      Material o = value as Material;
+      OptionCode o = value as OptionCode;
       if (o != null)
       {
         _alias = o.Alias;
