@@ -121,7 +121,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
                         {
                             // Assumes the node count never grows after the first update; more
                             // nodes than stored addresses would throw.
-                            CreateOrUpdateAddressFromDataNode(m_Addresses[addressIndex], node, addressIndex);
+                            m_Addresses[addressIndex] = CreateOrUpdateAddressFromDataNode(m_Addresses[addressIndex], node, addressIndex) ?? m_Addresses[addressIndex];
                         }
                     }
                 }
@@ -145,10 +145,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS
                 AddressAccess access = ConvertToAddressAccess(datanode.Children[2].ToString());
                 Internal.LogDebugMessage("BasePlate-CreateOrUpdateAddressFromDataNode", "Angle value from data node: " + datanode.Children[3].ToString());
                 // The controller writes the angle with a point; it is swapped for the export
-                // culture's separator before parsing. The distance below gets no such swap.
+                // culture's separator before parsing. The distance below is parsed with the invariant culture.
                 double angle = double.Parse(datanode.Children[3].ToString().Replace('.', PluginAPI.RobView.API.ExportCultureInfo.NumberFormat.NumberDecimalSeparator.ToString()[0]));
                 Internal.LogDebugMessage("BasePlate-CreateOrUpdateAddressFromDataNode", "Converted angle value: " + angle + " (Separator: '" + PluginAPI.RobView.API.ExportCultureInfo.NumberFormat.NumberDecimalSeparator + "')");
-                double distance = double.Parse(datanode.Children[4].ToString());
+                double distance = double.Parse(datanode.Children[4].ToString(), System.Globalization.CultureInfo.InvariantCulture);
 
                 if (address == null)
                 {
