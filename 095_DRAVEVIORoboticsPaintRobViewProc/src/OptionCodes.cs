@@ -160,8 +160,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         public bool Save()
         {
             // Looks the file up again before writing, in case the mapping changed since loading.
-            // Each call subscribes the change handler again, so repeated saves add repeated
-            // handlers.
+            // The change handler moves to the file found, so it stays attached once.
             LoadFile();
 
             if (m_file == null)
@@ -308,6 +307,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
                 Mapping map = m_paint.AliasMapping["OptionCode"] as Mapping;
                 if (map != null)
                 {
+                    if (m_file != null)
+                        m_file.FileChanged -= new EventHandler<FileChangedEventArgs>(m_file_FileChanged);
                     m_file = m_paint.GetFile(map.FilePath);
                     if (m_file != null)
                         m_file.FileChanged += new EventHandler<FileChangedEventArgs>(m_file_FileChanged);

@@ -186,7 +186,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.FlexShield
                 value(this);
                 m_OnSensorChanged += value;
                 // SetupSignals runs on every add. The tag groups are guarded by their null check,
-                // but the SetupPaint path is not guarded and subscribes again on each add.
+                // and the paint subscriptions are detached before being attached again.
                 SetupSignals();
             }
             remove
@@ -556,6 +556,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.FlexShield
             {
                 // No paint object yet, so the subscription waits for the machine to report a
                 // created process and finishes setup in SetupPaint from there.
+                m_Machine.ProcessCreated -= new ContentChange<IMachine, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.IProcess>(m_Machine_ProcessCreated);
                 m_Machine.ProcessCreated += new ContentChange<IMachine, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.IProcess>(m_Machine_ProcessCreated);
             }
             if (m_Machine != null && m_Machine.Controller != null && m_Machine.IPS != null && m_FlexShieldGroup == null)
@@ -644,6 +645,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.FlexShield
         {
             if (!m_Paint.Initialized)
             {
+                m_Paint.PaintProcessInitialized -= new PaintProcessInializedDelegate(m_Paint_PaintProcessInitialized);
                 m_Paint.PaintProcessInitialized += new PaintProcessInializedDelegate(m_Paint_PaintProcessInitialized);
             }
             else
@@ -654,11 +656,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.FlexShield
 
         private void m_Machine_ProcessCreated(IMachine element, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.IProcess content)
         {
-            SetupPaint();
+            if (m_Paint == null)
+            {
+                m_Paint = content as Paint;
+            }
+            if (m_Paint != null)
+            {
+                SetupPaint();
+            }
         }
 
         private void SetupCavityInfo()
         {
+            m_Paint.MaterialChange.CavityChanged -= new ChangedEventHandler<IMaterialChange>(MaterialChange_CavityChanged);
             m_Paint.MaterialChange.CavityChanged += new ChangedEventHandler<IMaterialChange>(MaterialChange_CavityChanged);
         }
 
