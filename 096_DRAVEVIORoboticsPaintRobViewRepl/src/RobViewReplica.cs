@@ -1246,13 +1246,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
             }
             else
             {
+                long putLength = 0;
+                bool putStarted = false;
                 try
                 {
                     // stream.Length is read before Put, so a null or non-seekable stream fails
                     // here and goes through the normal failure path.
-                    RobViewReplicaFactory.OnBeforePut(this, new ReplicaUpdateEventArgs(stream.Length, path, CacheId, false));
+                    putLength = stream.Length;
+                    RobViewReplicaFactory.OnBeforePut(this, new ReplicaUpdateEventArgs(putLength, path, CacheId, false));
+                    putStarted = true;
                     m_cacheFileService.Put(path, stream);
-                    RobViewReplicaFactory.OnAfterPut(this, new ReplicaUpdateEventArgs(stream.Length, path, CacheId, false));
                     return true;
                 }
                 catch (Exception e)
@@ -1274,6 +1277,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
                     // IsOffline is read again because the state may have changed to Offline during
                     // the failed Put.
                     OnOperationFailed(new OperationFailedEventArgs(this, ReplicaOperation.Save, path, IsOffline,stream));                    
+                }
+                finally
+                {
+                    if (putStarted)
+                    {
+                        RobViewReplicaFactory.OnAfterPut(this, new ReplicaUpdateEventArgs(putLength, path, CacheId, false));
+                    }
                 }
             }
             return false;
