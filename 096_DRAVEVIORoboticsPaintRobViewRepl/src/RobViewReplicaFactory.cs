@@ -244,7 +244,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
 
       RobViewReplica replica = new RobViewReplica(cfs, machine, root, replicaElement);  
       OnReplicaCreatedOrRemoved(null, new ReplicaCreatedOrRemovedEventArgs(replica, true));
-      // Dictionary.Add throws on a duplicate replicaName, and by then the created event has
+      WeakReference existing;
+      if (_replicas.TryGetValue(replicaName, out existing) && !existing.IsAlive)
+      {
+        _replicas.Remove(replicaName);
+      }
+      // Dictionary.Add throws on a live duplicate replicaName, and by then the created event has
       // already been raised.
       _replicas.Add(replicaName, new WeakReference(replica));
       return replica;
