@@ -102,6 +102,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
             {
                 RobViewReplica.GetUserComment(this);
             }
+            else
+            {
+                CommitTransaction(string.Empty);
+            }
         }
 
         /// <summary>
