@@ -395,9 +395,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Scene
         protected override void OnSizeChanged(EventArgs e)
         {
             base.OnSizeChanged(e);
-            // The trackball gets the control's screen-space rectangle, so the rotation is based on
-            // where the control sits on screen.
-            _trackBall.SetSize(new System.Drawing.Rectangle(PointToScreen(Location).X, PointToScreen(Location).Y, Width, Height + PointToScreen(Location).Y));
+            // The trackball gets the control's client rectangle, the space in which ReadTrackBall
+            // reads the mouse.
+            _trackBall.SetSize(new System.Drawing.Rectangle(0, 0, Width, Height));
         }
 
         #endregion
