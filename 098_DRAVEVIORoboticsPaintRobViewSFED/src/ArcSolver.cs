@@ -42,7 +42,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             // Stays PI when the bisector lines are parallel, so Arc then sweeps a half circle.
             Angle = Math.PI; //If angle is 0, then a semi-circle path will be returned (Called ByPass in RAPID)
             bool pointsAreInLine = false;
-            if (b != 0) //check if not parallel
+            if (b != 0 && !float.IsNaN(b)) //check if not parallel
             {
                 float a = Vector3.Dot(LDir1, Nt) / b;
                 Center = PS1 + Vector3.Multiply(LDir, a);
