@@ -54,8 +54,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
                         // Extends the range to the closing semicolon.
                         string line = _rapidProgram.GetLine(replaceRange.End.Line);
                         // The declaration range stops before the semicolon; extending it to the
-                        // last ';' on the end line makes the semicolon go too.
-                        replaceRange.End.Column = (line.LastIndexOf(';') + 1);
+                        // first ';' after the range end makes the semicolon go too.
+                        replaceRange.End.Column = (line.IndexOf(';', replaceRange.End.Column) + 1);
                         string text = _rapidProgram.GetText(replaceRange);
 
                         // Trims the line. Needed for structure.
