@@ -44,9 +44,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             // so the two must match for the original text to come back.
             _oldSpeed = _robTarget.TCPSpeed;
 
-            // An empty instruction list throws here. An instruction without a speeddata argument
+            // An empty instruction list or an instruction without a speeddata argument
             // returns false and leaves the program unchanged.
-            InstructionArgument arg = this._robTarget.Instructions.FirstOrDefault().GetArgumentType("speeddata"); // argument may be speeddata, pSync etc
+            var firstInstruction = this._robTarget.Instructions.FirstOrDefault();
+            InstructionArgument arg = firstInstruction != null ? firstInstruction.GetArgumentType("speeddata") : null; // argument may be speeddata, pSync etc
 
             if (arg != null) // nullpointer-protection
             {

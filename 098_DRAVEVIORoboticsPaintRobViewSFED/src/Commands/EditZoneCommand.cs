@@ -48,9 +48,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             // two must match for the original text to come back.
             _oldZoneData = _robTarget.Zone;
 
-            // An empty instruction list throws here. An instruction without a zonedata argument
+            // An empty instruction list or an instruction without a zonedata argument
             // returns false and leaves the program unchanged.
-            InstructionArgument arg = this._robTarget.Instructions.FirstOrDefault().GetArgumentType("zonedata"); // argument may be zonedata, pSync etc
+            var firstInstruction = this._robTarget.Instructions.FirstOrDefault();
+            InstructionArgument arg = firstInstruction != null ? firstInstruction.GetArgumentType("zonedata") : null; // argument may be zonedata, pSync etc
 
             if (arg != null) // nullpointer-protection
             {
