@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using DRAVEVIO.Robotics.Paint.Rapid;
@@ -134,19 +135,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             StringBuilder sb = new StringBuilder();
             sb.Append('[');
             // Values of 8.999999e+09 or more are written as the literal 9E+09. Others are written
-            // with 3 decimals, for example 12.5 becomes "12.500". F3 uses the current culture, so
-            // the decimal separator depends on it.
-            sb.Append(extAxes.eax_a < 8.999999e+09 ? string.Format("{0:F3}", extAxes.eax_a) : "9E+09");
+            // with 3 decimals, for example 12.5 becomes "12.500". F3 uses the invariant culture, so
+            // the decimal separator is always a point.
+            sb.Append(extAxes.eax_a < 8.999999e+09 ? string.Format(CultureInfo.InvariantCulture, "{0:F3}", extAxes.eax_a) : "9E+09");
             sb.Append(",");
-            sb.Append(extAxes.eax_b < 8.999999e+09 ? string.Format("{0:F3}", extAxes.eax_b) : "9E+09");
+            sb.Append(extAxes.eax_b < 8.999999e+09 ? string.Format(CultureInfo.InvariantCulture, "{0:F3}", extAxes.eax_b) : "9E+09");
             sb.Append(",");
-            sb.Append(extAxes.eax_c < 8.999999e+09 ? string.Format("{0:F3}", extAxes.eax_c) : "9E+09");
+            sb.Append(extAxes.eax_c < 8.999999e+09 ? string.Format(CultureInfo.InvariantCulture, "{0:F3}", extAxes.eax_c) : "9E+09");
             sb.Append(",");
-            sb.Append(extAxes.eax_d < 8.999999e+09 ? string.Format("{0:F3}", extAxes.eax_d) : "9E+09");
+            sb.Append(extAxes.eax_d < 8.999999e+09 ? string.Format(CultureInfo.InvariantCulture, "{0:F3}", extAxes.eax_d) : "9E+09");
             sb.Append(",");
-            sb.Append(extAxes.eax_e < 8.999999e+09 ? string.Format("{0:F3}", extAxes.eax_e) : "9E+09");
+            sb.Append(extAxes.eax_e < 8.999999e+09 ? string.Format(CultureInfo.InvariantCulture, "{0:F3}", extAxes.eax_e) : "9E+09");
             sb.Append(",");
-            sb.Append(extAxes.eax_f < 8.999999e+09 ? string.Format("{0:F3}", extAxes.eax_f) : "9E+09");
+            sb.Append(extAxes.eax_f < 8.999999e+09 ? string.Format(CultureInfo.InvariantCulture, "{0:F3}", extAxes.eax_f) : "9E+09");
             sb.Append(']');
             return sb.ToString();
         }
