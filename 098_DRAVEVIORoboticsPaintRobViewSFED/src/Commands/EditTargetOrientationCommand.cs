@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using DRAVEVIO.Robotics.Paint.Rapid;
@@ -132,13 +133,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         {
             StringBuilder sb = new StringBuilder();
             sb.Append('[');
-            sb.Append(Math.Round(q.W, 6));
+            sb.Append(Math.Round(q.W, 6).ToString(CultureInfo.InvariantCulture));
             sb.Append(",");
-            sb.Append(Math.Round(q.X, 6));
+            sb.Append(Math.Round(q.X, 6).ToString(CultureInfo.InvariantCulture));
             sb.Append(",");
-            sb.Append(Math.Round(q.Y, 6));
+            sb.Append(Math.Round(q.Y, 6).ToString(CultureInfo.InvariantCulture));
             sb.Append(",");
-            sb.Append(Math.Round(q.Z, 6));
+            sb.Append(Math.Round(q.Z, 6).ToString(CultureInfo.InvariantCulture));
             sb.Append(']');
             return sb.ToString();
         }
