@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using DRAVEVIO.Robotics.Paint.Rapid;
@@ -55,7 +56,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         internal override bool Execute(DrawableController drawableController)
         {
             // The position is written with 2 decimals, for example (10.456, 0, -3.2) becomes
-            // "[10.46,0,-3.2]". Decimal separators follow the current culture.
+            // "[10.46,0,-3.2]". Decimal separators are always a point.
             string newPositionString = this.BuildPositionString(_newPosition);
 
             string moduleVariableName = this._robTarget.Name;
@@ -133,11 +134,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         {
             StringBuilder sb = new StringBuilder();
             sb.Append('[');
-            sb.Append(Math.Round(position.X, 2));
+            sb.Append(Math.Round(position.X, 2).ToString(CultureInfo.InvariantCulture));
             sb.Append(",");
-            sb.Append(Math.Round(position.Y, 2));
+            sb.Append(Math.Round(position.Y, 2).ToString(CultureInfo.InvariantCulture));
             sb.Append(",");
-            sb.Append(Math.Round(position.Z, 2));
+            sb.Append(Math.Round(position.Z, 2).ToString(CultureInfo.InvariantCulture));
             sb.Append(']');
             return sb.ToString();
         }
