@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using DRAVEVIO.Robotics.Paint.Rapid;
@@ -189,11 +190,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         {
             StringBuilder sb = new StringBuilder();
             sb.Append('[');
-            sb.Append(Math.Round(position.X, 2));
+            sb.Append(Math.Round(position.X, 2).ToString(CultureInfo.InvariantCulture));
             sb.Append(",");
-            sb.Append(Math.Round(position.Y, 2));
+            sb.Append(Math.Round(position.Y, 2).ToString(CultureInfo.InvariantCulture));
             sb.Append(",");
-            sb.Append(Math.Round(position.Z, 2));
+            sb.Append(Math.Round(position.Z, 2).ToString(CultureInfo.InvariantCulture));
             sb.Append(']');
             return sb.ToString();
         }
