@@ -45,7 +45,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
         /// </summary>
         public void UpdatePosition(Vector3 position)
         {
-            // Only the shapes move; the line vertices and the stored position are left as built at
+            // The shapes and line vertices move; the stored position is left as built at
             // construction.
             foreach (CoordinateFrameComponent component in _components)
             {
@@ -94,6 +94,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             private List<GraphicsFactory.IShape> _components = new List<GraphicsFactory.IShape>();
             // This list is a list of all the lines than can be drawn in between the base and head shapes. 
             private List<VertexPositionColor> _normalVertices;
+            private Quaternion _rotation;
+            private float _height;
             /// <summary>
             /// Each CoordinateFrameComponent consits of a base shape and, optionally, its head shapes. The constructor
             /// calls a helper method for defining the shapes. The constructor is the will define everything that
@@ -103,6 +105,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 Quaternion rotatation, float height, float width, bool includeCone)
             {
                 _axisComponent = axis;
+                _rotation = rotatation;
+                _height = height;
                 CreateComponentList(axis, position, rotatation, height, width, includeCone);
                 // The line vertices use the height truncated to an int, so a height of 2.7 gives
                 // lines built for 2, while the solid shapes keep the full 2.7.
@@ -116,12 +120,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
             /// </summary>
             public void UpdatePosition(Vector3 newPosition)
             {
-                // The line vertices used by DrawNormal are not moved here, so the line form stays
-                // at the original position.
+                // The line vertices used by DrawNormal are rebuilt at the new position so the
+                // line form follows the shapes.
                 foreach (GraphicsFactory.IShape component in _components)
                 {
                     component.UpdatePosition(newPosition);
                 }
+                _normalVertices = GraphicsFactory.CreateCoordinateFrameComponentVertices(_axisComponent, newPosition, _rotation, (int)_height);
             }
             /// <summary>
             /// Return the distance between the ray and the first shape of the focus-frame component that the ray
