@@ -79,14 +79,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
 
                 // A fan of triangles from each pair of neighbouring rim vertices to the tip at
                 // index 0.
-                for (int i = 1; i < _baseCirclePoints.Count - 1; i++)
+                for (int i = 1; i < _baseCirclePoints.Count; i++)
                 {
                     _indices.Add((short)(i));
                     _indices.Add((short)(i + 1));
                     _indices.Add((short)(0));
                 }
 
-                _indices.Add((short)(_baseCirclePoints.Count - 1));
+                _indices.Add((short)(_baseCirclePoints.Count));
                 _indices.Add((short)(1));
                 _indices.Add((short)(0));
             }
