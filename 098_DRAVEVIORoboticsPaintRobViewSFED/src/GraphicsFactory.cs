@@ -355,7 +355,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 {
                     // Only digits are captured, so "Thickness = 2.5 mm" reads as 2. The Unit group
                     // can match an empty string, which then falls to the default case.
-                    Match match = Regex.Match(currentBrush.Description, @"(?i)Thickness( *)?=( *)?(?<Thickness>[\d]*)( *)?(?<Unit>[\w]*)");
+                    Match match = Regex.Match(currentBrush.Description, @"(?i)Thickness( *)?=( *)?(?<Thickness>[\d]+)( *)?(?<Unit>[\w]*)");
                     if (match.Success)
                     {
                         thickness = float.Parse(match.Groups["Thickness"].Value);
