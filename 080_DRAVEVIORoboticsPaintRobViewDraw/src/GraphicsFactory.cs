@@ -741,10 +741,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents
                     float thetaStep = 360f / sphereRes;
                     for (int i = 0; i < sphereRes; ++i)
                     {
-                        float angleStep = 360f / sphereRes;
-                        // Each vertex is the radius point turned about Z by i * 24°, then about Y
-                        // by j * 24°.
-                        var r1 = Matrix.CreateRotationZ(MathHelper.ToRadians(i * angleStep));
+                        float angleStep = 180f / (sphereRes - 1);
+                        // Each vertex is the radius point turned about Z from pole to pole by
+                        // i * angleStep - 90°, then about Y by j * 24°.
+                        var r1 = Matrix.CreateRotationZ(MathHelper.ToRadians(i * angleStep - 90f));
                         var r2 = Matrix.CreateRotationY(MathHelper.ToRadians(j * thetaStep));
                         var vec = Vector3.Transform(Vector3.Transform(generatePoint, r1), r2);
                         Vertices[j + i * Convert.ToInt32(sphereRes)].Position = vec;

@@ -93,15 +93,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
 
                 for (int y = 0; y < spehereRes; y++)
                 {
-                    // 24 degrees per step with a resolution of 15; rotating about Z and then about
-                    // Y covers all of 360 degrees each way.
+                    // 24 degrees per step about Y with a resolution of 15; rotating about Z sweeps
+                    // from pole to pole and then rotating about Y covers all of 360 degrees.
                     float stepTheta = 360.0f / spehereRes;
 
                     for (int z = 0; z < spehereRes; z++)
                     {
-                        float stepAlpha = 360.0f / spehereRes;
+                        float stepAlpha = 180.0f / (spehereRes - 1);
 
-                        Matrix rotation = Matrix.CreateRotationZ(MathHelper.ToRadians(z * stepAlpha));
+                        Matrix rotation = Matrix.CreateRotationZ(MathHelper.ToRadians(z * stepAlpha - 90.0f));
                         Matrix vertical = Matrix.CreateRotationY(MathHelper.ToRadians(y * stepTheta));
 
                         Vector3 transformedVertex = Vector3.Transform(Vector3.Transform(offset, rotation), vertical);
