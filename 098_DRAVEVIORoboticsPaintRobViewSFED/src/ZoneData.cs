@@ -6,6 +6,7 @@ using DRAVEVIO.Robotics.Paint.RobView.SFE_Scene;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Xml;
+using System.Globalization;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
 {
@@ -172,7 +173,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                 else if (Type.Equals("num", StringComparison.OrdinalIgnoreCase))
                 {
                     float r;
-                    if (float.TryParse(rapidValue.Value, out r)) { Value = r; return; }
+                    if (float.TryParse(rapidValue.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out r)) { Value = r; return; }
                 }
                 else { throw new Exception(String.Format("Type Missmach! {0}", Type)); }
             }
@@ -194,7 +195,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
                     else if (Type.Equals("num", StringComparison.OrdinalIgnoreCase))
                     {
                         float r;
-                        if (float.TryParse(child.Attributes[2].Value, out r)) { Value = r; return; }
+                        if (float.TryParse(child.Attributes[2].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out r)) { Value = r; return; }
                     }
                     else { throw new Exception(String.Format("Type Missmach! {0}", child.Attributes[1].Value)); }
                 }
