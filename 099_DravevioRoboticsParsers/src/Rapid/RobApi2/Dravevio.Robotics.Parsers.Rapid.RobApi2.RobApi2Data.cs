@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -62,34 +63,42 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2 {
 
         /// <summary>
         /// Writes to robapi2Data.xml in the current working directory and replaces any existing
-        /// file there. If serialization throws, SetResult is never reached and the returned task
-        /// never completes.
+        /// file there. If serialization throws, the returned task is faulted with that
+        /// exception.
         /// </summary>
         internal Task WriteToTempFile() {
             TaskCompletionSource<Task> tcs = new TaskCompletionSource<Task>();
 
             Task.Run(() => {
+                try {
                 using (var stream = File.Create(@"robapi2Data.xml")) {
                     var xmlSerializer = new XmlSerializer(typeof(RobApi2Data));
                     xmlSerializer.Serialize(stream, this);
                 }
                 tcs.SetResult(null);
+                } catch (Exception ex) {
+                    tcs.SetException(ex);
+                }
             });
             return tcs.Task;
         }
 
         /// <summary>
         /// The caller keeps ownership of the stream; it is read on a pool thread and is not
-        /// disposed. An exception during deserialization leaves the returned task pending forever.
+        /// disposed. An exception during deserialization faults the returned task.
         /// </summary>
         public static Task<RobApi2Data> LoadFromStream(Stream stream) {
             TaskCompletionSource<RobApi2Data> tcs = new TaskCompletionSource<RobApi2Data>();
 
             Task.Run(() => {
+                try {
                 RobApi2Data res = null;
                 XmlSerializer serializer = new XmlSerializer(typeof(RobApi2Data));
                 res = serializer.Deserialize(stream) as RobApi2Data;
                 tcs.SetResult(res);
+                } catch (Exception ex) {
+                    tcs.SetException(ex);
+                }
             });
             return tcs.Task;
         }
@@ -98,14 +107,18 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2 {
             TaskCompletionSource<RobApi2Data> tcs = new TaskCompletionSource<RobApi2Data>();
 
             Task.Run(() => {
+                try {
                 RobApi2Data res = null;
                 // FileMode.Open throws on a missing file. That exception, like a deserialization
-                // failure, stops SetResult, so the task never completes.
+                // failure, skips SetResult and faults the task instead.
                 using (var stream = File.Open(path, FileMode.Open)) {
                     XmlSerializer serializer = new XmlSerializer(typeof(RobApi2Data));
                     res = serializer.Deserialize(stream) as RobApi2Data;
                 }
                 tcs.SetResult(res);
+                } catch (Exception ex) {
+                    tcs.SetException(ex);
+                }
             });
             return tcs.Task;
         }
@@ -119,14 +132,18 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2 {
             TaskCompletionSource<RobApi2Data> tcs = new TaskCompletionSource<RobApi2Data>();
 
             Task.Run(() => {
+                try {
                 RobApi2Data res = null;
                 // GetManifestResourceStream returns null for an unknown resource name, so a
-                // renamed resource fails here and the task never completes.
+                // renamed resource fails here and faults the task.
                 using (var stream = GetSymbolsFile()) {
                     XmlSerializer serializer = new XmlSerializer(typeof(RobApi2Data));
                     res = serializer.Deserialize(stream) as RobApi2Data;
                 }
                 tcs.SetResult(res);
+                } catch (Exception ex) {
+                    tcs.SetException(ex);
+                }
             });
             return tcs.Task;
         }
@@ -135,12 +152,16 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2 {
             TaskCompletionSource<RobApi2Data> tcs = new TaskCompletionSource<RobApi2Data>();
 
             Task.Run(() => {
+                try {
                 RobApi2Data res = null;
                 using (var stream = GetSymbolsFileS4()) {
                     XmlSerializer serializer = new XmlSerializer(typeof(RobApi2Data));
                     res = serializer.Deserialize(stream) as RobApi2Data;
                 }
                 tcs.SetResult(res);
+                } catch (Exception ex) {
+                    tcs.SetException(ex);
+                }
             });
             return tcs.Task;
         }
