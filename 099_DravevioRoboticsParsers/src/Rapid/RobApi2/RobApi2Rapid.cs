@@ -726,7 +726,9 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2 {
                         default:
                             // A class name not listed here is ignored, apart from stopping in the
                             // debugger when one is attached.
-                            Debugger.Break();
+                            if (Debugger.IsAttached) {
+                                Debugger.Break();
+                            }
                             break;
                     }
                 }
