@@ -79,12 +79,12 @@ namespace Dravevio.Robotics.Parsers.Rapid.RobApi2
                 {
                     if (!variableSymbol.SymbolUrl.Contains("T_ROB1"))
                     {
-                        // A local T_ROB1 variable also ends here, because the define branch below
-                        // is an else branch of this test.
+                        // A local variable of any other task ends here; a local T_ROB1 variable
+                        // goes on to the define branch below.
                         continue;
                     }
                 }
-                else if (!String.IsNullOrWhiteSpace(variableSymbol.Name))
+                if (!String.IsNullOrWhiteSpace(variableSymbol.Name))
                 {
                     string name = variableSymbol.Name;
                     if (!String.IsNullOrWhiteSpace(variableSymbol.TypeName))
