@@ -85,8 +85,8 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
             new IRapidType[] { _void, _void, _void, _void, _void, _void, _void, _void, _undefined },
             new IRapidType[] { _void, _boolean, _void, _void, _void, _void, _void, _void, _undefined },
             new IRapidType[] { _void, _void, _string, _void, _void, _void, _void, _void, _undefined },
-            new IRapidType[] { _void, _void, _void, _num, _void, _pos, _void, _void, _undefined },
-            new IRapidType[] { _void, _void, _pos, _num, _dnum, _pos, _void, _void, _undefined },
+            new IRapidType[] { _void, _void, _void, _num, _num, _pos, _void, _void, _undefined },
+            new IRapidType[] { _void, _void, _void, _num, _dnum, _pos, _void, _void, _undefined },
             new IRapidType[] { _void, _void, _void, _pos, _void, _pos, _void, _void, _undefined },
             new IRapidType[] { _void, _void, _void, _void, _void, _void, _orient, _void, _undefined },
             new IRapidType[] { _void, _void, _void, _void, _void, _void, _void, _void, _undefined },
@@ -175,7 +175,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
                 if (expRightType == _num || expRightType == _dnum)
                 {
                     // The table gives the result for mixed operands. num / dnum reads [3][4] and
-                    // gives void, while dnum / num reads [4][3] and gives num.
+                    // gives num, as does dnum / num at [4][3].
                     return this._arithmeicResultType[expLeftType.TypeIndex][expRightType.TypeIndex];
                 }
             }
@@ -316,7 +316,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
         internal IRapidType Compare(IRapidType expLeftType, IRapidType expRightType)
         {
             // The result is bool only when combining the two types gives back the left type. num
-            // compared with num gives bool, but num compared with dnum reads void and falls
+            // compared with num gives bool, but dnum compared with num reads num and falls
             // through. Both indices must be 8 or less.
             if(expLeftType != null && expRightType != null && this._arithmeicResultType[expLeftType.TypeIndex][expRightType.TypeIndex].TypeIndex == expLeftType.TypeIndex)
                 return _boolean;
