@@ -1012,7 +1012,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
                 {
                     var exp = context.expression().Skip(count++).FirstOrDefault();
                     var type = ActualSymbols.Get(exp);
-                    if (!_symbolTable.CanAssignTo(member.Value.RapidType, type))
+                    if (!_symbolTable.CanAssignTo(type, member.Value.RapidType))
                     {
                         ErrorMessageFactory.Create("R217", $"Wrong type of record component at line {context.Start.Line}", context.Start);
                     }
@@ -1133,7 +1133,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
             {
                 var expectedType = ExpectedSymbol.Get(context.varPersDefinition().valueExp);
                 var actualType = ActualSymbols.Get(context.varPersDefinition().valueExp);
-                if (!_symbolTable.CanAssignTo(expectedType, actualType))
+                if (!_symbolTable.CanAssignTo(actualType, expectedType))
                 {
                     ErrorMessageFactory.Create("R223", $"Not possible to assign type {actualType} to variable of type {expectedType}", context.Start);
                 }
