@@ -811,14 +811,16 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
         /// <param name="context">The context</param>
         public override void ExitExpression([NotNull] RapidParser.ExpressionContext context)
         {
-            // Unary minus on a non-num is reported, then falls through to the later branches,
-            // which decide the recorded type.
+            // Unary minus on a non-num is reported, and the recorded type is that of subtracting
+            // the operand from itself, or undefined when the operand has no type.
             if (context.unaryMinus != null)
             {
                 var type = ActualSymbols.Get(context.expression().First());
-                if (type.TypeIndex != SymbolTable.tNum)
+                if (type == null || type.TypeIndex != SymbolTable.tNum)
                 {
                     ErrorMessageFactory.Create("R215", $"unaryMinus not allowed on other types than num at line {context.Start.Line}", context.Start);
+                    ActualSymbols.Put(context, type == null ? SymbolTable._undefined : _symbolTable.SUB(type, type));
+                    return;
                 }
                 else
                 {
@@ -869,12 +871,12 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
             {
                 var exp = context.expression().First();
                 var type = ActualSymbols.Get(exp);
-                if (type.TypeIndex == SymbolTable.tBOOLEAN)
+                if (type != null && type.TypeIndex == SymbolTable.tBOOLEAN)
                 {
                     ActualSymbols.Put(context, SymbolTable._boolean);
                     return;
                 }
-                if (type.TypeIndex == SymbolTable.tUndefined)
+                if (type == null || type.TypeIndex == SymbolTable.tUndefined)
                 {
                     ActualSymbols.Put(context, SymbolTable._undefined);
                     return;
@@ -982,7 +984,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
                     {
                         // For one-dimensional arrays each element must have the same TypeIndex as
                         // the element type. The first mismatch makes the whole aggregate void.
-                        if (childType.TypeIndex != arrayType.RapidType.TypeIndex)
+                        if (childType == null || childType.TypeIndex != arrayType.RapidType.TypeIndex)
                         {
                             ActualSymbols.Put(context, SymbolTable._void);
                             return;

@@ -570,7 +570,7 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
                     IRapidType t = ActualSymbols.Get(exp);
                     if ((arrayType.ArrayDim) == 1)
                     {
-                        if (t.TypeIndex != arrayType.RapidType.TypeIndex)
+                        if (t == null || t.TypeIndex != arrayType.RapidType.TypeIndex)
                         {
                             ActualSymbols.Put(context, SymbolTable._void);
                             return;
@@ -613,19 +613,21 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
 
         /// <summary>
         /// The checks run in a fixed order, and the first form that matches decides the type. A
-        /// unary minus on an operand that is not num is not settled here and falls through to the
-        /// remaining checks.
+        /// unary minus on an operand that is not num takes the type of subtracting the operand from
+        /// itself, or undefined when the operand has no type.
         /// </summary>
         public override void ExitExpression([NotNull] RapidParser.ExpressionContext context)
         {
             if (context.unaryMinus != null)
             {
                 IRapidType c0 = ActualSymbols.Get(context.expression().First());
-                if (c0.TypeIndex == SymbolTable.tNum)
+                if (c0 != null && c0.TypeIndex == SymbolTable.tNum)
                 {
                     ActualSymbols.Put(context, c0);
                     return;
                 }
+                ActualSymbols.Put(context, c0 == null ? SymbolTable._undefined : _symbolTable.SUB(c0, c0));
+                return;
             }
             if (context.primary() != null)
             {
@@ -673,12 +675,12 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
                 var firstExp = context.expression().First();
                 IRapidType firstType = ActualSymbols.Get(firstExp);
 
-                if (firstType.TypeIndex == SymbolTable.tBOOLEAN)
+                if (firstType != null && firstType.TypeIndex == SymbolTable.tBOOLEAN)
                 {
                     ActualSymbols.Put(context, SymbolTable._boolean);
                     return;
                 }
-                else if (firstType.TypeIndex == SymbolTable.tUndefined)
+                else if (firstType == null || firstType.TypeIndex == SymbolTable.tUndefined)
                 {
                     ActualSymbols.Put(context, SymbolTable._undefined);
                     return;
