@@ -33,6 +33,7 @@ namespace DRAVEVIO.Robotics.RobApi2.FileServices
             // Rewinds so the upload starts from the first byte instead of the end.
             fileContent.Seek(0, SeekOrigin.Begin);
             var res = await _transport.PutAsync(url, fileContent);
+            res.EnsureSuccessStatusCode();
         }
     }
 }
