@@ -162,7 +162,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Mastership
 
         /// <summary>
         /// Applies only when some resource has type msh-resource-value. Values are then read from
-        /// the first resource, whatever its type.
+        /// the first such resource.
         /// </summary>
         protected override void SubscriptionCallBack(AppState data)
         {
@@ -179,7 +179,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Mastership
                     {
                         // Each property that is absent falls back to its default, so a partial
                         // reply resets fields rather than keeping the old values.
-                        var resource = resourceState.Resources.FirstOrDefault();
+                        var resource = resources.FirstOrDefault();
                         if (resource != null)
                         {
                             // holdmastership

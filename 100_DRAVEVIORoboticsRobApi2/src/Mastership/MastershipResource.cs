@@ -174,8 +174,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Mastership
         #region override methods
 
         /// <summary>
-        /// Reacts only to msh-resource-value resources, then reads the first resource in the state
-        /// whatever its type.
+        /// Reacts only to msh-resource-value resources, then reads the first msh-resource-value
+        /// resource in the state.
         /// </summary>
         protected override void SubscriptionCallBack(AppState data)
         {
@@ -192,7 +192,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Mastership
                 {
                     try
                     {
-                        var res = resourceState.Resources.FirstOrDefault();
+                        var res = resoures.FirstOrDefault();
                         if (res != null)
                         {
                             // Each missing property resets to its default, so no value from a
