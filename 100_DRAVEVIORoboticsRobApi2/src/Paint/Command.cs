@@ -118,6 +118,9 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                 // is cancelled, including those sent less than 20 s earlier.
                 _timer.Change(20000, -1); // time out after 20 s
 
+                // Pick up a result whose event arrived before the serial was registered.
+                CheckCommandsWaitingForResult(await GetResults());
+
                 return await taskCompletionSource.Task;
             }
 
@@ -271,7 +274,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
         }
 
         /// <summary>
-        /// Only the timer is released here; the event subscription is left in place.
+        /// Releases the timer and removes the event subscription once setup has finished.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -281,6 +284,24 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                 {
                     _timer.Dispose();
                     _timer = null;
+                }
+
+                if (disposing)
+                {
+                    Task.Run(async () =>
+                    {
+                        try
+                        {
+                            if (await _setupEventSource.Task)
+                            {
+                                await RemoveEvent(CancellationToken.None);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            // RemoveEvent has already logged the error.
+                        }
+                    });
                 }
 
                 _disposed = true;
