@@ -175,11 +175,11 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                 return;
 
 
-            // Inhibited takes precedence over every execution state and ends in Disabled without
-            // raising the changed event.
+            // Inhibited takes precedence over every execution state and ends in Disabled.
             if (_cyclestateState == CyclestateState.Inhibited)
             {
                 _robotstateState = RobotstateState.Disabled;
+                FireChangedEvent();
                 return;
             }
 
