@@ -99,10 +99,15 @@ namespace DRAVEVIO.Robotics.RobApi2
             }
             catch (OperationCanceledException)
             {/*Ignore cancellation*/
-                // A cancelled setup takes back the handler it added; other exceptions propagate
-                // with the handler still attached.
+                // A failed or cancelled setup takes back the handler it added; other exceptions
+                // then propagate.
                 _changed -= changed;
                 return;
+            }
+            catch (Exception)
+            {
+                _changed -= changed;
+                throw;
             }
         }
 
