@@ -484,7 +484,19 @@ namespace DRAVEVIO.Robotics.RobApi2
 
             // Reached when the probe returns a non-success status, when Reconnect returns false,
             // or after a logged exception. The next try comes 5000 ms later, again as a one-shot.
-            _reconnectTimer.Change(5000, Timeout.Infinite);
+            try
+            {
+                _reconnectTimer.Change(5000, Timeout.Infinite);
+            }
+            catch (ObjectDisposedException)
+            {
+                // The transport was disposed during this pass; release any client created meanwhile.
+                if (_robHttpClient != null)
+                {
+                    _robHttpClient.Dispose();
+                    _robHttpClient = null;
+                }
+            }
         }
 
         /// <summary>
