@@ -534,7 +534,8 @@ namespace ici
 
     internal Boolean HaveSupportForSinglePointOfControl()
     {
-      if ( Application.Version.Minor >= 60)
+      ModuleInfo app = Application;
+      if ( app != null && app.Version.Minor >= 60)
         return true;
       return false;
     }
