@@ -287,7 +287,7 @@ namespace ici.ips
       IntPtr svr_res = native.ici_signal_subscribe(server, device, signal, subscribe);
       util.LogIciRes(svr_res);
       // The native call returns a null pointer on success and a message pointer on failure.
-      return (int)svr_res == 0;
+      return svr_res == IntPtr.Zero;
     }
 
   }
