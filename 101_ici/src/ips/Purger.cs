@@ -54,8 +54,10 @@ namespace ici.ips
 
                 // Sensors read Device.Signals in their own constructor, so they must be created
                 // after InitDevice.
-                PurgeSensor1 = new PurgeSensor(this, 1);
-                PurgeSensor2 = new PurgeSensor(this, 2);
+                try { PurgeSensor1 = new PurgeSensor(this, 1); }
+                catch(Exception e) { Log.Exception(e); }
+                try { PurgeSensor2 = new PurgeSensor(this, 2); }
+                catch(Exception e) { Log.Exception(e); }
             }
             else
             {
