@@ -339,7 +339,7 @@ namespace ici.ips
                 m_elog_timer = null;
                 m_severity = no_severity;
                 m_signal = null;
-                InternalUpdate(null);
+                InternalUpdate(null, DateTime.Now);
             }
         }
 
@@ -349,20 +349,22 @@ namespace ici.ips
         /// </summary>
         private void updateElog(ElogMessage msg, Signal signal)
         {
+            System.Threading.Timer timer;
             lock (this)
             {
                 if (m_elog_timer == null)
                     m_elog_timer = new System.Threading.Timer(clearElog, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+                timer = m_elog_timer;
             }
 
-            m_elog_timer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
+            timer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
             lock (this)
             {
                 m_severity = msg.Severity;
                 m_signal = signal;
                 InternalUpdate((double)msg.Code, msg.TimeStamp);
             }
-            m_elog_timer.Change(5 * 1000, System.Threading.Timeout.Infinite);
+            timer.Change(5 * 1000, System.Threading.Timeout.Infinite);
         }
 
         private static bool _started = false;
