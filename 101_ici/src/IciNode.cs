@@ -348,7 +348,8 @@ namespace ici
       {
         StringBuilder network_adapter = new StringBuilder( 16 );
         StringBuilder network_address = new StringBuilder( 32 );
-        if (native.ici_client_access_path( (byte[])this, network_adapter, network_adapter.Capacity, network_address, network_address.Capacity ))
+        int adapter_sz = network_adapter.Capacity, address_sz = network_address.Capacity;
+        if (native.ici_client_access_path( (byte[])this, network_adapter, ref adapter_sz, network_address, ref address_sz ))
         {
           byte? id = NodeIdFromAddress( network_address.ToString() );
           if (id.HasValue)

@@ -84,10 +84,10 @@ namespace ici
     /// Called from native code; a severity outside 0 to 3 throws IndexOutOfRangeException inside
     /// the callback.
     /// </summary>
-    internal static void IciLogCallback(IntPtr svr_path, long filetime, int severity, IntPtr source, IntPtr message)
+    internal static void IciLogCallback(IntPtr svr_path, double filetime, int severity, IntPtr source, IntPtr message)
     {
       IciClientNode.Instance.QueueDistributeMsg(new IciClientNode.DistributeMsg((NodePath)svr_path,
-                                                new LogMessage(filetime, map[severity], (util.cstr)source, (util.cstr)message)));
+                                                new LogMessage((long)filetime, map[severity], (util.cstr)source, (util.cstr)message)));
     }
   }
 
@@ -123,7 +123,7 @@ namespace ici
                                                                                 DRAVEVIO.Robotics.Paint.Logging.Log.Severity.Error,
                                                                               };
     // static event log callback for native ICI library
-    internal static void IciElogCallback(IntPtr svr_path, long filetime, int unit, int type, int code, int argc, IntPtr va_ptr)
+    internal static void IciElogCallback(IntPtr svr_path, double filetime, int unit, int type, int code, int argc, IntPtr va_ptr)
     {
       // Arguments are laid out natively as consecutive va_list structs, so element i sits at
       // va_ptr plus i times the struct size.
@@ -140,7 +140,7 @@ namespace ici
         }
       }
       IciClientNode.Instance.QueueDistributeMsg(new IciClientNode.DistributeMsg((NodePath)svr_path,
-                                                new ElogMessage(filetime, map[type], unit, code, args)));
+                                                new ElogMessage((long)filetime, map[type], unit, code, args)));
     }
 
     #region structures only used in order to get event log message arguments

@@ -84,21 +84,21 @@ namespace ici {
         /// referenced by the caller for as long as the native side may call them, or the collector
         /// may free them.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern bool ici_initialize(
             log_cbd log_cb,         // __cdecl* log_cbd
             elog_cbd elog_cb,       // __cdecl* elog_cbd 
             event_cbd event_cb);    // __cdecl* event_cbd
 
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern void ici_allow_dataloss(
             bool allow);            // ( _In_ int allow	)
 
         /// <summary>
         /// Returns the connection id that ici_remove_connection later takes.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern byte ici_create_connection(
             byte[] server,          // _In_opt_ const char * server, 
             sbyte[] port_name,      //  _In_ const char * port_name, 
@@ -109,7 +109,7 @@ namespace ici {
         /// Native calls returning IntPtr give an error message string, or zero on success; callers
         /// hand it to util.LogIciRes or ThrowIciRes.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_remove_connection(
             byte[] server,          // _In_opt_ const char * server, 
             byte connection_id);    // _In_ uchar8 connection_id		
@@ -119,13 +119,13 @@ namespace ici {
         /// The size arguments tell the native side the capacity of each StringBuilder, so each must
         /// be allocated with at least that capacity.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern bool ici_client_access_path(
             byte[] server,              // _In_opt_ cstr8 server, 
             StringBuilder portname,     // _Out_ char * portname, 
-            int portname_sz,            // _In_ int * portname_sz, 
+            ref int portname_sz,        // _In_ int * portname_sz, 
             StringBuilder address,      // _Out_ char * address, 
-            int address_sz );           // _In_ int * address_sz )
+            ref int address_sz );       // _In_ int * address_sz )
         
             
         #endregion
@@ -135,7 +135,7 @@ namespace ici {
         /// rsp_size is read as the buffer capacity and written back with the number of bytes the
         /// response used.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_execute(
             byte[] server,          // _In_ const char * server,
             int cmd_code,           // _In_ int cmd_code,
@@ -145,35 +145,35 @@ namespace ici {
             IntPtr rsp_buf,         // _Inout_ void * rsp_buf,
              [In, Out] ref int rsp_size); // _Inout_ int * rsp_size )
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_module_info(
             byte[] server,          //  _In_opt_ const char * server,
             modinfo_cbd callback,   //  _In_ ici_modinfo_cbd callback,
             IntPtr cookie);         //  _In_opt_ void * cookie )
 
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_module_info_ex(
             byte[] server,          //  _In_opt_ const char * server,
             modinfo_ex_cbd callback,//  _In_ ici_modinfo_ex_cbd callback,
             IntPtr cookie);         //  _In_opt_ void * cookie )
 
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_flist_info(
             byte[] server,          // _In_opt_ const char * server,
             flist_cbd callback,     // _In_ ici_flist_cbd callback,
             IntPtr cookie);         // _In_opt_ void * cookie )
       
         
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_client_list(
             byte[] server,          // _In_opt_ cstr8 server,
             client_list_cbd callback,//  _In_ ici_client_list_cbd callback,
             IntPtr cookie);         //  _In_opt_ void * cookie )
 
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_port_list(
             byte[] server,          // _In_opt_ const char * server,
             bool do_who,            // _In_ int do_who,
@@ -187,14 +187,14 @@ namespace ici {
         /// Same lifetime rule as ici_initialize: the three delegates must stay referenced while
         /// subscriptions can fire.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern bool ici_ips_initialize(
             dev_create_cb creat_cb, // __cdecl* dev_create_cb
             par_change_cb par_cb,   // __cdecl* par_change_cb
             sig_change_cb sig_cb);  // __cdecl* sig_change_cb
                 
         
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern uint ici_subscription_rate(
             uint request_rate_ms);      // _In_ uint32 request_rate_ms
 
@@ -202,7 +202,7 @@ namespace ici {
         /// data_buf must stay valid and unmoved while the multicast callback can still write into
         /// it.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern void ici_misc_mcast_subscribe(
             int code,                   // _In_ int code,
             sbyte[] fmt,                // _In_ const char * fmt,
@@ -217,7 +217,7 @@ namespace ici {
         /// <summary>
         /// The struct is filled in place; its two pointer fields refer to native strings.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_config_info(
             byte[] server,          // _In_opt_ const char * server,
             ref config_info result );   //  _Out_ ici_config_info_t * result );
@@ -225,21 +225,21 @@ namespace ici {
         #endregion
         #region    *** DATAACCESS ***
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_device_list(
             byte[] server,          // _In_opt_ const char * server,
             device_list_cbd callback, //_In_ ici_device_list_cbd callback,
             IntPtr cookie);         //_In_opt_ void * cookie )
 
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_signal_list(
             byte[] server,          //  _In_opt_ cstr8 server,
             sbyte[] devname,        //  _In_ const char * devname,
             signal_list_cbd callback,//  _In_ ici_signal_list_cbd callback,
             IntPtr cookie);         //   _In_opt_ void * cookie );
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern void ici_unit_list(
             unit_list_cbd callback, //   _In_ ici_unit_list_cbd callback,
             IntPtr cookie);         //  _In_opt_ void * cookie )
@@ -250,19 +250,19 @@ namespace ici {
         /// <summary>
         /// Takes a server id byte, not a path string as the neighbouring calls do.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern ushort ici_find_or_create_device(        
             byte server,     //  _In_ uchar8 server,
             sbyte[] devpath);  //  _In_ const char * devpath );
         
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_signal_subscribe(         
             byte server,                // _In_ uchar8 server,
             ushort device,              // _In_ uint16 device,
             uint signo,                 // _In_ uint32 signo,
             bool subscribe );           // _In_ int subscribe  )
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern bool ici_read_signal(      
             byte[] server,          // _In_opt_ const char * server,
             sbyte[] dev_name,        // _In_ const char * dev_name, 
@@ -272,7 +272,7 @@ namespace ici {
         /// <summary>
         /// trig may be zero when no trigger is given.
         /// </summary>
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern bool ici_write_signal(      
             byte[] server,          // _In_opt_ const char * server,
             sbyte[] dev_name,        // _In_ const char * dev_name, 
@@ -283,24 +283,24 @@ namespace ici {
         #endregion 
         #region    *** PARAMETERS ***
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_lcm_list(
             byte[] server,  //  _In_opt_ cstr8 server,
             lcm_list_cbd callback,   //  _In_ ici_lcm_list_cbd callback,
             IntPtr cookie);     //  _In_opt_ void * cookie )
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern bool ici_lcm_read(
             byte[] server,  //  _In_opt_ cstr8 server,
             uint index,         //  _In_ uint32 index,
             out double value);  //  _Out_ double * value );
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_lcm_reset(
             byte[] server,  //  _In_opt_ cstr8 server,
             uint index );       //  _In_ uint32 index )
 
-        [DllImport(native_ici_dll)]
+        [DllImport(native_ici_dll, CallingConvention = CallingConvention.Cdecl)]
         internal static extern IntPtr ici_conn_list(
             byte[] server,          //  _In_opt_ cstr8 server,
             sbyte[] devName,        //  _In_ const char * devName,
@@ -323,17 +323,21 @@ namespace ici {
         // that can be marshaled to the unmanaged types expected by the function. 
         // Or use .NET objects in unmanaged code 
         // by passing references to the objects using a GCHandle.
-        internal delegate void log_cbd(IntPtr server, long ftime, int severity, IntPtr source, IntPtr message);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        internal delegate void log_cbd(IntPtr server, double ftime, int severity, IntPtr source, IntPtr message);
         /// <summary>
         /// argc gives how many entries the argv pointer holds.
         /// </summary>
-        internal delegate void elog_cbd(IntPtr server, long ftime, int unit, int type, int code, int argc, IntPtr va_list);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        internal delegate void elog_cbd(IntPtr server, double ftime, int unit, int type, int code, int argc, IntPtr va_list);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void event_cbd(IntPtr server, int evt);
         #endregion
         
         #region *** DATAACCESS ***
 
         // typedef void __cdecl ici_flist_cbd(const char* name, uint16 itemsize, uint16 listsize, uint16 usedsize, void* cookie);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void flist_cbd(
             IntPtr name,            // _In_ const char * name
             ushort itemsize,        // _In_ uint16 itemsize,
@@ -344,6 +348,7 @@ namespace ici {
         /// <summary>
         /// The native side reports fixed as an int, read here as a four-byte bool.
         /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void device_list_cbd(
             IntPtr dev_name,
             bool isfixed,
@@ -354,6 +359,7 @@ namespace ici {
         #region *** CONFIGURATION ***
 
         // typedef void __cdecl ici_modinfo_cbd( const char * name, int category, uint16 major, uint16 minor, uint16 revision, uint16 build, void * cookie);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void modinfo_cbd(
             IntPtr name,            //  _In_ const char * name	/* module name						*/,
             int category,           //         int category	/* module category					*/,
@@ -364,6 +370,7 @@ namespace ici {
             IntPtr cookie);         //        void * cookie		/* info pointer from collective off	*/
 
         // typedef void __cdecl ici_modinfo_ex_cbd( const char * name, int category, uint32 parent_listpos, uint16 major, uint16 minor, uint16 revision, uint16 build, const char * label, uint32 buildtime, const char * vendor_name, uint32 vendor_id, const char * article_no, uint32 serial_no, void * cookie); 
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void modinfo_ex_cbd(
             IntPtr name,            // _In_ const char * name,
             int category,           // _In_ int category,
@@ -381,6 +388,7 @@ namespace ici {
             IntPtr cookie);         // _In_opt_ void * cookie )
         
         // typedef void __cdecl ici_client_list_cbd( uchar8 connection_id, mstime_t connection_up_duration, const char * host_portname, const char * server_address, int is_connected, void * cookie);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void client_list_cbd(
             byte connection_id,     // _In_ uchar8 connection_id,
             IntPtr host_port,        // _In_ const char * host_portname,
@@ -389,6 +397,7 @@ namespace ici {
             IntPtr cookie);         // _In_opt_ void * cookie
         
         // typedef void __cdecl ici_port_list_cbd( const char* network_name, const char * host_portname, const char * host_address, const char * server_address, void * cookie );
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void port_list_cbd(
             IntPtr network_name,     // _In_ const char * network_name,
             IntPtr host_port,        // _In_ const char * host_portname,
@@ -403,6 +412,7 @@ namespace ici {
         /// <summary>
         /// Called by the native side when a device is created for a subscription.
         /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void dev_create_cb( 
             IntPtr server,    // _In_ ici_cmd_chn_t* ctx,
             IntPtr devname,     // _In_ const char * devname, 
@@ -410,14 +420,16 @@ namespace ici {
             uint status);       // _In_ int status);
 
         // typedef void __cdecl ici_par_change_cb( const char * devname, uint parno, dbl_t value, dbl_t ftime);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void par_change_cb( 
             IntPtr server,  // _In_ ici_cmd_chn_t* ctx,
             IntPtr devname,   // _In_ const char * devname,
             uint parno,       // _In_ uint parno, 
             double value,     // _In_ dbl_t value, 
-            long ftime);      // _In_ dbl_t ftime);
+            double ftime);    // _In_ dbl_t ftime);
 
         //typedef void __cdecl ici_sig_change_cb( const ici_ips_state_t * list, uint count);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void sig_change_cb( 
             IntPtr list_ptr,     // _In_  const ici_ips_state_t * list,
             uint count);        // _In_ uint count);
@@ -449,6 +461,7 @@ namespace ici {
         }
         
         // typedef void __cdecl ici_signal_list_cbd( const char * signame, const ici_signal_info_t * info, PVOID cookie);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void signal_list_cbd(   
             IntPtr signame,                     // _In_ const char * signame,
             ref signal_info sig_info,              // _In_ const ici_signal_info_t * sig_info,
@@ -459,6 +472,7 @@ namespace ici {
         /// <summary>
         /// The unit type maps by position: vt_float is 0, vt_long 1, vt_bool 2.
         /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void unit_list_cbd(   
             uint code,              // _In_ uint32 code,
             IntPtr text,            // _In_ const char * text, 
@@ -466,6 +480,7 @@ namespace ici {
             IntPtr cookie);         // _In_ void * cookie )
 
         // typedef void __cdecl ici_ics_misc_mcast_cb( PVOID server, int data_sz, PVOID cookie )
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void ici_misc_mcast_cb (
             IntPtr server,          // _In_opt_ const char * server,
             int data_sz,            // _In_ int data_sz,
@@ -477,6 +492,7 @@ namespace ici {
         /// <summary>
         /// Called once per list entry, with the cookie given to ici_lcm_list.
         /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void lcm_list_cbd(          
             IntPtr dev_name,        // _In_ const char * dev_name, 
             uint signo,             // _In_ uint32 signo, 
@@ -487,6 +503,7 @@ namespace ici {
             IntPtr cookie);         // _In_  void * cookie )
 
         // typedef void __cdecl ici_conn_list_cbd( const char * connectionName, const char * devName, uint32 signo, void * cookie);
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void conn_list_cbd(
             IntPtr connectionName,      // _In_ const char * connectionName, 
             IntPtr devName,             // _In_ const char * devName, 

@@ -12,11 +12,11 @@
 #include <string.h>
 #include <time.h>
 
-typedef void (*log_cbd)(const char *server, int64_t ftime, int severity, const char *source, const char *message);
-typedef void (*elog_cbd)(const char *server, int64_t ftime, int unit, int type, int code, int argc, void *argv);
+typedef void (*log_cbd)(const char *server, double ftime, int severity, const char *source, const char *message);
+typedef void (*elog_cbd)(const char *server, double ftime, int unit, int type, int code, int argc, void *argv);
 typedef void (*event_cbd)(const char *server, int evt);
 typedef void (*dev_create_cb)(const char *server, const char *devname, int isfixed, uint32_t status);
-typedef void (*par_change_cb)(const char *server, const char *devname, uint32_t parno, double value, int64_t ftime);
+typedef void (*par_change_cb)(const char *server, const char *devname, uint32_t parno, double value, double ftime);
 typedef void (*sig_change_cb)(const void *list, uint32_t count);
 typedef void (*modinfo_cbd)(const char *name, int category, uint16_t major, uint16_t minor, uint16_t revision, uint16_t build, void *cookie);
 typedef void (*modinfo_ex_cbd)(const char *name, int category, uint32_t parent_listpos, uint16_t major, uint16_t minor, uint16_t revision, uint16_t build,
@@ -155,12 +155,12 @@ const char *ici_remove_connection(const char *server, uint8_t connection_id)
     return NULL;
 }
 
-int ici_client_access_path(const char *server, char *portname, int portname_sz, char *addr, int address_sz)
+int ici_client_access_path(const char *server, char *portname, const int *portname_sz, char *addr, const int *address_sz)
 {
-    if (!is_node(server) || portname_sz < 1 || address_sz < 1)
+    if (!is_node(server) || *portname_sz < 1 || *address_sz < 1)
         return 0;
-    strncpy(portname, "eth0", portname_sz - 1); portname[portname_sz - 1] = 0;
-    strncpy(addr, address(), address_sz - 1); addr[address_sz - 1] = 0;
+    strncpy(portname, "eth0", *portname_sz - 1); portname[*portname_sz - 1] = 0;
+    strncpy(addr, address(), *address_sz - 1); addr[*address_sz - 1] = 0;
     return 1;
 }
 
@@ -525,11 +525,11 @@ int ici_write_signal(const char *server, const char *dev_name, uint32_t signo, d
         scb(&data, 1);
     }
     if (sig->type != SIG && pcb)
-        pcb(node_path, dev->name, signo, *value, now);
+        pcb(node_path, dev->name, signo, *value, (double)now);
     if (too_high && ecb) {
         va_entry_t arg = { 's' };
         arg.val.s = "Pump1/SetPoint";
-        ecb(node_path, now, 1 /* ElogUnitType.Device */, 2 /* Warning */, 3214 /* SetPointHi */, 1, &arg);
+        ecb(node_path, (double)now, 1 /* ElogUnitType.Device */, 2 /* Warning */, 3214 /* SetPointHi */, 1, &arg);
     }
     return 1;
 }

@@ -31,14 +31,14 @@ namespace ici.ips
       } );
     }
 
-    static void on_par_change(IntPtr server, IntPtr devname, uint parno, double value, long ftime)
+    static void on_par_change(IntPtr server, IntPtr devname, uint parno, double value, double ftime)
     {
       NodePath path = (NodePath)server;
       string deviceName = (util.cstr)devname;
 
       ThreadPool.QueueUserWorkItem((_) =>
       {
-        if (OnParamChanged != null) OnParamChanged(IciClientNode.Instance.FindOrCreateNode( path), deviceName, parno, value, DateTime.FromFileTime(ftime));
+        if (OnParamChanged != null) OnParamChanged(IciClientNode.Instance.FindOrCreateNode( path), deviceName, parno, value, DateTime.FromFileTime((long)ftime));
       } );
     }
 
