@@ -174,9 +174,9 @@ namespace MoveUserfiles
                 }
                 
                 // Runs only after every subfolder has been handled; a failure in a subfolder is
-                // caught inside the recursive call, so this delete still removes whatever that
-                // subfolder left behind.
-                Directory.Delete(absSourcePath, true);
+                // caught inside the recursive call, and this delete then fails because the folder
+                // is not empty, so whatever that subfolder left behind is kept.
+                Directory.Delete(absSourcePath, false);
             }
             catch (Exception ex)
             {
