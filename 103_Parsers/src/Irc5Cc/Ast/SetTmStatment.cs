@@ -146,8 +146,9 @@ namespace Parsers.Irc5Cc.Ast
                     }
 
                     var valueText = expList.ChildNodes[0].FindTokenAndGetText();
-                    // A leading minus is removed by reading the source text one character later,
-                    // so the stored value text is unsigned, e.g. "-5" becomes "5".
+                    // A leading minus is kept by reading the argument from the source text. Its
+                    // span starts at the comma before it, so reading starts one character later,
+                    // e.g. ", -5" gives " -5".
                     if (valueText.First() == '-')
                     {
                         valueText = tree.SourceText.Substring(expList.ChildNodes[0].Span.Location.Position + 1,
