@@ -526,11 +526,11 @@ namespace Parsers.Irc5Cc
 
 			errorNumber.Rule = number | identifier;
 
-			errorNumberList.Rule = lpar + errorNumber + errorNumberList_ekstra_opt + rpar;
+			errorNumberList.Rule = lpar + errorNumberList_ekstra_opt + rpar;
 			errorNumberList_opt.Rule = errorNumberList | Empty;
-			// The list is comma separated; the first number sits outside it, so an empty list of
+			// The list is comma separated and needs at least one number, so an empty list of
 			// the form "()" is rejected.
-			errorNumberList_ekstra_opt.Rule = MakeStarRule(errorNumberList_ekstra_opt, comma, errorNumber);
+			errorNumberList_ekstra_opt.Rule = MakePlusRule(errorNumberList_ekstra_opt, comma, errorNumber);
 			#endregion
 			
 			#region Modules.
