@@ -79,16 +79,20 @@ namespace Parsers
         }
 
         /// <summary>
-        /// Both operands are dereferenced, so comparing against null throws NullReferenceException.
+        /// A null operand compares equal only to another null.
         /// </summary>
         public static bool operator ==(Location loc1, Location loc2)
         {
+            if (ReferenceEquals(loc1, loc2))
+                return true;
+            if (ReferenceEquals(loc1, null) || ReferenceEquals(loc2, null))
+                return false;
             return loc1.Line == loc2.Line && loc1.Column == loc2.Column;
         }
 
         public static bool operator !=(Location loc1, Location loc2)
         {
-            return loc1.Line != loc2.Line || loc1.Column != loc2.Column;
+            return !(loc1 == loc2);
         }
 
         public override int GetHashCode()
