@@ -169,13 +169,15 @@ namespace RobICI.NET
 
         #region IDisposable Support
         /// <summary>
-        /// Only the transport is disposed. The static Notification handler is never removed, so a
-        /// disposed instance is still referenced.
+        /// The transport is disposed and the static Notification and ConnectionChanged handlers
+        /// are removed, so a disposed instance is no longer referenced.
         /// </summary>
         protected virtual void Dispose (bool disposing)
         {
             if (!disposedValue) {
                 if (disposing) {
+                    Connection.Notification -= Connection_Notification;
+                    RemoveSubscription ();
                     _connection.Dispose ();
                 }
 
