@@ -15,6 +15,7 @@ namespace RobICI.NET
 	public class SignalDomain
 	{
 		RobIciConnection _robIciConnection;
+		int _resubscribeGeneration;
 
 		internal SignalDomain(RobIciConnection robIciConnection)
 		{
@@ -30,6 +31,7 @@ namespace RobICI.NET
 		{
 			if (e.Connected)
 			{
+				System.Threading.Interlocked.Increment(ref _resubscribeGeneration);
 				if (_subscriptions.Count > 0)
 				{
 					// Resubscribing issues blocking Execute calls, so it runs off the
@@ -66,11 +68,14 @@ namespace RobICI.NET
 
 		/// <summary>
 		/// Retries every non-Good signal; if any fail, the whole pass repeats after 2 s, until all
-		/// succeed or a connection exception ends it.
+		/// succeed, a connection exception ends it or a later reconnect takes over.
 		/// </summary>
 		private void ResubscribeSignals()
 		{
 			Action resubscribeLater = null;
+			int generation = System.Threading.Volatile.Read(ref _resubscribeGeneration);
+		retry:
+			resubscribeLater = null;
 
 			Signal[] signals = null;
 			// Works on a snapshot so Resubscribe may add or remove subscriptions without breaking
@@ -99,7 +104,6 @@ namespace RobICI.NET
 						resubscribeLater = () =>
 						{
 							System.Threading.Thread.Sleep(2000);
-							ResubscribeSignals();
 						};
 						Log.LogMessage("SignalDomain::ResubscribeSignals", "Not possible to resubscribe on {0}", s.Path);
 					}
@@ -116,7 +120,12 @@ namespace RobICI.NET
 			}
 			// The delayed retry runs once, after the loop, however many signals failed.
 			if (resubscribeLater != null)
+			{
 				resubscribeLater();
+				// A later reconnect starts its own pass, so this one stops.
+				if (generation == System.Threading.Volatile.Read(ref _resubscribeGeneration))
+					goto retry;
+			}
 		}
 
 		/// <summary>
@@ -202,7 +211,13 @@ namespace RobICI.NET
 			{
 				var signals = GetSignalByHandle(signal.Handle.Value);
 				if (signals.Count() > 1)
+				{
+					lock (_subscriptions)
+					{
+						_subscriptions.Remove(signal);
+					}
 					return null;
+				}
 			}
 
 			JsonRpc.Response response = _robIciConnection.Execute(request, new TimeSpan(0, 1, 0));
