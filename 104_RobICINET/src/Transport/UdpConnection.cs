@@ -331,7 +331,7 @@ namespace RobICI.NET.Transport
 
 			// Only messages longer than one frame are fragmented, and only while connected. If no
 			// fragment id is free, nothing is sent.
-			if (Connected && message.Length > (buffer.Length - HEADER_SZ))
+			if (Connected && Encoding.UTF8.GetByteCount(message) > (buffer.Length - HEADER_SZ))
 			{
 				byte frag_id = frag_id_alloc();
 				if (frag_id < 128)
@@ -359,6 +359,12 @@ namespace RobICI.NET.Transport
 			for (;;)
 			{
 				int remaining = message.Length - txoff;
+				txlen = Math.Min(remaining, buf.Length - HEADER_SZ);
+				int excess;
+				while ((excess = Encoding.UTF8.GetByteCount(message.Substring(txoff, txlen)) - (buf.Length - HEADER_SZ)) > 0)
+					txlen -= (excess + 2) / 3;
+				if (txlen < remaining && txlen > 1 && char.IsHighSurrogate(message[txoff + txlen - 1]))
+					txlen--;
 				if (remaining <= txlen)
 				{
 					txlen = remaining;
