@@ -222,7 +222,7 @@ namespace RvControlCmd {
         }
 
         /// <summary>
-        /// Polls ReadyForCommand about every 100 ms on one client and returns true at the first
+        /// Polls ReadyForCommand about every 100 ms on one client, replaced when it faults, and returns true at the first
         /// true reply. Each failed call also adds one to the count. Endpoint-not-found and timeout
         /// errors sleep before the retry, so the startup wait tops out near 1.1 s. The inner loop
         /// gives up after 200 polls, about 20 s.
@@ -236,6 +236,10 @@ namespace RvControlCmd {
                // failures end the wait, even when the last failure came before any sleep.
                if (count > 10) {
                    return false;
+               }
+               if (controlSvr.State == CommunicationState.Faulted) {
+                   controlSvr.Abort();
+                   controlSvr = new ControlServiceClient();
                }
                try {
                    while (wait == false) {
