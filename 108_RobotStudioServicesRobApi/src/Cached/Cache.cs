@@ -85,6 +85,7 @@ namespace RobotStudio.Services.RobApi.Cached
         /// </summary>
         private readonly TimeSpan _expiration = new TimeSpan(0, 0, 10);
         private Dictionary<string, Data> _cache = new Dictionary<string, Data>(StringComparer.OrdinalIgnoreCase);
+        private readonly object _lock = new object();
         private DateTime _allExpires = DateTime.MinValue;
 
         public RobDataCache(RobControllerConnection conn)
@@ -98,15 +99,23 @@ namespace RobotStudio.Services.RobApi.Cached
 
             // _allExpires tracks the newest entry, so once 10 seconds pass without any fetch the
             // whole dictionary is dropped, keeping it from growing with stale urls.
-            if (_cache.Count > 0 && now > _allExpires)
+            lock (_lock)
             {
-                _cache.Clear();
+                if (_cache.Count > 0 && now > _allExpires)
+                {
+                    _cache.Clear();
+                }
             }
 
             Data entry;
+            bool found;
+            lock (_lock)
+            {
+                found = _cache.TryGetValue(url, out entry);
+            }
             // A miss or an expired entry triggers a fetch; two concurrent callers for the same url
             // can both fetch, and the last write wins.
-            if (_cache.TryGetValue(url, out entry) == false || now > entry.Expires)
+            if (found == false || now > entry.Expires)
             {
                 var exp = now.Add(_expiration);
 
@@ -115,8 +124,11 @@ namespace RobotStudio.Services.RobApi.Cached
                     Expires = exp,
                     Value = await _conn.RobData.TryGetValue(url).ConfigureAwait(continueOnCapturedContext: false)
                 };
-                _cache[url] = entry;
-                _allExpires = exp;
+                lock (_lock)
+                {
+                    _cache[url] = entry;
+                    _allExpires = exp;
+                }
             }
 
             return entry.Value;
