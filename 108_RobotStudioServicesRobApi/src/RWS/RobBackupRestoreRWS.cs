@@ -43,7 +43,7 @@ namespace RobotStudio.Services.RobApi.RWS
             string requestBody = $"backup={path}" +
                           $"&ignore={(ignore == RobRestoreIgnoreMismatch.All ? "all" : ignore == RobRestoreIgnoreMismatch.SystemId ? "system-id" : ignore == RobRestoreIgnoreMismatch.TemplateId ? "template-id" : "none")}" +
                           $"&include-cs={(includeControllerSettings == RobRestoreIncludeControllerSettings.Include ? "true" : "false")}" +
-                          $"&includess={(includeSafetySettings == RobRestoreIncludeSafetySettings.Include ? "true" : "false")}" +
+                          $"&include-ss={(includeSafetySettings == RobRestoreIncludeSafetySettings.Include ? "true" : "false")}" +
                           $"&include={(include == RobRestoreInclude.CFG ? "cfg" : (include == RobRestoreInclude.Modules ? "modules" : "all"))}";
 
             // include-uas is only sent to real controllers at version 7.15 or later. Elsewhere,
