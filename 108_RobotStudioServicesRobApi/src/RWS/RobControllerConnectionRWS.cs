@@ -184,8 +184,12 @@ namespace RobotStudio.Services.RobApi.RWS
             var ctrlInfos = await Task.Run(() => robApiContext.GetNetscan().GetAllControllerInfos()).ConfigureAwait(false);
             // A VC entry has to match the port as well as the IP, because several virtual
             // controllers can share one address. For other types the IP alone is enough. The
-            // result can be null, and ctrlInfo is then dereferenced on the next line.
+            // result can be null, and the connect then fails as not found in netscan.
             var ctrlInfo = ctrlInfos.FirstOrDefault(rci => rci.IPAddress == ipAddress && (rci.RobApi2PortNumber == port || rci.Type != RobCtrlType.VC));
+            if (ctrlInfo == null)
+            {
+                throw new RobApiException(RobHResult.ROBAPI_E_NOTFOUND, "Controller not found in netscan: " + ipAddress + ":" + port);
+            }
 
             var robapi1ConnBase = await RobControllerConnectionRobApi1.ConnectRobApi1(robApiContext, ctrlInfo.SystemId, ctx, addToRobHostServices).ConfigureAwait(false);
             var robapi1Conn = (RobControllerConnectionRobApi1) robapi1ConnBase;
@@ -647,12 +651,12 @@ namespace RobotStudio.Services.RobApi.RWS
             // Credentials are cleared before the logout request, so a failure there still leaves
             // the connection treated as logged off.
             Credentials = null;
-            await RwsClient.GetSingleAsync("/logout", "2.0").ConfigureAwait(false);
 
             var oldClient = RwsClient;
 
             if (oldClient != null)
             {
+                await oldClient.GetSingleAsync("/logout", "2.0").ConfigureAwait(false);
                 // The keep-alive is stopped before the client is cleared, so the timer does not
                 // start requests on a disposed client.
                 _keepAliveTimer.Enabled = false;
