@@ -80,9 +80,8 @@ namespace RobotStudio.Services.RobApi.RWS
             var response = await _conn.RwsClient.TryPostAsync("/rw/devices/search", "property=" + property).ConfigureAwait(false);
             if (response.Error != null || response.Items.Count == 0)
                 return null;
-            // Several matches make Single throw here, while the throwing variant takes the first
-            // match.
-            return response.Items.Single()["value"];
+            // Several matches take the first match, as the throwing variant does.
+            return response.Items.First()["value"];
         }
     }
 }
