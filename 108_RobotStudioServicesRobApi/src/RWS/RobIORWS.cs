@@ -312,9 +312,8 @@ namespace RobotStudio.Services.RobApi.RWS
 
     public async Task<RobIOUnitData[]> ReadInputData(string bus, string unit)
     {
-      // The request path uses only the unit name and starts without a leading slash, so the bus
-      // argument has no effect on which device is read.
-      var item = await _conn.RwsClient.GetSingleAsync("rw/iosystem/devices/" + unit).ConfigureAwait(false);
+      // The request path addresses the device by both bus and unit name.
+      var item = await _conn.RwsClient.GetSingleAsync("/rw/iosystem/devices/" + bus + "/" + unit).ConfigureAwait(false);
       return ParseIOUnitData(item, "indata", "inmask");
     }
 
@@ -328,7 +327,7 @@ namespace RobotStudio.Services.RobApi.RWS
 
     public async Task<RobIOUnitData[]> ReadOutputData(string bus, string unit)
     {
-      var item = await _conn.RwsClient.GetSingleAsync("rw/iosystem/devices/" + unit).ConfigureAwait(false);
+      var item = await _conn.RwsClient.GetSingleAsync("/rw/iosystem/devices/" + bus + "/" + unit).ConfigureAwait(false);
       return ParseIOUnitData(item, "outdata", "outmask");
     }
 
@@ -336,13 +335,12 @@ namespace RobotStudio.Services.RobApi.RWS
     {
       var data = item[dataStr];
       var mask = item[maskStr];
-      // Left-pads the shorter of data and mask with spaces so both strings have equal length.
-      // Converting a space-padded pair later throws a FormatException, so an odd total length or a
-      // large length difference is not tolerated.
+      // Left-pads the shorter of data and mask with zeros so both strings have equal length.
+      // Zero padding keeps every padded pair a valid hex byte.
       if (data.Length < mask.Length)
-        data = new string(' ', mask.Length - data.Length) + data;
+        data = new string('0', mask.Length - data.Length) + data;
       if (mask.Length < data.Length)
-        mask = new string(' ', data.Length - mask.Length) + mask;
+        mask = new string('0', data.Length - mask.Length) + mask;
       // Each byte is two hex characters. An odd length drops the leading character through integer
       // division.
       int memoryUnits = data.Length / 2;
@@ -667,13 +665,13 @@ namespace RobotStudio.Services.RobApi.RWS
         if (isDigital)
         {
           value.IsDigital = true;
-          // Event values parse with the current culture, unlike the properties read above.
+          // Digital event values parse with the current culture, unlike the properties read above.
           value.DigitalValue = uint.Parse(item["lvalue"]);
         }
         else
         {
           value.IsDigital = false;
-          value.AnalogValue = float.Parse(item["lvalue"]);
+          value.AnalogValue = float.Parse(item["lvalue"], CultureInfo.InvariantCulture);
         }
         callback(signalName, value, state);
       }, priority: (highPriority ? RwsEventPriority.High : RwsEventPriority.Medium)).ConfigureAwait(false);
