@@ -112,9 +112,9 @@ namespace RobotStudio.Services.RobApi.RWS
 
         public Task SetCameraUserCredentials(uint cameraIndex, string userName, string password)
         {
-            // Credentials are sent unencoded in the form body, so '&' or '=' in them would break
-            // the parameters.
-            return _conn.RwsClient.PostAsync($"/rw/vision/{cameraIndex}/user", "user=" + userName + "&password=" + password);
+            // Credentials are percent-encoded in the form body, so '&' or '=' in them stay part
+            // of their values.
+            return _conn.RwsClient.PostAsync($"/rw/vision/{cameraIndex}/user", "user=" + Uri.EscapeDataString(userName ?? string.Empty) + "&password=" + Uri.EscapeDataString(password ?? string.Empty));
         }
 
         public Task SetCameraEmulator(string macAddress, string ipAddress, string subnetMask)
