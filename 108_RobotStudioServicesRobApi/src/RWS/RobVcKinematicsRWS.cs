@@ -61,11 +61,11 @@ namespace RobotStudio.Services.RobApi.RWS
 			sol.extax.eax_e = float.Parse(i["extjoint5"], CultureInfo.InvariantCulture);
 			sol.extax.eax_f = float.Parse(i["extjoint6"], CultureInfo.InvariantCulture);
 
-			// This parser reads "quarter_rev_j11" with underscores, while ParseRobTarget reads
+			// This parser reads "quarter_rev_j1" with underscores, while ParseRobTarget reads
 			// "quarter-rev-j1" with hyphens, so the two response formats differ and keys must not
 			// be unified blindly. It uses the current culture, so a locale with unusual sign
 			// symbols could change the result.
-			sol.conf.cf1 = int.Parse(i["quarter_rev_j11"]);
+			sol.conf.cf1 = int.Parse(i["quarter_rev_j1"]);
 			sol.conf.cf4 = int.Parse(i["quarter_rev_j4"]);
 			sol.conf.cf6 = int.Parse(i["quarter_rev_j6"]);
 			sol.conf.cfx = int.Parse(i["quarter_rev_jx"]);
