@@ -171,11 +171,15 @@ namespace RobotStudio.Services.RobApi.Retained
             int msgNumber = GetMsgNumber(domain, message);
 
             string title;
-            // A missing title loads the whole message text; null titles get cached as well.
+            // A missing title loads the whole message text; null titles get cached as well, but
+            // only with their text, so an offline miss is tried again when connected.
             if (!_titles.TryGetValue(msgNumber, out title))
             {
                 title = (await GetMessageText(domain, message).ConfigureAwait(false)).Title;
-                _titles[msgNumber] = title;
+                if (_texts.ContainsKey(msgNumber))
+                {
+                    _titles[msgNumber] = title;
+                }
             }
             return title;
         }
@@ -267,6 +271,10 @@ namespace RobotStudio.Services.RobApi.Retained
                     if (_parent.Connection.IsConnected)
                     {
                         _texts[msgNumber] = message;
+                    }
+                    else if (textFile != null)
+                    {
+                        textFile.LoadingTask = null;
                     }
                 }
             }
