@@ -71,6 +71,7 @@ namespace RobotStudio.Services.RobApi.Retained
                         envInfo.Home = FileUtils.FixEnvironmentVariablePath(envInfo.Home);
                         envInfo.System = FileUtils.FixEnvironmentVariablePath(envInfo.System);
                         envInfo.Release = FileUtils.FixEnvironmentVariablePath(envInfo.Release);
+                        envInfo.Backup = FileUtils.FixEnvironmentVariablePath(envInfo.Backup);
                         envInfo.Products = FileUtils.FixEnvironmentVariablePath(envInfo.Products);
                     }
                     tcs.SetResult(envInfo);
