@@ -62,12 +62,11 @@ namespace RobotStudio.Services.RobApi.Retained
 
 
         /// <summary>
-        /// The semaphore is disposed first, so a callback arriving afterwards fails inside
-        /// OnMessage and is swallowed.
+        /// The subscription is removed; the semaphore is left undisposed, so a callback still
+        /// arriving afterwards cannot fail on it.
         /// </summary>
         public void Dispose()
         {
-            _semaphore.Dispose();
             this._conn.TryUnsubscribe(_cookie);
             this.MessageAdded = null;
         }
