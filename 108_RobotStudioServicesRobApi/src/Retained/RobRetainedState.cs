@@ -37,6 +37,7 @@ namespace RobotStudio.Services.RobApi.Retained {
         public bool HasInternalFileAccess { get; private set; } = true;
 
         uint[] _subscriptions = new uint[] { };
+        bool _mastershipSubscribed;
         string[] _grants = new string[] { };
         Dictionary<RobMastershipResource, RobMastershipInfo> _masters = new Dictionary<RobMastershipResource, RobMastershipInfo>();
 
@@ -164,13 +165,13 @@ namespace RobotStudio.Services.RobApi.Retained {
                         LogUnexpectedException(ex);
                         _masters.Clear();
                     }
-                    // Three mastership subscriptions plus the mode, state and privilege ones make
-                    // more than four, so fewer than four means mastership was not subscribed yet.
-                    // A failed mode subscription could let this run twice.
-                    if (_subscriptions.Length < 4) {
+                    // Mastership is subscribed once; a failed attempt is tried again on the next
+                    // refresh.
+                    if (!_mastershipSubscribed) {
                         try {
                             var subscriptions = await _conn.Mastership.Subscribe(new[] { RobMastershipResource.RAPID, RobMastershipResource.CFG, RobMastershipResource.Motion }, OnMastershipChange);
                             _subscriptions = _subscriptions.Concat(subscriptions).ToArray();
+                            _mastershipSubscribed = true;
                         } catch (Exception ex) {
                             LogUnexpectedException(ex);
                         }
