@@ -1200,6 +1200,15 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				uint num2 = uint.Parse(array2[2]) + 1;
 				bool resultMore = int.Parse(array2[1]) > 0;
 				RobArgument[] resultItems = new RobArgument[num];
+				if (array.Length < 2)
+				{
+					return new EnumResult<RobArgument>
+					{
+						Items = Array.Empty<RobArgument>(),
+						More = !resultMore,
+						Mark = num2
+					};
+				}
 				// Only the "[2]" response layout is understood. Any other prefix throws.
 				if (!array[1].StartsWith("[2]"))
 				{
@@ -1582,10 +1591,12 @@ namespace RobotStudio.Services.RobApi.RobApi1
 		private string ReadRapidDataCore(string url)
 		{
 			RobApiResult robApiResult = _conn.TrySendCommandOnCurrentThread("Get", url, "Value", "");
+			string bracketValue = null;
 			// A value starting with "[" is treated like a buffer overflow, so arrays are always
 			// assembled element by element through the path below.
 			if (robApiResult.Data.StartsWith("["))
 			{
+				bracketValue = robApiResult.Data;
 				robApiResult = new RobApiResult(RobHResult.SYS_CTRL_E_BUFFER_OVERFLOW, "");
 			}
 			if (robApiResult.Status >= 0)
@@ -1636,7 +1647,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			}
 			else
 			{
-				return null;
+				return bracketValue;
 			}
 			return stringBuilder.ToString();
 		}
