@@ -65,9 +65,9 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				// Only the text before the first '/' is parsed, so '/' bytes in the data are
 				// ignored. The byte count comes from "bread".
 				var data = new byte[int.Parse(Unpack.UnpackProperties(s.Split(new char[] { '/' }, 2)[0])["bread"])];
-				// The copy length comes from the buffer, not from bread. If the buffer holds more
-				// bytes than bread, BlockCopy throws, and then FreeBSTR is skipped.
-				int dataLength =  (byteBuf.Length - prefixLength);
+				// The copy length comes from the buffer, capped at bread, so a trailing padding
+				// byte beyond bread is not copied.
+				int dataLength =  Math.Min(byteBuf.Length - prefixLength, data.Length);
 				// Start copying from the data part = byteBuf without prefix data
 				Buffer.BlockCopy(byteBuf, prefixLength, data, 0, dataLength);
 				Marshal.FreeBSTR(ser);
