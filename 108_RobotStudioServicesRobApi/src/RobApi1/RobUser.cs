@@ -111,9 +111,8 @@ namespace RobotStudio.Services.RobApi.RobApi1
           case "none":
             r.State = RobManualModePrivilegesState.None;
             break;
-          // "pend_exe" maps to Modify, while "pend_mod" maps to PendingModify.
+          // "pend_exe" has no state of its own and stays Unknown, as a pending exec does in RobUserRWS.
           case "mod":
-          case "pend_exe":
             r.State = RobManualModePrivilegesState.Modify;
             break;
           case "exe":
