@@ -12,11 +12,11 @@ namespace RobotStudio.Services.RobApi
         public RobEventLogMessageType Type { get; internal set; }
 
         /// <summary>
-        /// Identity is the sequence number alone; comparing with a non-message throws on the cast.
+        /// Identity is the sequence number alone; null or a non-message gives false.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return ((RobEventLogMessage)obj).SeqNo == SeqNo;
+            return obj is RobEventLogMessage m && m.SeqNo == SeqNo;
         }
 
         /// <summary>

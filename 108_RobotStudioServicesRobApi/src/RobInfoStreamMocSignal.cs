@@ -27,8 +27,9 @@ namespace RobotStudio.Services.RobApi
 
         public override bool Equals(object obj)
         {
-            // Compares all five fields; a non-signal argument throws on the cast.
-            var o = (RobInfoStreamMocSignal)obj;
+            // Compares all five fields; null or a non-signal argument gives false.
+            var o = obj as RobInfoStreamMocSignal;
+            if (o == null) return false;
             return MechUnit == o.MechUnit && Type == o.Type && Axis == o.Axis && SampleRate == o.SampleRate && LogPeriod == o.LogPeriod;
         }
 

@@ -36,9 +36,8 @@ namespace RobotStudio.Services.RobApi
 
     public override bool Equals(object obj)
     {
-      // Casts directly, so a null or a different type throws instead of returning false.
-      RobPosExt pos = (RobPosExt)obj;
-      return (this == pos);
+      // A null or a different type gives false.
+      return obj is RobPosExt pos && this == pos;
     }
 
     public override int GetHashCode()

@@ -77,8 +77,8 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 		/// </returns>
 		public override bool Equals(Object obj)
 		{
-			// A null obj or an obj of another type throws on the cast instead of returning false.
-			return Equals((ControllerFileEntry) obj);
+			// A null obj or an obj of another type gives false.
+			return obj is ControllerFileEntry && Equals((ControllerFileEntry) obj);
 		}
 
 		/// <summary>

@@ -180,9 +180,8 @@ namespace DRAVEVIO.Robotics.Controllers
         /// <returns>A value indicate equality</returns>
         public override bool Equals(object obj)
         {
-            // This unboxing cast throws InvalidCastException for non-Grant objects, and
-            // NullReferenceException for null, instead of returning false.
-            return Equals((Grant)obj);
+            // Non-Grant objects and null give false.
+            return obj is Grant && Equals((Grant)obj);
         }
 
         /// <summary>

@@ -356,11 +356,11 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 		}
 		
 		/// <summary>
-		/// Unboxes obj, so a null or non-SignalState argument throws instead of returning false.
+		/// Unboxes obj; a null or non-SignalState argument gives false.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-		  	return Equals((SignalState)obj);
+		  	return obj is SignalState && Equals((SignalState)obj);
 		}
 		/// <summary>
 		/// Uses the default struct hash rather than the three fields used by Equals.
