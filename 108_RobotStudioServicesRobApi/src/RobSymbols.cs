@@ -176,6 +176,14 @@ namespace RobotStudio.Services.RobApi
 				DataType = item["dattyp"],
 				Dimensions = new int[int.Parse(item["ndim"])]
 			};
+			string[] array = item["dim"].Split(new char[]
+			{
+				' '
+			});
+			for (int i = 0; i < robSymbolConstant.Dimensions.Length; i++)
+			{
+				robSymbolConstant.Dimensions[i] = int.Parse(array[i]);
+			}
 			return robSymbolConstant;
 		}
 	}
