@@ -24,7 +24,12 @@ namespace RobotStudio.Services.RobApi
 		public static bool HasStressSignalSupport(RobControllerConnection conn, string mechUnitName)
 		{
 			var cfgInstance = conn.GetRetained().GetCfgType("MOC", "ROBOT").Result.Instances[mechUnitName];
-			string text = StripMechUnitPrefix(cfgInstance?["use_robot_type"]);
+			string text = cfgInstance?["use_robot_type"];
+			if (text == null)
+			{
+				return false;
+			}
+			text = StripMechUnitPrefix(text);
 			if (!text.StartsWith("6710") && !text.StartsWith("6720") && !text.StartsWith("6730") && !text.StartsWith("6740") && !text.StartsWith("5710") && !text.StartsWith("5720") && !text.StartsWith("7710"))
 			{
 				return text.StartsWith("7720");
