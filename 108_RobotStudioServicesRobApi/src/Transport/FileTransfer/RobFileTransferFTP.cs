@@ -253,11 +253,13 @@ namespace RobotStudio.Services.RobApi.Transport.FileTransfer
                 using (var responseStream = resp.GetResponseStream())
                 using (var memoryStream = new System.IO.MemoryStream())
                 {
-                    // A single Read may return fewer bytes than requested even before end of file,
-                    // so the result can be shorter than numBytes. A short result is trimmed to the
-                    // count actually read.
+                    // Reads until numBytes are received or the file ends, so the result is shorter
+                    // than numBytes only for a shorter file. A short result is trimmed to the count
+                    // actually read.
                     byte[] buffer = new byte[numBytes];
-                    int ret = responseStream.Read(buffer, 0, numBytes);
+                    int ret = 0, n;
+                    while (ret < numBytes && (n = responseStream.Read(buffer, ret, numBytes - ret)) > 0)
+                        ret += n;
                     if(ret == numBytes)
                     {
                         return buffer;

@@ -236,10 +236,11 @@ namespace RobotStudio.Services.RobApi.Transport.RWS
 				using (var buf = new MemoryStream())
 				{
 					byte[] data = new byte[numBytes];
-					// A single Read may return fewer bytes than requested even when more are
-					// available, so the result can be shorter than numBytes; zero bytes gives an
-					// empty array.
-					var got = respStm.Read(data, 0, numBytes);
+					// Reads until numBytes are received or the stream ends, so the result is shorter
+					// than numBytes only for a shorter file; zero bytes gives an empty array.
+					int got = 0, n;
+					while (got < numBytes && (n = respStm.Read(data, got, numBytes - got)) > 0)
+						got += n;
 					if (got == numBytes)
 						return data;
 					return data.Take(got).ToArray();
@@ -321,8 +322,20 @@ namespace RobotStudio.Services.RobApi.Transport.RWS
 		/// </summary>
 		public Task RemoveDirectoryRecursive(string remotePath, CancellationToken ct)
 		{
-			// This sends the same single DELETE as RemoveDirectory.
-			return RemoveDirectory(remotePath, ct);
+			// Contents are deleted first, then the directory itself.
+			return Execute(() => RemoveDirectoryRecursiveInternal(remotePath, ct));
+		}
+
+		private void RemoveDirectoryRecursiveInternal(string remotePath, CancellationToken ct)
+		{
+			foreach (var fi in ListDirectoryInternal(remotePath, ct))
+			{
+				if (fi.IsDirectory)
+					RemoveDirectoryRecursiveInternal(fi.Path, ct);
+				else
+					DeleteFileResourceInternal(fi.Path, ct);
+			}
+			DeleteFileResourceInternal(remotePath, ct);
 		}
 
 		/// <summary>
