@@ -33,7 +33,10 @@ namespace RobotStudio.Services.RobApi.Transport.RWS
             using (var stream = await _msg.Content.ReadAsStreamAsync().ConfigureAwait(false))
             {
                 byte[] bytes = new byte[numBytes];
-                int bytesRead = await stream.ReadAsync(bytes, 0, numBytes).ConfigureAwait(false);
+                int bytesRead = 0;
+                int n;
+                while (bytesRead < numBytes && (n = await stream.ReadAsync(bytes, bytesRead, numBytes - bytesRead).ConfigureAwait(false)) > 0)
+                    bytesRead += n;
                 if (bytesRead == numBytes)
                     return bytes;
                 return bytes.Take(bytesRead).ToArray();
