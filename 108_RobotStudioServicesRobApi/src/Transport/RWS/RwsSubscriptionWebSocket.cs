@@ -76,6 +76,10 @@ namespace RobotStudio.Services.RobApi.Transport.RWS
                 // and delivers no late events.
                 var wsTemp = _subscriptionWebSocket;
                 _subscriptionWebSocket = null;
+                lock (_lock)
+                {
+                    _resourceToIdMap.Clear();
+                }
                 if (wsTemp != null)
                 {
                     Log("Disconnecting web socket");
@@ -226,6 +230,8 @@ namespace RobotStudio.Services.RobApi.Transport.RWS
 
                     Log("Connecting websocket " + url);
                     ws.Connect();
+                    if (ws.ReadyState != WebSocketState.Open)
+                        throw new InvalidOperationException("Websocket connect failed: " + url);
                     Log("Connected websocket " + url);
 
                     // Start ping pong keep alive for websocket
