@@ -64,9 +64,10 @@ namespace RobotStudio.Services.RobApi.Transport.RWSRemote
                 _connectionId = connId;
             } catch (Exception ex)
             {
-                // Failures are reported and swallowed, leaving the connection id null so later
-                // URLs contain an empty segment.
+                // Failures are reported and rethrown, so the caller knows no connection id was
+                // obtained.
                 RobHostServices.OnInternalException(ex,true);
+                throw;
             }
         }
 
