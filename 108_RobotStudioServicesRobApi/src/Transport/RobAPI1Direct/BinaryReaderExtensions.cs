@@ -88,7 +88,7 @@ namespace RobotStudio.Services.RobApi.Transport.RobAPI1Direct
             res.RAMCauseOfTrans = (RAMCauseOfTransmission)reader.ReadByte();
             res.RAMNoOfRad = reader.ReadByte();
             res.RAMControl1 = reader.ReadUInt32BE();
-            res.RAMControl1 = reader.ReadUInt32BE();
+            res.RAMControl2 = reader.ReadUInt32BE();
             return res;
         }
 
