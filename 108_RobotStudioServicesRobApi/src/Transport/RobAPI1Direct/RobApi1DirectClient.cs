@@ -290,6 +290,7 @@ namespace RobotStudio.Services.RobApi.Transport.RobAPI1Direct
             catch (Exception exc)
             {
                 Console.WriteLine(exc);
+                Disconnect(tcpClient, exc.Message);
                 tcpClient.Dispose();
                 RobApi1DirectCommon.LogError($"Tcp client exited with exception:{exc.Message}", _addressForLogging);
             }
@@ -301,6 +302,16 @@ namespace RobotStudio.Services.RobApi.Transport.RobAPI1Direct
             while (_pendingTransactions.TryRemove(_pendingTransactions.Keys.FirstOrDefault(), out var action))
             {
                 action(new RobApiResult(-1, null));
+            }
+
+            while (_pendingSubscriptions.TryRemove(_pendingSubscriptions.Keys.FirstOrDefault(), out var subscription))
+            {
+                subscription.TrySetException(new RobApiException(RobHResult.ROB_E_CONNECT, reason));
+            }
+
+            while (_pendingUnsubscriptions.TryRemove(_pendingUnsubscriptions.Keys.FirstOrDefault(), out var unsubscription))
+            {
+                unsubscription.TrySetResult(new RobEventData { Status = -1, Data = reason });
             }
 
             tcpClient.Close();
@@ -340,10 +351,16 @@ namespace RobotStudio.Services.RobApi.Transport.RobAPI1Direct
                         var words = res.Data.Split(' ');
                         cred = new RobCredentials(words[1], words[3]);
                     }
-                    _ = ewh.Set();
+                    try
+                    {
+                        _ = ewh.Set();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
                 };
                 SendCommand(0, cb, "GET", "/controller", "RobAPIPwd", "", 1000);
-                _ = ewh.WaitOne();
+                _ = ewh.WaitOne(1000);
                 return cred;
             }
         }
@@ -404,7 +421,7 @@ namespace RobotStudio.Services.RobApi.Transport.RobAPI1Direct
             {
                 // Send request to controller
                 SubscribeController(subParams)
-                    .ContinueWith(_ => completeAction(new RobApiResult(0, "")));
+                    .ContinueWith(t => completeAction(t.Status == TaskStatus.RanToCompletion ? new RobApiResult(0, "") : new RobApiResult(-1, "")));
             }
             else
             {
