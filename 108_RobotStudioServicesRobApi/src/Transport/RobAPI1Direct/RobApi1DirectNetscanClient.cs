@@ -63,6 +63,7 @@ public sealed class RobApi1DirectNetscanClient : IRobNetscanProvider, IDisposabl
     private Timer _timer;
     private static int _nextId = 10;
     private bool _disposed;
+    private UdpClient _receiver;
 
     private static uint GetNextNetscanId()
     {
@@ -106,6 +107,7 @@ public sealed class RobApi1DirectNetscanClient : IRobNetscanProvider, IDisposabl
             try
             {
                 using var client = new UdpClient(DefaultNetScanResponsePort);
+                _receiver = client;
                 while (!_disposed)
                 {
                     await RecieveBroadcastMessage(client);
@@ -139,22 +141,26 @@ public sealed class RobApi1DirectNetscanClient : IRobNetscanProvider, IDisposabl
         var minLastCommTime = DateTime.UtcNow.AddMilliseconds(-NetScanTimeBeforePurge);
 #pragma warning disable CS4014
         // Check if any of connections has timed out
-        foreach (var remoteController in _remoteControllers)
+        KeyValuePair<string, uint>[] remoteControllers;
+        lock (_remoteControllers)
+            remoteControllers = _remoteControllers.ToArray();
+        foreach (var remoteController in remoteControllers)
         {
             var ipAddress = remoteController.Key;
             lock (Controllers)
             {
                 var existingController =
-                    Controllers.SingleOrDefault(x => x.IPAddress.Equals(ipAddress, StringComparison.Ordinal));
-                if (_lastComm.TryGetValue(ipAddress, out var time))
-                    if (time < minLastCommTime)
-                        Controllers.Remove(existingController); // Remove old connection
+                    Controllers.FirstOrDefault(x => x.IPAddress.Equals(ipAddress, StringComparison.Ordinal));
+                lock (_lastComm)
+                    if (_lastComm.TryGetValue(ipAddress, out var time))
+                        if (time < minLastCommTime)
+                            Controllers.Remove(existingController); // Remove old connection
 
                 // Send poll
                 if (IPAddress.TryParse(ipAddress, out var addr))
                 {
-                    // The poll runs without being awaited. Its ReceiveAsync has no timeout, so a
-                    // controller that never answers leaves that task waiting.
+                    // The poll runs without being awaited. Its receive gives up after one polling
+                    // interval, so a controller that never answers does not leave that task waiting.
                     _ = Task.Run(async () => await PollRemoteController(addr, existingController));
                 }
             }
@@ -173,7 +179,10 @@ public sealed class RobApi1DirectNetscanClient : IRobNetscanProvider, IDisposabl
                 await udpClient.SendAsync(WhoIsThereMessage, WhoIsThereMessage.Length, remote);
             else
                 await udpClient.SendAsync(AreYouAliveMessage, AreYouAliveMessage.Length, remote);
-            var result = await udpClient.ReceiveAsync();
+            var receiveTask = udpClient.ReceiveAsync();
+            if (await Task.WhenAny(receiveTask, Task.Delay(NetScanPollingInterval)) != receiveTask)
+                return;
+            var result = await receiveTask;
             var message = System.Text.Encoding.ASCII.GetString(result.Buffer);
             HandleNetscanMessage(message, result.RemoteEndPoint.Address.ToString());
         }
@@ -287,7 +296,8 @@ public sealed class RobApi1DirectNetscanClient : IRobNetscanProvider, IDisposabl
         {
             // Every valid message refreshes the sender's last contact time, whatever its type, and
             // OnTimer uses this time to decide when to purge.
-            _lastComm[ipAddress] = DateTime.UtcNow;
+            lock (_lastComm)
+                _lastComm[ipAddress] = DateTime.UtcNow;
             var netscanType = (NetscanMessageType)type;
             if (netscanType == NetscanMessageType.HereIam || netscanType == NetscanMessageType.IamAlive)
             {
@@ -441,8 +451,9 @@ public sealed class RobApi1DirectNetscanClient : IRobNetscanProvider, IDisposabl
     public void Dispose()
     {
         _timer?.Dispose();
-        // The receive loop checks this flag only after a datagram arrives, so it can remain
-        // blocked in ReceiveAsync after Dispose.
+        // The receive loop checks this flag only after a datagram arrives, so its socket is
+        // closed as well to end a pending ReceiveAsync.
         _disposed = true;
+        _receiver?.Dispose();
     }
 }
