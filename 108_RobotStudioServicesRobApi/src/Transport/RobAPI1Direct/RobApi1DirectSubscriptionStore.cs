@@ -146,7 +146,7 @@ class RobApi1DirectSubscriptionStore
         {
             if (_cookieSubscriptionMap.TryGetValue(cookie, out var sub))
             {
-                var cbs = sub.Callbacks.Values.ToArray();
+                var cbs = new[] { sub.Callbacks[cookie] };
                 var last = sub.LastValue;
                 // Nothing is replayed until an event has arrived, because LastValue stays default
                 // until Send first stores one.
