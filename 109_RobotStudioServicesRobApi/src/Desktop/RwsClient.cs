@@ -289,6 +289,8 @@ namespace RobotStudio.Services.RobApi.Desktop
             }
             else
             {
+                if (req.Content == null && (method == HttpMethod.Put || method == HttpMethod.Post))
+                    req.Content = new ByteArrayContent(new byte[0]);
                 if (method == HttpMethod.Put)
                 {
                     req.Content.Headers.Remove("Content-Type");
