@@ -283,8 +283,14 @@ namespace RobotStudio.Services.RobApi.Desktop.Transport.DCom
 
         public Task<RobIPCOutParams> Receive(short slotId)
         {
-            // This dictionary is read without _lock, unlike the other accesses to it.
-            if (!_slotQueueMap.TryGetValue(slotId, out var queue))
+            // This dictionary is read under _lock, like the other accesses to it.
+            RobIPCQueue queue;
+            bool found;
+            lock (_lock)
+            {
+                found = _slotQueueMap.TryGetValue(slotId, out queue);
+            }
+            if (!found)
             {
                 return TaskUtils.Fail<RobIPCOutParams>(new RobApiException(RobHResult.SYS_CTRL_E_INVALIDSLOTID,"Invalid slot id", null));
             }
