@@ -22,6 +22,8 @@ namespace RobotStudio.Services.RobApi
 		static IWcfSystemBuilderService _server;
 		static Process _systemBuilderProcess;
 		static ServiceHost _systemBuilderCallbackHost;
+		static readonly object _startLock = new object();
+		static Task _startTask;
 
 		static bool _isServiceRunning = false;
 		internal static bool IsServiceRunning
@@ -361,6 +363,11 @@ namespace RobotStudio.Services.RobApi
 			// Wait for start
 			while (!IsServiceRunning)
 			{
+				// The exit handlers clear the process field, so null means the builder has gone.
+				if (_systemBuilderProcess == null)
+				{
+					throw new Exception("SystemBuilder.exe exited during startup");
+				}
 				await Task.Delay(100);
 			}
 		}
@@ -387,7 +394,16 @@ namespace RobotStudio.Services.RobApi
 			{
 				if (!IsServiceRunning)
 				{
-					await StartServer();
+					Task start;
+					lock (_startLock)
+					{
+						if (_startTask == null || _startTask.IsCompleted)
+						{
+							_startTask = StartServer();
+						}
+						start = _startTask;
+					}
+					await start;
 				}
 				try
 				{
