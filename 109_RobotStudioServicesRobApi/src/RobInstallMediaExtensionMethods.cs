@@ -17,7 +17,7 @@ namespace RobotStudio.Services.RobApi
         /// </summary>
         public static bool SupportsPaint(this RobMediaVersion rwVersion)
         {
-            if (rwVersion.Major == 5 && rwVersion.Major == 60)
+            if (rwVersion.Major == 5 && rwVersion.Minor == 60)
             {
                 return false;
             }
