@@ -80,12 +80,12 @@ namespace RobotStudio.Services.RobApi
 		}
 
 		/// <summary>
-		/// The hash comes from the case-sensitive Path, while Equals ignores case, so two equal
-		/// medias whose paths differ only in case can hash apart; a null Path throws here.
+		/// The hash comes from the Path ignoring case, matching Equals, so two equal medias
+		/// always hash alike; a null Path throws here.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return Path.GetHashCode();
+			return StringComparer.OrdinalIgnoreCase.GetHashCode(Path);
 		}
 	}
 

@@ -188,7 +188,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 
     public override int GetHashCode()
     {
-      return ArgumentType.Name.GetHashCode();
+      return StringComparer.OrdinalIgnoreCase.GetHashCode(ArgumentType.Name);
     }
   }
 }
