@@ -116,6 +116,7 @@ namespace RobVCTAFWrapper
 			}
 			catch(Exception)
 			{
+				throw new TAFException(-1);
 			}
 		}
 
