@@ -165,6 +165,7 @@ namespace RobVCTAFWrapper
 				{
 					IRobEnumCtrlIdentity iEnum;
 
+					retrievalParams.noOfElts = (int) RobRetrievalMode.RetrieveAll;
 					pInfo.GetCtrlList(ref retrievalParams, out iEnum);
 
 					if((retrievalParams.noOfElts > 0) && (iEnum != null))
@@ -191,7 +192,7 @@ namespace RobVCTAFWrapper
 					}
 
 					// Wait for controllers.
-					for (int j = 0; j < 5000; j++ ) ;
+					System.Threading.Thread.Sleep(500);
 				}
 			}
 			catch( Exception ex )
@@ -227,6 +228,7 @@ namespace RobVCTAFWrapper
 				{
 					IRobEnumCtrlIdentity iEnum;
 
+					retrievalParams.noOfElts = (int)RobRetrievalMode.RetrieveAll;
 					pInfo.GetCtrlList(ref retrievalParams, out iEnum);
 
 					if((retrievalParams.noOfElts > 0) && (iEnum != null))
@@ -818,11 +820,13 @@ namespace RobVCTAFWrapper
 			if( _systemGuid.Equals(string.Empty) )
 				return false;
 
-			// GetLang returns the stored _lang unless it is empty. In that case this usually
-			// reports no change, because any new language is read only once.
+			// GetLang returns the stored _lang unless it is empty, so _lang is cleared to read
+			// the language again from the controller.
+			String oldLanguage = _lang;
+			_lang = string.Empty;
 			newCurrentLanguage = GetLang("/"+this._systemGuid);
 
-			if( newCurrentLanguage != _lang )
+			if( newCurrentLanguage != oldLanguage )
 			{
 				_lang = newCurrentLanguage;
 				return true;
