@@ -42,8 +42,7 @@ namespace RobVCTAFWrapper {
         Form _tafForm;
         Thread _thread; 
         /// <summary>
-        /// The caller waits on this event in Init. If InternalInit throws before Set, the event
-        /// never fires and Init blocks forever.
+        /// The caller waits on this event in Init. InternalInit sets it on success and on failure.
         /// </summary>
         AutoResetEvent _initCompleted = new AutoResetEvent(false);        
         
@@ -195,13 +194,14 @@ namespace RobVCTAFWrapper {
                     _tafForm.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
                 } catch (Exception ex) {
 					Trace.WriteLine(string.Format("[RobVCTafWrapper] {0} {1}", "InternalInit1()", ex.Message));
-                    // Exceptions rethrown on this worker thread are unhandled, which skips the Set
-                    // and Application.Run calls below.
+                    // Exceptions rethrown here reach the outer catch, which skips the
+                    // Application.Run call below.
                     throw new TAFException(-1);
                 }
             } catch (Exception ex) {
                 Trace.WriteLine(string.Format("[RobVCTafWrapper] {0} {1}", "InternalInit2()", ex.Message));
-                throw new TAFException(-1);
+                _initCompleted.Set();
+                return;
             }
 
             _initCompleted.Set();
@@ -413,10 +413,12 @@ namespace RobVCTAFWrapper {
         /// <param name="newVal">New title bar text.</param>
         public string TitleBarText {
             get {
-                return _tafForm.Text;
+                string text = null;
+                _tafForm.Invoke(new MethodInvoker(delegate { text = _tafForm.Text; }));
+                return text;
             }
             set {
-                _tafForm.Text = value;
+                _tafForm.Invoke(new MethodInvoker(delegate { _tafForm.Text = value; }));
             }
         }
 
@@ -429,10 +431,12 @@ namespace RobVCTAFWrapper {
         /// <param name="newVal">New visibility setting for the control box.</param>
         public bool ControlBox {
             get {
-                return _tafForm.ControlBox;
+                bool result = false;
+                _tafForm.Invoke(new MethodInvoker(delegate { result = _tafForm.ControlBox; }));
+                return result;
             }
             set {
-                _tafForm.ControlBox = value;
+                _tafForm.Invoke(new MethodInvoker(delegate { _tafForm.ControlBox = value; }));
             }
         }
 
@@ -445,10 +449,12 @@ namespace RobVCTAFWrapper {
         /// <param name="newVal">New visibility setting for the minimize box.</param>
         public bool MinimizeBox {
             get {
-                return _tafForm.MinimizeBox;
+                bool result = false;
+                _tafForm.Invoke(new MethodInvoker(delegate { result = _tafForm.MinimizeBox; }));
+                return result;
             }
             set {
-                _tafForm.MinimizeBox = value;
+                _tafForm.Invoke(new MethodInvoker(delegate { _tafForm.MinimizeBox = value; }));
             }
         }
 
@@ -462,10 +468,12 @@ namespace RobVCTAFWrapper {
         /// <param name="newVal">New visibility setting for the maximize box.</param>
         public bool MaximizeBox {
             get {
-                return _tafForm.MaximizeBox;
+                bool result = false;
+                _tafForm.Invoke(new MethodInvoker(delegate { result = _tafForm.MaximizeBox; }));
+                return result;
             }
             set {
-                _tafForm.MaximizeBox = value;
+                _tafForm.Invoke(new MethodInvoker(delegate { _tafForm.MaximizeBox = value; }));
             }
         }
 
