@@ -138,6 +138,37 @@ namespace Communication.Tests
         }
 
         [Fact]
+        public void AFailedSave_EndsItsBeforePutWithAnAfterPut()
+        {
+            using (var remote = new TempDir())
+            using (var root = new TempDir())
+            {
+                Directory.CreateDirectory(remote["INTERNAL"]);
+                string name = "rob5@" + Guid.NewGuid().ToString("N");
+                IReplica replica = Create(remote.Path, root.Path, name, "internal");
+                var events = new List<string>();
+                EventHandler<ReplicaUpdateEventArgs> before = (s, e) => { if (e.CacheId == name) events.Add("before " + e.Path); };
+                EventHandler<ReplicaUpdateEventArgs> after = (s, e) => { if (e.CacheId == name) events.Add("after " + e.Path); };
+                RobViewReplicaFactory.BeforePut += before;
+                RobViewReplicaFactory.AfterPut += after;
+                try
+                {
+                    GoOnline(replica);
+                    // The cache refuses the excluded folder; the save progress the host shows from
+                    // before-put must still end.
+                    replica.Save("/INTERNAL/X.TXT", Text.Of("X"));
+                    Assert.Equal(new[] { "before /INTERNAL/X.TXT", "after /INTERNAL/X.TXT" }, events);
+                }
+                finally
+                {
+                    RobViewReplicaFactory.BeforePut -= before;
+                    RobViewReplicaFactory.AfterPut -= after;
+                    RobViewReplicaFactory.DeleteReplica(replica);
+                }
+            }
+        }
+
+        [Fact]
         public void VersionControl_CommitsThroughTheGitCache_AndListsTheHistory()
         {
             using (var remote = new TempDir())

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DRAVEVIO.Robotics.Paint.Rapid;
 using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents;
 using DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands;
@@ -32,11 +35,16 @@ namespace Controls.Tests
 
         public NamedTargetCommandTests()
         {
-            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sfe-tests")).FullName, "sfe20-" + Guid.NewGuid() + ".mod");
-            File.WriteAllText(file, Module);
-            Assert.True(document.Load(file));
+            Load(document, Module);
             controller = new DrawableController(scene);
             program = controller.AddRapidProgram(document);
+        }
+
+        static void Load(Document document, string module)
+        {
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sfe-tests")).FullName, "sfe20-" + Guid.NewGuid() + ".mod");
+            File.WriteAllText(file, module);
+            Assert.True(document.Load(file));
         }
 
         public void Dispose()
@@ -116,6 +124,39 @@ namespace Controls.Tests
             Assert.True(controller.Redo());
             Assert.Equal(new[] { "p1", "pEnd", "pEnd" }, program.GetRobTargets().Select(t => t.Name));
             Assert.DoesNotContain("p2", document.Text);
+        }
+
+        [Fact]
+        public void TargetEditsWriteDecimalPointsWhateverTheCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(controller.Execute(new EditTargetPositionCommand(Target(0), program, new Vector3(10.456f, 0, -3.2f))));
+                Assert.True(controller.Execute(new EditTargetOrientationCommand(Target(0), program, new Quaternion(0, 0.5f, 0, 0.866025f))));
+                Assert.True(controller.Execute(new EditTargetExtAxCommand(Target(0), program, new RobTarget.ExtAxes(12.5f, 9E9f, 9E9f, 9E9f, 9E9f, 9E9f))));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Contains("robtarget p1 := [[10.46,0,-3.2],[0.866025,0,0.5,0],[0,0,0,0],[12.500,9E+09,9E+09,9E+09,9E+09,9E+09]];", document.Text);
+        }
+
+        [Fact]
+        public void DeletingANamedTargetLeavesTheNextDeclarationOnItsLine()
+        {
+            // p1 and p2 are declared on one line; only p1 goes.
+            var joined = new Document();
+            Load(joined, Module.Replace("]];\r\n   CONST", "]]; CONST"));
+            RapidProgram joinedProgram = controller.AddRapidProgram(joined);
+            string original = joined.Text;
+            Assert.True(controller.Execute(new DeleteNamedRobtargetCommand(new List<RobTarget> { joinedProgram.GetRobTargets().First() }, joinedProgram)));
+            Assert.DoesNotContain("robtarget p1", joined.Text);
+            Assert.Contains(" CONST robtarget p2 := [[300,0,0],[1,0,0,0],[0,0,0,0],[9E9,9E9,9E9,9E9,9E9,9E9]];\r\n", joined.Text);
+            Assert.True(controller.Undo());
+            Assert.Equal(original, joined.Text);
         }
 
         [Fact]

@@ -79,6 +79,30 @@ namespace Controls.Tests
         }
 
         [Fact]
+        public void AVerticalDragInASceneOffTheScreenCornerTurnsTheViewAsOnItsClientArea()
+        {
+            using (var form = new System.Windows.Forms.Form { StartPosition = System.Windows.Forms.FormStartPosition.Manual, Location = new System.Drawing.Point(120, 160) })
+            using (var scene = new Scene { Location = new System.Drawing.Point(30, 40) })
+            {
+                form.Controls.Add(scene);
+                form.Show();
+                scene.Size = new System.Drawing.Size(240, 200);
+                var reference = new Trackball();
+                reference.SetSize(new System.Drawing.Rectangle(0, 0, 240, 200));
+
+                // The scene's trackball reads the mouse in client coordinates: a drag up from the
+                // centre turns the view as it does on a trackball over the client area alone.
+                foreach (var trackball in new[] { scene.TrackBall, reference })
+                {
+                    trackball.SetCameraView(CameraView.Top);
+                    trackball.Begin(120, 100);
+                    trackball.Update(120, 60);
+                }
+                Assert.Equal(reference.GetViewMatrix(), scene.TrackBall.GetViewMatrix());
+            }
+        }
+
+        [Fact]
         public void AFileThatCannotBeReadLeavesTheProgramAsItWas()
         {
             using (var scene = new Scene())

@@ -13,6 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.DataServerGroup;
 using DRAVEVIO.Robotics.Paint.Controls.CalreLin;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.CalreLin;
@@ -169,6 +170,25 @@ namespace Controls.Tests
                 TextBox text = form.Controls.OfType<ScreenRootControl>().Single().Controls.OfType<SignalSetter>().Single().Controls.OfType<TextBox>().Single();
                 WaitFor(() => { plant.Publish(); return text.Text.StartsWith("42"); }, "the value");
             }
+        }
+
+        /// <summary>
+        /// A user-screen project (093 Project, as the plug-in loads and saves it): saved after
+        /// loading, its file keeps the project's name beside its screen.
+        /// </summary>
+        [Fact]
+        public void AProjectSavedAfterLoadingKeepsItsName()
+        {
+            string file = Path.Combine(Path.GetDirectoryName(WriteScreen("")), "Line1.usp");
+            File.WriteAllText(file, "<UserScreens><Project Name=\"Line1\"><Screen FileName=\"Screen1.xml\" ViewAccessCategory=\"Category_1\" /></Project></UserScreens>");
+            Type type = typeof(UserScreens).Assembly.GetType("DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Project");
+            object project = Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { file, null }, null);
+            type.GetMethod("Load", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(project, null);
+            type.GetMethod("Save", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(project, null);
+
+            XElement saved = XDocument.Load(file).Root.Element("Project");
+            Assert.Equal("Line1", (string)saved.Attribute("Name"));
+            Assert.Equal("Screen1.xml", (string)saved.Element("Screen").Attribute("FileName"));
         }
     }
 }

@@ -16,6 +16,7 @@ using DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger.Model.Triggers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
+using Moq;
 using Xunit;
 using ZedGraph;
 using Axis = DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl.Axis;
@@ -152,6 +153,32 @@ namespace Database.Tests
             Assert.True(logged.IsExact);
             Assert.Equal(new object[] { 1.0, 2.0 }, logged.GetValuesToLog().Select(c => c.Value));
             Assert.Empty(logged.GetValuesToLog());
+        }
+
+        // Rule: once the logger has dropped a server's group (its last tag was removed), a tag of
+        // that server added again gets a new group on the server, not the dropped one.
+        [Fact]
+        public void Logger_DroppedServerGroupIsMadeAnew()
+        {
+            var server = new Mock<IDataServer>();
+            server.Setup(s => s.Name).Returns("Robot1");
+            server.Setup(s => s.AddServerGroup("SignalLogger")).Returns(() => new Mock<IDataServerGroup>().Object);
+            var host = new Mock<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IRobView> { DefaultValue = DefaultValue.Mock };
+            host.Setup(h => h.PlantStructure.GetAllElements<IDataServer>()).Returns(new[] { server.Object });
+            PropertyInfo api = typeof(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.RobView).GetProperty("API");
+            api.SetValue(null, host.Object);
+            try
+            {
+                var groups = new ServerAndServerGroup();
+                IDataServerGroup dropped = groups.GetGroup("Robot1");
+                groups.Remove("Robot1");
+                server.Verify(s => s.RemoveServerGroup(dropped));
+                Assert.NotSame(dropped, groups.GetGroup("Robot1"));
+            }
+            finally
+            {
+                api.SetValue(null, null);
+            }
         }
 
         // Rule: a trigger fires once when its condition becomes true, not on every matching sample.

@@ -155,6 +155,37 @@ namespace Ips.Tests
             Assert.Same(setPoint, _pump.Alarm.Signal);
             setPoint.Value = 0.0;
         }
+
+        [Fact]
+        public void ParameterChangeCarriesTheNodeTime()
+        {
+            Parameter minVal = _pump.Parameters.Single(p => p.Name == "MinVal");
+            minVal.Value = 10.0;
+            Assert.True(SpinWait.SpinUntil(() => 10.0.Equals(minVal.Value), 5000));
+            Assert.InRange(minVal.TimeStamp, DateTime.Now.AddMinutes(-1), DateTime.Now);
+            minVal.Value = 0.0;
+        }
+
+        [Fact]
+        public void DeviceAlarmIsReportedClearedFiveSecondsAfterItsLastMessage()
+        {
+            var codes = new System.Collections.Concurrent.ConcurrentQueue<int>();
+            ChangedEventHandler<SignalBase> handler = s => codes.Enqueue(((ElogSignal)s).Code);
+            _pump.Alarm.ValueChanged += handler;
+            try
+            {
+                Signal setPoint = _pump.FindSignal("SetPoint");
+                setPoint.Value = 5000.0;
+                Assert.True(SpinWait.SpinUntil(() => codes.Contains(3214), 5000));
+                setPoint.Value = 0.0;
+                while (codes.TryDequeue(out _)) { }
+                Assert.True(SpinWait.SpinUntil(() => codes.Contains(0), 8000), "the cleared alarm is reported");
+            }
+            finally
+            {
+                _pump.Alarm.ValueChanged -= handler;
+            }
+        }
     }
 
     [Collection("ips")]

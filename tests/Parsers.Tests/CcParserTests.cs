@@ -52,6 +52,12 @@ ENDMODULE
         }
 
         [Fact]
+        public void ErrorHandlerTakesACommaSeparatedNumberList()
+        {
+            Assert.Empty(new Irc5Cc.Parser().ParseForErrors("PROC a()\n SetTmSignal \"v1\", 3, 50;\nERROR (1, 2)\n RETURN;\nENDPROC\n"));
+        }
+
+        [Fact]
         public void BadSetTmCallsAndModulesThrow()
         {
             var parser = new Irc5Cc.Parser();

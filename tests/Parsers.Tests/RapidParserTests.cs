@@ -97,6 +97,16 @@ ENDMODULE
         }
 
         [Fact]
+        public void ParseReportsUnaryMinusOnAStringWithoutFailing()
+        {
+            AntlrRapidParser.SetupEmpty();
+            var ids = AntlrRapidParser.Parse("MODULE m\n VAR string s := \"a\";\n PROC p()\n s := -s;\n ENDPROC\nENDMODULE\n")
+                .Select(x => x.ErrorId + "@" + x.Line).ToList();
+            Assert.Contains("R215@4", ids);
+            Assert.DoesNotContain("R903@1", ids);
+        }
+
+        [Fact]
         public void GetDomGivesVariablesRoutinesAndValues()
         {
             AntlrRapidParser.SetupEmpty();
@@ -148,6 +158,14 @@ ENDMODULE
             var settings = new AntlrRapidParserSettings();
             await settings.LoadDefaultS4p();
             Assert.Empty(AntlrRapidParser.Parse("MODULE s\n CONST brushdata b1 := [1, 2, 3, 4];\n PROC q()\n SetBrush 1;\n ENDPROC\nENDMODULE\n", "N/a", settings));
+        }
+
+        [Fact]
+        public async Task LoadSymbolsByFileFailsOnAMissingFile()
+        {
+            var load = AntlrRapidParser.LoadSymbolsByFile(Path.Combine(Path.GetTempPath(), "no-such-robapi2Data.xml"));
+            Assert.Same(load, await Task.WhenAny(load, Task.Delay(10000)));
+            await Assert.ThrowsAsync<FileNotFoundException>(() => load);
         }
 
         [Fact]

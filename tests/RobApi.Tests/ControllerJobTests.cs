@@ -84,6 +84,14 @@ namespace RobApi.Tests
         }
 
         [Fact]
+        public async Task ReadsARecordRapidDataWhole()
+        {
+            _controller.DeclareRapidData("T_ROB1", "MainModule", "pHome", "[100,0,500]", "pos");
+
+            Assert.Equal("[100,0,500]", await _conn.Rapid.ReadRapidData("/RAPID/T_ROB1/MainModule/pHome"));
+        }
+
+        [Fact]
         public async Task ReadsAndWritesIOSignals()
         {
             _controller.AddSignal("doSpray", "DO");

@@ -76,6 +76,22 @@ namespace RobApi2.Tests
         }
 
         [Fact]
+        public void TwoSignalsOfOnePathEndTheNodeSubscriptionWhenBothLetGo()
+        {
+            using (var connection = Connect())
+            {
+                var first = connection.Signals.GetSignals().Single(s => s.Path == "dev:2/pressure");
+                var second = connection.Signals.GetSignals().Single(s => s.Path == "dev:2/pressure");
+                EventHandler<SignalChanged> handler = (s, e) => { };
+                first.Changed += handler;
+                second.Changed += handler;
+                first.Changed -= handler;
+                second.Changed -= handler;
+                WaitUntil(() => connection.Signals.GetSubscriptionStatus().Subscribers == 0);
+            }
+        }
+
+        [Fact]
         public void ConfigDomainReadsAndChangesTheNode()
         {
             using (var connection = Connect())
