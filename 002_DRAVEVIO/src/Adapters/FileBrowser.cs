@@ -274,7 +274,7 @@ namespace Adapters
         private ControllerFileEntry GetEntry(string path, bool directory)
         {
 
-            bool flag = false;
+            bool found = false;
             ControllerFileEntry result = default(ControllerFileEntry);
             List<ControllerFileEntry> list = new List<ControllerFileEntry>();
             if (!directory)
@@ -294,12 +294,12 @@ namespace Adapters
                     if (name == list[i].Name)
                     {
                         result = list[i];
-                        flag = true;
+                        found = true;
                         break;
                     }
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 throw new ArgumentException("path");
             }
@@ -314,18 +314,18 @@ namespace Adapters
         /// </summary>
         private string GetName(string path)
         {
-            int num;
-            num = path.LastIndexOf('/');
+            int separatorIndex;
+            separatorIndex = path.LastIndexOf('/');
             
-            if (num < 0)
+            if (separatorIndex < 0)
             {
-                num = path.LastIndexOf('\\');
+                separatorIndex = path.LastIndexOf('\\');
             }
-            if (num < 0)
+            if (separatorIndex < 0)
             {
                 return path;
             }
-            return path.Substring(num + 1);
+            return path.Substring(separatorIndex + 1);
         }
     }
 }

@@ -75,9 +75,9 @@ namespace Adapters
     {
       // Blocks on the asynchronous call through Result; a failing status code is turned into an
       // SDK exception here, not returned.
-      uint num = RobNetscan.Local.AddRemoteController(address.ToString()).Result;
-      if (ExceptionManager.Failed(num))
-        throw ExceptionManager.Create(num);
+      uint statusCode = RobNetscan.Local.AddRemoteController(address.ToString()).Result;
+      if (ExceptionManager.Failed(statusCode))
+        throw ExceptionManager.Create(statusCode);
     }
 
     /// <summary>Gets the current information about the specified controller.</summary>

@@ -29,12 +29,12 @@ namespace Adapters
     // Methods
     public void AddToStorageDeviceInfoToFactory(RobStorageDevice objRobStorageDevice)
     {
-      StorageDeviceInfo obj = new StorageDeviceInfo();
-      obj.Name = objRobStorageDevice.DeviceName;
-      obj.ReadOnly = objRobStorageDevice.ReadOnly;
-      obj.Enabled = objRobStorageDevice.Enabled;
-      obj.Type = this.GetDriveType(objRobStorageDevice.DeviceType);
-      this._devices.Add(obj);
+      StorageDeviceInfo info = new StorageDeviceInfo();
+      info.Name = objRobStorageDevice.DeviceName;
+      info.ReadOnly = objRobStorageDevice.ReadOnly;
+      info.Enabled = objRobStorageDevice.Enabled;
+      info.Type = this.GetDriveType(objRobStorageDevice.DeviceType);
+      this._devices.Add(info);
     }
 
     /// <summary>Returns the internal _devices member of the StorageDeviceInfoFactory object.</summary>
