@@ -89,12 +89,12 @@ namespace DRAVEVIO.Robotics.Controllers.Internal {
 			var format = reader.GetAttribute("format");
 			// Ordinals are 1-based in the XML and 0-based in the format string, so ordinal 2
 			// becomes "{1}". A missing or non-numeric ordinal throws from Int32.Parse.
-			var num = Int32.Parse(reader.GetAttribute("ordinal")) - 1;
+			var argIndex = Int32.Parse(reader.GetAttribute("ordinal")) - 1;
 			
-			if (num < 0)
+			if (argIndex < 0)
 				throw new FormatException();
 			 
-			builder.Append("{" + num.ToString(CultureInfo.InvariantCulture) + "}");
+			builder.Append("{" + argIndex.ToString(CultureInfo.InvariantCulture) + "}");
 		}
 		
 		private static void ParseElement(XmlReader reader, StringBuilder builder) {

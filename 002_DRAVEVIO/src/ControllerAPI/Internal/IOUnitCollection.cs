@@ -35,11 +35,11 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         {
             for (int index = 0; index < this.List.Count; ++index)
             {
-                IOUnitInternal list = (IOUnitInternal)this.List[index];
-                if (list.Name == name)
-                    return list;
+                IOUnitInternal unit = (IOUnitInternal)this.List[index];
+                if (unit.Name == name)
+                    return unit;
             }
-            return (IOUnitInternal)null;
+            return null;
         }
 
         public int IndexOf(IOUnitInternal value)
