@@ -208,12 +208,12 @@ namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain
         {
             get
             {
-                bool flag;
+                bool isMaster;
                 using (base.CurrentContext)
                 {
-                    flag = base.InternalController.MastershipManager.Check(MastershipResource.Configuration);
+                    isMaster = base.InternalController.MastershipManager.Check(MastershipResource.Configuration);
                 }
-                return flag;
+                return isMaster;
             }
         }
 

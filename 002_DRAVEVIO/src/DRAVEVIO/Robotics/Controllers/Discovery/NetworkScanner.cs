@@ -186,22 +186,22 @@ namespace DRAVEVIO.Robotics.Controllers.Discovery
             // Rescans before filtering, so the Controllers collection is also replaced by this
             // call.
             Scan();
-            bool flag = (criterias & NetworkScannerSearchCriterias.Virtual) == NetworkScannerSearchCriterias.Virtual;
-            bool flag2 = (criterias & NetworkScannerSearchCriterias.Real) == NetworkScannerSearchCriterias.Real;
+            bool includeVirtual = (criterias & NetworkScannerSearchCriterias.Virtual) == NetworkScannerSearchCriterias.Virtual;
+            bool includeReal = (criterias & NetworkScannerSearchCriterias.Real) == NetworkScannerSearchCriterias.Real;
             ControllerInfoCollection controllers = new ControllerInfoCollection();
             for (int i = 0; i < this._controllers.Count; i++)
             {
-                bool flag3 = false;
+                bool matches = false;
                 ControllerInfo info = this._controllers[i];
-                if (flag && info.IsVirtual)
+                if (includeVirtual && info.IsVirtual)
                 {
-                    flag3 = true;
+                    matches = true;
                 }
-                if (flag2 && !info.IsVirtual)
+                if (includeReal && !info.IsVirtual)
                 {
-                    flag3 = true;
+                    matches = true;
                 }
-                if (flag3)
+                if (matches)
                 {
                     controllers.Add(info);
                 }

@@ -25,10 +25,10 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 			{
 				throw new ArgumentException(string.Format(System.Globalization.CultureInfo.CurrentCulture, DRAVEVIO.Robotics.Controllers.Properties.Resources.BadRelativeValue, newProcentualValue), "newProcentualValue");
 			}
-			float num = MaxValue - MinValue;
-			float num2 = newProcentualValue * num;
-			num2 += MinValue;
-			Value = num2;
+			float range = MaxValue - MinValue;
+			float newValue = newProcentualValue * range;
+			newValue += MinValue;
+			Value = newValue;
 		}
 		/// <summary>
 		/// Inverse of WriteRelative; returns 0 when MaxValue equals MinValue, to avoid dividing by
@@ -38,11 +38,11 @@ namespace DRAVEVIO.Robotics.Controllers.IOSystemDomain
 		{
 			float result = 0f;
 			float value = Value;
-			float num = MaxValue - MinValue;
-			if (num != 0f)
+			float range = MaxValue - MinValue;
+			if (range != 0f)
 			{
 				value -= MinValue;
-				result = value / num;
+				result = value / range;
 			}
 			return result;
 		}
