@@ -56,8 +56,8 @@ public class Ipc: SDKBase
 				if(slots.Length > 0) {
 					ret = new IpcQueue[slots.Length];
 					for(int i = 0; i < slots.Length; i++) {
-						IPCSlot t = slots[i];
-						ret[i] = new IpcQueue(_controller, t.Name, t.Id, t.QueueSize, t.MaxMsgSize, t.Accessible);
+						IPCSlot slot = slots[i];
+						ret[i] = new IpcQueue(_controller, slot.Name, slot.Id, slot.QueueSize, slot.MaxMsgSize, slot.Accessible);
 					}
 				}
 			}
@@ -69,16 +69,16 @@ public class Ipc: SDKBase
 	{
 		get
 		{
-			int x = -1;
+			int packageSize = -1;
 			try
 			{
-				x = GetIpcAdapter().GetMaxPackageSize();
+				packageSize = GetIpcAdapter().GetMaxPackageSize();
 			}
 			catch (Exception e)
 			{
 				CapiDebug.TraceException(e, "[Ipc.GetMaxPackageSize]");
 			}
-			return x;
+			return packageSize;
 		}
 	}
 	
@@ -88,16 +88,16 @@ public class Ipc: SDKBase
 	/// </summary>
 	public int GetMaximumMessageSize()
 	{
-			int x = -1;
+			int messageSize = -1;
 			try
 			{
-				x = GetIpcAdapter().GetMaxMessageSize();
+				messageSize = GetIpcAdapter().GetMaxMessageSize();
 			}
 			catch (Exception e)
 			{
 				CapiDebug.TraceException(e, "[Ipc.GetMaximumMessageSize]");
 			}
-			return x;
+			return messageSize;
 	}
 
 	/// <summary>
@@ -105,16 +105,16 @@ public class Ipc: SDKBase
 	/// </summary>
 	public int GetMaximumPackageSize()
 	{
-			int x = -1;
+			int packageSize = -1;
 			try
 			{
-				x = GetIpcAdapter().GetMaxPackageSize();
+				packageSize = GetIpcAdapter().GetMaxPackageSize();
 			}
 			catch (Exception e)
 			{
 				CapiDebug.TraceException(e, "[Ipc.GetMaximumPackageSize]");
 			}
-			return x;
+			return packageSize;
 	}
 			
 	/// <summary>
@@ -171,7 +171,7 @@ public class Ipc: SDKBase
 				throw new ArgumentException("name");
 			}
 			DRAVEVIO.Robotics.Controllers.Internal.IIpcAdapter ipcAdapter = GetIpcAdapter();
-			bool flag = true;
+			bool exists = true;
 			DRAVEVIO.Robotics.Controllers.Internal.IIpcAdapter ipcAdapter2 = ipcAdapter;
 			try
 			{
@@ -179,9 +179,9 @@ public class Ipc: SDKBase
 			}
 			catch
 			{
-				flag = false;
+				exists = false;
 			}
-			return flag;
+			return exists;
 	}
 	
 	/// <summary>
@@ -193,17 +193,17 @@ public class Ipc: SDKBase
 			{
 				throw new ArgumentException("name");
 			}
-			int x;
+			int queueId;
 			try
 			{
-				x = GetIpcAdapter().GetQueueId(name);
+				queueId = GetIpcAdapter().GetQueueId(name);
 			}
 			catch (Exception ex)
 			{
 				CapiDebug.TraceException(ex, "[Ipc.GetQueueId(string name)]");
-				x = -1;
+				queueId = InvalidNo;
 			}
-			return x;
+			return queueId;
 		}
 
 	/// <summary>
@@ -215,17 +215,17 @@ public class Ipc: SDKBase
 			{
 				throw new ArgumentException("id");
 			}
-			string text;
+			string queueName;
 			try
 			{
-				text = GetIpcAdapter().GetQueueName((short)id);
+				queueName = GetIpcAdapter().GetQueueName((short)id);
 			}
 			catch (Exception ex)
 			{
 				CapiDebug.TraceException(ex, "[Ipc.GetQueueName(int Id)]");
-				text = string.Empty;
+				queueName = string.Empty;
 			}
-			return text;
+			return queueName;
 	}
 	
 	/// <summary>
@@ -239,19 +239,19 @@ public class Ipc: SDKBase
 			{
 				throw new ArgumentException("name");
 			}
-			if (GetQueueId(name) == -1)
+			if (GetQueueId(name) == InvalidNo)
 			{
 				throw new ArgumentException("name");
 			}
-			IPCSlot[] array = GetIpcSlots();
-			if (array != null && array.Length != 0)
+			IPCSlot[] slots = GetIpcSlots();
+			if (slots != null && slots.Length != 0)
 			{
-				IPCSlot[] array2 = array;
-				foreach (IPCSlot iPCSlot in array2)
+				IPCSlot[] array2 = slots;
+				foreach (IPCSlot slot in array2)
 				{
-					if (iPCSlot.Name == name)
+					if (slot.Name == name)
 					{
-						ipcQueue = new IpcQueue(_controller, iPCSlot.Name, iPCSlot.Id, iPCSlot.QueueSize, iPCSlot.MaxMsgSize, iPCSlot.Accessible);
+						ipcQueue = new IpcQueue(_controller, slot.Name, slot.Id, slot.QueueSize, slot.MaxMsgSize, slot.Accessible);
 						break;
 					}
 				}
@@ -273,15 +273,15 @@ public class Ipc: SDKBase
 			{
 				throw new ArgumentException("id");
 			}
-			IPCSlot[] array = GetIpcSlots();
-			if (array != null && array.Length != 0)
+			IPCSlot[] slots = GetIpcSlots();
+			if (slots != null && slots.Length != 0)
 			{
-				IPCSlot[] array2 = array;
-				foreach (IPCSlot iPCSlot in array2)
+				IPCSlot[] array2 = slots;
+				foreach (IPCSlot slot in array2)
 				{
-					if (iPCSlot.Id == id)
+					if (slot.Id == id)
 					{
-						result = new IpcQueue(_controller, iPCSlot.Name, iPCSlot.Id, iPCSlot.QueueSize, iPCSlot.MaxMsgSize, iPCSlot.Accessible);
+						result = new IpcQueue(_controller, slot.Name, slot.Id, slot.QueueSize, slot.MaxMsgSize, slot.Accessible);
 						break;
 					}
 				}
