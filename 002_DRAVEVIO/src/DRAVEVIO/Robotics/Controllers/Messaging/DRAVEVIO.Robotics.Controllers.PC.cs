@@ -172,10 +172,9 @@ public class Ipc: SDKBase
 			}
 			DRAVEVIO.Robotics.Controllers.Internal.IIpcAdapter ipcAdapter = GetIpcAdapter();
 			bool exists = true;
-			DRAVEVIO.Robotics.Controllers.Internal.IIpcAdapter ipcAdapter2 = ipcAdapter;
 			try
 			{
-				ipcAdapter2.GetQueueId(name);
+				ipcAdapter.GetQueueId(name);
 			}
 			catch
 			{
@@ -246,8 +245,7 @@ public class Ipc: SDKBase
 			IPCSlot[] slots = GetIpcSlots();
 			if (slots != null && slots.Length != 0)
 			{
-				IPCSlot[] array2 = slots;
-				foreach (IPCSlot slot in array2)
+				foreach (IPCSlot slot in slots)
 				{
 					if (slot.Name == name)
 					{
@@ -276,8 +274,7 @@ public class Ipc: SDKBase
 			IPCSlot[] slots = GetIpcSlots();
 			if (slots != null && slots.Length != 0)
 			{
-				IPCSlot[] array2 = slots;
-				foreach (IPCSlot slot in array2)
+				foreach (IPCSlot slot in slots)
 				{
 					if (slot.Id == id)
 					{
