@@ -90,35 +90,35 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// Reads items until ']'; separators are skipped, so "[1,,2]" gives two children and "[]"
         /// gives none.
         /// </summary>
-        private DataNode ParseAggregate(DataParser.Token t)
+        private DataNode ParseAggregate(DataParser.Token token)
         {
             DataNode node = new DataNode(new List<DataNode>());
-            if (t.Type == DataParser.TokenType.Start)
+            if (token.Type == DataParser.TokenType.Start)
             {
-                bool flag = true;
-                while (flag)
+                bool readMore = true;
+                while (readMore)
                 {
-                    t = this.GetToken();
-                    flag = false;
-                    // An EndOfString token leaves flag false, ends the loop and falls through to
+                    token = this.GetToken();
+                    readMore = false;
+                    // An EndOfString token leaves readMore false, ends the loop and falls through to
                     // the FormatException for an unclosed bracket.
-                    switch (t.Type)
+                    switch (token.Type)
                     {
                         case DataParser.TokenType.Separator:
-                            flag = true;
+                            readMore = true;
                             break;
 
                         case DataParser.TokenType.Start:
-                            node.Children.Add(this.ParseAggregate(t));
-                            flag = true;
+                            node.Children.Add(this.ParseAggregate(token));
+                            readMore = true;
                             break;
 
                         case DataParser.TokenType.Stop:
                             return node;
 
                         case DataParser.TokenType.String:
-                            node.Children.Add(this.ParseAtom(t));
-                            flag = true;
+                            node.Children.Add(this.ParseAtom(token));
+                            readMore = true;
                             break;
                     }
                 }
@@ -126,11 +126,11 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             throw new FormatException();
         }
 
-        private DataNode ParseAtom(DataParser.Token t)
+        private DataNode ParseAtom(DataParser.Token token)
         {
-            if (t.Type == DataParser.TokenType.String)
+            if (token.Type == DataParser.TokenType.String)
             {
-                return new DataNode(t.Text);
+                return new DataNode(token.Text);
             }
             throw new FormatException();
         }
