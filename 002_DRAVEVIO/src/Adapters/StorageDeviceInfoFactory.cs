@@ -10,7 +10,7 @@ namespace Adapters
 
     // Member fields
     private List<StorageDeviceInfo> _devices;
-    private int[] _ttTable;
+    private int[] _driveTypeTable;
 
     // Constructors etc.
     public StorageDeviceInfoFactory()
@@ -18,12 +18,12 @@ namespace Adapters
       this._devices = new List<StorageDeviceInfo>();
       // Index is the raw RobStorageDeviceType value and the element is the raw DriveType value;
       // for example device type 2 gives DriveType 6.
-      _ttTable = new int[5];
-      _ttTable[4] = 3;
-      _ttTable[3] = 4;
-      _ttTable[1] = 2;
-      _ttTable[2] = 6;
-      _ttTable[0] = 0;
+      _driveTypeTable = new int[5];
+      _driveTypeTable[(int)RobStorageDeviceType.Fixed] = (int)DriveType.Fixed;
+      _driveTypeTable[(int)RobStorageDeviceType.Remote] = (int)DriveType.Network;
+      _driveTypeTable[(int)RobStorageDeviceType.Removable] = (int)DriveType.Removable;
+      _driveTypeTable[(int)RobStorageDeviceType.Ramdisk] = (int)DriveType.Ram;
+      _driveTypeTable[(int)RobStorageDeviceType.Unknown] = (int)DriveType.Unknown;
     }
 
     // Methods
@@ -46,12 +46,12 @@ namespace Adapters
 
     public DriveType GetDriveType(RobStorageDeviceType robDriveType)
     {
-      int t = (int)robDriveType;
+      int deviceType = (int)robDriveType;
       // Values past the table give Unknown; a negative value is not caught here and would make the
       // indexer throw.
-      if (t >= _ttTable.Length)
+      if (deviceType >= _driveTypeTable.Length)
         return DriveType.Unknown;
-      return (DriveType)_ttTable[t];
+      return (DriveType)_driveTypeTable[deviceType];
     }
   }
 }
