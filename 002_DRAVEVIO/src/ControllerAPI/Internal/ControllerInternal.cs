@@ -777,8 +777,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 		private CultureInfo GetControllerCulture()
 		{
 			string lang = GetEnvironmentVariable("LANGUAGE", false) ?? "en";
-			CultureInfo culture = new CultureInfo(lang);
-			return culture;
+			return new CultureInfo(lang);
 		}
 
 		#region environment

@@ -126,8 +126,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
 		/// <returns>A rapid format data exception</returns>
 		public static RapidDataFormatException CreateException(string data, string rapidData, Exception inner)
 		{
-			RapidDataFormatException ex = new RapidDataFormatException(string.Format("The string '{0}' does not represent represent a '{1}' data.", data, rapidData), inner);
-			return ex;
+			return new RapidDataFormatException(string.Format("The string '{0}' does not represent represent a '{1}' data.", data, rapidData), inner);
 		}
 		#endregion common functions
 
