@@ -387,9 +387,9 @@ namespace Adapters
                 // collection.
                 string[] systems = this.Connection.Boot.GetSystemNames().Result;
                 List<string> list = new List<string>();
-                foreach (string text in systems)
+                foreach (string systemName in systems)
                 {
-                    list.Add(text);
+                    list.Add(systemName);
                 }
 
                 return list;

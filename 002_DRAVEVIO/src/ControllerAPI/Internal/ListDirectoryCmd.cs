@@ -20,21 +20,21 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         {
             string path = filesystem.ExpandPath(_filter);
             _found = filesystem.Browser.ListDirectory(path);
-            string str = "";
+            string directory = "";
             if (WildcardSearch())
-                str = FileSystemPath.GetDirectoryPath(_filter);
+                directory = FileSystemPath.GetDirectoryPath(_filter);
             else if (_found.Count == 1 && string.Equals(FileSystemPath.Combine(FileSystemPath.GetDirectoryPath(_filter), _found[0].Name), _filter, System.StringComparison.OrdinalIgnoreCase))
             {
-                str = FileSystemPath.GetDirectoryPath(_filter);
+                directory = FileSystemPath.GetDirectoryPath(_filter);
             }
             else
-                str = _filter;
+                directory = _filter;
             // The entries are value copies, so each one must be written back after its Path is
             // set.
             for (int index = 0; index < _found.Count; ++index)
             {
                 ControllerFileEntry controllerFileEntry = _found[index];
-                controllerFileEntry.Path = FileSystemPath.Combine(str, controllerFileEntry.Name);
+                controllerFileEntry.Path = FileSystemPath.Combine(directory, controllerFileEntry.Name);
                 _found[index] = controllerFileEntry;
             }
         }
