@@ -631,11 +631,11 @@ namespace DRAVEVIO.Robotics.Controllers {
 		/// <param name="path">The path.</param>
 		/// <returns></returns>
 		private Guid GetSystemId( string path ) {
-            string str = FileSystemPath.Combine(path, "/BACKINFO/system.guid");
+            string remotePath = FileSystemPath.Combine(path, "/BACKINFO/system.guid");
 
             // system.guid is downloaded to a local temp file. finally deletes it even when parsing
             // fails.
-            FileInfo temp = InternalController.FileSystem.DownloadToTemp( str );
+            FileInfo temp = InternalController.FileSystem.DownloadToTemp( remotePath );
 
 			Trace.WriteLineIf( _trace.TraceVerbose, string.Format( "System id download: {0}", temp.FullName ), _cat );
 			try {

@@ -161,21 +161,21 @@ namespace DRAVEVIO.Robotics.Controllers
         {
             // Invariant upper-casing avoids culture-specific mappings, such as the Turkish dotted
             // i, that would change ids.
-            string str = id.ToUpper(CultureInfo.InvariantCulture);
+            string upperId = id.ToUpper(CultureInfo.InvariantCulture);
             Guid guid;
             // Any string that parses as a Guid, in any of its accepted formats, is normalized to
             // the braced form. So "abc…" with dashes and "{ABC…}" give the same id.
-            if (Guid.TryParse(str, out guid))
+            if (Guid.TryParse(upperId, out guid))
             {
                 return FormatControllerId(guid);
             }
             // Non-Guid ids get exactly one leading slash. An id already starting with "/" is
             // returned upper-cased but otherwise unchanged.
-            if (str.StartsWith("/"))
+            if (upperId.StartsWith("/"))
             {
-                return str;
+                return upperId;
             }
-            return "/" + str;
+            return "/" + upperId;
         }
     }
 }
