@@ -34,7 +34,7 @@ namespace Adapters
     public static RapidSymbolData Create(RobSymbol pRobSymbol)
     {
       // The symbol URL is rebuilt from the string form of the symbol's own URL before conversion.
-      return SymbolFactory.Create(pRobSymbol, (Url)BlockUrl.Create((string)pRobSymbol.Url));
+      return SymbolFactory.Create(pRobSymbol, BlockUrl.Create(pRobSymbol.Url));
     }
 
     public static RapidSymbolData Create(RobSymbol rsSymbol, Url symbolUrl)
@@ -44,56 +44,56 @@ namespace Adapters
       RapidSymbolData rapidSymbolData = new RapidSymbolData();
       rapidSymbolData.Name = rsSymbol.Name;
       rapidSymbolData.Type = (SymbolTypes)rsSymbol.Type;
-      rapidSymbolData.Url = (Url)symbolUrl;
+      rapidSymbolData.Url = symbolUrl;
       // Each case casts to the matching RobSymbol subtype, so a symbol whose Type does not match
       // its runtime class throws InvalidCastException.
       switch (rsSymbol.Type)
       {
         case RobSymbolType.Atomic:
           RobSymbolAtomic robSymbolAtomic = (RobSymbolAtomic)rsSymbol;
-          rapidSymbolData.SymbolProperties = (SymbolProperties)new AtomicProperties(rapidSymbolData.Type, robSymbolAtomic.TypeUrl, robSymbolAtomic.DataType);
+          rapidSymbolData.SymbolProperties = new AtomicProperties(rapidSymbolData.Type, robSymbolAtomic.TypeUrl, robSymbolAtomic.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolAtomic.TypeUrl);
           break;
         case RobSymbolType.Record:
           RobSymbolRecord robSymbolRecord = (RobSymbolRecord)rsSymbol;
           // Record symbols carry no type URL, so TypeUrl is built from an empty string.
-          rapidSymbolData.SymbolProperties = (SymbolProperties)new RecordProperties(rapidSymbolData.Type, robSymbolRecord.Local);
+          rapidSymbolData.SymbolProperties = new RecordProperties(rapidSymbolData.Type, robSymbolRecord.Local);
           rapidSymbolData.TypeUrl = BlockUrl.Create(string.Empty);
           break;
         case RobSymbolType.Alias:
           RobSymbolAlias robSymbolAlias = (RobSymbolAlias)rsSymbol;
-          rapidSymbolData.SymbolProperties = (SymbolProperties)new AliasProperties(rapidSymbolData.Type, robSymbolAlias.Local, robSymbolAlias.TypeUrl, robSymbolAlias.DataType);
+          rapidSymbolData.SymbolProperties = new AliasProperties(rapidSymbolData.Type, robSymbolAlias.Local, robSymbolAlias.TypeUrl, robSymbolAlias.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolAlias.TypeUrl);
           break;
         case RobSymbolType.RecordComponent:
           RobSymbolRecordComponent rsSym1 = (RobSymbolRecordComponent)rsSymbol;
-          rapidSymbolData.SymbolProperties = (SymbolProperties)new RecordComponentProperties(rapidSymbolData.Type, (string)rsSym1.TypeUrl, rsSym1.DataType);
-          rapidSymbolData.TypeUrl = BlockUrl.Create((string)rsSym1.TypeUrl);
+          rapidSymbolData.SymbolProperties = new RecordComponentProperties(rapidSymbolData.Type, rsSym1.TypeUrl, rsSym1.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create(rsSym1.TypeUrl);
           break;
         case RobSymbolType.Constant:
           RobSymbolConstant robSymbolConstant = (RobSymbolConstant)rsSymbol;
-          rapidSymbolData.SymbolProperties = (SymbolProperties)new ConstantProperties(rapidSymbolData.Type, (bool)robSymbolConstant.Local, (string)robSymbolConstant.TypeUrl, robSymbolConstant.DataType);
-          rapidSymbolData.TypeUrl = BlockUrl.Create((string)robSymbolConstant.TypeUrl);
+          rapidSymbolData.SymbolProperties = new ConstantProperties(rapidSymbolData.Type, robSymbolConstant.Local, robSymbolConstant.TypeUrl, robSymbolConstant.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolConstant.TypeUrl);
           // Only constants, variables and persistents set Dim; every other kind leaves it at its
           // default.
           rapidSymbolData.Dim = robSymbolConstant.Dimensions;
           break;
         case RobSymbolType.Variable:
           RobSymbolVariable robSymbolVariable = (RobSymbolVariable)rsSymbol;
-          rapidSymbolData.SymbolProperties = (SymbolProperties)new VariableProperties(rapidSymbolData.Type, (bool)robSymbolVariable.Local, (string)robSymbolVariable.TypeUrl, robSymbolVariable.DataType);
-          rapidSymbolData.TypeUrl = BlockUrl.Create((string)robSymbolVariable.TypeUrl);
+          rapidSymbolData.SymbolProperties = new VariableProperties(rapidSymbolData.Type, robSymbolVariable.Local, robSymbolVariable.TypeUrl, robSymbolVariable.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolVariable.TypeUrl);
           rapidSymbolData.Dim = robSymbolVariable.Dimensions;
           break;
         case RobSymbolType.Persistent:
           RobSymbolPersistent robSymbolPersistent = (RobSymbolPersistent)rsSymbol;
           // Persistents are the only kind that also pass the TaskPers flag.
-          rapidSymbolData.SymbolProperties = (SymbolProperties)new PersistentProperties(rapidSymbolData.Type, (bool)robSymbolPersistent.Local, (bool)robSymbolPersistent.TaskPers, (string)robSymbolPersistent.TypeUrl, robSymbolPersistent.DataType);
-          rapidSymbolData.TypeUrl = BlockUrl.Create((string)robSymbolPersistent.TypeUrl);
+          rapidSymbolData.SymbolProperties = new PersistentProperties(rapidSymbolData.Type, robSymbolPersistent.Local, robSymbolPersistent.TaskPers, robSymbolPersistent.TypeUrl, robSymbolPersistent.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolPersistent.TypeUrl);
           rapidSymbolData.Dim = robSymbolPersistent.Dimensions;
           break;
         case RobSymbolType.Parameter:
           RobSymbolParameter robSymbolParameter = (RobSymbolParameter)rsSymbol;
-          rapidSymbolData.SymbolProperties = (SymbolProperties)new ParameterProperties(rapidSymbolData.Type, robSymbolParameter.TypeUrl, robSymbolParameter.DataType);
+          rapidSymbolData.SymbolProperties = new ParameterProperties(rapidSymbolData.Type, robSymbolParameter.TypeUrl, robSymbolParameter.DataType);
           rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolParameter.TypeUrl);
           // A symbol type with no case falls through with SymbolProperties and TypeUrl left unset.
           break;
