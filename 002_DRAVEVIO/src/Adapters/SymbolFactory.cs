@@ -66,9 +66,9 @@ namespace Adapters
           rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolAlias.TypeUrl);
           break;
         case RobSymbolType.RecordComponent:
-          RobSymbolRecordComponent rsSym1 = (RobSymbolRecordComponent)rsSymbol;
-          rapidSymbolData.SymbolProperties = new RecordComponentProperties(rapidSymbolData.Type, rsSym1.TypeUrl, rsSym1.DataType);
-          rapidSymbolData.TypeUrl = BlockUrl.Create(rsSym1.TypeUrl);
+          RobSymbolRecordComponent robSymbolRecordComponent = (RobSymbolRecordComponent)rsSymbol;
+          rapidSymbolData.SymbolProperties = new RecordComponentProperties(rapidSymbolData.Type, robSymbolRecordComponent.TypeUrl, robSymbolRecordComponent.DataType);
+          rapidSymbolData.TypeUrl = BlockUrl.Create(robSymbolRecordComponent.TypeUrl);
           break;
         case RobSymbolType.Constant:
           RobSymbolConstant robSymbolConstant = (RobSymbolConstant)rsSymbol;
