@@ -29,7 +29,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             {
                 // The names in the configuration's common list are resolved against the full
                 // signal collection, which loads every signal on first use.
-                return (IEnumerable)new IOSignalEnumerators.NameEnumerator(this.Signals, this.GetCommonFromCfg());
+                return new IOSignalEnumerators.NameEnumerator(this.Signals, this.GetCommonFromCfg());
             }
         }
 
@@ -37,7 +37,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
         {
             get
             {
-                return (IEnumerable)this.CreateCategoryEnum("Internal");
+                return this.CreateCategoryEnum("Internal");
             }
         }
 
@@ -75,7 +75,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
         public IEnumerable CreateSystemEnum()
         {
-            return (IEnumerable)this.CreateCategoryEnum("Internal");
+            return this.CreateCategoryEnum("Internal");
         }
 
         public IEnumerable CreateCategoryEnum(string category)
@@ -83,14 +83,14 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             // The category name is passed to the controller as it stands; "Internal" is the
             // category used for system signals.
             List<string> searchByCategory = this.ControllerInternal.IOSystemAdapter.SearchByCategory(category);
-            return (IEnumerable)new IOSignalEnumerators.NameEnumerator(this.Signals, searchByCategory);
+            return new IOSignalEnumerators.NameEnumerator(this.Signals, searchByCategory);
         }
 
         public IEnumerable CreateTypeEnum(
           Adapters.IOSignalTypes types,
           string unit)
         {
-            return (IEnumerable)new IOSignalEnumerators.TypeEnumerator(this.Signals, types, unit);
+            return new IOSignalEnumerators.TypeEnumerator(this.Signals, types, unit);
         }
 
         public override void HandleConnectionChanged(bool connected)
@@ -100,7 +100,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             // reconnect.
             if (connected)
                 return;
-            this._signals = (IOSignalCollection)null;
+            this._signals = null;
         }
 
         private List<string> GetCommonFromCfg()

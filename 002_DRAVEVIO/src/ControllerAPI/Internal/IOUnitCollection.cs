@@ -18,13 +18,13 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             }
             set
             {
-                this.List[index] = (object)value;
+                this.List[index] = value;
             }
         }
 
         public int Add(IOUnitInternal value)
         {
-            return this.List.Add((object)value);
+            return this.List.Add(value);
         }
 
         /// <summary>
@@ -44,22 +44,22 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
         public int IndexOf(IOUnitInternal value)
         {
-            return this.List.IndexOf((object)value);
+            return this.List.IndexOf(value);
         }
 
         public void Insert(int index, IOUnitInternal value)
         {
-            this.List.Insert(index, (object)value);
+            this.List.Insert(index, value);
         }
 
         public void Remove(IOUnitInternal value)
         {
-            this.List.Remove((object)value);
+            this.List.Remove(value);
         }
 
         public bool Contains(IOUnitInternal value)
         {
-            return this.List.Contains((object)value);
+            return this.List.Contains(value);
         }
     }
 }
