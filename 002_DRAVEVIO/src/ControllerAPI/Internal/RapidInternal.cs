@@ -147,13 +147,13 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 			RapidSymbolSearcher searcher = new RapidSymbolSearcher(source);
 
 			string lastSymbol = path[path.Length - 1];
-			string expression = (string)RegularExpression.MatchExact(lastSymbol);
+			string expression = RegularExpression.MatchExact(lastSymbol);
 			if (CapiConfig.TraceSwitch.TraceVerbose)
 			{
 				Trace.WriteLine(expression, RapidInternal.TraceCategory);
 			}
 			// When several symbols match, only the first is returned.
-			List<RapidSymbolData> datas = searcher.Search(types, (string)expression);
+			List<RapidSymbolData> datas = searcher.Search(types, expression);
 			if (datas.Count == 0)
 			{
 				throw new RapidSymbolNotFoundException("Unable to find symbol", lastSymbol);
@@ -370,7 +370,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 					for (int i = 0; i < tasks.Count; i++)
 					{
 						found = false;
-						string taskName = (string)tasks[i];
+						string taskName = tasks[i];
 						for (int j = 0; j < cache.Length; j++)
 						{
 							if (cache[j].Name == taskName)

@@ -32,7 +32,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
             RapidSymbolSearcher searcher = new RapidSymbolSearcher(this);
             // The name is turned into an exact-match pattern so the search does not also return
             // routines whose names merely contain it.
-            name = (string)RegularExpression.MatchExact(name);
+            name = RegularExpression.MatchExact(name);
             List<RapidSymbolData> list = searcher.Search(SymbolTypes.Routine, name);
             if (list.Count > 0)
             {

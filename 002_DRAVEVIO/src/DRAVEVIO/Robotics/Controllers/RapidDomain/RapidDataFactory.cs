@@ -104,7 +104,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// </summary>
         public IRapidData CreateBuiltIn(RapidSymbol symbol, DataNode value)
         {
-            return this.CreateBuiltIn(symbol, (Url)symbol.TypeBlockUrl, value);
+            return this.CreateBuiltIn(symbol, symbol.TypeBlockUrl, value);
         }
 
         /// <summary>
