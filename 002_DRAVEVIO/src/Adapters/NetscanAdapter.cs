@@ -186,7 +186,7 @@ namespace Adapters
       {
         // Only NetscanChanged is handled; any other event ID subscribes nothing and returns null.
         if (eventID == EventId.NetscanChanged)
-          return RobNetscan.Local.Subscribe((Action<uint, RobCtrlAvailability, NetScanEventReason>)((id, availability, reason) =>
+          return RobNetscan.Local.Subscribe((id, availability, reason) =>
           {
             // The fields are written before the handler runs so that Unpack inside the handler
             // sees this event's values.
@@ -194,15 +194,15 @@ namespace Adapters
             this.robControllerAvailability = availability;
             this.netScanEventReason = reason;
             // The handler gets empty EventArgs; details must be read through Unpack.
-            handler((object)sender, new EventArgs());
-          }));
+            handler(sender, new EventArgs());
+          });
       }
       catch (Exception ex)
       {
         throw ExceptionManager.Create(ex);
       }
       // Reached only for event IDs other than NetscanChanged.
-      return (object)null;
+      return null;
     }
 
     /// <summary>Unsubscribes from a earlier subscription.</summary>
