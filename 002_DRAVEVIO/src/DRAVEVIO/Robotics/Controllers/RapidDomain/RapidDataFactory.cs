@@ -176,10 +176,9 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
         /// </summary>
         private static IRapidData CreateData<T>(DataNode value) where T : IRapidData, new()
         {
-            T local = default(T);
-            local = new T();
-            local.Fill(value);
-            return (IRapidData) local;
+            T data = new T();
+            data.Fill(value);
+            return data;
         }
 
         /// <summary>
