@@ -303,8 +303,7 @@ namespace DRAVEVIO.Robotics.Controllers.ConfigurationDomain
                     {
                         return this.Types[index];
                     }
-                    string tmp = DRAVEVIO.Robotics.Controllers.Properties.Resources.CfgTypeNotFund;
-                    throw new ArgumentException(tmp, "name");
+                    throw new ArgumentException(DRAVEVIO.Robotics.Controllers.Properties.Resources.CfgTypeNotFund, "name");
                 }
             }
         }
