@@ -114,12 +114,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Valve
 			}
 			try
 			{
-				bool flag = false;
-				flag = tag.CompareValue(true);
-				if (flag != this._valveState || !this._initialized)
+				bool valveState = false;
+				valveState = tag.CompareValue(true);
+				if (valveState != this._valveState || !this._initialized)
 				{
 					this._initialized = true;
-					this._valveState = flag;
+					this._valveState = valveState;
 					this.UpdateValveState();
 				}
 			}
@@ -269,17 +269,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Valve
 
 		public void SetOrientation()
 		{
-			double num = 0.0;
-			double num2 = 0.0;
-			double value = double.NaN;
-			double value2 = double.NaN;
+			double height = 0.0;
+			double width = 0.0;
+			double topPadding = double.NaN;
+			double leftPadding = double.NaN;
 			double angle = double.NaN;
-			this.SetVariablesAccordingToOrientation(this._orientation, ref num, ref num2, ref value, ref value2, ref angle);
-			this.canvas.Width = num2;
-			this.canvas.Height = num;
+			this.SetVariablesAccordingToOrientation(this._orientation, ref height, ref width, ref topPadding, ref leftPadding, ref angle);
+			this.canvas.Width = width;
+			this.canvas.Height = height;
 			this._rotateTransform.Angle = angle;
-			this.SetCanvasTopPadding(value);
-			this.SetCanvasLeftPadding(value2);
+			this.SetCanvasTopPadding(topPadding);
+			this.SetCanvasLeftPadding(leftPadding);
 		}
 
 		private void SetVariablesAccordingToOrientation(ValveSymbol.ValveOrientation orientation, ref double height, ref double width, ref double topPadding, ref double leftPadding, ref double angle)
@@ -323,36 +323,36 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Valve
 
 		private void ShowTopPolygon(bool visible)
 		{
-			Visibility visible2;
+			Visibility visibility;
 			if (visible)
 			{
-				visible2 = Visibility.Visible;
+				visibility = Visibility.Visible;
 			}
 			else
 			{
-				visible2 = Visibility.Collapsed;
+				visibility = Visibility.Collapsed;
 			}
-			this.topPolygon.Visibility = visible2;
-			this.topPolygonInnerBorder.Visibility = visible2;
-			this.fullBorder.Visibility = visible2;
+			this.topPolygon.Visibility = visibility;
+			this.topPolygonInnerBorder.Visibility = visibility;
+			this.fullBorder.Visibility = visibility;
 		}
 
 		private void ShowInnerBorders(bool visible, ValveSymbol.ValvePorts valveType)
 		{
-			Visibility visible2;
+			Visibility visibility;
 			if (visible)
 			{
-				visible2 = Visibility.Visible;
+				visibility = Visibility.Visible;
 			}
 			else
 			{
-				visible2 = Visibility.Collapsed;
+				visibility = Visibility.Collapsed;
 			}
-			this.leftPolygonInnerBorder.Visibility = visible2;
-			this.rightPolygonInnerBorder.Visibility = visible2;
+			this.leftPolygonInnerBorder.Visibility = visibility;
+			this.rightPolygonInnerBorder.Visibility = visibility;
 			if (valveType == ValveSymbol.ValvePorts.Three)
 			{
-				this.topPolygonInnerBorder.Visibility = visible2;
+				this.topPolygonInnerBorder.Visibility = visibility;
 			}
 		}
 
@@ -383,21 +383,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.Valve
 				this.label.Dispatcher.BeginInvoke(new ValveSymbol.UpdateValveVisualDelegate(this.SetLabelLocation), new object[0]);
 				return;
 			}
-			int value = -1;
-			int value2 = -1;
+			int row = -1;
+			int column = -1;
 			if (this._orientation == ValveSymbol.ValveOrientation.Horizontal)
 			{
-				value2 = 1;
-				value = ((this._labelLocation == PAPControlBase.LabelLocation.Top) ? 0 : ((this._labelLocation == PAPControlBase.LabelLocation.Bottom) ? 2 : 1));
+				column = 1;
+				row = ((this._labelLocation == PAPControlBase.LabelLocation.Top) ? 0 : ((this._labelLocation == PAPControlBase.LabelLocation.Bottom) ? 2 : 1));
 			}
 			else if (this._orientation == ValveSymbol.ValveOrientation.Vertical)
 			{
-				value = 1;
-				value2 = ((this._labelLocation == PAPControlBase.LabelLocation.Top) ? 2 : ((this._labelLocation == PAPControlBase.LabelLocation.Bottom) ? 0 : 1));
+				row = 1;
+				column = ((this._labelLocation == PAPControlBase.LabelLocation.Top) ? 2 : ((this._labelLocation == PAPControlBase.LabelLocation.Bottom) ? 0 : 1));
 			}
 			this.label.Margin = ((this._labelLocation == PAPControlBase.LabelLocation.Top) ? new Thickness(0.0, 0.0, 0.0, 2.0) : ((this._labelLocation == PAPControlBase.LabelLocation.Bottom) ? new Thickness(0.0, 2.0, 0.0, 0.0) : new Thickness(0.0, 0.0, 0.0, 0.0)));
-			this.label.SetValue(Grid.RowProperty, value);
-			this.label.SetValue(Grid.ColumnProperty, value2);
+			this.label.SetValue(Grid.RowProperty, row);
+			this.label.SetValue(Grid.ColumnProperty, column);
 			this.SetLabelVisibility();
 		}
 
