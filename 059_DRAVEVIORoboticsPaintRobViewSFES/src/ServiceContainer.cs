@@ -23,10 +23,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_Scene
 
         public object GetService(Type serviceType)
         {
-            object obj2;
+            object service;
             // Returns null for a type that was never registered. No exception is thrown.
-            this.m_Services.TryGetValue(serviceType, out obj2);
-            return obj2;
+            this.m_Services.TryGetValue(serviceType, out service);
+            return service;
         }
     }
 }

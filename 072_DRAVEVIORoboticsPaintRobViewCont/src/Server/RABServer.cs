@@ -211,13 +211,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
       {
         if (!onlyActive)
           return this._groups.Count;
-        int num = 0;
+        int activeCount = 0;
         foreach (RABServerGroup rabServerGroup in this._groups)
         {
           if (rabServerGroup.Active)
-            ++num;
+            ++activeCount;
         }
-        return num;
+        return activeCount;
       }
     }
 
