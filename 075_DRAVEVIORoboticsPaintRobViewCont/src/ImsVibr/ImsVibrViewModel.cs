@@ -466,11 +466,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessControls.ImsVibr
         // sampling frequency, the width becomes 0 and the loop below never advances. Equal cut
         // limits divide by zero.
         _freqIncrements = _samplingFreq / (_upperCutFreq - _lowerCutFreq);
-		  for (var num = _lowerCutFreq; num < _upperCutFreq; num += _freqIncrements)
+		  for (var frequency = _lowerCutFreq; frequency < _upperCutFreq; frequency += _freqIncrements)
 		  {
 			  _datas.Add(new Data
 			  {
-				  Freq = num
+				  Freq = frequency
 			  });
 		  }
       }
