@@ -18,7 +18,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Remote
 		}
 		#endregion
 
-		private IRemote obj;
+		private IRemote proxy;
 
 		/// <summary>
 		/// Null or empty maps to localhost. The port and object name are fixed, and the address
@@ -30,22 +30,22 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Remote
 			{
 				// Activator.GetObject only creates a proxy; connection errors show up when Test is
 				// called.
-				this.obj = (IRemote)Activator.GetObject(typeof(IRemote),
+				this.proxy = (IRemote)Activator.GetObject(typeof(IRemote),
 					"tcp://localhost:7070/Remote");
 			}
 			else
 			{
 				string addr = "tcp://" + address + ":7070/Remote";
-				this.obj = (IRemote)Activator.GetObject(typeof(IRemote),
+				this.proxy = (IRemote)Activator.GetObject(typeof(IRemote),
 					addr);
 			}
 		}
 
 		public int ServiceAccess()
 		{
-			if (this.obj != null)
+			if (this.proxy != null)
 			{
-				return this.obj.Test();
+				return this.proxy.Test();
 			}
 			// -1 means no proxy is held. Remoting failures inside Test propagate as exceptions.
 			return -1;
