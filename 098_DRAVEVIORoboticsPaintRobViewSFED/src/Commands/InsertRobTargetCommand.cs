@@ -284,7 +284,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         {
             // The suffix counts up from 1 until no target has the name, so "p10" becomes "p10_1",
             // then "p10_2", and so on. Only target names are checked, not other identifiers.
-            int num = 0;
+            int suffix = 0;
             string name = srcName;
             bool isUnique = false;
 
@@ -294,8 +294,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             {
                 isUnique = true;
 
-                num++;
-                name = srcName + "_" + num;
+                suffix++;
+                name = srcName + "_" + suffix;
 
                 foreach (RobTarget robTarget in robTargets)
                 {
