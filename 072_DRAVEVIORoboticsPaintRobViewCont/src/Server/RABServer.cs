@@ -76,7 +76,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
                   // The path starts with "IO.", the prefix FindOrCreateTag uses to build an
                   // IOSignal. For example, filter Digital and signal doGun1 give
                   // "IO.Digital.doGun1".
-                  string tagPath = "IO." + (object) type + "." + signal.Name;
+                  string tagPath = "IO." + type + "." + signal.Name;
                   this.AddTagName(tagPath, tags, IOSignal.GetSignalType(signal), OnTagFound);
                 }
               }
@@ -154,12 +154,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         if (OnTagFound != null)
         {
           foreach (DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagMetadata tagMetadata in tags)
-            OnTagFound((DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServer) this, tagMetadata);
+            OnTagFound(this, tagMetadata);
         }
       }
       if (OnTagSearchComplete == null)
         return;
-      OnTagSearchComplete((DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServer) this, (IEnumerable<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagMetadata>) tags, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.SearchResult.Success);
+      OnTagSearchComplete(this, tags, DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.SearchResult.Success);
     }
 
     public override DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServerGroup AddServerGroup(string groupName)
@@ -182,7 +182,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         }
         RABServerGroup rabServerGroup1 = new RABServerGroup(this, groupName);
         this._groups.Add(rabServerGroup1);
-        return (DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServerGroup) rabServerGroup1;
+        return rabServerGroup1;
       }
     }
 
@@ -264,7 +264,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
       tags.Add(new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagMetadata(tagPath, type));
       if (OnTagFound == null)
         return;
-      OnTagFound((DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServer) this, new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagMetadata(tagPath, type));
+      OnTagFound(this, new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.TagMetadata(tagPath, type));
     }
 
     /// <summary>
@@ -275,24 +275,24 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     internal RABServerTag FindOrCreateTag(string name)
     {
       DateTime now = DateTime.Now;
-      RABServerTag rabServerTag = (RABServerTag) null;
+      RABServerTag rabServerTag = null;
       string[] strArray = name.Split('.');
       if (strArray.Length > 0)
       {
         switch (strArray[0].ToUpper())
         {
           case "IO":
-            rabServerTag = (RABServerTag) new IOSignal(this, name);
+            rabServerTag = new IOSignal(this, name);
             break;
           case "RAPID":
-            rabServerTag = (RABServerTag) new RapidVariable(this, name);
+            rabServerTag = new RapidVariable(this, name);
             break;
           case "SYSTEM":
             rabServerTag = this.CreateSystemTag(name);
             break;
         }
       }
-      DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogDebugMessage(this.Name, (object) DateTime.Now.Subtract(now).TotalMilliseconds + " msec to create tag: " + name);
+      DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogDebugMessage(this.Name, DateTime.Now.Subtract(now).TotalMilliseconds + " msec to create tag: " + name);
       return rabServerTag;
     }
 
@@ -302,20 +302,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     /// </summary>
     private SystemVariable CreateSystemTag(string name)
     {
-      SystemVariable systemVariable = (SystemVariable) null;
+      SystemVariable systemVariable = null;
       string key = name;
       if (key != null)
       {
         switch (key)
         {
           case "System.Controller.DateTime":
-            systemVariable = (SystemVariable) new DateTimeVariable(this, "System.Controller.DateTime");
+            systemVariable = new DateTimeVariable(this, "System.Controller.DateTime");
             break;
           case "System.Controller.ExecutionState":
-            systemVariable = (SystemVariable) new ExecutionStateVariable(this, "System.Controller.ExecutionState");
+            systemVariable = new ExecutionStateVariable(this, "System.Controller.ExecutionState");
             break;
           case "System.Controller.RunLevel":
-            systemVariable = (SystemVariable) new RunLevelVariable(this, "System.Controller.RunLevel");
+            systemVariable = new RunLevelVariable(this, "System.Controller.RunLevel");
             break;
           // SocketCommand and SocketCommandResult are created once per server and shared by every
           // group that adds them. Every other System tag gets a new instance per request.
@@ -326,31 +326,31 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
             systemVariable = this.GetSocketCommandResult();
             break;
           case "System.Controller.State":
-            systemVariable = (SystemVariable) new StateVariable(this, "System.Controller.State");
+            systemVariable = new StateVariable(this, "System.Controller.State");
             break;
           case "System.Controller.Version":
-            systemVariable = (SystemVariable) new VersionVariable(this, "System.Controller.Version");
+            systemVariable = new VersionVariable(this, "System.Controller.Version");
             break;
           case "System.Motion.XPosition":
-            systemVariable = (SystemVariable) new XPositionVariable(this, "System.Motion.XPosition");
+            systemVariable = new XPositionVariable(this, "System.Motion.XPosition");
             break;
           case "System.Motion.YPosition":
-            systemVariable = (SystemVariable) new YPositionVariable(this, "System.Motion.YPosition");
+            systemVariable = new YPositionVariable(this, "System.Motion.YPosition");
             break;
           case "System.Motion.ZPosition":
-            systemVariable = (SystemVariable) new ZPositionVariable(this, "System.Motion.ZPosition");
+            systemVariable = new ZPositionVariable(this, "System.Motion.ZPosition");
             break;
           case "System.Motion.JointPosition":
-            systemVariable = (SystemVariable) new JointPositionVariable(this, "System.Motion.JointPosition");
+            systemVariable = new JointPositionVariable(this, "System.Motion.JointPosition");
             break;
           case "System.Motion.LinearPosition":
-            systemVariable = (SystemVariable) new LinearPositionVariable(this, "System.Motion.LinearPosition");
+            systemVariable = new LinearPositionVariable(this, "System.Motion.LinearPosition");
             break;
           case "System.Motion.RobotPosition":
-            systemVariable = (SystemVariable) new RobotPositionVariable(this, "System.Motion.RobotPosition");
+            systemVariable = new RobotPositionVariable(this, "System.Motion.RobotPosition");
             break;
           case "System.Motion.SpeedRatio":
-            systemVariable = (SystemVariable) new SpeedRatioVariable(this, "System.Motion.SpeedRatio");
+            systemVariable = new SpeedRatioVariable(this, "System.Motion.SpeedRatio");
             break;
         }
       }
@@ -360,16 +360,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     private SystemVariable GetSocketCommandResult()
     {
       if (this._socketCommandResultVariable != null)
-        return (SystemVariable) this._socketCommandResultVariable;
+        return this._socketCommandResultVariable;
       this._socketCommandResultVariable = new SocketCommandResultVariable(this, "System.Controller.SocketCommandResult");
-      return (SystemVariable) this._socketCommandResultVariable;
+      return this._socketCommandResultVariable;
     }
 
     private SystemVariable GetSocketCommandTag()
     {
       if (this._socketCommandVariable == null)
         this._socketCommandVariable = new SocketCommandVariable(this, "System.Controller.SocketCommand");
-      return (SystemVariable) this._socketCommandVariable;
+      return this._socketCommandVariable;
     }
 
     /// <summary>
@@ -398,7 +398,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     internal DRAVEVIO.Robotics.Controllers.IOSystemDomain.Signal GetIoSignal(string signalName)
     {
       if (!this._IRC5Controller.Connected)
-        return (DRAVEVIO.Robotics.Controllers.IOSystemDomain.Signal) null;
+        return null;
       lock (this._tags)
       {
         SignalTags signalTags = Enumerable.FirstOrDefault<SignalTags>(Enumerable.Where<SignalTags>((IEnumerable<SignalTags>) this._tags, (Func<SignalTags, bool>) (x => x.SignalName.Equals(signalName, StringComparison.InvariantCultureIgnoreCase))));
@@ -411,7 +411,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
           {
             SignalName = signalName,
             Count = 0,
-            Tag = (IDisposable) signal
+            Tag = signal
           };
           this._tags.Add(signalTags);
         }
@@ -448,7 +448,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     internal DRAVEVIO.Robotics.Controllers.RapidDomain.RapidData GetRapidData(string taskName, string moduleName, string variableName)
     {
       DRAVEVIO.Robotics.Controllers.RapidDomain.RapidData rapidData;
-      string signalName = string.Format("{0}.{1}.{2}", (object) taskName, (object) moduleName, (object) variableName);
+      string signalName = string.Format("{0}.{1}.{2}", taskName, moduleName, variableName);
       if (this._IRC5Controller.Connected)
       {
         lock (this._tags)
@@ -466,7 +466,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
             {
               SignalName = signalName,
               Count = 0,
-              Tag = (IDisposable) rapidData1
+              Tag = rapidData1
             };
             this._tags.Add(signalTags);
           }
@@ -475,7 +475,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         }
       }
       else
-        rapidData = (DRAVEVIO.Robotics.Controllers.RapidDomain.RapidData) null;
+        rapidData = null;
       return rapidData;
     }
 
@@ -484,7 +484,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     /// </summary>
     internal void RemoveRapidData(string taskName, string moduleName, string variableName)
     {
-      string signalName = string.Format("{0}.{1}.{2}", (object) taskName, (object) moduleName, (object) variableName);
+      string signalName = string.Format("{0}.{1}.{2}", taskName, moduleName, variableName);
       this.RemoveSignal(signalName);
     }
   }
