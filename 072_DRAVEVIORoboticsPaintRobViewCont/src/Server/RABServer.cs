@@ -106,9 +106,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
             // Overwritten for every task, so after the loop only the last task's modules remain
             // here.
             this._modules = task.GetModules();
-            foreach (DRAVEVIO.Robotics.Controllers.RapidDomain.Module module1 in this._modules)
+            foreach (DRAVEVIO.Robotics.Controllers.RapidDomain.Module module in this._modules)
             {
-              DRAVEVIO.Robotics.Controllers.RapidDomain.Module module = module1;
               DRAVEVIO.Robotics.Controllers.RapidDomain.RapidSymbol[] symbols = module.SearchRapidSymbol(this._rapidSymbolSearchProperties, string.Empty, string.Empty);
               foreach (DRAVEVIO.Robotics.Controllers.RapidDomain.RapidSymbol rapidSymbol in symbols)
               {
@@ -180,9 +179,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
             break;
           }
         }
-        RABServerGroup rabServerGroup1 = new RABServerGroup(this, groupName);
-        this._groups.Add(rabServerGroup1);
-        return rabServerGroup1;
+        RABServerGroup newGroup = new RABServerGroup(this, groupName);
+        this._groups.Add(newGroup);
+        return newGroup;
       }
     }
 
@@ -276,10 +275,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
     {
       DateTime now = DateTime.Now;
       RABServerTag rabServerTag = null;
-      string[] strArray = name.Split('.');
-      if (strArray.Length > 0)
+      string[] nameParts = name.Split('.');
+      if (nameParts.Length > 0)
       {
-        switch (strArray[0].ToUpper())
+        switch (nameParts[0].ToUpper())
         {
           case "IO":
             rabServerTag = new IOSignal(this, name);
@@ -456,7 +455,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
           SignalTags signalTags = Enumerable.FirstOrDefault<SignalTags>(Enumerable.Where<SignalTags>((IEnumerable<SignalTags>) this._tags, (Func<SignalTags, bool>) (x => x.SignalName.Equals(signalName, StringComparison.InvariantCultureIgnoreCase))));
           if (signalTags == null)
           {
-            DRAVEVIO.Robotics.Controllers.RapidDomain.RapidData rapidData1 = this._IRC5Controller._capiController.Rapid.GetRapidData(new string[3]
+            DRAVEVIO.Robotics.Controllers.RapidDomain.RapidData controllerData = this._IRC5Controller._capiController.Rapid.GetRapidData(new string[3]
             {
               taskName,
               moduleName,
@@ -466,7 +465,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
             {
               SignalName = signalName,
               Count = 0,
-              Tag = rapidData1
+              Tag = controllerData
             };
             this._tags.Add(signalTags);
           }
