@@ -23,7 +23,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
       this._name = name;
       // One-shot timer (period -1). The first callback fires after the update rate, whether or not
       // the group is active.
-      this._updateTimer = new System.Threading.Timer(new System.Threading.TimerCallback(this.WorkerThread), (object) null, (long) this.GetUpdateRate(), -1L);
+      this._updateTimer = new System.Threading.Timer(new System.Threading.TimerCallback(this.WorkerThread), null, (long) this.GetUpdateRate(), -1L);
     }
 
     /// <summary>
@@ -51,7 +51,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
           // When the group refresh fails, the group is deactivated, and it stays off until Active
           // is set again.
           this._active = false;
-          DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Operator.LogWarningMessage("IRC5 server", string.Format("Signal group: {0} was set to inactive after a exception. See internal log for more details", (object) this.Name));
+          DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Operator.LogWarningMessage("IRC5 server", string.Format("Signal group: {0} was set to inactive after a exception. See internal log for more details", this.Name));
         }
         // The timer is re-armed only here. A new UpdateRate takes effect from the next cycle. Dispose
         // takes the same lock, so a group removed during this run is not re-armed.
@@ -115,7 +115,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         foreach (RABServerTag rabServerTag in this._tags)
         {
           if (rabServerTag.Name.ToLower() == TagName.ToLower())
-            return (DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServerTag) rabServerTag;
+            return rabServerTag;
         }
       }
       // Locking the server makes tag creation serial across all of this server's groups, so shared
@@ -124,10 +124,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
       {
         RABServerTag rabServerTag = this._server.FindOrCreateTag(TagName);
         if (rabServerTag == null)
-          return (DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServerTag) null;
+          return null;
         lock (this._tags)
           this._tags.Add(rabServerTag);
-        return (DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IDataServerTag) rabServerTag;
+        return rabServerTag;
       }
     }
 
@@ -204,7 +204,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
         lock (this._tags)
         {
           this._updateTimer?.Dispose();
-          this._updateTimer = (System.Threading.Timer) null;
+          this._updateTimer = null;
         }
       }
       this.disposed = true;
