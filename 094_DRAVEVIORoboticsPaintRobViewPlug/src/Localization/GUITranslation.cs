@@ -163,21 +163,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Localization
                     {
                         // Entries that are not ToolStripMenuItem, such as separators, are left
                         // untouched.
-                        var item1 = item as ToolStripMenuItem;
-                        if (item1 != null)
+                        var menuItem = item as ToolStripMenuItem;
+                        if (menuItem != null)
                         {
                             // An unnamed item is keyed by its position, e.g. the third item of
                             // "ctxMenu" gives "ctxMenu.2.contextMenuStripItem".
-                            var name = string.IsNullOrEmpty(item1.Name)
-                                ? control.ContextMenuStrip.Items.IndexOf(item1).ToString()
-                                : item1.Name;
+                            var name = string.IsNullOrEmpty(menuItem.Name)
+                                ? control.ContextMenuStrip.Items.IndexOf(menuItem).ToString()
+                                : menuItem.Name;
                             var text = Translation.GetString(
                                 control.ContextMenuStrip.Name + "." + name +
                                 ".contextMenuStripItem",
-                                item1.Text, ownerAssembly);
+                                menuItem.Text, ownerAssembly);
                             if (text != null)
                             {
-                                item1.Text = text;
+                                menuItem.Text = text;
                             }
                         }
                     }
