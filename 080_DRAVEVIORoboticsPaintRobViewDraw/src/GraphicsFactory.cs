@@ -22,7 +22,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents
         /// </summary>
         private static Color GetBrushColor(int currentBrushNumber)
         {
-          if (currentBrushNumber == 0)
+          if (currentBrushNumber == RapidProgram.OFF_BRUSH)
           {
             return OffBrushColor;
           }

@@ -192,7 +192,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DrawableComponents
                             
                             // The fan mesh is skipped whenever the brush number is 0; any non-zero
                             // brush draws it.
-                            if (mesh.Name != "SprayFan" || _rapidProgram.CurrentBrush != 0) // brush 1 == ON, we are sure not to draw the fan when spray is OFF
+                            if (mesh.Name != "SprayFan" || _rapidProgram.CurrentBrush != RapidProgram.OFF_BRUSH) // brush 1 == ON, we are sure not to draw the fan when spray is OFF
                                 mesh.Draw();
                         }
                     }
