@@ -146,16 +146,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
         /// </summary>
         private int GetArgumentIndex(Instruction instruction, string argType)
         {
-            Symbol t = AntlrRapidParser.GetSymbol(instruction.Name, _rapidProgram.AntlrParserSettings);
-            if (t is RoutineSymbol)
+            Symbol symbol = AntlrRapidParser.GetSymbol(instruction.Name, _rapidProgram.AntlrParserSettings);
+            if (symbol is RoutineSymbol)
             {
-                RoutineSymbol s = t as RoutineSymbol;
-                List<string> v = s.GetArgumentNames();
+                RoutineSymbol routine = symbol as RoutineSymbol;
+                List<string> argumentNames = routine.GetArgumentNames();
                 // If argType is not declared, IndexOf gives -1 and the search starts from the
                 // first declared name.
-                for(int i = v.IndexOf(argType) + 1; i < v.Count; i++) 
+                for(int i = argumentNames.IndexOf(argType) + 1; i < argumentNames.Count; i++) 
                 {
-                    string name = v[i];
+                    string name = argumentNames[i];
                     for (int j = 0; j < instruction.Arguments.Count; j++)
                     {
                         if (instruction.Arguments[j].ArgumentType.Name.Equals(name))
