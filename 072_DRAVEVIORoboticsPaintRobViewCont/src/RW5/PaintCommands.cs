@@ -198,8 +198,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         public bool LoadMaterial(int index, bool force, int cavity)
         {
             // The protocol carries the force flag as an integer, 1 or 0.
-            int f = force ? 1 : 0;
-            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.MaterialLoad, true, new object[] { index, f, cavity });
+            int forceValue = force ? 1 : 0;
+            PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.MaterialLoad, true, new object[] { index, forceValue, cavity });
 
             return ExecutePCPCommand(pcpCommand);
         }
