@@ -111,7 +111,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
           if (this._programSegmentsMapping == null)
             this._programSegmentsMapping = new ProgramSegmentsMapping(this._machine);
         }
-        return (IProgramSegmentsMapping) this._programSegmentsMapping;
+        return this._programSegmentsMapping;
       }
     }
 
@@ -155,7 +155,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         // Returns null when the machine has no IPS.
         if (this._machine.IPS != null)
           return this._machine.IPS.Applicators;
-        return (IList<IApplicator>) null;
+        return null;
       }
     }
 
@@ -182,7 +182,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             }
           }
         }
-        return (IConveyor) this._conveyor;
+        return this._conveyor;
       }
     }
 
@@ -232,7 +232,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             }
           }
         }
-        return (IMaterialSupply) this._materialSupply;
+        return this._materialSupply;
       }
     }
 
@@ -253,7 +253,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
               {
                 DateTime timeBefore = DateTime.Now;
                 Logger.Internal.LogMessage(Severity.Debug, this._machine.Name, "Creating MaterialChange");
-                this._materialChange = this._machine.GetService<IMaterialChange>((IPaint) this);
+                this._materialChange = this._machine.GetService<IMaterialChange>(this);
                 Logger.Internal.LogInformationMessage("Paint", "MaterialChange create time: " + DateTime.Now.Subtract(timeBefore).TotalMilliseconds + "ms");
               }
             }
@@ -279,7 +279,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             {
               DateTime timeBefore = DateTime.Now;
               Logger.Internal.LogMessage(Severity.Debug, this._machine.Name, "Creating PaintCommands");
-              this._paintCommands = this._machine.GetService<IPaintCommands>((IPaint) this);
+              this._paintCommands = this._machine.GetService<IPaintCommands>(this);
               Logger.Internal.LogInformationMessage("Paint", "PaintCommands create time: " + DateTime.Now.Subtract(timeBefore).TotalMilliseconds + "ms");
             }
             catch (Exception ex)
@@ -288,7 +288,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             }
           }
         }
-        return (IPaintCommands) this._paintCommands;
+        return this._paintCommands;
       }
     }
 
@@ -302,7 +302,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
           {
             try
             {
-              this._processStatus = this._machine.GetService<IProcessStatus>((IPaint) this);
+              this._processStatus = this._machine.GetService<IProcessStatus>(this);
             }
             catch (Exception ex)
             {
@@ -310,7 +310,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             }
           }
         }
-        return (IProcessStatus) this._processStatus;
+        return this._processStatus;
       }
     }
 
@@ -443,7 +443,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         // access.
         if (this._aliasMapping == null)
           this._aliasMapping = new AliasMapping(this._machine, this.ProcessConfig);
-        return (IAliasMapping) this._aliasMapping;
+        return this._aliasMapping;
       }
     }
 
@@ -452,7 +452,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
     private void InitializePaintProcess(IMachine machine)
     {
       // Runs on a pool thread because waiting for the controller can block for a long time.
-      ThreadPool.QueueUserWorkItem((WaitCallback) (obj =>
+      ThreadPool.QueueUserWorkItem(obj =>
       {
         Logger.Internal.LogMessage(Severity.Info, machine.Name, "Creating Paint Process...");
         machine.WaitForControllerReady();
@@ -473,8 +473,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         this._initialized = true;
         Logger.Internal.LogMessage(Severity.Debug, this._machine.Name, "Paint Process ready to be created");
         if (this.PaintProcessInitialized != null)
-          this.PaintProcessInitialized((IPaint) this);
-      }));
+          this.PaintProcessInitialized(this);
+      });
     }
 
     private void GetBrushMapType()
@@ -484,7 +484,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         // A null value makes ToLower throw; the exception is caught and logged below, and the
         // previous map type is kept.
         string lower = this.ProcessConfig.BrushMapType;
-        Logger.Internal.LogDebugMessage(this._machine.Name, "BrushMapType = {0}", new object[1]{ (object) lower});
+        Logger.Internal.LogDebugMessage(this._machine.Name, "BrushMapType = {0}", new object[1]{ lower});
         // The comparison is case-insensitive. An unrecognized value leaves _brushMapType
         // unchanged.
         switch (lower.ToLower())
@@ -553,9 +553,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
     {
       // Matches by assignability, so any implementation of the interface counts as already
       // present.
-      foreach (PluginAPI.Process.IOption option in (List<PluginAPI.Process.IOption>) this.Options)
+      foreach (PluginAPI.Process.IOption option in this.Options)
       {
-        if (optionType.IsAssignableFrom(((object) option).GetType()))
+        if (optionType.IsAssignableFrom(option.GetType()))
           return true;
       }
       return false;
@@ -585,7 +585,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
       this._isRunning = false;
       // Only options, paint commands and programs are disposed. The other lazily created services
       // are not disposed here.
-      foreach (PluginAPI.Process.IOption option in (List<PluginAPI.Process.IOption>) this.Options)
+      foreach (PluginAPI.Process.IOption option in this.Options)
         option.Dispose();
       if (this._paintCommands != null)
         this._paintCommands.Dispose();
@@ -620,7 +620,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
         // startup. It is then built from whatever IPS is at the time of the call.
         if (this._brushTableIndexMapping == null)
           this._brushTableIndexMapping = new BrushTableIndexMapping(this._machine.IPS);
-        return (IBrushTableIndexMapping) this._brushTableIndexMapping;
+        return this._brushTableIndexMapping;
       }
     }
   }
