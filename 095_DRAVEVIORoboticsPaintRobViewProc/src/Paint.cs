@@ -483,11 +483,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
       {
         // A null value makes ToLower throw; the exception is caught and logged below, and the
         // previous map type is kept.
-        string lower = this.ProcessConfig.BrushMapType;
-        Logger.Internal.LogDebugMessage(this._machine.Name, "BrushMapType = {0}", new object[1]{ lower});
+        string mapTypeName = this.ProcessConfig.BrushMapType;
+        Logger.Internal.LogDebugMessage(this._machine.Name, "BrushMapType = {0}", new object[1]{ mapTypeName});
         // The comparison is case-insensitive. An unrecognized value leaves _brushMapType
         // unchanged.
-        switch (lower.ToLower())
+        switch (mapTypeName.ToLower())
         {
           case "material":
             this._brushMapType = BrushMapType.Material;
