@@ -414,20 +414,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
         public void SemanticError(Line line)
         {
             // All error markers share indicator 9, so ClearErrors removes every kind at once.
-            const int num = 9;
-            NativeInterface.SetIndicatorCurrent(num);
-            Indicators[num].Style = IndicatorStyle.Squiggle;
-            Indicators[num].Color = Color.Red;
+            const int errorIndicator = 9;
+            NativeInterface.SetIndicatorCurrent(errorIndicator);
+            Indicators[errorIndicator].Style = IndicatorStyle.Squiggle;
+            Indicators[errorIndicator].Color = Color.Red;
             // Marks the line from its first non-blank position.
             NativeInterface.IndicatorFillRange(line.IndentPosition, line.Length - line.Indentation);
             CallTip.Show("Parameters:", CurrentPos, line.IndentPosition, line.EndPosition);
         }
         public void SyntaxError(int line)
         {
-            const int num = 9;
-            NativeInterface.SetIndicatorCurrent(num);
-            Indicators[num].Style = IndicatorStyle.Squiggle;
-            Indicators[num].Color = Color.Red;
+            const int errorIndicator = 9;
+            NativeInterface.SetIndicatorCurrent(errorIndicator);
+            Indicators[errorIndicator].Style = IndicatorStyle.Squiggle;
+            Indicators[errorIndicator].Color = Color.Red;
             // line is 1-based. 0 or negative marks nothing.
             if (line > 0)
             {
@@ -438,18 +438,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.GenericFileEditor
         }
         public void SyntaxError(int pos, int length)
         {
-            const int num = 9;
-            NativeInterface.SetIndicatorCurrent(num);
-            Indicators[num].Style = IndicatorStyle.Squiggle;
-            Indicators[num].Color = Color.Red;
+            const int errorIndicator = 9;
+            NativeInterface.SetIndicatorCurrent(errorIndicator);
+            Indicators[errorIndicator].Style = IndicatorStyle.Squiggle;
+            Indicators[errorIndicator].Color = Color.Red;
             NativeInterface.IndicatorFillRange(pos, length);
         }
         public void FoldingError(Line line)
         {
-            const int num = 9;
-            NativeInterface.SetIndicatorCurrent(num);
-            Indicators[num].Style = IndicatorStyle.Squiggle;
-            Indicators[num].Color = Color.Red;
+            const int errorIndicator = 9;
+            NativeInterface.SetIndicatorCurrent(errorIndicator);
+            Indicators[errorIndicator].Style = IndicatorStyle.Squiggle;
+            Indicators[errorIndicator].Color = Color.Red;
             NativeInterface.IndicatorFillRange(line.IndentPosition, line.Length);
         }
         public void ClearErrors()
