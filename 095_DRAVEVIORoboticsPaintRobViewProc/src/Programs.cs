@@ -75,8 +75,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
             string pattern = @"m(?<number>[0-9]+)\.mod";
             IList<IFile> files;
             Match m;
-            string temp;
-            int num;
+            string numberText;
+            int programNumber;
             lock (_programs)
             {
                 _programs.Clear();
@@ -93,14 +93,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
                         m = Regex.Match(file.Name.ToLower(), pattern);
                         if (m.Success)
                         {
-                            temp = m.Groups["number"].Value;
+                            numberText = m.Groups["number"].Value;
                             // A digit run too long for Int32 throws; the catch logs it and leaves
                             // the list partly filled and still invalid.
-                            num = int.Parse(temp);
+                            programNumber = int.Parse(numberText);
 
-                            if (!_paint.ProgramSegmentsMapping.Exist(num))
+                            if (!_paint.ProgramSegmentsMapping.Exist(programNumber))
                             {
-                                _programs.Add(new Program(num, _progMapping));
+                                _programs.Add(new Program(programNumber, _progMapping));
                             }
 
                         }
