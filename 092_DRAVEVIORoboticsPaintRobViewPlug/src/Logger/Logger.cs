@@ -171,12 +171,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger
                     else
                     {
                         // Update SignalType if it is different from what we have already logger
-                        LoggerObject obj = _tags[signal.Name];
-                        if (obj.Signal.SignalType != signal.SignalType)
+                        LoggerObject loggerObject = _tags[signal.Name];
+                        if (loggerObject.Signal.SignalType != signal.SignalType)
                         {
                             lock (_entities)
                             {
-                                obj.Signal.SignalType = signal.SignalType;
+                                loggerObject.Signal.SignalType = signal.SignalType;
                                 _entities.SaveChanges();
                             }
                         }
