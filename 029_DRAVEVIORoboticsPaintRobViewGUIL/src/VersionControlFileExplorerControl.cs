@@ -467,9 +467,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
                             // A blank name falls back to "Controller" because BuildDirNode skips
                             // nodes with empty text. IPS and file-server roots have no fallback,
                             // so a blank name leaves them without children.
-                            controllerNode = string.IsNullOrWhiteSpace(((IMachineElement) m_machine.Controller).Name)
+                            controllerNode = string.IsNullOrWhiteSpace(m_machine.Controller.Name)
                                              ? Nodes.Add("Controller")
-                                             : Nodes.Add(((IMachineElement) m_machine.Controller).Name);
+                                             : Nodes.Add(m_machine.Controller.Name);
 
                             controllerNode.ImageKey = "Controller";
                             controllerNode.SelectedImageKey = "Controller";
@@ -490,7 +490,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
 
                         MyInvokeIfNeeded(() =>
                         {
-                            ipsNode = Nodes.Add(((IMachineElement)m_machine.IPS).Name);
+                            ipsNode = Nodes.Add(m_machine.IPS.Name);
                             ipsNode.ImageKey = "Ips";
                             ipsNode.SelectedImageKey = "Ips";
                             ipsNode.Tag = m_machine.IPS.Replica;
