@@ -199,7 +199,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
                 if (IO.File.Exists(this.m_fileName))
                 {
                     m_xmlDoc.Load(this.m_fileName);
-                    XmlNodeList projectNodeList = (XmlNodeList)this.m_xmlDoc.SelectNodes("/UserScreens/Project/Screen");
+                    XmlNodeList projectNodeList = this.m_xmlDoc.SelectNodes("/UserScreens/Project/Screen");
 
                     bool addView = true;
 
@@ -381,7 +381,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
         {
             try
             {
-                XmlNodeList projectNodeList = (XmlNodeList)m_xmlDoc.SelectNodes("/UserScreens/Project");
+                XmlNodeList projectNodeList = m_xmlDoc.SelectNodes("/UserScreens/Project");
                 foreach (XmlNode projectNode in projectNodeList)
                 {
                     // Child nodes without attributes give a null Attributes collection; the
