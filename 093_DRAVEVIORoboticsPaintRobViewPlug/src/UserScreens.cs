@@ -488,7 +488,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
                         return null;
                     }
 
-                    return ((HostSurface)m_hostSurfaceManager.ActiveDesignSurface).Loader as BasicHostLoader;
+                    return ((HostSurface)m_hostSurfaceManager.ActiveDesignSurface).Loader;
                 }
                 catch (Exception e)
                 {
@@ -1558,8 +1558,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens
 			{
 				if (this.CurrentHostControl != null)
 				{
-                    toolbox1.DesignerHost = (IDesignerHost)this.CurrentHostControl.DesignerHost;
-                    m_hostSurfaceManager.ActiveDesignSurface = (DesignSurface)CurrentHostControl.HostSurface;
+                    toolbox1.DesignerHost = this.CurrentHostControl.DesignerHost;
+                    m_hostSurfaceManager.ActiveDesignSurface = CurrentHostControl.HostSurface;
 					SelectDesignerComponents();
 				}
 			}
