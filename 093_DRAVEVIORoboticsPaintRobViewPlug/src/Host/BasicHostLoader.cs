@@ -756,7 +756,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host
             }
 
             ComponentCollection components = isDesignMode ?
-                ((ControlBase)parent).Site.Container.Components :
+                parent.Site.Container.Components :
                 parent.ComponentsContainer.Components;
 
             foreach (Component component in components)
