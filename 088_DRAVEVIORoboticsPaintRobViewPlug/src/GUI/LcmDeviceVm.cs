@@ -149,8 +149,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Lcm.GUI
                 {
                     // Absolute values keep the ratio positive for negative limits or values; for
                     // example value -150 with limit -200 gives 75.0, rounded to one decimal.
-                    var p = Math.Round(Math.Abs(_lcmDevice.Current.Value) / Math.Abs(_lcmDevice.Limit) * 100, 1);
-                    return p;
+                    return Math.Round(Math.Abs(_lcmDevice.Current.Value) / Math.Abs(_lcmDevice.Limit) * 100, 1);
                 }
 
                 return 0;
