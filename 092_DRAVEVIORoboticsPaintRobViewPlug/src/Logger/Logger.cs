@@ -599,8 +599,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger
             SignalLogBroker broker = SignalLogBrokerFactory.Current.GetBroker();
             int dbSampleCount = broker.GetSampleCount();
 
-            LogInfo logInfo = GetLogInfo(0, 0, dbSampleCount);
-            return logInfo;
+            return GetLogInfo(0, 0, dbSampleCount);
         }
     }
 }
