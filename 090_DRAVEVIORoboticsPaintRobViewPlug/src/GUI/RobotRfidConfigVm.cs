@@ -146,9 +146,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid.GUI {
       var part1 = int.Parse(article.Substring(0, article.IndexOf("-")));
       var part2 = int.Parse(article.Substring(article.IndexOf("-") + 1));
       // Example: "3HS0018-10" gives "0012" + "A" = "0012A".
-      var part3 = part1.ToString("X" + 4) + part2.ToString("X" + 1);
-
-      return part3;
+      return part1.ToString("X" + 4) + part2.ToString("X" + 1);
     }
 
     private string ConvertToDec(string article) {
