@@ -178,12 +178,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.BrushEditor
                 // If BrushEditor started from IsPaint Program mapping path
                 else if (activationdata.UserData is object[])
                 {
-                    Object[] startPars2 = (object[])activationdata.UserData;
+                    Object[] mappingStartPars = (object[])activationdata.UserData;
 
-                    bd = startPars2[0] as IBrushDevice;
-                    bt = startPars2[1] as IBrushTable;
+                    bd = mappingStartPars[0] as IBrushDevice;
+                    bt = mappingStartPars[1] as IBrushTable;
                     // The third element must be a boxed int. Any other type throws here.
-                    int HasMask = (int)startPars2[2];
+                    int HasMask = (int)mappingStartPars[2];
 
                     _activationData = new Tuple<IBrushDevice, IBrushTable, int>(bd, bt, HasMask);
                 }
