@@ -282,30 +282,30 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
                             // Timestamp comparisons are strict, so advancing to the hit keeps the
                             // next query from returning it again.
                             LastSearchFrom = av.Timestamp.Value;
-                            AnalogValue av2 = null;
+                            AnalogValue runEnd = null;
                             // The inverse condition finds where the matching run ends. Without
                             // this step the next round would return the very next sample of the
                             // same run.
                             switch (_selectedOp)
                             {
                                 case ">":
-                                    av2 = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value < searchValue);
+                                    runEnd = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value < searchValue);
                                     break;
                                 case "<":
-                                    av2 = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value > searchValue);
+                                    runEnd = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value > searchValue);
                                     break;
                                 default:
-                                    av2 = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value != searchValue);
+                                    runEnd = context.AnalogValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value != searchValue);
                                     break;
                             }
 
                             // If the value never leaves the matching range, there can be no
                             // further crossing, so the loop stops.
-                            if (av2 == null)
+                            if (runEnd == null)
                             {
                                 break;
                             }
-                            LastSearchFrom = av2.Timestamp.Value;
+                            LastSearchFrom = runEnd.Timestamp.Value;
                         }
             // Reaching 0 means the round limit cut the search short. An earlier break leaves the
             // count above 0 and hides the button.
@@ -332,13 +332,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.GraphControl
 
                 LastSearchFrom = av.Timestamp.Value;
 
-                var av2 = context.DigitalValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value != searchValue);
+                var runEnd = context.DigitalValue.OrderBy(x => x.Timestamp).FirstOrDefault(x => x.SignalId == signalId && x.Timestamp > LastSearchFrom && x.Value != searchValue);
 
-                if (av2 == null)
+                if (runEnd == null)
                 {
                     break;
                 }
-                LastSearchFrom = av2.Timestamp.Value;
+                LastSearchFrom = runEnd.Timestamp.Value;
             }
             ShowNextButton = searchlimit == 0;
         }
