@@ -115,15 +115,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid.GUI {
       //Article numbers containing '-' are stored in "0xxxx-xx" format i.e., DEC Format
       //Otherwise they are stored in "xxxxx" format i.e., HEX Format
 
-      var ctrlType = false;
+      var isDecFormat = false;
 
       // The format is decided from the first element only and applied to every element.
       if (_variable.Value.Children.FirstOrDefault().ToString().Contains('-') == true) {
-        ctrlType = true;
+        isDecFormat = true;
       }
 
       number = number.Replace("\"", "");
-      if (ctrlType) {
+      if (isDecFormat) {
         // in DEC Format
         return $"{"3HS"}{(number).Substring(1)}";
       }
