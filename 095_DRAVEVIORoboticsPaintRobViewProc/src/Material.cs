@@ -113,12 +113,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
     {
       if (obj is Material)
       {
-        Material temp = (Material)obj;
+        Material other = (Material)obj;
 
-        if (this._index > temp._index)
+        if (this._index > other._index)
           return 1;
         else
-          if (this._index < temp._index)
+          if (this._index < other._index)
             return -1;
           else
             return 0;
