@@ -85,12 +85,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint
     {
       if (obj is OptionCode)
       {
-        OptionCode temp = (OptionCode)obj;
+        OptionCode other = (OptionCode)obj;
 
-        if (this._index > temp.Index)
+        if (this._index > other.Index)
           return 1;
         else
-          if (this._index < temp.Index)
+          if (this._index < other.Index)
             return -1;
           else
             return 0;
