@@ -932,21 +932,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Process.Paint.Options.CBS {
         public PaintCommandResult ProcessCartridge(ICartridge cartridge, CartridgeAction action) {
             // Fill is 1, Clean is 2 and Inspect is 3. An action outside these keeps 1 and is sent
             // as Fill.
-            int temp = 1;
+            int actionCode = 1;
             switch (action) {
                 case CartridgeAction.Fill:
-                    temp = 1;
+                    actionCode = 1;
                     break;
                 case CartridgeAction.Clean:
-                    temp = 2;
+                    actionCode = 2;
                     break;
                 case CartridgeAction.Inspect:
-                    temp = 3;
+                    actionCode = 3;
                     break;
             }
             // A null cartridge is sent as index 0 and is not rejected here.
             return SendPCPCommand(PaintCommandIds.CBSMove,
-                new int[] { 2, (cartridge != null) ? cartridge.Index : 0, temp }, false);
+                new int[] { 2, (cartridge != null) ? cartridge.Index : 0, actionCode }, false);
         }
 
         /// <summary>
