@@ -80,28 +80,28 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.SignalAnalyzer.Logger.Model.Tri
                 // The child's own edge result is ignored. Only its level from IsTriggered counts,
                 // so each child's state is still updated.
                 t.CheckTrigger(name, sampleValueObject);
-                bool temp = t.IsTriggered();
+                bool childTriggered = t.IsTriggered();
                 if (isFirst)
                 {
-                    retVal = temp;
+                    retVal = childTriggered;
                     isFirst = false;
                     continue;
                 }
                 switch (t.CompositeOperator)
                 {
                     case CompositeTriggerOperators.And:
-                        retVal &= temp;
+                        retVal &= childTriggered;
                         break;
                     case CompositeTriggerOperators.Or:
-                        retVal |= temp;
+                        retVal |= childTriggered;
                         break;
                     case CompositeTriggerOperators.Xor:
-                        retVal ^= temp;
+                        retVal ^= childTriggered;
                         break;
                     // An Unspecified child overwrites everything accumulated before it. Example:
                     // children (And true, Unspecified false) give false.
                     default:
-                        retVal = temp;
+                        retVal = childTriggered;
                         break;
 
                 }
