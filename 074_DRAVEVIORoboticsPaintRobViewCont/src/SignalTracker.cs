@@ -36,9 +36,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Gauge {
 		/// still valid. Returns true when either extreme changed.
 		/// </summary>
 		public bool NewValue(double value) {
-			bool flag = DeleteExpiredElements();
-			bool flag2 = InsertNewElement(value);
-			return flag || flag2;
+			bool expiryChangedExtreme = DeleteExpiredElements();
+			bool insertChangedExtreme = InsertNewElement(value);
+			return expiryChangedExtreme || insertChangedExtreme;
 		}
 		private bool DeleteExpiredElements() {
 			bool result = false;
@@ -64,22 +64,22 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Gauge {
 				return;
 			}
 			// Walks back from the newest slot, just before _startIndex, over all stored readings.
-			int num = ((_startIndex - 1 >= 0) ? (_startIndex - 1) : (_ringBuffer.Length - 1));
-			int num2 = num;
-			int num3 = num;
+			int index = ((_startIndex - 1 >= 0) ? (_startIndex - 1) : (_ringBuffer.Length - 1));
+			int minIndex = index;
+			int maxIndex = index;
 			for (int i = _numberOfElements; i > 0; i--) {
-				if (_ringBuffer[num].Value < _ringBuffer[num2].Value) {
-					num2 = num;
+				if (_ringBuffer[index].Value < _ringBuffer[minIndex].Value) {
+					minIndex = index;
 				}
-				if (_ringBuffer[num].Value > _ringBuffer[num3].Value) {
-					num3 = num;
+				if (_ringBuffer[index].Value > _ringBuffer[maxIndex].Value) {
+					maxIndex = index;
 				}
-				num = ((num - 1 >= 0) ? (num - 1) : (_ringBuffer.Length - 1));
+				index = ((index - 1 >= 0) ? (index - 1) : (_ringBuffer.Length - 1));
 			}
-			_minIndex = num2;
-			_minValue = _ringBuffer[num2].Value;
-			_maxIndex = num3;
-			_maxValue = _ringBuffer[num3].Value;
+			_minIndex = minIndex;
+			_minValue = _ringBuffer[minIndex].Value;
+			_maxIndex = maxIndex;
+			_maxValue = _ringBuffer[maxIndex].Value;
 		}
 		private bool InsertNewElement(double value) {
 			RingBufferInsertElement(value, DateTime.Now);
@@ -87,21 +87,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Gauge {
 		}
 		private bool CheckIfNewValueIsMinMaxValue(double value) {
 			bool result = false;
-			int num = ((_startIndex - 1 >= 0) ? (_startIndex - 1) : (_ringBuffer.Length - 1));
+			int newestIndex = ((_startIndex - 1 >= 0) ? (_startIndex - 1) : (_ringBuffer.Length - 1));
 			// Ties move the index to the newest slot so the extreme expires as late as possible.
 			// Only a strict change reports true.
 			if (_minIndex == -1 || value <= _minValue) {
 				if (value < _minValue) {
 					result = true;
 				}
-				_minIndex = num;
+				_minIndex = newestIndex;
 				_minValue = value;
 			}
 			if (_maxIndex == -1 || value >= _maxValue) {
 				if (value > _maxValue) {
 					result = true;
 				}
-				_maxIndex = num;
+				_maxIndex = newestIndex;
 				_maxValue = value;
 			}
 			return result;
