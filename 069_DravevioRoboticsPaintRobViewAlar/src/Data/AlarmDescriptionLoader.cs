@@ -33,15 +33,15 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 			{
 				// Every accessor except AutoAcknowledge throws if its element is absent or
 				// unparsable, and the per-element catch below turns that into an error alarm.
-				Func<XElement, string> func = (XElement ele) => ele.Element("Name").Value;
-				Func<XElement, string> func2 = (XElement ele) => ele.Element("Title").Value;
-				Func<XElement, string> func3 = (XElement ele) => ele.Element("Description").Value;
-				Func<XElement, string> func4 = (XElement ele) => ele.Element("Source").Value;
-				Func<XElement, int> func5 = (XElement ele) => int.Parse(ele.Element("Severity").Value);
-				Func<XElement, string> func6 = (XElement ele) => ele.Element("SignalName").Value;
-				Func<XElement, bool> func7 = (XElement ele) => bool.Parse(ele.Element("Value").Value);
+				Func<XElement, string> getName = (XElement ele) => ele.Element("Name").Value;
+				Func<XElement, string> getTitle = (XElement ele) => ele.Element("Title").Value;
+				Func<XElement, string> getDescription = (XElement ele) => ele.Element("Description").Value;
+				Func<XElement, string> getSource = (XElement ele) => ele.Element("Source").Value;
+				Func<XElement, int> getSeverity = (XElement ele) => int.Parse(ele.Element("Severity").Value);
+				Func<XElement, string> getSignalName = (XElement ele) => ele.Element("SignalName").Value;
+				Func<XElement, bool> getValue = (XElement ele) => bool.Parse(ele.Element("Value").Value);
 				// AutoAcknowledge is optional and defaults to false when the element is missing.
-				Func<XElement, bool> func8 = delegate(XElement ele)
+				Func<XElement, bool> getAutoAcknowledge = delegate(XElement ele)
 				{
 					bool result = false;
 					if (ele.Element("AutoAcknowledge") != null)
@@ -56,31 +56,31 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 					DtdProcessing = DtdProcessing.Ignore,
 					XmlResolver = null
 				};
-				List<XElement> list2;
+				List<XElement> elements;
 				using (XmlReader reader = XmlReader.Create(stream, settings))
 				{
 					// Descendants matches AlarmDescription elements at any depth, not only direct
 					// children of the root.
-					list2 = XDocument.Load(reader).Descendants("AlarmDescription").ToList<XElement>();
+					elements = XDocument.Load(reader).Descendants("AlarmDescription").ToList<XElement>();
 				}
-				foreach (XElement current in list2)
+				foreach (XElement current in elements)
 				{
 					try
 					{
-						string text = func(current);
-						string title = func2(current);
-						string text2 = func3(current);
-						string text3 = func4(current);
-						int severity = func5(current);
-						string signalName = func6(current);
-						bool value = func7(current);
-						bool autoAck = func8(current);
+						string name = getName(current);
+						string title = getTitle(current);
+						string description = getDescription(current);
+						string source = getSource(current);
+						int severity = getSeverity(current);
+						string signalName = getSignalName(current);
+						bool value = getValue(current);
+						bool autoAck = getAutoAcknowledge(current);
 						list.Add(new AlarmDescription
 						{
-							Name = text,
+							Name = name,
 							Title = title,
-							Description = text2,
-							Source = text3,
+							Description = description,
+							Source = source,
 							Severity = severity,
 							SignalName = signalName,
 							Value = value,
@@ -92,17 +92,15 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 						exception.LogException();
 						// The zero-based position of the bad element becomes the error alarm name
 						// suffix, so the third bad entry gives "AlarmCenterXMLError2".
-						AlarmDescriptionConfigurationError item = AlarmDescriptionLoader.CreateErrorAlarm(exception, list2.IndexOf(current).ToString());
-						list.Add(item);
+						list.Add(AlarmDescriptionLoader.CreateErrorAlarm(exception, elements.IndexOf(current).ToString()));
 					}
 				}
 				return list;
 			}
-			catch (Exception exception2)
+			catch (Exception exception)
 			{
-				exception2.LogException();
-				AlarmDescriptionConfigurationError item2 = AlarmDescriptionLoader.CreateErrorAlarm(exception2, string.Empty);
-				list.Add(item2);
+				exception.LogException();
+				list.Add(AlarmDescriptionLoader.CreateErrorAlarm(exception, string.Empty));
 				return list;
 			}
 		}
