@@ -15,20 +15,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 		public delegate void MessageReceived(Message message);
 		// This event is about to be raised when a "FileChanged" message arrives providing that the sender is not this very instance.
 		#region this code replaces this statement; public event FileChanged OnFileChanged;
-		private FileChanged g;
+		private FileChanged m_onFileChanged;
 		public event FileChanged OnFileChanged
 		{
 			add
 			{
 				FileChanged ef, oldEf;
 
-				ef = this.g;
+				ef = this.m_onFileChanged;
 
 				do
 				{
 					oldEf = ef;
 
-					ef = System.Threading.Interlocked.CompareExchange(ref this.g,
+					ef = System.Threading.Interlocked.CompareExchange(ref this.m_onFileChanged,
 						(FileChanged)System.Delegate.Combine(oldEf, value),
 						oldEf);
 				}
@@ -38,13 +38,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 			{
 				FileChanged ef, oldEf;
 
-				ef = this.g;
+				ef = this.m_onFileChanged;
 
 				do
 				{
 					oldEf = ef;
 
-					ef = System.Threading.Interlocked.CompareExchange(ref this.g,
+					ef = System.Threading.Interlocked.CompareExchange(ref this.m_onFileChanged,
 						(FileChanged)System.Delegate.Remove(oldEf, value),
 						oldEf);
 				}
@@ -55,20 +55,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 
 		// This event is about to be raised when a "LeavingNetWork" message arrives providing that the sender is not this very instance.
 		#region this code replaces this statement; public event LeavingNetWork OnLeavingNetWork;
-		private LeavingNetWork h;
+		private LeavingNetWork m_onLeavingNetWork;
 		public event LeavingNetWork OnLeavingNetWork
 		{
 			add
 			{
 				LeavingNetWork ef, oldEf;
 
-				ef = this.h;
+				ef = this.m_onLeavingNetWork;
 
 				do
 				{
 					oldEf = ef;
 
-					ef = System.Threading.Interlocked.CompareExchange(ref this.h,
+					ef = System.Threading.Interlocked.CompareExchange(ref this.m_onLeavingNetWork,
 						(LeavingNetWork)System.Delegate.Combine(oldEf, value),
 						oldEf);
 				}
@@ -78,13 +78,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 			{
 				LeavingNetWork ef, oldEf;
 
-				ef = this.h;
+				ef = this.m_onLeavingNetWork;
 
 				do
 				{
 					oldEf = ef;
 
-					ef = System.Threading.Interlocked.CompareExchange(ref this.h,
+					ef = System.Threading.Interlocked.CompareExchange(ref this.m_onLeavingNetWork,
 						(LeavingNetWork)System.Delegate.Remove(oldEf, value),
 						oldEf);
 				}
@@ -95,20 +95,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 
 		// This event is about to be raised when a message (regardless of it's type) has been received and is accepted.
 		#region this code replaces this statement; public event MessageReceived OnMessageReceived;
-		private MessageReceived i;
+		private MessageReceived m_onMessageReceived;
 		public event MessageReceived OnMessageReceived
 		{
 			add
 			{
 				MessageReceived ef, oldEf;
 
-				ef = this.i;
+				ef = this.m_onMessageReceived;
 
 				do
 				{
 					oldEf = ef;
 
-					ef = System.Threading.Interlocked.CompareExchange(ref this.i,
+					ef = System.Threading.Interlocked.CompareExchange(ref this.m_onMessageReceived,
 						(MessageReceived)System.Delegate.Combine(oldEf, value),
 						oldEf);
 				}
@@ -118,13 +118,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 			{
 				MessageReceived ef, oldEf;
 
-				ef = this.i;
+				ef = this.m_onMessageReceived;
 
 				do
 				{
 					oldEf = ef;
 
-					ef = System.Threading.Interlocked.CompareExchange(ref this.i,
+					ef = System.Threading.Interlocked.CompareExchange(ref this.m_onMessageReceived,
 						(MessageReceived)System.Delegate.Remove(oldEf, value),
 						oldEf);
 				}
@@ -217,17 +217,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 
 		private void OnReceiveFileChanged(Message msg)
 		{
-			if (null != g)
+			if (null != m_onFileChanged)
 			{
-				g(msg);
+				m_onFileChanged(msg);
 			}
 		}
 
 		private void OnReceiveLeavingNetWork(Message msg)
 		{
-			if (null != h)
+			if (null != m_onLeavingNetWork)
 			{
-				h(msg);
+				m_onLeavingNetWork(msg);
 			}
 		}
 
@@ -249,9 +249,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 
 			try
 			{
-				if (null != i)
+				if (null != m_onMessageReceived)
 				{
-					i(msg);
+					m_onMessageReceived(msg);
 				}
 
 				switch (msg.Type)

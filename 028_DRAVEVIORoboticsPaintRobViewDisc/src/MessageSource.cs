@@ -11,20 +11,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 	{
 		// This event is about to be raised when any a message (regardless of it's type) is about to be sent.
 		#region this code replaces this statement; public event MessageReceived OnMessageReceived;
-		private MessageReceived f;
+		private MessageReceived m_onMessageReceived;
 		public event MessageReceived OnMessageReceived
 		{
 			add
 			{
 				MessageReceived ef, oldEf;
 
-				ef = this.f;
+				ef = this.m_onMessageReceived;
 
 				do
 				{
 					oldEf = ef;
 
-					ef = System.Threading.Interlocked.CompareExchange(ref this.f,
+					ef = System.Threading.Interlocked.CompareExchange(ref this.m_onMessageReceived,
 						(MessageReceived)System.Delegate.Combine(oldEf, value),
 						oldEf);
 				}
@@ -34,13 +34,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 			{
 				MessageReceived ef, oldEf;
 
-				ef = this.f;
+				ef = this.m_onMessageReceived;
 
 				do
 				{
 					oldEf = ef;
 
-					ef = System.Threading.Interlocked.CompareExchange(ref this.f,
+					ef = System.Threading.Interlocked.CompareExchange(ref this.m_onMessageReceived,
 						(MessageReceived)System.Delegate.Remove(oldEf, value),
 						oldEf);
 				}
@@ -169,9 +169,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 				m_lstReceivedMessages.Add(msg);
 
 				// Raise the event
-				if (null != f)
+				if (null != m_onMessageReceived)
 				{
-					f(msg);
+					m_onMessageReceived(msg);
 				}
 
 				switch (msg.Type)
