@@ -69,13 +69,13 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 						}
 						else if (alarmEvent.State > AlarmState.Normal)
 						{
-							AlarmEvent alarmEvent2 = (from x in context.AlarmEvents
-							where x.AlarmDescriptionId == alarmDescriptionId && x.AlarmStateId > 1
+							AlarmEvent lastActiveEvent = (from x in context.AlarmEvents
+							where x.AlarmDescriptionId == alarmDescriptionId && x.AlarmStateId > (int)AlarmState.Normal
 							orderby x.TimeStamp descending
 							select x).FirstOrDefault<AlarmEvent>();
-							if (alarmEvent2 != null)
+							if (lastActiveEvent != null)
 							{
-								receivedTime = alarmEvent2.TimeStamp;
+								receivedTime = lastActiveEvent.TimeStamp;
 							}
 						}
 					}
@@ -189,10 +189,10 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 					using (AlarmContext context = AlarmContext.GetContext())
 					{
 						// Deletes events older than 30 days before today's midnight.
-						DateTime t = DateTime.Today - new TimeSpan(30, 0, 0, 0);
+						DateTime cutoff = DateTime.Today - new TimeSpan(30, 0, 0, 0);
 						context.Database.ExecuteSqlCommand("delete  from  [AlarmHistory].[dbo].[AlarmEvents] where [TimeStamp] < @p0", new object[]
 						{
-							t
+							cutoff
 						});
 					}
 					// Descriptions not used by any current alarm are deleted only once they have
@@ -203,14 +203,14 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 						List<AlarmDescription> alarmDescs = (from x in context2.AlarmDescription
 						where !currentAlarmIds.Contains(x.AlarmDescriptionId)
 						select x).ToList<AlarmDescription>();
-						foreach (AlarmDescription current in alarmDescs)
+						foreach (AlarmDescription unusedDescription in alarmDescs)
 						{
 							int eventCount = (from x in context2.AlarmEvents
-							where x.AlarmDescriptionId == current.AlarmDescriptionId
+							where x.AlarmDescriptionId == unusedDescription.AlarmDescriptionId
 							select x).Count<AlarmEvent>();
 							if (eventCount == 0)
 							{
-								context2.AlarmDescription.Remove(current);
+								context2.AlarmDescription.Remove(unusedDescription);
 								context2.SaveChanges();
 							}
 						}
@@ -243,7 +243,7 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Data
 					// State id 4 is ReturnUnacknowledged, so this is the newest return to normal;
 					// the result is MinValue if there is none.
 					AlarmEvent alarmEvent = (from x in context.AlarmEvents
-					where x.AlarmDescriptionId == alarmDescriptionId && x.AlarmStateId == 4
+					where x.AlarmDescriptionId == alarmDescriptionId && x.AlarmStateId == (int)AlarmState.ReturnUnacknowledged
 					orderby x.TimeStamp descending
 					select x).FirstOrDefault<AlarmEvent>();
 					if (alarmEvent != null)
