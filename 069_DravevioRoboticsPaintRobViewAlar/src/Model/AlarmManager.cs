@@ -262,7 +262,7 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model
                 // InvalidOperationException is taken to mean the schema needs migrating.
                 using (AlarmContext context = AlarmContext.GetContext())
                 {
-                    var t = context.AlarmDescription.FirstOrDefault();
+                    var probe = context.AlarmDescription.FirstOrDefault();
                 }
             }
             catch (InvalidOperationException ex)
