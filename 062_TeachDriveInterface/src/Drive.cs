@@ -278,14 +278,14 @@ namespace TeachDriveInterface
             int Number = pacDrive.Initialize();
             if (Number > 0)
             {
-                PacDevType = pacDrive.GetDeviceType(0).ToString();
-                PacVendorId = pacDrive.GetVendorId(0);
-                PacProductId = pacDrive.GetProductId(0);
-                PacProductName = pacDrive.GetProductName(0);
-                PacVersionNumber = pacDrive.GetVersionNumber(0);
-                PacVendorName = pacDrive.GetVendorName(0);
-                PacSerialNumber = pacDrive.GetSerialNumber(0);
-                PacDevicePath = pacDrive.GetDevicePath(0);
+                PacDevType = pacDrive.GetDeviceType(uHidBoardNumber).ToString();
+                PacVendorId = pacDrive.GetVendorId(uHidBoardNumber);
+                PacProductId = pacDrive.GetProductId(uHidBoardNumber);
+                PacProductName = pacDrive.GetProductName(uHidBoardNumber);
+                PacVersionNumber = pacDrive.GetVersionNumber(uHidBoardNumber);
+                PacVendorName = pacDrive.GetVendorName(uHidBoardNumber);
+                PacSerialNumber = pacDrive.GetSerialNumber(uHidBoardNumber);
+                PacDevicePath = pacDrive.GetDevicePath(uHidBoardNumber);
 
                 int i = 0;
                 do
@@ -294,7 +294,7 @@ namespace TeachDriveInterface
                     i = i + 1;
                 } while (i <= 15);
                 // Sends the all-off state so that the lights and laser start switched off.
-                pacDrive.SetLEDStates(0, DigitOutputStates);
+                pacDrive.SetLEDStates(uHidBoardNumber, DigitOutputStates);
 
                 if (SetJoy())
                 {
@@ -330,7 +330,7 @@ namespace TeachDriveInterface
             {
                 DigitOutputStates[LedNum] = false;
             }
-            pacDrive.SetLEDStates(0, DigitOutputStates);
+            pacDrive.SetLEDStates(uHidBoardNumber, DigitOutputStates);
         }
         #endregion
         #region Joystick
