@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
 using DRAVEVIO.Robotics.Paint.RobView.GUILibrary.DataGrid;
+using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon.Columns;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon
@@ -196,7 +197,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon
                 }
                 // Status 1 marks an acknowledged message. The cast throws if the bound item is not
                 // a DataRowView over an EventLogMessageRow, and nothing here catches it.
-                if (this.m_grayOutRows && ((EventLogTDS.EventLogMessageRow)(((DataRowView)this.Rows[e.RowIndex].DataBoundItem).Row)).Status == 1)
+                if (this.m_grayOutRows && ((EventLogTDS.EventLogMessageRow)(((DataRowView)this.Rows[e.RowIndex].DataBoundItem).Row)).Status == (int)EventLogMessageState.Read)
                 {
                     e.CellStyle.ForeColor = Color.Gray;
                 }

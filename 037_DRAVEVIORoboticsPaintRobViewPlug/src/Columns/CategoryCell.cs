@@ -6,6 +6,7 @@ using System.Drawing;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using EventLog = DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger;
+using DRAVEVIO.Robotics.Paint.RobView.Database.EventLog;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon.Columns
 {
@@ -39,7 +40,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogCommon.Columns
                 {
                     cellStyle.BackColor = Color.LightYellow;
                 }
-                if (grayOutRows && ((EventLogTDS.EventLogMessageRow)(((DataRowView)this.DataGridView.Rows[rowIndex].DataBoundItem).Row)).Status == 1)
+                if (grayOutRows && ((EventLogTDS.EventLogMessageRow)(((DataRowView)this.DataGridView.Rows[rowIndex].DataBoundItem).Row)).Status == (int)EventLogMessageState.Read)
                 {
                     cellStyle.ForeColor = Color.Gray;
                 }
