@@ -16,7 +16,7 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin
     /// Class <c>AlarmCenterPluginForm</c> This class handles all logic when it comes to activate and deactivate the AlarmCenter plug-in
     /// </summary>
     [PluginIcon("Alarm Center", "Alarm Center", "alarm.png")]
-    [PluginInfo("Alarm Center", "Alarms", "alarm.png", "alarm.png", default(Vendors))]
+    [PluginInfo("Alarm Center", "Alarms", "alarm.png", "alarm.png", Vendors.None)]
     public partial class AlarmCenterPluginForm : PluginBase
     {
         /// <summary>

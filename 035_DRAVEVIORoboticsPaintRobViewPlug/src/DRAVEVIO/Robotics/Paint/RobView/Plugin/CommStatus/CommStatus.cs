@@ -18,7 +18,7 @@ using System.Windows.Forms;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus
 {
-  [PluginInfo("Communication Status", "Diagnostics", "environment_view24.png", "first_aid_box32.png", default(Vendors))]
+  [PluginInfo("Communication Status", "Diagnostics", "environment_view24.png", "first_aid_box32.png", Vendors.None)]
   [PluginStatusIcon("Communication Status", "Communication Status", "environment_view16.png", 3)]
   public class CommStatus : PluginBase
   {
