@@ -121,7 +121,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Settings
                 return (T)val;
             }
 
-            return (T)default(T);
+            return default(T);
         }
 
         /// <summary>
