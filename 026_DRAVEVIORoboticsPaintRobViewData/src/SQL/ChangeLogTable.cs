@@ -280,7 +280,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.ChangeLog.SQL
 			}
 			catch (SqlException ex)
 			{
-				Internal.LogException(ex as Exception);
+				Internal.LogException(ex);
 			}
 			finally
 			{
