@@ -615,7 +615,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructure.GUI
             // UI thread, so the call is re-posted there.
             if (this.InvokeRequired)
             {
-                this.BeginInvoke((Delegate)new ShowServersDelegate(ShowServers));
+                this.BeginInvoke(new ShowServersDelegate(ShowServers));
                 return;
             }
 
