@@ -1060,7 +1060,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
 			// The reference is kept because Controller is set to null before the removal event
 			// reports it.
 			IController dispController = this.Controller;
-			((IDisposable)this.Controller).Dispose();
+			this.Controller.Dispose();
 			this.Controller = null;
 
 			if(fireEvent == true) {
@@ -1083,7 +1083,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
 			}
 			
 			IIPS dispIPS = this.IPS;
-			((IDisposable)this.IPS).Dispose();
+			this.IPS.Dispose();
 			this.IPS.ConnectionChanged -= new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS.ConnectionChangedEventHandler(IPS_ConnectionChanged);
 			this.IPS.IPSReadyStateChanged -= new DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS.IPSReadyStateChangedDelegate(IPS_IPSReadyStateChanged);
 			this.IPS = null;
@@ -1104,7 +1104,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
 			}
 			else {
 				if(server != null) {
-					((IDisposable)server).Dispose();
+					server.Dispose();
 				}
 			}
 			FireContentChanged(ChangeType.Removed, server);
@@ -1137,7 +1137,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess {
 		/// <returns></returns>
         public T GetService<T>(DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint.IPaint paint) {
 			// Requires a controller; with none this throws NullReferenceException.
-			return (T)this._controller.GetService<T>(this, paint);
+			return this._controller.GetService<T>(this, paint);
 		}
 		#endregion service provider
 	}

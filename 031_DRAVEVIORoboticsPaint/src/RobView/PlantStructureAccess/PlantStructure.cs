@@ -200,7 +200,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess
             IList<IMachine> machines = GetAllElements<IMachine>();
             foreach (IMachine machine in machines)
                 {
-                ((IDisposable)machine).Dispose();
+                machine.Dispose();
                 }
             }
 
