@@ -321,7 +321,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                         now += ((int)m_ActiveMachine.Controller.DateTime.DayOfWeek - 1) * 60 * 60 * 24;
                         // A LastFillTime of 0 shows a zero span instead of the whole week count.
                         // Example: now 124215 and LastFillTime 120615 shows 01:00:00.
-                        TimeSpan lastFillTime = new TimeSpan(0, 0, 0, m_SelectedCartridge.LastFillTime != 0 ? now - (int)m_SelectedCartridge.LastFillTime : 0);
+                        TimeSpan lastFillTime = new TimeSpan(0, 0, 0, m_SelectedCartridge.LastFillTime != 0 ? now - m_SelectedCartridge.LastFillTime : 0);
 
                         string material = null;
 
@@ -333,7 +333,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                             // CavityState names, and positive values as the material alias.
                             if (paintProcess.Materials.Count > m_SelectedCartridge.Material)
                             {
-                                material = m_SelectedCartridge.Material > 0 ? paintProcess.Materials[(int)m_SelectedCartridge.Material].Alias : ((CavityState)m_SelectedCartridge.Material).ToString();
+                                material = m_SelectedCartridge.Material > 0 ? paintProcess.Materials[m_SelectedCartridge.Material].Alias : ((CavityState)m_SelectedCartridge.Material).ToString();
                             }
                             else
                             {
@@ -370,7 +370,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS
                         // This is the same weekly seconds count as in the cartridge branch, so
                         // keep the two in step.
                         now += ((int)m_ActiveMachine.Controller.DateTime.DayOfWeek - 1) * 60 * 60 * 24;
-                        TimeSpan lastFillTime = new TimeSpan(0, 0, 0, m_SelectedIFS.LastFillTime != 0 ? now - (int)m_SelectedIFS.LastFillTime : 0);
+                        TimeSpan lastFillTime = new TimeSpan(0, 0, 0, m_SelectedIFS.LastFillTime != 0 ? now - m_SelectedIFS.LastFillTime : 0);
 
                         string material = null;
 
