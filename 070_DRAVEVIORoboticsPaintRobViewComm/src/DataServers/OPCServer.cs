@@ -67,15 +67,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.DataServers
         private void m_ServerConnection_OnAlarmMessage(DateTime timeStamp, Server connection, string source, uint severity, string message)
         {
             Severity msgSeverity;
-            if (severity >= (uint) 0x320u)
+            if (severity >= 0x320u)
             {
                 msgSeverity = Severity.Error;
             }
-            else if (severity >= (uint) 400u)
+            else if (severity >= 400u)
             {
                 msgSeverity = Severity.Warning;
             }
-            else if (severity <= (uint) 100u)
+            else if (severity <= 100u)
             {
                 msgSeverity = Severity.Debug;
             }
