@@ -44,7 +44,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Gauge {
 			bool result = false;
 			// Oldest readings leave from _endIndex while their timestamp plus _trackTimeMs is
 			// already past. The count check stops the loop once the buffer is empty.
-			for (DateTime dateTime = _ringBuffer[_endIndex].TimeStamp.AddMilliseconds((double)_trackTimeMs); _numberOfElements > 0 && dateTime < DateTime.Now; dateTime = _ringBuffer[_endIndex].TimeStamp.AddMilliseconds((double)_trackTimeMs)) {
+			for (DateTime dateTime = _ringBuffer[_endIndex].TimeStamp.AddMilliseconds(_trackTimeMs); _numberOfElements > 0 && dateTime < DateTime.Now; dateTime = _ringBuffer[_endIndex].TimeStamp.AddMilliseconds(_trackTimeMs)) {
 				// Min and max are re-scanned only when an expiring slot held one of them, so each
 				// expiry does not cost a full scan.
 				if (_minIndex == _endIndex || _maxIndex == _endIndex) {
