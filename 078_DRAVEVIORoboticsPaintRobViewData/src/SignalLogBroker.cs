@@ -424,12 +424,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Database.SignalLog
                                             // per signal. With more than 10000 signals the integer
                                             // division gives top(0), so no rows are deleted and
                                             // the pass ends without a trim.
-                                            sqlCommandAnalog = new SqlCommand(String.Format("delete AnalogValue from (select top({0}) * from AnalogValue where SignalId = {1} order by Timestamp asc) AnalogValue", (int)(10000 / signalIds.Count), id));
+                                            sqlCommandAnalog = new SqlCommand(String.Format("delete AnalogValue from (select top({0}) * from AnalogValue where SignalId = {1} order by Timestamp asc) AnalogValue", 10000 / signalIds.Count, id));
                                             sqlCommandAnalog.Connection = conn;
                                         }
                                         if (digitalHardCount != 0)
                                         {
-                                            sqlCommandDigital = new SqlCommand(String.Format("delete DigitalValue from (select top({0}) * from DigitalValue where SignalId = {1} order by Timestamp asc) DigitalValue", (int)(10000 / signalIds.Count), id));
+                                            sqlCommandDigital = new SqlCommand(String.Format("delete DigitalValue from (select top({0}) * from DigitalValue where SignalId = {1} order by Timestamp asc) DigitalValue", 10000 / signalIds.Count, id));
                                             sqlCommandDigital.Connection = conn;
                                         }
                                         if (sqlCommandAnalog != null)
