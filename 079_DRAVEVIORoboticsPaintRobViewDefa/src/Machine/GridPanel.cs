@@ -94,7 +94,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.DefaultSelectors.Machine
         public void UpdateCell()
         {
             // Tiles are children of this control, so they are rebuilt on its UI thread.
-            this.InvokeIfNeeded((Action)delegate
+            this.InvokeIfNeeded(delegate
             {
                 // Disposing a child removes it from Controls, so the children are walked from a
                 // copy.
