@@ -11,9 +11,9 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin.Model
     {
         private IEnumerable<IAlarm> _alarms;
 
-        public ActiveAlarmsChangedEventArgs(IEnumerable<IAlarm> enumerable)
+        public ActiveAlarmsChangedEventArgs(IEnumerable<IAlarm> alarms)
         {
-            _alarms = enumerable;
+            _alarms = alarms;
         }
 
         public IEnumerable<IAlarm> Alarms
