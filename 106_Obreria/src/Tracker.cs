@@ -69,7 +69,7 @@ namespace Obreria
 
 		private unsafe void receive_data(byte* pBuf, uint dwSize)
 		{
-			uint num = 0u;
+			uint offset = 0u;
 			if (0 < dwSize)
 			{
 				byte* wSize = pBuf + 6;
@@ -77,42 +77,42 @@ namespace Obreria
 				{
 					// Each record starts with an 8-byte header; parsing stops when fewer than 8
 					// bytes remain.
-					if (dwSize - num < 8u)
+					if (dwSize - offset < 8u)
 					{
 						break;
 					}
 					// The payload length is the 16-bit value at offset 6 of the header. It must
 					// cover the 8-byte timestamp and distortion prefix and fit in the rest of the
 					// buffer.
-					short num2 = wSize[(int)num];
-					num += 8;
-					if (num2 < 8 || (uint)num2 > dwSize - num)
+					short payloadSize = wSize[(int)offset];
+					offset += 8;
+					if (payloadSize < 8 || (uint)payloadSize > dwSize - offset)
 					{
 						break;
 					}
-					byte* ptr = pBuf + (int)num;
+					byte* ptr = pBuf + (int)offset;
 					// After the timestamp and distortion come 4-byte floats: a 32-byte payload
 					// gives (32>>2)-2 = 6 values.
-					int num3 = (num2 >> 2) - 2;
-					Array.Resize(ref m_data, num3);
+					int valueCount = (payloadSize >> 2) - 2;
+					Array.Resize(ref m_data, valueCount);
 					m_timestamp = (uint)(*(int*)ptr);
 					ptr += 4;
 					m_distortion = (uint)(*(int*)ptr);
-					int num4 = 0;
-					if (0 < num3)
+					int index = 0;
+					if (0 < valueCount)
 					{
-						byte* ptr3 = ptr + 4;
+						byte* valuePtr = ptr + 4;
 						do
 						{
-							float num5 = *(float*)ptr3;
+							float rawValue = *(float*)valuePtr;
 							// The first three values are multiplied by 10; later ones are kept as
 							// read.
-							double num6 = ((num4 >= 3) ? ((double)num5) : ((float)(num5 * 10.0)));
-							m_data[num4] = num6;
-							num4++;
-							ptr3 += 4;
+							double value = ((index >= 3) ? ((double)rawValue) : ((float)(rawValue * 10.0)));
+							m_data[index] = value;
+							index++;
+							valuePtr += 4;
 						}
-						while (num4 < num3);
+						while (index < valueCount);
 					}
 					_dataReceived = true;
 					// Raised once per record, so one buffer can fire the event several times.
@@ -121,25 +121,25 @@ namespace Obreria
 					{
 						onStateChangedDelegate(ChangeType.DataReceived);
 					}
-					num = (uint)num2 + num;
+					offset = (uint)payloadSize + offset;
 				}
-				while (num < dwSize);
+				while (offset < dwSize);
 			}
 		}
 
 		public unsafe Tracker()
 		{
 			native_pdi* ptr = (native_pdi*)Module1.@new(32u);
-			bool flag = false;
+			bool initialized = false;
 			try
 			{
 				ptr = ((ptr != null) ? Module1.bl(ptr) : null);
-				flag = true;
+				initialized = true;
 			}
 			finally
 			{
 				// Frees the native block if its initialisation threw.
-				if (!flag)
+				if (!initialized)
 				{
 					Module1.delete(ptr);
 				}
