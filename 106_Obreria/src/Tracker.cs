@@ -107,8 +107,7 @@ namespace Obreria
 							float rawValue = *(float*)valuePtr;
 							// The first three values are multiplied by 10; later ones are kept as
 							// read.
-							double value = ((index >= 3) ? ((double)rawValue) : ((float)(rawValue * 10.0)));
-							m_data[index] = value;
+							m_data[index] = ((index >= 3) ? ((double)rawValue) : ((float)(rawValue * 10.0)));
 							index++;
 							valuePtr += 4;
 						}
@@ -167,14 +166,12 @@ namespace Obreria
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				OnStateChangedDelegate val = m_onStateChanged + value;
-				m_onStateChanged = val;
+				m_onStateChanged = m_onStateChanged + value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				OnStateChangedDelegate val = m_onStateChanged - value;
-				m_onStateChanged = val;
+				m_onStateChanged = m_onStateChanged - value;
 			}
 		}
 
