@@ -55,12 +55,12 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
 
         public static void Start(SearchCompleteCallback completionCallback, String hostLocation)
         {
-            ServerDetector.Start(completionCallback, hostLocation, (LocationFoundCallback)null);
+            ServerDetector.Start(completionCallback, hostLocation, null);
         }
 
         public static void Start(SearchCompleteCallback completionCallback, String[] hostLocations)
         {
-            ServerDetector.Start(completionCallback, hostLocations, (LocationFoundCallback)null);
+            ServerDetector.Start(completionCallback, hostLocations, null);
         }
 
         public static void Start(SearchCompleteCallback completionCallback, LocationFoundCallback serverFoundCallback)
@@ -114,7 +114,7 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
             // No completion callback here. The search runs on the caller's thread and the result
             // is complete when this returns.
             ServerDetector detector = new ServerDetector(null, serverFoundCallback, 1, autoMerge);
-            detector.AddServersFrom((object)hostLocation);
+            detector.AddServersFrom(hostLocation);
             return detector;
         }
 
