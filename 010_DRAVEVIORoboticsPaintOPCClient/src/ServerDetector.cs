@@ -361,18 +361,18 @@ namespace DRAVEVIO.Robotics.Paint.OPC.Client
                     // and host. A later name comparison then sees null names.
                     try
                     {
-                        string s1, s2;
-                        list.GetClassDetails(ref guids[i], out s1, out s2);
+                        string progId, serverName;
+                        list.GetClassDetails(ref guids[i], out progId, out serverName);
 
                         if (alarm)
                         {
-                            server.AlarmLocation.ServerProgId = s1;
-                            server.AlarmLocation.ServerName = s2;
+                            server.AlarmLocation.ServerProgId = progId;
+                            server.AlarmLocation.ServerName = serverName;
                         }
                         else
                         {
-                            server.DataLocation.ServerProgId = s1;
-                            server.DataLocation.ServerName = s2;
+                            server.DataLocation.ServerProgId = progId;
+                            server.DataLocation.ServerName = serverName;
                         }
                     }
                     catch (Exception e) { Log.Exception(e); }
