@@ -165,7 +165,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
         }
 
         internal CacheFileService(CacheFileService fileService, string replicaId, string root, CacheType cacheType) :
-            this((FileService)fileService, replicaId, root, cacheType, true, VersionLogFactory.Current.GetVersionLog(), false)
+            this(fileService, replicaId, root, cacheType, true, VersionLogFactory.Current.GetVersionLog(), false)
         {
         }
 
