@@ -50,7 +50,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 // instead.
                 if (!DRAVEVIO.Robotics.Paint.IPS.Base.IPS.IsHostIPS(node, ref port, ref version))
                 {      // Might be IC
-                    IciNode[] nodes = ((IciNode)IciClientNode.Instance).Who();
+                    IciNode[] nodes = IciClientNode.Instance.Who();
                     Logger.Internal.LogDebugMessage("IPSScanner", "Who returned {0} ici nodes", nodes.Length);
                     foreach (IciNode ici_node in nodes)
                     {
