@@ -395,7 +395,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
         // The name match ignores case, matching how the description keys are normalized.
         if (item.Name.ToLower() == filename.ToLower())
         {
-          return item as ITempStorageFile;
+          return item;
         }
       }
 

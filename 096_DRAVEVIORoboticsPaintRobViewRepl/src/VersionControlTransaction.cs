@@ -59,7 +59,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
             foreach (IReplica replica in _replicaList)
             {
                 gfs = GitFactory.Current.GetCacheFileService(replica.Name) as GitFileService;
-                gfs.SetTransaction(this as IGitTransaction);
+                gfs.SetTransaction(this);
             }
         }
 
