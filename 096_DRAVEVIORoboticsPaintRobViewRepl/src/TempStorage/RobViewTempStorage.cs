@@ -54,7 +54,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica.TempStorage
                 do
                 {
                     notifyHandler = release;
-                    EventHandler<TempStorageNotifyEventArgs> desired = (EventHandler<TempStorageNotifyEventArgs>)Delegate.Combine((Delegate)notifyHandler, (Delegate)value);
+                    EventHandler<TempStorageNotifyEventArgs> desired = (EventHandler<TempStorageNotifyEventArgs>)Delegate.Combine(notifyHandler, value);
                     // CompareExchange returns the value it found. If that is not the snapshot,
                     // another add or remove won the race and the loop runs again.
                     release = Interlocked.CompareExchange<EventHandler<TempStorageNotifyEventArgs>>(ref this.m_notify, desired, notifyHandler);
@@ -70,7 +70,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica.TempStorage
                     release = notifyHandler;
                     // Removing a handler that was never added leaves the delegate unchanged, so
                     // the exchange still succeeds and the loop ends.
-                    EventHandler<TempStorageNotifyEventArgs> desired = (EventHandler<TempStorageNotifyEventArgs>)Delegate.Remove((Delegate)release, (Delegate)value);
+                    EventHandler<TempStorageNotifyEventArgs> desired = (EventHandler<TempStorageNotifyEventArgs>)Delegate.Remove(release, value);
                     notifyHandler = Interlocked.CompareExchange<EventHandler<TempStorageNotifyEventArgs>>(ref this.m_notify, desired, release);
                 }
                 while ((object)notifyHandler != (object)release);
@@ -88,7 +88,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica.TempStorage
                     tempStorageHandler = release;
                     // Same compare-and-retry pattern as Notify, so adds and removes from several
                     // threads are not lost.
-                    EventHandler<TempStorageChangedEventArgs> desired = (EventHandler<TempStorageChangedEventArgs>)Delegate.Combine((Delegate)tempStorageHandler, (Delegate)value);
+                    EventHandler<TempStorageChangedEventArgs> desired = (EventHandler<TempStorageChangedEventArgs>)Delegate.Combine(tempStorageHandler, value);
                     release = Interlocked.CompareExchange<EventHandler<TempStorageChangedEventArgs>>(ref this.m_tempStorageChanged, desired, tempStorageHandler);
                 }
                 while ((object)release != (object)tempStorageHandler);
@@ -100,7 +100,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica.TempStorage
                 do
                 {
                     release = tempStorageHandler;
-                    EventHandler<TempStorageChangedEventArgs> desired = (EventHandler<TempStorageChangedEventArgs>)Delegate.Remove((Delegate)release, (Delegate)value);
+                    EventHandler<TempStorageChangedEventArgs> desired = (EventHandler<TempStorageChangedEventArgs>)Delegate.Remove(release, value);
                     tempStorageHandler = Interlocked.CompareExchange<EventHandler<TempStorageChangedEventArgs>>(ref this.m_tempStorageChanged, desired, release);
                 }
                 while ((object)tempStorageHandler != (object)release);
