@@ -47,33 +47,33 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica.TempStorage
         {
     		add
             {
-                EventHandler<TempStorageNotifyEventArgs> notifyHandler;
+                EventHandler<TempStorageNotifyEventArgs> snapshot;
     			// Lock-free subscribe: combine against a snapshot and retry until no other thread
     			// replaced the delegate in between.
-    			EventHandler<TempStorageNotifyEventArgs> release = m_notify;
+    			EventHandler<TempStorageNotifyEventArgs> found = m_notify;
                 do
                 {
-                    notifyHandler = release;
-                    EventHandler<TempStorageNotifyEventArgs> desired = (EventHandler<TempStorageNotifyEventArgs>)Delegate.Combine(notifyHandler, value);
+                    snapshot = found;
+                    EventHandler<TempStorageNotifyEventArgs> desired = (EventHandler<TempStorageNotifyEventArgs>)Delegate.Combine(snapshot, value);
                     // CompareExchange returns the value it found. If that is not the snapshot,
                     // another add or remove won the race and the loop runs again.
-                    release = Interlocked.CompareExchange<EventHandler<TempStorageNotifyEventArgs>>(ref this.m_notify, desired, notifyHandler);
+                    found = Interlocked.CompareExchange<EventHandler<TempStorageNotifyEventArgs>>(ref this.m_notify, desired, snapshot);
                 }
-                while ((object)release != (object)notifyHandler);
+                while ((object)found != (object)snapshot);
             }
     		remove
             {
-    			EventHandler<TempStorageNotifyEventArgs> notifyHandler = this.m_notify;
-                EventHandler<TempStorageNotifyEventArgs> release;
+    			EventHandler<TempStorageNotifyEventArgs> found = this.m_notify;
+                EventHandler<TempStorageNotifyEventArgs> snapshot;
                 do
                 {
-                    release = notifyHandler;
+                    snapshot = found;
                     // Removing a handler that was never added leaves the delegate unchanged, so
                     // the exchange still succeeds and the loop ends.
-                    EventHandler<TempStorageNotifyEventArgs> desired = (EventHandler<TempStorageNotifyEventArgs>)Delegate.Remove(release, value);
-                    notifyHandler = Interlocked.CompareExchange<EventHandler<TempStorageNotifyEventArgs>>(ref this.m_notify, desired, release);
+                    EventHandler<TempStorageNotifyEventArgs> desired = (EventHandler<TempStorageNotifyEventArgs>)Delegate.Remove(snapshot, value);
+                    found = Interlocked.CompareExchange<EventHandler<TempStorageNotifyEventArgs>>(ref this.m_notify, desired, snapshot);
                 }
-                while ((object)notifyHandler != (object)release);
+                while ((object)found != (object)snapshot);
             }
 		}
 
@@ -81,29 +81,29 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica.TempStorage
         {
     		add
             {
-    			EventHandler<TempStorageChangedEventArgs> tempStorageHandler;
-                EventHandler<TempStorageChangedEventArgs> release = m_tempStorageChanged;
+    			EventHandler<TempStorageChangedEventArgs> snapshot;
+                EventHandler<TempStorageChangedEventArgs> found = m_tempStorageChanged;
                 do
                 {
-                    tempStorageHandler = release;
+                    snapshot = found;
                     // Same compare-and-retry pattern as Notify, so adds and removes from several
                     // threads are not lost.
-                    EventHandler<TempStorageChangedEventArgs> desired = (EventHandler<TempStorageChangedEventArgs>)Delegate.Combine(tempStorageHandler, value);
-                    release = Interlocked.CompareExchange<EventHandler<TempStorageChangedEventArgs>>(ref this.m_tempStorageChanged, desired, tempStorageHandler);
+                    EventHandler<TempStorageChangedEventArgs> desired = (EventHandler<TempStorageChangedEventArgs>)Delegate.Combine(snapshot, value);
+                    found = Interlocked.CompareExchange<EventHandler<TempStorageChangedEventArgs>>(ref this.m_tempStorageChanged, desired, snapshot);
                 }
-                while ((object)release != (object)tempStorageHandler);
+                while ((object)found != (object)snapshot);
             }
     		remove
             {
-    			EventHandler<TempStorageChangedEventArgs> tempStorageHandler = this.m_tempStorageChanged;
-                EventHandler<TempStorageChangedEventArgs> release;
+    			EventHandler<TempStorageChangedEventArgs> found = this.m_tempStorageChanged;
+                EventHandler<TempStorageChangedEventArgs> snapshot;
                 do
                 {
-                    release = tempStorageHandler;
-                    EventHandler<TempStorageChangedEventArgs> desired = (EventHandler<TempStorageChangedEventArgs>)Delegate.Remove(release, value);
-                    tempStorageHandler = Interlocked.CompareExchange<EventHandler<TempStorageChangedEventArgs>>(ref this.m_tempStorageChanged, desired, release);
+                    snapshot = found;
+                    EventHandler<TempStorageChangedEventArgs> desired = (EventHandler<TempStorageChangedEventArgs>)Delegate.Remove(snapshot, value);
+                    found = Interlocked.CompareExchange<EventHandler<TempStorageChangedEventArgs>>(ref this.m_tempStorageChanged, desired, snapshot);
                 }
-                while ((object)tempStorageHandler != (object)release);
+                while ((object)found != (object)snapshot);
             }
     	}
 
