@@ -184,8 +184,7 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
             {
                 client.Connect();
                 if (!client.Connected) return false;
-                bool t = get_version(client, ref protocolVersion, ref ipsVersion);
-                return t;
+                return get_version(client, ref protocolVersion, ref ipsVersion);
             }
             finally
             {
