@@ -202,16 +202,16 @@ namespace DRAVEVIO.Robotics.Paint.IPS.Base
         /// </summary>
         private static bool get_version(UserCommandClient ucc, ref int protocolVersion, ref System.Version ipsVersion)
         {
-            bool t = false;
-            string s = ucc.ExecuteCommand("ips ic 10");
-            if (s != null) 
+            bool gotVersion = false;
+            string reply = ucc.ExecuteCommand("ips ic 10");
+            if (reply != null) 
             {
-                string[] vstr = s.Split(' ');
+                string[] vstr = reply.Split(' ');
                 protocolVersion = int.Parse(vstr[0]);
                 ipsVersion = new System.Version(int.Parse(vstr[1]), int.Parse(vstr[2]), int.Parse(vstr[3]), int.Parse(vstr[4]));
-                t = true;
+                gotVersion = true;
             }
-            return t;
+            return gotVersion;
         }
 
         
