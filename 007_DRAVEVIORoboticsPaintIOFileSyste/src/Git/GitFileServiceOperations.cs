@@ -262,8 +262,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
             // Blob text is always decoded as Windows-1252, whatever encoding the file was written
             // in.
             string contents = fileBlob.GetContentText(Encoding.GetEncoding(1252));
-            var ret = new GitFileInfo(path, commit.Author.Name, commit.Message, SHA, commit.Author.When, contents);
-            return ret;
+            return new GitFileInfo(path, commit.Author.Name, commit.Message, SHA, commit.Author.When, contents);
         }
 
         /// <summary>
