@@ -293,8 +293,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.FTP
           cleanList.Add(s);
         }
       }
-      var cleanedPath = cleanList.ToArray();
-      return cleanedPath;
+      return cleanList.ToArray();
     }
 
     /** <summary>
@@ -507,8 +506,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.FTP
             UpdateLastUsed();
           }
 
-          var retval = ConvertToFileSystemInfoLight(path, files);
-          return retval;
+          return ConvertToFileSystemInfoLight(path, files);
         }
 
         return new Collection<FileSystemInfo>();
