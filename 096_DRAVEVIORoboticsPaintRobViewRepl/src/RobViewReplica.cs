@@ -415,8 +415,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Replica
             if (GitSettingsManager.WatcherOn == true)
             {
                 GitFileService gitFileService = m_cacheFileService as GitFileService;
-                IVersionControlFile vcfile = new VersionControlFile(gitFileService.GetFileContentFromHistory(path, versionId));
-                return vcfile;
+                return new VersionControlFile(gitFileService.GetFileContentFromHistory(path, versionId));
             }
             return null;
         }
