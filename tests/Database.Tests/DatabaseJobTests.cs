@@ -37,7 +37,7 @@ using Severity = DRAVEVIO.Robotics.Paint.RobView.Database.EventLog.Severity;
 
 namespace Database.Tests
 {
-    /// <summary>The trend, histogram, production chart and database jobs of issue 16, without a server.</summary>
+    /// <summary>The trend, histogram, production chart and database jobs, without a server.</summary>
     public class DatabaseJobTests
     {
         private class Resolver : IManifestTokenResolver

@@ -28,7 +28,7 @@ using Rfid = DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid.Migrations;
 
 namespace Database.Tests
 {
-    /// <summary>The object-context models and the EF migrations' target models of issue 16, without a server.</summary>
+    /// <summary>The object-context models and the EF migrations' target models, without a server.</summary>
     public class DatabaseModelTests
     {
         // EF's configuration takes the job tests' provider-version hook only before its first use.
