@@ -24,7 +24,7 @@ namespace Plugins.Tests
     public partial class PluginTests
     {
         [Fact]
-        public void LoaderFindsTheSecondPassPlugins()
+        public void LoaderFindsTheCbsCommStatusAddAColorLcmAndProductionDataPlugins()
         {
             foreach (Type plugin in new[] { typeof(DRAVEVIO.Robotics.Paint.RobView.Plugin.CBS.CBS),
                 typeof(DRAVEVIO.Robotics.Paint.RobView.Plugin.CommStatus.CommStatus),

@@ -91,7 +91,7 @@ namespace Plugins.Tests
     public partial class PluginTests
     {
         [Fact]
-        public void LoaderFindsTheThirdPassPlugins()
+        public void LoaderFindsTheSyncToolEditorsIpsExplorerAndProductionPlugins()
         {
             foreach (Type plugin in new[] { typeof(SyncToolForm), typeof(VersionControlEditor), typeof(MainForm),
                 typeof(IpsExplorer), typeof(ProductionPlugin) })
