@@ -182,31 +182,31 @@ namespace RobotStudio.Services.RobApi.RobApi1
 
 		public Task<RobBuildErrorMsg[]> GetLastBuildErrors(string taskName)
 		{
-			Func<uint, string> func = (uint mark) => string.Format("-mark {0} -noelts {1} -cc 0", mark, -1);
+			Func<uint, string> buildArgs = (uint mark) => string.Format("-mark {0} -noelts {1} -cc 0", mark, -1);
 			Func<string, EnumResult<RobBuildErrorMsg>> unpackItems = delegate(string s)
 			{
-				string[] array = s.Split(new char[1] { '\t' }, 2);
+				string[] parts = s.Split(new char[1] { '\t' }, 2);
 				// The header has the form "-noelts,all,mark,cc" followed by values. Value 0 is
 				// parsed only to validate it. The next mark is the returned mark plus one, and a
-				// positive second value means more items remain.
-				string[] array2 = array[0].Substring("-noelts,all,mark,cc".Length).Split(new char[1] { ',' });
-				int.Parse(array2[0]);
-				uint num = uint.Parse(array2[2]) + 1;
-				bool resultMore = int.Parse(array2[1]) > 0;
+				// positive second value ("all") means no more items remain.
+				string[] header = parts[0].Substring("-noelts,all,mark,cc".Length).Split(new char[1] { ',' });
+				int.Parse(header[0]);
+				uint nextMark = uint.Parse(header[2]) + 1;
+				bool allReturned = int.Parse(header[1]) > 0;
 				List<RobBuildErrorMsg> list = new List<RobBuildErrorMsg>();
-				string[] array3 = Array.Empty<string>();
-				if (array.Length > 1)
+				string[] entries = Array.Empty<string>();
+				if (parts.Length > 1)
 				{
-					array3 = array[1].Split(new string[3] { "-Num", "-CC", "-Arg" }, StringSplitOptions.RemoveEmptyEntries);
+					entries = parts[1].Split(new string[3] { "-Num", "-CC", "-Arg" }, StringSplitOptions.RemoveEmptyEntries);
 				}
 				// Entries split on "-Num", "-CC" and "-Arg" come in triples, so i steps by 3. The
 				// first piece holds the error number and a tab-separated task, module, line and
 				// column.
-				for (int i = 0; i < array3.Length; i += 3)
+				for (int i = 0; i < entries.Length; i += 3)
 				{
-					string[] numberParts = array3[i].Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					string[] numberParts = entries[i].Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 					string[] location = numberParts[1].Split(new char[1] { '\t' });
-					List<string> arguments = new List<string>(array3[i + 2].Split(new string[4] { "\t", "S:", "F:", "L:" }, StringSplitOptions.RemoveEmptyEntries).Select((string a) => a.Trim(':', '"')));
+					List<string> arguments = new List<string>(entries[i + 2].Split(new string[4] { "\t", "S:", "F:", "L:" }, StringSplitOptions.RemoveEmptyEntries).Select((string a) => a.Trim(':', '"')));
 					// The first argument piece is not a message argument and is dropped.
 					arguments.RemoveAt(0);
 					RobEventLogMessage elogMsg = new RobEventLogMessage
@@ -227,11 +227,11 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				return new EnumResult<RobBuildErrorMsg>
 				{
 					Items = list.ToArray(),
-					More = !resultMore,
-					Mark = num
+					More = !allReturned,
+					Mark = nextMark
 				};
 			};
-			return CollectionHelper<RobBuildErrorMsg>.GetItems(_conn, "GET", RapidUrlUtils.TaskUrl(taskName), "BuildErrors", 0u, func, unpackItems);
+			return CollectionHelper<RobBuildErrorMsg>.GetItems(_conn, "GET", RapidUrlUtils.TaskUrl(taskName), "BuildErrors", 0u, buildArgs, unpackItems);
 		}
 
 		public Task<RobModuleAttributes> GetModuleAttributes(string taskName, string moduleName)
@@ -241,19 +241,19 @@ namespace RobotStudio.Services.RobApi.RobApi1
 
 		private RobModuleAttributes UnpackModuleAttributes(string s)
 		{
-			uint num = 0u;
-			uint num2 = 1u;
+			uint attributes = 0u;
+			uint bit = 1u;
 			// The first six characters are flags. A '1' at index i sets bit i, so for example
 			// "101000" gives 1 + 4 = 5. The input must be at least six characters long.
 			for (int i = 0; i < 6; i++)
 			{
 				if (s[i] == '1')
 				{
-					num += num2;
+					attributes += bit;
 				}
-				num2 *= 2;
+				bit *= 2;
 			}
-			return (RobModuleAttributes)num;
+			return (RobModuleAttributes)attributes;
 		}
 
 		public Task<RobTaskPanelItem[]> GetTaskPanel()
