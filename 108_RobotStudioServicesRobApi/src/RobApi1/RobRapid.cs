@@ -258,24 +258,24 @@ namespace RobotStudio.Services.RobApi.RobApi1
 
 		public Task<RobTaskPanelItem[]> GetTaskPanel()
 		{
-			Func<uint, string> func = (uint mark) => string.Format("-mark {0} -noelts {1}", mark, -1);
-			Func<string, EnumResult<RobTaskPanelItem>> func2 = delegate(string s)
+			Func<uint, string> buildArgs = (uint mark) => string.Format("-mark {0} -noelts {1}", mark, -1);
+			Func<string, EnumResult<RobTaskPanelItem>> unpackItems = delegate(string s)
 			{
-				int num = s.IndexOf("-task");
-				string text = ((num == -1) ? s : s.Substring(0, num));
-				string text2 = s.Substring(text.Length).Trim();
-				uint[] array = text.Substring("-noelts,all,mark,cc".Length).Split(new char[1] { ',' }).Select((string x) => uint.Parse(x))
+				int firstTaskIndex = s.IndexOf("-task");
+				string header = ((firstTaskIndex == -1) ? s : s.Substring(0, firstTaskIndex));
+				string rest = s.Substring(header.Length).Trim();
+				uint[] headerValues = header.Substring("-noelts,all,mark,cc".Length).Split(new char[1] { ',' }).Select((string x) => uint.Parse(x))
 					.ToArray();
-				uint num2 = array[2];
-				uint num3 = array[1];
+				uint mark = headerValues[2];
+				uint all = headerValues[1];
 				List<RobTaskPanelItem> list = new List<RobTaskPanelItem>();
-				while (text2.Length > 0)
+				while (rest.Length > 0)
 				{
-					int num4 = text2.IndexOf("-task", 1);
+					int nextTaskIndex = rest.IndexOf("-task", 1);
 					// Items are cut at each "-task" after the first character, so each slice holds
 					// one task's properties.
-					string extractStr = ((num4 < 0) ? text2 : text2.Substring(0, num4));
-					text2 = text2.Substring(extractStr.Length).Trim();
+					string extractStr = ((nextTaskIndex < 0) ? rest : rest.Substring(0, nextTaskIndex));
+					rest = rest.Substring(extractStr.Length).Trim();
 					Dictionary<string, string> dictionary = Unpack.UnpackProperties(extractStr);
 					RobTaskPanelItem robTaskPanelItem = new RobTaskPanelItem();
 					robTaskPanelItem.Name = dictionary["task"];
@@ -297,11 +297,11 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				return new EnumResult<RobTaskPanelItem>
 				{
 					Items = list.ToArray(),
-					Mark = num2,
-					More = (num3 == 0)
+					Mark = mark,
+					More = (all == 0)
 				};
 			};
-			return CollectionHelper<RobTaskPanelItem>.GetItems(_conn, "GET", "/RAPID", "TaskPanel", 0u, func, func2);
+			return CollectionHelper<RobTaskPanelItem>.GetItems(_conn, "GET", "/RAPID", "TaskPanel", 0u, buildArgs, unpackItems);
 		}
 
 		public Task<string> GetModuleText(string taskName, string moduleName)
@@ -318,26 +318,26 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			return TaskUtils.Run<string>(delegate(TaskCompletionSource<string> tcs, List<Action> actionsAfterResult)
 			{
 				StringBuilder stringBuilder = new StringBuilder();
-				bool flag = false;
-				int num = 1;
-				int num2 = 1;
+				bool done = false;
+				int line = 1;
+				int column = 1;
 				while (true)
 				{
 					// Module text is read in chunks. Each request starts at the line and column
 					// where the previous chunk ended, and asks for everything up to the end
 					// (-1,-1). The long timeout covers large modules.
-					RobApiResult robApiResult = _conn.TrySendCommandOnCurrentThread("Get", url, "TextRange", $"-BegPos {num},{num2} -EndPos -1,-1", 360000);
+					RobApiResult robApiResult = _conn.TrySendCommandOnCurrentThread("Get", url, "TextRange", $"-BegPos {line},{column} -EndPos -1,-1", 360000);
 					if (robApiResult.Status < 0)
 					{
 						tcs.SetException(new RobApiException(robApiResult, "GetModuleText " + url));
 						break;
 					}
-					string[] array = Unpack.ParseRegex(robApiResult.Data, "-Head\\s*(\\d+)\\s*,\\s*(\\d+)\\s*;\\s*(\\d+)\\s*,\\s*(\\d+)\\s*;\\s*(\\d+)\\s*;\\s*(\\d+)\\s*;(.*)");
+					string[] head = Unpack.ParseRegex(robApiResult.Data, "-Head\\s*(\\d+)\\s*,\\s*(\\d+)\\s*;\\s*(\\d+)\\s*,\\s*(\\d+)\\s*;\\s*(\\d+)\\s*;\\s*(\\d+)\\s*;(.*)");
 					// Controllers with Unicode support but older than 7.7.0 can return a chunk
 					// that is cut mid-character. Either a chunk ending in a newline at column 0,
 					// or a final char above 0xD7FF (a surrogate range), is treated as corrupt
 					// rather than stitched into the text.
-					if (_conn.HasUnicodeSupport && !_conn.CheckVersion(7, 7, 0) && ((array[4] == "0" && array[7].LastOrDefault() == '\n') || array[7].LastOrDefault() > 55295))
+					if (_conn.HasUnicodeSupport && !_conn.CheckVersion(7, 7, 0) && ((head[4] == "0" && head[7].LastOrDefault() == '\n') || head[7].LastOrDefault() > 55295))
 					{
 						tcs.SetException(new RobApiException(RobHResult.ROBAPI_E_INVALID_DATA, string.Format(CultureInfo.InvariantCulture, "The request for a module text resulted in a corrupt text.")));
 						break;
@@ -345,35 +345,35 @@ namespace RobotStudio.Services.RobApi.RobApi1
 					// A continuation chunk starting at a nonzero column repeats the character at
 					// the resume position, so its first character is dropped. The first chunk and
 					// chunks resuming at column 0 are appended whole.
-					if (stringBuilder.Length == 0 || num2 == 0)
+					if (stringBuilder.Length == 0 || column == 0)
 					{
-						stringBuilder.Append(array[7]);
+						stringBuilder.Append(head[7]);
 					}
 					else
 					{
-						stringBuilder.Append(array[7].Substring(1));
+						stringBuilder.Append(head[7].Substring(1));
 					}
-					int num3 = int.Parse(array[1]);
+					int receivedLine = int.Parse(head[1]);
 					// The header's begin line must match the requested line. Otherwise chunks
 					// would be joined out of order, so the read fails instead of returning spliced
 					// text.
-					if (num3 != num)
+					if (receivedLine != line)
 					{
-						tcs.SetException(new RobApiException(RobHResult.ROBAPI_E_INVALID_DATA, $"The requested module text was not received (requested line {num}, received line {num3})."));
+						tcs.SetException(new RobApiException(RobHResult.ROBAPI_E_INVALID_DATA, $"The requested module text was not received (requested line {line}, received line {receivedLine})."));
 						break;
 					}
 					// Header field 5 set to "1" means more text remains. Fields 3 and 4 give the
 					// resume position. Any other value ends the loop with the collected text.
-					if (array[5] == "1")
+					if (head[5] == "1")
 					{
-						num = int.Parse(array[3]);
-						num2 = int.Parse(array[4]);
+						line = int.Parse(head[3]);
+						column = int.Parse(head[4]);
 					}
 					else
 					{
-						flag = true;
+						done = true;
 					}
-					if (flag)
+					if (done)
 					{
 						tcs.SetResult(stringBuilder.ToString());
 						break;
@@ -436,13 +436,13 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			string propArg = $"-BegPos {range.StartPos.Line},{range.StartPos.Column} -EndPos {range.EndPos.Line},{range.EndPos.Column}";
 			return _conn.SendCommand<string>("Get", RapidUrlUtils.ModuleUrl(taskName, moduleName), "TextRange", propArg, delegate(string s)
 			{
-				string[] array = s.Substring("-Head ".Length).Split(new char[2] { ',', ';' }, 7);
-				int num = int.Parse(array[4]);
-				if (num != 0)
+				string[] fields = s.Substring("-Head ".Length).Split(new char[2] { ',', ';' }, 7);
+				int status = int.Parse(fields[4]);
+				if (status != 0)
 				{
-					throw new RobApiException(-1, "GetTextRange() failed. Status = " + num);
+					throw new RobApiException(-1, "GetTextRange() failed. Status = " + status);
 				}
-				return array[6];
+				return fields[6];
 			});
 		}
 
@@ -458,10 +458,10 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			}
 			// The text length is sent ahead of the text itself. The length is text.Length in
 			// UTF-16 code units.
-			string text2 = $"-InsMode {((replaceMode == RobReplaceMode.InsertAfter) ? "After" : ((replaceMode == RobReplaceMode.InsertBefore) ? "Before" : "Replace"))} -BegPos {range.StartPos.Line},{range.StartPos.Column} -EndPos {range.EndPos.Line},{range.EndPos.Column} -QMode {((queryMode == RobQueryMode.Try) ? "Try" : "Force")} -Text {text.Length} {text}";
+			string propArg = $"-InsMode {((replaceMode == RobReplaceMode.InsertAfter) ? "After" : ((replaceMode == RobReplaceMode.InsertBefore) ? "Before" : "Replace"))} -BegPos {range.StartPos.Line},{range.StartPos.Column} -EndPos {range.EndPos.Line},{range.EndPos.Column} -QMode {((queryMode == RobQueryMode.Try) ? "Try" : "Force")} -Text {text.Length} {text}";
 			// The length check uses the whole argument string, not just the text. In Try mode an
 			// oversized request yields a null result instead of an exception.
-			if (text2.Length > _conn.MaxMessageSize)
+			if (propArg.Length > _conn.MaxMessageSize)
 			{
 				if (queryMode == RobQueryMode.Try)
 				{
@@ -472,7 +472,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			return TaskUtils.Run<RobSetTextResult>(delegate(TaskCompletionSource<RobSetTextResult> tcs, List<Action> actionsAfterResult)
 			{
 				string commandStr = (_conn.HasUnicodeSupport ? "SETU" : "Set");
-				RobApiResult robApiResult = _conn.TrySendCommandOnCurrentThread(commandStr, RapidUrlUtils.ModuleUrl(taskName, moduleName), "TextRange", text2);
+				RobApiResult robApiResult = _conn.TrySendCommandOnCurrentThread(commandStr, RapidUrlUtils.ModuleUrl(taskName, moduleName), "TextRange", propArg);
 				if (robApiResult.Status < 0)
 				{
 					// In Try mode this one status also yields null, so callers can tell a refused
