@@ -619,20 +619,20 @@ namespace RobotStudio.Services.RobApi.RobApi1
 
 		private RobExecutionEventData UnpackExecutionEvent(string s)
 		{
-			string[] array = s.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			if (array.Length < 3)
+			string[] fields = s.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			if (fields.Length < 3)
 			{
 				throw new ArgumentException("UnpackExecutionEvent. Could not parse data '" + s + "'");
 			}
 			RobExecutionEventData result = default(RobExecutionEventData);
-			result.Task = array[1];
-			string text = ((array.Length > 3) ? array[3] : string.Empty);
-			switch (array[2])
+			result.Task = fields[1];
+			string info = ((fields.Length > 3) ? fields[3] : string.Empty);
+			switch (fields[2])
 			{
 			case "START":
 				result.Event = RobExecutionEvent.Start;
 				result.EventInfo = RobExecutionEventInfo.Start;
-				if (text == "EVENTRTN")
+				if (info == "EVENTRTN")
 				{
 					result.EventInfo = RobExecutionEventInfo.Start_EventRoutine;
 				}
@@ -640,14 +640,14 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			case "RESTART":
 				result.Event = RobExecutionEvent.Start;
 				result.EventInfo = RobExecutionEventInfo.Start_Restart;
-				if (text == "EVENTRTN")
+				if (info == "EVENTRTN")
 				{
 					result.EventInfo = RobExecutionEventInfo.Start_EventRoutine;
 				}
 				break;
 			case "STOP":
 				result.Event = RobExecutionEvent.Stop;
-				result.EventInfo = UnpackExecutionEventInfo(text);
+				result.EventInfo = UnpackExecutionEventInfo(info);
 				break;
 			case "REGAIN_START":
 				result.Event = RobExecutionEvent.RegainStart;
@@ -658,7 +658,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				result.EventInfo = RobExecutionEventInfo.Undefined;
 				break;
 			default:
-				throw new ArgumentException("UnpackExecutionEvent. Unknown event " + array[2]);
+				throw new ArgumentException("UnpackExecutionEvent. Unknown event " + fields[2]);
 			}
 			return result;
 		}
@@ -720,20 +720,20 @@ namespace RobotStudio.Services.RobApi.RobApi1
 
 		private Task<T> StartExecution<T>(string taskName, RobRegainMode regainMode, RobExecutionMode executionMode, int cycle, bool preCheckCallChain, bool stopAtBreakpoint, bool useTspStateForAllTasks, Func<string, string, Task<T>> sendCmd)
 		{
-			string text;
+			string propArg;
 			switch (regainMode)
 			{
 			case RobRegainMode.Continue:
-				text = "-RegainMode Enter";
+				propArg = "-RegainMode Enter";
 				break;
 			case RobRegainMode.Regain:
-				text = "-RegainMode Regain";
+				propArg = "-RegainMode Regain";
 				break;
 			case RobRegainMode.Clear:
-				text = "-RegainMode Clear";
+				propArg = "-RegainMode Clear";
 				break;
 			case RobRegainMode.ContinueConsume:
-				text = "-RegainMode EnterConsume";
+				propArg = "-RegainMode EnterConsume";
 				break;
 			default:
 				return TaskUtils.Fail<T>(new ArgumentException("regainMode"));
@@ -741,25 +741,25 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			switch (executionMode)
 			{
 			case RobExecutionMode.Continous:
-				text += " -ExecMode Continous";
+				propArg += " -ExecMode Continous";
 				break;
 			case RobExecutionMode.StepIn:
-				text += " -ExecMode StepIn";
+				propArg += " -ExecMode StepIn";
 				break;
 			case RobExecutionMode.StepOver:
-				text += " -ExecMode StepOver";
+				propArg += " -ExecMode StepOver";
 				break;
 			case RobExecutionMode.StepOut:
-				text += " -ExecMode StepOutOf";
+				propArg += " -ExecMode StepOutOf";
 				break;
 			case RobExecutionMode.StepBack:
-				text += " -ExecMode StepBack";
+				propArg += " -ExecMode StepBack";
 				break;
 			case RobExecutionMode.StepLast:
-				text += " -ExecMode StepLast";
+				propArg += " -ExecMode StepLast";
 				break;
 			case RobExecutionMode.StepMotion:
-				text += " -ExecMode StepWise";
+				propArg += " -ExecMode StepWise";
 				break;
 			default:
 				return TaskUtils.Fail<T>(new ArgumentException("executionMode"));
@@ -769,10 +769,10 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			switch (cycle)
 			{
 			case -1:
-				text += " -Cycle Forever";
+				propArg += " -Cycle Forever";
 				break;
 			case -3:
-				text += " -Cycle AsIs";
+				propArg += " -Cycle AsIs";
 				break;
 			case -2:
 				if (taskName != null)
@@ -783,31 +783,31 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				{
 					return TaskUtils.Fail<T>(new ArgumentException("RobExecutionCycle.Undefined supported from RW5.11"));
 				}
-				text += " -Cycle Undefined";
+				propArg += " -Cycle Undefined";
 				break;
 			default:
 				if (cycle < 0 || cycle > 32767)
 				{
 					return TaskUtils.Fail<T>(new ArgumentException("cycle"));
 				}
-				text = text + " -Cycle " + cycle.ToString(CultureInfo.InvariantCulture);
+				propArg = propArg + " -Cycle " + cycle.ToString(CultureInfo.InvariantCulture);
 				break;
 			}
 			if (preCheckCallChain)
 			{
-				text += " -Condition CallChain";
+				propArg += " -Condition CallChain";
 			}
 			else
 			{
-				text += " -Condition None";
+				propArg += " -Condition None";
 			}
 			if (stopAtBreakpoint)
 			{
-				text += " -StopAtBreakPoint";
+				propArg += " -StopAtBreakPoint";
 			}
 			if (useTspStateForAllTasks)
 			{
-				text += " -AllTasksByTSP";
+				propArg += " -AllTasksByTSP";
 			}
 			// A null task name addresses every task under /RAPID.
 			string url = "/RAPID";
@@ -815,7 +815,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			{
 				url = url + "/" + taskName;
 			}
-			return sendCmd(url, text);
+			return sendCmd(url, propArg);
 		}
 
 		public Task StopExecution(RobStopMode stopMode, bool useTspStateForAllTasks = false)
@@ -825,42 +825,42 @@ namespace RobotStudio.Services.RobApi.RobApi1
 
 		public Task StopExecution(string taskName, RobStopMode stopMode, bool useTspStateForAllTasks = false)
 		{
-			string text;
+			string propArg;
 			switch (stopMode)
 			{
 			case RobStopMode.Cycle:
-				text = "-StopMode Cycle";
+				propArg = "-StopMode Cycle";
 				break;
 			case RobStopMode.Instruction:
-				text = "-StopMode Instruction";
+				propArg = "-StopMode Instruction";
 				break;
 			case RobStopMode.Stop:
-				text = "-StopMode Stop";
+				propArg = "-StopMode Stop";
 				break;
 			case RobStopMode.QuickStop:
-				text = "-StopMode QuickStop";
+				propArg = "-StopMode QuickStop";
 				break;
 			default:
 				return TaskUtils.Fail(new ArgumentException("stopMode"));
 			}
 			if (useTspStateForAllTasks)
 			{
-				text += " -AllTasksByTSP";
+				propArg += " -AllTasksByTSP";
 			}
 			string url = "/RAPID";
 			if (taskName != null)
 			{
 				url = url + "/" + taskName;
 			}
-			return _conn.SendCommand("SET", url, "Stop", text);
+			return _conn.SendCommand("SET", url, "Stop", propArg);
 		}
 
 		public Task<RobSymbol> GetSymbol(string url)
 		{
 			return _conn.SendCommand<RobSymbol>("Get", "/RAPID", "SymbolProperties", url, delegate(string s)
 			{
-				int num = url.LastIndexOf("/");
-				string name = url.Substring(num + 1);
+				int lastSlash = url.LastIndexOf("/");
+				string name = url.Substring(lastSlash + 1);
 				string[] extSplit = s.Split(new char[1] { ';' });
 				int i = 0;
 				int moduleType = 0;
@@ -878,13 +878,13 @@ namespace RobotStudio.Services.RobApi.RobApi1
 		public Task<RobSymbol[]> SearchSymbols(RobSymbolSearchProperties props)
 		{
 			string propArgBase = props.GetPropArgs(RobSymbolSearchOutput.All);
-			Func<uint, string> func = (uint n) => $"{n} -1 " + propArgBase;
-			Func<string, EnumResult<RobSymbol>> func2 = delegate(string s)
+			Func<uint, string> buildArgs = (uint n) => $"{n} -1 " + propArgBase;
+			Func<string, EnumResult<RobSymbol>> unpackItems = delegate(string s)
 			{
-				string[] array = s.Split(new char[1] { ';' });
+				string[] fields = s.Split(new char[1] { ';' });
 				// The first field must be 15, otherwise the result is treated as unexpected. The
 				// error is reported, and an empty last batch is returned instead of throwing.
-				if (!int.TryParse(array[0].Trim(), out var result) || result != 15)
+				if (!int.TryParse(fields[0].Trim(), out var result) || result != 15)
 				{
 					string exceptionString = "SearchSymbols returned unexpected output";
 					string logText = _conn.CommandLogger.GetLogText();
@@ -895,45 +895,45 @@ namespace RobotStudio.Services.RobApi.RobApi1
 						More = false
 					};
 				}
-				uint num = uint.Parse(array[1].Trim());
-				int.Parse(array[2].Trim());
-				int num2 = int.Parse(array[3].Trim());
+				uint mark = uint.Parse(fields[1].Trim());
+				int.Parse(fields[2].Trim());
+				int lastBatch = int.Parse(fields[3].Trim());
 				List<RobSymbol> list = new List<RobSymbol>();
-				int num3 = 4;
+				int index = 4;
 				int moduleType = 0;
 				// An optional "#n" field gives the module type applied to all symbols in this
 				// batch. Empty fields between symbols are skipped.
-				if (array.Length > num3 && array[num3][0] == '#')
+				if (fields.Length > index && fields[index][0] == '#')
 				{
-					moduleType = int.Parse(array[num3].Substring(1));
-					num3++;
+					moduleType = int.Parse(fields[index].Substring(1));
+					index++;
 				}
-				while (num3 < array.Length)
+				while (index < fields.Length)
 				{
-					if (string.IsNullOrWhiteSpace(array[num3]))
+					if (string.IsNullOrWhiteSpace(fields[index]))
 					{
-						num3++;
+						index++;
 						continue;
 					}
 					RobSymbol item;
 					try
 					{
-						item = RobSymbol.Parse(array, ref num3, moduleType);
+						item = RobSymbol.Parse(fields, ref index, moduleType);
 					}
 					catch (Exception innerException)
 					{
-						throw new Exception(string.Format("RobSymbol Parse error at idx: {0}\n{1}", num3, s), innerException);
+						throw new Exception(string.Format("RobSymbol Parse error at idx: {0}\n{1}", index, s), innerException);
 					}
 					list.Add(item);
 				}
 				return new EnumResult<RobSymbol>
 				{
 					Items = list.ToArray(),
-					Mark = num,
-					More = (num2 == 0)
+					Mark = mark,
+					More = (lastBatch == 0)
 				};
 			};
-			return CollectionHelper<RobSymbol>.GetItems(_conn, "Get", props.Url, "SearchSymbols", 0u, func, func2, RobHResult.SYS_CTRL_E_NO_SUCH_SYMBOL);
+			return CollectionHelper<RobSymbol>.GetItems(_conn, "Get", props.Url, "SearchSymbols", 0u, buildArgs, unpackItems, RobHResult.SYS_CTRL_E_NO_SUCH_SYMBOL);
 		}
 
 		public Task<uint> SubscribeOnChange(Action<RobControllerConnection, RobRapidChangeData> callback)
