@@ -1077,9 +1077,9 @@ namespace RobotStudio.Services.RobApi.RobApi1
 		public Task<uint> SubscribeOnUIInstruction(Action<RobUIInstructionEvent> callback)
 		{
 			string subscribeUrl = "/DHROOT/TPInstruction";
-			uint num = 0u;
+			uint subscribePriority = 0u;
 			ROBCTRL_EVENT_FILTER filter = ROBCTRL_EVENT_FILTER.REF_EVENT_ON_EVENT;
-			return _conn.Subscribe(subscribeUrl, 0u, num, "Value", "", filter, RobContainData.Data, delegate(RobEventData data)
+			return _conn.Subscribe(subscribeUrl, 0u, subscribePriority, "Value", "", filter, RobContainData.Data, delegate(RobEventData data)
 			{
 				callback(ParseUIInstructionEvent(data.Data));
 			});
@@ -1093,19 +1093,19 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			{
 				return null;
 			}
-			string[] array = data.Split(new char[1] { ',' }, 5);
-			if (array.Length < 5)
+			string[] fields = data.Split(new char[1] { ',' }, 5);
+			if (fields.Length < 5)
 			{
 				throw new ArgumentException("data");
 			}
-			robUIInstructionEvent.Instruction = array[0];
-			robUIInstructionEvent.InstructionType = ParseUIInstructionType(array[0]);
-			robUIInstructionEvent.EventType = ParseUIEventType(array[1]);
-			robUIInstructionEvent.StackUrl = array[2];
-			robUIInstructionEvent.ExecutionLevel = UnpackExecutionLevel(array[3]);
+			robUIInstructionEvent.Instruction = fields[0];
+			robUIInstructionEvent.InstructionType = ParseUIInstructionType(fields[0]);
+			robUIInstructionEvent.EventType = ParseUIEventType(fields[1]);
+			robUIInstructionEvent.StackUrl = fields[2];
+			robUIInstructionEvent.ExecutionLevel = UnpackExecutionLevel(fields[3]);
 			// The message is the quoted fifth field. Text from after the first character up to the
 			// last quote is kept. The field must contain a quote.
-			robUIInstructionEvent.Message = array[4].Substring(1, array[4].LastIndexOf('"') - 1);
+			robUIInstructionEvent.Message = fields[4].Substring(1, fields[4].LastIndexOf('"') - 1);
 			return robUIInstructionEvent;
 		}
 
@@ -1191,93 +1191,93 @@ namespace RobotStudio.Services.RobApi.RobApi1
 
 		public Task<RobArgument[]> GetRoutineArguments(string taskName, string moduleName, RobPos pos)
 		{
-			Func<uint, string> func = (uint n) => $"-pos {{{pos.Line},{pos.Column}}} -number {n} -count {-1}";
-			Func<string, EnumResult<RobArgument>> func2 = delegate(string s)
+			Func<uint, string> buildArgs = (uint n) => $"-pos {{{pos.Line},{pos.Column}}} -number {n} -count {-1}";
+			Func<string, EnumResult<RobArgument>> unpackItems = delegate(string s)
 			{
-				string[] array = s.Split(new char[1] { '\t' }, 2);
-				string[] array2 = array[0].Substring("-noelts,all,mark,cc".Length).Split(new char[1] { ',' });
-				int num = int.Parse(array2[0]);
-				uint num2 = uint.Parse(array2[2]) + 1;
-				bool resultMore = int.Parse(array2[1]) > 0;
-				RobArgument[] resultItems = new RobArgument[num];
-				if (array.Length < 2)
+				string[] parts = s.Split(new char[1] { '\t' }, 2);
+				string[] header = parts[0].Substring("-noelts,all,mark,cc".Length).Split(new char[1] { ',' });
+				int count = int.Parse(header[0]);
+				uint nextMark = uint.Parse(header[2]) + 1;
+				bool allReturned = int.Parse(header[1]) > 0;
+				RobArgument[] resultItems = new RobArgument[count];
+				if (parts.Length < 2)
 				{
 					return new EnumResult<RobArgument>
 					{
 						Items = Array.Empty<RobArgument>(),
-						More = !resultMore,
-						Mark = num2
+						More = !allReturned,
+						Mark = nextMark
 					};
 				}
 				// Only the "[2]" response layout is understood. Any other prefix throws.
-				if (!array[1].StartsWith("[2]"))
+				if (!parts[1].StartsWith("[2]"))
 				{
 					throw new RobApiException(-1, "GetRoutineArguments(): Unsupported version");
 				}
-				string[] array3 = array[1].Substring("[2]".Length).Split(new char[4] { ' ', ',', '{', '}' }, StringSplitOptions.RemoveEmptyEntries);
-				for (int i = 0; i < num; i++)
+				string[] fields = parts[1].Substring("[2]".Length).Split(new char[4] { ' ', ',', '{', '}' }, StringSplitOptions.RemoveEmptyEntries);
+				for (int i = 0; i < count; i++)
 				{
 					// Each argument has exactly ten fields in order: parameter number, alternative
 					// number, begin line and column, end line and column, object type, data type,
 					// list number and list length.
-					int num3 = i * 10;
+					int offset = i * 10;
 					resultItems[i] = new RobArgument
 					{
-						ParNo = int.Parse(array3[num3]),
-						AltNo = int.Parse(array3[num3 + 1]),
-						Range = new RobPosExt(new RobPos(int.Parse(array3[num3 + 2]), int.Parse(array3[num3 + 3])), new RobPos(int.Parse(array3[num3 + 4]), int.Parse(array3[num3 + 5]))),
-						Type = (RobRapidObjectType)int.Parse(array3[num3 + 6]),
-						DataType = array3[num3 + 7],
-						ListNum = uint.Parse(array3[num3 + 8]),
-						ListLen = uint.Parse(array3[num3 + 9])
+						ParNo = int.Parse(fields[offset]),
+						AltNo = int.Parse(fields[offset + 1]),
+						Range = new RobPosExt(new RobPos(int.Parse(fields[offset + 2]), int.Parse(fields[offset + 3])), new RobPos(int.Parse(fields[offset + 4]), int.Parse(fields[offset + 5]))),
+						Type = (RobRapidObjectType)int.Parse(fields[offset + 6]),
+						DataType = fields[offset + 7],
+						ListNum = uint.Parse(fields[offset + 8]),
+						ListLen = uint.Parse(fields[offset + 9])
 					};
 				}
 				return new EnumResult<RobArgument>
 				{
 					Items = resultItems,
-					More = !resultMore,
-					Mark = num2
+					More = !allReturned,
+					Mark = nextMark
 				};
 			};
-			return CollectionHelper<RobArgument>.GetItems(_conn, "Get", RapidUrlUtils.ModuleUrl(taskName, moduleName), "RoutineArguments", 0u, func, func2);
+			return CollectionHelper<RobArgument>.GetItems(_conn, "Get", RapidUrlUtils.ModuleUrl(taskName, moduleName), "RoutineArguments", 0u, buildArgs, unpackItems);
 		}
 
 		public Task<RobObjectListExtents> GetObjectListExtents(string taskName, string moduleName, string symbolUrl, RobRapidObjectListType type)
 		{
-			string text;
+			string listType;
 			switch (type)
 			{
 			case RobRapidObjectListType.Statements:
-				text = "Statements";
+				listType = "Statements";
 				break;
 			case RobRapidObjectListType.BackwardStatements:
-				text = "BackwardStmts";
+				listType = "BackwardStmts";
 				break;
 			case RobRapidObjectListType.ErrorStatements:
-				text = "ErrorStmts";
+				listType = "ErrorStmts";
 				break;
 			case RobRapidObjectListType.UndoStatements:
-				text = "UndoStmts";
+				listType = "UndoStmts";
 				break;
 			case RobRapidObjectListType.TypeDecls:
-				text = "TypeDecls";
+				listType = "TypeDecls";
 				break;
 			case RobRapidObjectListType.DataDecls:
-				text = "DataDecls";
+				listType = "DataDecls";
 				break;
 			case RobRapidObjectListType.ParameterDecls:
-				text = "ParDecls";
+				listType = "ParDecls";
 				break;
 			case RobRapidObjectListType.RoutineDecls:
-				text = "RtnDecls";
+				listType = "RtnDecls";
 				break;
 			case RobRapidObjectListType.Attributes:
-				text = "Attribs";
+				listType = "Attribs";
 				break;
 			default:
 				return TaskUtils.Fail<RobObjectListExtents>(new ArgumentException("type"));
 			}
-			string propArg = $"-SymUrl {symbolUrl} -Type {text}";
+			string propArg = $"-SymUrl {symbolUrl} -Type {listType}";
 			return _conn.SendCommand<RobObjectListExtents>("Get", RapidUrlUtils.ModuleUrl(taskName, moduleName), "ObjListExt", propArg, delegate(string s)
 			{
 				if (!s.StartsWith("[2]"))
@@ -1286,12 +1286,12 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				}
 				// Twelve numbers give three ranges in order: the whole list, the first object and
 				// the last object. Each range is begin line, begin column, end line, end column.
-				string[] array = s.Substring("[2]".Length).Split(new char[4] { ' ', ',', '{', '}' }, StringSplitOptions.RemoveEmptyEntries);
+				string[] numbers = s.Substring("[2]".Length).Split(new char[4] { ' ', ',', '{', '}' }, StringSplitOptions.RemoveEmptyEntries);
 				return new RobObjectListExtents
 				{
-					Range = new RobPosExt(new RobPos(int.Parse(array[0]), int.Parse(array[1])), new RobPos(int.Parse(array[2]), int.Parse(array[3]))),
-					FirstObject = new RobPosExt(new RobPos(int.Parse(array[4]), int.Parse(array[5])), new RobPos(int.Parse(array[6]), int.Parse(array[7]))),
-					LastObject = new RobPosExt(new RobPos(int.Parse(array[8]), int.Parse(array[9])), new RobPos(int.Parse(array[10]), int.Parse(array[11])))
+					Range = new RobPosExt(new RobPos(int.Parse(numbers[0]), int.Parse(numbers[1])), new RobPos(int.Parse(numbers[2]), int.Parse(numbers[3]))),
+					FirstObject = new RobPosExt(new RobPos(int.Parse(numbers[4]), int.Parse(numbers[5])), new RobPos(int.Parse(numbers[6]), int.Parse(numbers[7]))),
+					LastObject = new RobPosExt(new RobPos(int.Parse(numbers[8]), int.Parse(numbers[9])), new RobPos(int.Parse(numbers[10]), int.Parse(numbers[11])))
 				};
 			});
 		}
@@ -1388,20 +1388,20 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			{
 				return TaskUtils.Fail<RobPCP[]>(ex);
 			}
-			Func<uint, string> func = (uint mark) => string.Format("-mark {0} -noelts {1} -cc 0", mark, -1);
+			Func<uint, string> buildArgs = (uint mark) => string.Format("-mark {0} -noelts {1} -cc 0", mark, -1);
 			Func<string, EnumResult<RobPCP>> unpackItems = delegate(string s)
 			{
-				string[] array = s.Split(new char[1] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
-				uint[] array2 = array[0].Substring("-noelts,all,mark,cc".Length).Split(new char[1] { ',' })
+				string[] parts = s.Split(new char[1] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				uint[] header = parts[0].Substring("-noelts,all,mark,cc".Length).Split(new char[1] { ',' })
 					.Select((string x) => uint.Parse(x))
 					.ToArray();
 				// The first tab-separated piece is the header. Each following piece describes one
 				// breakpoint.
-				RobPCP[] array3 = new RobPCP[array.Length - 1];
-				for (int i = 1; i < array.Length; i++)
+				RobPCP[] breakpoints = new RobPCP[parts.Length - 1];
+				for (int i = 1; i < parts.Length; i++)
 				{
-					Dictionary<string, string> dictionary = Unpack.UnpackProperties(array[i]);
-					array3[i - 1] = new RobPCP
+					Dictionary<string, string> dictionary = Unpack.UnpackProperties(parts[i]);
+					breakpoints[i - 1] = new RobPCP
 					{
 						ModuleName = dictionary["Module"],
 						Range = new RobPosExt(Unpack.ParseRobPos(dictionary["BegPos"]), Unpack.ParseRobPos(dictionary["EndPos"]))
@@ -1409,12 +1409,12 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				}
 				return new EnumResult<RobPCP>
 				{
-					Items = array3,
-					Mark = array2[2],
-					More = (array2[1] == 0)
+					Items = breakpoints,
+					Mark = header[2],
+					More = (header[1] == 0)
 				};
 			};
-			return CollectionHelper<RobPCP>.GetItems(_conn, "GET", RapidUrlUtils.TaskUrl(taskName), "BreakpointList", 0u, func, unpackItems);
+			return CollectionHelper<RobPCP>.GetItems(_conn, "GET", RapidUrlUtils.TaskUrl(taskName), "BreakpointList", 0u, buildArgs, unpackItems);
 		}
 
 		public Task ClearAllBreakpoints(string taskName)
@@ -1617,7 +1617,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			{
 				url += "{";
 			}
-			int num = 1;
+			int index = 1;
 			StringBuilder stringBuilder = new StringBuilder();
 			while (true)
 			{
@@ -1625,8 +1625,8 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				// ending in "}", the last index is extended, e.g. "x{2}" becomes "x{2,1}". The
 				// loop stops at the first index that fails, and the pieces are joined as
 				// "[a,b,c]".
-				string text = ReadRapidDataCore(url + num + "}");
-				if (text == null)
+				string element = ReadRapidDataCore(url + index + "}");
+				if (element == null)
 				{
 					break;
 				}
@@ -1638,8 +1638,8 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				{
 					stringBuilder.Append(',');
 				}
-				stringBuilder.Append(text);
-				num++;
+				stringBuilder.Append(element);
+				index++;
 			}
 			if (stringBuilder.Length > 0)
 			{
@@ -1654,16 +1654,16 @@ namespace RobotStudio.Services.RobApi.RobApi1
 
 		public Task LoadProgramFromController(string taskName, string controllerFilePath, RobRapidLoadMode loadMode, bool unloadAtLoad)
 		{
-			string text = "-FilePath \"" + controllerFilePath + "\" -Local";
+			string propArg = "-FilePath \"" + controllerFilePath + "\" -Local";
 			if (loadMode == RobRapidLoadMode.Replace)
 			{
-				text += " -Replace";
+				propArg += " -Replace";
 			}
 			if (unloadAtLoad)
 			{
-				text += " -Unload";
+				propArg += " -Unload";
 			}
-			return _conn.SendCommand("SET", RapidUrlUtils.TaskUrl(taskName), "LoadProgram", text, 360000);
+			return _conn.SendCommand("SET", RapidUrlUtils.TaskUrl(taskName), "LoadProgram", propArg, 360000);
 		}
 
 		public Task LoadS4ProgramFromController(string taskName, string controllerFilePath)
