@@ -46,13 +46,13 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			return TaskUtils.Run<int>(delegate(TaskCompletionSource<int> tcs, List<Action> actionsAfterResult)
 			{
 				RobApiResult robApiResult = _conn.TrySendCommandOnCurrentThread("SET", RapidUrlUtils.ModuleUrl(taskName, moduleName), "SyncPers", "");
-				int result2 = -1;
+				int changeCount = -1;
 				// A failed request or an unparseable change count both return -1.
 				if (robApiResult.Status > -1)
 				{
-					int.TryParse(Unpack.UnpackProperties(robApiResult.Data)["CC"], out result2);
+					int.TryParse(Unpack.UnpackProperties(robApiResult.Data)["CC"], out changeCount);
 				}
-				tcs.TrySetResult(result2);
+				tcs.TrySetResult(changeCount);
 			});
 		}
 
@@ -519,8 +519,8 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			string propArg = $"-BegPos {startPos.Line},{startPos.Column} -Text \"{text}\"";
 			Func<string, RobPos> unpackResult = delegate(string s)
 			{
-				string[] array = s.Split(new char[2] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				return new RobPos(int.Parse(array[0]), int.Parse(array[1]));
+				string[] position = s.Split(new char[2] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				return new RobPos(int.Parse(position[0]), int.Parse(position[1]));
 			};
 			return _conn.SendCommand<RobPos>(commandStr, moduleUrl, "SearchText", propArg, unpackResult);
 		}
@@ -961,10 +961,10 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			{
 				str = str.Substring(0, str.Length - 1);
 			}
-			string[] array = Unpack.ParseRegex(str, "-Type (\\S+) -Task (\\S+) -CC (\\d+)( -Module (\\S+))?");
-			if (array != null && array.Length >= 4)
+			string[] groups = Unpack.ParseRegex(str, "-Type (\\S+) -Task (\\S+) -CC (\\d+)( -Module (\\S+))?");
+			if (groups != null && groups.Length >= 4)
 			{
-				switch (array[1])
+				switch (groups[1])
 				{
 				case "struc":
 					result.ChangeType = RobRapidChangeType.TaskStructural;
@@ -978,11 +978,11 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				case "module":
 					result.ChangeType = RobRapidChangeType.Module;
 					// Only module changes carry a module name, from the optional regex group.
-					result.ModuleName = array[5];
+					result.ModuleName = groups[5];
 					break;
 				}
-				result.TaskName = array[2];
-				result.ChangeCount = Unpack.ParseInt(array[3], -1);
+				result.TaskName = groups[2];
+				result.ChangeCount = Unpack.ParseInt(groups[3], -1);
 			}
 			return result;
 		}
