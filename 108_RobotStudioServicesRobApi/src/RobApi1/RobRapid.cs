@@ -1583,8 +1583,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 		{
 			return TaskUtils.Run<string>(delegate(TaskCompletionSource<string> tcs, List<Action> actionsAfterResult)
 			{
-				string result = ReadRapidDataCore(url);
-				tcs.SetResult(result);
+				tcs.SetResult(ReadRapidDataCore(url));
 			});
 		}
 
