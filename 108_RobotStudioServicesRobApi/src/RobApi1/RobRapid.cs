@@ -160,11 +160,11 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				{
 					// These two statuses are mapped to build results instead of exceptions. Any
 					// other negative status throws.
-					if (robApiResult.Status == -1073442802)
+					if (robApiResult.Status == unchecked((int)RobHResult.SYS_CTRL_E_RAPID_SEMANTIC_ERROR))
 					{
 						tcs.SetResult(RobRapidError.Semantic);
 					}
-					else if (robApiResult.Status == -1073442803)
+					else if (robApiResult.Status == unchecked((int)RobHResult.SYS_CTRL_E_RAPID_SYNTAX_ERROR))
 					{
 						tcs.SetResult(RobRapidError.Syntax);
 					}
@@ -414,7 +414,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			RobApiResult robApiResult = await _conn.TrySendCommand("Set", moduleUrl, "Text", propArg, 360000).ConfigureAwait(continueOnCapturedContext: false);
 			// On this status the identical request is sent once more. A second failure of any kind
 			// throws below.
-			if (robApiResult.Status == -1073445879)
+			if (robApiResult.Status == unchecked((int)RobHResult.SYS_CTRL_E_INVALIDARG))
 			{
 				robApiResult = await _conn.TrySendCommand("Set", moduleUrl, "Text", propArg, 360000).ConfigureAwait(continueOnCapturedContext: false);
 			}
@@ -477,7 +477,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 				{
 					// In Try mode this one status also yields null, so callers can tell a refused
 					// edit from a failure. Any other negative status throws.
-					if (queryMode == RobQueryMode.Try && robApiResult.Status == -1073442805)
+					if (queryMode == RobQueryMode.Try && robApiResult.Status == unchecked((int)RobHResult.SYS_CTRL_E_EXEC_CONTEXT_CONFLICT))
 					{
 						tcs.SetResult(null);
 					}
@@ -1462,7 +1462,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			// This status from the set request means a breakpoint already existed at the position.
 			// A second request without -smt_breakp_set then removes it, so the call toggles. The
 			// returned range is the one from the first response.
-			if (robApiResult.Status == 294917)
+			if (robApiResult.Status == (int)RobHResult.SYS_CTRL_S_NO_CHANGE)
 			{
 				await ClearBreakpoint(taskName, moduleName, pos);
 			}
@@ -1604,7 +1604,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			}
 			// Only this status triggers element-wise reading. Every other failure returns null,
 			// which also ends the caller's element loop.
-			if (robApiResult.Status != -1073445865)
+			if (robApiResult.Status != unchecked((int)RobHResult.SYS_CTRL_E_BUFFER_OVERFLOW))
 			{
 				return null;
 			}
