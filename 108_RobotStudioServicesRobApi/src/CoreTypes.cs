@@ -280,7 +280,7 @@ namespace RobotStudio.Services.RobApi
         /// Compares against the "No response from controller." code; the unchecked cast turns
         /// 0xC0040403 into the negative int that Status holds.
         /// </summary>
-        public bool Timeout { get { return Status == unchecked((int)0xC0040403); } }
+        public bool Timeout { get { return Status == unchecked((int)RobHResult.ROB_E_TIMEOUT); } }
 
         public RobApiResult(int status, string data)
         {
