@@ -442,7 +442,7 @@ namespace RobotStudio.Services.RobApi.RobApi1
             // Only virtual controllers of major version 6 take this path; 7.0 and later skip it.
             if(_ctrlInfo.Type == RobCtrlType.VC && CheckVersion(6,0,0) && !CheckVersion(7,0,0))
             {
-                // There is a bug in 6.x where the logged in user gets purged shortly after logon, see RST-18005
+                // There is a bug in 6.x where the logged in user gets purged shortly after logon
                 // It appears that doing a RMMP/GrantList request (done from RobApi1.CheckAc) resolves the issue
                 var r = TrySendCommandOnCurrentThread("Get", "", "UserGrants", "");
                 if(r.Status == -1073438720)

@@ -161,7 +161,7 @@ namespace RobotStudio.Services.RobApi.Transport.RWS
                                 responseData = await responseMsg.Content.ReadAsStringAsync().ConfigureAwait(false);
                                 response.ParseResponseText(responseData, out string nextUrl);
                                 if (relativeUrl == "/users" || relativeUrl == "/users/roles")
-                                    nextUrl = null; // This shouldn't be needed, but the 6.15 controller incorrectly returns a non-empty value for the "next" link; bug id: PRODENG-2312
+                                    nextUrl = null; // This shouldn't be needed, but the 6.15 controller incorrectly returns a non-empty value for the "next" link
                                 if (nextUrl != null)
                                 {
                                     if (RobApiSettings.TraceCommands)
