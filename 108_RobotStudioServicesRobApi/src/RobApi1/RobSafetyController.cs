@@ -254,10 +254,10 @@ namespace RobotStudio.Services.RobApi.RobApi1
 			{
 				throw new ArgumentException("ChangeCount");
 			}
-			int num = -1;
-			if (int.TryParse(config["-ChangeCount"], out num))
+			int changeCount = -1;
+			if (int.TryParse(config["-ChangeCount"], out changeCount))
 			{
-				return num;
+				return changeCount;
 			}
 			return -1;
 		}
