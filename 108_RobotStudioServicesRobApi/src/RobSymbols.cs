@@ -176,13 +176,13 @@ namespace RobotStudio.Services.RobApi
 				DataType = item["dattyp"],
 				Dimensions = new int[int.Parse(item["ndim"])]
 			};
-			string[] array = item["dim"].Split(new char[]
+			string[] dims = item["dim"].Split(new char[]
 			{
 				' '
 			});
 			for (int i = 0; i < robSymbolConstant.Dimensions.Length; i++)
 			{
-				robSymbolConstant.Dimensions[i] = int.Parse(array[i]);
+				robSymbolConstant.Dimensions[i] = int.Parse(dims[i]);
 			}
 			return robSymbolConstant;
 		}
@@ -225,13 +225,13 @@ namespace RobotStudio.Services.RobApi
 				Dimensions = new int[int.Parse(item["ndim"])],
 				ReadOnly = RwsHelper.IsTrue(item["rdonly"])
 			};
-			string[] array = item["dim"].Split(new char[]
+			string[] dims = item["dim"].Split(new char[]
 			{
 				' '
 			});
 			for (int i = 0; i < robSymbolPersistent.Dimensions.Length; i++)
 			{
-				robSymbolPersistent.Dimensions[i] = int.Parse(array[i]);
+				robSymbolPersistent.Dimensions[i] = int.Parse(dims[i]);
 			}
 			return robSymbolPersistent;
 		}
@@ -272,13 +272,13 @@ namespace RobotStudio.Services.RobApi
 				Dimensions = new int[int.Parse(item["ndim"])],
 				ReadOnly = RwsHelper.IsTrue(item["rdonly"])
 			};
-			string[] array = item["dim"].Split(new char[]
+			string[] dims = item["dim"].Split(new char[]
 			{
 				' '
 			});
 			for (int i = 0; i < robSymbolVariable.Dimensions.Length; i++)
 			{
-				robSymbolVariable.Dimensions[i] = int.Parse(array[i]);
+				robSymbolVariable.Dimensions[i] = int.Parse(dims[i]);
 			}
 			return robSymbolVariable;
 		}
