@@ -24,15 +24,15 @@ namespace RobotStudio.Services.RobApi
 		public static bool HasStressSignalSupport(RobControllerConnection conn, string mechUnitName)
 		{
 			var cfgInstance = conn.GetRetained().GetCfgType("MOC", "ROBOT").Result.Instances[mechUnitName];
-			string text = cfgInstance?["use_robot_type"];
-			if (text == null)
+			string robotType = cfgInstance?["use_robot_type"];
+			if (robotType == null)
 			{
 				return false;
 			}
-			text = StripMechUnitPrefix(text);
-			if (!text.StartsWith("6710") && !text.StartsWith("6720") && !text.StartsWith("6730") && !text.StartsWith("6740") && !text.StartsWith("5710") && !text.StartsWith("5720") && !text.StartsWith("7710"))
+			robotType = StripMechUnitPrefix(robotType);
+			if (!robotType.StartsWith("6710") && !robotType.StartsWith("6720") && !robotType.StartsWith("6730") && !robotType.StartsWith("6740") && !robotType.StartsWith("5710") && !robotType.StartsWith("5720") && !robotType.StartsWith("7710"))
 			{
-				return text.StartsWith("7720");
+				return robotType.StartsWith("7720");
 			}
 			return true;
 		}
