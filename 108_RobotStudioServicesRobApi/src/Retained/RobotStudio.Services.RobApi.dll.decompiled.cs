@@ -464,10 +464,10 @@ namespace RobotStudio.Services.RobApi.Retained
 				{
 					// A snapshot is taken because the loop writes into the same dictionary it
 					// reads.
-					KeyValuePair<string, string>[] array = inst.Data.ToArray();
-					for (int i = 0; i < array.Length; i++)
+					KeyValuePair<string, string>[] snapshot = inst.Data.ToArray();
+					for (int i = 0; i < snapshot.Length; i++)
 					{
-						KeyValuePair<string, string> kvp = array[i];
+						KeyValuePair<string, string> kvp = snapshot[i];
 						if (kvp.Value == null)
 						{
 							// An attribute given without a value is stored as "TRUE".
