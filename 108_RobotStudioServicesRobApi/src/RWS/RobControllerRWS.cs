@@ -93,8 +93,7 @@ namespace RobotStudio.Services.RobApi.RWS
             }
             try
             {
-                var text = await _conn.RootConnection.FileTransfer.GetText(filePath, Encoding.UTF8).ConfigureAwait(false);
-                return text;
+                return await _conn.RootConnection.FileTransfer.GetText(filePath, Encoding.UTF8).ConfigureAwait(false);
             }
             finally
             {
