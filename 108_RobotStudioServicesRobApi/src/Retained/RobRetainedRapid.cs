@@ -75,7 +75,7 @@ namespace RobotStudio.Services.RobApi.Retained {
 
                 // Not-connected and timeout errors are expected when the controller goes away and
                 // are not reported.
-                if (ex is RobApiException ex2 && (ex2.RobHResult == RobHResult.ROB_E_NOTCONNECTED || ex2.RobHResult == RobHResult.ROB_E_TIMEOUT)) {
+                if (ex is RobApiException apiException && (apiException.RobHResult == RobHResult.ROB_E_NOTCONNECTED || apiException.RobHResult == RobHResult.ROB_E_TIMEOUT)) {
                 } else {
                     RobHostServices.OnInternalException(ex);
                 }

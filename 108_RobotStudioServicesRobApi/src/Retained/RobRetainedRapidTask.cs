@@ -89,8 +89,8 @@ namespace RobotStudio.Services.RobApi.Retained {
                         return;
                     }
                 } catch (RobApiException) {
-                } catch (Exception ex2) {
-                    RobHostServices.OnInternalException(ex2);
+                } catch (Exception ex) {
+                    RobHostServices.OnInternalException(ex);
                 }
             }
 
