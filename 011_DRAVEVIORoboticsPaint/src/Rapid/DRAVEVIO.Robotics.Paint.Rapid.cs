@@ -461,26 +461,26 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 					return context;
 				}
 			}
-			foreach (RoutineParameter current2 in this.m_lstParameters)
+			foreach (RoutineParameter parameter in this.m_lstParameters)
 			{
 				RapidItem context;
-				if ((context = current2.GetContext(position, out range)) != null)
+				if ((context = parameter.GetContext(position, out range)) != null)
 				{
 					return context;
 				}
 			}
-			foreach (Instruction current3 in this.m_lstErrorHandler)
+			foreach (Instruction errorHandlerInstruction in this.m_lstErrorHandler)
 			{
 				RapidItem context;
-				if ((context = current3.GetContext(position, out range)) != null)
+				if ((context = errorHandlerInstruction.GetContext(position, out range)) != null)
 				{
 					return context;
 				}
 			}
-			foreach (Instruction current4 in this.m_lstBackwardHandler)
+			foreach (Instruction backwardHandlerInstruction in this.m_lstBackwardHandler)
 			{
 				RapidItem context;
-				if ((context = current4.GetContext(position, out range)) != null)
+				if ((context = backwardHandlerInstruction.GetContext(position, out range)) != null)
 				{
 					return context;
 				}
@@ -503,7 +503,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 				(base.Parent as Module).DeleteRoutine(this);
 				return true;
 			}
-			List<Instruction> list = new List<Instruction>();
+			List<Instruction> deletedInstructions = new List<Instruction>();
 			foreach (Instruction current in this.Instructions)
 			{
 				// Only instructions lying wholly inside the deleted range are dropped.
@@ -514,13 +514,13 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 					current.OnDeleted(range);
 					continue;
 				}
-				list.Add(current);
+				deletedInstructions.Add(current);
 			}
-			foreach (Instruction current2 in list)
+			foreach (Instruction deletedInstruction in deletedInstructions)
 			{
-				current2.SetValid(false);
-				this.m_lstInstructions.Remove(current2);
-				this.Fire_InstructionDeleted(current2);
+				deletedInstruction.SetValid(false);
+				this.m_lstInstructions.Remove(deletedInstruction);
+				this.Fire_InstructionDeleted(deletedInstruction);
 			}
 			RapidItem.OnDeleted(range, ref this.m_rangeHeader, base.Document);
 			this.m_Name.OnDeleted(range);
@@ -528,10 +528,10 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 			RapidItem.OnDeleted(range, ref this.m_rangeFooter, base.Document);
 			// Reparse from the start of the deletion up to the next surviving instruction, or to
 			// the end of the body if none follows.
-			int num = this.GetInstructionAfter(range.Start);
-			if (num != -1)
+			int instructionAfter = this.GetInstructionAfter(range.Start);
+			if (instructionAfter != -1)
 			{
-				range.End = this.GetInstruction(num).Range.Start;
+				range.End = this.GetInstruction(instructionAfter).Range.Start;
 			}
 			else
 			{
@@ -547,7 +547,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 			{
 				return false;
 			}
-			List<Instruction> list = new List<Instruction>();
+			List<Instruction> commentedOut = new List<Instruction>();
 			foreach (Instruction current in this.Instructions)
 			{
 				// An instruction on the edited line, at or after the insert column, is treated as
@@ -560,7 +560,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 					if (text.IndexOf('!') != -1)
 					{
 						current.SetValid(false);
-						list.Add(current);
+						commentedOut.Add(current);
 					}
 				}
 				if (current.Valid)
@@ -573,10 +573,10 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 			RapidItem.OnInserted(range, ref this.m_rangeBody);
 			RapidItem.OnInserted(range, ref this.m_rangeFooter, base.Document);
 			this.ParseSector(range);
-			foreach (Instruction current2 in list)
+			foreach (Instruction commentedOutInstruction in commentedOut)
 			{
-				this.m_lstInstructions.Remove(current2);
-				this.Fire_InstructionDeleted(current2);
+				this.m_lstInstructions.Remove(commentedOutInstruction);
+				this.Fire_InstructionDeleted(commentedOutInstruction);
 			}
 			return true;
 		}
@@ -587,14 +587,14 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 		/// </summary>
 		private int GetInstructionAfter(TextPosition position)
 		{
-			int num = 0;
+			int index = 0;
 			foreach (Instruction current in this.Instructions)
 			{
 				if (current.Range.Start > position)
 				{
-					return num;
+					return index;
 				}
-				num++;
+				index++;
 			}
 			return -1;
 		}
@@ -605,16 +605,16 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 		/// </summary>
 		public int GetInstructionBefore(TextPosition position)
 		{
-			int num = -1;
+			int index = -1;
 			foreach (Instruction current in this.Instructions)
 			{
 				if (current.Range.Start > position)
 				{
-					return num;
+					return index;
 				}
-				num++;
+				index++;
 			}
-			return num;
+			return index;
 		}
 
 		public override string ToString()
@@ -664,10 +664,10 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 			{
 				Instruction instruction = this.GetInstruction(instructionAfter);
 				string line = base.Document.GetLine(instruction.Range.Start.Line);
-				int num = line.IndexOf('!');
+				int commentColumn = line.IndexOf('!');
 				// A '!' earlier on the next instruction's line means that instruction is now a
 				// comment. It is removed, and the scan stops at its start.
-				if (num != -1 && num < instruction.Range.Start.Column)
+				if (commentColumn != -1 && commentColumn < instruction.Range.Start.Column)
 				{
 					instruction.SetValid(false);
 					this.m_lstInstructions.Remove(instruction);
@@ -691,34 +691,34 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 			}
 			Routine.BodyType bodyType = Routine.BodyType.Instructions;
 			range = new TextRange(textRange.Start, textRange.Start);
-			TextRange textRange2 = new TextRange(range);
+			TextRange instructionRange = new TextRange(range);
 			while (range.End < textRange.End)
 			{
-				textRange2 = range;
+				instructionRange = range;
 				parser.NextToken(this.Document, ref range);
 				string text = parser.ToString().ToLower();
 				if (this.Document.Rapid.InstructionTypes.ContainsKey(text))
 				{
-					string line2 = base.Document.GetLine(range.Start.Line);
-					int num2 = line2.IndexOf('!');
+					string tokenLine = base.Document.GetLine(range.Start.Line);
+					int tokenCommentColumn = tokenLine.IndexOf('!');
 					// A known instruction name is parsed only if no '!' comes before it on its
 					// line.
-					if (num2 == -1 || num2 > range.Start.Column)
+					if (tokenCommentColumn == -1 || tokenCommentColumn > range.Start.Column)
 					{
 						Instruction instruction = new Instruction(this.Document, this, this.Document.Rapid.InstructionTypes[text]);
-						if (instruction.Parse(parser, ref textRange2))
+						if (instruction.Parse(parser, ref instructionRange))
 						{
-							range = textRange2;
-							bool flag = false;
+							range = instructionRange;
+							bool alreadyListed = false;
 							foreach (Instruction current in this.m_lstInstructions)
 							{
 								if (current.Range.Equals(instruction.Range))
 								{
-									flag = true;
+									alreadyListed = true;
 									break;
 								}
 							}
-							if (!flag)
+							if (!alreadyListed)
 							{
 								switch (bodyType)
 								{
@@ -744,7 +744,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 									break;
 								}
 							}
-							range = textRange2;
+							range = instructionRange;
 						}
 					}
 					this.m_lstInstructions.Sort(new RapidItemComparer<Instruction>());
@@ -908,57 +908,57 @@ namespace DRAVEVIO.Robotics.Paint.Rapid.Storage
 			// Carriage returns are dropped and the text is split on '\n'. For example, inserting
 			// "X\nY" at column 2 of "abcd" gives "abX" and "Ycd", with the range ending at the
 			// next line, column 1.
-			string text2 = text.Replace("\r", "");
-			string[] array = text2.Split(new char[]
+			string textWithoutReturns = text.Replace("\r", "");
+			string[] fragments = textWithoutReturns.Split(new char[]
 			{
 				'\n'
 			});
-			if (array.Length == 0)
+			if (fragments.Length == 0)
 			{
 				return;
 			}
 			if (position.Line >= 0 && position.Line < this.m_lstLines.Count)
 			{
-				string text3;
+				string restOfLine;
 				if (position.Column < this.m_lstLines[position.Line].Length)
 				{
-					text3 = this.m_lstLines[position.Line].Substring(position.Column);
-					this.m_lstLines[position.Line] = this.m_lstLines[position.Line].Substring(0, position.Column) + array[0];
+					restOfLine = this.m_lstLines[position.Line].Substring(position.Column);
+					this.m_lstLines[position.Line] = this.m_lstLines[position.Line].Substring(0, position.Column) + fragments[0];
 				}
 				else
 				{
-					text3 = string.Empty;
-					this.m_lstLines[position.Line] += array[0];
+					restOfLine = string.Empty;
+					this.m_lstLines[position.Line] += fragments[0];
 				}
 				int i = 1;
-				while (i < array.Length)
+				while (i < fragments.Length)
 				{
-					this.m_lstLines.Insert(position.Line + i, array[i]);
+					this.m_lstLines.Insert(position.Line + i, fragments[i]);
 					range.End.Line++;
 					i++;
 				}
 				// The part of the original line after the insert column is moved to the end of the
 				// last inserted line.
-				this.m_lstLines[position.Line + array.Length - 1] += text3;
-				if (array.Length > 1)
+				this.m_lstLines[position.Line + fragments.Length - 1] += restOfLine;
+				if (fragments.Length > 1)
 				{
-					range.End.Column = array[array.Length - 1].Length;
+					range.End.Column = fragments[fragments.Length - 1].Length;
 				}
 				else
 				{
-					range.End.Column = range.Start.Column + array[0].Length;
+					range.End.Column = range.Start.Column + fragments[0].Length;
 				}
 			}
 			else
 			{
 				// A position outside the existing lines appends each fragment as a new line. The
 				// range ends at the end of the last fragment's line.
-				for (int j = 0; j < array.Length; j++)
+				for (int j = 0; j < fragments.Length; j++)
 				{
-					this.m_lstLines.Add(array[j]);
+					this.m_lstLines.Add(fragments[j]);
 				}
 				range.End.Line = this.m_lstLines.Count - 1;
-				range.End.Column = array[array.Length - 1].Length;
+				range.End.Column = fragments[fragments.Length - 1].Length;
 			}
 			this.Fire_TextInserted(range);
 		}
@@ -975,56 +975,56 @@ namespace DRAVEVIO.Robotics.Paint.Rapid.Storage
 			{
 				return;
 			}
-			TextPosition textPosition = TextRange.StartOf(range);
-			TextPosition textPosition2 = TextRange.EndOf(range);
-			if (textPosition2.Line == textPosition.Line)
+			TextPosition start = TextRange.StartOf(range);
+			TextPosition end = TextRange.EndOf(range);
+			if (end.Line == start.Line)
 			{
 				// A start column at or past the end of the line deletes nothing and raises no
 				// event. An end column of -1 cuts to the end of the line, and larger end columns
 				// are clamped to the line length.
-				if (this.m_lstLines[textPosition.Line].Length > textPosition.Column)
+				if (this.m_lstLines[start.Line].Length > start.Column)
 				{
-					if (textPosition2.Column == -1)
+					if (end.Column == -1)
 					{
-						this.m_lstLines[textPosition.Line] = this.m_lstLines[textPosition.Line].Substring(0, textPosition.Column);
+						this.m_lstLines[start.Line] = this.m_lstLines[start.Line].Substring(0, start.Column);
 					}
 					else
 					{
-						string text = this.m_lstLines[textPosition.Line];
-						text = text.Remove(textPosition.Column, Math.Min(text.Length - textPosition.Column, textPosition2.Column - textPosition.Column));
-						this.m_lstLines[textPosition.Line] = text;
+						string text = this.m_lstLines[start.Line];
+						text = text.Remove(start.Column, Math.Min(text.Length - start.Column, end.Column - start.Column));
+						this.m_lstLines[start.Line] = text;
 					}
 					this.Fire_TextDeleted(range);
 				}
 				return;
 			}
-			int num;
+			int lastLine;
 			// A negative end line means the deletion runs through the last line.
-			if (textPosition2.Line < 0)
+			if (end.Line < 0)
 			{
-				num = this.m_lstLines.Count - 1;
+				lastLine = this.m_lstLines.Count - 1;
 			}
 			else
 			{
-				num = textPosition2.Line;
+				lastLine = end.Line;
 			}
-			string text2;
-			if (textPosition2.Column < 0)
+			string restOfEndLine;
+			if (end.Column < 0)
 			{
-				text2 = string.Empty;
+				restOfEndLine = string.Empty;
 			}
 			else
 			{
-				text2 = this.m_lstLines[textPosition2.Line].Remove(0, textPosition2.Column);
+				restOfEndLine = this.m_lstLines[end.Line].Remove(0, end.Column);
 			}
 			// Always remove at start + 1, because each removal shifts the following lines up.
-			int k = textPosition.Line + 1;
-			while (k <= num)
+			int k = start.Line + 1;
+			while (k <= lastLine)
 			{
-				this.m_lstLines.RemoveAt(textPosition.Line + 1);
+				this.m_lstLines.RemoveAt(start.Line + 1);
 				k++;
 			}
-			this.m_lstLines[textPosition.Line] = this.m_lstLines[textPosition.Line].Substring(0, textPosition.Column) + text2;
+			this.m_lstLines[start.Line] = this.m_lstLines[start.Line].Substring(0, start.Column) + restOfEndLine;
 			this.Fire_TextDeleted(range);
 		}
 
@@ -1073,8 +1073,8 @@ namespace DRAVEVIO.Robotics.Paint.Rapid.Storage
 		{
 			string result;
 			int line = range.Start.Line;
-			int line2 = range.End.Line;
-			if (line == line2)
+			int lastLine = range.End.Line;
+			if (line == lastLine)
 			{
 				if (range.End.Column == -1)
 				{
@@ -1088,25 +1088,25 @@ namespace DRAVEVIO.Robotics.Paint.Rapid.Storage
 			else
 			{
 				StringBuilder stringBuilder = new StringBuilder();
-				int num;
-				if (line2 < 0)
+				int lineIndex;
+				if (lastLine < 0)
 				{
 					if (range.Equals(TextRange.All))
 					{
-						for (num = 0; num < this.m_lstLines.Count; num++)
+						for (lineIndex = 0; lineIndex < this.m_lstLines.Count; lineIndex++)
 						{
-							if (num > 0)
+							if (lineIndex > 0)
 							{
 								// Lines are joined with "\r\n" even though the stored lines never
 								// contain '\r'.
 								stringBuilder.Append("\r\n");
 							}
-							stringBuilder.Append(this.m_lstLines[num]);
+							stringBuilder.Append(this.m_lstLines[lineIndex]);
 						}
 						result = stringBuilder.ToString();
 						return result;
 					}
-					line2 = this.m_lstLines.Count - 1;
+					lastLine = this.m_lstLines.Count - 1;
 				}
 				// A negative start column takes the whole first line. A negative end column takes
 				// the whole last line, or nothing if that line does not exist.
@@ -1120,7 +1120,7 @@ namespace DRAVEVIO.Robotics.Paint.Rapid.Storage
 				}
 				stringBuilder.Append("\r\n");
 				int i = line + 1;
-				while (i < line2)
+				while (i < lastLine)
 				{
 					stringBuilder.Append(this.m_lstLines[i]);
 					stringBuilder.Append("\r\n");
