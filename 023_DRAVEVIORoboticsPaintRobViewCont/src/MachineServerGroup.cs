@@ -359,18 +359,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
 
     private ServerGroupPair FindOrCreateServerGroupPair(string serverName)
     {
-      ServerGroupPair pairServerName = (ServerGroupPair) null;
+      ServerGroupPair serverGroupPair = (ServerGroupPair) null;
       try
       {
         bool lockTaken = false;
         try
         {
           Monitor.Enter((object) this._serverGroupPairs, ref lockTaken);
-          pairServerName = this.FindServerGroupPair(serverName);
-          if (pairServerName == null)
+          serverGroupPair = this.FindServerGroupPair(serverName);
+          if (serverGroupPair == null)
           {
-            pairServerName = new ServerGroupPair(serverName);
-            this._serverGroupPairs.Add(pairServerName);
+            serverGroupPair = new ServerGroupPair(serverName);
+            this._serverGroupPairs.Add(serverGroupPair);
           }
         }
         finally
@@ -380,14 +380,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
         }
         // Server is resolved once; a pair whose server was not found is tried again on the next
         // call.
-        if (this._selectedMachine != null && pairServerName.Server == null)
+        if (this._selectedMachine != null && serverGroupPair.Server == null)
         {
           // "Controller" and "IPS" are fixed names for the machine's own servers; any other name
           // is matched against the machine's server list.
           if (serverName == "Controller")
-            pairServerName.Server = this._selectedMachine.Controller != null ? this._selectedMachine.Controller.DataServer : (IDataServer) null;
+            serverGroupPair.Server = this._selectedMachine.Controller != null ? this._selectedMachine.Controller.DataServer : (IDataServer) null;
           else if (serverName == "IPS")
-            pairServerName.Server = this._selectedMachine.IPS != null ? this._selectedMachine.IPS.DataServer : (IDataServer) null;
+            serverGroupPair.Server = this._selectedMachine.IPS != null ? this._selectedMachine.IPS.DataServer : (IDataServer) null;
           else
           {
             foreach (IServer server in this._selectedMachine.Servers)
@@ -396,20 +396,20 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
               // throws and ends the lookup.
               IDataServer iServer = (IDataServer) server;
               if (serverName == iServer.Name)
-                pairServerName.Server = iServer;
+                serverGroupPair.Server = iServer;
             }
           }
           // Alarm handler is attached once per resolved server, so a server shared by two pairs is
           // not hooked twice.
-          if (pairServerName.Server != null)
-            pairServerName.Server.OnAlarmMessage += new AlarmMessageCallback(this._server_OnAlarmMessage);
+          if (serverGroupPair.Server != null)
+            serverGroupPair.Server.OnAlarmMessage += new AlarmMessageCallback(this._server_OnAlarmMessage);
         }
       }
       catch (Exception ex)
       {
         Logger.Internal.LogException(ex);
       }
-      return pairServerName;
+      return serverGroupPair;
     }
 
     private void AddServerGroup(ServerGroupPair pair)
@@ -425,14 +425,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
             return;
         }
         pair.Group = pair.Server.AddServerGroup(this._serverGroupName);
-        bool flag = false;
+        bool tagAdded = false;
         foreach (string activeTag in this.GroupDescriptor.ActiveTags)
         {
           string machineServerNameFromTag = this.GetMachineServerNameFromTag(activeTag);
-          ServerGroupPair pairServerName = this.FindServerGroupPair(machineServerNameFromTag);
+          ServerGroupPair tagServerPair = this.FindServerGroupPair(machineServerNameFromTag);
           // Only tags of this pair's server are added; each tag goes into the slot at its
           // ActiveTags index.
-          if (this._activeTags != null && pairServerName != null && (pairServerName.Group != null && pairServerName.ServerName == pair.ServerName))
+          if (this._activeTags != null && tagServerPair != null && (tagServerPair.Group != null && tagServerPair.ServerName == pair.ServerName))
           {
             string tagNameFromTag = this.GetTagNameFromTag(activeTag);
             int index = this.GroupDescriptor.ActiveTags.IndexOf(activeTag);
@@ -441,12 +441,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
             {
               // With duplicate entries in ActiveTags IndexOf finds the first, so only that slot is
               // ever filled.
-              this._activeTags[this.GroupDescriptor.ActiveTags.IndexOf(activeTag)] = pairServerName.Group.AddTag(tagNameFromTag);
-              flag = true;
+              this._activeTags[this.GroupDescriptor.ActiveTags.IndexOf(activeTag)] = tagServerPair.Group.AddTag(tagNameFromTag);
+              tagAdded = true;
             }
           }
         }
-        if (flag)
+        if (tagAdded)
           this.FireTagListChanged();
         if (pair.Server.DataAccessStatus != ServerState.Disconnected)
           this.FireDataUpdate();
