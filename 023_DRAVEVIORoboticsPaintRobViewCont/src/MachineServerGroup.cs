@@ -62,7 +62,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
 
     public MachineServerGroup(System.ComponentModel.IContainer container)
     {
-      container.Add((System.ComponentModel.IComponent) this);
+      container.Add(this);
       this.InitializeComponent();
       this._guiQueue = new GUIQueue();
     }
@@ -171,17 +171,17 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       // At design time no selector is shown and no subscription is made.
       if (!this.DesignMode && this._useGlobalMachineSelector)
       {
-        this._machineSelector = this.API.PlantStructure.Selector.ShowMachineSelector((object) this);
+        this._machineSelector = this.API.PlantStructure.Selector.ShowMachineSelector(this);
         this._machineSelector.SelectedChangedEvent += new EventHandler<MachineSelectorEventArgs>(this._machineSelector_SelectedChangedEvent);
         // Applies the current selection at once instead of waiting for the first change event.
-        this._machineSelector_SelectedChangedEvent((object) this, new MachineSelectorEventArgs(this._machineSelector.Selected));
+        this._machineSelector_SelectedChangedEvent(this, new MachineSelectorEventArgs(this._machineSelector.Selected));
       }
     }
 
     private void _machineSelector_SelectedChangedEvent(object sender, MachineSelectorEventArgs e)
     {
       if (this.NotActiveScreenAndNotAlwaysActive())
-        this.Machine = (IMachine) null;
+        this.Machine = null;
       this.Machine = e.Machine;
       this.SetupServers();
     }
@@ -200,7 +200,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       if (this._groupDescriptor != null && this._groupDescriptor.ActiveTags != null)
         this._activeTags = new IDataServerTag[this._groupDescriptor.ActiveTags.Count];
       else
-        this._activeTags = (IDataServerTag[]) null;
+        this._activeTags = null;
       // Raised before the old groups are removed, so listeners get the new empty slot array first.
       this.FireTagListChanged();
       this.RemoveServers();
@@ -213,7 +213,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       else
       {
         // The "(null)" marker is not a tag array, so listeners get null tags.
-        this._value = (object) "(null)";
+        this._value = "(null)";
         this.FireDataUpdate();
       }
     }
@@ -223,7 +223,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       bool lockTaken = false;
       try
       {
-        Monitor.Enter((object) this._serverGroupPairs, ref lockTaken);
+        Monitor.Enter(this._serverGroupPairs, ref lockTaken);
         foreach (ServerGroupPair serverGroupPair in this._serverGroupPairs)
           this.RemoveServerGroup(serverGroupPair);
         this._serverGroupPairs.Clear();
@@ -231,7 +231,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       finally
       {
         if (lockTaken)
-          Monitor.Exit((object) this._serverGroupPairs);
+          Monitor.Exit(this._serverGroupPairs);
       }
     }
 
@@ -252,7 +252,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       bool lockTaken = false;
       try
       {
-        Monitor.Enter((object) this._serverGroupPairs, ref lockTaken);
+        Monitor.Enter(this._serverGroupPairs, ref lockTaken);
         foreach (ServerGroupPair serverGroupPair in this._serverGroupPairs)
         {
           if (serverGroupPair.ServerName == serverNameMatch)
@@ -262,9 +262,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       finally
       {
         if (lockTaken)
-          Monitor.Exit((object) this._serverGroupPairs);
+          Monitor.Exit(this._serverGroupPairs);
       }
-      return (ServerGroupPair) null;
+      return null;
     }
 
     /// <summary>
@@ -294,11 +294,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       {
         if (this.GroupDescriptor == null)
         {
-          this._value = (object) "(null)";
+          this._value = "(null)";
         }
         else
         {
-          this._value = (object) this.Name;
+          this._value = this.Name;
           if (this.DesignMode)
             return;
           foreach (string activeTag in this.GroupDescriptor.ActiveTags)
@@ -306,13 +306,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
           bool lockTaken = false;
           try
           {
-            Monitor.Enter((object) this._serverGroupPairs, ref lockTaken);
+            Monitor.Enter(this._serverGroupPairs, ref lockTaken);
             // The pending retry is dropped once per pass; a pair still missing its server below
             // sets up a new one, whatever the order of the pairs.
             if (this._timer != null)
             {
               this._timer.Dispose();
-              this._timer = (System.Threading.Timer) null;
+              this._timer = null;
             }
             foreach (ServerGroupPair serverGroupPair in this._serverGroupPairs)
             {
@@ -322,11 +322,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
                 // method stops; OnParentVisibleChanged later arms it.
                 if (this.NotActiveScreenAndNotAlwaysActive())
                 {
-                  this._timer = new System.Threading.Timer(new TimerCallback(this.SetActiveGroupPairs), (object) null, -1, -1);
+                  this._timer = new System.Threading.Timer(new TimerCallback(this.SetActiveGroupPairs), null, -1, -1);
                   return;
                 }
                 if (this._timer == null)
-                  this._timer = new System.Threading.Timer(new TimerCallback(this.SetActiveGroupPairs), (object) null, 500, -1);
+                  this._timer = new System.Threading.Timer(new TimerCallback(this.SetActiveGroupPairs), null, 500, -1);
                 else
                   this._timer.Change(500, -1);
               }
@@ -335,7 +335,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
                 // One name is made per instance and reused for every server, e.g. "Group1(4217)",
                 // so AddServerGroup can tell its own group from a stale one.
                 if (string.IsNullOrEmpty(this._serverGroupName))
-                  this._serverGroupName = this.Name + "(" + (object) MachineServerGroup._rnd.Next(0, 100000) + ")";
+                  this._serverGroupName = this.Name + "(" + MachineServerGroup._rnd.Next(0, 100000) + ")";
                 this.AddServerGroup(serverGroupPair);
               }
             }
@@ -343,7 +343,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
           finally
           {
             if (lockTaken)
-              Monitor.Exit((object) this._serverGroupPairs);
+              Monitor.Exit(this._serverGroupPairs);
           }
           // Listeners are notified only while a retry is still pending.
           if (this._timer == null)
@@ -359,13 +359,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
 
     private ServerGroupPair FindOrCreateServerGroupPair(string serverName)
     {
-      ServerGroupPair serverGroupPair = (ServerGroupPair) null;
+      ServerGroupPair serverGroupPair = null;
       try
       {
         bool lockTaken = false;
         try
         {
-          Monitor.Enter((object) this._serverGroupPairs, ref lockTaken);
+          Monitor.Enter(this._serverGroupPairs, ref lockTaken);
           serverGroupPair = this.FindServerGroupPair(serverName);
           if (serverGroupPair == null)
           {
@@ -376,7 +376,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
         finally
         {
           if (lockTaken)
-            Monitor.Exit((object) this._serverGroupPairs);
+            Monitor.Exit(this._serverGroupPairs);
         }
         // Server is resolved once; a pair whose server was not found is tried again on the next
         // call.
@@ -488,14 +488,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
         // Listeners always get the whole tag array, not only the changed tags.
         if (this.DesignMode || group == null || this._activeTags == null)
           return;
-        this._value = (object) this._activeTags;
+        this._value = this._activeTags;
         this.FireDataUpdate();
       }
       catch (Exception ex)
       {
         Logger.Internal.LogMessage(Severity.Warning, "ServerGroup", "m_iServerGroup_OnDataUpdate() - {0}", new object[1]
         {
-          (object) ex.Message
+          ex.Message
         });
       }
     }
@@ -504,7 +504,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
     {
       if (this.OnDataUpdate != null)
       {
-        this.OnDataUpdate((IDataSource) this, this._value as IDataServerTag[]);
+        this.OnDataUpdate(this, this._value as IDataServerTag[]);
         // Queued GUI work is run after every data update, on the thread that raised it.
         this._guiQueue.ProcessQueue();
       }
@@ -513,7 +513,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
         private void FireTagListChanged()
         {
             if (this.OnTagListChanged != null)
-                this.OnTagListChanged((IDataSource)this, this._activeTags);
+                this.OnTagListChanged(this, this._activeTags);
         }
 
         private void _server_OnAlarmMessage(DateTime TimeStamp, IDataServer server, string Source, Severity Severity, string Message)
@@ -527,7 +527,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       // that choice instead of toggling groups.
       if (this.Machine == null && this._machineSelector != null && this._machineSelector.Selected != this.Machine)
       {
-        this._machineSelector_SelectedChangedEvent((object) this, new MachineSelectorEventArgs(this._machineSelector.Selected));
+        this._machineSelector_SelectedChangedEvent(this, new MachineSelectorEventArgs(this._machineSelector.Selected));
       }
       else
       {
@@ -567,7 +567,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
     {
       get
       {
-        return (IGroupDescriptor) this._groupDescriptor;
+        return this._groupDescriptor;
       }
     }
 
@@ -591,13 +591,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
         IDataServerTag[] activeTags;
         try
         {
-          Monitor.Enter((object) this._serverGroupPairs, ref lockTaken);
+          Monitor.Enter(this._serverGroupPairs, ref lockTaken);
           activeTags = this._activeTags;
         }
         finally
         {
           if (lockTaken)
-            Monitor.Exit((object) this._serverGroupPairs);
+            Monitor.Exit(this._serverGroupPairs);
         }
         return activeTags;
       }
@@ -615,8 +615,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
     public IDataServerTag GetTag(string name, CancellationToken token)
     {
       if (this.DesignMode || name == null)
-        return (IDataServerTag) null;
-      string serverNameMatch = (string) null;
+        return null;
+      string serverNameMatch = null;
       // Without "@" the server name stays null, so no pair matches and the call returns null after
       // all retries.
       if (name.Contains("@"))
@@ -627,9 +627,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
       else
         Logger.Internal.LogMessage(Severity.Warning, this.Name, "Unable to parse servername in {0}", new object[1]
         {
-          (object) name
+          name
         });
-      ServerGroupPair serverGroupPair = (ServerGroupPair) null;
+      ServerGroupPair serverGroupPair = null;
       for (int index = 0; index < 10; ++index)
       {
         serverGroupPair = this.FindServerGroupPair(serverNameMatch);
@@ -642,12 +642,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
           }
         }
         if (token.IsCancellationRequested)
-          return (IDataServerTag) null;
+          return null;
         MachineServerGroup.Delay(200).Wait();
         if (token.IsCancellationRequested)
-          return (IDataServerTag) null;
+          return null;
       }
-      return (IDataServerTag) null;
+      return null;
     }
 
     /// <summary>
@@ -657,11 +657,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
     private static Task Delay(int milliseconds)
     {
       TaskCompletionSource<object> tcs = new TaskCompletionSource<object>();
-      System.Threading.Timer timer = (System.Threading.Timer) null;
+      System.Threading.Timer timer = null;
       timer = new System.Threading.Timer((TimerCallback) (_ =>
                                                   {
                                                     timer.Dispose();
-                                                    tcs.SetResult((object) null);
+                                                    tcs.SetResult(null);
                                                     return;
                                                   }));
       timer.Change(milliseconds, -1);
@@ -687,13 +687,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
         this.components.Dispose();
       // Groups are torn down even when disposing is false.
       this.RemoveServers();
-      this._activeTags = (IDataServerTag[]) null;
+      this._activeTags = null;
       if (this._machineSelector != null)
         this._machineSelector.SelectedChangedEvent -= new EventHandler<MachineSelectorEventArgs>(this._machineSelector_SelectedChangedEvent);
       if (this._timer != null)
       {
         this._timer.Dispose();
-        this._timer = (System.Threading.Timer) null;
+        this._timer = null;
       }
       base.Dispose(disposing);
     }
