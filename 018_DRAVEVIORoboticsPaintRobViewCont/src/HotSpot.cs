@@ -83,12 +83,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.HotSpot
 				if (m_Link.StartsWith("Plugin: "))
 				{
 					string plugin = m_Link.Substring("Plugin: ".Length);
-					API.Plugins.ActivatePlugin(plugin, (ActivationData)null);
+					API.Plugins.ActivatePlugin(plugin, null);
 				}
 				else
 				{
 					ActivationData data = new ActivationData();
-					data.UserData = (object)m_Link;
+					data.UserData = m_Link;
 
 					API.Plugins.ActivatePlugin(API.Plugins.GetActivePlugin(), data);
 				}
