@@ -424,14 +424,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ShopFloorEditor
 
         private bool CheckForInstalledXnaGsDlls()
         {
-            bool returnValue = FindXnaGsDllsKey() != null;
-            return returnValue;
+            return FindXnaGsDllsKey() != null;
         }
 
         private RegistryKey FindXnaGsDllsKey()
         {
-            RegistryKey returnValue = Registry.LocalMachine.OpenSubKey(REGISTRY_PATH_FOLDER_XNAGS_SHARED);
-            return returnValue;
+            return Registry.LocalMachine.OpenSubKey(REGISTRY_PATH_FOLDER_XNAGS_SHARED);
         }
 
         #region Dialog component methods
