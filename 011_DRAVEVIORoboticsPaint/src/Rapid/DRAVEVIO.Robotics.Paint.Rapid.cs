@@ -731,9 +731,9 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
 											this.InstructionAdded(this, instruction);
 										}
 									}
-									catch (Exception exception2)
+									catch (Exception exception)
 									{
-										Log.Exception(exception2);
+										Log.Exception(exception);
 									}
 									break;
 								case Routine.BodyType.ErrorHandler:
