@@ -276,7 +276,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
                 // calls are ignored.
                 this._emptyImage = this.ConvertToBitmapImage2(bitmap);
             }
-            this.machineSelectorImage.Source = (ImageSource)_emptyImage;
+            this.machineSelectorImage.Source = _emptyImage;
             // Clearing this makes the next SetImage convert again, even if it gets the image that
             // was shown before.
             _currentImage = null;
@@ -303,7 +303,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
             }
             else
             {
-                this.machineSelectorImage.Source = (ImageSource)this._defaultImageSource;
+                this.machineSelectorImage.Source = this._defaultImageSource;
             }
             _currentImage = image;
         }
