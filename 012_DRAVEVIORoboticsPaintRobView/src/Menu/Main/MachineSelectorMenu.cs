@@ -274,7 +274,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
             {
                 // The empty image is converted only once and cached, so bitmaps passed on later
                 // calls are ignored.
-                this._emptyImage = this.ConvertToBitmapImage2(bitmap);
+                this._emptyImage = this.ConvertToBitmapSource(bitmap);
             }
             this.machineSelectorImage.Source = _emptyImage;
             // Clearing this makes the next SetImage convert again, even if it gets the image that
@@ -299,7 +299,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
 
             if (image != null)
             {
-                this.machineSelectorImage.Source = ConvertToBitmapImage2(image);
+                this.machineSelectorImage.Source = ConvertToBitmapSource(image);
             }
             else
             {
@@ -308,7 +308,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
             _currentImage = image;
         }
 
-        private ImageSource ConvertToBitmapImage2(System.Drawing.Image image)
+        private ImageSource ConvertToBitmapSource(System.Drawing.Image image)
         {
             // The image must be a System.Drawing.Bitmap; any other Image subtype gives null here
             // and GetHbitmap then throws.
