@@ -96,10 +96,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.MachineServerGroup
           if (this.API.PlantStructure == null)
             return;
           // With duplicate names the last match wins, since the loop does not stop at the first.
-          foreach (IMachine allElement in this.API.PlantStructure.GetAllElements<IMachine>())
+          foreach (IMachine machine in this.API.PlantStructure.GetAllElements<IMachine>())
           {
-            if (allElement.Name == this._selectedMachineName)
-              this.Machine = allElement;
+            if (machine.Name == this._selectedMachineName)
+              this.Machine = machine;
           }
         }
         catch (Exception ex)
