@@ -40,8 +40,8 @@ namespace CcControl.ViewModel
                 if (Start != 0)
                 {
                     double gap = _timeLineVm.BlockSize * TimeLineVm.Sec5;
-                    double hmmm = System.Math.Abs(Start % gap);
-                    if (hmmm < 0.001 || (gap - hmmm) < 0.001)
+                    double remainder = System.Math.Abs(Start % gap);
+                    if (remainder < 0.001 || (gap - remainder) < 0.001)
                     {
                         return (Start.ToString()) + "s";
                     }
