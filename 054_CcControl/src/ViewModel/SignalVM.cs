@@ -214,10 +214,10 @@ namespace CcControl.ViewModel
 
             SegmentVM dragSeg = null;
             // Check if we are inside a segment -> if so resize it
-            var tmp = q.Where(x=>x.isInside).FirstOrDefault();
-            if (tmp != null)
+            var insideMatch = q.Where(x=>x.isInside).FirstOrDefault();
+            if (insideMatch != null)
             {
-                dragSeg = tmp.segment;
+                dragSeg = insideMatch.segment;
             }
             else
             {
