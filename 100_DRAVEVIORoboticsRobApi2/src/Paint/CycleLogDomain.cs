@@ -30,8 +30,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 
         private string GetProperty(Resource resource, string propName)
         {
-            var temp = resource.GetResourceProperty(propName);
-            if (temp != null) return temp.Value;
+            var property = resource.GetResourceProperty(propName);
+            if (property != null) return property.Value;
             return null;
         }
 
@@ -96,10 +96,10 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
         /// </summary>
         private DateTime GetPropertyAsDateTime(Resource resource, string propName)
         {
-            var temp2 = new DateTime();
+            var result = new DateTime();
             var value = GetProperty(resource, propName);
-            if (value != null) DateTime.TryParse(value, out temp2);
-            return temp2;
+            if (value != null) DateTime.TryParse(value, out result);
+            return result;
         }
 
         /// <summary>
@@ -108,12 +108,12 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
         /// </summary>
         private double GetPropertyAsDouble(Resource resource, string propName)
         {
-            double temp = -1;
+            double result = -1;
             var value = GetProperty(resource, propName);
 
-            if (value != null) double.TryParse(value, NumberStyles.Number, _formatProvider, out temp);
+            if (value != null) double.TryParse(value, NumberStyles.Number, _formatProvider, out result);
 
-            return temp;
+            return result;
         }
 
         /// <summary>
@@ -121,10 +121,10 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
         /// </summary>
         private int GetPropertyAsInt(Resource resource, string propName)
         {
-            var temp = -1;
+            var result = -1;
             var value = GetProperty(resource, propName);
-            if (value != null) int.TryParse(value, out temp);
-            return temp;
+            if (value != null) int.TryParse(value, out result);
+            return result;
         }
     }
 
