@@ -58,9 +58,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
             if (typeName.Count() > 0)
             {
                 var logEntry = typeName.FirstOrDefault();
-                var tmp = CreateCycleLogEntry(logEntry);
                 // Stored before the event fires, so handlers reading LastEntry see the new entry.
-                _lastEntry = tmp;
+                _lastEntry = CreateCycleLogEntry(logEntry);
                 FireChangedEvent();
             }
         }
