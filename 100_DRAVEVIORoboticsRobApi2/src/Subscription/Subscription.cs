@@ -295,8 +295,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Subscription
                 using (Stream responseStream = response.GetResponseStream())
                 using (var reader = new StreamReader(responseStream))
                 {
-                    var stuff = reader.ReadToEnd();
-                    httpEventSubscription.Handler(XHTMLAppStateParser.ToAppState(stuff));
+                    var errorBody = reader.ReadToEnd();
+                    httpEventSubscription.Handler(XHTMLAppStateParser.ToAppState(errorBody));
                 }
             }
 
