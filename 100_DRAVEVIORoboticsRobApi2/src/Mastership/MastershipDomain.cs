@@ -74,12 +74,12 @@ namespace DRAVEVIO.Robotics.RobApi2.Mastership
             {
                 List<MastershipResource> result = new List<MastershipResource>();
  
-                AppState tmp = null;
+                AppState appState = null;
                 try
                 {
                     // Blocks on the async call; waiting with .Result wraps failures in
                     // AggregateException.
-                    tmp = _transport.GetAppStateAsync("/rw/mastership").Result;
+                    appState = _transport.GetAppStateAsync("/rw/mastership").Result;
 
                 }
                 catch(Exception ex)
@@ -88,9 +88,9 @@ namespace DRAVEVIO.Robotics.RobApi2.Mastership
                     throw;
                 }
 
-                if (tmp != null)
+                if (appState != null)
                 {
-                    var state = tmp.State as ResourceState;
+                    var state = appState.State as ResourceState;
                     if (state != null)
                     {
                         foreach (var res in state.Resources)
