@@ -121,9 +121,9 @@ namespace DRAVEVIO.Robotics.RobApi2
         {
             // Captured before removal, so the server subscription is removed only by the call that
             // took away the last handler and left the field null.
-            var tmp = IsSubscribed();
+            var wasSubscribed = IsSubscribed();
             _changed -= changed;
-            if (!tmp || _changedHandlers != null)
+            if (!wasSubscribed || _changedHandlers != null)
                 return;
 
             try
