@@ -147,8 +147,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Mastership
         {
             if ((DateTime.Now - _lastUpdate).TotalMilliseconds > 20)
             {
-                var temp = await GetAppStateAsync();
-                SubscriptionCallBack(temp);
+                SubscriptionCallBack(await GetAppStateAsync());
             }
         }
 
