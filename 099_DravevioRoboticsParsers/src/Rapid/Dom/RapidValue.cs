@@ -14,9 +14,9 @@ namespace Dravevio.Robotics.Parsers.Rapid.Dom
         private IRapidType _currentType;
         private ParserRuleContext _context;
         private List<RapidValue> _children = new List<RapidValue>();
-        internal RapidValue(string v, IRapidType currentType, ParserRuleContext context)
+        internal RapidValue(string text, IRapidType currentType, ParserRuleContext context)
         {
-            _text = v;
+            _text = text;
             _currentType = currentType;
             _context = context;
         }
