@@ -396,18 +396,18 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
                 var arrayType = s as ArrayType;
                 if (arrayType != null)
                 {
-                    IRapidType array = null;
+                    IRapidType elementType = null;
                     if (arrayType.ArrayDim == 1)
                     {
-                        array = arrayType.RapidType;
+                        elementType = arrayType.RapidType;
                     }
                     else
                     {
-                        array = new ArrayType(arrayType.RapidType, arrayType.ArrayDim - 1);
+                        elementType = new ArrayType(arrayType.RapidType, arrayType.ArrayDim - 1);
                     }
                     foreach (var exp in context.expression())
                     {
-                        ExpectedSymbol.Put(exp, array);
+                        ExpectedSymbol.Put(exp, elementType);
                     }
                     return;
                 }
