@@ -620,13 +620,13 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
         {
             if (context.unaryMinus != null)
             {
-                IRapidType c0 = ActualSymbols.Get(context.expression().First());
-                if (c0 != null && c0.TypeIndex == SymbolTable.tNum)
+                IRapidType operandType = ActualSymbols.Get(context.expression().First());
+                if (operandType != null && operandType.TypeIndex == SymbolTable.tNum)
                 {
-                    ActualSymbols.Put(context, c0);
+                    ActualSymbols.Put(context, operandType);
                     return;
                 }
-                ActualSymbols.Put(context, c0 == null ? SymbolTable._undefined : _symbolTable.SUB(c0, c0));
+                ActualSymbols.Put(context, operandType == null ? SymbolTable._undefined : _symbolTable.SUB(operandType, operandType));
                 return;
             }
             if (context.primary() != null)
