@@ -287,13 +287,13 @@ namespace Dravevio.Robotics.Parsers.ips.Table
             // twice.
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.iircoeff);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.iircoeff);
                 try
                 {
                     // A ParserException from Define becomes an error at the statement start
                     // instead of stopping the walk. The same pattern repeats in every device
                     // handler below.
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -324,10 +324,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.iirFilter);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.iirFilter);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -354,10 +354,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.meanFilter);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.meanFilter);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -375,10 +375,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.linearcurve);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.linearcurve);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -398,10 +398,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.linearcurve);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.linearcurve);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -428,10 +428,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.indextable);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.indextable);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -453,10 +453,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
         /// </summary>
         public override void EnterStrobedevice([NotNull] IpsParser.StrobedeviceContext context)
         {
-            DeviceSymbol s1 = new DeviceSymbol(context.nameParam().GetText(), DeviceType.strobedevice);
+            DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().GetText(), DeviceType.strobedevice);
             try
             {
-                _scope.Define(s1);
+                _scope.Define(deviceSymbol);
             }
             catch (ParserException e)
             {
@@ -475,10 +475,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.sensor);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.sensor);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -520,10 +520,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.venturisensor);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.venturisensor);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -572,10 +572,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.actuator);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.actuator);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -610,10 +610,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.regulator);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.regulator);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -642,10 +642,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.bellregulator);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.bellregulator);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -686,10 +686,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.hvdController);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.hvdController);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -726,10 +726,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.selector);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.selector);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -752,10 +752,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.mixer);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.mixer);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -781,10 +781,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.potlifealarm);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.potlifealarm);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -809,10 +809,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.deviationalarm);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.deviationalarm);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -841,10 +841,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
             var nameParams = context.nameParam();
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.limitalarm);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.limitalarm);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -872,10 +872,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.peakdetectalarm);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.peakdetectalarm);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -901,10 +901,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.applicator);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.applicator);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -947,10 +947,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.interlocker);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.interlocker);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -971,10 +971,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.partlogger);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.partlogger);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -998,10 +998,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.brushdevice);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.brushdevice);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1020,10 +1020,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.batchengine);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.batchengine);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1043,10 +1043,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.mcengine);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.mcengine);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1065,10 +1065,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.variabledevice);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.variabledevice);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1087,10 +1087,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.logicdevice);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.logicdevice);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1112,10 +1112,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.filterdevice);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.filterdevice);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1136,10 +1136,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.ipolaxis);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.ipolaxis);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1162,10 +1162,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
         {
 
             //Check NameArgument 
-            DeviceSymbol s1 = new DeviceSymbol(context.nameParam().GetText(), DeviceType.selectorfilter);
+            DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().GetText(), DeviceType.selectorfilter);
             try
             {
-                _scope.Define(s1);
+                _scope.Define(deviceSymbol);
             }
             catch (ParserException e)
             {
@@ -1183,10 +1183,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
             // -useFileParam is required for the elog catcher.
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.elogcatcher);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.elogcatcher);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1206,10 +1206,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
             var nameParams = context.nameParam();
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.conveyortracker);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.conveyortracker);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1234,10 +1234,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
             var nameParams = context.nameParam();
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.pwmdevice);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.pwmdevice);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1257,10 +1257,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
             var nameParams = context.nameParam();
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.coarseencoder);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.coarseencoder);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
@@ -1281,10 +1281,10 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol s1 = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.imsdevice);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.imsdevice);
                 try
                 {
-                    _scope.Define(s1);
+                    _scope.Define(deviceSymbol);
                 }
                 catch (ParserException e)
                 {
