@@ -12,7 +12,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 	{
 		#region Private Fields
 
-		private WebSocketSharp.CloseEventArgs e;
+		private WebSocketSharp.CloseEventArgs _closeEvent;
 		private ushort _code;
 		private string _reason;
 
@@ -21,7 +21,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 		/// <summary>
 		/// Wraps a live websocket-sharp close event; Code and Reason are then read from it.
 		/// </summary>
-		public CloseEventArgsWrapper(WebSocketSharp.CloseEventArgs e) { this.e = e; }
+		public CloseEventArgsWrapper(WebSocketSharp.CloseEventArgs e) { _closeEvent = e; }
 
 		/// <summary>
 		/// Builds close data without a library event; Code and Reason come from these values
@@ -37,9 +37,9 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 		{
 			get
 			{
-				if (e == null)
+				if (_closeEvent == null)
 					return _code;
-				return e.Code;
+				return _closeEvent.Code;
 			}
 		}
 
@@ -47,9 +47,9 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 		{
 			get
 			{
-				if (e == null)
+				if (_closeEvent == null)
 					return _reason;
-				return e.Reason;
+				return _closeEvent.Reason;
 			}
 		}
 
@@ -57,6 +57,6 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 		/// Reads the wrapped event directly, so it needs the constructor that takes a
 		/// CloseEventArgs.
 		/// </summary>
-		public bool WasClean { get { return e.WasClean; } }
+		public bool WasClean { get { return _closeEvent.WasClean; } }
 	}
 }
