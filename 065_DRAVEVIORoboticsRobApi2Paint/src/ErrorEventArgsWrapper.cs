@@ -7,11 +7,11 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 	/// </summary>
 	public class ErrorEventArgsWrapper : IErrorEventArgs
 	{
-		private WebSocketSharp.ErrorEventArgs e;
+		private WebSocketSharp.ErrorEventArgs _errorEvent;
 
 		private string _message;
 
-		public ErrorEventArgsWrapper(WebSocketSharp.ErrorEventArgs e) { this.e = e; }
+		public ErrorEventArgsWrapper(WebSocketSharp.ErrorEventArgs e) { _errorEvent = e; }
 
 		public ErrorEventArgsWrapper(string message) { _message = message; }
 
@@ -19,8 +19,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 		/// Only valid when built from a websocket-sharp event; the message-only constructor leaves
 		/// it unset.
 		/// </summary>
-		public Exception Exception { get { if (e == null) return null; return e.Exception; } }
+		public Exception Exception { get { if (_errorEvent == null) return null; return _errorEvent.Exception; } }
 
-		public string Message { get { if (e == null) return _message; return e.Message; } }
+		public string Message { get { if (_errorEvent == null) return _message; return _errorEvent.Message; } }
 	}
 }
