@@ -198,8 +198,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                 {
                     AppState appState = await transportResult.ResultToAppState();
                     ResourceState rs = appState.State as ResourceState;
-                    Resource res1 = rs.Resources.Where<Resource>((Resource x) => x.TypeName.Equals("paint-command-serial")).FirstOrDefault<Resource>();
-                    string serialId = res1.GetResourceProperty("serial").Value;
+                    Resource serialResource = rs.Resources.Where<Resource>((Resource x) => x.TypeName.Equals("paint-command-serial")).FirstOrDefault<Resource>();
+                    string serialId = serialResource.GetResourceProperty("serial").Value;
                     TaskCompletionSource<CommandResult> tsc = new TaskCompletionSource<CommandResult>();
                     var dictionary = _commandsAwaitingResult;
                     bool lockTaken = false;
