@@ -175,8 +175,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.S4pConverter.Converters
             brushdataString = brushdataString.Replace("[", "");
             brushdataString = brushdataString.Replace("]", "");
 
-            int brushDataLength = brushdataString.Split(',').Length;
-            return brushDataLength;
+            return brushdataString.Split(',').Length;
         }
 
         #endregion
