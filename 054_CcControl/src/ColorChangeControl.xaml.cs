@@ -455,8 +455,7 @@ namespace CcControl
         private ItemsControl GetItemsControl()
         {
             ContentPresenter contentPresenter = FindVisualChild<ContentPresenter>(contentControlGrid);
-            var itemsControl = contentControlGrid.ContentTemplate.FindName("itemsControlSignal", contentPresenter) as ItemsControl;
-            return itemsControl;
+            return contentControlGrid.ContentTemplate.FindName("itemsControlSignal", contentPresenter) as ItemsControl;
         }
 
 
@@ -583,8 +582,7 @@ namespace CcControl
         private ScrollViewer GetScroller()
         {
             ContentPresenter contentPresenter = FindVisualChild<ContentPresenter>(contentControlGrid);
-            var scroller = contentControlGrid.ContentTemplate.FindName("Scroller", contentPresenter) as ScrollViewer;
-            return scroller;
+            return contentControlGrid.ContentTemplate.FindName("Scroller", contentPresenter) as ScrollViewer;
         }
 
         private MenuItem GetMenuItem(string name)

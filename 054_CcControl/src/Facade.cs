@@ -26,8 +26,7 @@ namespace CcControl
             var ccSeq = System.IO.File.ReadAllText(fileFullPath);
             // Files read from disk are always parsed as the RW6 format; RW5 text only arrives
             // through ParseRoutineText, UpdateRoutine or ParseModuleText.
-            var model = ParseRoutineText(ccSeq, ccSequenceType.RW6);
-            return model;
+            return ParseRoutineText(ccSeq, ccSequenceType.RW6);
         }
 
         public Module ParseModuleFile(string fileFullPath)
@@ -49,8 +48,7 @@ namespace CcControl
                     sb.Append(parseModel.GetErrorText());
                     throw new ParserException(sb.ToString());
                 }
-                var ccModule = new Module(parseModel);
-                return ccModule;
+                return new Module(parseModel);
             }
             catch (Parsers.ParserException ex)
             {
@@ -86,8 +84,7 @@ namespace CcControl
             {
                 throw new ParserException("Proc has been added, not supported");
             }
-            var ccRoutine = CcRoutine.CreateModelRw5(parseModel.Routines);
-            return ccRoutine;
+            return CcRoutine.CreateModelRw5(parseModel.Routines);
         }
 
         private CcRoutine ParseRw6(string ccSeq)
@@ -101,8 +98,7 @@ namespace CcControl
                 sb.Append(parseModel.GetErrorText());
                 throw new ParserException(sb.ToString());
             }
-            var routine = new CcRoutine(parseModel);
-            return routine;
+            return new CcRoutine(parseModel);
         }
 
         public string ModelToText(CcRoutine ccRoutine, ccSequenceType ccSequenceType)
@@ -218,8 +214,7 @@ namespace CcControl
             System.IO.StringReader reader = new System.IO.StringReader(configXml);
             // The "as" cast returns null rather than throwing if the XML deserializes to another
             // type.
-            var list = xmls.Deserialize(reader) as List<ConfigSignalVM>;
-            return list;
+            return xmls.Deserialize(reader) as List<ConfigSignalVM>;
         }
 
         public void AddNewSignal(ConfigSignalVM configSig, CcRoutineVM CcRoutine)

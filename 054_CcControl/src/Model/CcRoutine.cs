@@ -332,8 +332,7 @@ namespace CcControl.Model
         {
             // Only the first routine is used; an empty list gives null and the constructor then
             // throws.
-            CcRoutine ccRoutine = new CcRoutine(routineList.FirstOrDefault(), null);
-            return ccRoutine;
+            return new CcRoutine(routineList.FirstOrDefault(), null);
         }
 
         internal string ToSequenceString(ccSequenceType ccSequenceType)

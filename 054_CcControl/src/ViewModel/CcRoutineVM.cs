@@ -487,8 +487,7 @@ namespace CcControl.ViewModel
 
             // Rows are PixelsPerBlock plus 6 px apart: with 25, y 0–30.9 is row 0 and y 31–61.9 is
             // row 1. Negative y gives -1, which the callers reject.
-            int signalIndex = (int)Math.Floor(pos.Y / (PixelsPerBlock + spacingY));
-            return signalIndex;
+            return (int)Math.Floor(pos.Y / (PixelsPerBlock + spacingY));
         }
 
         internal double GetTimeAtPos(Point pos)

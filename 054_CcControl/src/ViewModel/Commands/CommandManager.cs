@@ -20,8 +20,7 @@ namespace CcControl.ViewModel.Commands
             // The command is pushed before it runs, so a command that returns false from Execute
             // still gets undone later.
             _undoCommands.Push(command);
-            var result = command.Execute(this);
-            return result;
+            return command.Execute(this);
         }
 
         public bool Undo()
@@ -29,8 +28,7 @@ namespace CcControl.ViewModel.Commands
             if (CanUndo)
             {
                 var command = _undoCommands.Pop();
-                var result = command.Undo(this);
-                return result;
+                return command.Undo(this);
             }
             return false;
         }
