@@ -38,8 +38,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 			else
 			{
 				Logger.LogDebugMessage("TransportResult:ResultToAppState", $"result :{result}", Severity.DebugLevel2);
-				var appState = XHTMLAppStateParser.ToAppState(result);
-				return appState;
+				return XHTMLAppStateParser.ToAppState(result);
 			}
 		}
 
