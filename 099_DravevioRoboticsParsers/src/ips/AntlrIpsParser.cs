@@ -45,8 +45,7 @@ namespace Dravevio.Robotics.Parsers.ips
             catch (Exception exception)
             {
                 // An exception is reported as one error at line 1, column 0.
-                IList<ErrorMessage> errorMessages = new List<ErrorMessage>() { ErrorMessageFactory.Create(exception.Message, 1, 0) };
-                return errorMessages;
+                return new List<ErrorMessage>() { ErrorMessageFactory.Create(exception.Message, 1, 0) };
             }
         }
         

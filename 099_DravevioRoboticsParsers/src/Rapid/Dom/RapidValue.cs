@@ -65,12 +65,11 @@ namespace Dravevio.Robotics.Parsers.Rapid.Dom
         /// </summary>
         internal TextRange Convert(ParserRuleContext context)
         {
-            var textRange = new TextRange
+            return new TextRange
             {
                 Start = new TextPosition(context.Start),
                 End = new TextPosition(context.Stop),
             };
-            return textRange;
         }
 
         public override string ToString()
