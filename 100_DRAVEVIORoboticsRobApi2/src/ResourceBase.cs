@@ -185,8 +185,7 @@ namespace DRAVEVIO.Robotics.RobApi2
         protected async Task<Form> GetFormByName(string formName)
         {
             await GetActions();
-            var result = _formResource.GetForm(formName);
-            return result;
+            return _formResource.GetForm(formName);
         }
 
         protected abstract TResourceEvent GetEventArgs();

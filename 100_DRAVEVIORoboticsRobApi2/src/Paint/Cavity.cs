@@ -28,8 +28,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
         /// </summary>
         public async Task<IEnumerable<CavityItem>> GetCavitiesAsync()
         {
-            List<CavityItem> cavities = await GetCavityEntryList();
-            return cavities;
+            return await GetCavityEntryList();
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
             // A state that is not a ResourceState becomes null here and yields an empty list
             // below.
             ResourceState resourceState = state.State as ResourceState;
-            List<CavityItem> cavities = ResourceStateToCavityItem(resourceState);
-            return cavities;
+            return ResourceStateToCavityItem(resourceState);
         }
 
         /// <summary>

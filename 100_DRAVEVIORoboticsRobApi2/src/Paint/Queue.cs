@@ -29,8 +29,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
         {
             AppState state = await GetAppStateAsync(this._url);
             ResourceState resourceState = state.State as ResourceState;
-            List<QueueEntry> queueEntries = this.ResourceStateToQueueEntries(resourceState);
-            return queueEntries;
+            return this.ResourceStateToQueueEntries(resourceState);
         }
 
         /// <summary>
