@@ -69,8 +69,7 @@ namespace RobICI.NET
                         var moduleInfoString = TcpConnection.ReadNextMessage(new Newtonsoft.Json.JsonTextReader(new StringReader(strValue))) as RobICI.NET.JsonRpc.Response;
 
 
-                        var mod = moduleInfoString.Result.Select(m => new ModuleInfo(m)).FirstOrDefault(m => m.Category == "Application");
-                        return mod;
+                        return moduleInfoString.Result.Select(m => new ModuleInfo(m)).FirstOrDefault(m => m.Category == "Application");
                     }
                 }
             }

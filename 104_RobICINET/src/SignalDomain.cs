@@ -190,8 +190,7 @@ namespace RobICI.NET
 
 			if (response != null)
 			{
-				var status = JsonConvert.DeserializeObject<SubscriptionStatus>(response.Result.ToString());
-				return status;
+				return JsonConvert.DeserializeObject<SubscriptionStatus>(response.Result.ToString());
 			}
 			return null;
 		}
