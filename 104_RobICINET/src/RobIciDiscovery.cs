@@ -53,7 +53,7 @@ namespace RobICI.NET
         {
             try
             {
-                IPEndPoint endPoint = new IPEndPoint(ip, 34981);
+                IPEndPoint endPoint = new IPEndPoint(ip, Connection.ROBICI_DEFAULT_SERVICE_PORT);
                 using (var s = new Socket(SocketType.Stream, ProtocolType.Tcp))
                 {
                     s.ReceiveTimeout = 1000;
