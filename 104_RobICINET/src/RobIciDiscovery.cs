@@ -66,10 +66,10 @@ namespace RobICI.NET
                     while ((bytesRec = s.Receive(outBuffer)) > 0)
                     {
                         var strValue = Encoding.UTF8.GetString(outBuffer, 0, bytesRec);
-                        var moduleInfoString = TcpConnection.ReadNextMessage(new Newtonsoft.Json.JsonTextReader(new StringReader(strValue))) as RobICI.NET.JsonRpc.Response;
+                        var response = TcpConnection.ReadNextMessage(new Newtonsoft.Json.JsonTextReader(new StringReader(strValue))) as RobICI.NET.JsonRpc.Response;
 
 
-                        return moduleInfoString.Result.Select(m => new ModuleInfo(m)).FirstOrDefault(m => m.Category == "Application");
+                        return response.Result.Select(m => new ModuleInfo(m)).FirstOrDefault(m => m.Category == "Application");
                     }
                 }
             }
