@@ -696,9 +696,7 @@ namespace CcControl
 
         private SetTmSignalVm GetSetTmAtRightClick()
         {
-            SetTmSignalVm rSetUnit = CcRoutine.GetSetTmSignalAt(_posWhenRightClick);
-            
-            return rSetUnit;
+            return CcRoutine.GetSetTmSignalAt(_posWhenRightClick);
         }
         #endregion
 

@@ -76,10 +76,8 @@ namespace CcControl
             
             // For example, SequenceEndTime2 5.0 with BlockSize2 0.5 and 25 px per block gives a
             // width of 250 px.
-            var result = new Size(
+            return new Size(
                 (SequenceEndTime2 / BlockSize2) * PixelsPerBlock2, 0);
-
-            return result;
         }
 
         protected override Size ArrangeOverride(Size finalSize)

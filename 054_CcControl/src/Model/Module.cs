@@ -115,9 +115,7 @@ namespace CcControl.Model
                 mainRoutines.FirstOrDefault().Name = "main" + newModuleName;
             }
 
-            string ret = RoutinesToText();
-
-            return ret;
+            return RoutinesToText();
         }
 
         /// <summary>
