@@ -280,9 +280,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 
         private MastershipResource GetRapidMastershipResource()
         {
-            MastershipResource mastershipRapid = _mastershipDomain.Rapid;
-
-            return mastershipRapid;
+            return _mastershipDomain.Rapid;
         }
         protected virtual void Dispose(bool disposing)
         {

@@ -83,7 +83,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
         /// </summary>
         private CycleLogEntry CreateCycleLogEntry(Resource resource)
         {
-            CycleLogEntry entry = new CycleLogEntry()
+            return new CycleLogEntry()
             {
                 StartTime = GetPropertyAsDateTime(resource, "Start Time"),
                 ProgramModule = GetProperty(resource, "Program Module"),
@@ -102,8 +102,6 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                 PostMainDuration = GetPropertyAsDouble(resource, "PostMain Duration"),
                 UserMessage = GetProperty(resource, "User Message")
             };
-
-            return entry;
         }
         private DateTime GetPropertyAsDateTime(Resource resource, string propName)
         {

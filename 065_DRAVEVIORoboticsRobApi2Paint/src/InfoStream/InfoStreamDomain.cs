@@ -261,9 +261,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.InfoStream
             long offsetMilliseconds = timestamp - currentRwInfoSteamTime; // Calculate the offset between the provided timestamp and current time
 
             // Apply the offset to the current time to obtain the desired DateTime value
-            DateTime convertedTime = currentTime.AddMilliseconds(offsetMilliseconds);
-
-            return convertedTime;
+            return currentTime.AddMilliseconds(offsetMilliseconds);
         }
 
         static DateTimeOffset dto = new DateTimeOffset(1970, 1, 1, 0, 0, 0, TimeSpan.Zero);
