@@ -151,9 +151,7 @@ namespace DRAVEVIO.Robotics.RobApi2
 
         protected async Task<AppState> GetAppStateAsync()
         {
-            var result = await _transport.GetAppStateAsync(GetUrl());
-
-            return result;
+            return await _transport.GetAppStateAsync(GetUrl());
         }
 
         protected Task<AppState> GetAppStateAsync(string url)
