@@ -34,8 +34,9 @@ namespace Adapters
             {
                 // Controller calls are awaited through Result or Wait, which wrap a failure in an
                 // AggregateException; the controller's HResult sits on the inner exception, so
-                // that is the code mapped to the program's own error.
-                throw ExceptionManager.Create(e.InnerException.HResult);
+                // that is the code mapped to the program's own error. An unknown type or attribute
+                // name fails here directly, without an inner exception.
+                throw ExceptionManager.Create((e.InnerException ?? e).HResult);
             }
         }
 
@@ -137,7 +138,7 @@ namespace Adapters
             try
             {
                 // A failure in this lookup is already converted to the program's error, and has no
-                // inner exception, before this outer handler sees it.
+                // inner exception, before this outer handler sees it; its own HResult is then used.
                 var attributeType = GetAttributeType(name);
                 switch (attributeType)
                 {
@@ -172,7 +173,7 @@ namespace Adapters
             }
             catch (Exception e)
             {
-                throw ExceptionManager.Create(e.InnerException.HResult);
+                throw ExceptionManager.Create((e.InnerException ?? e).HResult);
             }
         }
 
