@@ -119,9 +119,10 @@ namespace Adapters
 				}
 				catch (Exception ex)
 				{
-					// Every catch block in this class assumes the exception has an InnerException.
+					// Most catch blocks in this class assume the exception has an InnerException.
 					// An exception thrown without one, for example directly from this class, makes
-					// the catch block itself throw NullReferenceException.
+					// such a catch block itself throw NullReferenceException; the two that rethrow a
+					// failing manual-mode-privilege status fall back to the exception itself.
 					throw ExceptionManager.Create(ex.InnerException.HResult);
 				}
 			}
@@ -1075,7 +1076,7 @@ namespace Adapters
 				int res = _robControllerConnection.User.RequestManualModePrivileges(RobotStudio.Services.RobApi.RobManualModePrivileges.RobManualModePrivilege1).Result.Status;
 
 				// A failing status raises here inside the try block. The catch below then handles
-				// that exception and reads its InnerException.
+				// that exception, which has no InnerException, so its own HResult is used.
 				if (ExceptionManager.Failed(res)) 
 				{ 
 					throw ExceptionManager.Create(res);  
@@ -1083,7 +1084,7 @@ namespace Adapters
 			}
 			catch(Exception ex)
 			{
-				throw ExceptionManager.Create(ex.InnerException.HResult);
+				throw ExceptionManager.Create((ex.InnerException ?? ex).HResult);
 			}
 		}
 
@@ -1126,7 +1127,7 @@ namespace Adapters
 			}
 			catch (Exception ex)
 			{
-				throw ExceptionManager.Create(ex.InnerException.HResult);
+				throw ExceptionManager.Create((ex.InnerException ?? ex).HResult);
 			}
 		}
 
