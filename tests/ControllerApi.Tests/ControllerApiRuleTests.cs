@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
@@ -141,6 +142,20 @@ namespace ControllerApi.Tests
             Assert.True(up);
             Assert.True(_controller.Connected);
             Assert.Equal(ControllerOperatingMode.Auto, _controller.OperatingMode);
+        }
+
+        [Fact]
+        public void ANestedControllerContextGivesTheThreadBackToTheOuterOneWhenItEnds()
+        {
+            Type context = typeof(Controller).Assembly.GetType("DRAVEVIO.Robotics.Controllers.ControllerContext", true);
+            object controller = typeof(Controller).GetProperty("InternalController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_controller);
+
+            using ((IDisposable)Activator.CreateInstance(context, controller))
+            {
+                ((IDisposable)Activator.CreateInstance(context, controller)).Dispose();
+
+                Assert.Same(controller, context.GetProperty("InternalController").GetValue(context.GetProperty("Current").GetValue(null)));
+            }
         }
     }
 }

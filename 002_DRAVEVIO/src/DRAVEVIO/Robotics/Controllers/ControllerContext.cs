@@ -51,6 +51,11 @@ namespace DRAVEVIO.Robotics.Controllers
         /// never replaced once set.
         /// </summary>
         static private ControllerContext _empty = null;
+        /// <summary>
+        /// The context that was current on this thread when this one was made current; Dispose
+        /// makes it current again.
+        /// </summary>
+        private ControllerContext _outer = ControllerContext._ctx;
         #endregion
 
         #region Constuctors
@@ -93,9 +98,8 @@ namespace DRAVEVIO.Robotics.Controllers
         { 
             get 
             {
-                // Dispose sets the thread's context to null rather than restoring an outer one.
-                // After a nested using block ends, the thread therefore falls back to Empty, not
-                // to the enclosing context.
+                // Dispose restores the context that was current when the disposed one was made.
+                // When that was none, the thread falls back to Empty.
                 if (ControllerContext._ctx == null)
                     ControllerContext._ctx = ControllerContext.Empty;
 
@@ -133,9 +137,9 @@ namespace DRAVEVIO.Robotics.Controllers
         /// </summary>
         public void Dispose()
         {
-            // This clears the thread's slot no matter which context is current. Disposing an inner
-            // context also drops the outer one, and Current then returns Empty.
-            ControllerContext._ctx = null;
+            // This restores the enclosing context, so a nested using block gives the thread back
+            // to the outer one; disposing the outermost context leaves the slot as it was before.
+            ControllerContext._ctx = _outer;
         }
         #endregion
 
