@@ -6,6 +6,7 @@ using System.Threading;
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Discovery;
+using DRAVEVIO.Robotics.Controllers.Hosting;
 using RobotController;
 using RobotStudio.Services.RobApi;
 using Xunit;
@@ -155,6 +156,45 @@ namespace ControllerApi.Tests
                 ((IDisposable)Activator.CreateInstance(context, controller)).Dispose();
 
                 Assert.Same(controller, context.GetProperty("InternalController").GetValue(context.GetProperty("Current").GetValue(null)));
+            }
+        }
+
+        [Fact]
+        public void AHostAskedToStartAnOperationSeesWhatItIsFor()
+        {
+            var request = new StartWatcher(op => ((MastershipRequestOperation)op).Resources);
+            var release = new StartWatcher(op => ((MastershipReleaseOperation)op).Resources);
+            var logon = new StartWatcher(op => ((LogonOperation)op).User);
+            var user = new UserInfo("Default User");
+
+            new MastershipRequestOperation(MastershipResources.Rapid, Guid.NewGuid(), request).Dispose();
+            new MastershipReleaseOperation(MastershipResources.Motion, Guid.NewGuid(), release).Dispose();
+            new LogonOperation(user, Guid.NewGuid(), logon).Dispose();
+
+            Assert.Equal((object)MastershipResources.Rapid, request.Seen);
+            Assert.Equal((object)MastershipResources.Motion, release.Seen);
+            Assert.Same(user, logon.Seen);
+        }
+
+        private class StartWatcher : INotify
+        {
+            private readonly Func<NotifyOperation, object> _read;
+
+            public StartWatcher(Func<NotifyOperation, object> read)
+            {
+                _read = read;
+            }
+
+            public object Seen { get; private set; }
+
+            public bool OperationStarted(NotifyOperation operation)
+            {
+                Seen = _read(operation);
+                return true;
+            }
+
+            public void OperationCompleted(NotifyOperation operation, bool success)
+            {
             }
         }
     }

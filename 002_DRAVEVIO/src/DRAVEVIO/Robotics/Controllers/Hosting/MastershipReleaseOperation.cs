@@ -26,11 +26,10 @@ namespace DRAVEVIO.Robotics.Controllers.Hosting
     /// is thrown.
     /// </remarks>
     public MastershipReleaseOperation(MastershipResources resources, Guid id, INotify destination)
-      : base(id, destination)
+      : base(id, destination, op => ((MastershipReleaseOperation)op)._resources = resources)
     {
-      // The base constructor has already notified the host, so the resources are not yet set while
-      // OperationStarted runs.
-      _resources = resources;
+      // The resources are stored by the base constructor before it notifies the host, so
+      // OperationStarted sees them.
     }
 
     /// <summary>

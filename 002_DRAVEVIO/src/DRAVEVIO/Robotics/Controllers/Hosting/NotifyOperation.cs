@@ -13,15 +13,19 @@ namespace DRAVEVIO.Robotics.Controllers.Hosting
     private string _opName;
 
     /// <summary>
-    /// Validates the id and then asks the host whether it may start. A refusal or an exception from
-    /// the host throws BlockedByHost.
+    /// Validates the id, lets setUp store the derived operation's own data and then asks the host
+    /// whether it may start. A refusal or an exception from the host throws BlockedByHost.
     /// </summary>
-    protected NotifyOperation(Guid id, INotify notify)
+    protected NotifyOperation(Guid id, INotify notify, Action<NotifyOperation> setUp = null)
     {
       this.DemandValidParameters(id);
 
       this._systemId = id;
       this._notify = notify;
+      if (setUp != null)
+      {
+        setUp(this);
+      }
 
       if (_notify != null)
       {

@@ -10,12 +10,11 @@ namespace DRAVEVIO.Robotics.Controllers.Hosting
     private UserInfo _user;
 
     /// <summary>
-    /// The user is stored after the host has already been notified by the base constructor.
+    /// The user is stored by the base constructor before it notifies the host.
     /// </summary>
     protected UasOperation(UserInfo user, Guid id, INotify destination)
-      : base(id, destination)
+      : base(id, destination, op => ((UasOperation)op)._user = user)
     {
-      this._user = user;
     }
 
     /// <summary>
