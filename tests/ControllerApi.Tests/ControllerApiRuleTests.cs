@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -157,6 +158,17 @@ namespace ControllerApi.Tests
 
                 Assert.Same(controller, context.GetProperty("InternalController").GetValue(context.GetProperty("Current").GetValue(null)));
             }
+        }
+
+        [Fact]
+        public void TheOldMechanicalUnitListGivesTheModeAsTypeAndNoDriveModule()
+        {
+            object factory = Activator.CreateInstance(typeof(Controller).Assembly.GetType("Adapters.MechUnitFactory", true));
+            factory.GetType().GetMethod("AddMechUnitFactory").Invoke(factory, new object[] { new RobMechUnitNameAndMode { Name = "ROB_1", Mode = RobMechUnitMode.Activated } });
+
+            Adapters.MechUnitInfo4 unit = ((List<Adapters.MechUnitInfo4>)factory.GetType().GetMethod("ToList").Invoke(factory, null)).Single();
+            Assert.Equal((int)RobMechUnitMode.Activated, unit.Type);
+            Assert.Equal(-1, unit.DriveModule);
         }
 
         [Fact]

@@ -51,9 +51,10 @@ namespace Adapters
       // activated.
       item.Activated = unit.Mode == (RobMechUnitMode)1;
       item.Name = unit.Name;
-      // DriveModule receives the same raw mode value as Activated is derived from, and Type is
-      // never set, so it stays 0.
-      item.DriveModule = (int)unit.Mode;
+      // Type receives the raw mode value, as in GetMechUnits. The name and mode list gives no drive
+      // module, so DriveModule is -1, which the mechanical unit reads as not reported.
+      item.Type = (int)unit.Mode;
+      item.DriveModule = -1;
       this._list.Add(item);
     }
 
