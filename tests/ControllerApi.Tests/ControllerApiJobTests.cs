@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Discovery;
@@ -70,6 +71,25 @@ namespace ControllerApi.Tests
             using (DRAVEVIO.Robotics.Controllers.Mastership.Request(controller.Rapid))
                 Assert.True(controller.Rapid.IsMaster);
             Assert.False(controller.Rapid.IsMaster);
+        }
+
+        [Fact]
+        public void GetDirectoryOfAMissingSourceKeepsTheLocalDirectory()
+        {
+            Controller controller = Connect();
+            string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(local);
+            File.WriteAllText(Path.Combine(local, "keep.txt"), "data");
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => controller.FileSystem.GetDirectory("NoSuchDirectory", local, true));
+                Assert.True(File.Exists(Path.Combine(local, "keep.txt")));
+            }
+            finally
+            {
+                if (Directory.Exists(local))
+                    Directory.Delete(local, true);
+            }
         }
     }
 }

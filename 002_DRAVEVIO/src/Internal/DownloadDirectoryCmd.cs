@@ -48,9 +48,9 @@ namespace Internal
             // Only the controller-side source is expanded; the destination stays a local path as
             // given.
             _source = filesystem.ExpandPath(_source);
-            DemandValidDestination();
             FileBrowser browser = filesystem.Browser;
             DemandValidSource(browser);
+            DemandValidDestination();
             browser.DownloadDirectory(_source, _destination);
         }
 
@@ -59,7 +59,7 @@ namespace Internal
         private void DemandValidDestination()
         {
             // The destination is a local folder. With overwrite set, it is deleted recursively
-            // before the source is checked, so a missing source still loses the local folder.
+            // once the source has been found.
             bool destExists = Directory.Exists(_destination);
             if (destExists)
             {

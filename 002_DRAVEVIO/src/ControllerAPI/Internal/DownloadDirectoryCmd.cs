@@ -31,11 +31,11 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 		{
 			_source = filesystem.ExpandPath(_source);
 
-			this.DemandValidDestination();
-
 			Adapters.FileBrowser browser = filesystem.Browser;
 
 			this.DemandValidSource(browser);
+
+			this.DemandValidDestination();
 
 			browser.DownloadDirectory(_source, _destination);
 		}

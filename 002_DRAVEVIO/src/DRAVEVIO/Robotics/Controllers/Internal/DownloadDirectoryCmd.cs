@@ -31,15 +31,15 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
 
         /// <summary>
-        /// The local destination is cleared or rejected before the source is checked. With
-        /// overwrite on, a missing source still leaves the old local directory deleted.
+        /// The source is checked before the local destination is cleared or rejected, so a
+        /// missing source leaves the old local directory in place.
         /// </summary>
         public override void Execute(FileSystem filesystem)
         {
             _source = filesystem.ExpandPath(_source);
-            DemandValidDestination();
             Adapters.FileBrowser browser = filesystem.Browser;
             DemandValidSource(browser);
+            DemandValidDestination();
             browser.DownloadDirectory(_source, _destination);
         }
 
