@@ -36,6 +36,6 @@ namespace Internal
         /// <summary>
         /// All resources.
         /// </summary>
-        All = Configuration | InfoStream
+        All = Rapid | Configuration | Motion | InfoStream
     }
 }
