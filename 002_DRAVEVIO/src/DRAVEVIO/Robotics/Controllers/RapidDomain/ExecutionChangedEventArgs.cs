@@ -43,8 +43,14 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
                 case RobotStudio.Services.RobApi.RobExecutionEventInfo.Start_EventRoutine:
                     _info = ExecutionEventInfo.EventRoutineStarted;
                     break;
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Start_Restart:
+                    _info = ExecutionEventInfo.Restarted;
+                    break;
                 case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop:
                     _info = ExecutionEventInfo.StopOrdered;
+                    break;
+                case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_AtBeginning:
+                    _info = ExecutionEventInfo.StopAtBeginning;
                     break;
                 case RobotStudio.Services.RobApi.RobExecutionEventInfo.Stop_AtStructure:
                     _info = ExecutionEventInfo.StopAtStructure;
