@@ -57,11 +57,11 @@ namespace DRAVEVIO.Robotics.Controllers
         {
             lock (_lock)
             {
-                // Completes only when leaving EmergencyStopReset towards MotorsOn, once MotorsOff
-                // is reported; the _completed check makes completion fire once. Other transitions
-                // leave the handler subscribed.
-                if (!_completed && (_oldState == ControllerState.EmergencyStopReset)
-                    && (_newState == ControllerState.MotorsOn) && (args.NewState == ControllerState.MotorsOff))
+                // Completes once the requested state is reported, or, when leaving EmergencyStopReset
+                // towards MotorsOn, once MotorsOff is reported; the _completed check makes
+                // completion fire once.
+                if (!_completed && ((args.NewState == _newState) || ((_oldState == ControllerState.EmergencyStopReset)
+                    && (_newState == ControllerState.MotorsOn) && (args.NewState == ControllerState.MotorsOff))))
                 {
                     _completed = true;
                     _event.Set();
