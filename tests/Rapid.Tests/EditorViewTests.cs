@@ -65,6 +65,31 @@ namespace Rapid.Tests
             }
         }
 
+        [Fact]
+        public void WithOutliningTheEndOfALineLiesPastItsLastCharacterAndASelectionToItHighlightsThatCharacter()
+        {
+            using (Form form = new Form { ClientSize = new Size(700, 300) })
+            using (EditorView editor = new EditorView { Size = new Size(700, 300) })
+            {
+                Document doc = new Document { Text = DocumentTests.Module };
+                editor.Document = doc;
+                form.Controls.Add(editor);
+                form.Show();
+                Application.DoEvents();
+
+                string line = doc.GetLine(4);
+                Point last = editor.EditorToClient(new TextPosition(4, line.Length - 1));
+                Assert.Equal(last.X + editor.SizeCharacter.Width, editor.EditorToClient(new TextPosition(4, line.Length)).X);
+
+                editor.Selection = new TextRange(4, 0, 4, line.Length);
+                using (Bitmap bmp = new Bitmap(editor.Width, editor.Height))
+                {
+                    editor.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                    Assert.Equal(Color.DarkGray.ToArgb(), bmp.GetPixel(last.X + editor.SizeCharacter.Width - 1, last.Y + 1).ToArgb());
+                }
+            }
+        }
+
         internal static bool ContainsColour(Bitmap bmp, Color colour)
         {
             for (int y = 0; y < bmp.Height; y++)

@@ -1268,11 +1268,11 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                 return position;
             }
             int nRemoveLength = 0;
-            if (position >= line.Length)
+            if (position > line.Length)
             {
-                // Positions at or past the end are limited to the last character, so the count
-                // covers at most the characters before it.
-                position = line.Length - 1;
+                // Positions past the end are limited to the end of the line, so the count covers
+                // at most every character of it.
+                position = line.Length;
             }
             for (int lc = 0; lc < position; lc ++)
             {
