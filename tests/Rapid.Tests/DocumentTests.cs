@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Xml;
 using DRAVEVIO.Robotics.Paint.Rapid;
 using Xunit;
 
@@ -46,6 +47,26 @@ namespace Rapid.Tests
             Assert.Equal(Module.Replace("v500", "v1000"), File.ReadAllText(saved));
         }
     
+        [Fact]
+        public void AnAlternativeOfAnArgumentInTheDefinitionsIsParsedInItsPlace()
+        {
+            XmlDocument xml = new XmlDocument();
+            xml.Load(Path.Combine(Path.GetDirectoryName(typeof(Document).Assembly.Location), "Resources", "Rapid.xml"));
+            xml.SelectSingleNode("/Rapid/Instructions/Instruction[@name='PaintL']/Argument[@name='WObj']").InnerXml =
+                "<Alternative name=\"TaskName\" type=\"string\" number=\"5\" optional=\"true\" />";
+            string file = Path.GetTempFileName();
+            xml.Save(file);
+
+            Document doc = new Document();
+            Assert.True(doc.Rapid.FromFile(file));
+            File.Delete(file);
+            doc.Text = Module.Replace("\\WObj:=wobj0", "\\TaskName:=\"T_ROB1\"");
+
+            Routine routine = Assert.Single(doc.Modules).GetRoutine("m10");
+            Assert.Equal(new[] { "MoveL", "SetBrush", "PaintL" }, routine.Instructions.ConvertAll(i => i.Name));
+            Assert.Equal("\"T_ROB1\"", routine.Instructions[2].GetArgumentName("TaskName").Value.Value);
+        }
+
         [Fact]
         public void StatementsThatDoNotParseAreSkippedAndParsingGoesOn()
         {

@@ -101,7 +101,8 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
             arg.Optional = xmlElement.HasAttribute("optional") && xmlElement.GetAttribute("optional") == "true";
             arg.Type = xmlElement.GetAttribute("type");
             arg.Argument = int.Parse(xmlElement.GetAttribute("number"));
-            // loop through alternatives
+            lstArgumentDefinition.Add(arg);
+            // loop through alternatives; each is listed after its argument, whose Alternative counts them
             foreach (XmlNode xmlAlternative in xmlArgument.ChildNodes)
             {
               xmlElement = xmlAlternative as XmlElement;
@@ -112,9 +113,10 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                 alt.Optional = xmlElement.HasAttribute("optional") && xmlElement.Attributes["optional"].Value == "true";
                 alt.Type = xmlElement.Attributes["type"].Value;
                 alt.Argument = int.Parse(xmlElement.GetAttribute("number"));
+                alt.Alternative = ++arg.Alternative;
+                lstArgumentDefinition.Add(alt);
               }
             }
-            lstArgumentDefinition.Add(arg);
 
           }
         }
