@@ -402,9 +402,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         /// </summary>
         private void UpdateTreeNodes()
         {
-            // When called from a worker thread, this queued clear reaches the UI thread ahead of
-            // the synchronous node adds that follow.
-            MyBeginInvoke(() =>
+            // The clear runs synchronously, so on any thread it comes ahead of the node adds that
+            // follow.
+            MyInvokeIfNeeded(() =>
                 {
                     this.Nodes.Clear();
 

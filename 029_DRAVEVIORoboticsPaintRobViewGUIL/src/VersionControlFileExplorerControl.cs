@@ -449,10 +449,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
                 // it again.
                 m_NeedRefresh = false;
 
-                // Both BeginInvoke and Invoke post to the same UI queue, so this Clear runs before
-                // the root nodes below are added.
-                MyBeginInvoke(() => Nodes.Clear());
-                MyBeginInvoke(() => { Cursor = Cursors.WaitCursor; });
+                // Run synchronously, so on any thread this Clear comes before the root nodes below
+                // are added, and the wait cursor before the default one.
+                MyInvokeIfNeeded(() => Nodes.Clear());
+                MyInvokeIfNeeded(() => { Cursor = Cursors.WaitCursor; });
 
                 if (m_machine != null)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.IO.FileSystem.Local;
@@ -65,6 +66,55 @@ namespace Plugins.Tests
                 Directory.Delete(remote, true);
                 RobView.API = previous;
             }
+        }
+
+        /// <summary>
+        /// Auto refresh turned back on, on the UI thread, with a file change pending: the file tree
+        /// is rebuilt there and keeps its nodes.
+        /// </summary>
+        [Fact]
+        public void FileTreeKeepsItsNodesWhenAutoRefreshIsTurnedBackOn()
+        {
+            var replica = new Mock<IReplica>();
+            replica.Setup(r => r.Dir("/", "*.*")).Returns(new List<IFileServiceInfo> { TreeFile });
+            using (var tree = new FileExplorerControl())
+            {
+                tree.SetMachine(TreeMachine(replica.Object));
+                Pump(() => tree.Nodes.Count == 1 && tree.Nodes[0].Nodes.Count == 1);
+                tree.AutoRefreshTree = false;
+                replica.Raise(r => r.FileChanged += null, new FileChangedEventArgs(FileChangedType.Added, TreeFile));
+                tree.AutoRefreshTree = true;
+                Application.DoEvents();
+                Assert.Equal("A.MOD", Assert.Single(Assert.Single(tree.Nodes.Cast<TreeNode>()).Nodes.Cast<TreeNode>()).Text);
+            }
+        }
+
+        /// <summary>The version-control file tree, rebuilt on the UI thread after its replica's cache changed, keeps its nodes.</summary>
+        [Fact]
+        public void VersionControlFileTreeKeepsItsNodesWhenRebuiltOnTheUIThread()
+        {
+            var replica = new Mock<IReplica>();
+            replica.Setup(r => r.VersionControlDir("/", "*.*")).Returns(new IList<IFileServiceInfo>[] { new List<IFileServiceInfo> { TreeFile }, new List<IFileServiceInfo>() });
+            replica.Setup(r => r.GetFiles(string.Empty, "*", SearchOption.AllDirectories)).Returns(new List<IFile> { TreeFile });
+            using (var tree = new VersionControlFileExplorerControl())
+            {
+                tree.SetMachine(TreeMachine(replica.Object));
+                Pump(() => tree.IsReady);
+                replica.Raise(r => r.CacheUpdateComplete += null, EventArgs.Empty);
+                Application.DoEvents();
+                Assert.Equal("A.MOD", Assert.Single(Assert.Single(tree.Nodes.Cast<TreeNode>()).Nodes.Cast<TreeNode>()).Text);
+            }
+        }
+
+        private static readonly IFile TreeFile = Mock.Of<IFile>(f => f.Name == "A.MOD" && f.Path == "/A.MOD");
+
+        /// <summary>A machine whose controller, named Robot, has the replica.</summary>
+        private static IMachine TreeMachine(IReplica replica)
+        {
+            var machine = new Mock<IMachine>();
+            machine.Setup(m => m.Servers).Returns(new List<IServer>());
+            machine.Setup(m => m.Controller).Returns(Mock.Of<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.IController>(c => c.Name == "Robot" && c.Replica == replica));
+            return machine.Object;
         }
     }
 }
