@@ -25,6 +25,7 @@ using Xunit;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.JobQueueControl;
+using DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using FileSystem.Tests;
 using System.Data;
@@ -299,6 +300,19 @@ namespace Controller.Tests
             grid.Rows[0].Selected = true;
             ((Button)control.Controls.Find("btnClean", true)[0]).PerformClick();
             Until(control, () => paint.MaterialChange.Cavities.Single().MtrlIndex == 0);
+        }
+
+        /// <summary>024: the connection status shows the connected picture only while the controller and the IPS are both connected.</summary>
+        [Fact]
+        public void ConnectionStatusShowsTheConnectedPictureOnlyWhileControllerAndIpsAreConnected()
+        {
+            var pictures = new System.Resources.ResourceManager("DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus.Properties.Resources", typeof(ConnectionStatus).Assembly);
+            foreach (var (controller, ips, picture) in new[] { (true, true, "Connected"), (false, true, "ChainBroken48"), (true, false, "ChainBroken48") })
+            {
+                var status = new ConnectionStatus();
+                status.Databind(Mock.Of<IMachine>(m => m.Controller.Connected == controller && m.IPS.Connected == ips), Mock.Of<IProcessStatus>());
+                Assert.Equal(((Image)pictures.GetObject(picture)).Size, ((PictureBox)status.Controls.Find("picConnection", true)[0]).Image.Size);
+            }
         }
     }
 }

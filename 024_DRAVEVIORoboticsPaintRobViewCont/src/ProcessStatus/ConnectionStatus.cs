@@ -67,7 +67,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.ProcessStatus
         /// </summary>
         private void SetConnectionStatus()
         {
-            picConnection.Image = Properties.Resources.Connected;
+            picConnection.Image = IsControllerConnected() && IsIpsConnected() ? Properties.Resources.Connected : Properties.Resources.ChainBroken48;
             String msg = "";
             if ( _machine != null )
             {
