@@ -91,29 +91,37 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.IPSCurveView
         }
         private void InitializeVariables()
         {
-            _XMin = 0;
-            _XMax = 1;
-            _XDelta = 1;
-            _YMin = 0;
-            _YMax = 1;
-            _YDelta = 1;
+            // The scale, spacing, shown texts and autoscale are settings: they are set only on the
+            // first call, from the constructor, so ClearView keeps what was set on the control.
+            if (_ipsCurves == null)
+            {
+                _XMin = 0;
+                _XMax = 1;
+                _XDelta = 1;
+                _YMin = 0;
+                _YMax = 1;
+                _YDelta = 1;
 
-            _spacing = 40;
+                _spacing = 40;
 
-            _XAxisMinorScaleIncrements = 0.02;
-            _YAxisMinorScaleIncrements = 0.02;
-            _XAxisMajorScaleIncrements = 0.1;
-            _YAxisMajorScaleIncrements = 0.1;
+                _XAxisMinorScaleIncrements = 0.02;
+                _YAxisMinorScaleIncrements = 0.02;
+                _XAxisMajorScaleIncrements = 0.1;
+                _YAxisMajorScaleIncrements = 0.1;
+            }
 
             _XAxisLabel = "X-axis";
             _YAxisLabel = "Y-axis";
 
             _header = "";
 
-            _showHeader = true;
-            _showXAxisLabel = true;
-            _showYAxisLabel = true;
-            _autoScale = true;
+            if (_ipsCurves == null)
+            {
+                _showHeader = true;
+                _showXAxisLabel = true;
+                _showYAxisLabel = true;
+                _autoScale = true;
+            }
 
             // Pen Black.
             _pen = new Pen(Color.Black, 1);
