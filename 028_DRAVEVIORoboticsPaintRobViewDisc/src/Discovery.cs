@@ -99,10 +99,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
             }
             m_bRunning = true;
             int nNetWorkCommunicationOK = CheckNetWorkCommunication();
-            if (nNetWorkCommunicationOK != NetWorkCommunicationOK && OnNetWorkCommunicationChangeOccured != null)
+            if (nNetWorkCommunicationOK != NetWorkCommunicationOK)
             {
                 m_nNetWorkCommunicationOK = nNetWorkCommunicationOK;
-                OnNetWorkCommunicationChangeOccured(this);
+                if (OnNetWorkCommunicationChangeOccured != null)
+                    OnNetWorkCommunicationChangeOccured(this);
             }
             m_bRunning = false;
         }
