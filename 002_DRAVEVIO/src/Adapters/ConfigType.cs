@@ -79,7 +79,7 @@ namespace Adapters
             }
             catch (Exception e)
             {
-                throw ExceptionManager.Create(e.InnerException.HResult);
+                throw ExceptionManager.Create((e.InnerException ?? e).HResult);
             }
             // Reached only when no instance of the type has the given id; a matching instance
             // returns inside the loop, so an unknown id is reported as this fixed error code.
@@ -211,7 +211,7 @@ namespace Adapters
             }
             catch (Exception e)
             {
-                throw ExceptionManager.Create(e.InnerException.HResult);
+                throw ExceptionManager.Create((e.InnerException ?? e).HResult);
             }
         }
 
@@ -230,7 +230,7 @@ namespace Adapters
             }
             catch (Exception e)
             {
-                throw ExceptionManager.Create(e.InnerException.HResult);
+                throw ExceptionManager.Create((e.InnerException ?? e).HResult);
             }
         }
 
@@ -251,7 +251,7 @@ namespace Adapters
             }
             catch (Exception e)
             {
-                throw ExceptionManager.Create(e.InnerException.HResult);
+                throw ExceptionManager.Create((e.InnerException ?? e).HResult);
             }
         }
     }
