@@ -161,6 +161,29 @@ namespace ControllerApi.Tests
         }
 
         [Fact]
+        public void AContextThatEndsLeavesNoneOfItsUserOnTheThread()
+        {
+            _controller.Logon(new UserInfo("Default User", "robotics"));
+            Type context = typeof(Controller).Assembly.GetType("DRAVEVIO.Robotics.Controllers.ControllerContext", true);
+            object controller = typeof(Controller).GetProperty("InternalController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_controller);
+            Func<object> userId = () => context.GetProperty("UserId").GetValue(context.GetProperty("Current").GetValue(null));
+            object before = null, inside = null, after = null;
+
+            var thread = new Thread(() =>
+            {
+                before = userId();
+                using ((IDisposable)Activator.CreateInstance(context, controller))
+                    inside = userId();
+                after = userId();
+            });
+            thread.Start();
+            thread.Join();
+
+            Assert.NotEqual(before, inside);
+            Assert.Equal(before, after);
+        }
+
+        [Fact]
         public void TheOldMechanicalUnitListGivesTheModeAsTypeAndNoDriveModule()
         {
             object factory = Activator.CreateInstance(typeof(Controller).Assembly.GetType("Adapters.MechUnitFactory", true));

@@ -56,6 +56,11 @@ namespace DRAVEVIO.Robotics.Controllers
         /// makes it current again.
         /// </summary>
         private ControllerContext _outer = ControllerContext._ctx;
+        /// <summary>
+        /// The user id this thread's calls were made as before this context was made current;
+        /// Dispose gives it back with the outer context.
+        /// </summary>
+        private int _outerUserId = Adapters.UasAdapter.ThreadId;
         #endregion
 
         #region Constuctors
@@ -137,9 +142,11 @@ namespace DRAVEVIO.Robotics.Controllers
         /// </summary>
         public void Dispose()
         {
-            // This restores the enclosing context, so a nested using block gives the thread back
-            // to the outer one; disposing the outermost context leaves the slot as it was before.
+            // This restores the enclosing context and its user id, so a nested using block gives
+            // the thread back to the outer one; disposing the outermost context leaves the slot
+            // and the user id as they were before.
             ControllerContext._ctx = _outer;
+            Adapters.UasAdapter.ThreadId = _outerUserId;
         }
         #endregion
 
