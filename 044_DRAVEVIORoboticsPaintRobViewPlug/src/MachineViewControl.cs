@@ -81,15 +81,13 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
         void dataGridView_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
             
-            // Publish is disabled first and turned back on only when a ticked row's replica is
-            // online, so a change in any other column leaves it disabled.
-            btnPublish.Enabled = false;
-
             if (e.RowIndex == -1) return;  //header
 
             if (dataGridView.Columns[e.ColumnIndex].Name == colSync.Name)
             {
-
+                // Publish is disabled first and turned back on only when a ticked row's replica is
+                // online; a change in any other column leaves it as it is.
+                btnPublish.Enabled = false;
                 foreach (DataGridViewRow row in dataGridView.Rows)
                 {
                     if ((bool)row.Cells[colSync.Name].Value)

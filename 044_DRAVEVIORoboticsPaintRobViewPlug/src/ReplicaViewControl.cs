@@ -110,14 +110,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.TemporaryStorageSyncTool
 
         void dataGridView_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
-            // Disabled first, then re-enabled only when the file service is online, the changed
-            // cell is in colSync and at least one row is checked.
-            btnPublish.Enabled = false;
-
             if( e.RowIndex == -1)
             {
                 return;
             }
+
+            // A change in colSync disables Publish first, then re-enables it only when the file service
+            // is online and at least one row is checked; other columns leave it as it is.
+            if (dataGridView.Columns[e.ColumnIndex].Name == "colSync")
+                btnPublish.Enabled = false;
 
             if (m_replica.GetFileServiceState() == FileServiceState.Online && dataGridView.Columns[e.ColumnIndex].Name == "colSync")
             {

@@ -274,6 +274,42 @@ namespace Plugins.Tests
         }
 
         [Fact]
+        public void SyncToolViewsKeepPublishOnWhenANotificationIsTickedBesideARowTickedToPublish()
+        {
+            var file = new Mock<ITempStorageFile>();
+            file.Setup(f => f.ReplicaId).Returns("rob");
+            var replica = new Mock<IReplica>();
+            replica.Setup(r => r.TempStorage.GetFiles("", "*.*", SearchOption.AllDirectories)).Returns(new List<ITempStorageFile> { file.Object });
+            replica.Setup(r => r.GetFileServiceState()).Returns(FileServiceState.Online);
+            var machine = new Mock<IMachine>();
+            machine.Setup(m => m.Controller.Replica).Returns(replica.Object);
+            machine.Setup(m => m.IPS.Replica).Returns(replica.Object);
+            machine.Setup(m => m.Servers).Returns(new List<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers.IServer>());
+            machine.Setup(m => m.GetReplica("rob")).Returns(replica.Object);
+            Action<UserControl> tickSyncThenNotify = view =>
+            {
+                var grid = view.Controls.OfType<DataGridView>().Single();
+                var publish = view.Controls.OfType<Panel>().Single().Controls.OfType<Button>().Single();
+                grid.Rows[0].Cells["colSync"].Value = true;
+                Assert.True(publish.Enabled);
+                grid.Rows[0].Cells["colNotify"].Value = true;
+                Assert.True(publish.Enabled);
+            };
+            using (var view = new MachineViewControl())
+            {
+                var handle = view.Handle;
+                view.Databind(machine.Object);
+                tickSyncThenNotify(view);
+            }
+            using (var view = new ReplicaViewControl())
+            {
+                var handle = view.Handle;
+                view.Databind(replica.Object);
+                tickSyncThenNotify(view);
+            }
+        }
+
+        [Fact]
         public void SyncToolTreeMarksHeldFilesReadyOnlyWhileTheirReplicaIsOnline()
         {
             var machine = new Mock<IMachine>();
