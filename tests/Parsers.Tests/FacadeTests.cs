@@ -1,5 +1,6 @@
 using System.Linq;
 using CcControl;
+using CcControl.Model;
 using Xunit;
 
 namespace Parsers.Tests
@@ -37,6 +38,16 @@ namespace Parsers.Tests
             Assert.Equal("Proc, endproc is missing", Assert.Single(facade.ParseForErrors(" ")).Message);
             Assert.StartsWith("SetTmSignal is missing arguments", Assert.Single(facade.ParseForErrors("PROC a()\n SetTmSignal \"x\", 1;\nENDPROC\n")).Message);
             Assert.Empty(facade.ParseForErrors("PROC a()\n SetTmSignal \"x\", 1, 5;\nENDPROC\n"));
+        }
+
+        [Fact]
+        public void AtEqualTimesAResetEntrySortsFirstAndAWaitEntryLastFromEitherSide()
+        {
+            var reset = new SetTmSignal(null, 1, 100, null, null, 2) { Reset = true };
+            var wait = new SetTmSignal(null, 1, 100, null, null, 0) { Wait = true };
+            var plain = new SetTmSignal(null, 1, 100, null, null, 1);
+            Assert.Equal(1, plain.CompareTo(reset));
+            Assert.Equal(-1, plain.CompareTo(wait));
         }
     }
 }

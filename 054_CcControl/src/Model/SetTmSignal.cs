@@ -258,11 +258,11 @@ namespace CcControl.Model
             int result = _waitFromStart.CompareTo(other._waitFromStart);
             if (result == 0)
             {
-                if (Reset && !other.Reset)
-                    return -1;
+                if (Reset != other.Reset)
+                    return Reset ? -1 : 1;
 
-                if (Wait && !other.Wait)
-                    return 1;
+                if (Wait != other.Wait)
+                    return Wait ? 1 : -1;
 
                 return _order.CompareTo(other._order);
             }
