@@ -38,5 +38,23 @@ namespace RobApi2.Tests
                 }
             }
         }
+
+        [Fact]
+        public async Task SymbolLookupForASecondTaskGivesThatTasksSymbolAfterTheFirstTasksBlockIsCached()
+        {
+            using (var controller = new Rw6Controller("operator", "secret"))
+            {
+                controller.AddRapidData("T_ROB1", "pntloop", "nProgramIndex", "per", "num", "1");
+                controller.AddRapidData("T_ROB2", "pntloop", "nProgramIndex", "per", "num", "2");
+                controller.Start();
+                new Paint065.TransportFactory().Configure();
+                using (var connection = new Paint065.RobApi2Connection("127.0.0.1", "operator", "secret", controller.Port))
+                {
+                    await connection.Rapid.Symbols.GetSymbolAsync("nProgramIndex", "per", "RAPID/T_ROB1");
+                    var symbol = await connection.Rapid.Symbols.GetSymbolAsync("nProgramIndex", "per", "RAPID/T_ROB2");
+                    Assert.Equal("RAPID/T_ROB2/pntloop/nProgramIndex", symbol.SymbUrl);
+                }
+            }
+        }
     }
 }

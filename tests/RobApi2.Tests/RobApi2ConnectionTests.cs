@@ -113,6 +113,18 @@ namespace RobApi2.Tests
         }
 
         [Fact]
+        public async Task SymbolLookupForASecondTaskGivesThatTasksSymbolAfterTheFirstTasksBlockIsCached()
+        {
+            _controller.AddRapidData("T_ROB2", "pntloop", "nProgramIndex", "per", "num", "2");
+            using (var connection = Connect())
+            {
+                await connection.Rapid.Symbols.GetSymbolAsync("nProgramIndex", "per", "RAPID/T_ROB1");
+                var symbol = await connection.Rapid.Symbols.GetSymbolAsync("nProgramIndex", "per", "RAPID/T_ROB2");
+                Assert.Equal("RAPID/T_ROB2/pntloop/nProgramIndex", symbol.SymbUrl);
+            }
+        }
+
+        [Fact]
         public async Task ConstantIsNotWritten()
         {
             using (var connection = Connect())

@@ -134,7 +134,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Rapid.Symbol
             // load the same block.
             lock (_rapidSymbols)
             {
-                symbol = _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(symbolType, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                symbol = _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(symbolType, StringComparison.OrdinalIgnoreCase) && s.SymbUrl.StartsWith(url + "/", StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
                 if (symbol != null)
                 {
                     return symbol;
@@ -144,7 +144,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint.Rapid.Symbol
 
             lock (_rapidSymbols)
             {
-                return _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(symbolType, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                return _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(symbolType, StringComparison.OrdinalIgnoreCase) && s.SymbUrl.StartsWith(url + "/", StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
             }
         }
 

@@ -134,7 +134,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Rapid.Symbol
             // load the same block.
             lock (_rapidSymbols)
             {
-                symbol = _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(type, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                symbol = _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(type, StringComparison.OrdinalIgnoreCase) && s.SymbUrl.StartsWith(rapidTaskName + "/", StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
                 if (symbol != null)
                 {
                     return symbol;
@@ -144,7 +144,7 @@ namespace DRAVEVIO.Robotics.RobApi2.Rapid.Symbol
 
             lock (_rapidSymbols)
             {
-                return _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(type, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
+                return _rapidSymbols.Where(s => s.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && s.SymbolType.Equals(type, StringComparison.OrdinalIgnoreCase) && s.SymbUrl.StartsWith(rapidTaskName + "/", StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
             }
         }
 
