@@ -51,16 +51,17 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 			add
 			{
 				_OnError += value;
-				// Each add also adds the forwarding handler, so with two subscribers one library
-				// error raises every handler twice.
+				// One forwarding handler serves all subscribers: taking it off before adding it
+				// keeps a second subscriber from adding a second one.
+				_websocket.OnError -= _websocket_OnError;
 				_websocket.OnError += _websocket_OnError;
 			}
 			remove
 			{
 				_OnError -= value;
-				// Removing one subscriber also drops one forwarder, keeping the forwarder count
-				// equal to the subscriber count.
-				_websocket.OnError -= _websocket_OnError;
+				// The forwarder goes only with the last subscriber.
+				if (_OnError == null)
+					_websocket.OnError -= _websocket_OnError;
 			}
 		}
 
@@ -80,14 +81,16 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 			add
 			{
 				_OnMessage += value;
-				// Same pairing as OnError: one forwarder per subscriber, so each message reaches
-				// each handler once per subscriber.
+				// Same as OnError: one forwarder for all subscribers, so each message reaches each
+				// handler once.
+				_websocket.OnMessage -= _websocket_OnMessage;
 				_websocket.OnMessage += _websocket_OnMessage;
 			}
 			remove
 			{
 				_OnMessage -= value;
-				_websocket.OnMessage -= _websocket_OnMessage;
+				if (_OnMessage == null)
+					_websocket.OnMessage -= _websocket_OnMessage;
 			}
 		}
 
@@ -104,12 +107,14 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
 			add
 			{
 				_OnClose += value;
+				_websocket.OnClose -= _websocket_OnClose;
 				_websocket.OnClose += _websocket_OnClose;
 			}
 			remove
 			{
 				_OnClose -= value;
-				_websocket.OnClose -= _websocket_OnClose;
+				if (_OnClose == null)
+					_websocket.OnClose -= _websocket_OnClose;
 			}
 		}
 

@@ -1,8 +1,11 @@
 extern alias paint065;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Rw6StandIn;
+using WebSocketSharp.Server;
 using Xunit;
 using Paint065 = paint065::DRAVEVIO.Robotics.RobApi2.Paint;
 
@@ -54,6 +57,47 @@ namespace RobApi2.Tests
                     var symbol = await connection.Rapid.Symbols.GetSymbolAsync("nProgramIndex", "per", "RAPID/T_ROB2");
                     Assert.Equal("RAPID/T_ROB2/pntloop/nProgramIndex", symbol.SymbUrl);
                 }
+            }
+        }
+
+        private class HelloBye : WebSocketBehavior
+        {
+            protected override void OnOpen()
+            {
+                Send("hello");
+                Send("bye");
+            }
+        }
+
+        [Fact]
+        public void EachOfTwoMessageHandlersGetsAWebsocketMessageOnce()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var server = new WebSocketServer(IPAddress.Loopback, port, false);
+            server.AddWebSocketService<HelloBye>("/hello");
+            server.Start();
+            try
+            {
+                var socket = new Paint065.TransportFactory().GetWebSocket("ws://127.0.0.1:" + port + "/hello");
+                var seen = new BlockingCollection<string>();
+                socket.OnMessage += (s, e) => seen.Add(e.Data);
+                socket.OnMessage += (s, e) => seen.Add(e.Data);
+                socket.Connect();
+                string data;
+                int hellos = 0;
+                while (seen.TryTake(out data, 10000) && data == "hello")
+                {
+                    hellos++;
+                }
+                socket.Close();
+                Assert.Equal(new object[] { 2, "bye" }, new object[] { hellos, data });
+            }
+            finally
+            {
+                server.Stop();
             }
         }
     }
