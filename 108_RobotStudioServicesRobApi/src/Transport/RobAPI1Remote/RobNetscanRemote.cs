@@ -54,9 +54,9 @@ namespace RobotStudio.Services.RobApi.Transport.RobAPI1Remote
 
         public RobCtrlAvailability GetControllerAvailability(uint netscanId)
         {
-            // A failed lookup returns null from the call below, so this throws instead of
-            // reporting an availability.
-            return GetControllerInfoFromNetscanId(netscanId).Availability;
+            // A failed lookup returns null from the call below; that controller is reported as
+            // unavailable.
+            return GetControllerInfoFromNetscanId(netscanId)?.Availability ?? RobCtrlAvailability.CtrlUnavailable;
         }
 
         public IRobNetscanController GetControllerInfoFromNetscanId(uint netscanId)
