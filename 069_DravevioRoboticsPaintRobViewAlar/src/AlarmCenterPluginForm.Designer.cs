@@ -121,8 +121,8 @@ namespace Dravevio.Robotics.Paint.RobView.AlarmCenterPlugin
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(695, 508);
-            this.Controls.Add(this.toolStrip);
             this.Controls.Add(this.elementHost1);
+            this.Controls.Add(this.toolStrip);
             this.Name = "AlarmCenterPluginForm";
             this.Text = "AlarmCenterPluginForm";
             this.toolStrip.ResumeLayout(false);
