@@ -66,5 +66,22 @@ namespace Communication.Tests
             if (RuntimeInformation.ProcessArchitecture != Architecture.X64 && RuntimeInformation.ProcessArchitecture != Architecture.X86)
                 Assert.Empty(new OPCServerScan().Scan(IPAddress.Loopback));
         }
+
+        [Fact]
+        public void FtpServer_ConnectsToThePortItsNodeNames()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var server = new DRAVEVIO.Robotics.Paint.RobView.Communication.FileServers.FTPServer("FTP", "ftp1", "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port, "/");
+                System.Threading.Tasks.Task.Run(() => server.FileService.GetDir("/"));
+                Assert.True(System.Threading.SpinWait.SpinUntil(listener.Pending, 10000));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 }

@@ -50,15 +50,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Communication.FileServers
          : base("FTP", name, node, root)
       {
          string host;
-         // Splits "host:port"; only the part before the first colon is used as the host.
+         // Splits "host:port"; the host and, when given, the port are passed on.
          string[] lHostPort = node.Split(new char[] { ':' });
+         host = lHostPort[0];
          if (lHostPort.Length >= 2)
          {
-            // The port is only parsed, so a non-numeric port throws FormatException; its value is
-            // not passed on.
-            int.Parse(lHostPort[1]);
+            // A non-numeric port throws FormatException.
+            host += ":" + int.Parse(lHostPort[1]);
          }
-         host = lHostPort[0];
 
          // Logs in with "anonymous" as both user name and password, rooted at the given path.
          m_fileService = new DRAVEVIO.Robotics.Paint.IO.FileSystem.FTP.FtpFileService(host, "anonymous", "anonymous", root);
