@@ -120,6 +120,13 @@ namespace Controller.Tests
         }
 
         [Fact]
+        public void PaintCommandIsFalseWhenNoPaintCommandServerAnswers()
+        {
+            IPaintCommands commands = _fixture.Controller.GetService<IPaintCommands>(new Mock<IMachine>().Object, new Mock<IPaint>().Object);
+            Assert.False(commands.Execute(PaintCommandIds.MaterialLoad, 5));
+        }
+
+        [Fact]
         public void PaintCommandsAndJobQueueRunOnThePaintCommandServer()
         {
             foreach (var name in new[] { "qdata.nJobQueueSize", "global.nCurrProgIndex", "global.nCurrMtrlIndex", "mcglobal.nSelMtrlIndex", "global.nCurrJobOption" })

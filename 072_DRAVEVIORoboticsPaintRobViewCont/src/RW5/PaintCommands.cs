@@ -142,9 +142,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
                     objPar[i++] = par;
                 }
                 PCPCommand pcpCommand = new PCPCommand(commandId, true, objPar);
-                // If the exchange itself failed, the returned PcpResponse comes from the result
-                // object as is and may be null, so callers reading .Result can throw.
-                return pcpCommand != null ? ExecutePCPCommandPCPCommandResult(pcpCommand).PcpResponse : new PCPResponse(PaintCommandResult.CommandFailed);
+                // If the exchange itself failed without a response, CommandFailed is returned, so
+                // callers can always read .Result.
+                return pcpCommand != null ? ExecutePCPCommandPCPCommandResult(pcpCommand).PcpResponse ?? new PCPResponse(PaintCommandResult.CommandFailed) : new PCPResponse(PaintCommandResult.CommandFailed);
             }
             return new PCPResponse(PaintCommandResult.UnknownCommand);
         }
