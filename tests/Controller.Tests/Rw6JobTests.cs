@@ -61,5 +61,19 @@ namespace Controller.Tests
             Assert.Equal(PaintCommandResult.UnknownCommand, commands.ExecutePCPCommand(PaintCommandIds.JobQueuePeek, 0).Result);
             Assert.True(commands.LoadMaterial(6));
         }
+
+        [Fact]
+        public void MaterialChangeCountsNoCavitiesWhileTheControllerCannotBeReached()
+        {
+            RobotControllerBase offline = Rw5Fixture.CreateController("RW6", "127.0.0.1:1", Guid.NewGuid().ToString());
+            try
+            {
+                Assert.Equal(0, offline.GetService<IMaterialChange>(_machine.Object, _paint.Object).NoOfCavities);
+            }
+            finally
+            {
+                offline.Dispose();
+            }
+        }
     }
 }

@@ -180,11 +180,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         }
 
         /// <summary>
-        /// Number of cavities on this gun changer
+        /// Number of cavities on this gun changer; 0 while they could not be loaded
         /// </summary>
         public int NoOfCavities
         {
-            get { return Cavities.Count; }
+            get { return Cavities?.Count ?? 0; }
         }
 
         public bool CancelMaterialChange()
