@@ -581,13 +581,23 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
         private void RestartController()
         {
 
-            // The restart runs on a pool thread. On success the buttons are left as they are until
-            // the next connection change or selection.
+            // The restart runs on a pool thread, on the controller selected now. On success the
+            // buttons are left as they are until the next connection change or selection.
+            var controller = _machine.Controller;
             ThreadPool.QueueUserWorkItem(x =>
             {
-                if (_machine.Controller.Restart())
+                bool restarted = false;
+                try
                 {
-                    Operator.LogInformationMessage(Name, "Warmstart of controller " + _machine.Controller.Name + " successful.");
+                    restarted = controller.Restart();
+                }
+                catch (Exception ex)
+                {
+                    Internal.LogException(ex);
+                }
+                if (restarted)
+                {
+                    Operator.LogInformationMessage(Name, "Warmstart of controller " + controller.Name + " successful.");
                 }
                 else
                 {

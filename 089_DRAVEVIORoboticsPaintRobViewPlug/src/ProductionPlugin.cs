@@ -9,6 +9,7 @@ using System.Windows.Forms.Integration;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Plugins.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
@@ -739,13 +740,24 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.ProductionControl
             MessageBoxButtons.YesNo, MessageBoxIcon.Warning, 
             MessageBoxDefaultButton.Button2) == DialogResult.Yes)
           {
-            // Restart runs on a pool thread so the UI stays responsive during the warm start.
+            // Restart runs on a pool thread so the UI stays responsive during the warm start. It
+            // restarts the confirmed controller, even if the machine selection changes meanwhile.
+            IController controller = this._machine.Controller;
             ThreadPool.QueueUserWorkItem(delegate { 
-              if (this._machine.Controller.Restart())
+              bool restarted = false;
+              try
+              {
+                restarted = controller.Restart();
+              }
+              catch (Exception exception)
+              {
+                Logger.Internal.LogException(exception);
+              }
+              if (restarted)
               {
                 Logger.Operator.LogInformationMessage(this.Name,
                   "Warmstart of controller " +
-                  this._machine.Controller.Name + " successful.");
+                  controller.Name + " successful.");
               }
               else
               {
