@@ -54,7 +54,8 @@ namespace Plugins.Tests
 
         public IGUIInternal GUIInternal => this;
         public void LogUserChange(List<ChangeLogEntry> entries) { }
-        public void LogOperatorMessage(bool forceShow, Severity severity, string source, string message, params object[] args) { }
+        public readonly List<string> OperatorMessages = new List<string>();
+        public void LogOperatorMessage(bool forceShow, Severity severity, string source, string message, params object[] args) { OperatorMessages.Add(severity + " " + string.Format(message, args)); }
         public void LogOperatorMessage(Severity severity, string source, string message, params object[] args) { }
 
         public Form MainWindow

@@ -169,6 +169,25 @@ namespace Plugins.Tests
         }
 
         [Fact]
+        public void RobotRfidConfigThatCannotBeSavedTellsTheOperator()
+        {
+            var vm = new RobotRfidConfigVm(new Mock<IController>().Object, MemoryFile("HOME/rfid.mod", RfidModule).Object);
+            vm.Hub = "3HS0053";
+            IRobView previous = RobView.API;
+            var host = new WindowHost(previous);
+            RobView.API = host;
+            try
+            {
+                Assert.False(vm.SaveToFile());
+            }
+            finally
+            {
+                RobView.API = previous;
+            }
+            Assert.Equal(new[] { "Error Failed to save file - HOME/rfid.mod" }, host.OperatorMessages);
+        }
+
+        [Fact]
         public void RfidExportWritesAWorkbook()
         {
             var table = new DataTable("RFID Data");

@@ -102,6 +102,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.Rfid.GUI {
       }
       catch (Exception ex) {
         PluginAPI.Logger.Internal.LogException(ex);
+        PluginAPI.Logger.Operator.LogErrorMessage(true, _controller.Name, "Failed to save file - {0}", _rfidFile.Path);
       }
       return false;
     }
