@@ -107,6 +107,14 @@ ENDMODULE
         }
 
         [Fact]
+        public void ParseAcceptsANamedOptionalArgumentAfterAnAlternativeGroupAlreadyCovered()
+        {
+            AntlrRapidParser.SetupEmpty();
+            Assert.Empty(AntlrRapidParser.Parse("MODULE m\n PROC r(num a \\num b | num c, \\num e, num d)\n ENDPROC\n" +
+                " PROC p()\n r 1 \\b:=2 \\e:=3, 4;\n ENDPROC\nENDMODULE\n"));
+        }
+
+        [Fact]
         public void GetDomGivesVariablesRoutinesAndValues()
         {
             AntlrRapidParser.SetupEmpty();

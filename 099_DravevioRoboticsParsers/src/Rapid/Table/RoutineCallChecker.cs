@@ -136,12 +136,9 @@ namespace Dravevio.Robotics.Parsers.Rapid.Table
                 this._nextProcArgTypeIndex++;
                 if (symbol!=null)
                 {
-                    // That parameter was already used up by an earlier argument, so it and the one
-                    // after it are both skipped.
+                    // That parameter was already used up by an earlier argument, so it is skipped.
                     if (_argChecked > symbol.ProcedureArgumentIndex)
                     {
-                        _currentProcArgTypeIndex = _nextProcArgTypeIndex;
-                        this._nextProcArgTypeIndex++;
                         symbol = null;
                     }
                     else
