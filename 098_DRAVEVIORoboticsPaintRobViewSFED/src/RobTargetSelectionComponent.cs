@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 using DRAVEVIO.Robotics.Paint.RobView.SFE_Scene;
 using Microsoft.Xna.Framework.Graphics;
 using DRAVEVIO.Robotics.Paint.Rapid;
@@ -24,10 +25,15 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents
 
         public override void Draw()
         {
-            // Any failure, such as the sphere not yet being created, is swallowed so one bad
-            // component does not stop the scene frame.
+            // Any failure is swallowed so one bad component does not stop the scene frame.
             try
             {
+                // The sphere's vertices are built at its position, so it is built again when the
+                // target has moved.
+                if (_sphere == null || _sphere.Position != _robTarget.Position)
+                {
+                    _sphere = new GraphicsFactory.Sphere(50f, _robTarget.Position, Color.Yellow);
+                }
                 if(_robTarget.Selected)
                 {
                     // Alpha 0.2 when selected against 0.05 otherwise makes the selection stand

@@ -92,6 +92,22 @@ namespace Controls.Tests
         }
 
         [Fact]
+        public void ATargetsSelectionSphereIsDrawnTranslucentInTheScene()
+        {
+            var document = new Document();
+            Assert.True(document.Load(WriteModule("sfe1.mod")));
+            using (var scene = new SfeScene())
+            {
+                scene.CreateControl();
+                RobTarget p1 = RobTarget.Create("p1", RapidFacade.GetModuleVariable(document, "p1").Value, "v1", "z1",
+                    System.Globalization.CultureInfo.InvariantCulture.NumberFormat, null, scene);
+                new RobTargetSelectionComponent(scene, p1, null).Draw();
+                // Only a translucent draw switches the device to alpha blending.
+                Assert.Same(Microsoft.Xna.Framework.Graphics.BlendState.AlphaBlend, scene.GraphicsDevice.BlendState);
+            }
+        }
+
+        [Fact]
         public void CommandsThatChangeNothingAreNotUndoable()
         {
             var document = new Document();
