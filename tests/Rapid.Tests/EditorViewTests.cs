@@ -90,6 +90,22 @@ namespace Rapid.Tests
             }
         }
 
+        [Fact]
+        public void WithOutliningACaretInsideACommentStaysAtItsColumnAndNotAtTheEndOfTheLine()
+        {
+            using (Form form = new Form { ClientSize = new Size(700, 300) })
+            using (EditorView editor = new EditorView { Size = new Size(700, 300) })
+            {
+                editor.Document = new Document { Text = "MODULE m10\r\n   ! a comment\r\nENDMODULE" };
+                form.Controls.Add(editor);
+                form.Show();
+                Application.DoEvents();
+
+                int start = editor.EditorToClient(new TextPosition(1, 0)).X;
+                Assert.Equal(start + 5 * editor.SizeCharacter.Width, editor.EditorToClient(new TextPosition(1, 5)).X);
+            }
+        }
+
         internal static bool ContainsColour(Bitmap bmp, Color colour)
         {
             for (int y = 0; y < bmp.Height; y++)

@@ -1331,9 +1331,9 @@ namespace DRAVEVIO.Robotics.Paint.Rapid
                 }
                 else if (line[lc] == '!')
                 {
-                    // A comment adds every character left on the line, even past the requested
-                    // position.
-                    nRemoveLength += line.Length - lc;
+                    // A comment is shown as written, so it adds the characters up to the
+                    // requested position.
+                    nRemoveLength += position - lc;
                     break;
                 }
                 nRemoveLength++;
