@@ -324,9 +324,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.IPSCurveView
         ///<param name="e">Event args.</param>
         private void _machineSelector_SelectedChangedEvent(object sender, MachineSelectorEventArgs e)
         {
-            ClearView();
+            // The old machine is cleared and the new one set under the lock, so a work item still
+            // queued for an earlier selection cannot look up a device between the two.
+            lock (_lockObject)
+            {
+                ClearView();
 
                 _machine = e.Machine;
+            }
 
             SetupView();
         }
@@ -341,8 +346,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.IPSCurveView
             // BeginInvoke.
             System.Threading.ThreadPool.QueueUserWorkItem(obj =>
             {
-                SetActiveDevice();
-                SetHeader();
+                lock (_lockObject)
+                {
+                    SetActiveDevice();
+                    SetHeader();
+                }
                 InvalidateControl();
             });
         }

@@ -7,9 +7,13 @@ using DRAVEVIO.Robotics.Paint.RobView.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor;
 using DRAVEVIO.Robotics.Paint.RobView.Controls.ProtoTypes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure.Selectors;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
 using Moq;
 using Xunit;
+using CurveView = DRAVEVIO.Robotics.Paint.RobView.Controls.IPSCurveView.IPSCurveView;
 
 namespace Controls.Tests
 {
@@ -107,6 +111,47 @@ namespace Controls.Tests
             finally
             {
                 RobView.API = previous;
+            }
+        }
+
+        [Fact]
+        public void CurveViewKeepsOnlyTheNewMachinesDeviceSubscribedWhenTheMachineChangesDuringTheDeviceLookup()
+        {
+            var lookingUpA = new ManualResetEvent(false);
+            var subscribedA = new ManualResetEvent(false);
+            var subscribed = new Dictionary<string, int> { { "A", 0 }, { "B", 0 } };
+            Mock<IMachine> Machine(string name)
+            {
+                var curve = new Mock<ICurve>();
+                curve.SetupGet(c => c.CalPoints).Returns(new List<float>());
+                curve.SetupGet(c => c.DynPoints).Returns(new List<float>());
+                curve.SetupAdd(c => c.CurveChanged += It.IsAny<CurveChangedDelegate>()).Callback(() => { subscribed[name]++; if (name == "A") subscribedA.Set(); });
+                curve.SetupRemove(c => c.CurveChanged -= It.IsAny<CurveChangedDelegate>()).Callback(() => subscribed[name]--);
+                var device = new Mock<IDevice>();
+                device.SetupGet(d => d.Name).Returns("Fluid");
+                device.SetupGet(d => d.Curve).Returns(curve.Object);
+                var machine = new Mock<IMachine>();
+                machine.SetupGet(m => m.Name).Returns(name);
+                // A's devices take a second to arrive, and B's lookup waits until A's device is subscribed.
+                machine.SetupGet(m => m.IPS.Devices).Returns(() =>
+                {
+                    if (name == "A") { lookingUpA.Set(); Thread.Sleep(1000); } else subscribedA.WaitOne(5000);
+                    return new List<IDevice> { device.Object };
+                });
+                return machine;
+            }
+
+            using (var view = new CurveView { Device = "Fluid" })
+            {
+                var select = typeof(CurveView).GetMethod("_machineSelector_SelectedChangedEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                select.Invoke(view, new object[] { null, new MachineSelectorEventArgs(Machine("A").Object) });
+                Assert.True(lookingUpA.WaitOne(5000));
+                select.Invoke(view, new object[] { null, new MachineSelectorEventArgs(Machine("B").Object) });
+
+                for (int i = 0; i < 100 && view.Header != "Fluid - B"; i++) Thread.Sleep(50);
+                Assert.Equal("Fluid - B", view.Header);
+                Assert.Equal(0, subscribed["A"]);
+                Assert.Equal(1, subscribed["B"]);
             }
         }
     }
