@@ -731,13 +731,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.PlantStructure.GUI
             else
             {
                 // With no selection, every chosen value is cleared, including the connection name,
-                // and adding is disabled.
+                // and adding is disabled. The event also comes with no selection when the user picks
+                // another server, so the name is cleared only if nothing is selected once it is handled.
                 Node = "";
                 ServerType = ServerTypes.Unknown;
                 Protocol = "";
                 DataProgId = "";
                 AlarmProgId = "";
-                ConnectionName = "";
+                lvServers.BeginInvoke((MethodInvoker)delegate { if (lvServers.SelectedItems.Count == 0) ConnectionName = ""; });
                 ServerName = "";
                 Root = "";
                 btnAddServer.Enabled = false;

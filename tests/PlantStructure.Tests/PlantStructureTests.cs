@@ -139,6 +139,27 @@ namespace PlantStructure.Tests
         }
 
         [Fact]
+        public void ServerDialogKeepsTheConnectionNameWhenTheUserPicksAnotherFoundServer()
+        {
+            IMachine m1 = Cell("Cell 1").Machines.Single();
+            using (var dialog = new ServerProperties(m1, null))
+            {
+                dialog.ConnectionName = "Paint data";
+                var list = (System.Windows.Forms.ListView)typeof(ServerProperties)
+                    .GetField("lvServers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialog);
+                IntPtr handle = list.Handle;
+                foreach (string name in new[] { "OPC.A", "OPC.B" })
+                    list.Items.Add(name, name, 0).Tag = new ServerLocationData(ServerTypes.DataServer, "TestData", name, "127.0.0.2", "P", "A", "");
+
+                // Picking the second found server deselects the first (the event comes once with no selection).
+                list.Items[0].Selected = true;
+                list.Items[1].Selected = true;
+                System.Windows.Forms.Application.DoEvents();
+                Assert.Equal("Paint data", dialog.ConnectionName);
+            }
+        }
+
+        [Fact]
         public void MachineSelectorSelectsTheOnlyMachineOfTheActiveCellAndTellsTheMainWindow()
         {
             var plugin = new Mock<IPlugin>();
