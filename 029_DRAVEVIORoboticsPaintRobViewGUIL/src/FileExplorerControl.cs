@@ -400,7 +400,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         /// <summary>
         /// Repopulates the TreeView with all the detected machines
         /// </summary>
-        private void UpdateTreeNodes()
+        private void UpdateTreeNodes(bool retry = true)
         {
             // The clear runs synchronously, so on any thread it comes ahead of the node adds that
             // follow.
@@ -507,11 +507,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
                 }
                 catch (NullReferenceException e)
                 {
-                    // A null reference anywhere in the rebuild restarts the whole rebuild
-                    // recursively, with no limit on how many times.
+                    // A null reference anywhere in the rebuild restarts the whole rebuild once;
+                    // one that recurs in the retry is only logged.
                     DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogExceptionAsDebug(e);
 
-                    UpdateTreeNodes();
+                    if (retry)
+                        UpdateTreeNodes(false);
                 }
             }
 

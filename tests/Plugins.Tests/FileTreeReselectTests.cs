@@ -89,6 +89,30 @@ namespace Plugins.Tests
             }
         }
 
+        /// <summary>
+        /// A file server whose replica is not set yet: the rebuild that meets the null reference is
+        /// tried once more, not again and again until the stack overflows.
+        /// </summary>
+        [Fact]
+        public void FileTreeRetriesARebuildThatMeetsANullReferenceOnce()
+        {
+            var fileServer = new Mock<IFileServer>();
+            fileServer.Setup(s => s.Name).Returns("Files");
+            var machine = new Mock<IMachine>();
+            machine.Setup(m => m.Servers).Returns(new List<IServer> { fileServer.Object });
+            using (var tree = new FileExplorerControl())
+            {
+                tree.SetMachine(machine.Object);
+                Pump(() => tree.Nodes.Count == 1);
+                for (int i = 0; i < 50; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                fileServer.VerifyGet(s => s.Name, Times.Exactly(2));
+            }
+        }
+
         /// <summary>The version-control file tree, rebuilt on the UI thread after its replica's cache changed, keeps its nodes.</summary>
         [Fact]
         public void VersionControlFileTreeKeepsItsNodesWhenRebuiltOnTheUIThread()
