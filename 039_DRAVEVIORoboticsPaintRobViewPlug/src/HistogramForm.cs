@@ -72,15 +72,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.EventLogHistogram
         private void SelectedMonthChanged(object obj)
         {
             YearMonth current = null;
-            // This runs on a thread-pool thread, so the selected month is read on the UI thread
-            // through Invoke before the broker is queried off it.
-            Invoke(new MethodInvoker(delegate() { current = cmbMonth.SelectedItem as YearMonth; }));
-            if (EventLogBrokerFactory.Current.Error)
-            {
-                return;
-            }
             try
             {
+                // This runs on a thread-pool thread, so the selected month is read on the UI thread
+                // through Invoke before the broker is queried off it; Invoke throws when the form
+                // was closed while this was queued.
+                Invoke(new MethodInvoker(delegate() { current = cmbMonth.SelectedItem as YearMonth; }));
+                if (EventLogBrokerFactory.Current.Error)
+                {
+                    return;
+                }
                 m_currentHistogramData = m_histogramBroker.GetData(current.Year, current.Month, m_sources, m_severities);
                 SetBackButtonVisible(false);
                 ForceGraphRedraw();

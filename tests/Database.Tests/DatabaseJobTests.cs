@@ -191,6 +191,26 @@ namespace Database.Tests
             }
         }
 
+        // Histogram job: a month fetch still queued when the form is closed ends on its pool
+        // thread without an exception, which would end the program.
+        [Fact]
+        public void Histogram_FetchQueuedWhenTheFormClosesEndsQuietly()
+        {
+            var form = new HistogramForm();
+            form.Show();
+            Pump(300);
+            form.Close();
+            Exception error = null;
+            var fetch = new Thread(() =>
+            {
+                try { typeof(HistogramForm).GetMethod("SelectedMonthChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null }); }
+                catch (TargetInvocationException e) { error = e.InnerException; }
+            });
+            fetch.Start();
+            Assert.True(fetch.Join(10000));
+            Assert.Null(error);
+        }
+
         // Production job: one job (JobComplete up, then down) gives one cycle-time bar.
         [Fact]
         public void Production_OneJobGivesOneBar()
