@@ -42,6 +42,14 @@ REGULATOR:
                 Messages("IPS:CFG_2.0::\nCONVEYORTRACKER:\n -name \"t1\" -use_input \"Mac5/di1\" -use_syncsig \"Node0/di2\"\n"));
         }
 
+        [Fact]
+        public void CurveReferenceToAPulseMixerIsRefused()
+        {
+            Assert.Equal(new[] { "5 pm is define as pulsemixer can not be used, expected linearcurve,indextable" },
+                Messages("IPS:CFG_2.0::\nPULSEMIXER:\n -name \"pm\" -use_compb \"a\" -use_compa_actual \"b\" -use_compb_actual \"c\"\n" +
+                    "SENSOR:\n -name \"s1\" -use_input \"Mac5/ai1\" -use_curve \"pm\"\n"));
+        }
+
         [Theory]
         [InlineData("SENSOR:\n", "1 Unexpected input 'SENSOR:'. Expected to find 'IPS:CFG_2.0::' at start of file.")]
         [InlineData("IPS:CFG_2.0::\nSENSOR\n", "2 Unexpected input 'SENSOR'. Expected to find a device section. Is a ':' missing at end or is keyword misspelled")]

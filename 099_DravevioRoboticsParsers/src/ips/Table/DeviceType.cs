@@ -40,6 +40,7 @@ namespace Dravevio.Robotics.Parsers.ips.Table
         elogcatcher,
         conveyortracker,
         pwmdevice,
+        pulsemixer,
         coarseencoder,
         imsdevice,
 

@@ -398,7 +398,7 @@ namespace Dravevio.Robotics.Parsers.ips.Table
 
             if (CheckArgumentArrayFor1Instance(nameParams, "-name", context.Start))
             {
-                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.linearcurve);
+                DeviceSymbol deviceSymbol = new DeviceSymbol(context.nameParam().First().devName().IDENT().GetText(), DeviceType.pulsemixer);
                 try
                 {
                     _scope.Define(deviceSymbol);
