@@ -323,7 +323,7 @@ namespace DRAVEVIO.Robotics.RobotStudio
             return GetAttributeKeys().GetEnumerator();
         }
 
-        public void CopyTo(Attribute[] array, int index)
+        public void CopyTo(object[] array, int index)
         {
             _attributes.Values.CopyTo(array, index);
         }
