@@ -54,6 +54,18 @@ namespace Controller.Tests
             Assert.Equal(1, _server.GetNumberOfGroups(false));
         }
 
+        [Fact]
+        public void BrowseCompletesAsFailedWhenTheControllerCannotBeReached()
+        {
+            var results = new BlockingCollection<SearchResult>();
+            using (var offline = new RwsServer(new RobApi2Connection("127.0.0.1:1", "Default User", "robotics"), "127.0.0.1"))
+            {
+                offline.BrowseTags(null, (s, tags, result) => results.Add(result));
+                Assert.True(results.TryTake(out SearchResult completed, 10000), "the search never completes");
+                Assert.Equal(SearchResult.Failure, completed);
+            }
+        }
+
         /// <summary>A signal's tag in a new group, once the controller's changes reach it over the subscription socket.</summary>
         private IDataServerTag Subscribed(string name)
         {

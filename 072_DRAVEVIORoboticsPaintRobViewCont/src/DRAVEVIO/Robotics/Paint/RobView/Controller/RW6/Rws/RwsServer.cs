@@ -72,27 +72,38 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.RW6.Rws
             // do this on a new thread since all calls are async and can't be non awaited. 
             Task.Run(async delegate 
             {
-                //get all IOS signal names
-                IEnumerable<IoSignal> signals = await Connection.IoSystem.GetSignalsAsync();
-
-                //report back the found tags
-                foreach (IoSignal signal in signals)
+                SearchResult result = SearchResult.Success;
+                try
                 {
-                    // Names are reported as "rw.io.<signal>"; Rw6DataServer.CreateTag sends this
-                    // prefix back here, ignoring case. The Double type only affects browsing; the
-                    // tag created later reports its type from the signal.
-                    TagMetadata metadata = new TagMetadata("rw.io." + signal.Name, TagType.Double);
+                    //get all IOS signal names
+                    IEnumerable<IoSignal> signals = await Connection.IoSystem.GetSignalsAsync();
 
-                    tags.Add(metadata);
+                    //report back the found tags
+                    foreach (IoSignal signal in signals)
+                    {
+                        // Names are reported as "rw.io.<signal>"; Rw6DataServer.CreateTag sends this
+                        // prefix back here, ignoring case. The Double type only affects browsing; the
+                        // tag created later reports its type from the signal.
+                        TagMetadata metadata = new TagMetadata("rw.io." + signal.Name, TagType.Double);
 
-                    if (OnTagFound != null)
-                        OnTagFound(this, metadata);
+                        tags.Add(metadata);
+
+                        if (OnTagFound != null)
+                            OnTagFound(this, metadata);
+                    }
+                }
+                catch (Exception e)
+                {
+                    // e.g. the controller cannot be reached: the search still completes, with the
+                    // tags found so far.
+                    Logger.Internal.LogException(e);
+                    result = SearchResult.Failure;
                 }
 
                 //tell framework that we are done
                 if (OnTagSearchComplete != null)
                 {
-                    OnTagSearchComplete(this, tags, SearchResult.Success);
+                    OnTagSearchComplete(this, tags, result);
                 }
             });
         }
