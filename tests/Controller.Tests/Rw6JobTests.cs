@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
@@ -60,6 +62,34 @@ namespace Controller.Tests
             Assert.Equal(PaintCommandResult.Success, response.Result);
             Assert.Equal(PaintCommandResult.UnknownCommand, commands.ExecutePCPCommand(PaintCommandIds.JobQueuePeek, 0).Result);
             Assert.True(commands.LoadMaterial(6));
+        }
+
+        [Fact]
+        public void MaterialChangeAsksAFailedControllerAgainOnlyAfterElevenCalls()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            RobotControllerBase later = Rw5Fixture.CreateController("RW6", "127.0.0.1:" + port, Guid.NewGuid().ToString());
+            var rws = new Rw6Controller("Default User", "robotics");
+            try
+            {
+                IMaterialChange change = later.GetService<IMaterialChange>(_machine.Object, _paint.Object);
+                Assert.Equal(0, change.NoOfCavities);
+                rws.AddCavity(1, 0);
+                rws.Start(port);
+                for (int i = 0; i < 11; i++)
+                {
+                    Assert.Equal(0, change.NoOfCavities);
+                }
+                Assert.Equal(1, change.NoOfCavities);
+            }
+            finally
+            {
+                later.Dispose();
+                rws.Dispose();
+            }
         }
 
         [Fact]

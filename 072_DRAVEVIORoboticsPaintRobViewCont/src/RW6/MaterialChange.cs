@@ -155,7 +155,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         #region IMaterialChange Members
         /// <summary>
         /// Loads the cavities on first use, waiting up to 10 s; after a failure, a retry is allowed
-        /// only every 11th call.
+        /// only every 12th call.
         /// </summary>
         public IList<ICavity> Cavities
         {
@@ -224,6 +224,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
             catch(Exception e)
             {
                 Logger.Internal.LogExceptionAsDebug(e);
+                _errorState = true;
             }
         }
         private void CavityChangedHandler(object sender, CavityChangedEventArgs e)
