@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5;
 using DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup;
+using DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.Model;
 using DRAVEVIO.Robotics.Paint.RobView.GUILibrary.IPAddressControl;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructure.GUI;
 using DRAVEVIO.Robotics.Paint.RobView.PlantStructureAccess;
@@ -195,6 +196,29 @@ namespace PlantStructure.Tests
                     machine.DeleteServer((ServerBase)other);
                 }
             });
+        }
+
+        [Fact]
+        public void SignalTreeShowsOnlyTheLastBrowseWhenRefreshRunsDuringABrowse()
+        {
+            var browses = new List<Tuple<TagFound, TagSearchComplete>>();
+            var server = new Mock<IDataServer>();
+            server.Setup(s => s.Name).Returns("Data");
+            server.Setup(s => s.BrowseTags(It.IsAny<TagFound>(), It.IsAny<TagSearchComplete>()))
+                .Callback<TagFound, TagSearchComplete>((found, complete) => { lock (browses) browses.Add(Tuple.Create(found, complete)); });
+            // The nodes add children through the dispatcher that the tree's model takes when it is built
+            // (here its control, which hosts WPF, cannot be): this thread's.
+            typeof(SignalTreeViewViewModel).GetField("_guiDispatcher", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, System.Windows.Threading.Dispatcher.CurrentDispatcher);
+            var node = new ServerViewModel(null, null, server.Object);
+            node.RefreshCommand.Execute(null);
+            Assert.True(SpinWait.SpinUntil(() => { lock (browses) return browses.Count == 1; }, 5000));
+            node.RefreshCommand.Execute(null);
+            Assert.True(SpinWait.SpinUntil(() => { lock (browses) return browses.Count == 2; }, 5000));
+            browses[0].Item1(server.Object, new TagMetadata("Old.A"));
+            browses[1].Item1(server.Object, new TagMetadata("New.B"));
+            browses[0].Item2(server.Object, null, SearchResult.Success);
+            browses[1].Item2(server.Object, null, SearchResult.Success);
+            Assert.Equal(new[] { "New" }, node.Children.Cast<ServerSignalGroupViewModel>().Select(c => c.Name));
         }
 
         private static IMapping Mapping(string type)

@@ -462,7 +462,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.Model
 
         /// <summary>
         /// Browsing runs on a pool thread. A fresh root group is created each time, so the results
-        /// of a second browse replace the first rather than merging with it.
+        /// of a second browse replace the first rather than merging with it; the tags and the
+        /// completion of a browse that a later one has replaced are dropped.
         /// </summary>
         protected override void LoadChildren()
         {
@@ -470,9 +471,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup.Model
                 {
                     _loading = true;
                     OnPropertyChanged("Name");
-                    _signalGroup = new ServerSignalGroup(null, _server.Name);
-                    _signalGroup.ServerName = _server.Name;
-                    _server.BrowseTags(currentServer_OnTagFound, currentServer_OnSearchComplete);
+                    var signalGroup = new ServerSignalGroup(null, _server.Name);
+                    signalGroup.ServerName = _server.Name;
+                    _signalGroup = signalGroup;
+                    _server.BrowseTags((s, tag) => { if (_signalGroup == signalGroup) currentServer_OnTagFound(s, tag); },
+                        (s, tags, result) => { if (_signalGroup == signalGroup) currentServer_OnSearchComplete(s, tags, result); });
                 });
         }
 
