@@ -127,6 +127,17 @@ namespace Controls.Tests
         }
 
         [Fact]
+        public void ATargetWhoseRenameIsUndoneCanBeRenamedAgain()
+        {
+            // The move view keeps the target it renamed and renames it again from there.
+            RobTarget target = Target(1);
+            Assert.True(controller.Execute(new RenameRobTargetCommand(target, program, "pEnd")));
+            Assert.True(controller.Undo());
+            Assert.True(controller.Execute(new RenameRobTargetCommand(target, program, "pLast")));
+            Assert.Contains("robtarget pLast :=", document.Text);
+        }
+
+        [Fact]
         public void TargetEditsWriteDecimalPointsWhateverTheCulture()
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;

@@ -96,6 +96,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.SFE_DrawableComponents.Commands
             {
                this._rapidProgram.Replace(r, this._oldName); 
             }
+            this._robTarget.Name = this._oldName;
             return true;
         }
     }
