@@ -414,7 +414,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
 
             strSenderUser = lstresult[1];
             strSenderVersion = lstresult[2];
-            nSenderInPort = Convert.ToInt16(lstresult[3]);
+            if (!Int32.TryParse(lstresult[3], out nSenderInPort))
+            {
+                return retVal;
+            }
             message = lstresult[4];
             try
             {

@@ -55,7 +55,34 @@ namespace Communication.Tests
             }
         }
 
-        /// <summary>The messages carry the port as a 16-bit number, as RobView's own 6556 is.</summary>
+        [Fact]
+        public void ReplyFromAPortAbove32767DoesNotBlockTheRepliesAfterIt()
+        {
+            using (UdpClient peer = Bind())
+            {
+                var logs = new ConcurrentQueue<string>();
+                var discovery = new Discovery("1.0");
+                discovery.OnNewLogMessage += m => logs.Enqueue(m);
+                discovery.Start();
+                try
+                {
+                    // One instance listens on port 40000, the next on 16556; both are detected.
+                    Wait.Until(() =>
+                    {
+                        Send(peer, InPort, "WhoIsThereReply^far^2.0^40000^main;/plant");
+                        Send(peer, InPort, "WhoIsThereReply^peer^2.0^16556^main;/plant");
+                        return logs.Any(l => l.Contains("User peer"));
+                    });
+                    Assert.Contains(logs, l => l.Contains("User far"));
+                }
+                finally
+                {
+                    discovery.Dispose();
+                }
+            }
+        }
+
+        /// <summary>A peer's socket, on the first free port from 16556 on.</summary>
         private static UdpClient Bind()
         {
             for (int port = 16556; ; port++)
