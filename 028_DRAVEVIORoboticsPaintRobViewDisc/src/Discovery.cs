@@ -119,17 +119,16 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Discovery
                 m_messageSource.OnMessageReceived += new MessageSource.MessageReceived(OnMessageReceived);
                
                 
+                DoDiscovery();
+
+
+                m_messageSink.OnLeavingNetWork += MessageSink_OnLeavingNetWork;
+                m_messageSink.OnFileChanged += MessageSink_OnFileChanged;
             }
             catch (Exception error)
             {
                 DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogMessage(PluginAPI.Severity.Error, "RobView", "Discovery() has thrown an exception {0}", error.Message);
             }
-
-            DoDiscovery();
-
-
-            m_messageSink.OnLeavingNetWork += MessageSink_OnLeavingNetWork;
-            m_messageSink.OnFileChanged += MessageSink_OnFileChanged;
            
 
             m_timer = new Timer(timerTick, null, 0, m_nCheckIntervall);
