@@ -63,11 +63,11 @@ namespace RobotStudio.Services.RobApi.RWS
         public async Task<string> GetDeviceData(string deviceUrl)
         {
             deviceUrl = deviceUrl.Trim('/');
-            // Only the last path segment is searched for, so properties with the same name under
-            // different devices can't be told apart.
+            // The property is taken by its name from the listing of its own device, so properties
+            // with the same name under different devices are told apart.
             string property = deviceUrl.Substring(deviceUrl.LastIndexOf('/') + 1);
-            var response = await _conn.RwsClient.PostAsync("/rw/devices/search", "property=" + property).ConfigureAwait(false);
-            var item = response.Items.FirstOrDefault();
+            var response = await _conn.RwsClient.GetAsync("/rw/devices/" + deviceUrl.Substring(0, Math.Max(0, deviceUrl.LastIndexOf('/')))).ConfigureAwait(false);
+            var item = response.Items.FirstOrDefault(i => string.Equals(i.Title, property, StringComparison.OrdinalIgnoreCase));
             if (item == null)
                 throw new RobApiException(RobHResult.SYS_CTRL_E_UNRESOLVED_URL, "Property not found");
             return item["value"];
@@ -77,11 +77,12 @@ namespace RobotStudio.Services.RobApi.RWS
         {
             deviceUrl = deviceUrl.Trim('/');
             string property = deviceUrl.Substring(deviceUrl.LastIndexOf('/') + 1);
-            var response = await _conn.RwsClient.TryPostAsync("/rw/devices/search", "property=" + property).ConfigureAwait(false);
-            if (response.Error != null || response.Items.Count == 0)
+            var response = await _conn.RwsClient.TryGetAsync("/rw/devices/" + deviceUrl.Substring(0, Math.Max(0, deviceUrl.LastIndexOf('/')))).ConfigureAwait(false);
+            var item = response.Error != null ? null : response.Items.FirstOrDefault(i => string.Equals(i.Title, property, StringComparison.OrdinalIgnoreCase));
+            if (item == null)
                 return null;
-            // Several matches take the first match, as the throwing variant does.
-            return response.Items.First()["value"];
+            // The property is taken from its own device's listing, as in the throwing variant.
+            return item["value"];
         }
     }
 }
