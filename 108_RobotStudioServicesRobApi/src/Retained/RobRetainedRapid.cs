@@ -43,6 +43,11 @@ namespace RobotStudio.Services.RobApi.Retained {
                     }
 
                     var taskInfos = await _conn.Rapid.GetTasks();
+                    // Tasks made after a Dispose would never be disposed, nor their subscriptions
+                    // released.
+                    if (_isDisposed) {
+                        return;
+                    }
                     foreach (var task in taskInfos) {
                         _tasks.Add(new RobRetainedRapidTask(_conn, task.Name));
                     }
@@ -95,9 +100,9 @@ namespace RobotStudio.Services.RobApi.Retained {
         /// </summary>
         public void Dispose() {
             _isDisposed = true;
-            // A copy of the list is passed because the unsubscribe runs asynchronously after this
-            // method returns.
-            TryUnsubscribeAsync(_subscriptions.ToList());
+            // The unsubscribe runs asynchronously after this method returns and waits for the
+            // initialization, so the subscriptions it still makes are unsubscribed too.
+            TryUnsubscribeAsync(_subscriptions);
 
             foreach (var task in _tasks) {
                 task.Dispose();
@@ -110,6 +115,7 @@ namespace RobotStudio.Services.RobApi.Retained {
 
         private async void TryUnsubscribeAsync(IEnumerable<uint> subscriptions) {
             try {
+                await InitializeTask;
                 await _conn.TryUnsubscribe(subscriptions);
             } catch (Exception ex) {
                 RobHostServices.OnInternalException(ex, false);
