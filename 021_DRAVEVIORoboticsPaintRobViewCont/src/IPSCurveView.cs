@@ -1423,12 +1423,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.IPSCurveView
             {
                 if (_calibratedCurve != null)
                 {
-                    // The limit values are cast directly, so these references must be non-null.
-                    // Any exception, including a failed cast, is logged, and the points are then
-                    // not refreshed.
-                    _calibratedCurve.RelLimit.Value = (float)_relLim.Value;
-                    _calibratedCurve.AbsLimit.Value = (float)_absLim.Value;
-                    _calibratedCurve.WarnLimit.Value = (float)_warnLim.Value;
+                    // Read as in CreateCalibrationCurve: a missing parameter gives -1, and the
+                    // value is parsed from text, whatever number type the IPS gives it as.
+                    _calibratedCurve.RelLimit.Value = (float)(_relLim != null ? double.Parse(_relLim.Value.ToString()) : -1);
+                    _calibratedCurve.AbsLimit.Value = (float)(_absLim != null ? double.Parse(_absLim.Value.ToString()) : -1);
+                    _calibratedCurve.WarnLimit.Value = (float)(_warnLim != null ? double.Parse(_warnLim.Value.ToString()) : -1);
                     RefreshCurvePoints();
                 }
             }

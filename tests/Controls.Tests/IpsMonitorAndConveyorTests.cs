@@ -154,5 +154,39 @@ namespace Controls.Tests
                 Assert.Equal(1, subscribed["B"]);
             }
         }
+
+        [Fact]
+        public void CurveViewRefreshesTheLimitsWhenALimitChangesOnADeviceWithoutAWarningLimit()
+        {
+            SignalChangedDelegate absChanged = null;
+            var rel = new Mock<IParameter>();
+            rel.SetupProperty(p => p.Value, 5.0);
+            var abs = new Mock<IParameter>();
+            abs.SetupProperty(p => p.Value, 2.0);
+            abs.SetupAdd(p => p.ValueChanged += It.IsAny<SignalChangedDelegate>()).Callback<SignalChangedDelegate>(h => absChanged = h);
+            var device = new Mock<IDevice>();
+            device.SetupGet(d => d.Name).Returns("Fluid");
+            device.SetupGet(d => d.Curve.CalPoints).Returns(new List<float>());
+            device.SetupGet(d => d.Curve.DynPoints).Returns(new List<float>());
+            device.Setup(d => d.FindParameterByName("CompRelLim")).Returns(rel.Object);
+            device.Setup(d => d.FindParameterByName("CompAbsLim")).Returns(abs.Object);
+            var machine = new Mock<IMachine>();
+            machine.SetupGet(m => m.Name).Returns("A");
+            machine.SetupGet(m => m.IPS.Devices).Returns(new List<IDevice> { device.Object });
+
+            using (var view = new CurveView { Device = "Fluid" })
+            {
+                typeof(CurveView).GetMethod("_machineSelector_SelectedChangedEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(view, new object[] { null, new MachineSelectorEventArgs(machine.Object) });
+                for (int i = 0; i < 100 && view.Header != "Fluid - A"; i++) Thread.Sleep(50);
+                Assert.NotNull(absChanged);
+
+                // The IPS gives the limits as doubles; the device has no CompWarnLim.
+                abs.Object.Value = 3.0;
+                absChanged(abs.Object);
+                Assert.Equal(3f, view.IPSCurves[0].AbsLimit.Value);
+                Assert.Equal(5f, view.IPSCurves[0].RelLimit.Value);
+            }
+        }
     }
 }
