@@ -33,6 +33,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
     private int m_Port = 8888;
     private byte[] m_ReceiveBuffer = new byte[4096];
     private int m_ReceiveTimeOut = 30000;
+    // A reply has no end mark: it is complete once no more of it arrives within this pause
+    // (microseconds), which outlasts the delayed acknowledgement that can hold a later segment.
+    private const int REPLY_PAUSE = 250000;
 
     /// <summary>
     /// Constructor.
@@ -131,9 +134,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5
       while ((count = m_Socket.Receive(m_ReceiveBuffer)) > 0)
       {
         sb.Append(Encoding.ASCII.GetChars(m_ReceiveBuffer, 0, count));
-        // The reply is taken as complete once no more bytes are waiting, so a reply split across
-        // slow packets may be cut short and the rest read as the next reply.
-        if (m_Socket.Available == 0)
+        // The reply is taken as complete once no more bytes arrive within REPLY_PAUSE, so a reply
+        // split across several segments is read whole.
+        if (!m_Socket.Poll(REPLY_PAUSE, SelectMode.SelectRead))
           break;
       }
       if (sb.Length > 0)

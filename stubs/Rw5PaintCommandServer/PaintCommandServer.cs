@@ -37,6 +37,12 @@ namespace Rw5StandIn
         /// <summary>stopped, running or cancelled.</summary>
         public string Execution { get; private set; } = "stopped";
 
+        /// <summary>
+        /// Milliseconds between a reply and its last field, which then go out as two segments; 0
+        /// sends each reply whole.
+        /// </summary>
+        public int SegmentPause { get; set; }
+
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
         public void Start()
@@ -85,7 +91,10 @@ namespace Rw5StandIn
                     while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         byte[] reply = Encoding.ASCII.GetBytes(Execute(Encoding.ASCII.GetString(buffer, 0, count)));
-                        stream.Write(reply, 0, reply.Length);
+                        int split = SegmentPause > 0 ? Array.LastIndexOf(reply, (byte)' ') : reply.Length;
+                        stream.Write(reply, 0, split);
+                        Thread.Sleep(SegmentPause);
+                        stream.Write(reply, split, reply.Length - split);
                     }
                 }
                 catch (Exception)

@@ -126,6 +126,27 @@ namespace Controller.Tests
             Assert.False(commands.Execute(PaintCommandIds.MaterialLoad, 5));
         }
 
+        /// <summary>The paint commands of the fixture's controller, with the host the plug-in logs its commands to.</summary>
+        private IPaintCommands PaintCommands()
+        {
+            var host = new Mock<IRobView>();
+            host.Setup(h => h.Plugins).Returns(new Mock<IPlugins>().Object);
+            if (RobView.API == null)
+                typeof(RobView).GetProperty("API").SetValue(null, host.Object);
+            return _fixture.Controller.GetService<IPaintCommands>(new Mock<IMachine>().Object, new Mock<IPaint>().Object);
+        }
+
+        [Fact]
+        public void PaintCommandReplyInTwoSegmentsIsReadWhole()
+        {
+            IPaintCommands commands = PaintCommands();
+            using (var server = new PaintCommandServer { SegmentPause = 100 })
+            {
+                server.Start();
+                Assert.Equal(PaintCommandResult.InvalidValue, commands.ExecutePCPCommand(PaintCommandIds.MaterialLoad, -1).Result);
+            }
+        }
+
         [Fact]
         public void PaintCommandsAndJobQueueRunOnThePaintCommandServer()
         {
