@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
@@ -144,6 +145,31 @@ namespace Controller.Tests
             {
                 server.Start();
                 Assert.Equal(PaintCommandResult.InvalidValue, commands.ExecutePCPCommand(PaintCommandIds.MaterialLoad, -1).Result);
+            }
+        }
+
+        [Fact]
+        public void VolumeAndBrushFactorReachThePaintCommandServerUnderACultureWithADecimalComma()
+        {
+            IPaintCommands commands = PaintCommands();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            using (var server = new PaintCommandServer())
+            {
+                server.Start();
+                try
+                {
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                    Assert.True(commands.SetAccumulatedVolume(3, 5, 12.5));
+                    Assert.True(commands.SetBrushFactor(1, 5, 2, 0.75));
+                    Assert.True(commands.GetAccumulatedVolume(3, 5, out double volume));
+                    Assert.True(commands.GetBrushFactors(1, 5, out double[] factors));
+                    Assert.Equal(12.5, volume);
+                    Assert.Equal(0.75, factors[1]);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
             }
         }
 

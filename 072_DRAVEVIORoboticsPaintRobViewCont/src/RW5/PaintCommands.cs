@@ -350,10 +350,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns></returns>
         public bool SetAccumulatedVolume(int program, int material, double volume)
         {
-            // The volume double is sent through its ToString, so it follows the current culture
-            // and not _formatProvider.
+            // The volume is sent with the "." separator of _formatProvider, for example 12.5, under
+            // any culture.
             PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.SetAccumulatedVolume, 
-                true, new object[] { program, material, volume });
+                true, new object[] { program, material, volume.ToString(_formatProvider) });
             
             return ExecutePCPCommand(pcpCommand);
         }
@@ -462,9 +462,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW5
         /// <returns><c>true</c> if the call succeeds; otherwise, <c>false</c>.</returns>
         public bool SetBrushFactor(int applicator, int material, int channel, double factor)
         {
-            // The factor double is sent through its ToString, so it follows the current culture.
+            // The factor is sent with the "." separator of _formatProvider, under any culture.
             PCPCommand pcpCommand = new PCPCommand(PaintCommandIds.SetBrushFactor, true, 
-                new object[] { applicator, material, channel, factor });
+                new object[] { applicator, material, channel, factor.ToString(_formatProvider) });
 
             return ExecutePCPCommand(pcpCommand);
         }
