@@ -31,6 +31,7 @@ namespace RobotController
         private readonly RobNetscanController _record;
         private readonly Dictionary<string, string> _rapidData = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string> _rapidTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, int[]> _rapidDimensions = new Dictionary<string, int[]>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, Signal> _signals = new Dictionary<string, Signal>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<int, List<LogMessage>> _eventLog = new Dictionary<int, List<LogMessage>>();
         private readonly Dictionary<string, uint> _masters = new Dictionary<string, uint>(StringComparer.OrdinalIgnoreCase);
@@ -168,9 +169,10 @@ namespace RobotController
 
         /// <summary>
         /// Declares a RAPID persistent, e.g. "T_ROB1", "MainModule", "reg1", "0"; its data type is
-        /// dataType, else bool for TRUE/FALSE, string for a quoted value and num for any other.
+        /// dataType, else bool for TRUE/FALSE, string for a quoted value and num for any other; an
+        /// array where dimensions are given, e.g. 2, 3 for a 2 by 3 array.
         /// </summary>
-        public void DeclareRapidData(string task, string module, string name, string value, string dataType = null)
+        public void DeclareRapidData(string task, string module, string name, string value, string dataType = null, params int[] dimensions)
         {
             if (dataType == null)
                 dataType = value == "TRUE" || value == "FALSE" ? "bool" : value.StartsWith("\"") ? "string" : "num";
@@ -178,6 +180,7 @@ namespace RobotController
             {
                 _rapidData[RapidUrl(task, module, name)] = value;
                 _rapidTypes[RapidUrl(task, module, name)] = dataType;
+                _rapidDimensions[RapidUrl(task, module, name)] = dimensions;
             }
         }
 
@@ -683,14 +686,15 @@ namespace RobotController
             }
             if (get && prop == "SymbolProperties" && string.Equals(url, "/RAPID", StringComparison.OrdinalIgnoreCase))
             {
-                // A persistent declared in the module: PER;named;-;local;type url;type;dimensions;read only;-;-
+                // A persistent declared in the module: PER;named;-;local;type url;type;dimensions;read only;-;-;size of each dimension
                 string symbol = LocalUrl((args ?? string.Empty).Trim());
                 // The atomic types the declared data use: ATM;named;-;value type;type url;type;-;-;key
                 if (_rapidTypes.Values.Any(t => string.Equals("/RAPID/" + t, symbol, StringComparison.OrdinalIgnoreCase)))
                     return Ok($"ATM;1;0;1;{symbol};{symbol.Substring("/RAPID/".Length)};0;0;0");
                 if (!_rapidTypes.TryGetValue(symbol, out string dataType))
                     return Error(E_NoSuchSymbol, symbol);
-                return Ok($"PER;1;0;0;/RAPID/{dataType};{dataType};0;0;0;0");
+                int[] dimensions = _rapidDimensions.TryGetValue(symbol, out int[] d) ? d : new int[0];
+                return Ok($"PER;1;0;0;/RAPID/{dataType};{dataType};{dimensions.Length};0;0;0" + string.Concat(dimensions.Select(n => ";" + n)));
             }
             if (prop != "Value" && prop != "Value2")
                 return Error(E_ServiceNotSupported, url + " " + prop);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -9,6 +10,7 @@ using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controllers.EventLog;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.PlantStructure;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Process.Paint;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Servers;
@@ -130,6 +132,22 @@ namespace Controller.Tests
                 index.Value = 7;
                 WaitFor(() => "7".Equals(index.Value?.ToString()));
                 WaitFor(() => !_controller.Mastership.IsMaster);
+            }
+            finally
+            {
+                _controller.DataServer.RemoveServerGroup(group);
+            }
+        }
+
+        [Fact]
+        public void RapidTwoDimensionalArrayTagHoldsEachRowInItsNode()
+        {
+            _fixture.StandIn.DeclareRapidData("T_ROB1", "pntloop", "nGrid", "[[1,2],[3,4],[5,6]]", "num", 3, 2);
+            IDataServerGroup group = _controller.DataServer.AddServerGroup("Array");
+            try
+            {
+                var rows = (IList<IDataNode>)group.AddTag("Rapid.T_ROB1.pntloop.nGrid").Value;
+                Assert.Equal(new[] { "[1,2]", "[3,4]", "[5,6]" }, rows.Select(row => row.ToString()));
             }
             finally
             {

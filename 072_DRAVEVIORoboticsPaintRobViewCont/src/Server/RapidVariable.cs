@@ -234,9 +234,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.Server
                                     subNodes.Add(new DataNode(arrayData[i, j]));
                                 }
 
-                                // Every outer node is built from arrayData[1] whatever the row
-                                // index i is, while the row's own values are held in subNodes.
-                                dataNodes.Add(new DataNode(arrayData[1], subNodes));
+                                // Each outer node holds row i: its value is the row's nodes, which
+                                // print as "[a,b,c]", and its children are the same nodes.
+                                dataNodes.Add(new DataNode(subNodes, subNodes));
                             }
                         }
                     }
