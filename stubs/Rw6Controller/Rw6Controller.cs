@@ -440,6 +440,8 @@ namespace Rw6StandIn
                     _queue.Clear();
                     PublishQueue();
                     return 0;
+                case 780: // set accumulated volume args: program, material, volume
+                    return double.TryParse(args[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double volume) ? 0 : -5;
                 default:
                     return -2;
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -152,6 +153,25 @@ namespace RobApi2.Tests
 
                 var unknown = await connection.Paint.Command.ExecuteCommandAsync(CommandId.SystemMotorsOn);
                 Assert.Equal(CommandResultCode.UnknownCommand, unknown.Result);
+            }
+        }
+
+        [Fact]
+        public async Task AccumulatedVolumeGoesWithADecimalPointUnderACultureWithADecimalComma()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            using (var connection = Connect())
+            {
+                try
+                {
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                    var result = await connection.Paint.Command.ExecuteCommandAsync(CommandId.SetAccumulatedVolume, 3, 5, 12.5);
+                    Assert.Equal(CommandResultCode.Ok, result.Result);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
             }
         }
 

@@ -84,8 +84,8 @@ namespace DRAVEVIO.Robotics.RobApi2.Paint
                 for (int i = 1; i <= args.Length; i++)
                 {
                     // Field names are zero padded to two digits, e.g. the third argument goes out
-                    // as "arg03".
-                    content.Add("arg" + i.ToString("00"), args[i - 1].ToString());
+                    // as "arg03"; numbers go out with a decimal point under any culture, e.g. 12.5.
+                    content.Add("arg" + i.ToString("00"), Convert.ToString(args[i - 1], System.Globalization.CultureInfo.InvariantCulture));
                 }
 
                 // Unused slots are padded with "0" so the controller always gets arg01 to arg10;
