@@ -133,7 +133,8 @@ namespace Controller.Tests
                 }
             IMachine m = _plant.Cells.Single().Machines.Single(x => x.Name == name);
             IPaint paint = null;
-            Assert.True(SpinWait.SpinUntil(() => m.Processes.Count > 0 && (paint = m.GetProcess<IPaint>()).Initialized, 30000), m.Controller.ConnectionStatus);
+            // The machine adds its process under a lock on the list, so the list is read under it too.
+            Assert.True(SpinWait.SpinUntil(() => { lock (m.Processes) return m.Processes.Count > 0 && (paint = m.GetProcess<IPaint>()).Initialized; }, 30000), m.Controller.ConnectionStatus);
             return (m, paint);
         }
 
