@@ -46,12 +46,12 @@ namespace Adapters
                     }
                 }
                 // A signal that is not found is raised inside the try block, so the catch below
-                // reads its InnerException, which is null.
+                // takes its own HResult, as it has no InnerException.
                 throw new ArgumentException(String.Empty, "type");
             }
             catch (System.Exception e)
             {
-                throw ExceptionManager.Create(e.InnerException.HResult);
+                throw ExceptionManager.Create((e.InnerException ?? e).HResult);
             }
 		}
 
