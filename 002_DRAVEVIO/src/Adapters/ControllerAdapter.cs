@@ -648,9 +648,12 @@ namespace Adapters
         {
             try
             {
-                // Receives from the queue by id. The timeout argument is not passed on, so it has
-                // no effect on this call.
-                var result = this.Connection.GetIPC().Receive(id).Result;
+                // Receives from the queue by id, waiting at most timeout milliseconds (-1 waits
+                // without limit); when no message comes in that time, a TimeoutException is raised.
+                var receive = this.Connection.GetIPC().Receive(id);
+                if (!receive.Wait(timeout))
+                    throw new DRAVEVIO.Robotics.TimeoutException();
+                var result = receive.Result;
                 buff = result.Data;
                 // Length is always the full length of the received data.
                 length = result.Data.Length;
