@@ -711,8 +711,10 @@ namespace Adapters
                 // The sender id is the caller's queue id and did is the destination queue. The
                 // short type is cast to the RobApi message type.
                 RobotStudio.Services.RobApi.Internal.RobIPCParams para = new RobotStudio.Services.RobApi.Internal.RobIPCParams() { cmd = cmd, did = did, sid = id, userDef = userDef, msgType = (RobotStudio.Services.RobApi.Internal.RobIPCMsgType)type, userData = userData };
-                // The buffer is sent as given; the length parameter is not used in building the
-                // message.
+                // Only the first length bytes are sent, from a copy; the caller's buffer is left
+                // as it is.
+                if (length < buffer.Length)
+                    Array.Resize(ref buffer, length);
                 this.Connection.GetIPC().Send(para, buffer).Wait();
 
             }
