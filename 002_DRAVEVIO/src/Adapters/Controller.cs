@@ -797,7 +797,7 @@ namespace Adapters
 		/// <summary>
 		/// Receives a message from a named IPC waiter.
 		/// </summary>
-		/// <param name="timeout">Timeout in seconds.</param>
+		/// <param name="timeout">Timeout in milliseconds.</param>
 		/// <param name="id">The ID of the IPC waiter.</param>
 		/// <param name="buffer">The buffer for the message.</param>
 		/// <param name="size">The number of bytes received.</param>
@@ -822,9 +822,12 @@ namespace Adapters
 		{
 			try
 			{
-				// The timeout argument is not passed on. Receive(id) is awaited with no bound, so
-				// the call blocks until a message arrives or the call fails.
-				RobotStudio.Services.RobApi.RobIPCOutParams ipcParams = _robControllerConnection.GetIPC().Receive(id).Result;
+				// Receive(id) is awaited at most timeout milliseconds (-1 waits without limit);
+				// when no message arrives in that time, a TimeoutException is raised.
+				System.Threading.Tasks.Task<RobotStudio.Services.RobApi.RobIPCOutParams> receive = _robControllerConnection.GetIPC().Receive(id);
+				if (!receive.Wait(timeout))
+					throw new DRAVEVIO.Robotics.TimeoutException();
+				RobotStudio.Services.RobApi.RobIPCOutParams ipcParams = receive.Result;
 				buff = ipcParams.Data;
 				// The reported size is always the full length of the received data array.
 				length = ipcParams.Data.Length;
@@ -837,7 +840,7 @@ namespace Adapters
 			}
 			catch (Exception ex)
 			{
-				throw ExceptionManager.Create(ex.InnerException.HResult);
+				throw ExceptionManager.Create((ex.InnerException ?? ex).HResult);
 			}
 		}
 
