@@ -908,13 +908,15 @@ namespace Adapters
                 ipcParams.msgType = (RobotStudio.Services.RobApi.Internal.RobIPCMsgType)type;
                 ipcParams.userData = userData;
 
-                // The length argument is not used. The whole buffer is sent, whatever length is
-                // given.
+                // Only the first length bytes are sent, from a copy; the caller's buffer is left
+                // as it is.
+                if (length < buffer.Length)
+                    Array.Resize(ref buffer, length);
                 _robControllerConnection.GetIPC().Send(ipcParams, buffer).Wait();
             }
             catch (Exception ex)
             {
-                throw ExceptionManager.Create(ex.InnerException.HResult);
+                throw ExceptionManager.Create((ex.InnerException ?? ex).HResult);
             }
         }
 
