@@ -3,7 +3,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
     /// <summary>
     /// Class for representing a FileSystem Command.
     /// </summary>
-    abstract class FileSystemCmd
+    abstract partial class FileSystemCmd
     {
         /// <summary>
         /// Runs this command against the given file system; each subclass expands its own paths

@@ -8,7 +8,7 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
     /// <summary>
     /// Provides a template for calling host file system commands.
     /// </summary>
-    internal abstract class FileSystemCmd : IAsyncResult
+    internal abstract partial class FileSystemCmd : IAsyncResult
     {
         #region Public methods
         /// <summary>
@@ -75,12 +75,6 @@ namespace DRAVEVIO.Robotics.Controllers.Internal
 
         #endregion
         #region Protected methods
-
-        /// <summary>
-        /// Implemented by deriving classes to perform their particular command actions.
-        /// </summary>
-        /// <param name="filesystem"></param>
-        public abstract void Execute(FileSystem filesystem);
 
         /// <summary>
         /// A constant that wraps the filesystem command wildcard character '*'.
