@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.Diagnostics;
 using System.Security;
+using DRAVEVIO.Robotics.Paint.RobView.PluginAPI;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Data;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Trigger;
@@ -22,6 +24,8 @@ using DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens;
 using DRAVEVIO.Robotics.Paint.RobView.GlobalDataServerGroup;
 using DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Controls.Attributes;
 using DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.GlobalServerGroup;
+using DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host;
+using Moq;
 using Xunit;
 
 namespace Controls.Tests
@@ -170,6 +174,36 @@ namespace Controls.Tests
                 TextBox text = form.Controls.OfType<ScreenRootControl>().Single().Controls.OfType<SignalSetter>().Single().Controls.OfType<TextBox>().Single();
                 WaitFor(() => { plant.Publish(); return text.Text.StartsWith("42"); }, "the value");
             }
+        }
+
+        /// <summary>A screen file opened in the designer (093 View and its BasicHostLoader); returns the view.</summary>
+        static object OpenInDesigner(string file, DesignSurface surface, out BasicHostLoader loader)
+        {
+            Type type = typeof(UserScreens).Assembly.GetType("DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.View");
+            object view = Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null, file, null }, null);
+            loader = (BasicHostLoader)type.GetProperty("BasicHostLoader", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
+            surface.BeginLoad(loader);
+            return view;
+        }
+
+        /// <summary>
+        /// A screen changed in the designer and saved while the user plug-in list cannot be
+        /// written: the file keeps the screen's controls instead of losing them.
+        /// </summary>
+        [Fact]
+        public void AScreenWhoseRebuildFailsOnSaveKeepsItsControls()
+        {
+            new TestPlant();
+            string file = WriteScreen(Obj(typeof(Label), "<Property Name=\"Title\" />"));
+            Mock.Get(RobView.API.UserPlugins).Setup(p => p.Remove(It.IsAny<string>())).Throws(new UnauthorizedAccessException("UserPlugins.xml is read-only"));
+            using (var surface = new DesignSurface())
+            {
+                object view = OpenInDesigner(file, surface, out _);
+                Label title = ((IDesignerHost)surface.GetService(typeof(IDesignerHost))).Container.Components.OfType<Label>().Single();
+                TypeDescriptor.GetProperties(title)["Text"].SetValue(title, "Pump 1");
+                view.GetType().GetMethod("Save", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, null);
+            }
+            Assert.Contains("Title", XDocument.Load(file).Descendants("Object").Elements("Property").Select(p => (string)p.Attribute("Name")));
         }
 
         /// <summary>

@@ -187,6 +187,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host
 
         protected override void PerformFlush(IDesignerSerializationManager serializationManager)
         {
+            // Put back if the rebuild below fails, so the document is left as it was, not half built.
+            string oldXml = _xmlDoc.OuterXml;
             try
             {
                 _rootComponent = LoaderHost.RootComponent;
@@ -220,7 +222,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host
             }
             catch (Exception ex)
             {
-                Logger.Internal.LogMessage(Severity.Error, "UserScreens", "PerformFlush - ", ex.Message);
+                _xmlDoc.RemoveAll();
+                if (oldXml.Length > 0)
+                    _xmlDoc.LoadXml(oldXml);
+                Logger.Internal.LogMessage(Severity.Error, "UserScreens", "PerformFlush - {0}", ex.Message);
             }
         }
 
