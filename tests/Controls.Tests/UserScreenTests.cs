@@ -206,6 +206,21 @@ namespace Controls.Tests
             Assert.Contains("Title", XDocument.Load(file).Descendants("Object").Elements("Property").Select(p => (string)p.Attribute("Name")));
         }
 
+        /// <summary>The designer's loader saving a screen to a folder that is gone tells its caller.</summary>
+        [Fact]
+        public void TheLoaderTellsItsCallerWhenTheScreenFileCannotBeWritten()
+        {
+            new TestPlant();
+            string file = WriteScreen();
+            using (var surface = new DesignSurface())
+            {
+                OpenInDesigner(file, surface, out BasicHostLoader loader);
+                typeof(BasicHostLoader).GetProperty("ViewFileName", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(loader, Path.Combine(Path.GetDirectoryName(file), "Gone", "Screen1.xml"));
+                var error = Assert.Throws<TargetInvocationException>(() => typeof(BasicHostLoader).GetMethod("Save", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(loader, null));
+                Assert.IsAssignableFrom<IOException>(error.InnerException);
+            }
+        }
+
         /// <summary>
         /// A user-screen project (093 Project, as the plug-in loads and saves it): saved after
         /// loading, its file keeps the project's name beside its screen.

@@ -995,7 +995,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host
         internal void Save()
         {
             // Flush rebuilds _xmlDoc through PerformFlush, and the document is then written to
-            // _fileName. A save error is only logged, so SaveNeeded is left unchanged here.
+            // _fileName. A write error is logged and passed on to the caller, as View.Save passes
+            // it on to Project.Save; SaveNeeded is left unchanged here.
             Flush();
 
             try
@@ -1005,6 +1006,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Plugin.UserScreens.Host
             catch (Exception ex)
             {
                 Logger.Internal.LogMessage(Severity.Error, "UserScreens", "Save() - '{0}'", ex.Message);
+                throw;
             }
         }
     }
