@@ -66,6 +66,21 @@ namespace Rapid.Tests
         }
 
         [Fact]
+        public void TypesUnderscoresAndBackslashes()
+        {
+            using (Form form = new Form { ClientSize = new Size(700, 300) })
+            using (TypingEditor editor = new TypingEditor { Size = new Size(700, 300) })
+            {
+                Document doc = new Document();
+                editor.Document = doc;
+                form.Controls.Add(editor);
+                form.Show();
+                editor.Type("tool_1 \\WObj");
+                Assert.Equal("tool_1 \\WObj", doc.GetLine(0));
+            }
+        }
+
+        [Fact]
         public void WithOutliningTheEndOfALineLiesPastItsLastCharacterAndASelectionToItHighlightsThatCharacter()
         {
             using (Form form = new Form { ClientSize = new Size(700, 300) })

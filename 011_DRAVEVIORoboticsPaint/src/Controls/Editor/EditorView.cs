@@ -25,7 +25,7 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
         private const int _ToolTipInitialDelay = 1000;
 
         private const string Characters = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ 01234567890" +
-            "+-!\"§$%&/()[]{}=?'*':;,.<>";
+            "+-!\"§$%&/()[]{}=?'*':;,.<>_\\";
 
         /// <summary>
         /// Editor scroll directions.
