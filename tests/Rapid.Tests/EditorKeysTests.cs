@@ -154,5 +154,23 @@ namespace Rapid.Tests
                 Assert.Equal(new[] { "q", "" }, new[] { doc.GetLine(0), doc.GetLine(1) });
             }
         }
+
+        [Fact]
+        public void AClickAfterNewLinesTypedPastTheBottomLandsOnTheClickedLine()
+        {
+            using (Form form = new Form { ClientSize = new Size(700, 300) })
+            using (KeyEditor editor = new KeyEditor { Dock = DockStyle.Fill })
+            {
+                editor.Document = new Document { Text = DocumentTests.Module };
+                form.Controls.Add(editor);
+                form.Show();
+                Application.DoEvents();
+                editor.Selection = new TextRange(0, 0, 0, 0);
+                for (int i = 0; i < 40; i++) editor.Press(Keys.Enter, '\r');
+                // A click where the caret is drawn keeps the caret on its line.
+                editor.Click(editor.EditorToClient(editor.Selection.Start).Y / editor.SizeCharacter.Height, 0);
+                Assert.Equal(new TextRange(40, 0, 40, 0), editor.Selection);
+            }
+        }
     }
 }

@@ -790,6 +790,8 @@ namespace DRAVEVIO.Robotics.Paint.Controls.Editor
         {
             try
             {
+                // Edits may have added lines or columns, so the scrollbar maxima are refreshed first.
+                UpdateScrollbars();
                 // If the caret line is below the last fully visible line, scroll so it becomes the
                 // bottom line; if above the top, scroll it to the top. Example: 20 visible lines
                 // and caret on line 30 gives a scroll value of 11.
