@@ -352,7 +352,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Menu.Main
         {
             // IsVisible is also false while the item is not yet shown or an ancestor is hidden, so
             // it can differ from the last value set.
-            get { return _canvas.IsVisible; }
+            get { return _canvas.Dispatcher.CheckAccess() ? _canvas.IsVisible : _canvas.Dispatcher.Invoke(new Func<bool>(() => _canvas.IsVisible)); }
             set { this.SetVisibility(value); }
         }
 
