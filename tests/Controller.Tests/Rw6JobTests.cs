@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -62,6 +63,26 @@ namespace Controller.Tests
             Assert.Equal(PaintCommandResult.Success, response.Result);
             Assert.Equal(PaintCommandResult.UnknownCommand, commands.ExecutePCPCommand(PaintCommandIds.JobQueuePeek, 0).Result);
             Assert.True(commands.LoadMaterial(6));
+        }
+
+        [Fact]
+        public void MaterialChangeShowsTheLoadedMaterialWhenItReportsACavityChange()
+        {
+            IMaterialChange change = _controller.GetService<IMaterialChange>(_machine.Object, _paint.Object);
+            Assert.Equal(0, change.Cavities.Single().MtrlIndex);
+            var seen = new BlockingCollection<int>();
+            change.CavityChanged += sender => seen.Add(sender.Cavities.Single().MtrlIndex);
+            // The controller's cavity subscription comes up in the background; load until it reports.
+            for (int i = 0; i < 20 && !seen.TryTake(out _, 500); i++)
+            {
+                _paint.Object.PaintCommands.ExecutePCPCommand(PaintCommandIds.MaterialLoad, 7, 0, 1);
+            }
+            foreach (int material in new[] { 3, 7, 3, 7, 3, 7 })
+            {
+                Assert.Equal(PaintCommandResult.Success, _paint.Object.PaintCommands.ExecutePCPCommand(PaintCommandIds.MaterialLoad, material, 0, 1).Result);
+                Assert.True(seen.TryTake(out int index, 2000));
+                Assert.Equal(material, index);
+            }
         }
 
         [Fact]

@@ -112,22 +112,19 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controller.IRC5.RW6
         public void Update(CavityItem item)
         {
             _cavityItem = item;
-            // Fields are refreshed on a pool thread, so reads just after Update may still see the
-            // old values.
-            Task.Run(() =>
+            // Fields are refreshed before Update returns, under the material change's lock, so the
+            // CavityChanged raised after it reads the new values.
+            if (!_cavityItem.Sequence.Equals(_sequence))
             {
-                if (!_cavityItem.Sequence.Equals(_sequence))
-                {
-                    _sequence = _cavityItem.Sequence;
-                    _sequenceChanged?.Invoke(this, _sequence);
-                }
+                _sequence = _cavityItem.Sequence;
+                _sequenceChanged?.Invoke(this, _sequence);
+            }
 
-                if (!_cavityItem.Material.Equals(_mtrlIndex))
-                {
-                    _mtrlIndex = _cavityItem.Material;
-                    _mtrlIndexChanged?.Invoke(this, _mtrlIndex);
-                }
-            });
+            if (!_cavityItem.Material.Equals(_mtrlIndex))
+            {
+                _mtrlIndex = _cavityItem.Material;
+                _mtrlIndexChanged?.Invoke(this, _mtrlIndex);
+            }
         }
     }
 
