@@ -233,6 +233,51 @@ namespace FileSystem.Tests
         }
 
         [Fact]
+        public void GitFileService_HistoryWalkStops_WhenTheLastListenerLeaves()
+        {
+            using (var remote = new TempDir())
+            using (var repo = new TempDir())
+            {
+                string id = "gitstop-" + Guid.NewGuid().ToString("N");
+                var git = (GitFileService)GitFactory.Current.CreateLocalCache(new LocalFileService(remote.Path), id, repo.Path, true);
+                try
+                {
+                    Directory.CreateDirectory(repo["PROG"]);
+                    File.WriteAllText(repo["PROG/MAIN.MOD"], "version 1");
+                    git.StageAndCommit("/PROG/MAIN.MOD", "first", "alice");
+                    // A branch merged back in lies below the versions the listener takes; the walk
+                    // cannot read past a merge, so it must not get there.
+                    using (var side = new LibGit2Sharp.Repository(repo.Path))
+                    {
+                        var sig = new LibGit2Sharp.Signature("bob", "bob", DateTimeOffset.Now);
+                        LibGit2Sharp.Commit first = side.Head.Tip;
+                        LibGit2Sharp.Commit branch = side.ObjectDatabase.CreateCommit(sig, sig, "branch", first.Tree, new[] { first }, true);
+                        LibGit2Sharp.Commit merge = side.ObjectDatabase.CreateCommit(sig, sig, "merge", first.Tree, new[] { first, branch }, true);
+                        side.Refs.UpdateTarget(side.Refs[side.Head.CanonicalName], merge.Id);
+                    }
+                    File.WriteAllText(repo["PROG/MAIN.MOD"], "version 2");
+                    git.StageAndCommit("/PROG/MAIN.MOD", "second", "carol");
+                    File.WriteAllText(repo["PROG/MAIN.MOD"], "version 3");
+                    git.StageAndCommit("/PROG/MAIN.MOD", "third", "dave");
+
+                    // The listener leaves after the newest version, which asks the walk to stop.
+                    var history = new List<GitFileInfo>();
+                    EventHandler<GitFoundFileInHistoryEventArgs> found = null;
+                    found = (s, e) => { history.Add(e.gitFile); git.GitFoundFileInHistory -= found; };
+                    git.GitFoundFileInHistory += found;
+                    git.GetVersionControlHistory("/PROG/MAIN.MOD", false);
+
+                    Assert.Equal(new[] { "third" }, history.Select(h => h.Comment.Trim()));
+                }
+                finally
+                {
+                    git.Dispose();
+                    CacheFactory.Current.DeleteCache(id);
+                }
+            }
+        }
+
+        [Fact]
         public void GitCacheConverter_KeepsAServiceThatNeedsNoSwitch_InTheFactoryList()
         {
             using (var remote = new TempDir())

@@ -895,13 +895,12 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                     }
                     else
                     {
-                        // A false return from the handler ends the walk; the flags are reset here,
-                        // but the outer loop in GetHistory is only stopped by
-                        // _cancelGetFileHistory.
+                        // A false return (nobody listens) ends the walk: the cancel flag stops
+                        // the outer loop in GetHistory, which then resets the flags.
                         if (!_gitFileService.RaiseGitFoundFileInHistory(new GitFoundFileInHistoryEventArgs(relativePath, commit.Author.Name, commit.Message, commit.Sha, commit.Author.When)))
                         {
                             // Should stop
-                            ResetHistoryBools();
+                            _cancelGetFileHistory = true;
                             return;
                         }
                     }
@@ -911,7 +910,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                     if (!_gitFileService.RaiseGitFoundFileInHistory(new GitFoundFileInHistoryEventArgs(relativePath, commit.Author.Name, commit.Message, commit.Sha, commit.Author.When)))
                     {
                         // Should stop
-                        ResetHistoryBools();
+                        _cancelGetFileHistory = true;
                         return;
                     }
                 }
@@ -921,7 +920,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache.Git
                 if (!_gitFileService.RaiseGitFoundFileInHistory(new GitFoundFileInHistoryEventArgs(relativePath, commit.Author.Name, commit.Message, commit.Sha, commit.Author.When)))
                 {
                     // Should stop
-                    ResetHistoryBools();
+                    _cancelGetFileHistory = true;
                     return;
                 }
             }
