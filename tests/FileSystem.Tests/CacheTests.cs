@@ -164,6 +164,36 @@ namespace FileSystem.Tests
         }
 
         [Fact]
+        public void Cache_LogsTheFilesOfAChangeSetWrittenBeforeAnExcludedPath()
+        {
+            using (var remote = new TempDir())
+            using (var local = new TempDir())
+            using (var logs = new TempDir())
+            {
+                VersionLogFactory.Current.Configure(new VersionLogSettings { Type = "FILE", PlantStructurePath = logs.Path });
+                string id = "partial-" + Guid.NewGuid().ToString("N");
+                try
+                {
+                    CacheFileService cache = CacheFactory.Current.CreateLocalCache(new LocalFileService(remote.Path), id, local.Path, true);
+                    cache.AddExclusionFilter("/secret");
+                    var changes = new ChangeSet { UserName = "alice", UserComment = "tuned the brush" };
+                    changes.AddFile("/a.mod", Text.Of("A"));
+                    changes.AddFile("/secret/b.mod", Text.Of("B"));
+                    Assert.Throws<CacheException>(() => cache.Put(changes));
+
+                    Assert.Equal("A", File.ReadAllText(remote["a.mod"]));
+                    Assert.True(File.Exists(logs["ChangeLog.txt"]), "the uploaded /a.mod is not in the version log");
+                    Assert.Contains(File.ReadAllLines(logs["ChangeLog.txt"]), l => l.Contains("alice") && l.Contains("PUT") && l.Contains("/a.mod"));
+                }
+                finally
+                {
+                    VersionLogFactory.Current.Configure(new VersionLogSettings());
+                    CacheFactory.Current.DeleteCache(id);
+                }
+            }
+        }
+
+        [Fact]
         public void Cache_HandsAWriteInASubfolderToTheConfiguredVersionLogScript()
         {
             using (var remote = new TempDir())

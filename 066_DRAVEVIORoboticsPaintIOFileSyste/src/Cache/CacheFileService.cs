@@ -690,12 +690,13 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
         }
 
         /// <summary>
-        /// Each file is uploaded and invalidated in turn. A blocked path throws partway, leaving
-        /// earlier files uploaded and not logged, because the version log is written once, after
-        /// the loop.
+        /// Each file is uploaded and invalidated in turn. A blocked path throws partway; the files
+        /// uploaded before it are first written to the version log, with the change set's user
+        /// and comment, as the whole change set is after the loop.
         /// </summary>
         public override void Put(ChangeSet changeset)
         {
+            ChangeSet uploaded = new ChangeSet { UserName = changeset.UserName, UserComment = changeset.UserComment };
 	        foreach(KeyValuePair<string,Stream> pair in changeset.Files)
 	        {
 		        String path = pair.Key;
@@ -703,6 +704,8 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
 
                 if (InExclusionFilter(path))
                 {
+                    if (uploaded.Files.Count > 0)
+                        _versionLog.OnPut(uploaded);
                     throw new CacheException(String.Format("Path:{0} is in the exclusion filter, operation is not allowed", path));
                 }
 
@@ -713,6 +716,7 @@ namespace DRAVEVIO.Robotics.Paint.IO.FileSystem.Cache
                 stream.Seek(0, SeekOrigin.Begin);
                 Invalidate("Put", path);
                 m_fileBeingTransferred = null;
+                uploaded.AddFile(path, stream);
             }
 
             _versionLog.OnPut(changeset);
