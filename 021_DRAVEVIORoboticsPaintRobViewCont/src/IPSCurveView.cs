@@ -1207,6 +1207,11 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.IPSCurveView
                     }
                 }
             }
+            // Still inverted when no curve has a point yet: the range set before is kept.
+            if (xmin > xmax)
+            {
+                return;
+            }
             // Writes the fields directly instead of going through the setters, so the scale is
             // chosen once per paint rather than four times.
             _XMax = xmax;

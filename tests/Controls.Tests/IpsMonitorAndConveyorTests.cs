@@ -188,5 +188,18 @@ namespace Controls.Tests
                 Assert.Equal(5f, view.IPSCurves[0].RelLimit.Value);
             }
         }
+
+        [Fact]
+        public void CurveViewKeepsItsAxisRangeWhileItsCurvesHaveNoPoints()
+        {
+            using (var view = new CurveView { Width = 300, Height = 200 })
+            using (var bitmap = new Bitmap(300, 200))
+            {
+                // A device whose curve arrays are still empty.
+                view.AddCurve(new DRAVEVIO.Robotics.Paint.RobView.Controls.IPSCurveView.IPSCurve());
+                view.DrawToBitmap(bitmap, new Rectangle(0, 0, 300, 200));
+                Assert.Equal(new[] { 0.0, 1.0, 0.0, 1.0 }, new[] { view.XMin, view.XMax, view.YMin, view.YMax });
+            }
+        }
     }
 }
