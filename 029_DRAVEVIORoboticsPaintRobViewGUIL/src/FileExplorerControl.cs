@@ -402,127 +402,150 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         /// </summary>
         private void UpdateTreeNodes(bool retry = true)
         {
-            // The clear runs synchronously, so on any thread it comes ahead of the node adds that
-            // follow.
-            MyInvokeIfNeeded(() =>
-                {
-                    this.Nodes.Clear();
-
-                    this.Cursor = Cursors.WaitCursor;
-                });
-
-            if (m_machine != null)
+            bool lockTaken = false;
+            try
             {
-                try
+                // One rebuild at a time, so the clear and the adds of two rebuilds never
+                // interleave. On the UI thread the wait lets a rebuild that holds the lock complete
+                // its synchronous calls to this thread.
+                while (!lockTaken)
                 {
-                    if (m_machine.Controller != null && m_machine.Controller.Replica != null)
+                    Monitor.TryEnter(m_updateLock, 10, ref lockTaken);
+                    if (!lockTaken && !InvokeRequired)
                     {
-                        TreeNode controllerNode = null;
-
-                        // The node must be created synchronously so that controllerNode is
-                        // assigned before BuildDirNode uses it.
-                        MyInvokeIfNeeded(() =>
-                        {
-                            // BuildDirNode skips nodes with empty text, so a blank controller name
-                            // falls back to a fixed label; otherwise its files would never be
-                            // listed.
-                            if (string.IsNullOrWhiteSpace(m_machine.Controller.Name))
-                            {
-                                controllerNode = this.Nodes.Add("Controller");
-                            }
-                            else
-                            {
-                                controllerNode = this.Nodes.Add(m_machine.Controller.Name);
-
-                            }
-                            controllerNode.ImageKey = "Controller";
-                            controllerNode.SelectedImageKey = "Controller";
-                            // The Tag is the replica itself, which makes BuildDirNode list this
-                            // node from "/".
-                            controllerNode.Tag = m_machine.Controller.Replica;
-                        });
-
-                        BuildDirNode(controllerNode, m_machine.Controller.Replica);
-
-                        this.MyBeginInvoke(() =>
-                        {
-                            controllerNode.Expand();
-                        });
+                        Application.DoEvents();
                     }
-
-                    if (m_machine.IPS != null && m_machine.IPS.Replica != null)
-                    {
-                        TreeNode ipsNode = null;
-
-                        this.MyInvokeIfNeeded(() =>
-                        {
-                            // The IPS name is used as it is; if it is empty, BuildDirNode leaves
-                            // this node without children.
-                            ipsNode = this.Nodes.Add(m_machine.IPS.Name);
-                            ipsNode.ImageKey = "Ips";
-                            ipsNode.SelectedImageKey = "Ips";
-                            ipsNode.Tag = m_machine.IPS.Replica;
-                        });
-
-                        BuildDirNode(ipsNode, m_machine.IPS.Replica);
-
-                        this.MyBeginInvoke(() =>
-                        {
-                            ipsNode.Expand();
-                        });
-                    }
-
-                    if (m_machine.Servers != null)
-                    {
-                        foreach (IServer server in m_machine.Servers)
-                        {
-                            // Servers that are not IFileServer get no node. File server nodes are
-                            // not expanded.
-                            IFileServer fileServer = server as IFileServer;
-
-                            if (fileServer != null)
-                            {
-                                TreeNode fileServiceNode = null;
-
-                                this.MyInvokeIfNeeded(() =>
-                                {
-                                    fileServiceNode = this.Nodes.Add(fileServer.Name);
-                                    fileServiceNode.ImageKey = "FileServer";
-                                    fileServiceNode.SelectedImageKey = "FileServer";
-                                    fileServiceNode.Tag = fileServer.Replica;
-                                });
-
-                                BuildDirNode(fileServiceNode, fileServer.Replica);
-                            }
-                        }
-                    }
-
-                    this.MyBeginInvoke(() =>
-                    {
-                        if (this.Nodes.Count > 0)
-                        {
-                            this.Nodes[0].EnsureVisible();
-                        }
-                    });
                 }
-                catch (NullReferenceException e)
-                {
-                    // A null reference anywhere in the rebuild restarts the whole rebuild once;
-                    // one that recurs in the retry is only logged.
-                    DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogExceptionAsDebug(e);
 
-                    if (retry)
-                        UpdateTreeNodes(false);
+                // The clear runs synchronously, so on any thread it comes ahead of the node adds that
+                // follow.
+                MyInvokeIfNeeded(() =>
+                    {
+                        this.Nodes.Clear();
+
+                        this.Cursor = Cursors.WaitCursor;
+                    });
+
+                if (m_machine != null)
+                {
+                    try
+                    {
+                        if (m_machine.Controller != null && m_machine.Controller.Replica != null)
+                        {
+                            TreeNode controllerNode = null;
+
+                            // The node must be created synchronously so that controllerNode is
+                            // assigned before BuildDirNode uses it.
+                            MyInvokeIfNeeded(() =>
+                            {
+                                // BuildDirNode skips nodes with empty text, so a blank controller name
+                                // falls back to a fixed label; otherwise its files would never be
+                                // listed.
+                                if (string.IsNullOrWhiteSpace(m_machine.Controller.Name))
+                                {
+                                    controllerNode = this.Nodes.Add("Controller");
+                                }
+                                else
+                                {
+                                    controllerNode = this.Nodes.Add(m_machine.Controller.Name);
+
+                                }
+                                controllerNode.ImageKey = "Controller";
+                                controllerNode.SelectedImageKey = "Controller";
+                                // The Tag is the replica itself, which makes BuildDirNode list this
+                                // node from "/".
+                                controllerNode.Tag = m_machine.Controller.Replica;
+                            });
+
+                            BuildDirNode(controllerNode, m_machine.Controller.Replica);
+
+                            this.MyBeginInvoke(() =>
+                            {
+                                controllerNode.Expand();
+                            });
+                        }
+
+                        if (m_machine.IPS != null && m_machine.IPS.Replica != null)
+                        {
+                            TreeNode ipsNode = null;
+
+                            this.MyInvokeIfNeeded(() =>
+                            {
+                                // The IPS name is used as it is; if it is empty, BuildDirNode leaves
+                                // this node without children.
+                                ipsNode = this.Nodes.Add(m_machine.IPS.Name);
+                                ipsNode.ImageKey = "Ips";
+                                ipsNode.SelectedImageKey = "Ips";
+                                ipsNode.Tag = m_machine.IPS.Replica;
+                            });
+
+                            BuildDirNode(ipsNode, m_machine.IPS.Replica);
+
+                            this.MyBeginInvoke(() =>
+                            {
+                                ipsNode.Expand();
+                            });
+                        }
+
+                        if (m_machine.Servers != null)
+                        {
+                            foreach (IServer server in m_machine.Servers)
+                            {
+                                // Servers that are not IFileServer get no node. File server nodes are
+                                // not expanded.
+                                IFileServer fileServer = server as IFileServer;
+
+                                if (fileServer != null)
+                                {
+                                    TreeNode fileServiceNode = null;
+
+                                    this.MyInvokeIfNeeded(() =>
+                                    {
+                                        fileServiceNode = this.Nodes.Add(fileServer.Name);
+                                        fileServiceNode.ImageKey = "FileServer";
+                                        fileServiceNode.SelectedImageKey = "FileServer";
+                                        fileServiceNode.Tag = fileServer.Replica;
+                                    });
+
+                                    BuildDirNode(fileServiceNode, fileServer.Replica);
+                                }
+                            }
+                        }
+
+                        this.MyBeginInvoke(() =>
+                        {
+                            if (this.Nodes.Count > 0)
+                            {
+                                this.Nodes[0].EnsureVisible();
+                            }
+                        });
+                    }
+                    catch (NullReferenceException e)
+                    {
+                        // A null reference anywhere in the rebuild restarts the whole rebuild once;
+                        // one that recurs in the retry is only logged.
+                        DRAVEVIO.Robotics.Paint.RobView.PluginAPI.Logger.Internal.LogExceptionAsDebug(e);
+
+                        if (retry)
+                            UpdateTreeNodes(false);
+                    }
+                }
+
+                // Cleared only after the rebuild, and also when no machine is set.
+                m_NeedRefresh = false;
+
+                this.MyInvokeIfNeeded(() =>
+                {
+                    this.Cursor = Cursors.Default;
+                });
+            }
+            finally
+            {
+                if (lockTaken)
+                {
+                    Monitor.Exit(m_updateLock);
                 }
             }
-
-            // Cleared only after the rebuild, and also when no machine is set.
-            m_NeedRefresh = false;
-
-            this.MyInvokeIfNeeded(() =>
-            {
-                this.Cursor = Cursors.Default;
-            });
         }
 
         /// <summary>
@@ -632,6 +655,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.GUILibrary
         private IContainer components;
 
         private bool m_NeedRefresh = false;
+        private readonly object m_updateLock = new object();
         private bool m_reselecting = false;
         #endregion
 

@@ -113,6 +113,44 @@ namespace Plugins.Tests
             }
         }
 
+        /// <summary>
+        /// A file changes while the tree that SetMachine started is still listing the controller: the
+        /// rebuild the change starts waits for it, so each source gets one top node.
+        /// </summary>
+        [Fact]
+        public void FileTreeRebuildsOneAtATimeWhenAFileChangesDuringARebuild()
+        {
+            var controller = new Mock<IReplica>();
+            var ips = new Mock<IReplica>();
+            ips.Setup(r => r.Dir("/", "*.*")).Returns(new List<IFileServiceInfo>());
+            var secondListing = new ManualResetEvent(false);
+            int listings = 0;
+            controller.Setup(r => r.Dir("/", "*.*")).Returns(() =>
+            {
+                if (Interlocked.Increment(ref listings) == 1)
+                {
+                    ThreadPool.QueueUserWorkItem(o => controller.Raise(r => r.FileChanged += null, new FileChangedEventArgs(FileChangedType.Added, TreeFile)));
+                    secondListing.WaitOne(2000);
+                }
+                else
+                    secondListing.Set();
+                return new List<IFileServiceInfo> { TreeFile };
+            });
+            IMachine machine = TreeMachine(controller.Object);
+            Mock.Get(machine).Setup(m => m.IPS).Returns(Mock.Of<DRAVEVIO.Robotics.Paint.RobView.PluginAPI.IPS.IIPS>(i => i.Name == "Ips" && i.Replica == ips.Object));
+            using (var tree = new FileExplorerControl())
+            {
+                tree.SetMachine(machine);
+                Pump(() => ips.Invocations.Count(c => c.Method.Name == "Dir") == 2);
+                for (int i = 0; i < 25; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.Equal(new[] { "Robot", "Ips" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            }
+        }
+
         /// <summary>The version-control file tree, rebuilt on the UI thread after its replica's cache changed, keeps its nodes.</summary>
         [Fact]
         public void VersionControlFileTreeKeepsItsNodesWhenRebuiltOnTheUIThread()
