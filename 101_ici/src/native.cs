@@ -391,6 +391,7 @@ namespace ici {
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         internal delegate void client_list_cbd(
             byte connection_id,     // _In_ uchar8 connection_id,
+            uint connection_up_duration, // _In_ mstime_t connection_up_duration,
             IntPtr host_port,        // _In_ const char * host_portname,
             IntPtr server_address,   // _In_ const char * server_address,
             bool connected,          // _In_ int is_connected,

@@ -329,7 +329,7 @@ namespace ici {
             return cl.ToArray();
         }
 
-        static void client_list_cb(byte connection_id, IntPtr host_portname, IntPtr server_address, bool connected, IntPtr cookie) {
+        static void client_list_cb(byte connection_id, uint connection_up_duration, IntPtr host_portname, IntPtr server_address, bool connected, IntPtr cookie) {
             System.Collections.Generic.List<client_entry> cl = null;
             try {
                 cl = util.cookie_marshal.GetObject(cookie) as System.Collections.Generic.List<client_entry>;

@@ -22,7 +22,7 @@ typedef void (*modinfo_cbd)(const char *name, int category, uint16_t major, uint
 typedef void (*modinfo_ex_cbd)(const char *name, int category, uint32_t parent_listpos, uint16_t major, uint16_t minor, uint16_t revision, uint16_t build,
                                const char *label, uint32_t buildtime, const char *vendor_name, uint32_t vendor_id, const char *article_no, uint32_t serial_no, void *cookie);
 typedef void (*flist_cbd)(const char *name, uint16_t itemsize, uint16_t listsize, uint16_t usedsize, void *cookie);
-typedef void (*client_list_cbd)(uint8_t connection_id, const char *host_port, const char *server_address, int connected, void *cookie);
+typedef void (*client_list_cbd)(uint8_t connection_id, uint32_t connection_up_duration, const char *host_port, const char *server_address, int connected, void *cookie);
 typedef void (*port_list_cbd)(const char *network_name, const char *host_port, const char *host_address, const char *server_address, void *cookie);
 typedef void (*device_list_cbd)(const char *dev_name, int isfixed, uint32_t status, void *cookie);
 typedef struct { int type; uint32_t signo; uint32_t unit; double value, dflt_val, min_val, max_val; } signal_info_t;
@@ -78,6 +78,7 @@ static dev_create_cb dev_cb;
 static par_change_cb par_cb;
 static sig_change_cb sig_cb;
 static int connected;
+static int64_t connected_at;
 static int allow_dataloss;
 static uint32_t subscription_rate = 100;
 static struct { misc_mcast_cb cb; void *buf; int size; void *cookie; } mcast[8];
@@ -135,6 +136,7 @@ uint8_t ici_create_connection(const char *server, const char *port_name, const c
         return 255;
     pthread_mutex_lock(&lock);
     connected = 1;
+    connected_at = filetime_now();
     event_cbd evt = event_cb;
     pthread_mutex_unlock(&lock);
     if (evt)
@@ -378,7 +380,7 @@ const char *ici_client_list(const char *server, client_list_cbd cb, void *cookie
 {
     if (is_local(server)) {
         if (connected)
-            cb(CONNECTION_ID, "eth0", address(), 1, cookie);
+            cb(CONNECTION_ID, (uint32_t)((filetime_now() - connected_at) / 10000), "eth0", address(), 1, cookie);
         return NULL;
     }
     return is_node(server) ? NULL : "server not found";

@@ -89,6 +89,15 @@ namespace Ips.Tests
             double max;
             Assert.True(item.ReadValue(out max));
         }
+
+        [Fact]
+        public void ClientListPlacesTheNodeOnItsPortAndAddress()
+        {
+            IciNode node = _ici.Ips.MainNode;
+            Assert.Equal("eth0", node.HostPort.PortName);
+            Assert.Same(node, node.HostPort.AttachedNodes.Single());
+            Assert.Equal("127.0.0.1", node.Address);
+        }
     }
 
     [Collection("ips")]
