@@ -10,12 +10,14 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
     {
         private readonly int _macId;
         private readonly string _deviceName;
+        private readonly string _keyword;
 
-        public ConfigParameter(IPS ips, int macId, string deviceName, string name, string value)
+        public ConfigParameter(IPS ips, int macId, string deviceName, string keyword, string name, string value)
             : base(ips, name)
         {
             _macId = macId;
             _deviceName = deviceName;
+            _keyword = keyword;
             _value = value;
         }
 
@@ -56,6 +58,12 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
         public override int MacID
         {
             get { return _macId; }
+        }
+
+        /// <summary>The line's keyword (wp, ws or cff) as the file holds it.</summary>
+        internal string Keyword
+        {
+            get { return _keyword; }
         }
     }
 }

@@ -123,6 +123,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 macid = Int32.Parse(sMacid);
               string deviceName = FindNextToken(tokens, out whereAreWe, "ips");
               string wpOrWs = FindNextToken(tokens, out whereAreWe, "wp", "ws", "cff");
+              string keyword = wpOrWs != null ? tokens[whereAreWe - 1] : null;
               //next token!!!!
               string parameterValue = whereAreWe + 1 < tokens.Length ? tokens[whereAreWe + 1] : null;
 
@@ -131,9 +132,9 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
                 Logger.Internal.LogWarningMessage(m_IPS.Name, "Parameter file parsing error: '{0}' in '{1}'. Check the file syntax.", line, Name);
               }
               // Reloading matches entries by position: the entry there keeps its place and takes the
-              // new value when it is for the line's node, device and parameter, and is replaced by the
-              // line's entry otherwise. Entries past the last line read are dropped below.
-              if (m_Parameters.Count > i && m_Parameters[i].MacID == macid && m_Parameters[i].DeviceName == deviceName && m_Parameters[i].Name == wpOrWs)
+              // new value when it is for the line's node, device, keyword and parameter, and is replaced
+              // by the line's entry otherwise. Entries past the last line read are dropped below.
+              if (m_Parameters.Count > i && m_Parameters[i].MacID == macid && m_Parameters[i].DeviceName == deviceName && ((ConfigParameter)m_Parameters[i]).Keyword == keyword && m_Parameters[i].Name == wpOrWs)
               {
                 m_Parameters[i].Value = parameterValue;
               }
@@ -141,7 +142,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
               {
                 if (m_Parameters.Count > i)
                   m_Parameters.RemoveAt(i);
-                m_Parameters.Insert(i, new ConfigParameter(m_IPS, macid, deviceName, wpOrWs, parameterValue));
+                m_Parameters.Insert(i, new ConfigParameter(m_IPS, macid, deviceName, keyword, wpOrWs, parameterValue));
               }
               // Counts only the lines that give an entry, so a rejected line takes no position.
               i++;
@@ -184,8 +185,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.IPS
         s.SetLength(0);
         foreach (Parameter p in m_Parameters)
         {
-          // Always writes "wp" whatever keyword the line was loaded with.
-          sw.WriteLine((p.MacID != -1 ? "node " + p.MacID + " " : "") + "ips " + p.DeviceName + " " + "wp" + " " + p.Name + " " + p.Value);
+          // Writes each line with the keyword it was loaded with.
+          sw.WriteLine((p.MacID != -1 ? "node " + p.MacID + " " : "") + "ips " + p.DeviceName + " " + ((ConfigParameter)p).Keyword + " " + p.Name + " " + p.Value);
         }
         sw.Flush();
         sw.Close();

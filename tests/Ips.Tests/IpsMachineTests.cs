@@ -115,7 +115,7 @@ namespace Ips.Tests
                 _f.Write("param/spray.par", "# spray\nips Pump1 ws MinVal 40\n");
                 Assert.Equal("-1 Pump1.MinVal=40", listed());
                 Assert.True(file.Save());
-                Assert.Equal("ips Pump1 wp MinVal 40\n", _f.Read("param/spray.par"));
+                Assert.Equal("ips Pump1 ws MinVal 40\n", _f.Read("param/spray.par"));
                 for (int n = 0; n < 2; n++)
                 {
                     _f.Write("param/spray.par", "ips Pump1\nips Pump1 wp MinVal 20\nnode 1 ips Pump1 wp MaxVal 900\n");

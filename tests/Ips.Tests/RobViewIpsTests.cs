@@ -191,6 +191,28 @@ namespace Ips.Tests
         }
 
         [Fact]
+        public void ParameterFileSavesEachLineWithItsOwnKeyword()
+        {
+            IParameterFile file = _ips.ParameterFiles.Single();
+            string path = _f.Full("param/spray.par"), before = File.ReadAllText(path);
+            try
+            {
+                File.WriteAllText(path, "node 1 ips Pump1 ws MaxVal 1200\nips Pump1 cff MinVal 10\n");
+                // Twice, since the first change after a save of the file's own is not read.
+                _f.RaiseChanged("param/spray.par");
+                _f.RaiseChanged("param/spray.par");
+                Assert.True(file.Save());
+                Assert.Equal(new[] { "node 1 ips Pump1 ws MaxVal 1200", "ips Pump1 cff MinVal 10" }, File.ReadAllLines(path));
+            }
+            finally
+            {
+                File.WriteAllText(path, before);
+                _f.RaiseChanged("param/spray.par");
+                _f.RaiseChanged("param/spray.par");
+            }
+        }
+
+        [Fact]
         public void ParameterFileReloadsOnAChangeFromOutsideOnly()
         {
             IParameterFile file = _ips.ParameterFiles.Single();
