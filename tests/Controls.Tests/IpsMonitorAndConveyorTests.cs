@@ -84,6 +84,18 @@ namespace Controls.Tests
         }
 
         [Fact]
+        public void ConveyorObjectNamesWithSeparatorsComeBackAsStored()
+        {
+            var item = new ConveyorObjectData { Header = "Car;Body|1", PositionSignal = @"Pos\", Signal1 = @"C:\Color", Width = 80 };
+            var converter = new ConveyorObjectDataConverter();
+            string text = (string)converter.ConvertTo(null, null, new List<ConveyorObjectData> { item }, typeof(string));
+            var back = ((List<ConveyorObjectData>)converter.ConvertFrom(null, null, text)).Single();
+            Assert.Equal(new object[] { "Car;Body|1", @"Pos\", @"C:\Color", 80 }, new object[] { back.Header, back.PositionSignal, back.Signal1, back.Width });
+            // Names without separators are written as before.
+            Assert.StartsWith(@"Car;Pos;C:\Color;Colour;", (string)converter.ConvertTo(null, null, new List<ConveyorObjectData> { new ConveyorObjectData { Header = "Car", PositionSignal = "Pos", Signal1 = @"C:\Color", SignalHeader1 = "Colour" } }, typeof(string)));
+        }
+
+        [Fact]
         public void CellComboBoxWritesAFirstChoiceOfZeroToItsArgument()
         {
             IRobView previous = RobView.API;

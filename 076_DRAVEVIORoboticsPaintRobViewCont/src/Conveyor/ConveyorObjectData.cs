@@ -9,6 +9,7 @@ using System.Drawing.Design;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms.Design;
 
 namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor
@@ -123,9 +124,10 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor
       if (value is string)
       {
         List<ConveyorObjectData> l = new List<ConveyorObjectData>();
-        // Records are separated by '|' and fields by ';'. The writer ends every record with '|',
-        // so the trailing empty piece is skipped by the blank check.
-        foreach (string s in ((string)value).Split('|'))
+        // Records are separated by '|' and fields by ';'; one that follows an odd number of '\'
+        // is part of a text field (see Escape). The writer ends every record with '|', so the
+        // trailing empty piece is skipped by the blank check.
+        foreach (string s in Regex.Split((string)value, @"(?<=(?<!\\)(?:\\\\)*)\|"))
         {
           if (!string.IsNullOrWhiteSpace(s))
           {
@@ -133,7 +135,7 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor
             // ';'-separated parts throws IndexOutOfRangeException. Later fields are optional,
             // which lets shorter records still load, with defaults for colour, width, image and
             // style.
-            var items = s.Split(';');
+            var items = Array.ConvertAll(Regex.Split(s, @"(?<=(?<!\\)(?:\\\\)*);"), Unescape);
             ConveyorObjectData cnvObjData = new ConveyorObjectData()
             {
               Header = items[0],
@@ -190,6 +192,18 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor
       return base.ConvertFrom(context, culture, value);
     }
 
+    // A ';' or '|' in a text field is written as "\;" or "\|", and the '\'s just before it or at
+    // the field's end are doubled; text without them is written as it is.
+    private static string Escape(string text)
+    {
+      return text == null ? null : Regex.Replace(text, @"(\\*)([;|]|\z)", m => m.Groups[1].Value + m.Value.Replace(";", "\\;").Replace("|", "\\|"));
+    }
+
+    private static string Unescape(string text)
+    {
+      return Regex.Replace(text, @"\\+(?=[;|]|\z)", m => new string('\\', m.Length / 2));
+    }
+
     private byte[] ImageToByteArray(Image imageIn)
     {
       MemoryStream ms = new MemoryStream();
@@ -217,8 +231,8 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor
 
     /// <summary>
     /// Field order here must match ConvertFrom exactly: header, position signal, three
-    /// signal/header pairs, colour, width, image, style. A ';' or '|' inside any text field shifts
-    /// every later field on reload.
+    /// signal/header pairs, colour, width, image, style. A ';' or '|' inside a text field is
+    /// escaped, so it does not shift the later fields on reload.
     /// </summary>
     public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
     {
@@ -238,21 +252,21 @@ namespace DRAVEVIO.Robotics.Paint.RobView.Controls.Conveyor
             StringBuilder s = new StringBuilder();
             foreach (var o in l)
             {
-              s.Append(o.Header);
+              s.Append(Escape(o.Header));
               s.Append(";");
-              s.Append(o.PositionSignal);
+              s.Append(Escape(o.PositionSignal));
               s.Append(";");
-              s.Append(o.Signal1);
+              s.Append(Escape(o.Signal1));
               s.Append(";");
-              s.Append(o.SignalHeader1);
+              s.Append(Escape(o.SignalHeader1));
               s.Append(";");
-              s.Append(o.Signal2);
+              s.Append(Escape(o.Signal2));
               s.Append(";");
-              s.Append(o.SignalHeader2);
+              s.Append(Escape(o.SignalHeader2));
               s.Append(";");
-              s.Append(o.Signal3);
+              s.Append(Escape(o.Signal3));
               s.Append(";");
-              s.Append(o.SignalHeader3);
+              s.Append(Escape(o.SignalHeader3));
               s.Append(";");
               s.Append(ColorTranslator.ToHtml(o.Background));
               s.Append(";");
