@@ -379,8 +379,7 @@ namespace RobotStudio.Services.RobApi
 
 		/// <summary>
 		/// A nonzero status from func becomes a RobApiException. A CommunicationException marks the
-		/// service down and retries once with a fresh server; a second one is swallowed and the
-		/// call returns without an error.
+		/// service down and retries once with a fresh server; a second one is thrown to the caller.
 		/// </summary>
 		static async Task CallServer(Func<int> func)
 		{
@@ -416,6 +415,10 @@ namespace RobotStudio.Services.RobApi
 				catch (CommunicationException)
 				{
 					IsServiceRunning = false;
+					if (cnt == 1)
+					{
+						throw;
+					}
 					continue;
 				}
 				break;
